@@ -1,0 +1,10 @@
+using UnityEngine;
+using Legacy.Wellezo.ui;
+
+/// <summary>
+/// Holds the container that avatars get placed into.
+/// </summary>
+public class ExploringRuinPick : MonoBehaviour
+{
+    public GameObject AvatarContainer;
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+using Legacy.Wellezo.Dravalin.ZLocalization;
+
+[RequireComponent(typeof(SVUIFollowTarget))]
+public class ExploringRuinPickWindow : MonoBehaviour
+{
+    public Transform TweenLocation;
+    public GameObject HeroPlacement;
+}

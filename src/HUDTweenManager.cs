@@ -1,0 +1,105 @@
+using System.Collections;
+using System.Collections.Generic;
+using UnityEngine;
+
+public sealed class HUDTweenManager : MonoBehaviour
+{
+	/// <summary>
+	/// Subscribers filter by type themselves; every action is sent to every listener.
+	/// </summary>
+	public delegate void HudTweenHander(HUDTweenType type, float duration, Vector2? vector);
+	public static event HudTweenHander Tween;
+	public static event HudTweenHander Reset;
+
+	public static HUDTweenManager Instance = null;
+
+	private class TweenAction
+	{
+		public HUDTweenAction a;
+		public HUDTweenType t;
+		public float duration;
+		public Vector2? vector;
+
+		public TweenAction(HUDTweenAction a, HUDTweenType t, float duration, Vector2? vector)
+		{
+			this.a = a;
+			this.t = t;
+			this.duration = duration;
+			this.vector = vector;
+		}
+	}
+
+	List<TweenAction> _actions = new List<TweenAction>(0);
+
+	/// <summary>
+	/// Instance is set in the constructor, before Awake; the type check keeps derived types from
+	/// claiming it.
+	/// </summary>
+	public HUDTweenManager()
+	{
+		if (GetType() == typeof(HUDTweenManager))
+		{
+			Instance = this;
+		}
+	}
+
+	void OnDestroy()
+	{
+		Instance = null;
+	}
+
+	public void RaiseTween(HUDTweenType t, float duration, Vector2? vector = null)
+	{
+		AddAction(HUDTweenAction.Tween, t, duration, vector);
+	}
+
+	public void RaiseReset(HUDTweenType t, float duration, Vector2? vector = null)
+	{
+		AddAction(HUDTweenAction.Reset, t, duration, vector);
+	}
+
+	public void AddAction(HUDTweenAction a, HUDTweenType t, float duration, Vector2? vector = null)
+	{
+		_actions.Add(new TweenAction(a, t, duration, vector));
+		// A coroutine starts only when the list goes from empty to one; later actions are picked
+		// up by the running loop.
+		if (_actions.Count == 1)
+		{
+			StartCoroutine(CycleTween());
+		}
+	}
+
+	public void ClearActions()
+	{
+		// Clearing ends the running loop once its current wait finishes; it removes a finished
+		// action that is no longer in the list.
+		_actions.Clear();
+	}
+
+	IEnumerator CycleTween()
+	{
+		while (_actions.Count > 0)
+		{
+			TweenAction action = _actions[0];
+			if (action.a == HUDTweenAction.Tween)
+			{
+				if (Tween != null)
+				{
+					Tween(action.t, action.duration, action.vector);
+				}
+			}
+			else
+			{
+				if (Reset != null)
+				{
+					Reset(action.t, action.duration, action.vector);
+				}
+			}
+			// Actions run one at a time, each held for its own duration; an action is removed only
+			// after its wait, so Count stays above 0 and no second loop starts.
+			yield return new WaitForSeconds(action.duration);
+			_actions.Remove(action);
+		}
+		yield break;
+	}
+}

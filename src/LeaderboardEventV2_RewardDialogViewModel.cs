@@ -1,0 +1,285 @@
+using System;
+using System.Collections.Generic;
+using Legacy.Wellezo.Zdk.ZLocalization;
+
+/// <summary>
+/// End-of-stage reward dialog; the back button is blocked so it closes only through OnButtonClick.
+/// </summary>
+public class LeaderboardEventV2_RewardDialogViewModel : ViewModelBase, IHardwareBackButtonHandler
+{
+  protected LeaderboardStage _leaderboardStage;
+  protected Action _callback;
+
+  public void OnHardwareBackButtonPressed(ref BackButtonFlags flags)
+  {
+    ToasterHelper.ShowInfoToaster(ZLoc.T2("Dialogs", "Toaster_BackButtonDisabled", new object[0]));
+    flags.BackButtonEnabled = false;
+    // Both flags are cleared so the engine neither handles back nor closes the dialog; only a
+    // toast is shown.
+    flags.CloseDialogInEngine = false;
+  }
+
+  public void Setup(LeaderboardStage leaderboardStage, Action callback = null)
+  {
+    // Initialize runs before the callback is stored, so the callback is unset during Initialize.
+    this.Initialize((ViewModelBase) null, (object) leaderboardStage);
+    this._callback = callback;
+  }
+
+  public void Start()
+  {
+    this.SubscribeToEvents();
+  }
+
+  public override void SubscribeToEvents()
+  {
+    SVGameNotifications.UITimerUpdate += new System.Action(this.OnUITimerUpdated);
+  }
+
+  public override void UnsubscribeFromEvents()
+  {
+    SVGameNotifications.UITimerUpdate -= new System.Action(this.OnUITimerUpdated);
+  }
+
+  protected override void OnDestroy()
+  {
+    base.OnDestroy();
+    this.UnsubscribeFromEvents();
+  }
+
+  public override void Initialize(ViewModelBase parent, params object[] models)
+  {
+    base.Initialize(parent, models);
+    if (models.Length != 1 || !(models[0] is LeaderboardStage))
+    {
+      this.LogError("Wrong argument types");
+    }
+    else
+    {
+      this._leaderboardStage = models[0] as LeaderboardStage;
+    }
+  }
+
+  /// <summary>
+  /// All bindings are raised on every UI timer tick, so stage changes show within a tick without a
+  /// stage event.
+  /// </summary>
+  private void OnUITimerUpdated()
+  {
+    this.NotifyPropertyChanged("trophyImage");
+    this.NotifyPropertyChanged("rewardPrefab");
+    this.NotifyPropertyChanged("rewardIcon");
+    this.NotifyPropertyChanged("hasRewardPrefab");
+    this.NotifyPropertyChanged("potentialRewardIcons");
+    this.NotifyPropertyChanged("rewardName");
+    this.NotifyPropertyChanged("rewardDescription");
+    this.NotifyPropertyChanged("placed");
+    this.NotifyPropertyChanged("finalRank");
+    this.NotifyPropertyChanged("finalCardinality");
+  }
+
+  private ProtoLootTable getRewardLootTable
+  {
+    get
+    {
+      if (this._leaderboardStage != null && this._leaderboardStage.currentRewardTier != null)
+      {
+        ProtoLootTable dataByTypeAndId = SVProtoDatabase.GetDataByTypeAndId<ProtoLootTable>(this._leaderboardStage.currentRewardTier.lootTableId);
+        if (dataByTypeAndId != null)
+          return dataByTypeAndId;
+      }
+      return (ProtoLootTable) null;
+    }
+  }
+
+  public string trophyImage
+  {
+    get
+    {
+      if (this._leaderboardStage != null && this._leaderboardStage.currentRewardTier != null)
+        return this._leaderboardStage.currentRewardTier.iconName;
+      return string.Empty;
+    }
+  }
+
+  private Dictionary<string, int> potentialRewards
+  {
+    get
+    {
+      ProtoLootTable rewardLootTable = this.getRewardLootTable;
+      if (rewardLootTable == null || (UnityEngine.Object) LootTableManager.Instance == (UnityEngine.Object) null)
+        return (Dictionary<string, int>) null;
+      return LootTableManager.Instance.GetPotentialRewards(new LootArgs(rewardLootTable.id), (Battle) null);
+    }
+  }
+
+  public string lootTableId
+  {
+    get
+    {
+      ProtoLootTable rewardLootTable = this.getRewardLootTable;
+      if (rewardLootTable == null)
+        return (string) null;
+      return rewardLootTable.id;
+    }
+  }
+
+  public string rewardPrefab
+  {
+    get
+    {
+      Dictionary<string, int> potentialRewards = this.potentialRewards;
+      if (potentialRewards != null)
+      {
+        foreach (KeyValuePair<string, int> keyValuePair in potentialRewards)
+        {
+          IProtoVisual dataByTypeAndId = SVProtoDatabase.GetDataByTypeAndId<IProtoVisual>(keyValuePair.Key);
+          if (dataByTypeAndId != null)
+            return dataByTypeAndId.visualUI;
+        }
+      }
+      return string.Empty;
+    }
+  }
+
+  public string rewardIcon
+  {
+    get
+    {
+      ProtoLootTable rewardLootTable = this.getRewardLootTable;
+      if (rewardLootTable == null)
+        return string.Empty;
+      return rewardLootTable.icon;
+    }
+  }
+
+  public bool hasRewardPrefab
+  {
+    get
+    {
+      return !string.IsNullOrEmpty(this.rewardPrefab);
+    }
+  }
+
+  public string[] potentialRewardIcons
+  {
+    get
+    {
+      // Skips the null checks of potentialRewards and throws if the loot table or LootTableManager
+      // is missing.
+      Dictionary<string, int> potentialRewards = LootTableManager.Instance.GetPotentialRewards(new LootArgs(this.getRewardLootTable.id), (Battle) null);
+      string[] strArray = new string[potentialRewards.Count];
+      int num = 0;
+      foreach (KeyValuePair<string, int> keyValuePair in potentialRewards)
+      {
+        IProtoVisual dataByTypeAndId1 = SVProtoDatabase.GetDataByTypeAndId<IProtoVisual>(keyValuePair.Key);
+        if (dataByTypeAndId1 != null)
+        {
+          strArray[num++] = dataByTypeAndId1.visualUI;
+          // break ends the loop after the first resolved entry, so only one slot gets filled; any
+          // later slots stay null. An entry with neither proto gets an empty string and the loop
+          // goes on.
+          break;
+        }
+        IProtoItem dataByTypeAndId2 = SVProtoDatabase.GetDataByTypeAndId<IProtoItem>(keyValuePair.Key);
+        if (dataByTypeAndId2 != null)
+        {
+          strArray[num++] = dataByTypeAndId2.icon;
+          break;
+        }
+        strArray[num++] = string.Empty;
+      }
+      return strArray;
+    }
+  }
+
+  public KeyValuePair<string, int>[] peekRewards
+  {
+    get
+    {
+      // Throws when no stage was set; PeekRewards is expected to return a dictionary.
+      Dictionary<string, int> rewards = this._leaderboardStage.PeekRewards();
+      List<KeyValuePair<string, int>> keyValuePairList = new List<KeyValuePair<string, int>>((IEnumerable<KeyValuePair<string, int>>) rewards);
+      return keyValuePairList.ToArray();
+    }
+  }
+
+  private string getRewardName()
+  {
+    Dictionary<string, int> potentialRewards = this.potentialRewards;
+    if (potentialRewards != null)
+    {
+      foreach (KeyValuePair<string, int> keyValuePair in potentialRewards)
+      {
+        ProtoData dataByTypeAndId = SVProtoDatabase.GetDataByTypeAndId<ProtoData>(keyValuePair.Key);
+        if (dataByTypeAndId != null)
+          return dataByTypeAndId.GetItemName();
+      }
+    }
+    ProtoLootTable rewardLootTable = this.getRewardLootTable;
+    if (rewardLootTable == null)
+      return string.Empty;
+    return rewardLootTable.GetItemName();
+  }
+
+  public string rewardName
+  {
+    get
+    {
+      ProtoLootTable rewardLootTable = this.getRewardLootTable;
+      if (rewardLootTable == null)
+        return string.Empty;
+      // The first named potential reward goes into the localized name as heroName.
+      return ZLoc.T("Item", rewardLootTable.id + "_name", new Dictionary<string, object>() { { "heroName", (object) this.getRewardName() } });
+    }
+  }
+
+  public string rewardDescription
+  {
+    get
+    {
+      // Throws when there is no reward loot table, unlike rewardName.
+      return this.getRewardLootTable.GetItemDescription(new Dictionary<string, object>() { { "heroName", (object) this.getRewardName() } });
+    }
+  }
+
+  public bool placed
+  {
+    get
+    {
+      // True for every cardinality but 1, including 0 when there is no stage.
+      return this.finalCardinality != 1;
+    }
+  }
+
+  public int finalRank
+  {
+    get
+    {
+      if (this._leaderboardStage != null)
+        return this._leaderboardStage.rank + 1;
+      return 0;
+    }
+  }
+
+  public int finalCardinality
+  {
+    get
+    {
+      if (this._leaderboardStage != null)
+        return this._leaderboardStage.cardinality;
+      return 0;
+    }
+  }
+
+  public void OnButtonClick()
+  {
+    SVDialog component = this.GetComponent<SVDialog>();
+    if ((UnityEngine.Object) component != (UnityEngine.Object) null)
+      component.CloseDialog(false, false);
+    // The dialog closes before the callback runs; with no callback, only the close happens.
+    if (this._callback == null)
+      return;
+    this._callback();
+  }
+}

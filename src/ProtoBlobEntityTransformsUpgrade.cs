@@ -1,0 +1,78 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine;
+
+[global::ProtoBuf.ProtoContract]
+public class ProtoBlobEntityTransformsUpgrade
+{
+	[global::ProtoBuf.ProtoContract]
+	public class ProtoBlobEntityTransformsUpgradeEntry
+	{
+		[global::ProtoBuf.ProtoMember(1, IsRequired = true)]
+		public string entityName;
+
+		[global::ProtoBuf.ProtoMember(2, IsRequired = true)]
+		public string propertyName;
+
+		[global::ProtoBuf.ProtoMember(3, IsRequired = true)]
+		public string propertyValue;
+	}
+
+	[global::ProtoBuf.ProtoMember(1, IsRequired = false)]
+	public List<ProtoBlobEntityTransformsUpgrade.ProtoBlobEntityTransformsUpgradeEntry> transforms;
+
+	/// <summary>
+	/// Entries apply in list order; unknown property names are ignored.
+	/// </summary>
+	public void perform()
+	{
+		if (this.transforms != null)
+		{
+			foreach (ProtoBlobEntityTransformsUpgrade.ProtoBlobEntityTransformsUpgradeEntry current in this.transforms)
+			{
+				List<GameObject> list = SVGameManager.Instance.FindExNames(current.entityName);
+				// Entries that match no entity are skipped.
+				if (list.Count<GameObject>() > 0)
+				{
+					string propertyName = current.propertyName;
+					if (propertyName != null)
+					{
+						if (!(propertyName == "rotation"))
+						{
+							if (propertyName == "destroy")
+							{
+								foreach (GameObject current2 in list)
+								{
+									UnityEngine.Object.Destroy(current2);
+								}
+							}
+						}
+						else
+						{
+							// Rotation values are "x,y,z" Euler angles in degrees, applied as a
+							// local rotation, e.g. "0,90,0".
+							string[] array = current.propertyValue.Split(new char[]
+							{
+								','
+							});
+							float x;
+							float y;
+							float z;
+							// Anything but three parseable floats leaves the rotation unchanged.
+							if (array != null && array.Length == 3 && float.TryParse(array[0], out x) && float.TryParse(array[1], out y) && float.TryParse(array[2], out z))
+							{
+								foreach (GameObject current3 in list)
+								{
+									Quaternion quaternion = default(Quaternion);
+									quaternion.eulerAngles = new Vector3(x, y, z);
+									current3.transform.localRotation = quaternion;
+								}
+							}
+						}
+					}
+				}
+			}
+		}
+	}
+}

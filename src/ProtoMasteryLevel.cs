@@ -1,0 +1,20 @@
+using ProtoBuf;
+
+/// <summary>
+/// One mastery tier. Every member is optional and reads as 0 or null when absent.
+/// </summary>
+[ProtoContract]
+public class ProtoMasteryLevel
+{
+    [ProtoMember(1, IsRequired = false)]
+    public int masteryLevel { get; set; }
+
+    [ProtoMember(2, IsRequired = false)]
+    public int masteryPointsRequirement { get; set; }
+    
+    [ProtoMember(3, IsRequired = false)]
+    public int desiredMins { get; set; }
+
+    [ProtoMember(4, IsRequired = false)]
+    public string lootTableId { get; set; }
+}

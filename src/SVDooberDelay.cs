@@ -1,0 +1,7 @@
+using UnityEngine;
+
+[RequireComponent(typeof(SVDoober))]
+public class SVDooberDelay : MonoBehaviour
+{
+	public float Delay;
+}
