@@ -230,7 +230,7 @@ public class AllianceInviteManager : MonoBehaviour
             }
 
             // save ids for valid invites
-            object obj = ZMiniJSON.Json.Deserialize(result.ResponseValue);
+            object obj = Legacy.Wellezo.Zdk.ZMiniJSON.Json.Deserialize(result.ResponseValue);
             Dictionary<string, object> dict = obj as Dictionary<string, object>;
             Dictionary<string, object> dataDict = (dict != null) ? dict.GetDictionary("data") : null;
 
@@ -325,7 +325,7 @@ public class AllianceInviteManager : MonoBehaviour
         {
             invite.allianceInfo.Invite(recipient.PlayerID, delegate (GuildsV2.CallbackArgs cba)
             {
-                if (cba.Result == Legacy.Wellezo.Zdk.GuildsV2.Result.SUCCESS 
+                if (cba.Result == Legacy.Wellezo.Zdk.GuildsV2.Result.Success 
                     || cba.ResponseCodeAsEnum == Legacy.Wellezo.Zdk.GuildsModelV2.ResultCode.PLAYER_ALREADY_INVITED)
                 {
                     StatManager.Instance.TrackCount("hud_clicks", "social_center", "beach_buddies", "invite_to_co-op", "view", 1);

@@ -101,7 +101,7 @@ public sealed class AllianceKnightsManager : MonoBehaviour, IUserBlobCallbacks2
 
             LocalNotificationManager.Instance.RemoveLocalNotification(kKnightRequestReadyNotificationId);
 
-            var body = ZLocalization.ZLoc.T ("App", "knightRequestReady"); 
+            var body = Legacy.Wellezo.Zdk.ZLocalization.ZLoc.T ("App", "knightRequestReady"); 
             var knightRequestReady = new LocalNotif (
                 kKnightRequestReadyNotificationId,
                 8,

@@ -872,7 +872,7 @@ public class AllianceManager : MonoBehaviour, IUserBlobCallbacks2, IRecommendedF
                 return;
             }
             
-            if (cba.Result != GuildsV2.Result.Successful)
+            if (cba.Result != GuildsV2.Result.Success)
             {
                 SVDebugLog.SplunkLogSampled("Alliance Manager: GuildsV2.Player.Get Not Successful for player " + SVGameManager.PlayerID, string.Empty, string.Empty);
                 int retrySeconds = (int)SVZRuntime.GetOrDefault("RefreshCurrentAllianceRetrySeconds", 5);
@@ -944,7 +944,7 @@ public class AllianceManager : MonoBehaviour, IUserBlobCallbacks2, IRecommendedF
                         return;
                     }
 
-                    if (cba2.Result == GuildsV2.Result.Successful)
+                    if (cba2.Result == GuildsV2.Result.Success)
                     {
                         // A new AllianceInfo replaces the old one. References held by UI to the
                         // previous object no longer update.
@@ -1102,7 +1102,7 @@ public class AllianceManager : MonoBehaviour, IUserBlobCallbacks2, IRecommendedF
             {
                 CurrentAlliance.AskMemberToLeader(lapsedLeader, null, (cbaAskIfQuitting) =>
                 {
-                    if (cbaAskIfQuitting.Result == GuildsV2.Result.Successful
+                    if (cbaAskIfQuitting.Result == GuildsV2.Result.Success
                         && lapsedLeader.Id == CurrentAlliance.LocalPlayer.Id)
                     {
                         DisplayAskLeaderConfirmDialog(cbaAskIfQuitting.ExtraData);
@@ -1142,7 +1142,7 @@ public class AllianceManager : MonoBehaviour, IUserBlobCallbacks2, IRecommendedF
                         AllianceMemberInfo nextMember = orderedMembers[orderedMembers.Count - 2];
                         CurrentAlliance.AskMemberToLeader(nextMember, lapsedLeader, (cbaAskIfQuitting) =>
                         {
-                            if (cbaAskIfQuitting.Result == GuildsV2.Result.Successful
+                            if (cbaAskIfQuitting.Result == GuildsV2.Result.Success
                                 && nextMember.Id == CurrentAlliance.LocalPlayer.Id)
                             {
                                 DisplayAskLeaderConfirmDialog(cbaAskIfQuitting.ExtraData);
@@ -1429,7 +1429,7 @@ public class AllianceManager : MonoBehaviour, IUserBlobCallbacks2, IRecommendedF
             new string[] { "name" },
             delegate(CallbackArgs<GenericDataModel> cba)
             {
-                if (cba.Result == GuildsV2.Result.Successful)
+                if (cba.Result == GuildsV2.Result.Success)
                 {
                     // "??" is shown if the name attribute is missing from the response.
                     string currentAllianceName = WellezoUtil.GetOrDefault(cba.ResponseContainer.SingleItem.Data, "name", "??");
@@ -1453,7 +1453,7 @@ public class AllianceManager : MonoBehaviour, IUserBlobCallbacks2, IRecommendedF
             new string[] { "name" },
             delegate(CallbackArgs<GenericDataModel> cba)
             {
-                if (cba.Result == GuildsV2.Result.Successful)
+                if (cba.Result == GuildsV2.Result.Success)
                 {
                     string currentAllianceName = WellezoUtil.GetOrDefault(cba.ResponseContainer.SingleItem.Data, "name", "??");
                     ToasterHelper.ShowInfoToaster(ZLoc.T2("Dialogs", lsToasterJoinDenied, "allianceName", currentAllianceName), 5.0f);
@@ -1513,7 +1513,7 @@ public class AllianceManager : MonoBehaviour, IUserBlobCallbacks2, IRecommendedF
             // the guild is going to tell us about this change shortly just ignore this! or yes issue a Refresh!
             Refresh(delegate(CallbackArgs result)
             {
-                if (result.Result == GuildsV2.Result.Successful)
+                if (result.Result == GuildsV2.Result.Success)
                 {
                     if (CurrentAlliance.LocalPlayerIsLeader)
                     {
@@ -1545,7 +1545,7 @@ public class AllianceManager : MonoBehaviour, IUserBlobCallbacks2, IRecommendedF
                 return;
             Refresh(delegate(CallbackArgs result)
             {
-                if (result.Result == GuildsV2.Result.Successful
+                if (result.Result == GuildsV2.Result.Success
                     && !CurrentAlliance.LocalPlayerIsLeader)
                 {
                     if (CurrentAlliance.LocalPlayerIsModerator)
@@ -2148,7 +2148,7 @@ public class AllianceManager : MonoBehaviour, IUserBlobCallbacks2, IRecommendedF
             {
                 // Points stay 0 on failure or a missing key, so 0 cannot be told apart from an
                 // error.
-                if (cba.Result == GuildsV2.Result.Successful && cba.ResponseContainer.SingleItem.Data != null)
+                if (cba.Result == GuildsV2.Result.Success && cba.ResponseContainer.SingleItem.Data != null)
                 {
                     Dictionary<string, object> data = cba.ResponseContainer.SingleItem.Data;
 
@@ -2203,7 +2203,7 @@ public class AllianceManager : MonoBehaviour, IUserBlobCallbacks2, IRecommendedF
             kMetaChallenge,
             delegate(CallbackArgs<GenericDataModel> cba)
             {
-                if (cba.Result == GuildsV2.Result.Successful && cba.ResponseContainer.SingleItem.Data != null)
+                if (cba.Result == GuildsV2.Result.Success && cba.ResponseContainer.SingleItem.Data != null)
                 {
                     challengeData = cba.ResponseContainer.SingleItem.Data;
                 }
@@ -2579,7 +2579,7 @@ public class AllianceManager : MonoBehaviour, IUserBlobCallbacks2, IRecommendedF
                     AllianceV2ManagerDialog.WaitingForInfoToOpen = true;
                     AllianceInfo.GetInfoFromServer( guildId, delegate( AllianceInfoFetchResult args )
                     {
-                        if ( args.Result.Result == GuildsV2.Result.Successful )
+                        if ( args.Result.Result == GuildsV2.Result.Success )
                         {
                             OpenAllianceV2ManagerDialog( args.AllianceInfo, BeachClubDialog.ViewState.Join );
                         }
@@ -2654,7 +2654,7 @@ public class AllianceManager : MonoBehaviour, IUserBlobCallbacks2, IRecommendedF
             WellezoConvert.ToStringInvariant(SVGameManager.PlayerID),
             delegate( GuildsV2.CallbackArgs<StringDataModel> cba )
             {
-                if ( cba.Result != GuildsV2.Result.Successful )
+                if ( cba.Result != GuildsV2.Result.Success )
                 {
                     return;
                 }
@@ -2729,7 +2729,7 @@ public class AllianceManager : MonoBehaviour, IUserBlobCallbacks2, IRecommendedF
                 // keeps the current co-op.
                 CurrentAlliance.Leave(delegate(CallbackArgs result)
                 {
-                    if (result.Result == GuildsV2.Result.Successful)
+                    if (result.Result == GuildsV2.Result.Success)
                     {
                         JoinAlliance(chosenAlliance.AllianceInfo, callback);
                     }
@@ -2836,7 +2836,7 @@ public class AllianceManager : MonoBehaviour, IUserBlobCallbacks2, IRecommendedF
     {
         List<AllianceInfo> allianceList = null;
         // A null list means failure. An empty list means success with no results.
-        if ( cba.Result == GuildsV2.Result.Successful && cba.ResponseContainer.SingleItem != null )
+        if ( cba.Result == GuildsV2.Result.Success && cba.ResponseContainer.SingleItem != null )
         {
             // wrap each guild data model
             allianceList = new List<AllianceInfo>(0);
@@ -3303,7 +3303,7 @@ public class AllianceManager : MonoBehaviour, IUserBlobCallbacks2, IRecommendedF
                 }
 
                 SVGameManager.RequestSaveUserBlob();
-                callback( ( result.Result == GuildsV2.Result.Successful ) ? true : false, alliancesToReturn );
+                callback( ( result.Result == GuildsV2.Result.Success ) ? true : false, alliancesToReturn );
             } );
         }
     }

@@ -1,4 +1,6 @@
 using Legacy.Wellezo.Zdk;
+using GuildsV2 = Legacy.Wellezo.Zdk.GuildsV2;
+using GuildsModelV2 = Legacy.Wellezo.Zdk.GuildsModelV2;
 
 public class AllianceProgrammaticResultArgs : GuildsV2.CallbackArgs
 {

@@ -7,6 +7,7 @@ using Legacy.Wellezo.Zdk.GuildsV2;
 using Wellezo.Core.Util;
 using Wellezo.Zdk;
 using Wellezo.Zdk.Services.Log;
+using Legacy.Wellezo.Zdk.ZLocalization;
 
 /// <summary>
 /// Club details panel: rank, language, the member list, and joining or switching clubs.

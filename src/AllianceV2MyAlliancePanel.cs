@@ -253,7 +253,7 @@ public class AllianceV2MyAlliancePanel : AllianceV2CommonInfoPanel
 						}
 						else
 						{
-							if (result.Result == CallbackResult.Success)
+							if (result.Result == Result.Success)
 							{
 								if (this.LeftAlliance != null)
 								{

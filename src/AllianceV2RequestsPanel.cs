@@ -178,7 +178,7 @@ public class AllianceV2RequestsPanel : AllianceV2BasePanel
 			{
 				if (!Manager.HandleFatalError(result))
 				{
-					if (result.Result == CallbackResult.Success)
+					if (result.Result == Result.Success)
 					{
 						JoinAlliance(allianceInvite);
 					}
@@ -202,7 +202,7 @@ public class AllianceV2RequestsPanel : AllianceV2BasePanel
 		{
 			// Only after a successful join is the sender told and the invite deleted; the list
 			// then reloads.
-			if (result.Result == CallbackResult.Success)
+			if (result.Result == Result.Success)
 			{
 				allianceInvite.allianceInfo.SendNotificationToMember(allianceInvite.SenderPlayerId, AllianceNotificationType.InviteAccepted);
 				AllianceInviteManager.DeleteInvite(allianceInvite, delegate
@@ -263,7 +263,7 @@ public class AllianceV2RequestsPanel : AllianceV2BasePanel
 	/// </summary>
 	private void CommonMemberActionCallback(Legacy.Wellezo.Zdk.GuildsV2.CallbackArgs result)
 	{
-		if (result.Result == CallbackResult.Success)
+		if (result.Result == Result.Success)
 		{
 			Refresh();
 			if (this.MembersRefreshRequested != null)

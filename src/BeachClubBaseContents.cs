@@ -17,7 +17,7 @@ public abstract class BeachClubBaseContents : ViewModelBase
             return;
         }
 
-        if (result.Result != Legacy.Wellezo.Zdk.GuildsV2.CallbackArgs.ResultCode.OK)
+        if (result.Result != Legacy.Wellezo.Zdk.GuildsV2.Result.Success)
         {
             // For other errors an error dialog is shown and the callback is not called.
             AllianceManager.ShowErrorResultDialog(result.ResponseCodeAsEnum);

@@ -1,5 +1,5 @@
 using UnityEngine;
-using Legacy.Wellezo.Dravalin.ZLocalization;
+using Legacy.Wellezo.Zdk.ZLocalization;
 using Legacy.Wellezo.Dravalin.GuildsModelV2;
 using Legacy.Wellezo.Dravalin.GuildsV2;
 using System.Linq;

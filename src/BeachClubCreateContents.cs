@@ -1,5 +1,6 @@
 using UnityEngine;
-using Legacy.Wellezo.Dravalin.ZLocalization;
+using Legacy.Wellezo.Zdk.ZLocalization;
+using Legacy.Wellezo.Zdk.GuildsModelV2;
 
 public class BeachClubCreateContents : BeachClubBaseContents
 {

@@ -404,8 +404,7 @@ public class BeachClubDialog : ViewModelBase
 			Alliance.RefreshRequesters(delegate(CallbackArgs result) {
 				if( this == null ) { return; }
 				if (HandleFatalError(result)) { return; }
-				// Result.NotSet is treated as success throughout this dialog.
-				if (result.Result == Result.NotSet)
+				if (result.Result == Result.Success)
 				{
 					AllianceInviteManager.FilterOutDisbandedInvites (null);
 					if (AllianceManager.CurrentAlliance.Requesters != null && AllianceManager.CurrentAlliance.Requesters.Count > 0)
@@ -628,7 +627,7 @@ public class BeachClubDialog : ViewModelBase
 					
 					if (HandleFatalError(result)) { return; }
 					
-					if (result.Result == Result.NotSet)
+					if (result.Result == Result.Success)
 					{
 						SocialHelpManager.Instance.CancelClubRequestIfLeaveClub(WellezoConvert.ToStringInvariant(SVGameManager.PlayerID));
 						CloseDialog();
@@ -705,7 +704,7 @@ public class BeachClubDialog : ViewModelBase
 			
 			if (HandleFatalError(result)) { return; }
 			
-			if (result.Result == Result.NotSet)
+			if (result.Result == Result.Success)
 			{
 				// Currency keys are concatenated for the stat, e.g. two keys "a","b" give "ab" and
 				// the summed values as a negative outflow.
@@ -769,7 +768,7 @@ public class BeachClubDialog : ViewModelBase
 			
 			if (HandleFatalError(result)) { return; }
 			
-			if (result.Result == Result.NotSet)
+			if (result.Result == Result.Success)
 			{
 				SVGenericDialog.OpenLocalized(lsEditTitle, lsEditSuccess, lsOK);
 				SetState(ViewState.MyClub);

@@ -239,7 +239,7 @@ public class BoostConfig
         if (boostModifier == null)
         {
             DynamicBoostManager.Error("{0}: Failed to create modifer for type {1} - double check that it is supported. {2}", 
-                Data.id, protoBoostTemplate.type, Wellezo.ZMiniJSON.Json.SerializeHumanReadable(constructorVals));
+                Data.id, protoBoostTemplate.type, Legacy.Wellezo.Zdk.ZMiniJSON.Json.SerializeHumanReadable(constructorVals));
             return;
         }
 

@@ -182,15 +182,15 @@ public class BoostModDoobers : ProtoBoostModifier
     public override void InitializeFromConfig(System.Collections.Generic.Dictionary<string, object> config)
     {
         base.InitializeFromConfig(config);
-        string sourceIdsStr = System.Collections.Generic.ZyngaUtil.GetOrDefault(config, "sourceIds", (string)null);
+        string sourceIdsStr = System.Collections.Generic.WellezoUtil.GetOrDefault(config, "sourceIds", (string)null);
         sourceIds = (sourceIdsStr != null) ? sourceIdsStr.Split(',') : null;
-        itemId = System.Collections.Generic.ZyngaUtil.GetOrDefault(config, "itemId", (string)null);
-        string operationStr = System.Collections.Generic.ZyngaUtil.GetOrDefault<string>(config, "operation", "ADD");
+        itemId = System.Collections.Generic.WellezoUtil.GetOrDefault(config, "itemId", (string)null);
+        string operationStr = System.Collections.Generic.WellezoUtil.GetOrDefault<string>(config, "operation", "ADD");
         // Enum.Parse is case-sensitive and throws on an unknown operation name.
         operation = (OPERATION)System.Enum.Parse(typeof(OPERATION), operationStr);
-        amountFromItemId = System.Collections.Generic.ZyngaUtil.GetOrDefault(config, "amountFromItemId", (string)null);
-        filterExpression = System.Collections.Generic.ZyngaUtil.GetOrDefault(config, "filterExpression", (string)null);
-        multiplier = System.Collections.Generic.ZyngaUtil.GetOrDefault<float>(config, "multiplier", 1.0f);
+        amountFromItemId = System.Collections.Generic.WellezoUtil.GetOrDefault(config, "amountFromItemId", (string)null);
+        filterExpression = System.Collections.Generic.WellezoUtil.GetOrDefault(config, "filterExpression", (string)null);
+        multiplier = System.Collections.Generic.WellezoUtil.GetOrDefault<float>(config, "multiplier", 1.0f);
     }
 
 }

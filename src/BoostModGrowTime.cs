@@ -67,8 +67,8 @@ public class BoostModGrowTime : ProtoBoostModifier
     public override void InitializeFromConfig(System.Collections.Generic.Dictionary<string, object> config)
     {
         base.InitializeFromConfig(config);
-        this.itemId = System.Collections.Generic.ZyngaUtil.GetOrDefault(config, "itemId", (string)null);
-        this.waitTimeType = System.Collections.Generic.ZyngaUtil.GetOrDefault(config, "waitTimeType", "multiply");
+        this.itemId = System.Collections.Generic.WellezoUtil.GetOrDefault(config, "itemId", (string)null);
+        this.waitTimeType = System.Collections.Generic.WellezoUtil.GetOrDefault(config, "waitTimeType", "multiply");
     }
 
 }

@@ -82,7 +82,7 @@ public abstract class ConstructionStage : MonoBehaviour
 
   protected Dictionary<string, object> GetData(Dictionary<string, object> data)
   {
-    System.Collections.Generic.Dictionary<string, object> stageData = System.Collections.Generic.ZyngaUtil.GetDictionary(data, saveName);
+    System.Collections.Generic.Dictionary<string, object> stageData = System.Collections.Generic.WellezoUtil.GetDictionary(data, saveName);
     if (stageData == null)
     {
       // Creates and stores the stage's sub-dictionary under saveName, so Save writes into the
@@ -102,6 +102,6 @@ public abstract class ConstructionStage : MonoBehaviour
   {
     data = GetData(data);
     // A missing key keeps the current completion state.
-    _isComplete = System.Collections.Generic.ZyngaUtil.GetOrDefault(data, "complete", _isComplete);
+    _isComplete = System.Collections.Generic.WellezoUtil.GetOrDefault(data, "complete", _isComplete);
   }
 }

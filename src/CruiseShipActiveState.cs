@@ -322,7 +322,7 @@ public class CruiseShipActiveState : CruiseShipStateBase
             CruiseShipManager.Log("Attempting to get orders!");
             _context.Manager.CreateAllianceMarketOrders(needToCreate, delegate (LambdaService.CallbackArgs<GenericDataModel> response)
             {
-                if (response.Result == ZyResult.SUCCESS)
+                if (response.Result == LambdaService.Result.Success)
                 {
                     CruiseShipManager.Instance.GetAllianceMarketOrders();
                     _context.Manager.InitializeOrderModels(_context.Manager.CruiseShipMarketEntities);

@@ -1,6 +1,6 @@
 using UnityEngine;
 
-using Legacy.Wellezo.Dravalin.ZLocalization;
+using Legacy.Wellezo.Zdk.ZLocalization;
 
 using System;
 using System.Collections.Generic;

@@ -998,14 +998,14 @@ public class EventBoardManager: MonoBehaviour, IUserBlobCallbacks2
 		Initialized = true;
 	}
 	
-	private void OnQuestEvent(String questId, SVSlotsNetwork.SVQuestEventType eventType)
+	private void OnQuestEvent(String questId, SVQuestEventType eventType)
 	{
 		// NOTES: This should come in right away
 		//        We need to track progress action for engine and update milestone progress
 		//        We need to watch for level up to be able to get through milestones quickly for quest gating progress/completed handling
 		if (CurrentEvent != null && CurrentEvent.Data != null && CurrentEvent.Quest != null && CurrentEvent.Quest.id != null && questId == CurrentEvent.Quest.id)
 		{
-			if (eventType == SVSlotsNetwork.SVQuestEventType.PROGRESS)
+			if (eventType == SVQuestEventType.PROGRESS)
 			{
 				StatManager.Instance.TrackCount("game_actions", "event_board", CurrentEvent.GetEventTypeStat(), "action", "progress", 1);
 			}

@@ -1,5 +1,5 @@
 using UnityEngine;
-using Legacy.Wellezo.Dravalin.ZLocalization;
+using Legacy.Wellezo.Zdk.ZLocalization;
 
 /// <summary>
 /// Pays out the coins when the dialog is destroyed, not when it is set up, so they are granted

@@ -1,5 +1,5 @@
 using UnityEngine;
-using Legacy.Wellezo.Dravalin.ZLocalization;
+using Legacy.Wellezo.Zdk.ZLocalization;
 
 
 

@@ -992,7 +992,7 @@ public sealed class FacebookGiftingManager : MonoBehaviour, IUserBlobCallbacks2
 			return new Dictionary<string, object>();
 		}
 
-		object deserialized = ZMiniJSON.Json.Deserialize(jsonString);
+		object deserialized = Legacy.Wellezo.Zdk.ZMiniJSON.Json.Deserialize(jsonString);
 		return ParseDictionary(deserialized);
 	}
 
@@ -1200,7 +1200,7 @@ public sealed class FacebookGiftingManager : MonoBehaviour, IUserBlobCallbacks2
 							foundValidData = true;
 							break;
 						default:
-							DebugLog("Found bad gift type: '" + gift.type + "' while processing request " + ZMiniJSON.Json.Serialize(gift));
+							DebugLog("Found bad gift type: '" + gift.type + "' while processing request " + Legacy.Wellezo.Zdk.ZMiniJSON.Json.Serialize(gift));
 							continue;
 					}
 				}
@@ -1300,7 +1300,7 @@ public sealed class FacebookGiftingManager : MonoBehaviour, IUserBlobCallbacks2
 		}
 
 		string type;
-		object data = ZMiniJSON.Json.Deserialize(dataString);
+		object data = Legacy.Wellezo.Zdk.ZMiniJSON.Json.Deserialize(dataString);
 		ParseField(data, "type", out type);
 
 		if (SVZRuntime.GetOrDefault("GiftingSourceCheckEnabled", false))

@@ -10,6 +10,7 @@ using Wellezo.Core.Net;
 using Wellezo.Core.Util;
 using Wellezo.Core.Tasks;
 using Wellezo.Zdk.Services.Common;
+using LambdaModel = Legacy.Wellezo.Zdk.LambdaModel;
 
 using HttpHeaders = System.Collections.Generic.Dictionary<string, string>;
 using HttpQuery = System.Collections.Generic.Dictionary<string, string>;

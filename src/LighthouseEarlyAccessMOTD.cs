@@ -1,6 +1,6 @@
 using UnityEngine;
 
-using Legacy.Wellezo.Dravalin.ZLocalization;
+using Legacy.Wellezo.Zdk.ZLocalization;
 
 public class LighthouseEarlyAccessMOTD : MonoBehaviour, IMotdData
 {

@@ -6,7 +6,7 @@
 using System;
 using UnityEngine;
 using Legacy.Wellezo.Dravalin;
-using Legacy.Wellezo.Dravalin.ZLocalization;
+using Legacy.Wellezo.Zdk.ZLocalization;
 using Wellezo.Payments.IAP;
 
 public class LighthouseStarterPack : MonoBehaviour, IMotdData

@@ -1,6 +1,6 @@
 using UnityEngine;
 
-using Legacy.Wellezo.Dravalin.ZLocalization;
+using Legacy.Wellezo.Zdk.ZLocalization;
 
 /// <summary>
 /// Opens the market at the fixed MarketItemID set on the asset, with no availability check.

@@ -318,7 +318,7 @@ public class OrderDetailViewModel : ViewModelBase
 		}
 	}
 
-	[Observe(Maniac.Localization.ObserveFrequency.Second)]
+	[Observe(ObserveFrequency.Second)]
 	public float SkipTimeLeft
 	{
 		get
@@ -336,7 +336,7 @@ public class OrderDetailViewModel : ViewModelBase
 		}
 	}
 
-	[Observe(Maniac.Localization.ObserveFrequency.Second)]
+	[Observe(ObserveFrequency.Second)]
 	public float RushedTimeLeft
 	{
 		get
@@ -353,7 +353,7 @@ public class OrderDetailViewModel : ViewModelBase
 		}
 	}
 
-	[Observe(Maniac.Localization.ObserveFrequency.Second)]
+	[Observe(ObserveFrequency.Second)]
 	public int SkipHardCurrencyCost
 	{
 		get

@@ -22,7 +22,7 @@ using UnityEngine;
 [ProtoInclude(128, typeof(ProtoEvent))]
 [ProtoInclude(130, typeof(ProtoArtSchedule))]
 [ProtoInclude(132, typeof(ProtoExperiment))]
-public class ProtoData
+public partial class ProtoData
 {
     /// <summary>
     /// Not a ProtoMember, so it is not read from the stream; it must be filled in after load, for

@@ -462,8 +462,8 @@ public class RewardWheelManager : MonoBehaviour, IAdsViewer
         string slotId = _currentGameWheel.Type == RewardWheelModel.WheelType.GAMEBOARD ? "game_board" : "quest";
         if ( AdsPlatformManager.CURRENT_PLATFORM == "unity" ) 
         {
-            UnityAdsBootstrap.UnityAdsPackage.WatchToEarnTrackerService.TrackProposeReward( AdsPlatformManager.GetSlotIDForType( slotId ), Zynga.Ads.UnityAdsWrapper.WatchToEarnTrackerServiceBase.ProposeRewardStage.Displayed );
-            UnityAdsBootstrap.UnityAdsPackage.WatchToEarnTrackerService.TrackProposeReward( AdsPlatformManager.GetSlotIDForType( slotId ), Zynga.Ads.UnityAdsWrapper.WatchToEarnTrackerServiceBase.ProposeRewardStage.Accepted );
+            UnityAdsBootstrap.UnityAdsPackage.WatchToEarnTrackerService.TrackProposeReward( AdsPlatformManager.GetSlotIDForType( slotId ), Wellezo.Ads.UnityAdsWrapper.WatchToEarnTrackerServiceBase.ProposeRewardStage.Displayed );
+            UnityAdsBootstrap.UnityAdsPackage.WatchToEarnTrackerService.TrackProposeReward( AdsPlatformManager.GetSlotIDForType( slotId ), Wellezo.Ads.UnityAdsWrapper.WatchToEarnTrackerServiceBase.ProposeRewardStage.Accepted );
         }
 
         AdsPlatformManager.Instance.ShowVideoAd(slotId, false, AdsPlatformManager.CURRENT_PLATFORM);
@@ -588,19 +588,19 @@ public class RewardWheelManager : MonoBehaviour, IAdsViewer
         // Restore reads from the "gm" sub-dictionary. GetBlobDataToSave returns the inner entries
         // ("gb", "q", "w", "bp", "nbts") without that wrapper, so the caller is expected to store
         // them under PERSISTENCE_DICT_KEY.
-        Dictionary<string, object> managerDict = System.Collections.Generic.ZyngaUtil.GetDictionary(membersAndValues, PERSISTENCE_DICT_KEY);
+        Dictionary<string, object> managerDict = System.Collections.Generic.WellezoUtil.GetDictionary(membersAndValues, PERSISTENCE_DICT_KEY);
         if (managerDict != null)
         {
-            Dictionary<string, object> gameboardDict = System.Collections.Generic.ZyngaUtil.GetDictionary(managerDict, PERSISTENCE_DICT_GBOARD_KEY);
+            Dictionary<string, object> gameboardDict = System.Collections.Generic.WellezoUtil.GetDictionary(managerDict, PERSISTENCE_DICT_GBOARD_KEY);
             // Both wheels already exist from Init. A missing sub-dictionary is handed on as-is,
             // and the wheel handles it.
             _gameBoardRewardWheel.RestoreFromBlobData(gameboardDict);
 
-            Dictionary<string, object> questDict = System.Collections.Generic.ZyngaUtil.GetDictionary(managerDict, PERSISTENCE_DICT_QUEST_KEY);
+            Dictionary<string, object> questDict = System.Collections.Generic.WellezoUtil.GetDictionary(managerDict, PERSISTENCE_DICT_QUEST_KEY);
             _questRewardWheel.RestoreFromBlobData(questDict);
 
             // The stamp has to be restored before the day check below, which depends on it.
-            _bonusAvailableTimeStamp = System.Collections.Generic.ZyngaUtil.GetOrDefault(managerDict, "nbts", _bonusAvailableTimeStamp);
+            _bonusAvailableTimeStamp = System.Collections.Generic.WellezoUtil.GetOrDefault(managerDict, "nbts", _bonusAvailableTimeStamp);
 
             // A stamp from before today means the saved day is over. The meter is reset and a new
             // reminder is scheduled, and the saved "bp" is ignored.
@@ -611,11 +611,11 @@ public class RewardWheelManager : MonoBehaviour, IAdsViewer
             else
             {
                 // Saved bonus points are only kept when the stamp still belongs to today or later.
-                _bonusPoints = System.Collections.Generic.ZyngaUtil.GetOrDefault(managerDict, "bp", _bonusPoints);
+                _bonusPoints = System.Collections.Generic.WellezoUtil.GetOrDefault(managerDict, "bp", _bonusPoints);
             }
             // Restoring the watched flag lets OnAdViewed and OpenCurrentGameDialog react to an ad
             // that was started before the app closed.
-            _watchedAd = System.Collections.Generic.ZyngaUtil.GetOrDefault(managerDict, "w", _watchedAd);
+            _watchedAd = System.Collections.Generic.WellezoUtil.GetOrDefault(managerDict, "w", _watchedAd);
         }
     }
 

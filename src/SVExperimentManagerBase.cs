@@ -171,7 +171,7 @@ public abstract class SVExperimentManagerBase : MonoBehaviour, IUserBlobCallback
 	/// </summary>
 	protected void SaveExperimentsToPrefs()
 	{
-		PlayerPrefs.SetString(kExperimentsPrefKey, ZMiniJSON.Json.Serialize(_experimentsToSaveToPreferences));
+		PlayerPrefs.SetString(kExperimentsPrefKey, Legacy.Wellezo.Zdk.ZMiniJSON.Json.Serialize(_experimentsToSaveToPreferences));
 		PlayerPrefs.Save();
 		_experimentsSavedToPrefs = true;
 
@@ -229,7 +229,7 @@ public abstract class SVExperimentManagerBase : MonoBehaviour, IUserBlobCallback
 
 		// A null blob is stored as an empty dictionary, so overrides never become null.
 		_experimentOverrides = membersAndValues != null ? membersAndValues : new Dictionary<string, object>();
-		PlayerPrefs.SetString(kExperimentsOverridePrefKey, ZMiniJSON.Json.Serialize(_experimentOverrides));
+		PlayerPrefs.SetString(kExperimentsOverridePrefKey, Legacy.Wellezo.Zdk.ZMiniJSON.Json.Serialize(_experimentOverrides));
 
 		if (dataChanged)
 		{

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using MemberSerialization = ProtoBuf.MemberSerialization;
 using ProtoContractAttribute = ProtoBuf.ProtoContractAttribute;
 using ProtoMemberAttribute = ProtoBuf.ProtoMemberAttribute;
 using ProtoIgnoreAttribute = ProtoBuf.ProtoIgnoreAttribute;

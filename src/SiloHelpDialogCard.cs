@@ -1,6 +1,5 @@
 using Legacy.Wellezo.Zdk.ZLocalization;
 using UnityEngine;
-using zdk;
 
 /// <summary>
 /// Grid cell for one silo item: icon, a level-lock label, and a name/description tooltip shown on
@@ -49,7 +48,7 @@ public class SiloHelpDialogCard : SVTouchGridCell
 		// Silently does nothing until Setup has run and both tooltip references are assigned.
 		if (_item != null && TooltipPrefab != null && TooltipContainer != null)
 		{
-			string text = zdk.ProtoExtensions.GetItemName(_item) + "\n" + zdk.ProtoExtensions.GetItemDescription(_item);
+			string text = ProtoExtensions.GetItemName(_item) + "\n" + ProtoExtensions.GetItemDescription(_item);
 			_tooltip = SVTooltip.AddTooltip(TooltipContainer, TooltipPrefab.gameObject, text);
 		}
 	}

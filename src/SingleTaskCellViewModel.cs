@@ -365,7 +365,7 @@ public class SingleTaskCellViewModel : OrderTaskCellViewModel
 				
 				string itemIcon = proto.icon;
 				
-				string title = OutOfResourceDialog.GetTitleText(proto.GetItemNameToken(MeasurementType.Step));
+				string title = OutOfResourceDialog.GetTitleText(proto.GetItemNameToken());
 				string hintText = proto.GetHintText();
 				
 				OutOfResourceDialog.Open(title, 

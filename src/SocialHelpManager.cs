@@ -1,13 +1,10 @@
 using UnityEngine;
 using System;
 using System.Linq;
-using Zynga.ZMiniJSON;
+using Legacy.Wellezo.Zdk.ZMiniJSON;
 using Legacy.Wellezo.Zdk;
 using System.Collections.Generic;
-using Zynga.Zdk.Services.Dapi;
-using Zynga.Common;
 using Legacy.Wellezo.Zdk.ZLocalization;
-using ZyngaWwwInternal;
 
 /// <summary>
 /// Keeps help requests per player id in m_data, which is rebuilt from server fetches, and
@@ -120,7 +117,7 @@ public class SocialHelpManager : MonoBehaviour, IUserBlobCallbacks2
         SVGameManager.VisitModeChanged -= OnVisitModeChanged;
     }
 
-    private void HandleAuthenticate(ZyngaUsersession session, bool autoFlag)
+    private void HandleAuthenticate(WellezoUsersession session, bool autoFlag)
     {
         SocialManager.UpdateFbFriendPerms();
     
@@ -368,7 +365,7 @@ public class SocialHelpManager : MonoBehaviour, IUserBlobCallbacks2
 		
         if (m_blobData != null && m_blobData.ContainsKey(key))
         {
-			var item = System.Collections.Generic.ZyngaUtil.GetDictionary(m_blobData, key);
+			var item = System.Collections.Generic.WellezoUtil.GetDictionary(m_blobData, key);
             
 			if(!SocialGiftManager.ShouldReplaceFacebookGifting)
 			{
@@ -575,7 +572,7 @@ public class SocialHelpManager : MonoBehaviour, IUserBlobCallbacks2
         var key = string.Format("{0},{1}", orderboardId, orderIndex);
         if (m_blobData != null && m_blobData.ContainsKey(key))
         {
-			var item = System.Collections.Generic.ZyngaUtil.GetDictionary(m_blobData,key);
+			var item = System.Collections.Generic.WellezoUtil.GetDictionary(m_blobData,key);
 			return item;
         }
 

@@ -3039,7 +3039,7 @@ public sealed class StatManager : MonoBehaviour, IUserBlobCallbacks2
 				return;
 			}
 
-			Dictionary<string, object> rates = ZMiniJSON.Json.Deserialize(sampleRateSetting) as Dictionary<string, object>;
+			Dictionary<string, object> rates = Legacy.Wellezo.Zdk.ZMiniJSON.Json.Deserialize(sampleRateSetting) as Dictionary<string, object>;
 			if (rates == null)
 			{
 				return;

@@ -1,5 +1,5 @@
 using System;
-using Zynga.Core.Util;
+using Wellezo.Core.Util;
 
 public class TimestampTimer
 {

@@ -17,6 +17,9 @@ public abstract class ViewModelBase : MonoBehaviour, INotifyPropertyChanged, ISu
 {
     public event System.Action OnDestroyed;
 
+    // Index of the first model passed to Initialize.
+    protected const int ZERO = 0;
+
     // Parent view model
     protected ViewModelBase _parent = null;
 

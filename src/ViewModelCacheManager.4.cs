@@ -20,7 +20,7 @@ using Com.FBU.Settings;
 /// signatures, then calls the next step as its last statement, so one call to the first step runs
 /// every later step in order.
 /// </summary>
-public class ViewModelCacheManager : MonoBehaviour
+public partial class ViewModelCacheManager : MonoBehaviour
 {
 	/// <summary>
 	/// Step 44, the first step shown. It leaves a breadcrumb, registers signatures for the order

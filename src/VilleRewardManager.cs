@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 using Legacy.Wellezo.Zdk;
+using Legacy.Wellezo.Zdk.ZLocalization;
 
 /// <summary>
 /// Singleton MonoBehaviour that keeps the player's cross-promotion reward state: shared rewards,

@@ -1,0 +1,6 @@
+public enum AllianceChatConversationType
+{
+	Invalid,
+	Chat,
+	Notif,
+}

@@ -1,0 +1,5 @@
+public enum AllianceFlowState
+{
+	NotStarted,
+	RebuiltEmbassy,
+}

@@ -1,0 +1,5 @@
+public enum AllianceLaunchStatus
+{
+	Hidden,
+	FeatureComplete,
+}

@@ -1,0 +1,10 @@
+public enum AllianceNotificationType
+{
+	JoinAccepted,
+	JoinDenied,
+	InviteAccepted,
+	InviteDenied,
+	Kicked,
+	Promoted,
+	Demoted,
+}

@@ -1,0 +1,1 @@
+public delegate void AllianceResultCallback(Legacy.Wellezo.Zdk.GuildsV2.CallbackArgs result);

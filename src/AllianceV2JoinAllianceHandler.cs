@@ -1,0 +1,1 @@
+public delegate void AllianceV2JoinAllianceHandler(AllianceInfo allianceInfo, AllianceResultCallback callback);

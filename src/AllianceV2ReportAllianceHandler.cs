@@ -1,0 +1,3 @@
+using UnityEngine;
+
+public delegate void AllianceV2ReportAllianceHandler(object sender, AllianceInfo alliance, Transform buttonTransform);

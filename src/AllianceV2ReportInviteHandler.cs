@@ -1,0 +1,3 @@
+using UnityEngine;
+
+public delegate void AllianceV2ReportInviteHandler(AllianceV2InviteCard sender, Transform buttonTransform);

@@ -1,0 +1,3 @@
+using UnityEngine;
+
+public delegate void AllianceV2ReportPlayerHandler(AllianceV2CommonPlayerCard sender, Transform buttonTransform);

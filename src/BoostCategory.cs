@@ -1,0 +1,5 @@
+public enum BoostCategory
+{
+	Transient,
+	Weather,
+}

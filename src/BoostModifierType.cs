@@ -1,0 +1,21 @@
+public enum BoostModifierType
+{
+	Cost,
+	GrowTime,
+	Doobers,
+	BonusSellCoins,
+	InstantFinish,
+	CraftingFrenzy,
+	EventPoints,
+	CrossEventBonus,
+	OrderboardOfferBonus,
+	AsymPartDrop,
+	SpawnHero,
+	SocialDailySpinsBonus,
+	HelpingHand_IntervalTime,
+	Ruin_WaitTime,
+	LootTable_AddRandomDrop,
+	LootTable_BonusHeroDropRate,
+	LootTable_DropAmount,
+	LootTableGroup_DropMultiplier,
+}

@@ -1,0 +1,7 @@
+public enum Connect4OfferState
+{
+	Incomplete,
+	Fulfilled,
+	Complete,
+	Disabled,
+}

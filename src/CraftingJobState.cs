@@ -1,0 +1,6 @@
+public enum CraftingJobState
+{
+	Idle,
+	Working,
+	Done,
+}

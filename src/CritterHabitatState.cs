@@ -1,0 +1,6 @@
+public enum CritterHabitatState
+{
+	Idle,
+	Active,
+	Done,
+}

@@ -1,0 +1,5 @@
+public enum CruiseShipTrigger
+{
+	Reset,
+	Rewards,
+}

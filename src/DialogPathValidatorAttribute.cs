@@ -1,0 +1,8 @@
+using System;
+
+/// <summary>
+/// Marks a record field for the content data validator.
+/// </summary>
+public class DialogPathValidatorAttribute : Attribute
+{
+}

@@ -1,0 +1,5 @@
+public enum EosEventType
+{
+	View,
+	Result,
+}

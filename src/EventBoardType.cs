@@ -1,0 +1,6 @@
+public enum EventBoardType
+{
+	GOAL,
+	BOOSTED_GOAL,
+	BONUS,
+}

@@ -1,0 +1,6 @@
+public enum FarmStorageType
+{
+	Barn,
+	Silo,
+	All,
+}

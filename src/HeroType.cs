@@ -1,0 +1,10 @@
+public enum HeroType
+{
+	Hero,
+	Cat,
+	Dog,
+	Gopher,
+	Collectible,
+	LimitedTime,
+	All,
+}

@@ -1,0 +1,7 @@
+public enum HirableForagerHireOptionState
+{
+	RegularHire,
+	DiscountRehire,
+	TrialHire,
+	TRIAL,
+}

@@ -1,0 +1,11 @@
+public enum HirableForagerState
+{
+	ReadyToSearch,
+	Searching,
+	SearchComplete,
+	ReadyToHire,
+	Gathering,
+	GatherComplete,
+	Cooldown,
+	StartRehireTimer,
+}

@@ -1,0 +1,9 @@
+public enum IAPCardType
+{
+	Coins,
+	Consumables,
+	Keys,
+	SpecialCurrency,
+	StarterPack,
+	ThemePack,
+}

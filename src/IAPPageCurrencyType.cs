@@ -1,0 +1,7 @@
+public enum IAPPageCurrencyType
+{
+	SoftCurrency,
+	HardCurrency,
+	SpecialCurrency,
+	Consumables,
+}

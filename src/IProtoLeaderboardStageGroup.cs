@@ -1,0 +1,6 @@
+/// <summary>
+/// An event made of leaderboard stages.
+/// </summary>
+public interface IProtoLeaderboardStageGroup
+{
+}

@@ -1,0 +1,6 @@
+/// <summary>
+/// A building that opens and closes.
+/// </summary>
+public interface IProtoOpenClosed
+{
+}

@@ -1,0 +1,6 @@
+/// <summary>
+/// A record whose object spawns others on the board.
+/// </summary>
+public interface IProtoSpawner
+{
+}

@@ -1,0 +1,6 @@
+/// <summary>
+/// A reward that a view can show.
+/// </summary>
+public interface IViewableReward
+{
+}

@@ -1,0 +1,6 @@
+/// <summary>
+/// View model of the MarketBoostPurchaseConfirm dialog; its bindings are registered in ViewModelCacheManager.
+/// </summary>
+public class MarketBoostPurchaseConfirm : ViewModelBase
+{
+}

@@ -1,0 +1,6 @@
+/// <summary>
+/// View model of the MarketDecoLimit dialog; its bindings are registered in ViewModelCacheManager.
+/// </summary>
+public class MarketDecoLimit : ViewModelBase
+{
+}

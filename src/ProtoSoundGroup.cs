@@ -1,0 +1,8 @@
+/// <summary>
+/// The volume group a sound plays in.
+/// </summary>
+public enum ProtoSoundGroup
+{
+	fx,
+	music
+}

@@ -1,0 +1,11 @@
+/// <summary>
+/// The game event a quest task listens for.
+/// </summary>
+public enum QuestTaskType
+{
+	ResourceChanged,
+	BuildingConstructionComplete,
+	LandExpansion,
+	JoinAlliance,
+	CompleteWhenTimeIsUp
+}

@@ -1,0 +1,344 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Globalization;
+using Legacy.Wellezo.Zdk.ZMiniJSON;
+using UnityEngine;
+
+/// <summary>
+/// Keeps the player's saved game (the user blob). Components register to have their members
+/// saved; the blob is loaded in a startup step once the player is known, each registered
+/// component gets its part back (an empty set on a fresh game), and a requested save is written
+/// at the end of the frame. The blob is a JSON object with one entry per component plus
+/// "MetaData", which carries the cloud sync information.
+/// </summary>
+public class SVGameManager : MonoBehaviour
+{
+	private const string kUserBlobFile = "userblob";
+	private const string kMetaData = "MetaData";
+
+	private class Registration
+	{
+		public IUserBlobCallbacksSimple Component;
+		public string BlobKey;
+	}
+
+	public static SVGameManager Instance { get; private set; }
+
+	/// <summary>The player's id, set once the player is authenticated.</summary>
+	public static long PlayerID { get; internal set; }
+
+	public static string PlayerIDString
+	{
+		get { return PlayerID.ToString(CultureInfo.InvariantCulture); }
+	}
+
+	/// <summary>True while the player is visiting another player's farm.</summary>
+	public static bool VisitMode { get; private set; }
+
+	public static event Action<bool> VisitModeChanging;
+	public static event Action<bool> VisitModeChanged;
+	/// <summary>kingdom, phylum of the cheat found.</summary>
+	public static event Action<string, string> CheatDetected;
+	public static event Action DidHitBlobLoadLimit;
+
+	public event Action CloudSyncUploadedSuccessfully;
+
+	/// <summary>The time between the last save of the previous session and this load.</summary>
+	public static TimeSpan TimeSinceLastPlayed { get; private set; }
+
+	/// <summary>The cloud sync information saved in the blob's MetaData.</summary>
+	public Farm2CloudSync.CloudSyncInfo LocalCloudSyncInfo { get; private set; }
+
+	private static bool saveRequested;
+
+	private readonly List<Registration> registrations = new List<Registration>();
+	private SVBlobIO userBlob;
+	private Farm2CloudSync cloudSync;
+	private Dictionary<string, object> blobData;
+
+	private void Awake()
+	{
+		Instance = this;
+		userBlob = new SVBlobIO(kUserBlobFile, true);
+		LocalCloudSyncInfo = new Farm2CloudSync.CloudSyncInfo();
+		LocalCloudSyncInfo.Details = new Dictionary<string, object>();
+		SVStartupManager.AddInitializer(SVZDKInitializer.Initialize);
+		SVStartupManager.AddInitializer(SVWellezoAuthInitializer.Authenticate, typeof(SVZDKInitializer));
+		SVStartupManager.AddInitializer(LoadUserBlob, typeof(SVWellezoAuthInitializer));
+		SVStartupManager.CallWhenComplete(SVEngineNotifications.RaiseGameDidLoad);
+	}
+
+	private void OnDestroy()
+	{
+		if (Instance == this)
+		{
+			Instance = null;
+		}
+	}
+
+	/// <summary>
+	/// Registers a component whose members are kept in the blob. Once the blob is loaded a late
+	/// registration gets its data at once, unless callbackBlobLoadIfNeeded is false. The data is
+	/// stored under blobKey, or by default under the type name with the unique identifier or the
+	/// object's name when those tell instances apart.
+	/// </summary>
+	public void RegisterComponentForUserBlob(IUserBlobCallbacksSimple component, string blobKey = null, bool callbackBlobLoadIfNeeded = true)
+	{
+		Registration registration = new Registration { Component = component, BlobKey = blobKey ?? DefaultBlobKey(component) };
+		registrations.Add(registration);
+		if (blobData != null && callbackBlobLoadIfNeeded)
+		{
+			Restore(registration);
+		}
+	}
+
+	/// <summary>Asks for the blob to be saved at the end of the frame.</summary>
+	public static void RequestSaveUserBlob()
+	{
+		saveRequested = true;
+	}
+
+	/// <summary>Saves the blob now; false when it can't be saved yet or the write failed.</summary>
+	public bool InterruptAndSaveUserBlob()
+	{
+		return SaveUserBlob();
+	}
+
+	/// <summary>Saves the blob, then runs the action.</summary>
+	public void ModalWaitForSaveToComplete(Action onComplete)
+	{
+		SaveUserBlob();
+		onComplete();
+	}
+
+	/// <summary>Saves and uploads the blob to cloud storage.</summary>
+	public static void CloudSyncNow(SVCloudSyncV2.SyncResultHandler callback)
+	{
+		SVGameManager manager = Instance;
+		manager.SaveUserBlob();
+		if (manager.cloudSync == null)
+		{
+			manager.cloudSync = new Farm2CloudSync(() => PlayerIDString, kUserBlobFile, manager.userBlob, new SVCloudSyncV2.UniqueIDTracker(kUserBlobFile + "_ids"));
+		}
+		manager.cloudSync.UploadOnly(false, (result, extraData) =>
+		{
+			if (result == SVCloudSyncV2.SyncResult.Uploaded && manager.CloudSyncUploadedSuccessfully != null)
+			{
+				manager.CloudSyncUploadedSuccessfully();
+			}
+			if (callback != null)
+			{
+				callback(result, extraData);
+			}
+		});
+	}
+
+	/// <summary>
+	/// Saves, then starts the game over: every object goes and a new bootstrap object (what the
+	/// first scene holds) runs the startup again.
+	/// </summary>
+	public static void Reload(string reason)
+	{
+		SVDebugLog.SplunkLog("Reloading the game: " + reason, "SVGameManager");
+		if (Instance != null)
+		{
+			Instance.SaveUserBlob();
+		}
+		foreach (Transform candidate in FindObjectsOfType<Transform>())
+		{
+			if (candidate.parent == null)
+			{
+				Destroy(candidate.gameObject);
+			}
+		}
+		new GameObject("SVBootstrap").AddComponent<SVBootstrap>();
+	}
+
+	public GameObject FindExName(string objectName)
+	{
+		return GameObject.Find(objectName);
+	}
+
+	public List<GameObject> FindExNames(string objectName)
+	{
+		List<GameObject> found = new List<GameObject>();
+		foreach (Transform candidate in FindObjectsOfType<Transform>())
+		{
+			if (candidate.name == objectName)
+			{
+				found.Add(candidate.gameObject);
+			}
+		}
+		return found;
+	}
+
+	private IEnumerator LoadUserBlob()
+	{
+		Dictionary<string, object> data = null;
+		if (!userBlob.IsNew())
+		{
+			if (!userBlob.IsValid() && !userBlob.Restore())
+			{
+				SVDebugLog.SplunkLogError("SVGameManager: the saved game is unreadable and has no good backup; starting a new one.", "SVGameManager");
+			}
+			else
+			{
+				userBlob.ReadContentsFromLocalStorageImmediate(true);
+				data = Json.Deserialize(userBlob.Contents) as Dictionary<string, object>;
+			}
+		}
+		if (data == null)
+		{
+			data = new Dictionary<string, object>();
+		}
+
+		if (data.ContainsKey(kMetaData))
+		{
+			LocalCloudSyncInfo.LoadFromBlobJson(data);
+		}
+		if (LocalCloudSyncInfo.Details == null)
+		{
+			LocalCloudSyncInfo.Details = new Dictionary<string, object>();
+		}
+		TimeSinceLastPlayed = LocalCloudSyncInfo.LastPlayed.HasValue
+			? TimeSpan.FromSeconds(Math.Max(0, SVTime.CurrentUnix() - LocalCloudSyncInfo.LastPlayed.Value))
+			: TimeSpan.Zero;
+
+		blobData = data;
+		foreach (Registration registration in registrations.ToArray())
+		{
+			Restore(registration);
+		}
+		yield break;
+	}
+
+	private void Restore(Registration registration)
+	{
+		if (IsDestroyed(registration.Component))
+		{
+			return;
+		}
+		object entry;
+		Dictionary<string, object> membersAndValues = null;
+		if (blobData.TryGetValue(registration.BlobKey, out entry))
+		{
+			membersAndValues = entry as Dictionary<string, object>;
+		}
+		registration.Component.RestoreFromBlobData(membersAndValues ?? new Dictionary<string, object>());
+	}
+
+	private void LateUpdate()
+	{
+		if (saveRequested)
+		{
+			SaveUserBlob();
+		}
+	}
+
+	private void OnApplicationPause(bool paused)
+	{
+		if (paused)
+		{
+			SaveUserBlob();
+		}
+	}
+
+	private void OnApplicationQuit()
+	{
+		SaveUserBlob();
+	}
+
+	private bool SaveUserBlob()
+	{
+		// Nothing is written before the saved game is loaded, so a save can't wipe it.
+		if (blobData == null)
+		{
+			return false;
+		}
+		saveRequested = false;
+
+		// Entries of components not registered in this session are carried over unchanged.
+		Dictionary<string, object> blob = new Dictionary<string, object>(blobData);
+		foreach (Registration registration in registrations)
+		{
+			if (IsDestroyed(registration.Component))
+			{
+				continue;
+			}
+			BlobSaveDictionary members = registration.Component.GetBlobDataToSave();
+			if (members != null)
+			{
+				blob[registration.BlobKey] = members;
+			}
+		}
+
+		FillDetails(LocalCloudSyncInfo.Details);
+		LocalCloudSyncInfo.OnSavingBlob();
+		Dictionary<string, object> metaData = new Dictionary<string, object>();
+		LocalCloudSyncInfo.SaveToBlobMetadata(metaData);
+		blob[kMetaData] = metaData;
+
+		try
+		{
+			userBlob.Contents = Json.Serialize(blob);
+			userBlob.CompressedContents = null;
+			userBlob.WriteContentsToLocalStorageImmediate();
+		}
+		catch (Exception ex)
+		{
+			SVDebugLog.SplunkLogError("SVGameManager: the game could not be saved: " + ex.Message, "SVGameManager");
+			return false;
+		}
+		blobData = Json.Deserialize(userBlob.Contents) as Dictionary<string, object> ?? blob;
+		return true;
+	}
+
+	/// <summary>The summary that cloud sync shows when two saved games differ (all as text).</summary>
+	private static void FillDetails(Dictionary<string, object> details)
+	{
+		details["lastPlayed"] = SVTime.CurrentUnix().ToString(CultureInfo.InvariantCulture);
+		if (SVLevelManager.Instance != null)
+		{
+			details["level"] = SVLevelManager.Instance.Level.ToString(CultureInfo.InvariantCulture);
+		}
+		if (SVPlayer.Instance != null)
+		{
+			SVInventory currency = SVPlayer.Instance.GetInventory("currency");
+			if (currency != null)
+			{
+				details["xp"] = currency.GetCount("xp").ToString(CultureInfo.InvariantCulture);
+				foreach (string setting in new string[] { "HardCostCurrency", "SoftCostCurrency" })
+				{
+					string currencyName = SVProtoDatabase.GetSetting(setting);
+					if (currencyName != null)
+					{
+						details[currencyName] = currency.GetCount(currencyName).ToString(CultureInfo.InvariantCulture);
+					}
+				}
+			}
+		}
+	}
+
+	private static bool IsDestroyed(IUserBlobCallbacksSimple component)
+	{
+		UnityEngine.Object unityObject = component as UnityEngine.Object;
+		return component == null || (unityObject is UnityEngine.Object && unityObject == null);
+	}
+
+	private static string DefaultBlobKey(IUserBlobCallbacksSimple component)
+	{
+		string key = component.GetType().Name;
+		IUserBlobCallbacksUniqueIdentifier identified = component as IUserBlobCallbacksUniqueIdentifier;
+		if (identified != null)
+		{
+			return key + "_" + identified.UniqueIdentifier;
+		}
+		Component unityComponent = component as Component;
+		if (unityComponent != null && unityComponent.gameObject.name != key)
+		{
+			return key + "@" + unityComponent.gameObject.name;
+		}
+		return key;
+	}
+}

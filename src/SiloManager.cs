@@ -1,0 +1,72 @@
+using System.Collections.Generic;
+using UnityEngine;
+
+/// <summary>
+/// The silo building: whether it stands on the farm, whether its construction is done, and its
+/// upgrade level, kept in the player's blob.
+/// </summary>
+public class SiloManager : MonoBehaviour, IUserBlobCallbacks2
+{
+	private const string kSiloProtoId = "Silo_01";
+	private const string kLevelKey = "lvl";
+	private const string kPlacedKey = "placed";
+	private const string kBuiltKey = "built";
+
+	public static SiloManager Instance { get; private set; }
+
+	private bool _placed;
+	private bool _built;
+
+	public int Level { get; private set; }
+
+	public static int SiloUnlockLevel()
+	{
+		IProtoMarketItem proto = SVProtoDatabase.GetDataByTypeAndId<IProtoMarketItem>(kSiloProtoId);
+		return (proto == null) ? 0 : proto.levelUnlock;
+	}
+
+	public bool isSiloPlaced()
+	{
+		return _placed;
+	}
+
+	public bool isSiloBuilt()
+	{
+		return _built;
+	}
+
+	private void Awake()
+	{
+		Instance = this;
+	}
+
+	private void Start()
+	{
+		SVGameManager.Instance.RegisterComponentForUserBlob(this, null);
+	}
+
+	private void OnDestroy()
+	{
+		if (Instance == this)
+		{
+			Instance = null;
+		}
+	}
+
+	public BlobSaveDictionary GetBlobDataToSave()
+	{
+		return new BlobSaveDictionary()
+		{
+			{ kLevelKey, Level },
+			{ kPlacedKey, _placed },
+			{ kBuiltKey, _built },
+		};
+	}
+
+	public void RestoreFromBlobData(Dictionary<string, object> membersAndValues)
+	{
+		Level = membersAndValues.GetOrDefault(kLevelKey, 1);
+		_placed = membersAndValues.GetOrDefault(kPlacedKey, false);
+		_built = membersAndValues.GetOrDefault(kBuiltKey, false);
+	}
+}

@@ -1,0 +1,8 @@
+/// <summary>
+/// Stat class names under which tool use is tracked.
+/// </summary>
+public enum StatCategory
+{
+	habitat,
+	mill
+}

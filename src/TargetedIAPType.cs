@@ -1,0 +1,9 @@
+/// <summary>
+/// The currency page a targeted in-app purchase belongs to.
+/// </summary>
+public enum TargetedIAPType
+{
+	InAppPurchaseCoins,
+	InAppPurchaseCrowns,
+	InAppPurchasePearls
+}

@@ -1,0 +1,9 @@
+/// <summary>
+/// Progress of an event task.
+/// </summary>
+public enum TaskState
+{
+	Locked,
+	InProgress,
+	Complete
+}

@@ -1,0 +1,25 @@
+// A small replacement of the NGUI widget library's UIButton, written from its callers: a button that
+// can be switched off. As in NGUI, switching it off switches off its collider, so taps stop reaching
+// it (UICamera.Click); without a collider the button keeps the switch itself.
+using UnityEngine;
+
+public class UIButton : MonoBehaviour
+{
+	bool mEnabled = true;
+
+	public bool isEnabled
+	{
+		get
+		{
+			if (!enabled) return false;
+			Collider col = GetComponent<Collider>();
+			return col != null ? col.enabled : mEnabled;
+		}
+		set
+		{
+			mEnabled = value;
+			Collider col = GetComponent<Collider>();
+			if (col != null) col.enabled = value;
+		}
+	}
+}

@@ -1,0 +1,183 @@
+// Stands in for the maker's in-app purchase SDK purchaser (Wellezo.Payments.IAP): the catalog views,
+// purchase calls and purchase events a purchaser provides, and the package that holds the game's
+// purchaser. Until one is given, the package holds a purchaser with no store: its catalog is empty
+// and every purchase fails unpaid.
+using System;
+using System.Collections.Generic;
+using System.Collections.ObjectModel;
+using System.Threading.Tasks;
+
+namespace Wellezo.Payments.IAP
+{
+	public class CatalogEventArgs : EventArgs
+	{
+		public CatalogEventArgs(ReadOnlyCollection<PurchasableItem> oldItems, ReadOnlyCollection<PurchasableItem> newItems)
+		{
+			OldItems = oldItems;
+			NewItems = newItems;
+		}
+
+		public ReadOnlyCollection<PurchasableItem> OldItems { get; private set; }
+		public ReadOnlyCollection<PurchasableItem> NewItems { get; private set; }
+	}
+
+	public class FetchProductsResult
+	{
+		public FetchProductsResult(IList<PurchasableItem> purchasableItems, string errorMessage)
+		{
+			PurchasableItems = purchasableItems;
+			ErrorMessage = errorMessage;
+		}
+
+		public IList<PurchasableItem> PurchasableItems { get; private set; }
+		public string ErrorMessage { get; private set; }
+	}
+
+	public class InitializationResult
+	{
+		public InitializationResult(FetchProductsResult fetchProductsResult)
+		{
+			FetchProductsResult = fetchProductsResult;
+		}
+
+		public FetchProductsResult FetchProductsResult { get; private set; }
+	}
+
+	public abstract class InAppPurchaserBase
+	{
+		public abstract event EventHandler<TransactionEventArgs> PurchaseWarningOccurred;
+		public abstract event EventHandler<TransactionEventArgs> PurchaseCompleted;
+		public abstract event EventHandler<TransactionEventArgs> PurchaseFailed;
+		public abstract event EventHandler<TransactionEventArgs> PurchaseCancelled;
+		public abstract event EventHandler<PurchaseRestoredEventArgs> PurchaseRestored;
+		public abstract event EventHandler<TransactionEventArgs> PurchasePendingApprovalOccurred;
+		public abstract event EventHandler Initialized;
+
+		public event EventHandler<CatalogEventArgs> CatalogUpdated;
+
+		public abstract ReadOnlyCollection<PurchasableItem> PurchasableItems { get; protected set; }
+		public abstract Wellezo.Core.Util.ReadOnlyDictionary<string, PurchasableItem> PurchasableItemsById { get; protected set; }
+		public abstract Wellezo.Core.Util.ReadOnlyDictionary<string, PurchasableItem> PurchasableItemsByProductId { get; protected set; }
+		public abstract bool IsInitialized { get; protected set; }
+
+		public abstract Task<InitializationResult> Initialize();
+		public abstract void Dispose();
+		public abstract void OnResume();
+		public abstract Task<FetchProductsResult> FetchProducts();
+		public abstract Task Purchase(PurchasableItem item);
+		public abstract Task Purchase(PurchaseRequest purchaseRequest);
+		public abstract void RestorePurchases();
+		public abstract void FinishTransaction(Transaction transaction);
+
+		protected void RaiseCatalogUpdated(CatalogEventArgs args)
+		{
+			EventHandler<CatalogEventArgs> handler = CatalogUpdated;
+			if (handler != null)
+			{
+				handler(this, args);
+			}
+		}
+	}
+
+	public class InAppPurchasePackage
+	{
+		public static InAppPurchasePackage instance = new InAppPurchasePackage();
+
+		public static InAppPurchasePackage Instance
+		{
+			get { return instance; }
+		}
+
+		InAppPurchaserBase inAppPurchaser = new StorelessPurchaser();
+
+		public InAppPurchaserBase InAppPurchaser
+		{
+			get { return inAppPurchaser; }
+			set { inAppPurchaser = value; }
+		}
+	}
+
+	// No store is reachable: nothing is for sale and a purchase fails without charging.
+	sealed class StorelessPurchaser : InAppPurchaserBase
+	{
+		public override event EventHandler<TransactionEventArgs> PurchaseWarningOccurred;
+		public override event EventHandler<TransactionEventArgs> PurchaseCompleted;
+		public override event EventHandler<TransactionEventArgs> PurchaseFailed;
+		public override event EventHandler<TransactionEventArgs> PurchaseCancelled;
+		public override event EventHandler<PurchaseRestoredEventArgs> PurchaseRestored;
+		public override event EventHandler<TransactionEventArgs> PurchasePendingApprovalOccurred;
+		public override event EventHandler Initialized;
+
+		public StorelessPurchaser()
+		{
+			PurchasableItems = new ReadOnlyCollection<PurchasableItem>(new List<PurchasableItem>());
+			PurchasableItemsById = new Wellezo.Core.Util.ReadOnlyDictionary<string, PurchasableItem>(new Dictionary<string, PurchasableItem>());
+			PurchasableItemsByProductId = new Wellezo.Core.Util.ReadOnlyDictionary<string, PurchasableItem>(new Dictionary<string, PurchasableItem>());
+		}
+
+		public override ReadOnlyCollection<PurchasableItem> PurchasableItems { get; protected set; }
+		public override Wellezo.Core.Util.ReadOnlyDictionary<string, PurchasableItem> PurchasableItemsById { get; protected set; }
+		public override Wellezo.Core.Util.ReadOnlyDictionary<string, PurchasableItem> PurchasableItemsByProductId { get; protected set; }
+		public override bool IsInitialized { get; protected set; }
+
+		public override Task<InitializationResult> Initialize()
+		{
+			IsInitialized = true;
+			return Task.FromResult(new InitializationResult(new FetchProductsResult(PurchasableItems, null)));
+		}
+
+		public override void Dispose()
+		{
+		}
+
+		public override void OnResume()
+		{
+		}
+
+		public override Task<FetchProductsResult> FetchProducts()
+		{
+			return Task.FromResult(new FetchProductsResult(PurchasableItems, null));
+		}
+
+		public override Task Purchase(PurchasableItem item)
+		{
+			return Fail(new Transaction(this, item == null ? null : item.ProductId, item, Guid.NewGuid().ToString("N")));
+		}
+
+		public override Task Purchase(PurchaseRequest purchaseRequest)
+		{
+			PurchasableItem item = purchaseRequest.PurchasableItem;
+			if (item == null)
+			{
+				PurchasableItemsByProductId.TryGetValue(purchaseRequest.ProductId, out item);
+			}
+			return Fail(new Transaction(this, purchaseRequest.ProductId, item, purchaseRequest.RequestId));
+		}
+
+		Task Fail(Transaction transaction)
+		{
+			transaction.State = Transaction.TransactionState.Failed;
+			transaction.Error = Transaction.TransactionError.StoreUnavailable;
+			transaction.ErrorMessage = "No store is available";
+			EventHandler<TransactionEventArgs> handler = PurchaseFailed;
+			if (handler != null)
+			{
+				handler(this, new TransactionEventArgs(transaction));
+			}
+			return Task.CompletedTask;
+		}
+
+		public override void RestorePurchases()
+		{
+			EventHandler<PurchaseRestoredEventArgs> handler = PurchaseRestored;
+			if (handler != null)
+			{
+				handler(this, new PurchaseRestoredEventArgs(new List<Transaction>()));
+			}
+		}
+
+		public override void FinishTransaction(Transaction transaction)
+		{
+		}
+	}
+}

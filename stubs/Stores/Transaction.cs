@@ -1,0 +1,82 @@
+// Stands in for the maker's in-app purchase SDK transaction types (Wellezo.Payments.IAP): one
+// purchase of one product, its state and error, and the event arguments that carry it.
+using System;
+using System.Collections.Generic;
+
+namespace Wellezo.Payments.IAP
+{
+	public class Transaction
+	{
+		public enum TransactionState
+		{
+			Pending,
+			PendingApproval,
+			Completed,
+			Failed,
+			Cancelled
+		}
+
+		public enum TransactionError
+		{
+			None,
+			NotInitialized,
+			RiskScreenFailed,
+			StoreUnavailable
+		}
+
+		public Transaction(InAppPurchaserBase inAppPurchaser, string productId, PurchasableItem purchasableItem, string requestId)
+		{
+			InAppPurchaser = inAppPurchaser;
+			ProductId = productId;
+			PurchasableItem = purchasableItem;
+			RequestId = requestId;
+			TransactionId = Guid.NewGuid().ToString("N");
+			State = TransactionState.Pending;
+		}
+
+		public InAppPurchaserBase InAppPurchaser { get; private set; }
+		public string ProductId { get; private set; }
+		public PurchasableItem PurchasableItem { get; private set; }
+		public string RequestId { get; private set; }
+		public string TransactionId { get; private set; }
+		public string ReceiptData { get; set; }
+		public TransactionState State { get; set; }
+		public TransactionError Error { get; set; }
+		public string ErrorMessage { get; set; }
+	}
+
+	public class TransactionEventArgs : EventArgs
+	{
+		public TransactionEventArgs(Transaction transaction)
+		{
+			Transaction = transaction;
+		}
+
+		public Transaction Transaction { get; private set; }
+	}
+
+	public class PurchaseRestoredEventArgs : EventArgs
+	{
+		public PurchaseRestoredEventArgs(IList<Transaction> transactions)
+		{
+			Transactions = transactions;
+		}
+
+		public IList<Transaction> Transactions { get; private set; }
+	}
+
+	// A purchase asked for by product id, with the game's own data attached.
+	public class PurchaseRequest
+	{
+		public static PurchaseRequest CreateRequest(string productId, Dictionary<string, object> metadata)
+		{
+			return new PurchaseRequest { ProductId = productId, Metadata = metadata, RequestId = Guid.NewGuid().ToString("N") };
+		}
+
+		public string ProductId { get; private set; }
+		public Dictionary<string, object> Metadata { get; private set; }
+		public string RequestId { get; private set; }
+		public PurchasableItem PurchasableItem { get; set; }
+		public DateTime StartTime { get; set; }
+	}
+}

@@ -1,0 +1,67 @@
+// Stands in for UnityEngine.Application: paths of this machine (persistentDataPath moves with the
+// environment variable UNITY_PERSISTENT_DATA_PATH), platform and version as plain values.
+using System;
+using System.IO;
+
+namespace UnityEngine
+{
+    public static class Application
+    {
+        static string persistentPath;
+
+        public static string persistentDataPath
+        {
+            get
+            {
+                if (persistentPath == null)
+                {
+                    string p = Environment.GetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH");
+                    if (string.IsNullOrEmpty(p)) p = Path.Combine(Path.GetTempPath(), "UnityPersistentData");
+                    Directory.CreateDirectory(p);
+                    persistentPath = p;
+                }
+                return persistentPath;
+            }
+        }
+
+        public static string dataPath { get { return AppContext.BaseDirectory; } }
+        public static string streamingAssetsPath { get { return Path.Combine(AppContext.BaseDirectory, "StreamingAssets"); } }
+        public static bool isPlaying { get { return true; } }
+        public static bool isEditor { get { return false; } }
+        public static RuntimePlatform platform { get { return RuntimePlatform.LinuxPlayer; } }
+        public static string version { get { return "1.0"; } }
+        public static SystemLanguage systemLanguage { get { return SystemLanguage.English; } }
+
+        public static void OpenURL(string url) { Debug.Log("OpenURL " + url); }
+        public static void Quit() { HostLoop.quitRequested = true; }
+        public static void CaptureScreenshot(string filename) { }
+    }
+
+    public enum RuntimePlatform
+    {
+        OSXEditor = 0,
+        OSXPlayer = 1,
+        WindowsPlayer = 2,
+        WindowsEditor = 7,
+        IPhonePlayer = 8,
+        Android = 11,
+        LinuxPlayer = 13,
+        LinuxEditor = 16
+    }
+
+    public enum SystemLanguage
+    {
+        English = 10,
+        French = 14,
+        German = 15,
+        Italian = 21,
+        Japanese = 22,
+        Korean = 23,
+        Portuguese = 28,
+        Russian = 30,
+        Spanish = 34,
+        ChineseSimplified = 40,
+        ChineseTraditional = 41,
+        Unknown = 42
+    }
+}

@@ -1,0 +1,51 @@
+// Stands in for UnityEngine's device-facing statics: Screen, SystemInfo and Input hold plain values of a
+// headless machine (no touches, the pointer at the origin); Random is Unity's Random on System.Random.
+using System;
+
+namespace UnityEngine
+{
+    public static class Screen
+    {
+        public static int width { get { return 1280; } }
+        public static int height { get { return 720; } }
+    }
+
+    public static class SystemInfo
+    {
+        public static string deviceModel { get { return "Headless"; } }
+        public static string operatingSystem { get { return Environment.OSVersion.ToString(); } }
+        public static int processorCount { get { return Environment.ProcessorCount; } }
+        public static int systemMemorySize { get { return (int)(GC.GetGCMemoryInfo().TotalAvailableMemoryBytes / (1024 * 1024)); } }
+    }
+
+    public static class Input
+    {
+        public static Vector3 mousePosition { get { return Vector3.zero; } }
+    }
+
+    public static class Random
+    {
+        static System.Random generator = new System.Random();
+
+        public static float value { get { return (float)generator.NextDouble(); } }
+
+        // an int from min up to max, max excluded (min when max <= min)
+        public static int Range(int min, int max) { return max <= min ? min : generator.Next(min, max); }
+
+        // a float from min to max, both included
+        public static float Range(float min, float max) { return min + (float)generator.NextDouble() * (max - min); }
+
+        public static void InitState(int seed) { generator = new System.Random(seed); }
+    }
+
+    [Serializable]
+    public struct Rect
+    {
+        public float x;
+        public float y;
+        public float width;
+        public float height;
+
+        public Rect(float x, float y, float width, float height) { this.x = x; this.y = y; this.width = width; this.height = height; }
+    }
+}

@@ -1,0 +1,55 @@
+// Stands in for UnityEngine.WWW: fetches a URL in the background (file:// and plain paths from disk,
+// http(s) with HttpClient); isDone turns true when the answer is in, with text, bytes or an error.
+using System;
+using System.IO;
+using System.Net.Http;
+using System.Text;
+using System.Threading.Tasks;
+
+namespace UnityEngine
+{
+    public class WWW : IDisposable
+    {
+        static readonly HttpClient client = new HttpClient();
+        readonly Task<byte[]> fetch;
+        string failure;
+
+        public WWW(string url)
+        {
+            this.url = url;
+            fetch = Task.Run(() => Fetch(url));
+        }
+
+        public string url { get; }
+
+        async Task<byte[]> Fetch(string address)
+        {
+            try
+            {
+                Uri uri;
+                if (!Uri.TryCreate(address, UriKind.Absolute, out uri) || uri.IsFile) return File.ReadAllBytes(uri != null && uri.IsFile ? uri.LocalPath : address);
+                using (HttpResponseMessage response = await client.GetAsync(uri))
+                {
+                    byte[] body = await response.Content.ReadAsByteArrayAsync();
+                    if (!response.IsSuccessStatusCode) failure = (int)response.StatusCode + " " + response.ReasonPhrase;
+                    return body;
+                }
+            }
+            catch (Exception e)
+            {
+                failure = e.Message;
+                return null;
+            }
+        }
+
+        public bool isDone { get { return fetch.IsCompleted; } }
+        public float progress { get { return isDone ? 1f : 0f; } }
+        public string error { get { return isDone ? failure : null; } }
+        public byte[] bytes { get { return fetch.Result; } }
+        public string text { get { byte[] b = bytes; return b == null ? "" : Encoding.UTF8.GetString(b); } }
+
+        public static string UnEscapeURL(string s) { return Uri.UnescapeDataString(s.Replace('+', ' ')); }
+
+        public void Dispose() { }
+    }
+}
