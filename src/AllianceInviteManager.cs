@@ -323,7 +323,7 @@ public class AllianceInviteManager : MonoBehaviour
     {
         if (messengers.Count > 0 && messengers[0] != null)
         {
-            invite.allianceInfo.Invite(recipient.PlayerID, delegate (GuildsV2.CallbackArgs cba)
+            invite.allianceInfo.Invite(recipient.PlayerID, delegate (Legacy.Wellezo.Zdk.GuildsV2.CallbackArgs cba)
             {
                 if (cba.Result == Legacy.Wellezo.Zdk.GuildsV2.Result.Success 
                     || cba.ResponseCodeAsEnum == Legacy.Wellezo.Zdk.GuildsModelV2.ResultCode.PLAYER_ALREADY_INVITED)

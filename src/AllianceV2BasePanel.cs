@@ -29,7 +29,7 @@ public class AllianceV2BasePanel : UnityEngine.MonoBehaviour
 
 		if (result.Result != Result.Success)
 		{
-			AllianceManager.ShowErrorResultDialog(result.ResponseCodeAsEnum);
+			AllianceManager.ShowErrorResultDialog(result.ResponseCodeAsEnum, null);
 			return;
 		}
 

@@ -63,7 +63,7 @@ public class AllianceV2EditPanel : AllianceV2BasePanel
 			}
 			else
 			{
-				AllianceManager.ShowErrorResultDialog(result.ResponseCodeAsEnum);
+				AllianceManager.ShowErrorResultDialog(result.ResponseCodeAsEnum, null);
 			}
 		});
 	}

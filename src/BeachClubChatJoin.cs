@@ -1,7 +1,7 @@
 using UnityEngine;
 using Legacy.Wellezo.Zdk.ZLocalization;
-using Legacy.Wellezo.Dravalin.GuildsModelV2;
-using Legacy.Wellezo.Dravalin.GuildsV2;
+using Legacy.Wellezo.Zdk.GuildsModelV2;
+using Legacy.Wellezo.Zdk.GuildsV2;
 using System.Linq;
 
 

@@ -25,7 +25,7 @@ public class CruiseShipExcursionViewModel : ViewModelBase
 		_context = CruiseShipManager.Instance.MyContext;
 	}
 
-	private void CruiseShipManager_OnCruiseShipStateMachineTransition (CruiseShipContext arg1, StateMachineStateBase arg2)
+	private void CruiseShipManager_OnCruiseShipStateMachineTransition (CruiseShipContext arg1, Solid.State.ISolidState arg2)
 	{
 		// Oddly enough when the excursion timer runs out, if the alert is open, it can show a broken UI state.
 		// Also, if the alert is open and you start an FTUE because you get a claimed ask, it also gets very broken.

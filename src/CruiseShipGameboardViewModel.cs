@@ -54,7 +54,7 @@ public class CruiseShipGameboardViewModel : CruiseShipViewModelBase
     //--------------------------------------------------
     #region Transitions
 
-    public void Transition( CruiseShipContext c, StateMachineStateBase s )
+    public void Transition( CruiseShipContext c, Solid.State.ISolidState s )
     {
         ShowCruiseShip();
     }

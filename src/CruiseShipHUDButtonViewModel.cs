@@ -47,7 +47,7 @@ public class CruiseShipHUDButtonViewModel : ViewModelBase
 		base.OnDestroy();
 	}
 
-	private void CruiseShipManager_OnCruiseShipStateMachineTransition (CruiseShipContext arg1, StateMachineStateBase arg2)
+	private void CruiseShipManager_OnCruiseShipStateMachineTransition (CruiseShipContext arg1, Solid.State.ISolidState arg2)
 	{
 		// Only a fresh intro state makes the button visible again; other transitions just refresh
 		// Active.
@@ -69,7 +69,7 @@ public class CruiseShipHUDButtonViewModel : ViewModelBase
 				return false;
 			}
 
-			StateMachineStateBase state = CruiseShipManager.Instance.GetState();
+			Solid.State.ISolidState state = CruiseShipManager.Instance.GetState();
 
 			if (state is CruiseShipIntroState || state is CruiseShipActiveState)
 			{

@@ -54,7 +54,7 @@ public class CruiseShipMainViewModel : CruiseShipViewModelBase
 	}
 
 
-	private void CheckForEndOfCooldownState (CruiseShipContext arg1, StateMachineStateBase arg2)
+	private void CheckForEndOfCooldownState (CruiseShipContext arg1, Solid.State.ISolidState arg2)
 	{
 		// Entering the intro state means the cooldown ended, so the dialog for the previous cruise
 		// is closed.

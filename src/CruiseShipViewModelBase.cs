@@ -34,7 +34,7 @@ public class CruiseShipViewModelBase : ViewModelBase
 		CruiseShipActiveState.ExcursionEnded -= CruiseShipActiveState_ExcursionEnded;
 	}
 
-	private void CruiseShipManager_OnCruiseShipStateMachineTransition(CruiseShipContext arg1, StateMachineStateBase arg2)
+	private void CruiseShipManager_OnCruiseShipStateMachineTransition(CruiseShipContext arg1, Solid.State.ISolidState arg2)
 	{
 		RefreshContext();
 	}

@@ -82,7 +82,7 @@ public abstract class EventV2TutorialState<TriggerType, ContextType> : EventV2St
             //has not been met. This error will typically resolve when the player meets the FL.
             //we are going to continue executing the state machine in this case.
         }
-        else if(quest.runtimeState == SVQuestRuntimeState.Locked)
+        else if(quest.runtimeState == ProtoQuestState.Idle)
 	    {
 	    	SVQuestManager.Instance.StartQuest(quest);
 	    }

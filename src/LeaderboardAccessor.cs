@@ -160,7 +160,7 @@ public class LeaderboardAccessor : SimpleLeaderboardAccessor
 		Legacy.Wellezo.Zdk.LeaderboardsV2.SetScore(playerId, LeaderboardName, currentScore, Tier, extraData, delegate(Legacy.Wellezo.Zdk.LeaderboardsV2.CallbackArgs<LeaderboardsV2Model.GenericDataModel> cba) 
 		{
 			_syncScoreBusy = false;
-			if (cba.Result != Legacy.Wellezo.Zdk.Result.SUCCESS)
+			if (cba.Result != Legacy.Wellezo.Zdk.LeaderboardsV2.Result.Success)
 			{
 				string errMsg = string.Empty;
 				if (cba.ResponseContainer != null)

@@ -5,7 +5,7 @@
 
 using System;
 using UnityEngine;
-using Legacy.Wellezo.Dravalin;
+using Legacy.Wellezo.Zdk;
 using Legacy.Wellezo.Zdk.ZLocalization;
 using Wellezo.Payments.IAP;
 
@@ -112,7 +112,7 @@ public class LighthouseStarterPack : MonoBehaviour, IMotdData
     {
         if (_iapData != null)
         {
-			Legacy.Wellezo.Dravalin.GameMECOManager.Singleton.PurchaseItem(_iapData, 0);
+			Legacy.Wellezo.Zdk.GameMECOManager.Singleton.PurchaseItem(_iapData, 0);
         }
 
         if (MotdMainDialog != null)

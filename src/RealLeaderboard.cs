@@ -113,7 +113,7 @@ public class RealLeaderboard : PeriodicLeaderboard, IDisposable, IRecommendedFri
 		}
 	}
 
-	public void ClearCache()
+	public override void ClearCache()
 	{
 		if (useOldCache())
 		{

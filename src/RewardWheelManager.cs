@@ -199,7 +199,7 @@ public class RewardWheelManager : MonoBehaviour, IAdsViewer
 		var message_txt = ZLoc.T("App", "bonusSpinsReady");
 		var notification = new LocalNotif(
 			BonusSpinsReadyNotificationId,
-			(int) SeltezaNotificationType.W2E_BONUS_SPINS_READY,
+			(int) Wellezo.Zdk.LocalNotifications.Zstd.LocalNotificationType.W2E_BONUS_SPINS_READY,
 			message_txt,
 			_bonusAvailableTimeStamp,
 			"bonus_spin_reminder",

@@ -4,8 +4,6 @@ using System.Collections.Generic;
 using System.Text.RegularExpressions;
 using Wellezo.Zdk.Services.Dap.Model;
 
-using Scheduler = Wellezo.Core.Scheduler.Scheduler;
-using SchedulerManager = Wellezo.Core.Scheduler.SchedulerManager;
 
 /// <summary>
 /// Holds one wheel's state machine, the twelve rolled slot rewards, their shuffled placement on the

@@ -497,7 +497,7 @@ public class SVCloudSyncV2 {
 
 	#region Operation gates -- all operations can only proceed one at a time.
 
-	protected void OperationComplete(SyncResultHandler callback, SyncResult result, object extraData) {
+	protected void OperationComplete(SyncResultHandler callback, SyncResult result, object extraData = null) {
 		// Persist CAS, if any.
 		string newCAS = MobileStorageManager.Instance.GetCAS(PlayerId, BlobType);
 		// The CAS is persisted after every operation so that the next launch can restore it

@@ -68,6 +68,11 @@ public static class SVEngineNotifications
 		if (InventoryCurrencyClampedEvent != null) InventoryCurrencyClampedEvent(currency, amount);
 	}
 
+	public static void RaiseAchievementCompleted(string achievementId)
+	{
+		if (AchievementCompleted != null) AchievementCompleted(achievementId);
+	}
+
 	public static void RaiseGameDidLoad()
 	{
 		if (GameDidLoad != null) GameDidLoad();
@@ -83,10 +88,15 @@ public static class SVEngineNotifications
 		if (Authenticate != null) Authenticate(session, autoFlag);
 	}
 
-	/// <summary>Tells listeners that the first-time intro starts.</summary>
-	public static void RaiseFirstTimeIntro()
+	/// <summary>Tells listeners that the first-time intro starts (or, with false, that it was seen to the end).</summary>
+	public static void RaiseFirstTimeIntro(bool isStart = true)
 	{
-		if (FirstTimeIntroViewed != null) FirstTimeIntroViewed(true);
+		if (FirstTimeIntroViewed != null) FirstTimeIntroViewed(isStart);
+	}
+
+	public static void RaiseAlertManagerUpdate()
+	{
+		if (AlertManagerUpdate != null) AlertManagerUpdate();
 	}
 
 	public static void RaiseSound(string soundName, GameObject source = null)

@@ -20,7 +20,13 @@ public class SVGameManager : MonoBehaviour
 	private class Registration
 	{
 		public IUserBlobCallbacksSimple Component;
-		public string BlobKey;
+		public string FixedKey;
+
+		/// <summary>Worked out when used, as an object may be renamed after it registers.</summary>
+		public string BlobKey
+		{
+			get { return FixedKey ?? DefaultBlobKey(Component); }
+		}
 	}
 
 	public static SVGameManager Instance { get; private set; }
@@ -53,6 +59,7 @@ public class SVGameManager : MonoBehaviour
 	private static bool saveRequested;
 
 	private readonly List<Registration> registrations = new List<Registration>();
+	private readonly List<Registration> lateRestores = new List<Registration>();
 	private SVBlobIO userBlob;
 	private Farm2CloudSync cloudSync;
 	private Dictionary<string, object> blobData;
@@ -85,11 +92,12 @@ public class SVGameManager : MonoBehaviour
 	/// </summary>
 	public void RegisterComponentForUserBlob(IUserBlobCallbacksSimple component, string blobKey = null, bool callbackBlobLoadIfNeeded = true)
 	{
-		Registration registration = new Registration { Component = component, BlobKey = blobKey ?? DefaultBlobKey(component) };
+		Registration registration = new Registration { Component = component, FixedKey = blobKey };
 		registrations.Add(registration);
 		if (blobData != null && callbackBlobLoadIfNeeded)
 		{
-			Restore(registration);
+			// Given back at the end of the frame, once the object is fully set up and named.
+			lateRestores.Add(registration);
 		}
 	}
 
@@ -230,6 +238,15 @@ public class SVGameManager : MonoBehaviour
 
 	private void LateUpdate()
 	{
+		if (lateRestores.Count > 0)
+		{
+			Registration[] pending = lateRestores.ToArray();
+			lateRestores.Clear();
+			foreach (Registration registration in pending)
+			{
+				Restore(registration);
+			}
+		}
 		if (saveRequested)
 		{
 			SaveUserBlob();
@@ -262,7 +279,8 @@ public class SVGameManager : MonoBehaviour
 		Dictionary<string, object> blob = new Dictionary<string, object>(blobData);
 		foreach (Registration registration in registrations)
 		{
-			if (IsDestroyed(registration.Component))
+			// A component that hasn't had its data back yet keeps what was saved.
+			if (IsDestroyed(registration.Component) || lateRestores.Contains(registration))
 			{
 				continue;
 			}

@@ -6,8 +6,8 @@ using UnityEngine;
 
 /// <summary>
 /// The content database: every proto record by id, with lookups by type and the game settings.
-/// The component loads the records in Awake (Load, written by the game's subclass) and is then
-/// reachable through instance; the lookups by type are built once and cached.
+/// The component becomes instance and loads the records in Awake (Load, written by the game's
+/// subclass); the lookups by type are built once and cached.
 /// </summary>
 public abstract class SVProtoDatabase : MonoBehaviour
 {
@@ -24,16 +24,9 @@ public abstract class SVProtoDatabase : MonoBehaviour
 
 	protected virtual void Awake()
 	{
-		Load();
-		// A record's id is not stored in the record itself; it is the key it was stored under.
-		foreach (KeyValuePair<string, ProtoData> entry in _datas)
-		{
-			if (entry.Value != null && string.IsNullOrEmpty(entry.Value.id))
-			{
-				entry.Value.id = entry.Key;
-			}
-		}
+		// Set first, as the loading code reads the records through the static lookups.
 		instance = this;
+		Load();
 	}
 
 	protected virtual void OnDestroy()

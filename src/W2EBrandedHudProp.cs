@@ -1,7 +1,6 @@
 using Wellezo.Core.Tasks;
 using System;
 
-using Task = Wellezo.Core.Tasks.Task;
 
 /// <summary>
 /// A board prop that shows a clickable offer image above itself when the revamp flag is on,

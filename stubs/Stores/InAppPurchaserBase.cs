@@ -158,6 +158,7 @@ namespace Wellezo.Payments.IAP
 		{
 			transaction.State = Transaction.TransactionState.Failed;
 			transaction.Error = Transaction.TransactionError.StoreUnavailable;
+			transaction.Status = InAppPurchaseStatus.InitializationError;
 			transaction.ErrorMessage = "No store is available";
 			EventHandler<TransactionEventArgs> handler = PurchaseFailed;
 			if (handler != null)

@@ -5,6 +5,23 @@ using System.Collections.Generic;
 
 namespace Wellezo.Payments.IAP
 {
+	public enum InAppPurchaseStatus
+	{
+		Unknown,
+		Success,
+		InitializationError
+	}
+
+	public class OnReadyEventArgs : EventArgs
+	{
+		public OnReadyEventArgs(InAppPurchaseStatus status)
+		{
+			Status = status;
+		}
+
+		public InAppPurchaseStatus Status { get; private set; }
+	}
+
 	public class Transaction
 	{
 		public enum TransactionState
@@ -42,7 +59,20 @@ namespace Wellezo.Payments.IAP
 		public string ReceiptData { get; set; }
 		public TransactionState State { get; set; }
 		public TransactionError Error { get; set; }
+		public InAppPurchaseStatus Status { get; set; }
 		public string ErrorMessage { get; set; }
+	}
+
+	// A Google Play transaction, which carries the store's signature of its receipt.
+	public class GooglePlayTransaction : Transaction
+	{
+		public GooglePlayTransaction(InAppPurchaserBase inAppPurchaser, string productId, PurchasableItem purchasableItem, string requestId, string signature)
+			: base(inAppPurchaser, productId, purchasableItem, requestId)
+		{
+			Signature = signature;
+		}
+
+		public string Signature { get; private set; }
 	}
 
 	public class TransactionEventArgs : EventArgs

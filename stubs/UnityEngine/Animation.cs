@@ -14,19 +14,9 @@ namespace UnityEngine
         StopAll = 4
     }
 
-    public enum WrapMode
-    {
-        Default = 0,
-        Once = 1,
-        Loop = 2,
-        PingPong = 4,
-        ClampForever = 8
-    }
-
     public sealed class AnimationClip : Object
     {
         public float length;
-        public WrapMode wrapMode;
     }
 
     public sealed class AnimationState
@@ -38,7 +28,6 @@ namespace UnityEngine
         public float time { get; set; }
         public float speed { get; set; } = 1f;
         public bool enabled { get { return playing; } set { playing = value; } }
-        public WrapMode wrapMode { get; set; }
         public float length { get { return clip != null ? clip.length : 0f; } }
 
         public float normalizedTime
@@ -46,15 +35,12 @@ namespace UnityEngine
             get { return length > 0f ? time / length : 0f; }
             set { time = value * length; }
         }
-
-        internal bool Loops { get { WrapMode m = wrapMode != WrapMode.Default ? wrapMode : clip != null ? clip.wrapMode : WrapMode.Default; return m == WrapMode.Loop || m == WrapMode.PingPong; } }
     }
 
     public sealed class Animation : Behaviour, IEnumerable
     {
         public AnimationClip clip;
         public AnimationClip[] animations = new AnimationClip[0];
-        public bool playAutomatically = true;
         List<AnimationState> states;
         readonly List<string> queued = new List<string>();
 
@@ -142,7 +128,7 @@ namespace UnityEngine
             {
                 if (!s.playing) continue;
                 s.time += deltaTime * s.speed;
-                if (s.Loops || s.time < s.length) continue;
+                if (s.time < s.length) continue;
                 s.time = s.length;
                 s.playing = false;
                 if (queued.Count > 0)
@@ -204,10 +190,6 @@ namespace UnityEngine
     public sealed class AnimationEvent
     {
         public int intParameter;
-        public float floatParameter;
-        public string stringParameter;
-        public string functionName;
-        public float time;
     }
 
     public class Animator : Behaviour

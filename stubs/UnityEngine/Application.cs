@@ -33,35 +33,24 @@ namespace UnityEngine
         public static SystemLanguage systemLanguage { get { return SystemLanguage.English; } }
 
         public static void OpenURL(string url) { Debug.Log("OpenURL " + url); }
-        public static void Quit() { HostLoop.quitRequested = true; }
+        // the player sends OnApplicationQuit and ends
+        public static void Quit()
+        {
+            Engine.Quit();
+            Environment.Exit(0);
+        }
         public static void CaptureScreenshot(string filename) { }
     }
 
     public enum RuntimePlatform
     {
-        OSXEditor = 0,
-        OSXPlayer = 1,
-        WindowsPlayer = 2,
-        WindowsEditor = 7,
-        IPhonePlayer = 8,
         Android = 11,
-        LinuxPlayer = 13,
-        LinuxEditor = 16
+        LinuxPlayer = 13
     }
 
     public enum SystemLanguage
     {
         English = 10,
-        French = 14,
-        German = 15,
-        Italian = 21,
-        Japanese = 22,
-        Korean = 23,
-        Portuguese = 28,
-        Russian = 30,
-        Spanish = 34,
-        ChineseSimplified = 40,
-        ChineseTraditional = 41,
         Unknown = 42
     }
 }

@@ -25,7 +25,7 @@ namespace UnityEngine
 
     public static class Random
     {
-        static System.Random generator = new System.Random();
+        static readonly System.Random generator = new System.Random();
 
         public static float value { get { return (float)generator.NextDouble(); } }
 
@@ -34,8 +34,6 @@ namespace UnityEngine
 
         // a float from min to max, both included
         public static float Range(float min, float max) { return min + (float)generator.NextDouble() * (max - min); }
-
-        public static void InitState(int seed) { generator = new System.Random(seed); }
     }
 
     [Serializable]

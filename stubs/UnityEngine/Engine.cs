@@ -20,6 +20,7 @@ namespace UnityEngine
         static readonly List<Component> ticking = new List<Component>();
         static int holdWake;
         static readonly List<GameObject> heldObjects = new List<GameObject>();
+        static readonly HashSet<GameObject> heldSet = new HashSet<GameObject>();
 
         sealed class InvokeEntry
         {
@@ -33,7 +34,7 @@ namespace UnityEngine
 
         sealed class Messages
         {
-            public MethodInfo Awake, OnEnable, Start, Update, LateUpdate, FixedUpdate, OnDisable, OnDestroy, OnApplicationQuit;
+            public MethodInfo Awake, OnEnable, Start, Update, LateUpdate, FixedUpdate, OnDisable, OnDestroy, OnApplicationQuit, OnGUI, OnTransformParentChanged;
         }
 
         static readonly Dictionary<Type, Messages> messageCache = new Dictionary<Type, Messages>();
@@ -48,7 +49,8 @@ namespace UnityEngine
                     Awake = FindMethod(t, "Awake", 0), OnEnable = FindMethod(t, "OnEnable", 0), Start = FindMethod(t, "Start", 0),
                     Update = FindMethod(t, "Update", 0), LateUpdate = FindMethod(t, "LateUpdate", 0),
                     FixedUpdate = FindMethod(t, "FixedUpdate", 0), OnDisable = FindMethod(t, "OnDisable", 0),
-                    OnDestroy = FindMethod(t, "OnDestroy", 0), OnApplicationQuit = FindMethod(t, "OnApplicationQuit", 0)
+                    OnDestroy = FindMethod(t, "OnDestroy", 0), OnApplicationQuit = FindMethod(t, "OnApplicationQuit", 0),
+                    OnGUI = FindMethod(t, "OnGUI", 0), OnTransformParentChanged = FindMethod(t, "OnTransformParentChanged", 0)
                 };
                 messageCache[t] = m;
             }
@@ -105,22 +107,17 @@ namespace UnityEngine
             return Call(m, mb, m.GetParameters().Length == 1 ? new[] { value } : null) as IEnumerator;
         }
 
-        internal static void SendMessage(GameObject go, string methodName, object value, SendMessageOptions options, bool broadcast)
+        // every script of the object with a method of that name (taking the value, or nothing) gets it
+        internal static void SendMessage(GameObject go, string methodName, object value, SendMessageOptions options)
         {
-            List<GameObject> targets = new List<GameObject>();
-            if (broadcast) CollectTree(go, targets, false);
-            else targets.Add(go);
             bool received = false;
-            foreach (GameObject g in targets)
+            foreach (Component c in go.components.ToArray())
             {
-                foreach (Component c in g.components.ToArray())
-                {
-                    if (!(c is MonoBehaviour mb) || mb.destroyed) continue;
-                    MethodInfo m = FindMethod(mb.GetType(), methodName, -1);
-                    if (m == null) continue;
-                    received = true;
-                    Call(m, mb, m.GetParameters().Length == 1 ? new[] { value } : null);
-                }
+                if (!(c is MonoBehaviour mb) || mb.destroyed) continue;
+                MethodInfo m = FindMethod(mb.GetType(), methodName, -1);
+                if (m == null) continue;
+                received = true;
+                Call(m, mb, m.GetParameters().Length == 1 ? new[] { value } : null);
             }
             if (!received && options == SendMessageOptions.RequireReceiver)
                 Debug.LogError("SendMessage " + methodName + " has no receiver!");
@@ -138,7 +135,11 @@ namespace UnityEngine
                 return;
             }
             objects.Add(go);
-            if (holdWake > 0) heldObjects.Add(go);
+            if (holdWake > 0)
+            {
+                heldObjects.Add(go);
+                heldSet.Add(go);
+            }
         }
 
         internal static Component CreateComponent(GameObject go, Type type)
@@ -160,11 +161,11 @@ namespace UnityEngine
             }
             foreach (RequireComponent req in type.GetCustomAttributes(typeof(RequireComponent), true))
             {
-                foreach (Type rt in new[] { req.m_Type0, req.m_Type1, req.m_Type2 })
+                foreach (Type rt in new[] { req.m_Type0, req.m_Type1 })
                     if (rt != null && rt != typeof(Transform) && go.GetComponent(rt) == null && !rt.IsAbstract) AddComponent(go, rt);
             }
             Component c = CreateComponent(go, type);
-            if (c is MonoBehaviour mb && holdWake == 0 && go.activeInHierarchy) Wake(mb);
+            if (c is MonoBehaviour mb && !heldSet.Contains(go) && go.activeInHierarchy) Wake(mb);
             return c;
         }
 
@@ -236,9 +237,19 @@ namespace UnityEngine
         internal static void ActiveChanged(GameObject go, bool wasActive)
         {
             bool now = go.activeInHierarchy;
-            if (now == wasActive || holdWake > 0) return;
+            if (now == wasActive || heldSet.Contains(go)) return;
             if (now) Activate(go);
             else Deactivate(go);
+        }
+
+        internal static void ParentChanged(GameObject go)
+        {
+            List<GameObject> tree = new List<GameObject>();
+            CollectTree(go, tree, true);
+            foreach (GameObject g in tree)
+                foreach (Component c in g.components.ToArray())
+                    if (c is MonoBehaviour mb && !mb.destroyed && mb.awoken && g.activeInHierarchy)
+                        Call(MessagesOf(mb.GetType()).OnTransformParentChanged, mb, null);
         }
 
         internal static void SetEnabled(Behaviour b, bool value)
@@ -254,18 +265,20 @@ namespace UnityEngine
             }
         }
 
-        // objects made while a scene loads or a prefab is built wait until all exist, then wake together
+        // objects made while a scene loads or Instantiate copies a tree wait until all exist, then wake together
         internal static void HoldWake() { holdWake++; }
 
         internal static void ReleaseWake()
         {
             if (--holdWake > 0) return;
-            HashSet<GameObject> made = new HashSet<GameObject>(heldObjects);
+            GameObject[] made = heldObjects.ToArray();
+            HashSet<GameObject> madeSet = new HashSet<GameObject>(heldSet);
             heldObjects.Clear();
+            heldSet.Clear();
             foreach (GameObject go in made)
             {
                 Transform p = go.transform.parentValue;
-                if (!go.destroyed && (p == null || !made.Contains(p.gameObject)) && go.activeInHierarchy) Activate(go);
+                if (!go.destroyed && (p == null || !madeSet.Contains(p.gameObject)) && go.activeInHierarchy) Activate(go);
             }
         }
 
@@ -366,7 +379,7 @@ namespace UnityEngine
         static void DestroyBehaviour(MonoBehaviour mb)
         {
             StopAllCoroutines(mb);
-            CancelInvoke(mb, null);
+            CancelInvoke(mb);
             if (mb.awoken) Send(mb, MessagesOf(mb.GetType()).OnDestroy);
             mb.destroyed = true;
             behaviours.Remove(mb);
@@ -470,7 +483,7 @@ namespace UnityEngine
                     continue;
                 }
                 object y = top.Current;
-                if (y is IEnumerator nested && !(y is CustomYieldInstruction))
+                if (y is IEnumerator nested)
                 {
                     co.stack.Push(nested);
                     continue;
@@ -488,8 +501,6 @@ namespace UnityEngine
             object y = co.waitingOn;
             if (y is WaitForEndOfFrame || y is WaitForFixedUpdate) return false;
             if (y is Coroutine other) return other.done;
-            if (y is CustomYieldInstruction custom) return !custom.keepWaiting;
-            if (y is AsyncOperation op) return op.isDone;
             if (Time.frameCount < co.resumeFrame) return false;
             return !(y is WaitForSeconds) || Time.time >= co.resumeTime;
         }
@@ -531,14 +542,9 @@ namespace UnityEngine
             invokes.Add(new InvokeEntry { owner = owner, method = method, time = Time.time + delay, repeat = repeat });
         }
 
-        internal static void CancelInvoke(MonoBehaviour owner, string method)
+        internal static void CancelInvoke(MonoBehaviour owner)
         {
-            invokes.RemoveAll(i => i.owner == owner && (method == null || i.method == method));
-        }
-
-        internal static bool IsInvoking(MonoBehaviour owner, string method)
-        {
-            return invokes.Exists(i => i.owner == owner && (method == null || i.method == method));
+            invokes.RemoveAll(i => i.owner == owner);
         }
 
         static void RunInvokes()
@@ -596,8 +602,8 @@ namespace UnityEngine
             SendToAll(m => m.Update);
             RunInvokes();
             ResumeWhere(Ready);
-            RunStarts();
             SendToAll(m => m.LateUpdate);
+            SendToAll(m => m.OnGUI);
             Coroutine[] endOfFrame = coroutines.FindAll(co => co.waitingOn is WaitForEndOfFrame).ToArray();
             foreach (Coroutine co in endOfFrame)
                 if (!co.done) Step(co);

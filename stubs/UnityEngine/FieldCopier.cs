@@ -1,7 +1,7 @@
 // Stands in for the engine's serializer as Instantiate uses it: copies a component's serialized fields
 // (public or [SerializeField], not [NonSerialized], of a type Unity serializes) into its copy, with
-// references to objects of the copied tree pointed at their copies. Engine-side components (types of this
-// assembly that are not scripts) have all their fields copied, as their native state would be.
+// references to objects of the copied tree pointed at their copies. Components of the stand-ins (types of
+// this assembly) have all such fields copied, private ones too, as their native or serialized state would be.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -28,7 +28,7 @@ namespace UnityEngine
             for (Type t = type; t != null && t != typeof(MonoBehaviour) && t != typeof(Behaviour) && t != typeof(Component)
                 && t != typeof(Object) && t != typeof(object); t = t.BaseType)
             {
-                bool engineSide = t.Assembly == typeof(Object).Assembly && !typeof(MonoBehaviour).IsAssignableFrom(t);
+                bool engineSide = t.Assembly == typeof(Object).Assembly;
                 foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                 {
                     if (f.IsInitOnly || (f.Attributes & FieldAttributes.NotSerialized) != 0 || !Serializable(f.FieldType)) continue;

@@ -7,8 +7,6 @@ namespace UnityEngine
 {
     public static class HostLoop
     {
-        internal static bool quitRequested;
-
         public static void RunFrame() { Engine.RunFrame(); }
 
         public static void RegisterScene(string name, Action load) { SceneManagement.SceneManager.Register(name, load); }

@@ -19,7 +19,7 @@ namespace UnityEngine
 
         public override string ToString() { return name + " (" + GetType().FullName + ")"; }
 
-        internal Object CopyAsset()
+        internal virtual Object CopyAsset()
         {
             Object copy = (Object)MemberwiseClone();
             copy.instanceId = ++nextId;
@@ -95,12 +95,6 @@ namespace UnityEngine
         {
             List<Object> found = Engine.FindObjectsOfType(typeof(T));
             return found.Count > 0 ? (T)found[0] : null;
-        }
-
-        public static Object FindObjectOfType(Type type)
-        {
-            List<Object> found = Engine.FindObjectsOfType(type);
-            return found.Count > 0 ? found[0] : null;
         }
     }
 }

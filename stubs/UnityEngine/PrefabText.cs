@@ -8,8 +8,10 @@
 //   <member> = <value>       sets a field or property of the current component: numbers, true/false,
 //                            enum names, "quoted text" or bare text, vectors/colours as "x y z [w]", null,
 //                            @<path> for an object of the prefab (its GameObject, or the component of the
-//                            member's type on it; @<path>:<Type> names the component), and [a, b, ...]
-//                            for arrays and lists of these.
+//                            member's type on it; @<path>:<Type> names the component), [a, b, ...] for
+//                            arrays and lists, { field = value; field = value } for a [Serializable] class
+//                            or struct, [time value inTangent outTangent, ...] for an AnimationCurve and
+//                            "<name> <length in seconds>" for an AnimationClip.
 // Prefab objects are assets: never active in the scene, they wake only in their Instantiate copies.
 using System;
 using System.Collections;
@@ -79,7 +81,7 @@ namespace UnityEngine
                         case "component":
                             Type t = FindType(rest);
                             if (t == null) throw new FormatException("unknown component type " + rest);
-                            component = t == typeof(Transform) ? current.transform : current.GetComponent(t) is Component existing && existing.GetType() == t ? existing : current.AddComponent(t);
+                            component = t == typeof(Transform) ? current.transform : current.GetComponent(t) is Component existing && existing.GetType() == t ? existing : Engine.AddComponent(current, t);
                             break;
                         case "enabled": ((Behaviour)component).enabledValue = bool.Parse(rest); break;
                         default: throw new FormatException("unknown statement " + word);
@@ -160,7 +162,7 @@ namespace UnityEngine
             if (type.IsArray || (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>)))
             {
                 Type element = type.IsArray ? type.GetElementType() : type.GetGenericArguments()[0];
-                List<string> items = SplitList(text);
+                List<string> items = Split(text, ',');
                 IList list = type.IsArray ? (IList)Array.CreateInstance(element, items.Count) : (IList)Activator.CreateInstance(type);
                 for (int i = 0; i < items.Count; i++)
                 {
@@ -183,6 +185,31 @@ namespace UnityEngine
             if (type == typeof(Vector4)) return ParseVector(text);
             if (type == typeof(Color)) return (Color)ParseVector(text);
             if (type == typeof(Quaternion)) return Quaternion.Euler((Vector3)ParseVector(text));
+            if (type == typeof(Keyframe))
+            {
+                Vector4 k = ParseVector(text);
+                return new Keyframe(k.x, k.y, k.z, k.w);
+            }
+            if (type == typeof(AnimationClip))
+            {
+                int cut = text.LastIndexOf(' ');
+                return new AnimationClip { name = text.Substring(0, cut).Trim(), length = float.Parse(text.Substring(cut + 1), CultureInfo.InvariantCulture) };
+            }
+            if (type == typeof(AnimationCurve)) return new AnimationCurve((Keyframe[])Parse(text, typeof(Keyframe[]), byPath));
+            if (text.StartsWith("{"))
+            {
+                // a serializable class or struct: { member = value; member = value }
+                object value = type.IsValueType ? Activator.CreateInstance(type) : Activator.CreateInstance(type, true);
+                foreach (string item in Split(text, ';'))
+                {
+                    int eq = item.IndexOf('=');
+                    if (eq < 0) continue;
+                    FieldInfo f = type.GetField(item.Substring(0, eq).Trim(), BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
+                    if (f == null) throw new FormatException(type.Name + " has no field " + item.Substring(0, eq).Trim());
+                    f.SetValue(value, Parse(item.Substring(eq + 1).Trim(), f.FieldType, byPath));
+                }
+                return value;
+            }
             return Convert.ChangeType(text, type, CultureInfo.InvariantCulture);
         }
 
@@ -208,18 +235,22 @@ namespace UnityEngine
             return new Vector4(v[0], v[1], v[2], v[3]);
         }
 
-        static List<string> SplitList(string text)
+        // the items of "[a, b]" (or of "{a; b}" with ';'), split where no quote, bracket or brace is open
+        static List<string> Split(string text, char separator)
         {
             List<string> items = new List<string>();
             text = text.Trim();
-            if (text.StartsWith("[") && text.EndsWith("]")) text = text.Substring(1, text.Length - 2);
+            if (text.Length >= 2 && (text[0] == '[' || text[0] == '{')) text = text.Substring(1, text.Length - 2);
             if (text.Trim().Length == 0) return items;
             StringBuilder sb = new StringBuilder();
             bool quoted = false;
+            int depth = 0;
             foreach (char ch in text)
             {
                 if (ch == '"') quoted = !quoted;
-                if (ch == ',' && !quoted)
+                else if (!quoted && (ch == '[' || ch == '{')) depth++;
+                else if (!quoted && (ch == ']' || ch == '}')) depth--;
+                if (ch == separator && !quoted && depth == 0)
                 {
                     items.Add(sb.ToString().Trim());
                     sb.Clear();

@@ -13,19 +13,6 @@ namespace UnityEngine
         public float orthographicSize = 5f;
         public float nearClipPlane = 0.3f;
         public float farClipPlane = 1000f;
-        public int cullingMask = -1;
-
-        public static Camera[] allCameras
-        {
-            get
-            {
-                System.Collections.Generic.List<Camera> list = new System.Collections.Generic.List<Camera>();
-                foreach (Object o in Engine.FindObjectsOfType(typeof(Camera)))
-                    if (((Camera)o).enabled) list.Add((Camera)o);
-                return list.ToArray();
-            }
-        }
-
         // the first enabled camera tagged MainCamera
         public static Camera main
         {
@@ -34,7 +21,7 @@ namespace UnityEngine
                 foreach (Object o in Engine.FindObjectsOfType(typeof(Camera)))
                 {
                     Camera c = (Camera)o;
-                    if (c.enabled && c.CompareTag("MainCamera")) return c;
+                    if (c.enabled && c.tag == "MainCamera") return c;
                 }
                 return null;
             }
@@ -181,7 +168,7 @@ namespace UnityEngine
 
     public class Material : Object
     {
-        readonly Dictionary<string, Color> colors = new Dictionary<string, Color>();
+        Dictionary<string, Color> colors = new Dictionary<string, Color>();
 
         public Shader shader;
         public Texture mainTexture;
@@ -193,6 +180,13 @@ namespace UnityEngine
         }
 
         public void SetColor(string name, Color value) { colors[name] = value; }
+
+        internal override Object CopyAsset()
+        {
+            Material copy = (Material)base.CopyAsset();
+            copy.colors = new Dictionary<string, Color>(colors);
+            return copy;
+        }
     }
 
     public sealed class MaterialPropertyBlock

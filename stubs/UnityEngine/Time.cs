@@ -10,10 +10,8 @@ namespace UnityEngine
 
         public static float time { get; private set; }
         public static float deltaTime { get; private set; }
-        public static float unscaledTime { get; private set; }
-        public static float unscaledDeltaTime { get; private set; }
         public static float fixedTime { get; private set; }
-        public static float fixedDeltaTime { get; set; } = Step;
+        public static float fixedDeltaTime { get; private set; } = Step;
         public static int frameCount { get; private set; }
         public static float timeScale { get; set; } = 1f;
         public static int captureFramerate { get; set; }
@@ -22,9 +20,7 @@ namespace UnityEngine
         internal static void Advance()
         {
             frameCount++;
-            unscaledDeltaTime = captureFramerate > 0 ? 1f / captureFramerate : Step;
-            deltaTime = unscaledDeltaTime * timeScale;
-            unscaledTime += unscaledDeltaTime;
+            deltaTime = (captureFramerate > 0 ? 1f / captureFramerate : Step) * timeScale;
             time += deltaTime;
             fixedTime = time;
         }

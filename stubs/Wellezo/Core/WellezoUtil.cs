@@ -184,6 +184,22 @@ namespace System.Collections.Generic
 			return defaultValue;
 		}
 
+		// Logs what a request sent and what came back (the status and, where asked, headers and body).
+		public static void DiagnoseRequestResponse(HTTP.Request request, bool withHeaders, bool withBody, string tag)
+		{
+			if (request == null)
+			{
+				return;
+			}
+			string text = (tag ?? "HTTP") + ": " + request.method + " " + request.uri + " -> "
+				+ (request.response == null ? "no response" : request.response.status.ToString(CultureInfo.InvariantCulture));
+			if (withBody && request.response != null)
+			{
+				text += " " + request.response.Text;
+			}
+			UnityEngine.Debug.Log(text);
+		}
+
 		// Adds amount to the count held under key (a missing key counts from zero).
 		public static void AddWith<TKey>(this IDictionary<TKey, int> dict, TKey key, int amount)
 		{

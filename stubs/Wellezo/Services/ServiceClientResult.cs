@@ -22,9 +22,9 @@ namespace Wellezo.Zdk.Services.Common
 		string Text { get; }
 	}
 
-	public class ServiceClientResult<T>
+	public class ServiceClientResult<T> : Wellezo.Core.Net.Result
 	{
-		public ServiceClientResult(TransportError error, object request, IWebResponse response, string errorMessage, T responseValue, bool isSuccessful)
+		public ServiceClientResult(TransportError error, object request, IWebResponse response, string errorMessage, T responseValue, bool isSuccessful) : base(isSuccessful)
 		{
 			Request = request;
 			Response = response;

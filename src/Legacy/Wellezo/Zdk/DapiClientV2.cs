@@ -12,6 +12,12 @@ namespace Legacy.Wellezo.Zdk
 	{
 		static DapiClientV2 singleton;
 
+		/// <summary>Batching settings of the DAPI calls; calls here are answered one by one.</summary>
+		public static int MaxCallsOneBatch = 20;
+		public static int LogMultiCountLimit = 50;
+		public static int DapiCallsToBatch = 10;
+		public static int DapiCallsToBatchNoDrop = 10;
+
 		public static DapiClientV2 Singleton
 		{
 			get

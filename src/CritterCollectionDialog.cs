@@ -1,0 +1,6 @@
+/// <summary>
+/// View model of the critter collection dialog.
+/// </summary>
+public class CritterCollectionDialog : ViewModelBase
+{
+}

@@ -1,0 +1,6 @@
+/// <summary>
+/// View model of a cell that shows a critter's drop.
+/// </summary>
+public class CritterDropCell : ViewModelBase
+{
+}

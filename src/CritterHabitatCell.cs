@@ -1,0 +1,6 @@
+/// <summary>
+/// View model of one habitat cell of the critter collection.
+/// </summary>
+public class CritterHabitatCell : ViewModelBase
+{
+}

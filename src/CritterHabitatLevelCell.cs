@@ -1,0 +1,6 @@
+/// <summary>
+/// View model of one level of a critter habitat.
+/// </summary>
+public class CritterHabitatLevelCell : ViewModelBase
+{
+}

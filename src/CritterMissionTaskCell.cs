@@ -1,0 +1,6 @@
+/// <summary>
+/// View model of one task of a critter mission.
+/// </summary>
+public class CritterMissionTaskCell : ViewModelBase
+{
+}

@@ -1,0 +1,6 @@
+/// <summary>
+/// View model of a critter's photo.
+/// </summary>
+public class CritterPhotoViewModel : ViewModelBase
+{
+}

@@ -1,0 +1,6 @@
+/// <summary>
+/// View model of one critter reward.
+/// </summary>
+public class CritterRewardCell : ViewModelBase
+{
+}

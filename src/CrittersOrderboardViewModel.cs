@@ -1,0 +1,6 @@
+/// <summary>
+/// View model of the critter order board.
+/// </summary>
+public class CrittersOrderboardViewModel : ViewModelBase
+{
+}

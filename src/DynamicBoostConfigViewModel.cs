@@ -1,0 +1,6 @@
+/// <summary>
+/// View model of one boost configuration.
+/// </summary>
+public class DynamicBoostConfigViewModel : ViewModelBase
+{
+}

@@ -1,0 +1,6 @@
+/// <summary>
+/// View model of one milestone of an event board event.
+/// </summary>
+public class EventBoardEventMilestoneStatusViewModel : ViewModelBase
+{
+}

@@ -1,0 +1,62 @@
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+
+/// <summary>
+/// Shows the rewards to collect with a title and subtitle, and a warning when collecting removes
+/// temporary animals. Collecting runs the caller's callback once and closes the dialog.
+/// </summary>
+public class FarmSceneCollectDialog : MonoBehaviour
+{
+	public UILabel TitleLabel;
+	public UILabel SubtitleLabel;
+	public GameObject DeleteWarning;
+
+	private Dictionary<string, int> _items;
+	private Action _onCollect;
+
+	public Dictionary<string, int> Items
+	{
+		get { return _items; }
+	}
+
+	/// <summary>
+	/// Shows what the loot table would give; the caller grants the loot in its callback.
+	/// </summary>
+	public void Setup(string lootTableId, string title, string subtitle, string icon, string prefab, bool withDeleteWarning, Action onCollect)
+	{
+		Setup(LootTableManager.Instance.PeekDoobers(lootTableId), title, subtitle, withDeleteWarning, onCollect);
+	}
+
+	public void Setup(Dictionary<string, int> items, string title, string subtitle, bool withDeleteWarning, Action onCollect)
+	{
+		_items = items;
+		_onCollect = onCollect;
+		if (TitleLabel != null && title != null)
+		{
+			TitleLabel.text = title;
+		}
+		if (SubtitleLabel != null && subtitle != null)
+		{
+			SubtitleLabel.text = subtitle;
+		}
+		if (DeleteWarning != null)
+		{
+			DeleteWarning.SetActive(withDeleteWarning);
+		}
+	}
+
+	/// <summary>
+	/// The collect button's action.
+	/// </summary>
+	public void OnCollectClicked()
+	{
+		Action onCollect = _onCollect;
+		_onCollect = null;
+		if (onCollect != null)
+		{
+			onCollect();
+		}
+		SVUIManager.Instance.CloseDialog(gameObject);
+	}
+}

@@ -1,0 +1,6 @@
+/// <summary>
+/// View model of the game of chance dialog.
+/// </summary>
+public class GameOfChanceDialogViewModel : ViewModelBase
+{
+}

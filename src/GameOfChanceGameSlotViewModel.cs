@@ -1,0 +1,6 @@
+/// <summary>
+/// View model of one game slot of the game of chance.
+/// </summary>
+public class GameOfChanceGameSlotViewModel : ViewModelBase
+{
+}

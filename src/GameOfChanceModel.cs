@@ -1,0 +1,64 @@
+using System;
+using System.Collections.Generic;
+
+/// <summary>
+/// One game of chance: its proto data and where the game is. Granting a reward adds its items to
+/// the player's currency inventory and raises RewardGrantedForModel.
+/// </summary>
+public class GameOfChanceModel
+{
+	public enum GameState
+	{
+		Idle,
+		Playing,
+		Finished
+	}
+
+	/// <summary>
+	/// The items and amounts one pick wins.
+	/// </summary>
+	public class Reward
+	{
+		private readonly Dictionary<string, int> _items;
+
+		public Reward(Dictionary<string, int> items)
+		{
+			_items = items;
+		}
+
+		public Dictionary<string, int> GetReward()
+		{
+			return _items;
+		}
+	}
+
+	public static event Action<GameOfChanceModel, Reward> RewardGrantedForModel;
+
+	private readonly ProtoGameOfChance _protoData;
+
+	public GameState State { get; private set; }
+
+	public GameOfChanceModel(ProtoGameOfChance protoData)
+	{
+		_protoData = protoData;
+		State = GameState.Idle;
+	}
+
+	public ProtoGameOfChance GetProtoData()
+	{
+		return _protoData;
+	}
+
+	public void GrantReward(Reward reward)
+	{
+		foreach (KeyValuePair<string, int> item in reward.GetReward())
+		{
+			InventoryHelper.Currency.Add(item.Key, item.Value, _protoData.id + "_reward");
+		}
+		State = GameState.Finished;
+		if (RewardGrantedForModel != null)
+		{
+			RewardGrantedForModel(this, reward);
+		}
+	}
+}

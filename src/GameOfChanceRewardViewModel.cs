@@ -1,0 +1,6 @@
+/// <summary>
+/// View model of one reward of the game of chance.
+/// </summary>
+public class GameOfChanceRewardViewModel : ViewModelBase
+{
+}

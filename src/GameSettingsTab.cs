@@ -1,0 +1,6 @@
+/// <summary>
+/// A tab of the settings and social dialogs; all its behaviour is ToggleTab's.
+/// </summary>
+public class GameSettingsTab : ToggleTab
+{
+}

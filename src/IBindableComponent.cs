@@ -1,0 +1,7 @@
+/// <summary>
+/// A component that takes a bound view model value directly.
+/// </summary>
+public interface IBindableComponent
+{
+	void BindProperty(object propertyValue);
+}

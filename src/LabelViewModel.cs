@@ -1,0 +1,6 @@
+/// <summary>
+/// View model of a single label.
+/// </summary>
+public class LabelViewModel : ViewModelBase
+{
+}

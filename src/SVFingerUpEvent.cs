@@ -1,0 +1,4 @@
+/// <summary>A finger lifted from the screen.</summary>
+public class SVFingerUpEvent : SVGestureEvent
+{
+}

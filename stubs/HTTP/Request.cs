@@ -1,0 +1,82 @@
+// Stands in for the HTTP client library the maker's SDK uses (namespace HTTP): a request with
+// method, address, headers and body, sent with a callback. No host is reachable from here, so a
+// sent request completes at once without a response (response stays null), as a failed
+// connection does.
+using System;
+using System.Collections.Generic;
+
+namespace HTTP
+{
+	public class Headers
+	{
+		readonly Dictionary<string, List<string>> values = new Dictionary<string, List<string>>(StringComparer.OrdinalIgnoreCase);
+
+		public void Add(string name, string value)
+		{
+			List<string> list;
+			if (!values.TryGetValue(name, out list))
+			{
+				list = new List<string>();
+				values[name] = list;
+			}
+			list.Add(value);
+		}
+
+		// The first value of the header; null where it is absent.
+		public string Get(string name)
+		{
+			List<string> list;
+			return values.TryGetValue(name, out list) && list.Count > 0 ? list[0] : null;
+		}
+	}
+
+	public class Response
+	{
+		public int status;
+		public string Text;
+		public Headers headers = new Headers();
+	}
+
+	public class Request
+	{
+		public static int MaxSimultaneousRequests = 4;
+		public static int SendTimeout = 30000;
+		public static int ReceiveTimeout = 30000;
+		public static int MaximumRetry = 3;
+		public static bool AbortRetryIfWriteSucceeds = true;
+
+		public readonly string method;
+		public readonly Uri uri;
+		public Headers headers = new Headers();
+		public byte[] bytes;
+		public int artificialLatencyMilliseconds;
+		public bool artificialFailure;
+		public Action<Uri> OnRedirect;
+		public Response response;
+		public bool isDone;
+
+		public Request(string method, string uri)
+		{
+			this.method = method;
+			this.uri = new Uri(uri);
+		}
+
+		public void Send(Action<Request> callback = null)
+		{
+			response = null;
+			isDone = true;
+			if (callback != null)
+			{
+				callback(this);
+			}
+		}
+	}
+
+	public static class URL
+	{
+		public static string Encode(string text)
+		{
+			return Uri.EscapeDataString(text ?? string.Empty);
+		}
+	}
+}
