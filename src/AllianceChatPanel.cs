@@ -3,8 +3,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
-using Wellezo.Core.Front;
-using Wellezo.Core.Platform;
 using Wellezo.Core.Util;
 using Legacy.Wellezo.Zdk.ZLocalization;
 

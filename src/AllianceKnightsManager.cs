@@ -2,7 +2,6 @@ using UnityEngine;
 using System;
 using System.Collections.Generic;
 using Legacy.Wellezo.Zdk;
-using Legacy.Wellezo.Modules;
 using Wellezo.Zdk.Services.Common;
 
 /// <summary>

@@ -3,11 +3,9 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
-using Loading;
 using Facebook.Unity;
 
 using Wellezo.Zdk;
-using Wellezo.Zdk.Auth;
 
 using Legacy.Wellezo.Zdk;
 using Legacy.Wellezo.Zdk.GuildsV2;

@@ -1,6 +1,5 @@
-using zAssets;
 using Legacy.Wellezo.Zdk;
-using Legacy.Wellezo.Zdk.MarketV2;
+using MarketV2 = Legacy.Wellezo.Zdk.MarketV2;
 using Legacy.Wellezo.Zdk.MarketV2Entity;
 using Legacy.Wellezo.Zdk.MarketV2Model;
 using System;
@@ -201,7 +200,7 @@ public class AllianceMarketV2Manager : MonoBehaviour {
 
 		var dict = _itemsByEntityType[(int)type];
 		// Returns null for an unknown id, a type never cached, or an entity that is not T.
-		return dict == null ? null : dict.GetOrDefault(id, null) as T;
+		return dict == null ? null : dict.GetOrDefault(id, (MarketV2EntityBase)null) as T;
 	}
 
 	// Refreshing Cached Entities

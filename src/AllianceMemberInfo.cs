@@ -1,8 +1,6 @@
 using System;
-using Legacy.Wellezo.Zdk.ErrorHandling;
 using Legacy.Wellezo.Zdk.GuildsModelV2;
 using System.Collections.Generic;
-using Legacy.Wellezo.CastleStrike.Protobuf;
 
 /// <summary>
 /// One co-op member's roles and stats; Roles comes straight from the server model and stays null

@@ -4,8 +4,6 @@ using UnityEngine;
 using Wellezo.Core.Util;
 using Legacy.Wellezo.Zdk.MarketV2Entity;
 using Wellezo.Zdk;
-using Legacy.Wellezo.Zdk.Botova;
-using Legacy.Wellezo.Zdk.GuildsModel;
 using Legacy.Wellezo.Zdk.GuildsModelV2;
 using Legacy.Wellezo.Zdk.GuildsV2;
 using Legacy.Wellezo.Zdk.ZLocalization;

@@ -1,12 +1,9 @@
 using System;
 using UnityEngine;
-using Legacy.Wellezo.Zdk.Botova;
-using Legacy.Wellezo.Zdk.GuildsModel;
 using Legacy.Wellezo.Zdk.GuildsModelV2;
 using Legacy.Wellezo.Zdk.GuildsV2;
 using Wellezo.Core.Util;
 using Wellezo.Zdk;
-using Wellezo.Zdk.Services.Log;
 using Legacy.Wellezo.Zdk.ZLocalization;
 
 /// <summary>

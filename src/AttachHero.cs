@@ -1,6 +1,5 @@
 using UnityEngine;
 using Wellezo.Core;
-using Wellezo.Zdk.Services.Profile;
 
 /// <summary>
 /// Shows a hero's UI prefab as a child of this object and plays HeroAnim on it.

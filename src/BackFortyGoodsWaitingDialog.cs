@@ -1,5 +1,4 @@
 using UnityEngine;
-using Zdk;
 using Legacy.Wellezo.Zdk.ZLocalization;
 
 public class BackFortyGoodsWaitingDialog : MonoBehaviour

@@ -1,5 +1,4 @@
 using UnityEngine;
-using Zdk;
 
 /// <summary>
 /// First-time intro; closing it leads straight into the send dialog.

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using Legacy.Wellezo.Zdk.ZLocalization;
 
 /// <summary>
 /// A reward of some quantity of one item, saved and restored with the things that hold it.
@@ -24,6 +25,11 @@ public class BaseReward
 	public ProtoInventoryItem ProtoItem
 	{
 		get { return SVProtoDatabase.GetDataByTypeAndId<ProtoInventoryItem>(ItemId); }
+	}
+
+	public ILocalizerToken NameToken
+	{
+		get { return ZLoc.TK("Item", ItemId + "_name", string.Empty, Quantity); }
 	}
 
 	public virtual BlobSaveDictionary GetBlobDataToSave()

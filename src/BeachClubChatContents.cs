@@ -1,8 +1,6 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using Legacy.Wellezo.Base;
-using Legacy.Wellezo.Unity;
 using Legacy.Wellezo.Zdk.GuildsModelV2;
 using Legacy.Wellezo.Zdk.GuildsV2;
 using Legacy.Wellezo.Zdk.ZLocalization;

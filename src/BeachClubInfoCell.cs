@@ -3,7 +3,6 @@ using UnityEngine;
 using System.Collections.Generic;
 using Wellezo.Zdk;
 using Wellezo.Zdk.Services;
-using Wellezo.Zdk.Services.Notifications;
 using Legacy.Wellezo.Zdk.ZLocalization;
 using Legacy.Wellezo.Zdk.GuildsModelV2;
 

@@ -12,9 +12,25 @@ public static class BehaviorAnalyzer
 	private const string SCORE_CHEAT_FLAG = "BehaviorScoreCheat";
 	private const string LAST_CHEAT_FLAG = "BehaviorLastCheatTime";
 
+	/// <summary>
+	/// Raised when a check finds the player's cheating status changed.
+	/// </summary>
+	public static event Action CheatStatusUpdated;
+
+	private static bool _lastStatus;
+
 	public static bool IsCheater()
 	{
-		return IsTimeCheater() || IsKeyCheater() || IsScoreCheater();
+		bool cheater = IsTimeCheater() || IsKeyCheater() || IsScoreCheater();
+		if (cheater != _lastStatus)
+		{
+			_lastStatus = cheater;
+			if (CheatStatusUpdated != null)
+			{
+				CheatStatusUpdated();
+			}
+		}
+		return cheater;
 	}
 
 	public static bool IsTimeCheater()

@@ -171,7 +171,7 @@ public class BlobSaveDictionary : IDictionary
 
     IDictionaryEnumerator IDictionary.GetEnumerator()
     {
-        return this.internalDictionary.GetEnumerator();
+        return ((IDictionary)this.internalDictionary).GetEnumerator();
     }
 
     bool IDictionary.IsFixedSize

@@ -3,8 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using Legacy.Wellezo.Zdk.ZLocalization;
 using UnityEngine;
-using Wellezo.ZDK;
-using Axiom.Math;
 
 public class BoostManager : MonoBehaviour, IUserBlobCallbacks2
 {

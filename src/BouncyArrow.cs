@@ -112,7 +112,7 @@ public class BouncyArrow : MonoBehaviour
 		{
 			return;
 		}
-		float bounce = Mathf.Abs(Mathf.Sin((Time.time - _startTime) * BOUNCE_SPEED)) * BOUNCE_HEIGHT;
+		float bounce = Mathf.Abs((float)System.Math.Sin((Time.time - _startTime) * BOUNCE_SPEED)) * BOUNCE_HEIGHT;
 		Vector3 away;
 		switch (direction)
 		{

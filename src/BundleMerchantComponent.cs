@@ -2,7 +2,6 @@ using UnityEngine;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using PBE;
 
 /// <summary>
 /// Merchant that keeps up to maxBundleItems bundle offers and up to maxSingleItems single offers.

@@ -1,5 +1,4 @@
 using UnityEngine;
-using Legacy.Wellezo.Zdk.DeepLinking;
 using Legacy.Wellezo.Zdk.ZLocalization;
 using System;
 

@@ -4,9 +4,6 @@ using System.Security.Cryptography;
 using UnityEngine;
 
 using Wellezo.Zdk;
-using Wellezo.Zdk.GuildsV2;
-using Wellezo.Zdk.Services.Profile;
-using Wellezo.Zdk.Services.Social;
 
 /// <summary>
 /// Club chat button. It shows an unread count badge and is disabled for players marked as cheaters.

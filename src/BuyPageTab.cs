@@ -1,4 +1,3 @@
-using Legacy.Wellezo.Unity;
 using Legacy.Wellezo.Zdk.ZLocalization;
 using UnityEngine;
 

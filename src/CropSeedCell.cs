@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections.Generic;
-using Wellezo.Zdk.Services.UserSegment;
 
 /// <summary>
 /// Cell view for one crop seed; Setup must run before any property is read, since they all

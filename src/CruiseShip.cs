@@ -4,9 +4,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using Wellezo.Core.Util;
 using Wellezo.Zdk;
-using Wellezo.Zdk.Services.Lambda;
 
-using ZJSON = Legacy.Wellezo.Vendor.Json.ZJSON;
 
 using Legacy.Wellezo.Zdk;
 using Legacy.Wellezo.Zdk.ZLocalization;

@@ -1,5 +1,4 @@
 using Legacy.Wellezo.Zdk.LambdaModel;
-using Legacy.Wellezo.Zdk.MarketModel;
 
 
 public class CruiseShipCleanupState : CruiseShipStateBase

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 
-using Wellezo.Zdk.Foundation.Tracking;
 
 public class CruiseShipExcursionViewModel : ViewModelBase
 {

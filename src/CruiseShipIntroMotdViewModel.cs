@@ -1,7 +1,5 @@
 using UnityEngine;
 
-using Wellezo.Foundation.Unity;
-using SharedAssetBundles;
 using Wellezo.Core.Util;
 
 public class CruiseShipIntroMotdViewModel : ViewModelBase, IMotdData 

@@ -2,9 +2,7 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 
-using VeldeNia.IntegratedMessaging;
 using Wellezo.Core.Util;
-using Wellezo.Zdk.Services.SocializeSdk.Model;
 
 using Legacy.Wellezo.Zdk.MarketV2Entity;
 using Legacy.Wellezo.Zdk.MarketV2Model;

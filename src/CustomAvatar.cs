@@ -1,5 +1,4 @@
 using System;
-using zdk;
 
 /// <summary>
 /// Runtime wrapper for one avatar definition, with its selection state and change event.

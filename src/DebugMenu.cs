@@ -2,15 +2,10 @@ using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
-using Wellezo.Core.JsonSerializer;
 using SVDebug;
 
-using Legacy.Wellezo.Framework.Utilities.JavaScriptObjectNotation;
 
-using Legacy.Wellezo.Framework.Plugin.Core.ReflectionUtil;
-using Legacy.Wellezo.Framework.Plugin.Core.Events;
 using Wellezo.Core.Util;
-using Wellezo.Zdk.Services.UserSegment;
 using Wellezo.Zdk;
 
 public class DebugMenu : MonoBehaviour

@@ -1,7 +1,5 @@
 using Wellezo.Core.Util;
-using Wellezo.Zdk.Services.UserSegment;
 using Wellezo.Zdk;
-using Wellezo.Zdk.Services.StateSync;
 using UnityEngine;
 
 [RequireComponent(typeof(BouncyArrow))]

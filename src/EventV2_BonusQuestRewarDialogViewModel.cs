@@ -1,4 +1,3 @@
-using Solid.MVVM;
 /// <summary>
 /// Supplies the icon, name and description of a bonus quest's loot table reward to the reward
 /// dialog.

@@ -1,5 +1,4 @@
 using UnityEngine;
-using Legacy.Wellezo.ui;
 
 /// <summary>
 /// Holds the container that avatars get placed into.

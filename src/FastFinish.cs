@@ -3,7 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using Legacy.Wellezo.Zdk.ZLocalization;
-using SqueakShared;
 using UnityEngine;
 
 /// <summary>

@@ -1,7 +1,6 @@
 using UnityEngine;
 using Wellezo.Core.Util;
 using Wellezo.Zdk;
-using Wellezo.UI;
 
 /// <summary>
 /// Card that introduces a board object, then closes and pans the camera to it.

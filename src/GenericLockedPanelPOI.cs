@@ -1,20 +1,7 @@
 using UnityEngine;
-using Wellezo.Zdk.Services.Authentication;
 using Wellezo.Core.Util;
 using Legacy.Wellezo.Zdk;
-using Legacy.Wellezo.Zdk.Platform.Email;
-using Legacy.Wellezo.Zdk.Encoding;
-using Wellezo.Zdk.Services.Authentication.Identity;
-using Legacy.Wellezo.Zdk.Service.push;
-using Wellezo.Zdk.Services.DeviceRegistration;
-using Legacy.Wellezo.Zdk.Utils.RateUs;
-using Legacy.Wellezo.Zdk.Platform.Product;
-using Wellezo.Zdk.Services.SecureStorage;
-using Legacy.Wellezo.Zdk.Utils.CryptoStorage;
-using Legacy.Wellezo.Zdk.Service.dateTime;
-using Legacy.Platform;
 using Legacy.Wellezo.Zdk.ZLocalization;
-using Legacy.Wellezo.Zdk.Services.FacebookService;
 
 /// <summary>
 /// This is the generic toaster that shows up when player clicks on an locked explorer.

@@ -1,5 +1,4 @@
 using System;
-using Wellezo.SVZoom;
 using Wellezo.Zdk.Services.Graph;
 using Wellezo.Zdk.Services.Common;
 

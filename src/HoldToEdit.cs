@@ -1,5 +1,4 @@
 using System;
-using Wellezo.WordDomination;
 using UnityEngine;
 
 /// <summary>

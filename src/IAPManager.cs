@@ -5,8 +5,6 @@ using System.Collections.Generic;
 using System.Linq;
 using Wellezo.Core.Tasks;
 using Wellezo.Payments.IAP;
-using Wellezo.Zdk.Services.Commerce;
-using Wellezo.Zdk.Services.Commerce.Model;
 using Wellezo.Zdk;
 
 public class IAPManager : MonoBehaviour, IUserBlobCallbacks2, IUserBlobCallbacksBase, IUserBlobCallbacksSimple

@@ -4,5 +4,6 @@ public interface IAdsPlatform
 	void Destroy();
 	bool CanShowVideoAd(string slotId);
 	void PreCacheAndShowVideoAd(string type);
+	void ShowVideoAdPreSetup();
 	void NotifyCreditGranted();
 }

@@ -3,9 +3,7 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using Legacy.Wellezo.Zdk.ZLocalization;
 using UnityEngine;
-using Wellezo.Core.Platform;
 
-using Wellezo.Zdk.Services.Analytics;
 using Wellezo.Zdk.Services.Graph;
 
 public class Invitesv2Manager : MonoBehaviour, IUserBlobCallbacks2, IUserBlobCallbacksBase, IUserBlobCallbacksSimple

@@ -1,6 +1,5 @@
 using System;
 using UnityEngine;
-using Maniac.Localization;
 
 /// <summary>
 /// Shows one reward of an order: its icon, name and hint tokens, quantity, boost and mystery-box

@@ -5,7 +5,6 @@ using System.Diagnostics;
 using System.Linq;
 using System.Text;
 using UnityEngine;
-using Wellezo.Core.JsonFx;
 using Wellezo.Core.Net;
 using Wellezo.Core.Util;
 using Wellezo.Core.Tasks;

@@ -1,7 +1,5 @@
 using System;
 using System.Collections.Generic;
-using Wellezo.Zrt;
-using Wellezo.Zrt.UnityModule;
 
 /// <summary>
 /// Picks a mix of obstacle counts for a new expansion so that total clearing costs, summed per cost

@@ -1,6 +1,5 @@
 using Legacy.Wellezo.Zdk;
 using LeaderboardsV2Model = Legacy.Wellezo.Zdk.LeaderboardsV2Model;
-using Legacy.Wellezo.Zdk.Extensions;
 using System;
 using System.Collections.Generic;
 using Legacy.Wellezo.Zdk.ZLocalization;

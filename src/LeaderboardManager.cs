@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using Wellezo.Core.Types;
 
 public abstract class AbstractLeaderboard
 {

@@ -1,9 +1,7 @@
-using SocialCoreInterface;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
-using Dravovo.Moonlight;
 using Legacy.Wellezo.Zdk.LeaderboardsV2Model;
 
 /// <summary>

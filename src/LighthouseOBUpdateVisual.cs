@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections.Generic;
-using PBE;
 
 /// <summary>
 /// Shows can-sell and sold flags for each offer slot of one lighthouse merchant.

@@ -2,13 +2,6 @@ using UnityEngine;
 using System.Collections.Generic;
 
 using Facebook.Unity;
-using Com.Pelbeza.Platform.client.experiments;
-using Com.Cytavik.Maui.EventLogging;
-using Com.Pelbeza.Platform.client.configuration;
-using Com.Pelbeza.Platform.client.enums;
-using Com.Pelbeza.Logging.Parser.commons.proto.enums;
-using Com.Pelbeza.Platform.Experiments.Proto;
-using Com.Pelbeza.Platform.framework.user.blob;
 using Legacy.Wellezo.Zdk;
 
 /// <summary>

@@ -336,7 +336,7 @@ public class MFSDialog : MonoBehaviour, ISVStreamingScrollPanel
 				{
 					if (this._searchString != string.Empty || SocialManager.Instance.IsFriendRequestOutdated(friend.ZID, this._requestType))
 					{
-						if (friend.SnId == ZDKSNID.Facebook.ToStringInvariant())
+						if (friend.SnId == ((int)ZDKSNID.Facebook).ToStringInvariant())
 						{
 							list.Add(friend);
 						}

@@ -1,23 +1,23 @@
 using UnityEngine;
 
 /// <summary>
-/// A player's picture shown through a mask, over a background sprite that can cast a shadow.
-/// ShowDefault shows a character sprite in place of a player's own picture.
+/// A player's picture inside a mask, over a background sprite and with an optional shadow.
+/// ShowDefault shows a sprite in place of the player's picture, sized DefaultImageSize.
 /// </summary>
 public class MaskedProfilePicture : MonoBehaviour
 {
-	public UISprite Picture;
-
 	public UISprite Background;
-
+	public UISprite Picture;
 	public GameObject Shadow;
 
-	/// <summary>The width and height a default picture is shown at.</summary>
 	public int DefaultImageSize = 64;
 
 	public void SetBackgroundSprite(string spriteName)
 	{
-		UIHelper.SetIcon(spriteName, Background);
+		if (Background != null)
+		{
+			UIHelper.SetIcon(spriteName, Background);
+		}
 	}
 
 	public void SetShadow(bool value)
@@ -30,8 +30,9 @@ public class MaskedProfilePicture : MonoBehaviour
 
 	public void ShowDefault(string spriteName)
 	{
-		if (UIHelper.SetIcon(spriteName, Picture))
+		if (Picture != null)
 		{
+			UIHelper.SetIcon(spriteName, Picture);
 			Picture.width = DefaultImageSize;
 			Picture.height = DefaultImageSize;
 		}

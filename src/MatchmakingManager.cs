@@ -1,7 +1,6 @@
 using UnityEngine;
 using System;
 using System.Collections.Generic;
-using PBE;
 
 /// <summary>
 /// Tracks co-op matchmaking experiments, a one-time key reward for joining a co-op, and the

@@ -1,6 +1,5 @@
 using System;
 using UnityEngine;
-using Maniac.Localization;
 
 /// <summary>
 /// One order on the board: reward amounts, boost flags, and the completable, selected, skipped and

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using UnityEngine;
-using Maniac.Localization;
 
 /// <summary>
 /// Detail panel for the selected order: task and reward lists, countdowns, delivery, buy-through,

@@ -1,5 +1,4 @@
 using UnityEngine;
-using Maniac.Localization;
 
 /// <summary>
 /// One task row of the detail panel: item visuals, required amount and how many the player holds.

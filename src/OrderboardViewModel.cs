@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections.Generic;
-using Legacy.Zdk;
 using System;
 using System.Linq;
 

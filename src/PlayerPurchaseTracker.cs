@@ -5,7 +5,6 @@ using System;
 using Legacy.Wellezo.Zdk;
 using System.Collections.Generic;
 using Wellezo.Payments.IAP;
-using Wellezo.Zdk.Services.Payment;
 
 public sealed class PlayerPurchaseTracker : MonoBehaviour, IUserBlobCallbacks2
 {

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Wellezo.Zdk;
-using Wellezo.Zdk.Services.Economy;
 using Legacy.Wellezo.Zdk;
 using Legacy.Wellezo.Zdk.LeaderboardsV2Model;
 using UnityEngine;

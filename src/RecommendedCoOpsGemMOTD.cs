@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Linq;
 using Wellezo.Core.Util;
-using Wellezo.Zdk.Services.Id;
 
 /// <summary>
 /// Co-op recommendation card that also grants the rewards in a fixed loot table when the player

@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
 using System.Linq;
-using Wellezo.Zdk.Services.Id;
 
 /// <summary>
 /// Message-of-the-day card bound to a single recommended co-op; the view stays empty until the

@@ -4,69 +4,17 @@ using System.Text;
 
 using UnityEngine;
 
-using Com.Scurrilous.Circe;
 
-using Wellezo.Core.Tools;
 using Wellezo.Core.Util;
-using Wellezo.Zdk.CoreLib.EventProcessing;
-using Wellezo.Zdk.CoreLib.Promiscuous;
-using Wellezo.FarmVille3.Gameboard.Data;
-using Wellezo.FarmVille3.Gameboard.Event;
-using Wellezo.FarmVille3.LandExpansion;
 
-using Wellezo.LegacyDatabase;
 
-using Wellezo.Zdk.Services.API.Data;
-using Wellezo.Zdk.Services.Boost;
-using Wellezo.Zdk.Services.Reward;
-using Com.Wellezo.FV3.ODD;
-using com.wellezo.lib.zlocalization;
-using Wellezo.Zdk.CoreLib;
 
-using Wellezo.FarmVille3.Masteries;
-using Wellezo.FarmVille3.Database;
-using Wellezo.FarmVille3.Database.Export;
-using Legacy.FarmVille3.Types;
-using Legacy.Wellezo.Audio;
-using Legacy.Wellezo.Database;
-using Legacy.Wellezo.Provider.Payment;
-using Legacy.Wellezo.Zdk.Debug;
 using Legacy.Wellezo.Zdk.ZLocalization;
-using Legacy.Core;
-using Legacy.FarmVille3.Data;
-using Legacy.Game;
-using Legacy.Game.Expressions;
-using Legacy.Game.Inventory;
-using Legacy.Game.Scripts.Tools;
-using Legacy.Loot;
-using Legacy.Network;
-using Legacy.Rtg.Client;
-using Legacy.Typhoon.Components;
-using Legacy.Typhoon.EntitySystem;
-using Legacy.Typhoon.LandExpansion;
-using Legacy.Typhoon.Notification;
-using Legacy.Wellezo.Data;
-using Legacy.Wellezo.Zdk.Services.Runtime;
-using Legacy.Telemetry;
-using Legacy.Game.Command;
-using Legacy.Game.Commands;
-using Legacy.Wellezo.Audio;
-using Legacy.FarmVille3.Data;
-using Legacy.Game.Expressions;
-using Legacy.Game.Inventory;
-using Legacy.StatManagement;
-using Legacy.Typhoon.Entities;
-using Legacy.Typhoon.View;
-using Legacy.Wellezo.Database;
 
-using Random = Legacy.Core.SVRandom;
 
 using Wellezo.Zdk;
 								
-using Wellezo.FarmVille3.Database;
-using Wellezo.FarmVille3.Database.Generated;
 
-using Smartfox2X.Game.FarmVille3;
 
 public class RemovableObstacle : ViewModelBase, IToolInteractDelegate, IUserBlobCallbacks2, IArtScheduleCallbacks, IArtScheduleGroupRespawnCallbacks
 {

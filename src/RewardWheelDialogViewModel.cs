@@ -1,16 +1,9 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using Com.Scc.Platform;
 using Legacy.Wellezo.Zdk.ZLocalization;
 using Wellezo.Core.Util;
-using Wellezo.Gel;
-using Wellezo.Scar.Logging;
-using Wellezo.Scar.Reporting;
 using UnityEngine;
-using Wellezo.Scar.Ads;
-using Wellezo.Scar.Network;
-using Wellezo.Scar.Observables;
 
 public class RewardWheelDialogViewModel : ViewModelBase, IHardwareBackButtonHandler {
 

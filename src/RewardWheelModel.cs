@@ -2,7 +2,6 @@ using Wellezo.Core.Util;
 using System;
 using System.Collections.Generic;
 using System.Text.RegularExpressions;
-using Wellezo.Zdk.Services.Dap.Model;
 
 
 /// <summary>

@@ -35,6 +35,12 @@ public class SODictionary<T> : IDictionary, IEnumerable<KeyValuePair<string, obj
 		entries.Add(key, value);
 	}
 
+	/// <summary>Adds a value taken from another SODictionary's entries; it must be a T.</summary>
+	public void Add(string key, object value)
+	{
+		entries.Add(key, (T)value);
+	}
+
 	public bool Remove(string key)
 	{
 		return entries.Remove(key);

@@ -10,7 +10,7 @@ public static class SVEngineNotifications
 {
 	public delegate void ResourceChangedHandler(string inventoryName, string itemName, int amount, int delta, bool updateHud = true);
 	public delegate void QuestEventHandler(string questId, SVQuestEventType eventType);
-	public delegate void FriendsDataUpdatedHandler();
+	public delegate void FriendsDataUpdatedHandler(bool error);
 	public delegate void PanelSnappedHandler(GameObject panel, GameObject snappedObject);
 
 	public static event ResourceChangedHandler ResourceChanged;

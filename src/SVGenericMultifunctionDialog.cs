@@ -66,7 +66,7 @@ public class SVGenericMultifunctionDialog : MonoBehaviour, IHardwareBackButtonHa
 		get
 		{
 			SVDismissDialogOnTap tap = ScrimTap(false);
-			return tap != null && tap.enabled;
+			return tap != null && tap.enabled && tap.Dialog != null;
 		}
 		set
 		{
@@ -74,6 +74,7 @@ public class SVGenericMultifunctionDialog : MonoBehaviour, IHardwareBackButtonHa
 			if (tap != null)
 			{
 				tap.enabled = value;
+				tap.Dialog = value ? gameObject : null;
 			}
 		}
 	}

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Collections;
-using Legacy.Wellezo.Vendor.SimpleJson;
 using UnityEngine;
 // Class that kicks off start-up sequence and counts progress
 public class SVStartupManager : MonoBehaviour

@@ -2,7 +2,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using Legacy.Wellezo.Zdk;
-using Legacy.Wellezo.Zdk.Networking;
 using Legacy.Wellezo.Zdk.ZLocalization;
 using UnityEngine;
 

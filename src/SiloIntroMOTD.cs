@@ -1,6 +1,4 @@
 using UnityEngine;
-using Wellezo.Board.Tasks;
-using Wellezo.Zdk.Services.Id;
 using Legacy.Wellezo.Zdk.ZLocalization;
 
 /// <summary>

@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
 using System;
-using Wellezo.Core.Zrpc.Json;
 using Legacy.Wellezo.Zdk.ZLocalization;
 
 /// <summary>

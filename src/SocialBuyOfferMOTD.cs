@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using ExtensionMethods;
 using IAPExtension;
 using Legacy.Wellezo.Zdk.ZLocalization;
-using TunerZ;
 using UnityEngine;
 using Wellezo.Core.Util;
 using Wellezo.Payments.IAP;

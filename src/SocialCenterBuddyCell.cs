@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using Tortaro;
 
 public class SocialCenterBuddyCell : ViewModelBase
 {

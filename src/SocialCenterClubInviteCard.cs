@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using UnityEngine;
-using Tortaro;
 
 using ZLoc = Legacy.Wellezo.Zdk.ZLocalization.ZLoc;
 using Legacy.Wellezo.Zdk.GuildsV2;

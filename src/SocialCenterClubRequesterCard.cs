@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using Tortaro;
 
 using ZLoc = Legacy.Wellezo.Zdk.ZLocalization.ZLoc;
 using Legacy.Wellezo.Zdk.GuildsV2;

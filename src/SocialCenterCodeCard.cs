@@ -1,5 +1,4 @@
 using System;
-using Tortaro;
 
 public class SocialCenterCodeCard : SocialCenterBaseCard {
 

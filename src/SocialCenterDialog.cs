@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using Tortaro;
 using ZLoc = Legacy.Wellezo.Zdk.ZLocalization.ZLoc;
 
 public class SocialCenterDialog : ViewModelBase 

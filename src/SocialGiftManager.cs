@@ -1,6 +1,6 @@
 using System;
 using System.Collections.Generic;
-using Legacy.Wellezo.Zdk.MarketV2;
+using MarketV2 = Legacy.Wellezo.Zdk.MarketV2;
 using Legacy.Wellezo.Zdk.MarketV2Entity;
 using UnityEngine;
 

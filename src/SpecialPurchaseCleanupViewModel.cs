@@ -2,7 +2,6 @@ using UnityEngine;
 using System.Collections.Generic;
 using Legacy.Wellezo.Zdk.ZLocalization;
 using Legacy.Wellezo.Zdk;
-using Wellezo.Zdk.Services.Id;
 
 
 /// <summary>

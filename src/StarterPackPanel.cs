@@ -1,19 +1,11 @@
-using Wellezo.Zdk.Metrics;
 using System;
 using System.Collections.Generic;
 using UnityEngine;
 using Wellezo.Core.Util;
 using Wellezo.Payments.IAP;
-using Wellezo.Zdk.Business.Products;
-using Wellezo.Zdk.Services.IAP;
-using Wellezo.Zdk.Services.Mission;
-using Wellezo.Zdk.Services.MissionServiceHelper;
 using Legacy.Wellezo.Zdk;
 using Legacy.Wellezo.Zdk.ZLocalization;
 using Wellezo.Zdk;
-using Wellezo.Zdk.Services.EOS;
-using Wellezo.Core.Platform;
-using Wellezo.NUF.UI.Notification;
 using WellezoAdvertiserID = Wellezo.Zdk.WellezoAdvertiserID;
 
 /// <summary>

@@ -1,4 +1,3 @@
-using Facebook.Unity.Settings;
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -7,12 +6,10 @@ using System.Linq;
 using System.Text;
 using UnityEngine;
 using Wellezo.Core.Util;
-using Wellezo.Framework.Cache;
 using Wellezo.Payments.IAP;
 using Wellezo.Zdk.Services.Common;
 using Wellezo.Zdk.Services.Track;
 using Legacy.Wellezo.Zdk;
-using ZI.Statistics;
 
 public sealed class StatManager : MonoBehaviour, IUserBlobCallbacks2
 {

@@ -1,5 +1,4 @@
 using UnityEngine;
-using Wellezo.Core.JSON;
 
 public class SunshineSocialGiftRequestsPanel : SocialGiftRequestsPanel
 {

@@ -1,6 +1,4 @@
-using Wellezo.Core.JSON;
 using Legacy.Wellezo.Zdk.MarketV2Entity;
-using Wellezo.Zdk.Services.Social;
 using Legacy.Wellezo.Zdk.ZLocalization;
 using FarmHero;
 

@@ -1,7 +1,5 @@
 using System;
 using System.Collections.Generic;
-using Blackstar.Core.Dialogs;
-using Legacy.Wellezo.Zdk.TimeCalculation;
 using Legacy.Wellezo.Zdk.ZLocalization;
 using UnityEngine;
 

@@ -1,18 +1,12 @@
-using Wellezo.Zdk.Metrics;
 using System;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using Wellezo.Core.Util;
 using Wellezo.Payments.IAP;
-using Wellezo.Zdk.Business.Products;
-using Wellezo.Zdk.Services.IAP;
-using Wellezo.Zdk.Services.Mission;
-using Wellezo.Zdk.Services.MissionServiceHelper;
 using Legacy.Wellezo.Zdk;
 using Legacy.Wellezo.Zdk.ZLocalization;
 using Wellezo.Zdk;
-using Wellezo.Zdk.Services.EOS;
 
 /// <summary>
 /// This MOTD represents the Twice is nice offer.  The offer's logic is handled by the TwiceIsNiceManager but

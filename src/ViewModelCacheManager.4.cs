@@ -1,19 +1,9 @@
 using Wellezo.Core.Util;
 using UnityEngine;
-using Wellezo.Protobuf.GemPackageProduct;
-using Wellezo.Zdk.Payment;
-using Wellezo.Zdk.Payment.InAppPurchase;
 using System.Collections.Generic;
-using zAccounts;
-using com.facebook.unity.profile;
-using Wellezo.Core.Scaling;
 using Legacy.Wellezo.Zdk.ZLocalization;
-using Wellezo.Analytics;
-using Wellezo.Payment;
 using Wellezo.Core;
 using Facebook.Unity;
-using com.facebook.unity.sdk;
-using Com.FBU.Settings;
 
 /// <summary>
 /// Holds a numbered chain of registration steps. Each step registers about twenty delegate

@@ -3,9 +3,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Text;
 using Wellezo.Core.Util;
-using Wellezo.Zdk.Services.SocializeSdk.Model;
 
-using VeldeNia.IntegratedMessaging;
 
 using Legacy.Wellezo.Zdk.MarketV2Entity;
 using Legacy.Wellezo.Zdk.MarketV2Model;

@@ -2,7 +2,6 @@ using UnityEngine;
 using System;
 using System.Collections.Generic;
 using Wellezo.Zdk;
-using Wellezo.PlatformLib;
 using Legacy.Wellezo.Zdk;
 using Legacy.Wellezo.Zdk.MarketV2Entity;
 

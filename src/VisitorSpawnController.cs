@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using UnityEngine;
-using Wellezo.PlatformLib;
 
 /// <summary>
 /// Scene singleton that tracks the initial and final spawn nodes and saves which final node holds

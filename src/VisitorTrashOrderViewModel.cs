@@ -1,6 +1,5 @@
 using UnityEngine;
 
-using VeldeNia.Game;
 
 using Legacy.Wellezo.Zdk.MarketV2Entity;
 using Legacy.Wellezo.Zdk.MarketV2Model;

@@ -1,5 +1,3 @@
-using Wellezo.Zdk.ZLocalization;
-using Legacy.Wellezo.Debug;
 using System.Collections;
 using System.Collections.Generic;
 using System;

@@ -2,7 +2,6 @@ using UnityEngine;
 using System;
 using System.Collections.Generic;
 using Wellezo.Core.Util;
-using Wellezo.Zdk.Logging;
 using Wellezo.Zdk;
 using Legacy.Wellezo.Zdk.ZLocalization;
 

@@ -151,7 +151,7 @@ namespace Wellezo.Payments.IAP
 			{
 				PurchasableItemsByProductId.TryGetValue(purchaseRequest.ProductId, out item);
 			}
-			return Fail(new Transaction(this, purchaseRequest.ProductId, item, purchaseRequest.RequestId));
+			return Fail(new Transaction(this, purchaseRequest.ProductId, item, purchaseRequest.RequestId) { Metadata = purchaseRequest.Metadata });
 		}
 
 		Task Fail(Transaction transaction)

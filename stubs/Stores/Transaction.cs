@@ -57,6 +57,7 @@ namespace Wellezo.Payments.IAP
 		public string RequestId { get; private set; }
 		public string TransactionId { get; private set; }
 		public string ReceiptData { get; set; }
+		public Dictionary<string, object> Metadata { get; set; }
 		public TransactionState State { get; set; }
 		public TransactionError Error { get; set; }
 		public InAppPurchaseStatus Status { get; set; }

@@ -41,7 +41,7 @@ namespace System.Collections.Generic
 			return false;
 		}
 
-		public static T GetOrDefault<T>(this IDictionary<string, object> dict, string key, T defaultValue)
+		public static T GetOrDefault<T>(this IDictionary<string, object> dict, string key, T defaultValue = default(T))
 		{
 			object value;
 			T result;

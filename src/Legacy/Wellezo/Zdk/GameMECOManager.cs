@@ -7,7 +7,6 @@ using Wellezo.Core.CustomCoroutines;
 using Wellezo.Metrics.UserAcquisition;
 using Wellezo.Payments.IAP;
 using Wellezo.Payments.IAP.Impl;
-using Wellezo.Unity.Util.ApplicationAssurance;
 
 namespace Legacy.Wellezo.Zdk
 {

@@ -11,7 +11,13 @@ namespace Legacy.Wellezo.Zdk.GuildsV2
 		public Result Result;
 		public ResultCode ResponseCodeAsEnum;
 		public string ResponseMessage;
-		public object ExtraData;
+		public string ExtraData;
+
+		/// <summary>The service's code by name.</summary>
+		public string ResponseCode
+		{
+			get { return ResponseCodeAsEnum.ToString(); }
+		}
 
 		public CallbackArgs(string responseMessage)
 		{

@@ -9,11 +9,9 @@ using Wellezo.Core.Util;
 using Wellezo.Core.Net;
 using Wellezo.Core.Tasks;
 using Wellezo.Core.ZLogger;
-using Wellezo.Core.UnityUtil;
 using Wellezo.Payments.IAP;
 using Wellezo.Payments.IAP.Impl;
 using Wellezo.Zdk.Services.Common;
-using Wellezo.Zdk.Services.Log;
 using Wellezo.Zdk.Services.Track;
 using UnityEngine;
 

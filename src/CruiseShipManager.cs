@@ -1,0 +1,4 @@
+public class CruiseShipManager
+{
+	public static CruiseShipManager Instance;
+}

@@ -1,0 +1,57 @@
+using System.Collections.Generic;
+using UnityEngine;
+
+/// <summary>
+/// The bubble over a farm object that shows which friends left something there. CreateInstance
+/// puts a new one on the UI; Setup shows the friends (their count), and marks the bubble as an
+/// alliance invite when asked.
+/// </summary>
+public class FriendGiftingHUDCard : MonoBehaviour
+{
+	private const string kPrefabPath = "UIPrefabFolder/FriendGiftingHUDCard";
+
+	public UILabel CountLabel;
+	public GameObject InviteIcon;
+
+	private readonly List<Friend> _friends = new List<Friend>();
+
+	public List<Friend> Friends
+	{
+		get { return _friends; }
+	}
+
+	/// <summary>
+	/// A new card on the UI, hidden until its owner shows it; null when the prefab is missing.
+	/// </summary>
+	public static GameObject CreateInstance()
+	{
+		GameObject prefab = SVAssetManager.Load<GameObject>(kPrefabPath);
+		if (prefab == null || SVUIManager.Instance == null)
+		{
+			return null;
+		}
+		GameObject card = SVUIManager.Instance.CreateUIElement(prefab);
+		if (card != null)
+		{
+			card.SetActive(false);
+		}
+		return card;
+	}
+
+	public void Setup(List<Friend> friends, bool isInvite = false)
+	{
+		_friends.Clear();
+		if (friends != null)
+		{
+			_friends.AddRange(friends);
+		}
+		if (CountLabel != null)
+		{
+			CountLabel.text = _friends.Count.ToString(System.Globalization.CultureInfo.InvariantCulture);
+		}
+		if (InviteIcon != null)
+		{
+			InviteIcon.SetActive(isInvite);
+		}
+	}
+}
