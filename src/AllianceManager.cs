@@ -3079,13 +3079,13 @@ public class AllianceManager : MonoBehaviour, IUserBlobCallbacks2, IRecommendedF
 		return ZLoc.T2("Dialogs", lsErrorPrefix + resultCode.ToString(), replacements);
 	}
 
-	public static void ShowErrorResultDialog(ResultCode resultCode, System.Action callback)
+	public static void ShowErrorResultDialog(ResultCode resultCode, System.Action callback = null)
 	{
 		// many error messages need a little more work than a simple text return
 		SVGenericDialog.OpenLocalized( lsErrorHeader, lsErrorPrefix + resultCode.ToString(), lsOK, callback);
 	}
 	
-	public static void ShowErrorDialog(string customErrorSuffix, System.Action callback)
+	public static void ShowErrorDialog(string customErrorSuffix, System.Action callback = null)
 	{
 		// many error messages need a little more work than a simple text return
 		SVGenericDialog.OpenLocalized( lsErrorHeader, lsErrorPrefix + customErrorSuffix, lsOK, callback);

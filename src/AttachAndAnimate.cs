@@ -30,6 +30,13 @@ public class AttachAndAnimate : MonoBehaviour
 		PrefabPath = prefabPath;
 	}
 
+	public void Setup(GameObject prefab, string animation)
+	{
+		animationName = animation;
+		_prefabPath = null;
+		Attach(prefab);
+	}
+
 	public void forcePlay(string animation)
 	{
 		if (_attached == null)
@@ -53,16 +60,16 @@ public class AttachAndAnimate : MonoBehaviour
 
 	private void Attach()
 	{
+		Attach(string.IsNullOrEmpty(_prefabPath) ? null : SVAssetManager.Load<GameObject>(_prefabPath));
+	}
+
+	private void Attach(GameObject prefab)
+	{
 		if (_attached != null)
 		{
 			Destroy(_attached);
 			_attached = null;
 		}
-		if (string.IsNullOrEmpty(_prefabPath))
-		{
-			return;
-		}
-		GameObject prefab = SVAssetManager.Load<GameObject>(_prefabPath);
 		if (prefab == null)
 		{
 			return;

@@ -12,7 +12,6 @@ public class CritterHabitatCollectDialog : MonoBehaviour
 	public UILabel SubtitleLabel;
 
 	private Dictionary<string, int> _lootItems;
-	private CritterHabitat _habitat;
 	private Action _onCollect;
 
 	public Dictionary<string, int> LootItems
@@ -20,15 +19,9 @@ public class CritterHabitatCollectDialog : MonoBehaviour
 		get { return _lootItems; }
 	}
 
-	public CritterHabitat Habitat
-	{
-		get { return _habitat; }
-	}
-
 	public void Setup(Dictionary<string, int> lootItems, CritterHabitat habitat, string title, string subtitle, Action onCollect)
 	{
 		_lootItems = lootItems;
-		_habitat = habitat;
 		_onCollect = onCollect;
 		if (TitleLabel != null && title != null)
 		{

@@ -23,6 +23,9 @@ public class CruiseShipContext : IUserBlobCallbacksSimple
 	public List<VisitorSlotModel> FtueSlots { get; private set; }
 
 	public int OrdersFulfilledThisExcursion { get; private set; }
+	public int OrdersClaimedThisExcursion { get; private set; }
+	public bool ExcursionStartViewed { get; private set; }
+	public List<CruiseShipOrderModel> ExcursionOrderHistory { get; private set; }
 	public int TotalOrdersFulfilled { get; private set; }
 	public int NumBoughtSlots { get; private set; }
 	public bool PersonalGoalUnlockViewed { get; private set; }
@@ -31,6 +34,7 @@ public class CruiseShipContext : IUserBlobCallbacksSimple
 	public CruiseShipContext()
 	{
 		Slots = new List<VisitorSlotModel>();
+		ExcursionOrderHistory = new List<CruiseShipOrderModel>();
 		FtueSlots = new List<VisitorSlotModel> { new VisitorSlotModel(0) };
 		LastViewedExcursionIndex = CruiseShipActiveState.DEFAULT_INDEX;
 	}
@@ -83,9 +87,18 @@ public class CruiseShipContext : IUserBlobCallbacksSimple
 		}
 	}
 
+	/// <summary>
+	/// The gem price of opening the next slot.
+	/// </summary>
+	public int SlotCost
+	{
+		get { return MyData != null && MyData.slotGemCostExpression != null ? (int)MyData.slotGemCostExpression.EvaluateOrDefault() : 0; }
+	}
+
 	public void AssignToSlot(VisitorSlotModel slot, MarketV2EntityCruiseShipOrder order)
 	{
 		slot.SetData(order);
+		OrdersClaimedThisExcursion++;
 		if (SlotAssigned != null)
 		{
 			SlotAssigned(slot);
@@ -102,7 +115,7 @@ public class CruiseShipContext : IUserBlobCallbacksSimple
 		{
 			return;
 		}
-		int cost = MyData.slotGemCostExpression != null ? Convert.ToInt32(MyData.slotGemCostExpression.Evaluate()) : 0;
+		int cost = SlotCost;
 		InventoryHelper.BuyFlow(GameProtoDatabase.GetHardCostCurrencyName(), cost, InventoryHelper.Currency, delegate
 		{
 			NumBoughtSlots++;
@@ -114,10 +127,20 @@ public class CruiseShipContext : IUserBlobCallbacksSimple
 		}, "CruiseShipBuySlot", CurrentCruise.Id);
 	}
 
-	public void AddFulfilledOrder()
+	public void AddFulfilledOrder(CruiseShipOrderModel order)
 	{
+		if (order != null)
+		{
+			ExcursionOrderHistory.Add(order);
+		}
 		OrdersFulfilledThisExcursion++;
 		TotalOrdersFulfilled++;
+		SVGameManager.RequestSaveUserBlob();
+	}
+
+	public void SetExcursionStartViewedFlag()
+	{
+		ExcursionStartViewed = true;
 		SVGameManager.RequestSaveUserBlob();
 	}
 
@@ -162,6 +185,9 @@ public class CruiseShipContext : IUserBlobCallbacksSimple
 	{
 		LastViewedExcursionIndex = CruiseShipActiveState.COOLDOWN_SEEN_INDEX;
 		OrdersFulfilledThisExcursion = 0;
+		OrdersClaimedThisExcursion = 0;
+		ExcursionStartViewed = false;
+		ExcursionOrderHistory.Clear();
 		foreach (VisitorSlotModel slot in Slots)
 		{
 			slot.SetData(null);
@@ -193,7 +219,10 @@ public class CruiseShipContext : IUserBlobCallbacksSimple
 		}
 		CurrentCruise = null;
 		Slots.Clear();
+		ExcursionOrderHistory.Clear();
 		OrdersFulfilledThisExcursion = 0;
+		OrdersClaimedThisExcursion = 0;
+		ExcursionStartViewed = false;
 		TotalOrdersFulfilled = 0;
 		NumBoughtSlots = 0;
 		PersonalGoalUnlockViewed = false;
@@ -210,6 +239,14 @@ public class CruiseShipContext : IUserBlobCallbacksSimple
 		}
 		BlobSaveDictionary data = new BlobSaveDictionary();
 		data.Add("slots", slots);
+		BlobSaveList history = new BlobSaveList();
+		foreach (CruiseShipOrderModel order in ExcursionOrderHistory)
+		{
+			history.Add(order.GetBlobDataToSave());
+		}
+		data.Add("history", history);
+		data.Add("ocle", OrdersClaimedThisExcursion);
+		data.Add("esv", ExcursionStartViewed);
 		data.Add("ofte", OrdersFulfilledThisExcursion);
 		data.Add("tof", TotalOrdersFulfilled);
 		data.Add("bought", NumBoughtSlots);
@@ -225,6 +262,21 @@ public class CruiseShipContext : IUserBlobCallbacksSimple
 			return;
 		}
 		OrdersFulfilledThisExcursion = membersAndValues.GetOrDefault("ofte", 0);
+		OrdersClaimedThisExcursion = membersAndValues.GetOrDefault("ocle", 0);
+		ExcursionStartViewed = membersAndValues.GetOrDefault("esv", false);
+		ExcursionOrderHistory.Clear();
+		List<object> history = membersAndValues.GetOrDefault<List<object>>("history", null);
+		if (history != null)
+		{
+			foreach (object saved in history)
+			{
+				Dictionary<string, object> orderData = saved as Dictionary<string, object>;
+				if (orderData != null)
+				{
+					ExcursionOrderHistory.Add(new CruiseShipOrderModel(orderData));
+				}
+			}
+		}
 		TotalOrdersFulfilled = membersAndValues.GetOrDefault("tof", 0);
 		NumBoughtSlots = membersAndValues.GetOrDefault("bought", 0);
 		PersonalGoalUnlockViewed = membersAndValues.GetOrDefault("pguv", false);

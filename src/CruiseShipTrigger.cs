@@ -1,5 +1,10 @@
 public enum CruiseShipTrigger
 {
 	Reset,
+	StartIntroFtue,
+	StartIntro,
+	Activate,
 	Rewards,
+	Cleanup,
+	Cooldown,
 }

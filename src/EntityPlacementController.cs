@@ -23,9 +23,6 @@ public class EntityPlacementController : MonoBehaviour
 
 	public int UIOffset { get; private set; }
 
-	/// <summary>Where a placed object stood when picked up.</summary>
-	public Vector3 OriginalPosition { get; private set; }
-
 	private void Awake()
 	{
 		Instance = this;
@@ -54,6 +51,5 @@ public class EntityPlacementController : MonoBehaviour
 		IsPlacedEntity = isPlacedEntity;
 		UIOffset = uiOffset;
 		JustDragFromMarket = false;
-		OriginalPosition = entity != null ? entity.transform.position : Vector3.zero;
 	}
 }

@@ -40,8 +40,6 @@ public class FriendCell : MonoBehaviour
 
 	public Friend Friend { get; private set; }
 
-	public State CurrentState { get; private set; }
-
 	private void Awake()
 	{
 		if (MFSCheckBox != null)
@@ -101,7 +99,6 @@ public class FriendCell : MonoBehaviour
 
 	public void SetState(State state)
 	{
-		CurrentState = state;
 		if (AcceptButton != null)
 		{
 			AcceptButton.gameObject.SetActive(state == State.ACCEPT_GIFT);

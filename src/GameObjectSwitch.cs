@@ -12,8 +12,6 @@ public class GameObjectSwitch : MonoBehaviour
 	/// <summary>A backdrop shown behind the states; callers switch it themselves.</summary>
 	public GameObject Background;
 
-	public string CurrentState { get; private set; }
-
 	public void SetState(string key)
 	{
 		SetState(key, null);
@@ -21,7 +19,6 @@ public class GameObjectSwitch : MonoBehaviour
 
 	public void SetState(string key, string icon)
 	{
-		CurrentState = key;
 		if (States == null)
 		{
 			return;

@@ -14,11 +14,6 @@ public class GiftingPanelTab : ToggleTab
 
 	protected bool isLocked = true;
 
-	public bool IsLocked
-	{
-		get { return isLocked; }
-	}
-
 	private void Awake()
 	{
 		SetupContent();

@@ -5,11 +5,8 @@ using UnityEngine;
 /// </summary>
 public class HeroUIBehavior : MonoBehaviour
 {
-	public string CurrentAnimation { get; private set; }
-
 	public void Setup(string animationName)
 	{
-		CurrentAnimation = animationName;
 		Animation animation = GetComponentInChildren<Animation>();
 		if (animation != null)
 		{

@@ -197,7 +197,7 @@ public class SocialCenterInboxContent : ViewModelBase
 				{
 					return;
 				}
-				if (result.Result == Legacy.Wellezo.Zdk.GuildResult.OK)
+				if (result.Result == Legacy.Wellezo.Zdk.GuildsV2.Result.Success)
 				{
 					AllianceInviteManager.FilterOutDisbandedInvites(null);
 					if (AllianceManager.CurrentAlliance.Requesters != null && AllianceManager.CurrentAlliance.Requesters.Count > 0)

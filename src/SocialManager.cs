@@ -261,6 +261,20 @@ public class SocialManager : MonoBehaviour, IUserBlobCallbacks2
 		return _likedPlayers.Contains(playerId.ToString());
 	}
 
+	/// <summary>Records that the player likes (or no longer likes) another player.</summary>
+	public void SetLiked(string playerId, bool liked)
+	{
+		if (liked)
+		{
+			_likedPlayers.Add(playerId);
+		}
+		else
+		{
+			_likedPlayers.Remove(playerId);
+		}
+		SVGameManager.RequestSaveUserBlob();
+	}
+
 	public bool CheckForSpecialPurchase()
 	{
 		return PlayerPurchaseTracker.Instance != null && PlayerPurchaseTracker.Instance.IsAPayer();

@@ -607,6 +607,11 @@ public sealed class StatManager : MonoBehaviour, IUserBlobCallbacks2
 	{
 		TrackCount(counter, kingdom, phylum, classValue, family, genus, val, null);
 	}
+
+	public void TrackCount(string counter, string kingdom, string phylum, string classValue, string family = null, string genus = null)
+	{
+		TrackCount(counter, kingdom, phylum, classValue, family, genus, 1, null);
+	}
 	
 	/// <summary>
 	/// Starting the same key again overwrites the earlier start time, so only the latest start is

@@ -28,6 +28,14 @@ public class UIScrollView : MonoBehaviour
 	public bool canMoveHorizontally { get { return movement == Movement.Horizontal || movement == Movement.Unrestricted; } }
 	public bool canMoveVertically { get { return movement == Movement.Vertical || movement == Movement.Unrestricted; } }
 
+	/// <summary>Scrolls by relative (in the panel's parent space); the clip rectangle stays in place.</summary>
+	public void MoveRelative(Vector3 relative)
+	{
+		UIPanel p = panel;
+		transform.localPosition = transform.localPosition + relative;
+		if (p != null) p.clipOffset = new Vector2(p.clipOffset.x - relative.x, p.clipOffset.y - relative.y);
+	}
+
 	/// <summary>Scrolls back to the start: the contents' left and top edges meet the clip rectangle's.</summary>
 	public void ResetPosition()
 	{

@@ -11,36 +11,36 @@ namespace Wellezo.Payments.IAP
 {
 	public class CatalogEventArgs : EventArgs
 	{
+		readonly ReadOnlyCollection<PurchasableItem> oldItems;
+		readonly ReadOnlyCollection<PurchasableItem> newItems;
+
 		public CatalogEventArgs(ReadOnlyCollection<PurchasableItem> oldItems, ReadOnlyCollection<PurchasableItem> newItems)
 		{
-			OldItems = oldItems;
-			NewItems = newItems;
+			this.oldItems = oldItems;
+			this.newItems = newItems;
 		}
-
-		public ReadOnlyCollection<PurchasableItem> OldItems { get; private set; }
-		public ReadOnlyCollection<PurchasableItem> NewItems { get; private set; }
 	}
 
 	public class FetchProductsResult
 	{
+		readonly IList<PurchasableItem> purchasableItems;
+		readonly string errorMessage;
+
 		public FetchProductsResult(IList<PurchasableItem> purchasableItems, string errorMessage)
 		{
-			PurchasableItems = purchasableItems;
-			ErrorMessage = errorMessage;
+			this.purchasableItems = purchasableItems;
+			this.errorMessage = errorMessage;
 		}
-
-		public IList<PurchasableItem> PurchasableItems { get; private set; }
-		public string ErrorMessage { get; private set; }
 	}
 
 	public class InitializationResult
 	{
+		readonly FetchProductsResult fetchProductsResult;
+
 		public InitializationResult(FetchProductsResult fetchProductsResult)
 		{
-			FetchProductsResult = fetchProductsResult;
+			this.fetchProductsResult = fetchProductsResult;
 		}
-
-		public FetchProductsResult FetchProductsResult { get; private set; }
 	}
 
 	public abstract class InAppPurchaserBase

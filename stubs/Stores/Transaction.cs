@@ -88,12 +88,12 @@ namespace Wellezo.Payments.IAP
 
 	public class PurchaseRestoredEventArgs : EventArgs
 	{
+		readonly IList<Transaction> transactions;
+
 		public PurchaseRestoredEventArgs(IList<Transaction> transactions)
 		{
-			Transactions = transactions;
+			this.transactions = transactions;
 		}
-
-		public IList<Transaction> Transactions { get; private set; }
 	}
 
 	// A purchase asked for by product id, with the game's own data attached.

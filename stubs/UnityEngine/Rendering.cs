@@ -192,6 +192,9 @@ namespace UnityEngine
     public sealed class MaterialPropertyBlock
     {
         readonly Dictionary<string, float[]> floatArrays = new Dictionary<string, float[]>();
+        readonly Dictionary<string, float> floats = new Dictionary<string, float>();
+
+        public void SetFloat(string name, float value) { floats[name] = value; }
 
         public void SetFloatArray(string name, float[] values) { floatArrays[name] = (float[])values.Clone(); }
     }

@@ -52,12 +52,13 @@ namespace Wellezo.ZAP.Unity
 
 	public class RewardedAd : IDisposable
 	{
+		readonly string slotId;
+
 		public RewardedAd(string slotId)
 		{
-			SlotId = slotId;
+			this.slotId = slotId;
 		}
 
-		public string SlotId { get; private set; }
 		public bool Available { get { return false; } }
 
 		public event EventHandler AdLoaded;
@@ -93,12 +94,13 @@ namespace Wellezo.ZAP.Unity
 
 	public class InterstitialAd : IDisposable
 	{
+		readonly string slotId;
+
 		public InterstitialAd(string slotId)
 		{
-			SlotId = slotId;
+			this.slotId = slotId;
 		}
 
-		public string SlotId { get; private set; }
 		public bool Available { get { return false; } }
 		public string OfferImageUrl { get { return null; } }
 

@@ -6,16 +6,16 @@ namespace Wellezo.Metrics.UserAcquisition
 {
 	public class TransactionInfo
 	{
+		readonly string transactionId;
+		readonly string receipt;
+		readonly string signature;
+
 		public TransactionInfo(string transactionId, string receipt, string signature)
 		{
-			TransactionId = transactionId;
-			Receipt = receipt;
-			Signature = signature;
+			this.transactionId = transactionId;
+			this.receipt = receipt;
+			this.signature = signature;
 		}
-
-		public string TransactionId { get; private set; }
-		public string Receipt { get; private set; }
-		public string Signature { get; private set; }
 	}
 
 	public static class UATrackerInitializer

@@ -115,7 +115,7 @@ namespace Legacy.Wellezo.Zdk.LambdaModel
             // null-check all three.
             if (data.ContainsKey("activeCruise"))
             {
-                var activeCruise = global::Wellezo.Core.Util.CollectionsUtil.GetOrDefault(data, "activeCruise", (Dictionary<string,object>)null);
+                var activeCruise = WellezoUtil.GetOrDefault(data, "activeCruise", (Dictionary<string,object>)null);
                 if (activeCruise != null)
                 {
                     CurrentCruise = new CruiseShip();
@@ -124,7 +124,7 @@ namespace Legacy.Wellezo.Zdk.LambdaModel
             }
             if (data.ContainsKey("nextCruise"))
             {
-                var nextCruise = global::Wellezo.Core.Util.CollectionsUtil.GetOrDefault(data, "nextCruise", (Dictionary<string,object>)null);
+                var nextCruise = WellezoUtil.GetOrDefault(data, "nextCruise", (Dictionary<string,object>)null);
                 if (nextCruise != null)
                 {
                     NextCruise = new CruiseShip();
@@ -134,7 +134,7 @@ namespace Legacy.Wellezo.Zdk.LambdaModel
             // The server's "prevCruise" key fills LastCruise.
             if (data.ContainsKey("prevCruise"))
             {
-                var lastCruise = global::Wellezo.Core.Util.CollectionsUtil.GetOrDefault(data, "prevCruise", (Dictionary<string,object>)null);
+                var lastCruise = WellezoUtil.GetOrDefault(data, "prevCruise", (Dictionary<string,object>)null);
                 if (lastCruise != null)
                 {
                     LastCruise = new CruiseShip();

@@ -1,0 +1,8 @@
+/// <summary>
+/// View model of the dialog that hands out last week's tournament reward. It is initialized with
+/// the event context and the leaderboard snapshot; its bindable members are resolved by name through
+/// ViewModelCacheManager.
+/// </summary>
+public class WCTournament_RewardViewModel : ViewModelBase
+{
+}
