@@ -375,7 +375,7 @@ public class AllianceInviteManager : MonoBehaviour
         }
     }
 
-    public static void MarkAllInvitesAsViewed(Action<bool> callback)
+    public static void MarkAllInvitesAsViewed(Action<bool> callback = null)
     {
         foreach (SVPrivateMessenger messenger in messengers)
         {

@@ -136,7 +136,7 @@ public class AllianceManager : MonoBehaviour, IUserBlobCallbacks2, IRecommendedF
 	/// </summary>
 	/// <param name="allianceId">The unique ID of the co-op for which this event was raised.</param>
 	/// <param name="isOwner">If the player is the owner of the newly created co-op, this flag will be set to true.</param>
-	public static void RaiseAllianceJoin(string allianceId, bool isOwner)
+	public static void RaiseAllianceJoin(string allianceId, bool isOwner = false)
 	{
 		if (AllianceJoin != null)
 			AllianceJoin(allianceId, isOwner);
@@ -1856,7 +1856,7 @@ public class AllianceManager : MonoBehaviour, IUserBlobCallbacks2, IRecommendedF
             });
     }
 
-    public static void TrackDonatedKnight(AllianceResultCallback callback)
+    public static void TrackDonatedKnight(AllianceResultCallback callback = null)
     {
         // A new donation is appended with its timestamp. Entries must stay in time order for the
         // trim to work.

@@ -107,7 +107,7 @@ public class AllianceMemberInfo
 		get { return Roles.Contains("CREATOR"); }
 	}
 
-	public AllianceMemberInfo(string guildId, GuildMemberDataModel member, AllianceResultCallback metadataRefreshCallback)
+	public AllianceMemberInfo(string guildId, GuildMemberDataModel member, AllianceResultCallback metadataRefreshCallback = null)
 	{
 		this.GuildId = guildId;
 

@@ -15,8 +15,9 @@ public static class AlliancePlayerValuesManager
 			return;
 		}
 		_running = true;
+		_nextUpdateTimestamp = 0;
 		AllianceManager.AllianceJoin += HandleAllianceJoin;
-		ScheduleNextUpdate();
+		SVGameNotifications.PeriodicUpdate9Sec += CheckForUpdate;
 	}
 
 	public static void CleanupStateMachine()
@@ -27,6 +28,7 @@ public static class AlliancePlayerValuesManager
 		}
 		_running = false;
 		AllianceManager.AllianceJoin -= HandleAllianceJoin;
+		SVGameNotifications.PeriodicUpdate9Sec -= CheckForUpdate;
 	}
 
 	private static void HandleAllianceJoin(string allianceId, bool isOwner)
@@ -34,32 +36,23 @@ public static class AlliancePlayerValuesManager
 		UpdateValues();
 	}
 
+	private static void CheckForUpdate()
+	{
+		if (SVTime.CurrentUnix() >= _nextUpdateTimestamp)
+		{
+			UpdateValues();
+		}
+	}
+
 	private static void UpdateValues()
 	{
-		if (_running && AllianceManager.CurrentAlliance != null)
-		{
-			AllianceManager.UpdateMyGuildMetaData(null);
-		}
-	}
-
-	private static void ScheduleNextUpdate()
-	{
 		ProtoMatchmaking settings = MatchmakingManager.GetMatchmakingSettings();
-		if (settings == null || settings.alliancePlayerValuesUpdateFrequency <= 0)
+		long period = settings != null ? settings.alliancePlayerValuesUpdateFrequency : 0;
+		if (!_running || period <= 0 || AllianceManager.CurrentAlliance == null)
 		{
 			return;
 		}
-		_nextUpdateTimestamp = NetStatus.ServerTime + settings.alliancePlayerValuesUpdateFrequency;
-		SchedulerManager.ScheduleWithServerTimestamp(_nextUpdateTimestamp, OnUpdateDue);
-	}
-
-	private static void OnUpdateDue()
-	{
-		if (!_running || NetStatus.ServerTime < _nextUpdateTimestamp)
-		{
-			return;
-		}
-		UpdateValues();
-		ScheduleNextUpdate();
+		_nextUpdateTimestamp = SVTime.CurrentUnix() + period;
+		AllianceManager.UpdateMyGuildMetaData(null);
 	}
 }

@@ -528,7 +528,7 @@ public class BeachClubDialog : ViewModelBase
 	/// <summary>
 	/// Ignored while another request is loading, so a second tap cannot send a duplicate join.
 	/// </summary>
-	public void JoinAlliance(AllianceInfo allianceInfo, AllianceResultCallback callback)
+	public void JoinAlliance(AllianceInfo allianceInfo, AllianceResultCallback callback = null)
 	{
 		if (_currentState == BeachClubDialog.ViewState.Loading)
 		{

@@ -2,7 +2,7 @@ using System;
 
 /// <summary>
 /// View model of a workshop's crafting dialog. It is opened for a workshop (Initialize with the
-/// workshop as parent, or Setup with its proto) and raises CraftingViewDialog when it shows one;
+/// workshop as parent, or Setup with it) and raises CraftingViewDialog when it shows one;
 /// GotoItem picks the recipe it shows.
 /// </summary>
 public class CraftingDialog : ViewModelBase
@@ -32,10 +32,9 @@ public class CraftingDialog : ViewModelBase
 		}
 	}
 
-	public void Setup(ProtoWorkshop workshop)
+	public void Setup(WorkshopCollect workshop)
 	{
-		Initialize(null);
-		ShowWorkshop(workshop.id);
+		Initialize(workshop);
 	}
 
 	public void GotoItem(string itemId)

@@ -155,7 +155,7 @@ public class CruiseShipDAO : IDisposable
         LambdaService.CruiseShip.GetCruiseStatus((response) => {
 
             bool result = false;
-            if (response != null && response.Result == LambdaService.EResult.SUCCESS
+            if (response != null && response.Result == LambdaService.Result.Success
                 && response.ResponseContainer != null && response.ResponseContainer.Data != null)
             {
                 Initialized = true;
@@ -243,7 +243,7 @@ public class CruiseShipDAO : IDisposable
             {
                 LambdaService.CruiseShip.Finalize(response.ResponseContainer.ErrorData.Detail, (finalizeResponse) => 
                 {
-                    if (finalizeResponse.Result == LambdaService.EResult.SUCCESS)
+                    if (finalizeResponse.Result == LambdaService.Result.Success)
                     {
                         GetServerData(callback);
                     }

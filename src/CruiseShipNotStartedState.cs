@@ -45,7 +45,7 @@ public class CruiseShipNotStartedState : CruiseShipStateBase
 		{
 			_context.CurrentCruise = cruise;
 			_context.SetupSlots();
-			if (!_manager.IsIntroFtueDone && !string.IsNullOrEmpty(cruise.Data.introFtueId))
+			if (!_manager.IsIntroFtueDone && cruise.Data != null && !string.IsNullOrEmpty(cruise.Data.introFtueId))
 			{
 				_machine.Trigger(CruiseShipTrigger.StartIntroFtue);
 			}

@@ -4,8 +4,6 @@
 /// </summary>
 public class CruiseShipRewardsState : CruiseShipStateBase
 {
-	public const string REWARDS_DIALOG = "CruiseShipRewards";
-
 	public override bool IsActiveForMeState
 	{
 		get { return true; }
@@ -30,7 +28,7 @@ public class CruiseShipRewardsState : CruiseShipStateBase
 			_machine.Trigger(CruiseShipTrigger.Cleanup);
 			return;
 		}
-		SVUIManager.Instance.OpenDialogByName(REWARDS_DIALOG);
+		SVUIManager.Instance.OpenCustomDialog<CruiseShipRewardsViewModel>();
 	}
 
 	protected override void DoEnteringFromStorage()

@@ -116,7 +116,7 @@ public class DynamicBoostManager : MonoBehaviour
 
 	public BoostConfig GetConfigFromId(string id)
 	{
-		return _boostConfigs.GetOrDefault(id, null);
+		return _boostConfigs.GetOrDefault(id, (BoostConfig)null);
 	}
 
 	public static void Error(string format, params System.Object[] args)

@@ -821,7 +821,7 @@ public class EosManager : SVExperimentManagerBase, IUserBlobCallbacks2, IUserBlo
 	 * Following our events on EOS, so we can track conversions in our game.
 	 **/
 		 
-	public void QueueExperimentEvent(string experiment, EosEventType type, Dictionary<string, object> attributes)
+	public void QueueExperimentEvent(string experiment, EosEventType type, Dictionary<string, object> attributes = null)
 	{
 		if (!_experiments.ContainsKey(experiment))
 		{

@@ -19,6 +19,12 @@ public static class FTUEManager
 		return SVQuestManager.IsFTUEActive();
 	}
 
+	/// <summary>Expression function isFTUEActive().</summary>
+	public static object IsFTUEActive(ProtoExpressionEvalContext evalContext, object[] args)
+	{
+		return IsFTUEActive();
+	}
+
 	public static ProtoQuest GetFTUEQuest()
 	{
 		foreach (ProtoQuest quest in SVQuestManager.FtueQuests)

@@ -26,7 +26,7 @@ public class Farm2CloudSyncResolveDialog : MonoBehaviour
 	private Action<Choice> _callback;
 
 	public void DisplayLocalVsRemoteOptions(Farm2CloudSync.CloudSyncInfo localInfo, Farm2CloudSync.CloudSyncInfo remoteInfo,
-	                                        bool allowCancel, Action<Choice> callback)
+	                                        bool allowCancel, Action<Choice> callback, Legacy.Wellezo.Zdk.ZDKSNID remoteNetwork)
 	{
 		_callback = callback;
 		Show(localInfo, LocalLevelLabel, LocalXPLabel, LocalCoinsLabel);

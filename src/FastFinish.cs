@@ -194,7 +194,7 @@ public class FastFinish : SVFastFinish, ICustomUpdate, IUpdateable
         _pickIconAnim = clip;
     }
 
-    public void SetupReadyPick(string iconName, AnimationClip clip)
+    public void SetupReadyPick(string iconName, AnimationClip clip = null)
     {
         _readyPickIconName = iconName;
         _readyPickIconAnim = clip;

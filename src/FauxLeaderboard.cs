@@ -295,7 +295,7 @@ public class FauxLeaderboard : PeriodicLeaderboard
 			FauxLeaderboardMember faux = member as FauxLeaderboardMember;
 			if (faux != null && faux.ProtoData != null)
 			{
-				faux.Setup(curveMap.GetOrDefault(faux.ProtoData.scoreUpdateCurveId, null));
+				faux.Setup(curveMap.GetOrDefault(faux.ProtoData.scoreUpdateCurveId, (AnimationCurve)null));
 			}
 		}
 		

@@ -24,7 +24,7 @@ public class GameProtoActions
 		}
 	}
 
-	public static void ToggleHUD(bool enabled, string hudObjectNames)
+	public static void ToggleHUD(bool enabled, string hudObjectNames = null)
 	{
 		Log ("ToggleHUD attempt, hudObjectNames: " + hudObjectNames + " enabled: " + WellezoConvert.ToStringInvariant(enabled));
 		if (SVUIManager.Instance.CurrentHud)

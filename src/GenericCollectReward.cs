@@ -75,7 +75,7 @@ public class GenericCollectReward : MonoBehaviour
 	/// reward out of that point as a prize box burst.
 	/// </summary>
 	public virtual void Setup(string itemName, int amount, Vector3 target, float delay, bool isBoosted = false, 
-	                          bool grant = true, Vector3 startVector = default(Vector3))
+	                          bool grantReward = true, Vector3 startVector = default(Vector3))
 	{
 		ItemManager instance = ItemManager.Instance;
 		if (instance == null)
@@ -88,7 +88,7 @@ public class GenericCollectReward : MonoBehaviour
 
         _amount = amount;
 		_target = target;
-        _grantReward = grant;
+        _grantReward = grantReward;
         
         // reward icon
 		UIHelper.SetIcon(IItem.icon, Icon, true);

@@ -6,9 +6,10 @@ using Wellezo.Zdk.Services.Graph;
 
 /// <summary>
 /// The player's friend graph: friends, invites both ways, blocked players, friend codes and the
-/// recommended friends that the game's features offer. Kept on the device, changed by the calls.
+/// recommended friends that the game's features offer. Changed by the calls and saved with the
+/// player's data.
 /// </summary>
-public class GraphManager : MonoBehaviour
+public class GraphManager : MonoBehaviour, IUserBlobCallbacksSimple
 {
 	public enum FriendReason
 	{
@@ -55,6 +56,7 @@ public class GraphManager : MonoBehaviour
 
 	private void Start()
 	{
+		SVGameManager.Instance.RegisterComponentForUserBlob(this);
 		Friends.Initialize();
 		Invites.Initialize();
 		Recommended.Initialize();
@@ -148,11 +150,67 @@ public class GraphManager : MonoBehaviour
 		{
 			if (callback != null)
 			{
-				callback(false, null);
+				callback(false, Failure(GraphServiceError.PlayerIdNotFound, string.Empty));
 			}
 			return;
 		}
 		Invites.SendFriendInvite(playerId, callback);
+	}
+
+	public BlobSaveDictionary GetBlobDataToSave()
+	{
+		BlobSaveDictionary data = new BlobSaveDictionary();
+		data.Add("friends", new BlobSaveList(Friends.GetAllFriends().ConvertAll(f => f.PlayerId).GetEnumerator(), false));
+		data.Add("in", new BlobSaveList(Invites.GetIncomingInvites().ConvertAll(i => i.PlayerId).GetEnumerator(), false));
+		data.Add("out", new BlobSaveList(Invites.GetOutgoingInviteIds().GetEnumerator(), false));
+		data.Add("blocked", new BlobSaveList(Blocks.GetBlockedIds().GetEnumerator(), false));
+		return data;
+	}
+
+	public void RestoreFromBlobData(Dictionary<string, object> membersAndValues)
+	{
+		if (membersAndValues == null)
+		{
+			return;
+		}
+		foreach (string playerId in Ids(membersAndValues, "blocked"))
+		{
+			Blocks.BlockPid(playerId, null);
+		}
+		foreach (string playerId in Ids(membersAndValues, "friends"))
+		{
+			Friends.AddFriend(playerId);
+		}
+		foreach (string playerId in Ids(membersAndValues, "in"))
+		{
+			Invites.ReceiveInvite(playerId);
+		}
+		foreach (string playerId in Ids(membersAndValues, "out"))
+		{
+			Invites.AddOutgoingInvite(playerId);
+		}
+	}
+
+	private static List<string> Ids(Dictionary<string, object> data, string key)
+	{
+		List<string> ids = new List<string>();
+		List<object> saved = data.GetOrDefault<List<object>>(key, null);
+		if (saved != null)
+		{
+			foreach (object id in saved)
+			{
+				if (id != null)
+				{
+					ids.Add(id.ToString());
+				}
+			}
+		}
+		return ids;
+	}
+
+	private static SendInviteResult Failure(GraphServiceError error, string message)
+	{
+		return new SendInviteResult(new GraphErrorInfo(error, message));
 	}
 
 	private static Friend FriendFor(string playerId)
@@ -266,6 +324,19 @@ public class GraphManager : MonoBehaviour
 			return new List<GraphIncomingInvite>(_incoming.Values);
 		}
 
+		public List<string> GetOutgoingInviteIds()
+		{
+			return new List<string>(_outgoing.Keys);
+		}
+
+		public void AddOutgoingInvite(string playerId)
+		{
+			if (!_outgoing.ContainsKey(playerId))
+			{
+				_outgoing[playerId] = new GraphOutgoingInvite(FriendFor(playerId));
+			}
+		}
+
 		public bool SentInviteTo(string playerId)
 		{
 			return playerId != null && _outgoing.ContainsKey(playerId);
@@ -291,7 +362,20 @@ public class GraphManager : MonoBehaviour
 		/// </summary>
 		public void SendFriendInvite(string playerId, Action<bool, SendInviteResult> callback)
 		{
-			bool success = !string.IsNullOrEmpty(playerId) && !Instance.IsAlreadyFriend(playerId) && !Instance.Blocks.IsBlocked(playerId);
+			SendInviteResult failure = null;
+			if (string.IsNullOrEmpty(playerId) || Instance.Blocks.IsBlocked(playerId))
+			{
+				failure = Failure(GraphServiceError.Unknown, string.Empty);
+			}
+			else if (Instance.IsAlreadyFriend(playerId))
+			{
+				failure = Failure(GraphServiceError.FailedPrecondition, "IsFriend");
+			}
+			else if (_outgoing.ContainsKey(playerId))
+			{
+				failure = Failure(GraphServiceError.FailedPrecondition, "AlreadyExists");
+			}
+			bool success = failure == null;
 			if (success)
 			{
 				if (_incoming.Remove(playerId))
@@ -299,14 +383,14 @@ public class GraphManager : MonoBehaviour
 					Instance.Friends.AddFriend(playerId);
 					RaiseIncomingChanged();
 				}
-				else if (!_outgoing.ContainsKey(playerId))
+				else
 				{
 					_outgoing[playerId] = new GraphOutgoingInvite(FriendFor(playerId));
 				}
 			}
 			if (callback != null)
 			{
-				callback(success, null);
+				callback(success, failure);
 			}
 		}
 
@@ -430,12 +514,17 @@ public class GraphManager : MonoBehaviour
 	{
 		private readonly HashSet<string> _blocked = new HashSet<string>();
 
+		public List<string> GetBlockedIds()
+		{
+			return new List<string>(_blocked);
+		}
+
 		public bool IsBlocked(string playerId)
 		{
 			return playerId != null && _blocked.Contains(playerId);
 		}
 
-		public void BlockPid(string playerId, Action<bool> callback)
+		public void BlockPid(string playerId, Action<bool, BlockPlayerResult> callback)
 		{
 			bool added = playerId != null && _blocked.Add(playerId);
 			if (added && Instance.IsAlreadyFriend(playerId))
@@ -444,7 +533,7 @@ public class GraphManager : MonoBehaviour
 			}
 			if (callback != null)
 			{
-				callback(added);
+				callback(added, new BlockPlayerResult());
 			}
 		}
 

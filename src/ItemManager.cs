@@ -56,7 +56,7 @@ public class ItemManager : MonoBehaviour, IUserBlobCallbacks2
 	}
 
 	/// <summary>The premium currency it costs to buy quantity of the item outright.</summary>
-	public int GetItemCost(string itemId, int quantity)
+	public int GetItemCost(string itemId, int quantity = 1)
 	{
 		ProtoInventoryItem item = GetItem(itemId);
 		return (item == null) ? 0 : item.hardCashPrice * quantity;

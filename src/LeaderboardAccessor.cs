@@ -33,7 +33,7 @@ public class LeaderboardAccessor : SimpleLeaderboardAccessor
 	public long lastUploadedScore = -1;
 
 	// Straight up replacing this so there's no chance of calling the deprecated Initialize()
-	public void Initialize(string leaderboardName, string inTier, Func<string> inExtraDataPredicate, int updateInterval = 300, bool useTestOverrides = true)
+	public void Initialize(string leaderboardName, string inTier, Func<string> inExtraDataPredicate, int updateInterval = 300, bool loadOnStart = true)
 	{
 		Initialize(SVGameManager.PlayerIDString, null, null, updateInterval, 0, 0, 250, null, true, true);
 		shouldSplunkWhenNoScores = true;

@@ -190,9 +190,9 @@ public class BaseLeaderboardMember : IComparable<BaseLeaderboardMember>
     public virtual BlobSaveDictionary GetBlobDataToSave()
     {
         BlobSaveDictionary ht = new BlobSaveDictionary();
-        ht[MEMBER_DATA_RANK] = Rank;
-        ht[MEMBER_DATA_SCORE] = Score;
-        ht[MEMBER_DATA_ID] = PlayerId;
+        ht.Add(MEMBER_DATA_RANK, Rank);
+        ht.Add(MEMBER_DATA_SCORE, Score);
+        ht.Add(MEMBER_DATA_ID, PlayerId);
 
         return ht;
     }

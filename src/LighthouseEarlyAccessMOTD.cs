@@ -80,7 +80,7 @@ public class LighthouseEarlyAccessMOTD : MonoBehaviour, IMotdData
 			// The deduction, grant, flag and tracking all run only after the player confirms.
 			inventory.Remove(costCurrency, this.BuyKeyCost, statToken, "lighthouse early access");
             GrantItem(GiftGrantItemID);
-			StatManager.Instance.TrackEconomy((long) this.BuyKeyCost, costCurrency, "outflow","buythrough_resources", "early_unlock", "purchase", "lighthouse");
+			StatManager.Instance.TrackEconomy(this.BuyKeyCost, costCurrency, "outflow","buythrough_resources", "early_unlock", "purchase", "lighthouse");
 
             // The flag must be set before PickCards so the rebuilt card list treats this card as
             // purchased.

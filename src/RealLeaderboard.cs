@@ -455,7 +455,7 @@ public class RealLeaderboard : PeriodicLeaderboard, IDisposable, IRecommendedFri
 				{
 					LeaderboardData data = cba.ResponseContainer.Data;
 					int saveGamePeriodNumber = GetPeriodNumber(startTime);
-					int dataPeriodNumber = data.periodNumber;
+					int dataPeriodNumber = (int)data.periodNumber;
 					// A period number that differs from the one derived from the saved start time
 					// means the device clock disagreed with the server, so the saved rank is kept
 					// as it was.
@@ -1126,7 +1126,7 @@ public class RealLeaderboard : PeriodicLeaderboard, IDisposable, IRecommendedFri
 				{
 					recFriend = new GraphRecommendedFriend(member.PlayerId, GraphManager.FriendReason.COMPETING_WITH);
 					recFriend.ExtraData = (member.Rank + 1).ToString();
-					recFriend.SetFriendData(useMutualFriends:true);
+					recFriend.SetFriendData(true);
 					_cachedRecommendations.Add(member.PlayerId, recFriend);
 				}
 

@@ -94,6 +94,11 @@ public static class SVEngineNotifications
 		if (FirstTimeIntroViewed != null) FirstTimeIntroViewed(isStart);
 	}
 
+	public static void RaisePanelSnapped(GameObject panel, GameObject snappedObject)
+	{
+		if (PanelSnapped != null) PanelSnapped(panel, snappedObject);
+	}
+
 	public static void RaiseAlertManagerUpdate()
 	{
 		if (AlertManagerUpdate != null) AlertManagerUpdate();

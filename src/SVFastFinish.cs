@@ -76,7 +76,7 @@ public abstract class SVFastFinish : MonoBehaviour
 	}
 
 	/// <summary>Pays the default cost and finishes.</summary>
-	protected void PerformFastFinish()
+	public void PerformFastFinish()
 	{
 		int secondsLeft = (int)SVTime.SecondsUntil(_endTime);
 		Pay(secondsLeft, GetFastFinishCostWithOverride(secondsLeft));

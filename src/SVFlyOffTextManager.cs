@@ -101,7 +101,7 @@ public sealed class SVFlyOffTextManager : MonoBehaviour
 		}
 	}
 
-	public UILabel SpawnText(string text, Vector3 position, float time, float delay = 0f, Transform parent = null, Color? textColor = null, string spriteName = null, Vector3? spriteOffset = null, float scaleFactor = 1f, bool ignoreTextCollision = false)
+	public UILabel SpawnText(string text, Vector3 position, float time = 2.5f, float delay = 0f, Transform parent = null, Color? textColor = null, string spriteName = null, Vector3? spriteOffset = null, float scaleFactor = 1f, bool ignoreTextCollision = false)
 	{
 		if (this == null || this.FlyOffTextPrefab == null)
 		{

@@ -50,7 +50,7 @@ public static class SVGameNotifications
 
 	public delegate void MarketBuyHandler(string itemId, IProtoMarketItem buyableItem, string category);
 	public static event MarketBuyHandler MarketBuy;
-	public static void RaiseMarketBuy(string itemId, IProtoMarketItem buyableItem, string category)
+	public static void RaiseMarketBuy(string itemId, IProtoMarketItem buyableItem, string category = null)
 	{
 		if (MarketBuy != null)
 		{

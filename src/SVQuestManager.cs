@@ -1605,7 +1605,7 @@ public sealed class SVQuestManager : MonoBehaviour, IUserBlobCallbacks2
 	// Show the quest dialog
 	// Displays the quest intro / active / expiring / expired / complete dialog
 	// If callback isn't null, calls the callback after completion, assuming no action was taken
-	public void ShowDialog(ProtoQuest quest, Action callback, bool isQueued = false)
+	public void ShowDialog(ProtoQuest quest, Action callback = null, bool isQueued = false)
 	{
 		// This must be read before RemoveAlertById below clears the alerts it checks.
 		bool showFirstTime = //quests get marked as show once the logic dictates the correct dialog or bypassing of inverse alert systems in the case of ftue's

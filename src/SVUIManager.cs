@@ -221,9 +221,9 @@ public class SVUIManager : MonoBehaviour
 
 	/// <summary>
 	/// Closes the dialog on go (or destroys go when it holds none), runs its CloseDelegate, and,
-	/// unless openQueued is false, opens the next queued dialog when none is left open.
+	/// unless addingBack is false, opens the next queued dialog when none is left open.
 	/// </summary>
-	public void CloseDialog(GameObject go, bool animate = true, bool openQueued = true)
+	public void CloseDialog(GameObject go, bool animate = true, bool addingBack = true)
 	{
 		if (go == null)
 		{
@@ -237,7 +237,7 @@ public class SVUIManager : MonoBehaviour
 		}
 		go.transform.parent = null;
 		Destroy(go);
-		if (openQueued)
+		if (addingBack)
 		{
 			OpenNextQueued();
 		}
@@ -429,6 +429,13 @@ public class SVUIManager : MonoBehaviour
 				go.GetComponent<SVDoober>().DisperseOnMap = false;
 			}
 		}
+	}
+
+	/// <summary>As above, from the object named markerName (the world origin where there is none).</summary>
+	public void SprayUIDoobersForResource(string resourceType, int amount, int count, string markerName, float delay = 0f, bool grantImmediately = false, int index = 0, Color textColor = default(Color))
+	{
+		GameObject marker = string.IsNullOrEmpty(markerName) ? null : GameObject.Find(markerName);
+		SprayUIDoobersForResource(resourceType, amount, count, marker != null ? marker.transform.position : Vector3.zero, delay, grantImmediately, index, textColor);
 	}
 
 	/// <summary>amount split into count parts as even as whole numbers allow, the first parts taking the rest.</summary>

@@ -194,7 +194,7 @@ public class SocialGiftManager : MonoBehaviour, IUserBlobCallbacks2
 		}
 	}
 
-	public void SendSocialEntityToPlayerId(string playerId, string itemId, int amount, RequestType requestType, DestinationType destination, Action<bool> callback = null)
+	public void SendSocialEntityToPlayerId(string playerId, string itemId, int amount, RequestType requestType, DestinationType destination, Action<bool> callback = null, bool isEvergreen = false, List<string> tags = null)
 	{
 		Debug.LogWarning("SocialGiftManager: no market create call in this build; " + requestType + " of " + itemId + " to " + playerId + " not sent");
 		if (callback != null)

@@ -701,7 +701,7 @@ public sealed class StatManager : MonoBehaviour, IUserBlobCallbacks2
 	/// Logs a currency or item flow. "outflow" always forces the amount negative and anything else
 	/// forces it positive, so callers may pass either sign. A zero amount is dropped.
 	/// </summary>
-	public void TrackEconomy(int amount, string currency, string kingdom, string phylum, string classValue, string family, string genus)
+	public void TrackEconomy(int amount, string currency, string kingdom, string phylum, string classValue = null, string family = null, string genus = null)
 	{		
 		if(Tracker == null)
 			return;
@@ -791,7 +791,7 @@ public sealed class StatManager : MonoBehaviour, IUserBlobCallbacks2
 		Tracker.LogEconomy(amount, stattracker_currency, formattedTax, special_currency, null, null, spendType, purchased, free, null, balance);
 	}
 	
-	public void TrackSocial(string action, string targetZID, string kingdom, string phylum, string classValue, string family, string genus, float? clientSideSampleRate)
+	public void TrackSocial(string action, string targetZID, string kingdom, string phylum, string classValue, string family = null, string genus = null, float? clientSideSampleRate = null)
 	{		
 		if(Tracker == null)
 			return;

@@ -3,4 +3,5 @@
 public class StateObjectPair
 {
 	public string state;
+	public UnityEngine.GameObject target;
 }

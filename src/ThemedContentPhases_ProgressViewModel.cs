@@ -258,7 +258,7 @@ public class ThemedContentPhases_ProgressViewModel : ViewModelBase {
 
 		// The economy stat is sent before confirmation, so it is recorded even if the player then
 		// cancels the deduction.
-		StatManager.Instance.TrackEconomy(-(long)currencyAmount, currencyType, "outflow", "buythrough_resources", _theme.id, _selectedPhase.questId+"_complete_buythrough");
+		StatManager.Instance.TrackEconomy(-currencyAmount, currencyType, "outflow", "buythrough_resources", _theme.id, _selectedPhase.questId+"_complete_buythrough");
 		ProtoQuest quest = SVQuestManager.Instance.GetQuest(_selectedPhase.questId);
 
 		SVInventory inventory = InventoryHelper.Currency;

@@ -47,7 +47,7 @@ public abstract class ViewModelBase : MonoBehaviour, INotifyPropertyChanged, ISu
 
     public bool IsInitialized { get; private set; } = false;
     
-    public virtual void Initialize(ViewModelBase parent, params object[] models)
+    public virtual void Initialize(ViewModelBase parent = null, params object[] models)
     {
         // Unity's overloaded == makes a destroyed component equal null, so this returns early on
         // an already-destroyed view model.

@@ -5,4 +5,11 @@
 /// </summary>
 public class WCTournament_RewardViewModel : ViewModelBase
 {
+	/// <summary>Seconds the dialog's reward presentation runs before the collect completes.</summary>
+	public float rewardDelay;
+
+	public float GetRewardDelay()
+	{
+		return rewardDelay;
+	}
 }

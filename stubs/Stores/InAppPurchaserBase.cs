@@ -60,13 +60,25 @@ namespace Wellezo.Payments.IAP
 		public abstract Wellezo.Core.Util.ReadOnlyDictionary<string, PurchasableItem> PurchasableItemsByProductId { get; protected set; }
 		public abstract bool IsInitialized { get; protected set; }
 
+		/// <summary>When the catalog in use was made.</summary>
+		public DateTime CatalogTimestamp { get; protected set; }
+
 		public abstract Task<InitializationResult> Initialize();
 		public abstract void Dispose();
 		public abstract void OnResume();
 		public abstract Task<FetchProductsResult> FetchProducts();
 		public abstract Task Purchase(PurchasableItem item);
 		public abstract Task Purchase(PurchaseRequest purchaseRequest);
+
+		/// <summary>Buys the item with the game's data attached.</summary>
+		public Task Purchase(PurchasableItem item, Dictionary<string, object> metadata)
+		{
+			PurchaseRequest request = PurchaseRequest.CreateRequest(item.ProductId, metadata);
+			request.PurchasableItem = item;
+			return Purchase(request);
+		}
 		public abstract void RestorePurchases();
+		public abstract Task<FetchTransactionHistoryResult> FetchTransactionHistory(TransactionHistoryRequest transactionHistoryRequest);
 		public abstract void FinishTransaction(Transaction transaction);
 
 		protected void RaiseCatalogUpdated(CatalogEventArgs args)
@@ -141,7 +153,7 @@ namespace Wellezo.Payments.IAP
 
 		public override Task Purchase(PurchasableItem item)
 		{
-			return Fail(new Transaction(this, item == null ? null : item.ProductId, item, Guid.NewGuid().ToString("N")));
+			return Purchase(item, null);
 		}
 
 		public override Task Purchase(PurchaseRequest purchaseRequest)
@@ -173,12 +185,17 @@ namespace Wellezo.Payments.IAP
 			EventHandler<PurchaseRestoredEventArgs> handler = PurchaseRestored;
 			if (handler != null)
 			{
-				handler(this, new PurchaseRestoredEventArgs(new List<Transaction>()));
+				handler(this, new PurchaseRestoredEventArgs(false));
 			}
 		}
 
 		public override void FinishTransaction(Transaction transaction)
 		{
+		}
+
+		public override Task<FetchTransactionHistoryResult> FetchTransactionHistory(TransactionHistoryRequest transactionHistoryRequest)
+		{
+			return Task.FromResult(new FetchTransactionHistoryResult(new Wellezo.Core.Net.ErrorInfo(null, "No store is available")));
 		}
 	}
 }

@@ -52,9 +52,9 @@ namespace Wellezo.Payments.IAP
 		}
 
 		public InAppPurchaserBase InAppPurchaser { get; private set; }
-		public string ProductId { get; private set; }
+		public string ProductId { get; set; }
 		public PurchasableItem PurchasableItem { get; private set; }
-		public string RequestId { get; private set; }
+		public string RequestId { get; set; }
 		public string TransactionId { get; private set; }
 		public string ReceiptData { get; set; }
 		public Dictionary<string, object> Metadata { get; set; }
@@ -88,11 +88,12 @@ namespace Wellezo.Payments.IAP
 
 	public class PurchaseRestoredEventArgs : EventArgs
 	{
-		readonly IList<Transaction> transactions;
+		readonly bool status;
 
-		public PurchaseRestoredEventArgs(IList<Transaction> transactions)
+		// status: whether the restore went through.
+		public PurchaseRestoredEventArgs(bool status)
 		{
-			this.transactions = transactions;
+			this.status = status;
 		}
 	}
 
@@ -109,5 +110,14 @@ namespace Wellezo.Payments.IAP
 		public string RequestId { get; private set; }
 		public PurchasableItem PurchasableItem { get; set; }
 		public DateTime StartTime { get; set; }
+
+		// A purchase that failed is not taken up again.
+		public bool Failed { get; set; }
+
+		// A request older than a day is not taken up again.
+		public bool HasExpired()
+		{
+			return DateTime.Now - StartTime > TimeSpan.FromDays(1);
+		}
 	}
 }

@@ -1,9 +1,8 @@
-// Stands in for the maker's SDK extension methods on plain types: invariant text, string emptiness,
-// safe list ranges, in-place shuffling and invoking a reflected getter.
+// Stands in for the maker's SDK extension methods on plain types: invariant text, string emptiness
+// and in-place shuffling.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
-using System.Reflection;
 using System.Text;
 
 public static class WellezoExtensions
@@ -17,21 +16,10 @@ public static class WellezoExtensions
 	public static string ToStringInvariant(this DateTime value) { return value.ToString(CultureInfo.InvariantCulture); }
 	public static string ToStringInvariant(this Exception value) { return value == null ? string.Empty : value.ToString(); }
 	public static string ToStringInvariant(this StringBuilder value) { return value == null ? string.Empty : value.ToString(); }
+	public static string ToStringInvariant(this Enum value) { return value == null ? string.Empty : value.ToString(); }
 
 	public static bool IsNullOrEmpty(this string value) { return string.IsNullOrEmpty(value); }
 	public static bool IsNotNullOrEmpty(this string value) { return !string.IsNullOrEmpty(value); }
-
-	// The part of list from index on, at most count items; empty where index is past the end.
-	public static List<T> GetRangeSafe<T>(this List<T> list, int index, int count)
-	{
-		if (list == null)
-		{
-			return new List<T>();
-		}
-		index = Math.Max(0, index);
-		count = Math.Max(0, Math.Min(count, list.Count - index));
-		return list.GetRange(Math.Min(index, list.Count), count);
-	}
 
 	static readonly Random shuffleRandom = new Random();
 
@@ -44,10 +32,5 @@ public static class WellezoExtensions
 			list[i] = list[j];
 			list[j] = swap;
 		}
-	}
-
-	public static object FastInvoke(this MethodInfo method, object target, params object[] args)
-	{
-		return method.Invoke(target, args != null && args.Length == 0 ? null : args);
 	}
 }

@@ -146,6 +146,17 @@ namespace System.Collections.Generic
 			return typed;
 		}
 
+		public static List<T> GetListOrDefault<T>(this IDictionary<string, object> dict, string key)
+		{
+			return GetList<T>(dict, key);
+		}
+
+		// The text under key; null where there is none.
+		public static string GetString(this IDictionary<string, object> dict, string key)
+		{
+			return GetOrDefault(dict, key, (string)null);
+		}
+
 		public static List<Dictionary<string, object>> GetList(this IDictionary<string, object> dict, string key)
 		{
 			return GetList<Dictionary<string, object>>(dict, key);

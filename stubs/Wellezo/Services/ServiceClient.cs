@@ -9,6 +9,12 @@ namespace Wellezo.Zdk.Services.Common
 	public interface IServiceClient
 	{
 		Task<ServiceClientResult<string>> SimpleRequestString(string url, WebMethod method, Dictionary<string, object> payload, Dictionary<string, string> headers);
+
+		// Completes once the services can be called.
+		Task WaitForReady();
+
+		// Whether a player has signed in to the services.
+		bool HasUserAuth { get; }
 	}
 
 	public class ServiceClientBase : IServiceClient
@@ -17,6 +23,13 @@ namespace Wellezo.Zdk.Services.Common
 		{
 			public int Status { get { return 503; } }
 			public string Text { get { return string.Empty; } }
+		}
+
+		public bool HasUserAuth { get; set; }
+
+		public Task WaitForReady()
+		{
+			return Task.CompletedTask;
 		}
 
 		public Task<ServiceClientResult<string>> SimpleRequestString(string url, WebMethod method, Dictionary<string, object> payload, Dictionary<string, string> headers)

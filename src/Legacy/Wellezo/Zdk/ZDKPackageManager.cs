@@ -43,7 +43,13 @@ namespace Legacy.Wellezo.Zdk
 
 		internal static void Authenticate()
 		{
-			if (DapiClientV2.Singleton.CurrentSessionObject != null && ServicePackageAuthenticate != null)
+			if (DapiClientV2.Singleton.CurrentSessionObject == null)
+			{
+				return;
+			}
+			ServicesCommon.Client.HasUserAuth = true;
+			ServicesCommonAppAuth.Client.HasUserAuth = true;
+			if (ServicePackageAuthenticate != null)
 			{
 				ServicePackageAuthenticate(new ServiceSession(), true);
 			}

@@ -1,0 +1,6 @@
+/// <summary>
+/// An inbox message that brings game news; the inbox shows it on a news card.
+/// </summary>
+public abstract class NewsInboxMessage : BaseInboxMessage
+{
+}

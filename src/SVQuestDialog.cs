@@ -1,0 +1,54 @@
+using System;
+using UnityEngine;
+
+/// <summary>
+/// A quest's dialog: the quest's name and description (the intro texts for the intro dialog) and
+/// its icon. The callback given at setup runs when the dialog closes.
+/// </summary>
+public class SVQuestDialog : MonoBehaviour
+{
+	public UILabel TitleLabel;
+	public UILabel DescriptionLabel;
+	public UISprite QuestIcon;
+
+	public ProtoQuest Quest { get; private set; }
+
+	public SVQuestDialogType DialogType { get; private set; }
+
+	private Action _callback;
+
+	public void Setup(ProtoQuest quest, SVQuestDialogType dialogType, Action callback)
+	{
+		Quest = quest;
+		DialogType = dialogType;
+		_callback = callback;
+		bool intro = dialogType == SVQuestDialogType.INTRO;
+		if (TitleLabel != null)
+		{
+			TitleLabel.text = intro ? quest.GetQuestIntroName() : quest.GetQuestName();
+		}
+		if (DescriptionLabel != null)
+		{
+			DescriptionLabel.text = intro ? quest.GetQuestIntroDescription() : quest.GetQuestDescription();
+		}
+		if (QuestIcon != null)
+		{
+			UIHelper.SetIcon(quest.questIcon, QuestIcon);
+		}
+		SVDialog dialog = GetComponent<SVDialog>();
+		if (dialog != null)
+		{
+			dialog.CloseDelegate += OnClosed;
+		}
+	}
+
+	private void OnClosed()
+	{
+		Action callback = _callback;
+		_callback = null;
+		if (callback != null)
+		{
+			callback();
+		}
+	}
+}

@@ -1,0 +1,4 @@
+/// <summary>One card of the summary shown when social boost rewards are collected.</summary>
+public class SocialBoostCollectSummaryCardModel
+{
+}

@@ -1,0 +1,51 @@
+using System.Collections.Generic;
+
+/// <summary>
+/// A binder that hands values of its host view model (bindProperties) to another view model as
+/// that one's models. Spawning binders create the other view (OnSpawn) when they first bind and
+/// set _viewModel; each bind then initializes _viewModel with the present values.
+/// </summary>
+public class ViewModelBinder : UIBinderBase
+{
+	public BindPropertyIndexPair[] bindProperties = new BindPropertyIndexPair[0];
+
+	protected ViewModelBase _viewModel;
+
+	private bool _spawning;
+
+	protected override void OnBind()
+	{
+		base.OnBind();
+		if (_viewModel == null)
+		{
+			if (_spawning)
+			{
+				return;
+			}
+			_spawning = true;
+			try
+			{
+				OnSpawn();
+			}
+			finally
+			{
+				_spawning = false;
+			}
+			return;
+		}
+		List<object> models = new List<object>();
+		if (bindProperties != null)
+		{
+			foreach (BindPropertyIndexPair pair in bindProperties)
+			{
+				models.Add(GetPropertyValue<object>(pair.property, pair.bindIndex));
+			}
+		}
+		_viewModel.Initialize(hostViewModel, models.ToArray());
+	}
+
+	/// <summary>Creates the bound view and sets _viewModel; binders that spawn a view override it.</summary>
+	protected virtual void OnSpawn()
+	{
+	}
+}
