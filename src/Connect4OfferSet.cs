@@ -40,11 +40,6 @@ public class Connect4OfferSet
 		get { return _data.id; }
 	}
 
-	public int BuyThroughPrice
-	{
-		get { return _data.buyThroughPrice; }
-	}
-
 	public int NumConnect4s
 	{
 		get { return _solvedLines.Count; }

@@ -75,14 +75,6 @@ public class CruiseShipManager : MonoBehaviour, IUserBlobCallbacksSimple
 			&& AllianceManager.CurrentAlliance != null && !IsServiceOff();
 	}
 
-	public static void RaiseDebugUpdateTheme()
-	{
-		if (DebugUpdateTheme != null)
-		{
-			DebugUpdateTheme();
-		}
-	}
-
 	private void Awake()
 	{
 		Instance = this;
@@ -91,6 +83,7 @@ public class CruiseShipManager : MonoBehaviour, IUserBlobCallbacksSimple
 		CruiseShipMarketEntities = new List<MarketV2EntityCruiseShipOrder>();
 		CruiseShipOrders = new Dictionary<string, CruiseShipOrderModel>();
 		RewardsEarned = new List<IGrantableReward>();
+		CruiseShipActiveState.ExcursionStarted += MyContext.MarkExcursionViewed;
 		SetupMachine();
 	}
 
@@ -119,6 +112,7 @@ public class CruiseShipManager : MonoBehaviour, IUserBlobCallbacksSimple
 			_machine.Transitioned -= OnTransitioned;
 			_machine.Stop();
 		}
+		CruiseShipActiveState.ExcursionStarted -= MyContext.MarkExcursionViewed;
 		MyCruiseShipDAO.Dispose();
 		if (Instance == this)
 		{
@@ -303,6 +297,7 @@ public class CruiseShipManager : MonoBehaviour, IUserBlobCallbacksSimple
 				models[id] = new CruiseShipOrderModel(entity, fulfilled);
 			}
 		}
+		bool firstOrders = CruiseShipOrders.Count == 0;
 		CruiseShipOrders = models;
 		foreach (string id in newOrders)
 		{
@@ -310,6 +305,10 @@ public class CruiseShipManager : MonoBehaviour, IUserBlobCallbacksSimple
 			{
 				NewOrder(id);
 			}
+		}
+		if (!firstOrders && newOrders.Count > 0)
+		{
+			NotifyToaster(Legacy.Wellezo.Zdk.ZLocalization.ZLoc.T("Dialogs", "CruiseShip_NewOrders_Toaster"));
 		}
 	}
 
@@ -609,7 +608,7 @@ public class CruiseShipManager : MonoBehaviour, IUserBlobCallbacksSimple
 		_pausedToasters.Clear();
 	}
 
-	public void NotifyToaster(string message)
+	private void NotifyToaster(string message)
 	{
 		if (_notifyToastersPaused)
 		{

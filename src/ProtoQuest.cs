@@ -288,6 +288,83 @@ public class ProtoQuest
         }
         return null;
     }
+
+    /// <summary>Seconds before its end at which a timed quest counts as almost expired.</summary>
+    public const long kAlmostExpiredSeconds = 3600;
+
+    /// <summary>A timed quest runs for durationSeconds from its start, or until finishBy.</summary>
+    public bool isTimedQuest()
+    {
+        return this.durationSeconds > 0 || !this.finishBy.IsNullOrEmpty();
+    }
+
+    /// <summary>
+    /// The time stamp the quest ends at: the earlier of start + durationSeconds (once started) and
+    /// finishBy; 0 when it has neither.
+    /// </summary>
+    private long GetEndTime()
+    {
+        long end = 0;
+        if (this.durationSeconds > 0 && this.runtimeStartTime != 0)
+        {
+            end = this.runtimeStartTime + this.durationSeconds;
+        }
+        long finish = this.finishBy.EvaluateOrDefault();
+        if (finish > 0 && (end == 0 || finish < end))
+        {
+            end = finish;
+        }
+        return end;
+    }
+
+    /// <summary>True once the started quest's durationSeconds have run out.</summary>
+    public bool finished()
+    {
+        return this.durationSeconds > 0 && this.runtimeStartTime != 0 &&
+               SVTime.CurrentUnix() >= this.runtimeStartTime + this.durationSeconds;
+    }
+
+    /// <summary>True once the quest's end time (duration or finishBy) has passed.</summary>
+    public bool expired()
+    {
+        long end = GetEndTime();
+        return end > 0 && SVTime.CurrentUnix() >= end;
+    }
+
+    /// <summary>True while the quest runs its last kAlmostExpiredSeconds.</summary>
+    public bool almostExpired()
+    {
+        long end = GetEndTime();
+        long now = SVTime.CurrentUnix();
+        return end > 0 && now < end && end - now <= kAlmostExpiredSeconds;
+    }
+
+    /// <summary>
+    /// True when now lies in the quest's window: after startAfter, not past finishBy, and, for a
+    /// quest not yet started, not past startBy. An unset bound does not limit.
+    /// </summary>
+    public bool timeValid()
+    {
+        long now = SVTime.CurrentUnix();
+        long after = this.startAfter.EvaluateOrDefault();
+        if (after > 0 && now < after)
+        {
+            return false;
+        }
+        long by = this.startBy.EvaluateOrDefault();
+        if (by > 0 && now > by && this.runtimeStartTime == 0)
+        {
+            return false;
+        }
+        long finish = this.finishBy.EvaluateOrDefault();
+        return finish <= 0 || now < finish;
+    }
+
+    /// <summary>A timed quest with showAfterCompleteUntilExpire stays tracked after completion until it expires.</summary>
+    public bool ShouldTrackAfterComplete()
+    {
+        return this.showAfterCompleteUntilExpire && isTimedQuest();
+    }
 }
 
 /// <summary>

@@ -8,7 +8,7 @@ public static class RangeUtil
 	}
 
 	/// <summary>A random whole number from Min to Max, both included.</summary>
-	public static int GetRandomInclusive(Range<int> range)
+	public static int GetRandomInclusive(this Range<int> range)
 	{
 		return UnityEngine.Random.Range(range.Min, range.Max + 1);
 	}

@@ -529,8 +529,8 @@ public class RewardWheelManager : MonoBehaviour, IAdsViewer
         {
             // The quest is reset before it is started so it can run again each time the button is
             // used.
-            SVQuestManager.Instance.ResetQuest(quest, quietly: false);
-            SVQuestManager.Instance.StartQuest(quest, quietly: false);
+            SVQuestManager.Instance.ResetQuest(quest, false);
+            SVQuestManager.Instance.StartQuest(quest, false);
         }
 
     }

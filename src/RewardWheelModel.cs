@@ -379,6 +379,15 @@ public class RewardWheelModel
         ChangeState();
     }
 
+    /// <summary>
+    /// Advances the state as ChangeState(int) does; nextState names the state the caller moves the
+    /// wheel on to.
+    /// </summary>
+    public bool ChangeState(GameState nextState, int raiseEventDelayMs = 0)
+    {
+        return ChangeState(raiseEventDelayMs);
+    }
+
     public bool ChangeState(int raiseEventDelayMs = 0)
     {
         switch (_currentState)

@@ -54,10 +54,10 @@ public abstract class SVProtoDatabase : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Every record that is a T, by id. With primaryOnly, only records of exactly type T, leaving
+	/// Every record that is a T, by id. With disableAlliance, only records of exactly type T, leaving
 	/// out those of derived types.
 	/// </summary>
-	public static Dictionary<string, T> GetDataByType<T>(bool primaryOnly = false) where T : class
+	public static Dictionary<string, T> GetDataByType<T>(bool disableAlliance = false) where T : class
 	{
 		Dictionary<string, T> all;
 		if (instance == null)
@@ -82,7 +82,7 @@ public abstract class SVProtoDatabase : MonoBehaviour
 			}
 			instance._cachedSearches[typeof(T)] = all;
 		}
-		if (!primaryOnly)
+		if (!disableAlliance)
 		{
 			return all;
 		}

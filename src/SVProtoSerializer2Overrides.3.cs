@@ -24,6 +24,18 @@ public static partial class SVProtoSerializer2Overrides {
   }
 
   /// <summary>
+  /// Overrides a field of a record of any type through the overload written for its type; null
+  /// (no field changed) where there is none.
+  /// </summary>
+  public static string OverrideValue(this ProtoData pd, string field, object val) {
+    System.Reflection.MethodInfo method = typeof(SVProtoSerializer2Overrides).GetMethod("OverrideValue", new Type[] { pd.GetType(), typeof(string), typeof(object) });
+    if (method == null || method.GetParameters()[0].ParameterType == typeof(ProtoData)) {
+      return null;
+    }
+    return (string)method.Invoke(null, new object[] { pd, field, val });
+  }
+
+  /// <summary>
   /// Field 1 is the token stream; the next path segment is the index of the token to replace.
   /// </summary>
   public static string OverrideValue(this ProtoExpression pd, string field, object val) {

@@ -105,7 +105,8 @@ public class SeafarerManager : MonoBehaviour, IUserBlobCallbacks2
 		return SVLevelManager.Instance == null || SVLevelManager.Instance.Level < UnlockLevel;
 	}
 
-	public SeafarerOffer CreateOffer(string itemId, int amount, int price)
+	/// <summary>A new offer of the player's; allianceOnly keeps it for the co-op's members.</summary>
+	public SeafarerOffer CreateOffer(string itemId, int amount, int price, bool allianceOnly = false)
 	{
 		SeafarerOffer offer = new SeafarerOffer();
 		offer.id = SVGameManager.PlayerIDString + "_" + SVTime.CurrentUnix() + "_" + (_offerCounter++);
@@ -114,6 +115,7 @@ public class SeafarerManager : MonoBehaviour, IUserBlobCallbacks2
 		offer.amount = amount;
 		offer.price = price;
 		offer.costItem = (string)SVProtoDatabase.GetSetting("SoftCostCurrency");
+		offer.allianceOnly = allianceOnly;
 		return offer;
 	}
 

@@ -598,9 +598,9 @@ public sealed class StatManager : MonoBehaviour, IUserBlobCallbacks2
 		TrackCount(counter, kingdom, phylum, classValue, null, null, val, null);
 	}
 	
-	public void TrackCount(string counter, string kingdom, string phylum, string classValue, string family, int val)
+	public void TrackCount(string category, string kingdom, string phylum, string klass, string family, int eventCount)
 	{
-		TrackCount(counter, kingdom, phylum, classValue, family, null, val, null);
+		TrackCount(category, kingdom, phylum, klass, family, null, eventCount, null);
 	}
 
 	public void TrackCount(string counter, string kingdom, string phylum, string classValue, string family, string genus, int val)

@@ -39,7 +39,7 @@ namespace UnityEngine
             Engine.Quit();
             Environment.Exit(0);
         }
-        public static void CaptureScreenshot(string filename) { }
+        public static void CaptureScreenshot(string filename, int superSize = 0) { }
     }
 
     public enum RuntimePlatform
