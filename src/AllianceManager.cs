@@ -582,6 +582,8 @@ public class AllianceManager : MonoBehaviour, IUserBlobCallbacks2, IRecommendedF
 	/// after shuffling.
 	/// </summary>
 	private const int TOP_FEATURED_SIZE = 200;
+	/// <summary>14 days, the default window a member counts as active in.</summary>
+	public const int kSecondsPerTwoWeeks = 14 * 24 * 3600;
 
 	public static List<string> PendingRequestGuildIds { get; private set; }
 	public static long KnightsDonated { get; private set; }

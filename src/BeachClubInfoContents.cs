@@ -243,7 +243,7 @@ public class BeachClubInfoContents : BeachClubBaseContents, ISVStreamingScrollPa
 			}
 
 			// Perform Join Alliance
-			if (_parentViewModel.GetPreviousState() == BeachClubDialog.ViewState.FindAClub)
+			if (_parentViewModel.GetPreviousState() == BeachClubDialog.ViewState.Join)
 			{
 				// mini-search and browse relative to find a club
 				string destination = "join_co-op";

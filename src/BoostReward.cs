@@ -3,6 +3,10 @@
 /// </summary>
 public class BoostReward : BaseReward, IViewableReward
 {
+	public BoostReward(string boostId, int quantity) : base(boostId, quantity)
+	{
+	}
+
 	/// <summary>
 	/// How many times the boost multiplies event points: its percentage bonus over 100 plus one,
 	/// so a +100% boost gives 2. A boost without an event point modifier gives 1.

@@ -43,7 +43,7 @@ public class BoostSlotViewModel : ViewModelBase
 			// Only the first multiplier modifier counts; a boost without one shows 0.
 			foreach (ProtoBoostModifier mod in _protoBoost.mods)
 			{
-                if (mod.type == ProtoBoostModifier.Type.MULITPLIER)
+                if (mod.type == BoostModifierType.EventPoints)
 					return mod.amount;
 			}
 			

@@ -190,7 +190,7 @@ public class BoostViewModel : ViewModelBase
 			{
 				foreach (ProtoBoostModifier mod in boost.Data.mods)
 				{
-                    if (mod.type == ProtoBoostModifier.Type.MULITPLIER)
+                    if (mod.type == BoostModifierType.EventPoints)
 						return mod.amount;
 				}
 			}

@@ -222,7 +222,7 @@ public class CritterHabitat
         List<ProtoCritter> commons = new List<ProtoCritter>();
         foreach (ProtoCritter c in allCritters)
         {
-            if (c.rarity == ProtoCritter.Rarity.Common)
+            if (c.rarity == ProtoCritter.RARITY.COMMON)
             {
                 commons.Add(c);
             }

@@ -104,7 +104,7 @@ public class CruiseShipExcursionViewModel : ViewModelBase
 				// Subtracting the enum values gives a negative, zero or positive result matching
 				// their declared order, so changing the enum order reorders the list.
 				int val = (int)a.State - (int)b.State;
-				if (val == 0 && a.State == VisitorSlotModel.VisitorSlotState.OCCUPIED)
+				if (val == 0 && a.State == VisitorSlotModel.VisitorSlotState.ACTIVE)
 				{
 					// The timestamp difference is cast to int; two occupied slots started 30
 					// seconds apart sort with a result of 30.

@@ -355,7 +355,7 @@ public abstract class EventV2_HUDViewModel<ContextType> : ViewModelBase, IArtSch
 			if(onlyEventPointsBoost){
 				//We only want to check for event points boosts right now
 				foreach(ProtoBoostModifier mod in boost.Data.mods){
-					if(mod.type == ProtoBoostModifier.Type.EVENT_POINTS_TEMPO && mod.amount > amount){
+					if(mod.type == BoostModifierType.EventPoints && mod.amount > amount){
 						activeBoost = boost;
 						amount = mod.amount;
 					}

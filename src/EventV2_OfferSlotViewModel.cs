@@ -165,7 +165,7 @@ public class EventV2_OfferSlotViewModel : ViewModelBase
 	/// Mirrors getOfferSecondsLeft: nonzero only while the offer is in the "wait" state.
 	/// </summary>
 	public Int64 getCooldownSecondsLeft { get { return _offer == null || _offer.state != "wait" ? 0 : _offer.dismissTime - SVTime.CurrentUnix(); } }
-	public int getOfferEventPoints { get { return _offer == null ? 0 : _offer.points.ApplyBoost(BoostModifierType.EventPoints); } }
+	public int getOfferEventPoints { get { return _offer == null ? 0 : BoostManager.ApplyBoost(_offer.points, BoostModifierType.EventPoints); } }
 	/// <summary>
 	/// True when the held count covers the required amount, for example 5 held against 5 required.
 	/// </summary>

@@ -1,4 +1,5 @@
 using System;
+using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -14,6 +15,7 @@ public class FarmSceneCollectDialog : MonoBehaviour
 
 	private Dictionary<string, int> _items;
 	private Action _onCollect;
+	private float _collectDelay;
 
 	public Dictionary<string, int> Items
 	{
@@ -28,10 +30,12 @@ public class FarmSceneCollectDialog : MonoBehaviour
 		Setup(LootTableManager.Instance.PeekDoobers(lootTableId), title, subtitle, withDeleteWarning, onCollect);
 	}
 
-	public void Setup(Dictionary<string, int> items, string title, string subtitle, bool withDeleteWarning, Action onCollect)
+	/// <summary>collectDelay: seconds the reward presentation runs after the collect button before the callback.</summary>
+	public void Setup(Dictionary<string, int> items, string title, string subtitle, bool withDeleteWarning, Action onCollect, float collectDelay = 0f)
 	{
 		_items = items;
 		_onCollect = onCollect;
+		_collectDelay = collectDelay;
 		if (TitleLabel != null && title != null)
 		{
 			TitleLabel.text = title;
@@ -50,6 +54,22 @@ public class FarmSceneCollectDialog : MonoBehaviour
 	/// The collect button's action.
 	/// </summary>
 	public void OnCollectClicked()
+	{
+		if (_collectDelay > 0f)
+		{
+			StartCoroutine(CollectAfterDelay());
+			return;
+		}
+		Collect();
+	}
+
+	private IEnumerator CollectAfterDelay()
+	{
+		yield return new WaitForSeconds(_collectDelay);
+		Collect();
+	}
+
+	private void Collect()
 	{
 		Action onCollect = _onCollect;
 		_onCollect = null;

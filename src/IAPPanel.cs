@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using Legacy.Wellezo.Zdk.ZLocalization;
 
 
-using DataStructures;
 
 using Wellezo.Payments.IAP;
 

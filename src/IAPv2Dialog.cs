@@ -4,7 +4,6 @@ using Legacy.Wellezo.Zdk.ZLocalization;
 using System;
 
 using Wellezo.Payments.IAP;
-using DataStructures;
 
 /// <summary>
 /// Scrollable store dialog holding pages per currency. The "suggested" pages are _specialPages and

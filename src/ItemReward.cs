@@ -38,6 +38,9 @@ public class ItemReward : BaseReward, IDooberableReward, IGrantableReward, IView
 	public string BoostId { get; set; }
 	public bool Granted { get { return _granted; } }
 
+	/// <summary>The item's data record whatever its type (an inventory item, a boost ...); null when unknown.</summary>
+	public ProtoData ProtoItemAsData { get { return SVProtoDatabase.GetDataByID(ItemId); } }
+
 	/// <summary>
 	/// Resolves special currency and prize boxes first, so the spray shows the item that is
 	/// actually granted. Only a social-boost BoostId swaps the doober texture.

@@ -244,7 +244,7 @@ public class LeaderboardEventV2_LeaderboardCellViewModel : ViewModelBase
                         // percent.
                         foreach (ProtoBoostModifier mod in protoBoost.mods)
                         {
-                            if (mod.type == ProtoBoostModifier.Type.POINTS)
+                            if (mod.type == BoostModifierType.EventPoints)
                             {
                                 return mod.amount;
                             }
@@ -262,7 +262,7 @@ public class LeaderboardEventV2_LeaderboardCellViewModel : ViewModelBase
                     {
                         foreach (ProtoBoostModifier mod in protoBoost.mods)
                         {
-                            if (mod.type == ProtoBoostModifier.Type.POINTS)
+                            if (mod.type == BoostModifierType.EventPoints)
                             {
                                 return mod.amount;
                             }

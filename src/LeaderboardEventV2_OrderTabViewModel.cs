@@ -360,7 +360,7 @@ public class LeaderboardEventV2_OrderTabViewModel : OrderboardViewModel
     {
       foreach (ProtoBoostModifier mod in boost2.Data.mods)
       {
-        if (mod.type == ProtoBoostModifier.BoostType.Currency && mod.amount > amount)
+        if (mod.type == BoostModifierType.EventPoints && mod.amount > amount)
         {
           boost1 = boost2;
           amount = mod.amount;

@@ -335,7 +335,7 @@ public class LootTableManager : MonoBehaviour
 		List<BaseReward> rewards = new List<BaseReward>();
 		foreach (KeyValuePair<string, int> kvp in loot)
 		{
-			rewards.Add(new ItemReward(kvp.Key, kvp.Value));
+			rewards.Add(SVProtoDatabase.GetDataByTypeAndId<ProtoHero>(kvp.Key) != null ? new HeroReward(kvp.Key, kvp.Value) : new ItemReward(kvp.Key, kvp.Value));
 		}
 		return rewards;
 	}

@@ -2,8 +2,9 @@ using System;
 using UnityEngine;
 
 /// <summary>
-/// A stage in which an object works for a time before its goods are ready; it reports the start
-/// of the wait and fast finishes the way MillStage and GenericCropStage do.
+/// A stage in which an object works for a time before its goods are ready. Its events (the start
+/// of a wait, a fast finish viewed, a fast finish paid) are those MillStage and GenericCropStage
+/// have, and the stats listen to them the same way.
 /// </summary>
 public class ObjectWaitStage : MonoBehaviour
 {

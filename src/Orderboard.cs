@@ -3,7 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
-using StateSource;
 
 // This is the parent class for all orderboard objects. An orderboard has the possibility to create Orders
 public class Orderboard : AbstractOrderboard

@@ -618,6 +618,15 @@ public class ProtoBoostConfig : ProtoData
 
 	[ProtoMember(13, IsRequired = false)]
 	public ProtoBoostTypeConfig typeData { get; set; }
+
+	/// <summary>
+	/// True when the id is the config's target, or one of the ids a group target (all crops, all
+	/// trees ...) stands for.
+	/// </summary>
+	public bool DoesTarget(string id)
+	{
+		return !string.IsNullOrEmpty(target) && DataHelpers.ExpandIds(new string[] { target }).Contains(id);
+	}
 }
 
 [ProtoDerivedFromData(287, typeof(ProtoData))]

@@ -117,7 +117,7 @@ public class ProtoLoginSeriesReward_Date : ProtoData
     public void CollectReward()
     {
         // Non-timely boosts may be granted for a limited time.
-        if (reward.type == ProtoLoginSeriesReward_Reward.Type.NONTIMELY_BOOST)
+        if (reward.type == ProtoLoginSeriesReward_Reward.Type.BOOST)
         {
             // A duration of -1 means no time limit, so only the date window keeps the boost alive.
             int duration = reward.duration;
@@ -162,7 +162,7 @@ public class ProtoLoginSeriesReward_Date : ProtoData
             // Non-boost rewards stay queued for the user; boosts are collected immediately.
             series.MarkReadyCollect(id);
 
-            if (reward.type == ProtoLoginSeriesReward_Reward.Type.NONTIMELY_BOOST)
+            if (reward.type == ProtoLoginSeriesReward_Reward.Type.BOOST)
             {
                 series.CollectRewards(id, UnityEngine.Vector3.zero);
             }

@@ -37,4 +37,16 @@ public class ProtoRealLeague : ProtoLeague
 	[ProtoIdReferenceValidator(typeof(ProtoLootTable), false, null)]
 	[global::ProtoBuf.ProtoMember(110, IsRequired = false)]
 	public string promoteLootTableId;
+
+	/// <summary>The league's number (its level) as shown beside its name; empty for a league without one.</summary>
+	public string GetLeagueNumber()
+	{
+		return leagueLevel > 0 ? leagueLevel.ToString() : string.Empty;
+	}
+
+	/// <summary>The league's localized name, looked up by its id like any other data name.</summary>
+	public string GetLeagueName()
+	{
+		return this.GetItemName();
+	}
 }

@@ -2,9 +2,10 @@ using System;
 using UnityEngine;
 
 /// <summary>
-/// One task of a quest's status dialog: its description and progress, and a button that buys the
-/// task out for premium currency when the task offers it. A buy-out completes the task and raises
-/// OnTaskBuyout with the currency and amount paid.
+/// One task of a quest's status dialog, with a button that buys the task out for premium currency:
+/// its hardCash less the share already done. The buy-out is confirmed, paid, the task
+/// fast-finished, and OnTaskBuyout raised with the currency and amount paid; without enough
+/// currency the player is offered more.
 /// </summary>
 public class QuestStatusDialogCell : MonoBehaviour
 {
@@ -14,8 +15,6 @@ public class QuestStatusDialogCell : MonoBehaviour
 
 	public SVButtonCallDelegate BuyoutButton;
 
-	public int BuyoutCost;
-
 	private void Start()
 	{
 		if (BuyoutButton != null)
@@ -24,18 +23,41 @@ public class QuestStatusDialogCell : MonoBehaviour
 		}
 	}
 
+	public int BuyoutCost
+	{
+		get
+		{
+			if (Task == null || Task.amount <= 0)
+			{
+				return 0;
+			}
+			int progress = Mathf.Min(Task.runtimeProgress, Task.amount);
+			return progress >= Task.amount ? 0 : Task.hardCash - progress * Task.hardCash / Task.amount;
+		}
+	}
+
 	private void OnBuyout(SVButtonCallDelegate button)
 	{
-		if (Task == null || BuyoutCost <= 0)
+		int cost = BuyoutCost;
+		if (cost <= 0)
 		{
 			return;
 		}
 		string currency = GameProtoDatabase.GetHardCostCurrencyName();
-		InventoryHelper.ConfirmCurrencyDeduction(currency, BuyoutCost, InventoryHelper.Currency, "quest_task_buyout", delegate
+		SVInventory inventory = InventoryHelper.Currency;
+		if (inventory.GetCount(currency) < cost)
 		{
+			SVEngineNotifications.RaiseNeedMorePremiumCurrency("quest_task", Task.quest, InventoryHelper.GetRemainingItemCost(currency, cost, inventory));
+			return;
+		}
+		ProtoQuestTask task = Task;
+		InventoryHelper.ConfirmCurrencyDeduction(currency, cost, inventory, "QuestTaskBuyThrough", delegate
+		{
+			inventory.Remove(currency, cost, "QuestTaskBuyout", task.quest + ":" + task.id);
+			SVQuestManager.Instance.FastFinish(task);
 			if (OnTaskBuyout != null)
 			{
-				OnTaskBuyout(currency, BuyoutCost, Task);
+				OnTaskBuyout(currency, cost, task);
 			}
 		});
 	}

@@ -570,7 +570,7 @@ public class RUXManager : MonoBehaviour, IUserBlobCallbacks2, IUserBlobCallbacks
 		{
 			if (!(genericCropStage == null))
 			{
-				if (genericCropStage.CurrentState == GenericCropStage.CROP_STATE.READY_TO_PLANT)
+				if (genericCropStage.CurrentState == GenericCropState.Idle)
 				{
 					ProtoCrop protoCrop = null;
 					if (lowStockCrops.Count > 0)

@@ -69,7 +69,7 @@ public class RewardWheelDialogViewModel : ViewModelBase, IHardwareBackButtonHand
 		// Slots are created under anchors Anchor1..AnchorN. Data bind indexes are 0-based (i - 1),
 		// while the winning/jackpot state strings are 1-based (i), matching winningSlot and
 		// jackpotSlot.
-		for (int i = 1; i <= RewardWheelModel.TOTAL_SLOTS_NUMBER; i++) 
+		for (int i = 1; i <= RewardWheelModel.NUM_POTENTIAL_REWARDS; i++) 
 		{
 			Transform anchor = prizeWheel.transform.FindChild(ANCHOR_NAME_PREFIX + i);
 			GameObject slot = Instantiate(slotPrefab, anchor);
@@ -111,8 +111,8 @@ public class RewardWheelDialogViewModel : ViewModelBase, IHardwareBackButtonHand
 		Quaternion rot	= Quaternion.Inverse(spinWheel.transform.rotation);
 		rot				*= Quaternion.Euler(0,0,-15);
 		// Undo the wheel's rotation, then shift by -15 degrees so slot edges fall on whole
-		// multiples of the slot width. 360/TOTAL_SLOTS_NUMBER is integer division.
-		int div			= (int) Math.Floor(rot.eulerAngles.z / (360/RewardWheelModel.TOTAL_SLOTS_NUMBER) ) + 1;
+		// multiples of the slot width. 360/NUM_POTENTIAL_REWARDS is integer division.
+		int div			= (int) Math.Floor(rot.eulerAngles.z / (360/RewardWheelModel.NUM_POTENTIAL_REWARDS) ) + 1;
 		// Worked numbers with 12 slots of 30 degrees: z = 45 gives floor(1.5) + 1 = 2, then 2 % 12
 		// + 1 = 3. The result is a 1-based slot in 1..12, and 12 wraps back to 1.
 		div				= div % 12 + 1;
@@ -260,17 +260,17 @@ public class RewardWheelDialogViewModel : ViewModelBase, IHardwareBackButtonHand
 	{
 		// Both lists are indexed by reward number minus 1, not by wheel position.
 		// RandRewardsPlacements maps positions to reward numbers.
-		_rewardIconsList = new List<string>(RewardWheelModel.TOTAL_SLOTS_NUMBER);
-		_rewardsAmountsList = new List<int>(RewardWheelModel.TOTAL_SLOTS_NUMBER);
+		_rewardIconsList = new List<string>(RewardWheelModel.NUM_POTENTIAL_REWARDS);
+		_rewardsAmountsList = new List<int>(RewardWheelModel.NUM_POTENTIAL_REWARDS);
 		
-		for (int i = 1; i <= RewardWheelModel.TOTAL_SLOTS_NUMBER; i++)
+		for (int i = 1; i <= RewardWheelModel.NUM_POTENTIAL_REWARDS; i++)
 		{			
 			KeyValuePair<string,int> firstSlotLoot = _rewardWheelModel.GetSlotFirstLoot(i);
 			string icon;
 						
 			// The last reward number is always the jackpot and always shows JACKPOT_ICON, whatever
 			// its loot.
-			if (i == RewardWheelModel.TOTAL_SLOTS_NUMBER)
+			if (i == RewardWheelModel.NUM_POTENTIAL_REWARDS)
 			{
 				icon = JACKPOT_ICON;
 			}
@@ -806,7 +806,7 @@ public class RewardWheelDialogViewModel : ViewModelBase, IHardwareBackButtonHand
 	{
 		get
 		{
-			string [] icons = new string[RewardWheelModel.TOTAL_SLOTS_NUMBER];
+			string [] icons = new string[RewardWheelModel.NUM_POTENTIAL_REWARDS];
 			for (int i = 0; i < icons.Length; i++) 
 			{
 				// Position i shows the reward whose number is stored at RandRewardsPlacements[i].
@@ -829,7 +829,7 @@ public class RewardWheelDialogViewModel : ViewModelBase, IHardwareBackButtonHand
 	{
 		get
 		{
-			string [] amounts = new string[RewardWheelModel.TOTAL_SLOTS_NUMBER];
+			string [] amounts = new string[RewardWheelModel.NUM_POTENTIAL_REWARDS];
 			for (int i = 0; i < amounts.Length; i++) 
 			{
 				amounts[i] = _rewardsAmountsList[_rewardWheelModel.RandRewardsPlacements[i]-1].ToString();
@@ -870,7 +870,7 @@ public class RewardWheelDialogViewModel : ViewModelBase, IHardwareBackButtonHand
 		get
 		{
 			//returns 1 based index of a potential jackpot
-			return _rewardWheelModel.RandRewardsPlacements.IndexOf(RewardWheelModel.TOTAL_SLOTS_NUMBER)+1;
+			return _rewardWheelModel.RandRewardsPlacements.IndexOf(RewardWheelModel.NUM_POTENTIAL_REWARDS)+1;
 		}
 	}
 

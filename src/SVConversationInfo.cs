@@ -24,6 +24,12 @@ public class SVConversationInfo
 	public string Id { get; private set; }
 	public bool IsSubscribed { get; private set; }
 
+	/// <summary>The id of the last message the player has marked read (SetMarkedReadMessageID).</summary>
+	public long MarkedReadMessageID
+	{
+		get { return markedReadMessageId; }
+	}
+
 	/// <summary>The messages this client has received since it joined, oldest first.</summary>
 	public List<SVConversationMessage> ReceivedMessages
 	{

@@ -19,7 +19,7 @@ public class SeafarerManager : MonoBehaviour, IUserBlobCallbacks2
 	private const string kTradingFTUEFlag = "TradingFTUE_Complete";
 	private const string kExtraSlotFTUEFlag = "ExtraSlotFTUE_Complete";
 	private const string kNPCSellerId = "NPC";
-	private const int kDefaultSyncSeconds = 30 * 60;
+	private const int kDefaultSyncHours = 1;
 	private const int kDefaultItemsForSale = 6;
 	private const int kDefaultDailyBuyLimit = 20;
 
@@ -67,18 +67,11 @@ public class SeafarerManager : MonoBehaviour, IUserBlobCallbacks2
 		InventoryHelper.SetFlag(kTradingFTUEFlag, 1);
 	}
 
-	/// <summary>Expression function: how many sale slots the player starts with (those not for sale).</summary>
+	/// <summary>Expression function: how many sale slots the player has: the initial ones and those bought.</summary>
 	public static object getUnlockedSlots(ProtoExpressionEvalContext evalContext, object[] args)
 	{
-		int slots = 0;
-		foreach (ProtoSeafaringOffer slot in SVProtoDatabase.GetDataByType<ProtoSeafaringOffer>().Values)
-		{
-			if (!slot.forSale)
-			{
-				slots++;
-			}
-		}
-		return slots;
+		int bought = Instance == null ? 0 : Instance._unlockedSlots.Count;
+		return SVProtoDatabase.GetSettingOrDefault("SeafaringInitialOfferSlots", 0) + bought;
 	}
 
 	private void Awake()
@@ -200,7 +193,7 @@ public class SeafarerManager : MonoBehaviour, IUserBlobCallbacks2
 
 	public void UpdateGlobalOfferSync()
 	{
-		_nextGlobalSync = SVTime.CurrentUnix() + SVProtoDatabase.GetSettingOrDefault("SeafaringSyncSeconds", kDefaultSyncSeconds);
+		_nextGlobalSync = SVTime.CurrentUnix() + SVProtoDatabase.GetSettingOrDefault("SeafaringRandomOfferTime", kDefaultSyncHours) * 3600;
 		SVGameManager.RequestSaveUserBlob();
 	}
 

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using ExtensionMethods;
 using IAPExtension;
 using Legacy.Wellezo.Zdk.ZLocalization;
 using UnityEngine;

@@ -30,7 +30,7 @@ public class SocialGiftManager : MonoBehaviour, IUserBlobCallbacks2
 
 	private const string kFeatureTimeKey = "gifting";
 	private const string kSunshineTag = "sunshine";
-	private const string kExpirySetting = "SocialGiftExpirySeconds";
+	private const string kExpirySetting = "GiftingExpirySeconds";
 	private const long kDefaultExpirySeconds = 7 * 24 * 60 * 60;
 	private const int kRequestEntityType = 1;
 	private const string kAcceptedKey = "accepted";

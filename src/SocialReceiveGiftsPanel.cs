@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using Legacy.Wellezo.Zdk.MarketV2Entity;
 using Legacy.Wellezo.Zdk.ZLocalization;
-using FarmHero;
 using System.Linq;
 
 /// <summary>

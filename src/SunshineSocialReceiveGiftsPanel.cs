@@ -1,6 +1,5 @@
 using Legacy.Wellezo.Zdk.MarketV2Entity;
 using Legacy.Wellezo.Zdk.ZLocalization;
-using FarmHero;
 
 public class SunshineSocialReceiveGiftsPanel : SocialReceiveGiftsPanel
 {

@@ -158,7 +158,7 @@ public class UpdateableOrderDetailViewModel : OrderDetailViewModel
             }
 
             long endTimestamp = orderboard.FillCooldownEndTimeSeconds;
-            return Metagame.SVTime.SecondsUntil(endTimestamp);
+            return SVTime.SecondsUntil(endTimestamp);
         }
     }
 

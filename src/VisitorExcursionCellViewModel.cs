@@ -187,7 +187,7 @@ public class VisitorExcursionCellViewModel : ViewModelBase
 	{
 		// Each action only runs in the matching slot state, so a stale tap on a cell whose state
 		// has changed does nothing.
-		if(_model.State == VisitorSlotModel.VisitorSlotState.VISITOR)
+		if(_model.State == VisitorSlotModel.VisitorSlotState.ACTIVE)
 		{
 			_model.PanToVisitor(false);
 			SVUIManager.Instance.CloseAllDialogs();

@@ -112,7 +112,7 @@ public class VisitorGameboardViewModel : ViewModelBase
         {
             // Null unless the visitor is at its spawn node, so Order, SlotIndex and Visual read as
             // empty while it moves.
-            if(_visitor != null && _visitor.State == VisitorSlotModel.VisitorState.AT_SPAWN_NODE)
+            if(_visitor != null && _visitor.State == VisitorSlotModel.VisitorSlotState.ACTIVE)
             {
                 return _visitor;
             }

@@ -1,4 +1,3 @@
-using Metagame;
 
 public class WholesalerActiveViewModel : WholesalerBaseViewModel
 {
@@ -105,7 +104,7 @@ public class WholesalerActiveViewModel : WholesalerBaseViewModel
 			}
 
 			long endTimestamp = _orderboard.ExpirationTimestamp;
-			return Metagame.SVTime.SecondsUntil(endTimestamp);
+			return SVTime.SecondsUntil(endTimestamp);
 		}
 	}
 

@@ -51,7 +51,7 @@ public class WholesalerBaseViewModel : ViewModelBase
             {
                 AbstractOrderboard.AllOrdersUpdated += OnOrdersUpdated;
                 AbstractOrderboard.OrderUpdated += OnOrderUpdated;
-                Metagame.SVEngineNotifications.ResourceChanged += OnResourceChanged;
+                SVEngineNotifications.ResourceChanged += OnResourceChanged;
             }
 		}
 	}
@@ -63,7 +63,7 @@ public class WholesalerBaseViewModel : ViewModelBase
         // harmless for C# events.
         AbstractOrderboard.AllOrdersUpdated -= OnOrdersUpdated;
         AbstractOrderboard.OrderUpdated -= OnOrderUpdated;
-        Metagame.SVEngineNotifications.ResourceChanged -= OnResourceChanged;
+        SVEngineNotifications.ResourceChanged -= OnResourceChanged;
         SVGameManager.VisitModeChanged -= SVGameManager_VisitModeChanged;
     }
 
@@ -245,6 +245,6 @@ public class WholesalerBaseViewModel : ViewModelBase
 	public bool IsAvailable
 	{
 		// The board counts as available only while the current time is strictly before expiration.
-		get { return Metagame.SVTime.CurrentUnix() < _orderboard.ExpirationTimestamp; }
+		get { return SVTime.CurrentUnix() < _orderboard.ExpirationTimestamp; }
 	}
 }

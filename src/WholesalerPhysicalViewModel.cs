@@ -38,7 +38,7 @@ public class WholesalerPhysicalViewModel : WholesalerBaseViewModel
 		AbstractOrderboard.CooldownEnded += HandleStateChange;
 		OrderboardManager.OrderboardsLoaded += OrderboardManager_OrderboardsLoaded;
 		AbstractOrderboard.Unlocked += HandleUnlocked;
-        Metagame.SVEngineNotifications.GameDidLoad += HandleGameDidLoad;
+        SVEngineNotifications.GameDidLoad += HandleGameDidLoad;
 		SVGameManager.VisitModeChanged += VisitModeChanged;
 	}
 
@@ -70,7 +70,7 @@ public class WholesalerPhysicalViewModel : WholesalerBaseViewModel
 		AbstractOrderboard.CooldownEnded -= HandleStateChange;
 		OrderboardManager.OrderboardsLoaded -= OrderboardManager_OrderboardsLoaded;
 		AbstractOrderboard.Unlocked -= HandleUnlocked;
-        Metagame.SVEngineNotifications.GameDidLoad -= HandleGameDidLoad;
+        SVEngineNotifications.GameDidLoad -= HandleGameDidLoad;
 		SVGameManager.VisitModeChanged -= VisitModeChanged;
 	}
 

@@ -1,0 +1,26 @@
+using System.Globalization;
+using Legacy.Wellezo.Zdk.ZLocalization;
+using Legacy.Wellezo.Zdk.ZLocalization.Command;
+using Xunit;
+
+namespace Game.Tests
+{
+    public class GameSystemsTests
+    {
+        [Fact]
+        public void LocalizerFillsTokensWithContractionsAndLocaleNumbers()
+        {
+            string package = "<package locale=\"fr_FR\">" +
+                "<bundle name=\"Dialogs\"><string key=\"Gift\">Cadeau {de item} pour {name} : {n}</string></bundle>" +
+                "<bundle name=\"Item\"><string key=\"apple_name\">les pommes</string></bundle></package>";
+            new ConfigureLocalization().Execute("fr_FR", package);
+
+            // "de" + "les pommes" contracts to "des pommes"; the number takes the French grouping.
+            string expected = "Cadeau des pommes pour Ann : " + 12345.ToString("#,0", new CultureInfo("fr-FR"));
+            Assert.Equal(expected, ZLoc.T2("Dialogs", "Gift", "item", ZLoc.TK("Item", "apple_name"), "name", ZLoc.TN("Ann"), "n", 12345));
+            Assert.Equal("fr_FR", ZLoc.Locale.Code);
+            // A string the package lacks reads as its key.
+            Assert.Equal("Missing", ZLoc.T("Dialogs", "Missing"));
+        }
+    }
+}
