@@ -227,13 +227,13 @@ public class SVGameManager : MonoBehaviour
 		{
 			return;
 		}
+		// A component that has nothing saved yet (a fresh game) keeps the state it starts with.
 		object entry;
-		Dictionary<string, object> membersAndValues = null;
-		if (blobData.TryGetValue(registration.BlobKey, out entry))
+		Dictionary<string, object> membersAndValues;
+		if (blobData.TryGetValue(registration.BlobKey, out entry) && (membersAndValues = entry as Dictionary<string, object>) != null)
 		{
-			membersAndValues = entry as Dictionary<string, object>;
+			registration.Component.RestoreFromBlobData(membersAndValues);
 		}
-		registration.Component.RestoreFromBlobData(membersAndValues ?? new Dictionary<string, object>());
 	}
 
 	private void LateUpdate()

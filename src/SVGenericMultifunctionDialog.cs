@@ -4,8 +4,8 @@ using Legacy.Wellezo.Zdk.ZLocalization;
 using UnityEngine;
 
 /// <summary>
-/// The general message dialog: a title, a body and up to Buttons.Length buttons, each with its
-/// callback. Texts are given as text keys (localized, with replacements) or as raw text. It can
+/// The general message dialog: a title, a body and up to Buttons.Length buttons (an OK button
+/// when none is given), each with its callback. Texts are given as text keys (localized, with replacements) or as raw text. It can
 /// show a waiting state instead of its buttons, close on any button or on a tap outside, and maps
 /// the hardware back button to one of its buttons.
 /// </summary>
@@ -13,6 +13,7 @@ public class SVGenericMultifunctionDialog : MonoBehaviour, IHardwareBackButtonHa
 {
 	private const string LocPackage = "Dialogs";
 	private const int FrontDepthOffset = 1000;
+	private const string DefaultButtonKey = "OK";
 
 	public UILabel TitleLabel;
 	public UILabel BodyLabel;
@@ -191,7 +192,7 @@ public class SVGenericMultifunctionDialog : MonoBehaviour, IHardwareBackButtonHa
 	{
 		_title = title ?? string.Empty;
 		_body = body ?? string.Empty;
-		_buttons = buttons ?? new string[0];
+		_buttons = buttons != null && buttons.Length > 0 ? buttons : new string[] { _localized ? DefaultButtonKey : ZLoc.T(LocPackage, DefaultButtonKey) };
 		Refresh();
 	}
 

@@ -9,7 +9,8 @@ public static class SVZDKInitializer
 {
 	public static IEnumerator Initialize()
 	{
-		// Starting the session manager signs the player in anonymously.
+		// The SDK's scene object, then the session manager, which signs the player in anonymously.
+		ZDKComponent.Initialize();
 		WellezoUsersessionManager sessions = WellezoUsersessionManager.Singleton;
 		SVTimers.SetMilestone("ZDK started", "Startup");
 		yield break;

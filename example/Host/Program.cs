@@ -34,7 +34,7 @@ static class Program
         typeof(MotdManager), typeof(NeighborVisitManager), typeof(ObstacleDragController),
         typeof(OrderboardManager), typeof(PickWindowManager), typeof(PlayerPurchaseTracker),
         typeof(PrizeBoxV2Manager), typeof(RUXManager), typeof(RewardWheelManager), typeof(SVActionManager),
-        typeof(SVBranchManager), typeof(SVFlyOffTextManager), typeof(SVGuitarPickManager),
+        typeof(SVFlyOffTextManager), typeof(SVGuitarPickManager),
         typeof(SVParticleEffectManager), typeof(SVQuestManager), typeof(SVRtsCameraController),
         typeof(SVSpecialEventManager), typeof(SVTouchManager), typeof(SeafarerManager),
         typeof(SeedDragController), typeof(SelfDestructingItems), typeof(SharedInstanceManager),
@@ -50,8 +50,11 @@ static class Program
 
     static int Main(string[] args)
     {
-        int frameLimit = args.Length > 0 ? int.Parse(args[0]) : 2000;
+        int frameLimit = args.Length > 0 ? int.Parse(args[0]) : 5000;
         HostLoop.RegisterScene("Assets/Scenes/Globals.unity", LoadGlobals);
+        // What the loading screen would show.
+        SVStartupManager.LoadingScreenProgressFunc = (locKey, progress, replacements) =>
+            Debug.Log(string.Format("[frame {0}] {1} {2:P0}", Time.frameCount, locKey, progress));
 
         GameObject bootstrapObject = new GameObject("SVBootstrap");
         SVBootstrap bootstrap = bootstrapObject.AddComponent<SVBootstrap>();
