@@ -235,6 +235,8 @@ public class SVUIManager : MonoBehaviour
 			_openDialogs.Remove(dialog);
 			dialog.NotifyClosed();
 		}
+		// The dialog's own scripts hear of it before it goes.
+		go.SendMessage("OnDialogClosing", SendMessageOptions.DontRequireReceiver);
 		go.transform.parent = null;
 		Destroy(go);
 		if (addingBack)
