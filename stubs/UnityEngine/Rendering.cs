@@ -12,7 +12,6 @@ namespace UnityEngine
         public bool orthographic;
         public float orthographicSize = 5f;
         public float nearClipPlane = 0.3f;
-        public float farClipPlane = 1000f;
         // the first enabled camera tagged MainCamera
         public static Camera main
         {

@@ -23,7 +23,6 @@ namespace UnityEngine.SceneManagement
             scenes[Path.GetFileNameWithoutExtension(name)] = load;
         }
 
-        public static void LoadScene(string sceneName) { LoadScene(sceneName, LoadSceneMode.Single); }
 
         public static void LoadScene(string sceneName, LoadSceneMode mode)
         {

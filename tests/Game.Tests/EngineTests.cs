@@ -61,5 +61,44 @@ namespace Game.Tests
                 "Update 2", "OnDisable", "OnDestroy"
             }, log);
         }
+        class Crate : MonoBehaviour
+        {
+            public static int woken;
+            public int apples;
+            public Transform lid;
+
+            void Awake() { woken++; }
+        }
+
+        [Fact]
+        public void InstantiateCopiesTheTreeWithItsReferencesAndInactiveObjectsWaitToWake()
+        {
+            Crate.woken = 0;
+            GameObject original = new GameObject("Crate");
+            original.SetActive(false);
+            GameObject lid = new GameObject("Lid");
+            lid.transform.parent = original.transform;
+            lid.transform.localPosition = new Vector3(0f, 1f, 0f);
+            Crate crate = original.AddComponent<Crate>();
+            crate.apples = 3;
+            crate.lid = lid.transform;
+            Assert.Equal(0, Crate.woken);
+            original.SetActive(true);
+            Assert.Equal(1, Crate.woken);
+
+            Crate copy = Object.Instantiate(crate, new Vector3(5f, 0f, 0f), Quaternion.identity);
+            Assert.Equal(2, Crate.woken);
+            Assert.Equal(3, copy.apples);
+            // A reference into the copied tree points at the copy.
+            Assert.Same(copy.transform, copy.lid.parent);
+            Assert.Equal(new Vector3(5f, 1f, 0f), copy.lid.position);
+
+            // Destroying an object destroys its children, and nothing of the copy.
+            Object.Destroy(original);
+            HostLoop.RunFrame();
+            Assert.True(lid == null);
+            Assert.True(copy.lid != null);
+            Object.DestroyImmediate(copy.gameObject);
+        }
     }
 }

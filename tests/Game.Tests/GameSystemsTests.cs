@@ -22,5 +22,21 @@ namespace Game.Tests
             // A string the package lacks reads as its key.
             Assert.Equal("Missing", ZLoc.T("Dialogs", "Missing"));
         }
+        [Fact]
+        public void CountedTokensTakeThePluralFormOfTheLanguage()
+        {
+            string package = "<package locale=\"ru_RU\"><bundle name=\"Dialogs\"><string key=\"Have\">{item}</string></bundle>" +
+                "<bundle name=\"Item\"><string key=\"apple\" one=\"1\" few=\"2-4\" many=\"5+\">apples</string></bundle></package>";
+            new ConfigureLocalization().Execute("ru_RU", package);
+
+            Assert.Equal("1", ZLoc.T2("Dialogs", "Have", "item", ZLoc.TK("Item", "apple", "", 21)));
+            Assert.Equal("2-4", ZLoc.T2("Dialogs", "Have", "item", ZLoc.TK("Item", "apple", "", 3)));
+            Assert.Equal("5+", ZLoc.T2("Dialogs", "Have", "item", ZLoc.TK("Item", "apple", "", 11)));
+            // Without a count, the plain string.
+            Assert.Equal("apples", ZLoc.T2("Dialogs", "Have", "item", ZLoc.TK("Item", "apple")));
+
+            // 1 day, 2 hours and 3 minutes, written with at most two units.
+            Assert.Equal("1d 2h", LocaleFormatter.formatRelativeTime(86400 + 7200 + 180, "%mhdy", 2));
+        }
     }
 }

@@ -5,20 +5,50 @@ namespace Game.Tests
 {
 	public class GameUiTests
 	{
+		// A label under a view model shows its property once the view model is initialized, and again
+		// when the view model reports a change, as long as the bind requirement lets it.
 		[Fact]
-		public void AHermiteCurveRunsFromTheFirstWaypointToTheSecond()
+		public void LabelBinderShowsTheViewModelPropertyWhenItChanges()
 		{
-			Transform from = new GameObject("A").transform;
-			Transform to = new GameObject("B").transform;
-			to.position = new Vector3(10f, 0f, 0f);
-			HermiteCurve curve = new HermiteCurve(from, to) { IsNormalized = true };
-			Transform mover = new GameObject("Mover").transform;
+			GameObject cache = new GameObject("ViewModelCacheManager");
+			cache.AddComponent<ViewModelCacheManager>();
+			GameObject view = new GameObject("View");
+			TestViewModel model = view.AddComponent<TestViewModel>();
+			model.testString = "hay";
+			GameObject child = new GameObject("Label");
+			child.transform.parent = view.transform;
+			UILabel label = child.AddComponent<UILabel>();
+			UILabelBinder binder = child.AddComponent<UILabelBinder>();
+			binder.bindEvents = BindEvents.Start;
+			binder.format = "{0}!";
+			binder.bindProperties = new[] { new BindPropertyIndexPair { property = "getTestString" } };
+			// Binds while the property is not "corn".
+			binder.bindRequirements = new BindRequirements
+			{
+				checkRequirements = true, negateLogic = true, requirementProperty = "getTestString", requiredValue = "corn"
+			};
+			try
+			{
+				HostLoop.RunFrame();
+				Assert.Same(model, binder.hostViewModel);
+				Assert.True(model.IsInitialized);
+				Assert.Equal("hay!", label.text);
 
-			curve.LerpTransform(0f, mover, Vector3.zero, false);
-			Assert.True(Vector3.Distance(mover.position, from.position) < 0.001f);
-			curve.LerpTransform(1f, mover, Vector3.zero, false);
-			Assert.True(Vector3.Distance(mover.position, to.position) < 0.001f);
-			Assert.True(curve.ApproximateArcLength >= 10f - 0.001f);
+				model.testString = "wheat";
+				Assert.Equal("hay!", label.text);
+				model.NotifyPropertyChanged("getTestString");
+				Assert.Equal("wheat!", label.text);
+
+				model.testString = "corn";
+				model.NotifyPropertyChanged("getTestString");
+				Assert.Equal("wheat!", label.text);
+			}
+			finally
+			{
+				Object.DestroyImmediate(view);
+				Object.DestroyImmediate(cache);
+				ViewModelCacheManager.Instance = null;
+			}
 		}
 	}
 }

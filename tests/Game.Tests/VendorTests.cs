@@ -1,46 +1,53 @@
 using System.Collections.Generic;
-using Legacy.Wellezo.Zdk.GuildsModelV2;
-using Legacy.Wellezo.Zdk.GuildsV2;
+using UnityEngine;
 using Xunit;
 
 namespace Game.Tests
 {
 	public class VendorTests
 	{
-		// The calls AllianceInfo.Create and AllianceManager.SearchExtendedNew make to the guild
-		// service: a club created by the signed-in player is found by a search for its name.
-		[Fact]
-		public void CreatedGuildComesBackFromSearch()
+		static List<AllianceInfo> Search(string name, bool publicOnly)
 		{
-			string createdId = null;
-			Guild.Create(
-				new GuildCreateParameters("Sunny Acres", "we farm")
-				{
-					Meta = { { "banner", "flag_3" }, { "levelRequirement", 5L }, { "language", "en_US" } },
-					InviteStatus = GuildInviteStatus.OPEN
-				},
-				cba =>
-				{
-					Assert.Equal(Result.Success, cba.Result);
-					createdId = cba.ResponseContainer.SingleItem.GuildId;
-				});
-			Assert.NotNull(createdId);
+			List<AllianceInfo> found = null;
+			AllianceManager.SearchExtendedNew(name, "en_US", null, 29, publicOnly, 0, 20, (result, alliances) => found = alliances);
+			Assert.NotNull(found);
+			return found;
+		}
 
-			var customRanges = new Dictionary<string, CustomRange> { { "memberCount", new CustomRange(1, 29) } };
-			var searchParameters = new Dictionary<string, string> { { "language", "en_US" }, { "inviteStatus", "open" } };
-			var sortCriteria = new List<SortCriteria> { new SortCriteria("knightsDonated", true) };
-			List<GuildDataModel> found = null;
-			Search.SearchByGuildName("sunny", false, null, 0, 20, searchParameters, customRanges, sortCriteria, null,
-				delegate(CallbackArgs<SearchResultSet<GuildDataModel>> cba)
-				{
-					Assert.Equal(Result.Success, cba.Result);
-					found = cba.ResponseContainer.SingleItem.ResultSet;
-				});
+		// A co-op created through AllianceInfo.Create is found by AllianceManager's search, through the
+		// guild service stand-in; a search for public co-ops leaves out a private one.
+		[Fact]
+		public void CreatedCoOpComesBackFromTheSearch()
+		{
+			GameObject statsObject = new GameObject("StatManager");
+			statsObject.SetActive(false);
+			statsObject.AddComponent<StatManager>();
+			List<string> joined = new List<string>();
+			AllianceManager.AllianceJoinHandler onJoin = (allianceId, isOwner) => joined.Add(allianceId);
+			AllianceManager.AllianceJoin += onJoin;
+			try
+			{
+				AllianceInfo.Create("Sunny Hollow", "invite only", "flag_1", 1, "en_US", true, null);
+				AllianceInfo hollow = Assert.Single(Search("sunny", false));
+				Assert.Empty(Search("sunny", true));
+				// A player is in one co-op at a time: leave it before creating the next.
+				hollow.Leave(null);
 
-			GuildDataModel guild = Assert.Single(found, g => g.GuildId == createdId);
-			Assert.Equal("Sunny Acres", guild.Name);
-			Assert.Equal(1, guild.MemberCount);
-			Assert.Equal(GuildInviteStatus.OPEN, guild.InviteStatus);
+				AllianceInfo.Create("Sunny Acres", "we farm", "flag_3", 5, "en_US", false, null);
+				Assert.Equal(2, joined.Count);
+				AllianceInfo open = Assert.Single(Search("sunny", true));
+				Assert.Equal(joined[1], open.Id);
+				Assert.Equal("Sunny Acres", open.Name);
+				Assert.Equal("flag_3", open.BannerIcon);
+				Assert.Equal(5, open.LevelRequirement);
+				Assert.Equal(1, open.MemberCount);
+			}
+			finally
+			{
+				AllianceManager.AllianceJoin -= onJoin;
+				Object.DestroyImmediate(statsObject);
+				StatManager.Instance = null;
+			}
 		}
 	}
 }
