@@ -31,11 +31,6 @@ public class AllianceJoinSuccessDialog : MonoBehaviour
 		}
 	}
 
-	public void OnConfirmClick()
-	{
-		SVUIManager.Instance.CloseDialog(gameObject);
-	}
-
 	private void OnDestroy()
 	{
 		Action onClosed = _onClosed;

@@ -24,12 +24,6 @@ public class AttachAndAnimate : MonoBehaviour
 		}
 	}
 
-	public void Setup(string prefabPath, string animation)
-	{
-		animationName = animation;
-		PrefabPath = prefabPath;
-	}
-
 	public void Setup(GameObject prefab, string animation)
 	{
 		animationName = animation;

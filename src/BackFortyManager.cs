@@ -98,16 +98,6 @@ public class BackFortyManager : MonoBehaviour
 		SVGameManager.RequestSaveUserBlob();
 	}
 
-	/// <summary>
-	/// Goods from the web farm that did not fit in the barn wait here until sold.
-	/// </summary>
-	public void ReceiveGoods(string itemId, int amount)
-	{
-		int waiting;
-		_waitingGoods.TryGetValue(itemId, out waiting);
-		_waitingGoods[itemId] = waiting + amount;
-	}
-
 	public int GetBarnFullSellPrice()
 	{
 		int price = 0;

@@ -44,6 +44,7 @@ public class BackPorchManager : MonoBehaviour, IUserBlobCallbacksSimple
 	{
 		_stored[itemId] = GetStoredCount(itemId) + 1;
 		SVGameManager.RequestSaveUserBlob();
+		SVEngineNotifications.RaiseEntityStored(itemId);
 	}
 
 	public void UnstoreItem(string itemId)

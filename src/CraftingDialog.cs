@@ -12,11 +12,6 @@ public class CraftingDialog : ViewModelBase
 	private string _workshopId;
 	private string _selectedItemId;
 
-	public WorkshopCollect Workshop
-	{
-		get { return _parent as WorkshopCollect; }
-	}
-
 	public string SelectedItemId
 	{
 		get { return _selectedItemId; }

@@ -135,12 +135,6 @@ public class CraftingEventV2Manager : EventTypeV2Manager
 			return phase.unlockExpression == null || _boughtPhases.Contains(phase.phaseId) || phase.unlockExpression.EvaluateOrDefault(false);
 		}
 
-		public void UnlockPhase(ProtoCraftingEventV2Phase phase)
-		{
-			_boughtPhases.Add(phase.phaseId);
-			SVGameManager.RequestSaveUserBlob();
-		}
-
 		/// <summary>
 		/// Starts the current phase's quest when its gate is open; moves past a phase whose quest
 		/// is complete.

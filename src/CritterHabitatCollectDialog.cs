@@ -11,18 +11,12 @@ public class CritterHabitatCollectDialog : MonoBehaviour
 	public UILabel TitleLabel;
 	public UILabel SubtitleLabel;
 
-	private Dictionary<string, int> _lootItems;
 	private Action _onCollect;
-
-	public Dictionary<string, int> LootItems
-	{
-		get { return _lootItems; }
-	}
 
 	public void Setup(Dictionary<string, int> lootItems, CritterHabitat habitat, string title, string subtitle, Action onCollect)
 	{
-		_lootItems = lootItems;
 		_onCollect = onCollect;
+
 		if (TitleLabel != null && title != null)
 		{
 			TitleLabel.text = title;

@@ -6,11 +6,6 @@ public class CritterHabitatFeedCell : ViewModelBase
 {
 	private string _feedId;
 
-	public string FeedId
-	{
-		get { return _feedId; }
-	}
-
 	public int Count
 	{
 		get { return string.IsNullOrEmpty(_feedId) ? 0 : InventoryHelper.Currency.GetCount(_feedId); }

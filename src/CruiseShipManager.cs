@@ -164,6 +164,8 @@ public class CruiseShipManager : MonoBehaviour, IUserBlobCallbacksSimple
 		{
 			OnCruiseShipStateMachineTransition(MyContext, args.TargetState);
 		}
+		if (args.TargetState is CruiseShipActiveState) SVEngineNotifications.RaiseCruiseShipStarted();
+		else if (args.SourceState is CruiseShipActiveState) SVEngineNotifications.RaiseCruiseShipEnded();
 	}
 
 	public CruiseShipContext GetContext()

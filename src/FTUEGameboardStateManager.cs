@@ -1,9 +1,8 @@
 using System;
-using System.Collections.Generic;
 
 /// <summary>
 /// The state that FTUE steps set for groups of gameboard objects (shown, hidden, highlighted ...),
-/// kept per group and announced to the objects of the group.
+/// announced to the objects of the group.
 /// </summary>
 public class FTUEGameboardStateManager
 {
@@ -16,17 +15,8 @@ public class FTUEGameboardStateManager
 
 	public event Action<string, string> FTUEGameboardStateChanged;
 
-	private readonly Dictionary<string, string> _groupStates = new Dictionary<string, string>();
-
-	public string GetState(string groupName)
-	{
-		string state;
-		return _groupStates.TryGetValue(groupName, out state) ? state : null;
-	}
-
 	public void RaiseFTUEGameboardStateChange(string groupName, string stateName)
 	{
-		_groupStates[groupName] = stateName;
 		if (FTUEGameboardStateChanged != null)
 		{
 			FTUEGameboardStateChanged(groupName, stateName);

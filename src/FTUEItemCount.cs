@@ -3,15 +3,5 @@
 /// </summary>
 public class FTUEItemCount : ViewModelBase
 {
-	public string itemId;
-
-	public int Count
-	{
-		get { return string.IsNullOrEmpty(itemId) ? 0 : InventoryHelper.Currency.GetCount(itemId); }
-	}
-
-	public void Refresh()
-	{
-		NotifyPropertyChanged("Count");
-	}
 }
+

@@ -4,8 +4,9 @@ using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>
-/// Shows the rewards to collect with a title and subtitle, and a warning when collecting removes
-/// temporary animals. Collecting runs the caller's callback once and closes the dialog.
+/// Shows a title and subtitle for rewards to collect, and a warning when collecting removes
+/// temporary animals. Collecting runs the caller's callback, which grants the loot, once and
+/// closes the dialog.
 /// </summary>
 public class FarmSceneCollectDialog : MonoBehaviour
 {
@@ -13,28 +14,19 @@ public class FarmSceneCollectDialog : MonoBehaviour
 	public UILabel SubtitleLabel;
 	public GameObject DeleteWarning;
 
-	private Dictionary<string, int> _items;
 	private Action _onCollect;
 	private float _collectDelay;
 
-	public Dictionary<string, int> Items
-	{
-		get { return _items; }
-	}
-
-	/// <summary>
-	/// Shows what the loot table would give; the caller grants the loot in its callback.
-	/// </summary>
 	public void Setup(string lootTableId, string title, string subtitle, string icon, string prefab, bool withDeleteWarning, Action onCollect)
 	{
-		Setup(LootTableManager.Instance.PeekDoobers(lootTableId), title, subtitle, withDeleteWarning, onCollect);
+		Setup(null, title, subtitle, withDeleteWarning, onCollect);
 	}
 
 	/// <summary>collectDelay: seconds the reward presentation runs after the collect button before the callback.</summary>
 	public void Setup(Dictionary<string, int> items, string title, string subtitle, bool withDeleteWarning, Action onCollect, float collectDelay = 0f)
 	{
-		_items = items;
 		_onCollect = onCollect;
+
 		_collectDelay = collectDelay;
 		if (TitleLabel != null && title != null)
 		{

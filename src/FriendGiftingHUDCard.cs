@@ -13,13 +13,6 @@ public class FriendGiftingHUDCard : MonoBehaviour
 	public UILabel CountLabel;
 	public GameObject InviteIcon;
 
-	private readonly List<Friend> _friends = new List<Friend>();
-
-	public List<Friend> Friends
-	{
-		get { return _friends; }
-	}
-
 	/// <summary>
 	/// A new card on the UI, hidden until its owner shows it; null when the prefab is missing.
 	/// </summary>
@@ -40,14 +33,10 @@ public class FriendGiftingHUDCard : MonoBehaviour
 
 	public void Setup(List<Friend> friends, bool isInvite = false)
 	{
-		_friends.Clear();
-		if (friends != null)
-		{
-			_friends.AddRange(friends);
-		}
 		if (CountLabel != null)
 		{
-			CountLabel.text = _friends.Count.ToString(System.Globalization.CultureInfo.InvariantCulture);
+			int count = friends != null ? friends.Count : 0;
+			CountLabel.text = count.ToString(System.Globalization.CultureInfo.InvariantCulture);
 		}
 		if (InviteIcon != null)
 		{

@@ -2,8 +2,8 @@ using System;
 using System.Collections.Generic;
 
 /// <summary>
-/// One game of chance: its proto data and where the game is. Granting a reward adds its items to
-/// the player's currency inventory and raises RewardGrantedForModel.
+/// One game of chance: its proto data and where the game is. RewardGrantedForModel reports a
+/// reward granted for it.
 /// </summary>
 public class GameOfChanceModel
 {
@@ -49,16 +49,4 @@ public class GameOfChanceModel
 		return _protoData;
 	}
 
-	public void GrantReward(Reward reward)
-	{
-		foreach (KeyValuePair<string, int> item in reward.GetReward())
-		{
-			InventoryHelper.Currency.Add(item.Key, item.Value, _protoData.id + "_reward");
-		}
-		State = GameState.Finished;
-		if (RewardGrantedForModel != null)
-		{
-			RewardGrantedForModel(this, reward);
-		}
-	}
 }

@@ -189,6 +189,7 @@ public class GraphManager : MonoBehaviour, IUserBlobCallbacksSimple
 		{
 			Invites.AddOutgoingInvite(playerId);
 		}
+		SVEngineNotifications.RaiseFriendsDataUpdated(false);
 	}
 
 	private static List<string> Ids(Dictionary<string, object> data, string key)

@@ -3,8 +3,8 @@ using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>
-/// The shop dialog of a merchant. Setup gives it the merchant's manager; selling an offer goes
-/// through the manager and raises OfferChanged, so the merchant's visual can update.
+/// The shop dialog of a merchant. Setup gives it the merchant's manager, whose offers it shows;
+/// OfferChanged tells the merchant's visual that an offer changed.
 /// </summary>
 public class MerchantDialog : MonoBehaviour
 {
@@ -20,17 +20,5 @@ public class MerchantDialog : MonoBehaviour
 	public void Setup(MerchantManagerComponent merchantManager)
 	{
 		_merchantManager = merchantManager;
-	}
-
-	/// <summary>
-	/// The sell button of an offer's cell.
-	/// </summary>
-	public void SellOffer(MerchantOffer offer, Vector3 dooberStartPosition)
-	{
-		_merchantManager.Sell(offer, dooberStartPosition, false);
-		if (OfferChanged != null)
-		{
-			OfferChanged();
-		}
 	}
 }

@@ -1,9 +1,9 @@
 using UnityEngine;
 
 /// <summary>
-/// The message that asks the player to rate the game. Rating answers it for good; "later" asks
-/// again after LaterDays days. canShowRateGameMotd (an expression function) tells whether it may
-/// be shown now.
+/// The message that asks the player to rate the game. canShowRateGameMotd (an expression function)
+/// tells whether it may be shown now: never once the player has rated, and LaterDays days after a
+/// "later".
 /// </summary>
 public class RateThisGamePanel : MonoBehaviour
 {
@@ -20,19 +20,5 @@ public class RateThisGamePanel : MonoBehaviour
 		long later;
 		long.TryParse(PlayerPrefs.GetString(LaterPref, "0"), out later);
 		return SVTime.CurrentUnix() - later >= LaterDays * 86400L;
-	}
-
-	private void OnRateClick()
-	{
-		PlayerPrefs.SetInt(RatedPref, 1);
-		StatManager.Instance.TrackCount("hud_clicks", "motd", "rate_game", "rate", 1);
-		SVUIManager.Instance.CloseDialog(NGUITools.FindInParents<SVDialog>(gameObject).gameObject);
-	}
-
-	private void OnLaterClick()
-	{
-		PlayerPrefs.SetString(LaterPref, SVTime.CurrentUnix().ToString());
-		StatManager.Instance.TrackCount("hud_clicks", "motd", "rate_game", "later", 1);
-		SVUIManager.Instance.CloseDialog(NGUITools.FindInParents<SVDialog>(gameObject).gameObject);
 	}
 }

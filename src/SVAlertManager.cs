@@ -57,6 +57,7 @@ public class SVAlertManager
 		}
 		_alerts.Add(new KeyValuePair<string, string>(id, category));
 		Changed();
+		SVEngineNotifications.RaiseAlertAdd(id, category);
 	}
 
 	public bool AlertExistsForIdAndCategory(string id, string category)

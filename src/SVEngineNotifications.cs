@@ -179,6 +179,36 @@ public static class SVEngineNotifications
 		if (EntityUnstored != null) EntityUnstored(itemId);
 	}
 
+	public static void RaiseEntityStored(string itemId)
+	{
+		if (EntityStored != null) EntityStored(itemId);
+	}
+
+	public static void RaiseFriendsDataUpdated(bool error)
+	{
+		if (FriendsDataUpdated != null) FriendsDataUpdated(error);
+	}
+
+	public static void RaiseAlertAdd(string id, string category)
+	{
+		if (AlertAdd != null) AlertAdd(id, category);
+	}
+
+	public static void RaiseUICloseDialog(string dialogId)
+	{
+		if (UICloseDialog != null) UICloseDialog(dialogId);
+	}
+
+	public static void RaiseCruiseShipStarted()
+	{
+		if (CruiseShipStarted != null) CruiseShipStarted();
+	}
+
+	public static void RaiseCruiseShipEnded()
+	{
+		if (CruiseShipEnded != null) CruiseShipEnded();
+	}
+
 	public static void RaiseExperimentsPulled()
 	{
 		if (ExperimentsPulled != null) ExperimentsPulled();

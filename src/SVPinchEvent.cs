@@ -1,5 +1,4 @@
-/// <summary>Two fingers moving apart or together; Delta is the change of their distance.</summary>
+/// <summary>Two fingers moving apart or together.</summary>
 public class SVPinchEvent : SVGestureEvent
 {
-	public float Delta;
 }

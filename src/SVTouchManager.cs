@@ -2,9 +2,9 @@ using System;
 using UnityEngine;
 
 /// <summary>
-/// The game board's touch input. While ProcessInput is on, a gesture on an object goes to every
-/// listener of Gesture and then to the object's touch behaviours until one uses it. It also
-/// turns screen points into points on the ground (the plane y = 0) as the main camera sees them.
+/// The game board's touch input: Gesture reports the gestures it handles while ProcessInput is on.
+/// It also turns screen points into points on the ground (the plane y = 0) as the main camera sees
+/// them.
 /// </summary>
 public class SVTouchManager : MonoBehaviour
 {
@@ -26,34 +26,6 @@ public class SVTouchManager : MonoBehaviour
 		{
 			Instance = null;
 		}
-	}
-
-	/// <summary>
-	/// Hands a gesture on target (null for none) to the listeners and then to target's touch
-	/// behaviours. Returns whether a behaviour used it; nothing happens while input is off.
-	/// </summary>
-	public bool Dispatch(SVGestureEvent gesture, GameObject target)
-	{
-		if (!ProcessInput || gesture == null)
-		{
-			return false;
-		}
-		if (Gesture != null)
-		{
-			Gesture(gesture);
-		}
-		if (target == null)
-		{
-			return false;
-		}
-		foreach (SVTouchBehavior behavior in target.GetComponents<SVTouchBehavior>())
-		{
-			if (behavior.enabled && behavior.OnTouch(gesture))
-			{
-				return true;
-			}
-		}
-		return false;
 	}
 
 	/// <summary>Where the main camera's ray through the screen point meets the ground.</summary>

@@ -239,6 +239,7 @@ public class SVUIManager : MonoBehaviour
 		go.SendMessage("OnDialogClosing", SendMessageOptions.DontRequireReceiver);
 		go.transform.parent = null;
 		Destroy(go);
+		if (dialog != null) SVEngineNotifications.RaiseUICloseDialog(dialog.dialogIdentifier);
 		if (addingBack)
 		{
 			OpenNextQueued();

@@ -14,7 +14,6 @@ public class SeafarerScrollCell : MonoBehaviour
 	public UILabel ValueLabel;
 	public UIButton IncreaseButton;
 	public UIButton DecreaseButton;
-	public int Step = 1;
 
 	public CheckValueDelegate CheckValue;
 	public CommitValueDelegate CommitValue;
@@ -61,18 +60,6 @@ public class SeafarerScrollCell : MonoBehaviour
 		{
 			DecreaseButton.isEnabled = enable;
 		}
-	}
-
-	/// <summary>The increase button.</summary>
-	public void Increase()
-	{
-		Value = _value + Step;
-	}
-
-	/// <summary>The decrease button.</summary>
-	public void Decrease()
-	{
-		Value = _value - Step;
 	}
 
 	private void UpdateLabel()

@@ -1,7 +1,6 @@
-/// <summary>A state name paired with what a state switch binder shows in that state.</summary>
+/// <summary>A state name of a state switch binder.</summary>
 [System.Serializable]
 public class StateObjectPair
 {
 	public string state;
-	public UnityEngine.GameObject target;
 }

@@ -108,13 +108,4 @@ public class StorageDialog : MonoBehaviour
 		return _cards.Count == 0;
 	}
 
-	/// <summary>Throws amount of the item out of storage, where removal is allowed.</summary>
-	public bool RemoveItem(string itemId, int amount)
-	{
-		if (!AllowItemRemoval || InventoryHelper.Currency == null)
-		{
-			return false;
-		}
-		return InventoryHelper.Currency.Remove(itemId, amount, "StorageDialog");
-	}
 }

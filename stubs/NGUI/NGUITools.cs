@@ -93,10 +93,10 @@ public static class NGUITools
 		for (int i = 0; i < t.childCount; ++i) SetLayer(t.GetChild(i).gameObject, layer);
 	}
 
-	/// <summary>Tells the widgets under go that their parent changed, so they look up their panel again.</summary>
+	/// <summary>Tells the widgets under go that their parent changed. A widget here keeps nothing of its
+	/// panel (nothing is drawn), so there is nothing for it to look up again.</summary>
 	public static void MarkParentAsChanged(GameObject go)
 	{
-		foreach (UIWidget w in go.GetComponentsInChildren<UIWidget>()) w.ParentHasChanged();
 	}
 
 	public static T FindInParents<T>(GameObject go) where T : class

@@ -80,15 +80,6 @@ public class UICamera : MonoBehaviour
 		return true;
 	}
 
-	/// <summary>A drag by delta (in screen pixels) on go.</summary>
-	public static bool Drag(GameObject go, Vector2 delta)
-	{
-		if (!BeginEvent(go)) return false;
-		if (onDrag != null) onDrag(go, delta);
-		Notify(go, "OnDrag", delta);
-		return true;
-	}
-
 	static bool BeginEvent(GameObject go)
 	{
 		if (go == null || !go.activeInHierarchy) return false;

@@ -8,7 +8,5 @@ public class UISpriteData
 	public int width;
 	public int height;
 	public int borderLeft;
-	public int borderRight;
-	public int borderTop;
 	public int borderBottom;
 }

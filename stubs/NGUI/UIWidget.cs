@@ -9,8 +9,6 @@ public class UIWidget : MonoBehaviour
 	public int width = 100;
 	public int height = 100;
 
-	UIPanel mPanel;
-
 	public float alpha
 	{
 		get { return color.a; }
@@ -18,19 +16,6 @@ public class UIWidget : MonoBehaviour
 	}
 
 	public Transform cachedTransform { get { return transform; } }
-	public GameObject cachedGameObject { get { return gameObject; } }
-
-	/// <summary>The panel above the widget, looked up once and again after ParentHasChanged.</summary>
-	public UIPanel panel
-	{
-		get
-		{
-			if (mPanel == null) mPanel = NGUITools.FindInParents<UIPanel>(gameObject);
-			return mPanel;
-		}
-	}
-
-	public void ParentHasChanged() { mPanel = null; }
 
 	/// <summary>Corners of the widget's rectangle, centred on its transform, in its local space.</summary>
 	public Vector3[] localCorners

@@ -27,7 +27,6 @@ namespace UnityEngine
             public MonoBehaviour owner;
             public string method;
             public float time;
-            public float repeat;
         }
 
         // ---- messages, looked up once per type ----
@@ -537,9 +536,9 @@ namespace UnityEngine
 
         // ---- Invoke ----
 
-        internal static void AddInvoke(MonoBehaviour owner, string method, float delay, float repeat)
+        internal static void AddInvoke(MonoBehaviour owner, string method, float delay)
         {
-            invokes.Add(new InvokeEntry { owner = owner, method = method, time = Time.time + delay, repeat = repeat });
+            invokes.Add(new InvokeEntry { owner = owner, method = method, time = Time.time + delay });
         }
 
         internal static void CancelInvoke(MonoBehaviour owner)
@@ -552,9 +551,8 @@ namespace UnityEngine
             foreach (InvokeEntry e in invokes.ToArray())
             {
                 if (!invokes.Contains(e) || Time.time < e.time) continue;
-                if (e.repeat > 0f) e.time += e.repeat;
-                else invokes.Remove(e);
-                if (e.owner.destroyed) { invokes.Remove(e); continue; }
+                invokes.Remove(e);
+                if (e.owner.destroyed) continue;
                 MethodInfo m = FindMethod(e.owner.GetType(), e.method, 0);
                 if (m == null) Debug.LogError("Trying to Invoke method: " + e.owner.GetType().Name + "." + e.method + " couldn't be called.");
                 else Call(m, e.owner, null);

@@ -38,7 +38,6 @@ namespace UnityEngine
 
         public static T Load<T>(string path) where T : Object { return Load(path, typeof(T)) as T; }
 
-
         public static Object Load(string path, Type systemTypeInstance)
         {
             string file = Path.Combine(Root, path.Replace('\\', '/').TrimStart('/'));

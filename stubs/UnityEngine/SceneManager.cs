@@ -23,7 +23,6 @@ namespace UnityEngine.SceneManagement
             scenes[Path.GetFileNameWithoutExtension(name)] = load;
         }
 
-
         public static void LoadScene(string sceneName, LoadSceneMode mode)
         {
             if (!scenes.ContainsKey(sceneName) && !scenes.ContainsKey(Path.GetFileNameWithoutExtension(sceneName)))

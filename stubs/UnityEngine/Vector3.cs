@@ -43,7 +43,6 @@ namespace UnityEngine
             }
         }
 
-
         public static float Distance(Vector3 a, Vector3 b) { return (a - b).magnitude; }
 
         public static Vector3 Cross(Vector3 a, Vector3 b)

@@ -9,8 +9,6 @@ public static class WellezoExtensions
 {
 	public static string ToStringInvariant(this int value) { return value.ToString(CultureInfo.InvariantCulture); }
 	public static string ToStringInvariant(this long value) { return value.ToString(CultureInfo.InvariantCulture); }
-	public static string ToStringInvariant(this float value) { return value.ToString(CultureInfo.InvariantCulture); }
-	public static string ToStringInvariant(this double value) { return value.ToString(CultureInfo.InvariantCulture); }
 	public static string ToStringInvariant(this bool value) { return WellezoConvert.ToStringInvariant(value); }
 	public static string ToStringInvariant(this string value) { return value ?? string.Empty; }
 	public static string ToStringInvariant(this DateTime value) { return value.ToString(CultureInfo.InvariantCulture); }

@@ -233,13 +233,6 @@ namespace System.Collections.Generic
 			dict[key] = current + amount;
 		}
 
-		public static void AddWith<TKey>(this IDictionary<TKey, double> dict, TKey key, double amount)
-		{
-			double current;
-			dict.TryGetValue(key, out current);
-			dict[key] = current + amount;
-		}
-
 		// Adds every pair's amount into dict, key by key.
 		public static void AddWith<TKey>(this IDictionary<TKey, int> dict, IEnumerable<KeyValuePair<TKey, int>> amounts)
 		{
@@ -248,18 +241,6 @@ namespace System.Collections.Generic
 				return;
 			}
 			foreach (KeyValuePair<TKey, int> pair in amounts)
-			{
-				AddWith(dict, pair.Key, pair.Value);
-			}
-		}
-
-		public static void AddWith<TKey>(this IDictionary<TKey, long> dict, IEnumerable<KeyValuePair<TKey, long>> amounts)
-		{
-			if (amounts == null)
-			{
-				return;
-			}
-			foreach (KeyValuePair<TKey, long> pair in amounts)
 			{
 				AddWith(dict, pair.Key, pair.Value);
 			}

@@ -95,12 +95,6 @@ public static class ZTween
 
 	public interface SequenceGroupInterface
 	{
-		void MoveTo(GameObject go, Vector3 position, float duration, Ease ease, float delay = 0f, OnTweenEnd end = null, object data = null);
-		void LocalMoveTo(GameObject go, Vector3 position, float duration, Ease ease, float delay = 0f, OnTweenEnd end = null, object data = null);
-		void ScaleTo(GameObject go, Vector3 scale, float duration, Ease ease, float delay = 0f, OnTweenEnd end = null, object data = null);
-		void FadeTo(GameObject go, float alpha, float duration, Ease ease, float delay = 0f, OnTweenEnd end = null, object data = null);
-		void PathTo(GameObject go, Vector3[] points, float duration, Ease ease, float delay = 0f, OnTweenEnd end = null, object data = null);
-		void WaitFor(float seconds, OnTweenEnd end = null, object data = null);
 		void Custom(GameObject go, object to, float duration, CustomFrom from, CustomApply apply, Ease ease, float delay = 0f, OnTweenEnd end = null, object data = null);
 	}
 
