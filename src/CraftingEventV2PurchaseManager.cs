@@ -10,5 +10,4 @@ public static class CraftingEventV2PurchaseManager
 	/// Raised with the price, its currency, the phase and the event when a time gate is bought.
 	/// </summary>
 	public static event Action<int, string, string, string> OnTimeGateBuyThrough;
-
 }

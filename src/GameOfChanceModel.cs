@@ -2,8 +2,7 @@ using System;
 using System.Collections.Generic;
 
 /// <summary>
-/// One game of chance: its proto data and where the game is. RewardGrantedForModel reports a
-/// reward granted for it.
+/// One game of chance: its proto data. RewardGrantedForModel reports a reward granted for it.
 /// </summary>
 public class GameOfChanceModel
 {
@@ -36,17 +35,13 @@ public class GameOfChanceModel
 
 	private readonly ProtoGameOfChance _protoData;
 
-	public GameState State { get; private set; }
-
 	public GameOfChanceModel(ProtoGameOfChance protoData)
 	{
 		_protoData = protoData;
-		State = GameState.Idle;
 	}
 
 	public ProtoGameOfChance GetProtoData()
 	{
 		return _protoData;
 	}
-
 }

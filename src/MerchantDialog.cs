@@ -20,5 +20,21 @@ public class MerchantDialog : MonoBehaviour
 	public void Setup(MerchantManagerComponent merchantManager)
 	{
 		_merchantManager = merchantManager;
+		SVGameNotifications.MarketSell -= OnMarketSell;
+		SVGameNotifications.MarketSell += OnMarketSell;
+	}
+
+	private void OnDestroy()
+	{
+		SVGameNotifications.MarketSell -= OnMarketSell;
+	}
+
+	// A sale to this merchant's board changed one of its offers.
+	private void OnMarketSell(string itemId, int amount, string merchantId)
+	{
+		if (OfferChanged != null && Offers != null && Offers.Exists(o => o.merchantId == merchantId && o.itemId == itemId))
+		{
+			OfferChanged();
+		}
 	}
 }

@@ -17,7 +17,7 @@ public class SiloManager : MonoBehaviour, IUserBlobCallbacks2
 	private bool _placed;
 	private bool _built;
 
-	public int Level { get; private set; }
+	public int Level { get; private set; } = 1;
 
 	public static int SiloUnlockLevel()
 	{

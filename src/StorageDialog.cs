@@ -107,5 +107,4 @@ public class StorageDialog : MonoBehaviour
 		Populate();
 		return _cards.Count == 0;
 	}
-
 }

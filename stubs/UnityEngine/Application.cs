@@ -39,7 +39,8 @@ namespace UnityEngine
             Engine.Quit();
             Environment.Exit(0);
         }
-        public static void CaptureScreenshot(string filename, int superSize = 0) { }
+        // nothing is rendered, so the shot is a blank image of the screen's size (times superSize)
+        public static void CaptureScreenshot(string filename, int superSize = 0) { int k = Math.Max(1, superSize); File.WriteAllBytes(filename, new Texture2D(Screen.width * k, Screen.height * k).EncodeToPNG()); }
     }
 
     public enum RuntimePlatform
