@@ -8,7 +8,7 @@ using UnityEngine;
 /// <summary>
 /// Keeps the player's saved game (the user blob). Components register to have their members
 /// saved; the blob is loaded in a startup step once the player is known, each registered
-/// component gets its part back (an empty set on a fresh game), and a requested save is written
+/// component gets its part back (one with nothing saved keeps its starting state), and a requested save is written
 /// at the end of the frame. The blob is a JSON object with one entry per component plus
 /// "MetaData", which carries the cloud sync information.
 /// </summary>

@@ -8,7 +8,6 @@ public static class WellezoApps
 	public enum AppCode
 	{
 		Unknown = -1,
-		FarmVille = 0,
 		FarmVille_2 = 1,
 		TropicThunder = 2
 	}
