@@ -1,8 +1,11 @@
+using System.Collections;
 using UnityEngine;
 
 /// <summary>
-/// Times the first-time intro: introDuration holds how long it ran (seconds), so the load time
-/// that StatManager tracks leaves it out. It is 0 when no intro played.
+/// Plays the first-time intro when SVBootstrap starts it and reports its end, so that the bootstrap
+/// goes on; introDuration holds how long it ran (seconds), so the load time that StatManager
+/// tracks leaves it out. It is 0 when no intro played. The intro's animation is art that is not
+/// shipped, so it ends on the next frame.
 /// </summary>
 public class FirstTimeIntroSequence : MonoBehaviour
 {
@@ -25,11 +28,18 @@ public class FirstTimeIntroSequence : MonoBehaviour
 		if (isStart)
 		{
 			_startTime = Time.time;
+			StartCoroutine(PlayIntro());
 		}
 		else if (_startTime >= 0f)
 		{
 			introDuration = Time.time - _startTime;
 			_startTime = -1f;
 		}
+	}
+
+	private IEnumerator PlayIntro()
+	{
+		yield return null;
+		SVEngineNotifications.RaiseFirstTimeIntro(false);
 	}
 }

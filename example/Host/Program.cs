@@ -52,10 +52,14 @@ static class Program
     {
         int frameLimit = args.Length > 0 ? int.Parse(args[0]) : 5000;
         HostLoop.RegisterScene("Assets/Scenes/Globals.unity", LoadGlobals);
-        // What the loading screen would show.
+        // The startup milestones, and what the loading screen would show.
+        SVTimers.OnTimerMilestone += (name, group, extra, milliseconds) =>
+            Debug.Log(string.Format("[frame {0}] {1}: {2}", Time.frameCount, group, name));
         SVStartupManager.LoadingScreenProgressFunc = (locKey, progress, replacements) =>
             Debug.Log(string.Format("[frame {0}] {1} {2:P0}", Time.frameCount, locKey, progress));
 
+        // The first scene: the bootstrap object, and the intro that it plays on a first run.
+        new GameObject("FirstTimeIntroSequence").AddComponent<FirstTimeIntroSequence>();
         GameObject bootstrapObject = new GameObject("SVBootstrap");
         SVBootstrap bootstrap = bootstrapObject.AddComponent<SVBootstrap>();
         // A serialized array in a scene is never null; these lists are empty in the scene.
