@@ -1,9 +1,12 @@
 // Stands in for the HTTP client library the maker's SDK uses (namespace HTTP): a request with
-// method, address, headers and body, sent with a callback. No host is reachable from here, so a
-// sent request completes at once without a response (response stays null), as a failed
-// connection does.
+// method, address, headers and body, sent with a callback. A sent request goes to the in-memory
+// service host (Wellezo.Zdk.Services.Common.ServiceHost) and completes at once with its reply; where
+// the host serves no such path (no other host is reachable from here) the response stays null, as
+// for a failed connection.
 using System;
 using System.Collections.Generic;
+using System.Text;
+using Wellezo.Zdk.Services.Common;
 
 namespace HTTP
 {
@@ -64,6 +67,17 @@ namespace HTTP
 		public void Send(Action<Request> callback = null)
 		{
 			response = null;
+			ServiceHost.Reply reply = ServiceHost.Answer(method, uri.AbsoluteUri, bytes == null ? null : Encoding.UTF8.GetString(bytes), headers.Get);
+			if (reply != null)
+			{
+				response = new Response();
+				response.status = reply.Status;
+				response.Text = reply.Text;
+				foreach (KeyValuePair<string, string> header in reply.Headers)
+				{
+					response.headers.Add(header.Key, header.Value);
+				}
+			}
 			isDone = true;
 			if (callback != null)
 			{

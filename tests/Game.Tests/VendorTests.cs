@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using Legacy.Wellezo.Zdk;
 using UnityEngine;
 using Xunit;
 
@@ -47,6 +48,38 @@ namespace Game.Tests
 				AllianceManager.AllianceJoin -= onJoin;
 				Object.DestroyImmediate(statsObject);
 				StatManager.Instance = null;
+			}
+		}
+
+		// An offer posted through TradingService, over HTTP to the trading service stand-in as the
+		// game's TradingManager sends it, comes back from another service's fetch of the player's offers.
+		[Fact]
+		public void PostedOfferComesBackFromAFetch()
+		{
+			GameObject database = TestContent.LoadDatabase(TestContent.Setting("TradingCreateUrl", "auctions/app/{0}/player/{1}/market/{2}"));
+			ZDKComponent.Initialize();
+			try
+			{
+				TradingService seller = new TradingService();
+				seller.Initialize();
+				TradingOffer offer = new TradingOffer { id = seller.GetNextOfferID(), itemId = "apple", amount = 12, sellerZid = TradingService.PlayerId };
+				List<TradingOffer> posted = null;
+				seller.PostOffer(offer, (zid, offers) => posted = offers, (failed, error) => false, TradingService.STYLE_VALUE_NORMAL);
+				Assert.Same(offer, Assert.Single(posted));
+
+				TradingService buyer = new TradingService();
+				buyer.Initialize();
+				List<TradingOffer> found = null;
+				buyer.FetchOffersByZid(TradingService.PlayerId, true, (zid, offers) => found = offers);
+				TradingOffer back = Assert.Single(found);
+				Assert.NotSame(offer, back);
+				Assert.Equal(offer.id, back.id);
+				Assert.Equal("apple", back.itemId);
+				Assert.Equal(12, back.amount);
+			}
+			finally
+			{
+				Object.DestroyImmediate(database);
 			}
 		}
 	}
