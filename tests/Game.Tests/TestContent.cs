@@ -19,8 +19,11 @@ namespace Game.Tests
 		[ModuleInitializer]
 		internal static void UseOwnDataFolder()
 		{
+			// a job test's world (GameWorld) has its own folder
+			if (System.Runtime.Loader.AssemblyLoadContext.GetLoadContext(typeof(TestContent).Assembly) != System.Runtime.Loader.AssemblyLoadContext.Default) return;
 			Directory.CreateDirectory(folder);
 			Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", folder);
+			string cached = Application.persistentDataPath;
 		}
 
 		public static byte[] Varint(ulong value)

@@ -1,0 +1,69 @@
+using System;
+using System.IO;
+using System.Reflection;
+using System.Runtime.ExceptionServices;
+using System.Runtime.Loader;
+using UnityEngine;
+
+namespace Game.Tests
+{
+	// Job tests start the game as example/Host does, each in a world of its own: the game, the engine
+	// stand-in and this test assembly are loaded afresh, so that every job runs from the start.
+	// A job is a static method of a test class; it calls Start() and then plays:
+	//     [Fact] public void WheatIsHarvested() { GameWorld.Run(HarvestWheat); }
+	//     static void HarvestWheat() { GameWorld.Start(); ... GameWorld.Frames(30); Assert...; }
+	public static class GameWorld
+	{
+		static readonly object oneAtATime = new object();
+
+		sealed class World : AssemblyLoadContext
+		{
+			public World() : base(true) { }
+
+			protected override Assembly Load(AssemblyName name)
+			{
+				string file = Path.Combine(AppContext.BaseDirectory, name.Name + ".dll");
+				bool shared = name.Name.StartsWith("System") || name.Name.StartsWith("Microsoft") || name.Name.StartsWith("xunit") || name.Name == "netstandard";
+				return shared || !File.Exists(file) ? null : LoadFromAssemblyPath(file);
+			}
+		}
+
+		// Runs the job in a new world; saveFolder (the persistent data folder) keeps a saved game between runs.
+		public static void Run(Action job, string saveFolder = null)
+		{
+			lock (oneAtATime)
+			{
+				string data = saveFolder ?? Path.Combine(Path.GetTempPath(), "GameWorld-" + Guid.NewGuid().ToString("N"));
+				Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", data);
+				World world = new World();
+				try
+				{
+					Assembly tests = world.LoadFromAssemblyPath(typeof(GameWorld).Assembly.Location);
+					MethodBase method = tests.ManifestModule.ResolveMethod(job.Method.MetadataToken);
+					method.Invoke(null, null);
+				}
+				catch (TargetInvocationException e)
+				{
+					ExceptionDispatchInfo.Capture(e.InnerException).Throw();
+				}
+				finally
+				{
+					world.Unload();
+				}
+			}
+		}
+
+		// Inside a world: the start, as example/Host runs it, until the startup sequence has finished.
+		public static void Start()
+		{
+			Type host = Assembly.Load("Host").GetType("Program");
+			int rc = (int)host.GetMethod("Main", BindingFlags.Static | BindingFlags.NonPublic | BindingFlags.Public).Invoke(null, new object[] { new[] { "5000" } });
+			if (rc != 0) throw new InvalidOperationException("the startup sequence did not finish");
+		}
+
+		public static void Frames(int n)
+		{
+			for (int i = 0; i < n; i++) HostLoop.RunFrame();
+		}
+	}
+}
