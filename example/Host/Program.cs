@@ -3,6 +3,7 @@
 // holds), creates the bootstrap object with SVBootstrap on it and runs frames until the startup
 // sequence reports Finished or the frame limit passes. What the game logs goes to the console.
 using System;
+using System.Collections.Generic;
 using UnityEngine;
 
 static class Program
@@ -35,7 +36,7 @@ static class Program
         typeof(OrderboardManager), typeof(PickWindowManager), typeof(PlayerPurchaseTracker),
         typeof(PrizeBoxV2Manager), typeof(RUXManager), typeof(RewardWheelManager), typeof(SVActionManager),
         typeof(SVFlyOffTextManager), typeof(SVGuitarPickManager),
-        typeof(SVParticleEffectManager), typeof(SVQuestManager), typeof(SVRtsCameraController),
+        typeof(SVParticleEffectManager), typeof(SVQuestManager),
         typeof(SVSpecialEventManager), typeof(SVTouchManager), typeof(SeafarerManager),
         typeof(SeedDragController), typeof(SelfDestructingItems), typeof(SharedInstanceManager),
         typeof(SiloManager), typeof(SkinnedBakeManager), typeof(SocialBoostManager),
@@ -46,6 +47,13 @@ static class Program
         typeof(VisitorSpawnController), typeof(WelcomeWagonManager), typeof(WorkshopManager),
         typeof(PlayState), typeof(EditState), typeof(MarketState), typeof(MarketPlacementState),
         typeof(MiniHudState), typeof(VisitState), typeof(ForcedMarketState), typeof(ForcedQuestFlowState),
+        typeof(AllianceManager), typeof(SVAssetManager),
+    };
+
+    // Objects that the scene names otherwise than after their component (found with GameObject.Find).
+    static readonly Dictionary<Type, string> ObjectNames = new Dictionary<Type, string>
+    {
+        { typeof(EntityPlacementController), "EntityPlacement" },
     };
 
     static int Main(string[] args)
@@ -81,9 +89,30 @@ static class Program
 
     static void LoadGlobals()
     {
+        Dictionary<Type, Component> scene = new Dictionary<Type, Component>();
         foreach (Type manager in GlobalsScene)
         {
-            new GameObject(manager.Name).AddComponent(manager);
+            string name;
+            scene[manager] = new GameObject(ObjectNames.TryGetValue(manager, out name) ? name : manager.Name).AddComponent(manager);
         }
+
+        // The cameras: the game board's, which SVRtsCameraController moves (looking down at the farm's
+        // centre from its distance), and the UI's, which NGUI's events go through.
+        GameObject mainCamera = new GameObject("Main Camera");
+        mainCamera.tag = "MainCamera";
+        mainCamera.transform.position = new Vector3(0f, 21.21f, -21.21f);
+        mainCamera.transform.rotation = Quaternion.Euler(45f, 0f, 0f);
+        mainCamera.AddComponent<Camera>();
+        mainCamera.AddComponent<SVRtsCameraController>();
+        GameObject uiCamera = new GameObject("UI Camera");
+        uiCamera.layer = LayerMask.NameToLayer("UI");
+        Camera uiCameraComponent = uiCamera.AddComponent<Camera>();
+        uiCameraComponent.orthographic = true;
+        uiCameraComponent.orthographicSize = 1f;
+        uiCamera.AddComponent<UICamera>();
+
+        // The fields that the scene sets on its objects.
+        ((SVGameStateManager)scene[typeof(SVGameStateManager)]).defaultGameState = (PlayState)scene[typeof(PlayState)];
+        ((SVUIManager)scene[typeof(SVUIManager)]).HudCamera = uiCameraComponent;
     }
 }
