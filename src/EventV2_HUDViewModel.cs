@@ -278,7 +278,7 @@ public abstract class EventV2_HUDViewModel<ContextType> : ViewModelBase, IArtSch
 				}
 			}
 
-			long secondsLeft = SVTime.SecondsUntil(endTime);
+			long secondsLeft = (long)SVTime.SecondsUntil(endTime);
 			// The long result is narrowed to int for binding.
 			return (int)secondsLeft;
 		}

@@ -13,7 +13,7 @@ public class LootTableManager : MonoBehaviour
 {
 	public static LootTableManager Instance { get; private set; }
 
-	/// <summary>Raised once the tables can be rolled.</summary>
+	/// <summary>Raised once the tables can be rolled: when the saved game has loaded (GameDidLoad).</summary>
 	public static event Action LootTablesGenerated;
 
 	private readonly Dictionary<string, List<ProtoRandomLootInfo>> _addedDrops = new Dictionary<string, List<ProtoRandomLootInfo>>();
@@ -26,6 +26,12 @@ public class LootTableManager : MonoBehaviour
 
 	private void Start()
 	{
+		// Subscribed in Start, after the managers that set up the loaded game (the level) in Awake.
+		SVEngineNotifications.GameDidLoad += OnGameDidLoad;
+	}
+
+	private void OnGameDidLoad()
+	{
 		if (LootTablesGenerated != null)
 		{
 			LootTablesGenerated();
@@ -34,6 +40,7 @@ public class LootTableManager : MonoBehaviour
 
 	private void OnDestroy()
 	{
+		SVEngineNotifications.GameDidLoad -= OnGameDidLoad;
 		if (Instance == this)
 		{
 			Instance = null;

@@ -2,13 +2,15 @@ using UnityEngine;
 
 /// <summary>
 /// Drives the game's periodic updates: every MinorUpdateIntervalSeconds it raises
-/// SVEngineNotifications.PeriodicUpdate3sec.
+/// SVEngineNotifications.PeriodicUpdate3sec and SVGameNotifications.PeriodicUpdate3Sec, and every
+/// third time SVGameNotifications.PeriodicUpdate9Sec.
 /// </summary>
 public class PeriodicUpdateManager : MonoBehaviour
 {
 	public const float MinorUpdateIntervalSeconds = 3f;
 
 	private float nextMinorUpdate;
+	private int minorUpdates;
 
 	private void Start()
 	{
@@ -21,6 +23,11 @@ public class PeriodicUpdateManager : MonoBehaviour
 		{
 			nextMinorUpdate = Time.time + MinorUpdateIntervalSeconds;
 			SVEngineNotifications.RaisePeriodicUpdate3sec();
+			SVGameNotifications.RaisePeriodicUpdate3Sec();
+			if (++minorUpdates % 3 == 0)
+			{
+				SVGameNotifications.RaisePeriodicUpdate9Sec();
+			}
 		}
 	}
 }

@@ -5,7 +5,8 @@ using UnityEngine;
 /// <summary>
 /// Keeps the farm world's entities in the user blob: each entity's proto record, name, place and
 /// scale. When the blob is loaded the saved entities that are not in the world yet are made again
-/// from their record's prefab; then AllEntitiesLoaded is set and LoadAddedEntitiesComplete raised.
+/// from their record's prefab. Once the game has loaded and every component has its saved data
+/// back (a fresh game too), SVGameManager has AllEntitiesLoaded set and LoadAddedEntitiesComplete raised.
 /// </summary>
 public class SVEntityChunkManager : MonoBehaviour, IUserBlobCallbacks2
 {
@@ -68,6 +69,10 @@ public class SVEntityChunkManager : MonoBehaviour, IUserBlobCallbacks2
 				}
 			}
 		}
+	}
+
+	internal static void RaiseLoadAddedEntitiesComplete()
+	{
 		AllEntitiesLoaded = true;
 		if (LoadAddedEntitiesComplete != null)
 		{

@@ -9,7 +9,8 @@ using UnityEngine;
 /// Keeps the player's saved game (the user blob). Components register to have their members
 /// saved; the blob is loaded in a startup step once the player is known, each registered
 /// component gets its part back (one with nothing saved keeps its starting state), and a requested save is written
-/// at the end of the frame. The blob is a JSON object with one entry per component plus
+/// at the end of the frame. Once the game has loaded (after GameDidLoad) and every component has its
+/// data back, the entities count as loaded (SVEntityChunkManager). The blob is a JSON object with one entry per component plus
 /// "MetaData", which carries the cloud sync information.
 /// </summary>
 public class SVGameManager : MonoBehaviour
@@ -31,8 +32,23 @@ public class SVGameManager : MonoBehaviour
 
 	public static SVGameManager Instance { get; private set; }
 
-	/// <summary>The player's id, set once the player is authenticated.</summary>
-	public static long PlayerID { get; internal set; }
+	private const string kPlayerIdPref = "SVGameManager.PlayerID";
+
+	private static long playerId;
+
+	/// <summary>
+	/// The player's id, set once the player is authenticated and kept, so that the saved player's
+	/// id is known from the start of the next session (0 before a first authentication).
+	/// </summary>
+	public static long PlayerID
+	{
+		get { return playerId; }
+		internal set
+		{
+			playerId = value;
+			PlayerPrefs.SetString(kPlayerIdPref, value.ToString(CultureInfo.InvariantCulture));
+		}
+	}
 
 	public static string PlayerIDString
 	{
@@ -57,6 +73,7 @@ public class SVGameManager : MonoBehaviour
 	public Farm2CloudSync.CloudSyncInfo LocalCloudSyncInfo { get; private set; }
 
 	private static bool saveRequested;
+	private bool gameDidLoad;
 
 	private readonly List<Registration> registrations = new List<Registration>();
 	private readonly List<Registration> lateRestores = new List<Registration>();
@@ -67,6 +84,7 @@ public class SVGameManager : MonoBehaviour
 	private void Awake()
 	{
 		Instance = this;
+		long.TryParse(PlayerPrefs.GetString(kPlayerIdPref, "0"), NumberStyles.Integer, CultureInfo.InvariantCulture, out playerId);
 		userBlob = new SVBlobIO(kUserBlobFile, true);
 		LocalCloudSyncInfo = new Farm2CloudSync.CloudSyncInfo();
 		LocalCloudSyncInfo.Details = new Dictionary<string, object>();
@@ -74,6 +92,7 @@ public class SVGameManager : MonoBehaviour
 		SVStartupManager.AddInitializer(SVWellezoAuthInitializer.Authenticate, typeof(SVZDKInitializer));
 		SVStartupManager.AddInitializer(LoadUserBlob, typeof(SVWellezoAuthInitializer));
 		SVStartupManager.CallWhenComplete(SVEngineNotifications.RaiseGameDidLoad);
+		SVStartupManager.CallWhenComplete(() => gameDidLoad = true);
 	}
 
 	private void OnDestroy()
@@ -143,8 +162,8 @@ public class SVGameManager : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Saves, then starts the game over: every object goes and a new bootstrap object (what the
-	/// first scene holds) runs the startup again.
+	/// Saves, then starts the game over: the first scene is loaded again (every object that is not
+	/// kept across scenes goes), and its bootstrap object runs the startup again.
 	/// </summary>
 	public static void Reload(string reason)
 	{
@@ -153,14 +172,7 @@ public class SVGameManager : MonoBehaviour
 		{
 			Instance.SaveUserBlob();
 		}
-		foreach (Transform candidate in FindObjectsOfType<Transform>())
-		{
-			if (candidate.parent == null)
-			{
-				Destroy(candidate.gameObject);
-			}
-		}
-		new GameObject("SVBootstrap").AddComponent<SVBootstrap>();
+		UnityEngine.SceneManagement.SceneManager.LoadScene(0);
 	}
 
 	public GameObject FindExName(string objectName)
@@ -246,6 +258,11 @@ public class SVGameManager : MonoBehaviour
 			{
 				Restore(registration);
 			}
+		}
+		if (gameDidLoad)
+		{
+			gameDidLoad = false;
+			SVEntityChunkManager.RaiseLoadAddedEntitiesComplete();
 		}
 		if (saveRequested)
 		{

@@ -54,8 +54,9 @@ public abstract class SVProtoDatabase : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Every record that is a T, by id. With disableAlliance, only records of exactly type T, leaving
-	/// out those of derived types.
+	/// Every record that is a T (of type T or derived from it), by id. With disableAlliance the
+	/// caller gets a dictionary of its own rather than the cached one; the content holds no records
+	/// apart for it, so it leaves none out.
 	/// </summary>
 	public static Dictionary<string, T> GetDataByType<T>(bool disableAlliance = false) where T : class
 	{
@@ -82,19 +83,7 @@ public abstract class SVProtoDatabase : MonoBehaviour
 			}
 			instance._cachedSearches[typeof(T)] = all;
 		}
-		if (!disableAlliance)
-		{
-			return all;
-		}
-		Dictionary<string, T> primary = new Dictionary<string, T>();
-		foreach (KeyValuePair<string, T> entry in all)
-		{
-			if (entry.Value.GetType() == typeof(T))
-			{
-				primary.Add(entry.Key, entry.Value);
-			}
-		}
-		return primary;
+		return disableAlliance ? new Dictionary<string, T>(all) : all;
 	}
 
 	/// <summary>As GetDataByType, as an SODictionary.</summary>

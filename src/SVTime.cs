@@ -30,8 +30,11 @@ public static class SVTime
 		return CurrentUnix() + FeatureOffset(feature);
 	}
 
-	/// <summary>Seconds from now until the timestamp; negative once it has passed.</summary>
-	public static long SecondsUntil(long timestamp)
+	/// <summary>
+	/// Seconds from now until the timestamp; negative once it has passed. A float, as its callers
+	/// divide it into fractions of a wait.
+	/// </summary>
+	public static float SecondsUntil(long timestamp)
 	{
 		return timestamp - CurrentUnix();
 	}

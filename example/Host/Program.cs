@@ -59,6 +59,7 @@ static class Program
     static int Main(string[] args)
     {
         int frameLimit = args.Length > 0 ? int.Parse(args[0]) : 5000;
+        HostLoop.RegisterScene("Assets/Scenes/Bootstrap.unity", LoadFirstScene);
         HostLoop.RegisterScene("Assets/Scenes/Globals.unity", LoadGlobals);
         // The startup milestones, and what the loading screen would show.
         SVTimers.OnTimerMilestone += (name, group, extra, milliseconds) =>
@@ -66,14 +67,7 @@ static class Program
         SVStartupManager.LoadingScreenProgressFunc = (locKey, progress, replacements) =>
             Debug.Log(string.Format("[frame {0}] {1} {2:P0}", Time.frameCount, locKey, progress));
 
-        // The first scene: the bootstrap object, and the intro that it plays on a first run.
-        new GameObject("FirstTimeIntroSequence").AddComponent<FirstTimeIntroSequence>();
-        GameObject bootstrapObject = new GameObject("SVBootstrap");
-        SVBootstrap bootstrap = bootstrapObject.AddComponent<SVBootstrap>();
-        // A serialized array in a scene is never null; these lists are empty in the scene.
-        bootstrap.SceneNames = new string[0];
-        bootstrap.lowResWhitelist = new string[0];
-        bootstrap.highResWhitelist = new string[0];
+        LoadFirstScene();
 
         int frame = 0;
         while (!SVStartupManager.Finished && frame < frameLimit)
@@ -85,6 +79,18 @@ static class Program
             ? "Startup sequence finished after " + frame + " frames."
             : "Startup sequence not finished after " + frame + " frames.");
         return SVStartupManager.Finished ? 0 : 1;
+    }
+
+    // The first scene (build index 0): the bootstrap object, and the intro that it plays on a first run.
+    static void LoadFirstScene()
+    {
+        new GameObject("FirstTimeIntroSequence").AddComponent<FirstTimeIntroSequence>();
+        GameObject bootstrapObject = new GameObject("SVBootstrap");
+        SVBootstrap bootstrap = bootstrapObject.AddComponent<SVBootstrap>();
+        // A serialized array in a scene is never null; these lists are empty in the scene.
+        bootstrap.SceneNames = new string[0];
+        bootstrap.lowResWhitelist = new string[0];
+        bootstrap.highResWhitelist = new string[0];
     }
 
     static void LoadGlobals()

@@ -50,10 +50,16 @@ namespace UnityEngine
             }
         }
 
+        // the assets' paths in lower case, as Unity reports them: a prefab "x.prefab.txt" is "x.prefab"
         public string[] GetAllAssetNames()
         {
             List<string> names = new List<string>();
-            foreach (string n in entries.Keys) if (!n.EndsWith(".unity", StringComparison.OrdinalIgnoreCase)) names.Add(n.ToLowerInvariant());
+            foreach (string n in entries.Keys)
+            {
+                if (n.EndsWith(".unity", StringComparison.OrdinalIgnoreCase)) continue;
+                string asset = n.EndsWith(".prefab.txt", StringComparison.OrdinalIgnoreCase) ? n.Substring(0, n.Length - ".txt".Length) : n;
+                names.Add(asset.ToLowerInvariant());
+            }
             return names.ToArray();
         }
 

@@ -1,5 +1,6 @@
 // Stands in for UnityEngine.SceneManagement: LoadScene builds a scene by running the action the host
-// registered for its name (HostLoop.RegisterScene), at the start of the next frame as Unity does.
+// registered for its name (HostLoop.RegisterScene), at the start of the next frame as Unity does. A
+// scene's build index is its place in the order the host registered them (the first scene is 0).
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -15,12 +16,24 @@ namespace UnityEngine.SceneManagement
     public static class SceneManager
     {
         static readonly Dictionary<string, Action> scenes = new Dictionary<string, Action>();
+        static readonly List<string> buildOrder = new List<string>();
         static readonly List<KeyValuePair<string, LoadSceneMode>> pending = new List<KeyValuePair<string, LoadSceneMode>>();
 
         internal static void Register(string name, Action load)
         {
             scenes[name] = load;
             scenes[Path.GetFileNameWithoutExtension(name)] = load;
+            if (!buildOrder.Contains(name)) buildOrder.Add(name);
+        }
+
+        public static void LoadScene(int sceneBuildIndex, LoadSceneMode mode = LoadSceneMode.Single)
+        {
+            if (sceneBuildIndex < 0 || sceneBuildIndex >= buildOrder.Count)
+            {
+                Debug.LogError("Scene with build index " + sceneBuildIndex + " couldn't be loaded because it has not been registered by the host.");
+                return;
+            }
+            LoadScene(buildOrder[sceneBuildIndex], mode);
         }
 
         public static void LoadScene(string sceneName, LoadSceneMode mode)

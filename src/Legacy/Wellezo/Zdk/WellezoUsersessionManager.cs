@@ -4,8 +4,9 @@ using System.Collections.Generic;
 namespace Legacy.Wellezo.Zdk
 {
 	/// <summary>
-	/// The player's sessions by network. The SDK signs the player in anonymously when it starts;
-	/// no social network sign-in happens here, so other networks have no session.
+	/// The player's sessions by network. The SDK signs the player in anonymously when it starts,
+	/// as the same player on this device each time (the account's id is kept in PlayerPrefs); no
+	/// social network sign-in happens here, so other networks have no session.
 	/// </summary>
 	public class WellezoUsersessionManager
 	{
@@ -25,10 +26,17 @@ namespace Legacy.Wellezo.Zdk
 			}
 		}
 
+		const string kAnonymousZidPref = "ZDK.AnonymousZid";
+
 		WellezoUsersessionManager()
 		{
-			Random random = new Random();
-			long zid = 1 + (long)(random.NextDouble() * 999999999999L);
+			long zid;
+			if (!long.TryParse(UnityEngine.PlayerPrefs.GetString(kAnonymousZidPref, ""), out zid) || zid <= 0)
+			{
+				Random random = new Random();
+				zid = 1 + (long)(random.NextDouble() * 999999999999L);
+				UnityEngine.PlayerPrefs.SetString(kAnonymousZidPref, WellezoConvert.ToStringInvariant(zid));
+			}
 			sessions[ZDKSNID.Anonymous] = new WellezoUsersession(ZDKSNID.Anonymous, zid,
 				WellezoConvert.ToStringInvariant(zid), Guid.NewGuid().ToString("N"));
 		}
