@@ -3,7 +3,7 @@ using Legacy.Wellezo.Zdk.ZLocalization;
 
 /// <summary>
 /// One running instance of a boost: its data, when it started and how long it lasts. Applying it
-/// runs its modifiers of the asked type over a value.
+/// runs every modifier of the asked type over a value; each modifier checks its own parameters.
 /// </summary>
 public class Boost
 {
@@ -90,7 +90,7 @@ public class Boost
 
 	public int ApplyBoost(int valueToBoost, BoostModifierType type, params object[] parameters)
 	{
-		foreach (ProtoBoostModifier mod in ModsThatApply(valueToBoost, type, parameters))
+		foreach (ProtoBoostModifier mod in ModsOfType(type))
 		{
 			valueToBoost = mod.ApplyModifier(valueToBoost, parameters);
 		}
@@ -99,7 +99,7 @@ public class Boost
 
 	public float ApplyBoost(float valueToBoost, BoostModifierType type, params object[] parameters)
 	{
-		foreach (ProtoBoostModifier mod in ModsThatApply(valueToBoost, type, parameters))
+		foreach (ProtoBoostModifier mod in ModsOfType(type))
 		{
 			valueToBoost = mod.ApplyModifier(valueToBoost, parameters);
 		}
@@ -108,7 +108,7 @@ public class Boost
 
 	public string ApplyBoost(string valueToBoost, BoostModifierType type, params object[] parameters)
 	{
-		foreach (ProtoBoostModifier mod in ModsThatApply(valueToBoost, type, parameters))
+		foreach (ProtoBoostModifier mod in ModsOfType(type))
 		{
 			valueToBoost = mod.ApplyModifier(valueToBoost, parameters);
 		}
@@ -117,21 +117,21 @@ public class Boost
 
 	public object ApplyBoost(object valueToBoost, BoostModifierType type, params object[] parameters)
 	{
-		foreach (ProtoBoostModifier mod in ModsThatApply(valueToBoost, type, parameters))
+		foreach (ProtoBoostModifier mod in ModsOfType(type))
 		{
 			valueToBoost = mod.ApplyModifier(valueToBoost, parameters);
 		}
 		return valueToBoost;
 	}
 
-	private List<ProtoBoostModifier> ModsThatApply(object valueToBoost, BoostModifierType type, object[] parameters)
+	private List<ProtoBoostModifier> ModsOfType(BoostModifierType type)
 	{
 		List<ProtoBoostModifier> mods = new List<ProtoBoostModifier>();
 		if (Data.mods != null && IsActive())
 		{
 			foreach (ProtoBoostModifier mod in Data.mods)
 			{
-				if (mod != null && mod.type == type && mod.DoesApply(valueToBoost, parameters))
+				if (mod != null && mod.type == type)
 				{
 					mods.Add(mod);
 				}
