@@ -176,6 +176,11 @@ public class EventV2MerchantComponent : MerchantManagerComponent
 		return GetNewOfferAtIndex(offer.index, TRACK_TOKEN, true);
 	}
 
+	// Sell above takes the goods and pays for the offer itself.
+	protected override void PayForOffer(MerchantOffer offer, Vector3 dooberStartPosition, bool isPayToComplete)
+	{
+	}
+
 	public void SkipOffer(MerchantOffer offer)
 	{
 		// A skipped slot is refilled in the wait state and stays closed until its wait time runs

@@ -214,13 +214,33 @@ public class MerchantManagerComponent : MonoBehaviour
 		return (_merchantData == null) ? 0 : _merchantData.waitSeconds;
 	}
 
-	/// <summary>Closes the sold offer, reports the sale and saves; returns the closed offer.</summary>
+	/// <summary>
+	/// Takes the goods (not when paid to complete), pays the offer's coins and bonus and its
+	/// experience, closes the offer, reports the sale and saves; returns the closed offer.
+	/// </summary>
 	public virtual MerchantOffer Sell(MerchantOffer offer, Vector3 dooberStartPosition, bool isPayToComplete)
 	{
+		PayForOffer(offer, dooberStartPosition, isPayToComplete);
 		offer.state = MerchantOffer.STATE_COMPLETE;
 		SVGameNotifications.RaiseMarketSell(offer.itemId, offer.amount, offer.merchantId);
 		UpdateOfferData();
 		return offer;
+	}
+
+	protected virtual void PayForOffer(MerchantOffer offer, Vector3 dooberStartPosition, bool isPayToComplete)
+	{
+		if (!isPayToComplete)
+		{
+			InventoryHelper.Currency.Remove(offer.itemId, offer.amount, "Sell", "player sold items to merchant-" + offer.merchantId);
+		}
+		if (offer.coinPrice + offer.bonus > 0)
+		{
+			UIHelper.DooberReward(GameProtoDatabase.GetSoftCostCurrencyName(), offer.coinPrice + offer.bonus, dooberStartPosition, 0);
+		}
+		if (offer.xp + offer.xpBonus > 0)
+		{
+			UIHelper.DooberReward("xp", offer.xp + offer.xpBonus, dooberStartPosition, 1);
+		}
 	}
 
 	/// <summary>Stores the board for the next save.</summary>
