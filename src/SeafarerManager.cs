@@ -6,9 +6,11 @@ using UnityEngine;
 /// <summary>
 /// Sea trading between players: the player's own offers and sale slots, the offers of other
 /// sellers (friends, co-op members, global players) and of the game's own NPC seller, the sync
-/// timers that refresh them, and the daily limit on buys. Other players' offers come from the
-/// trading server; this build has no client for it, so fetches find no other sellers and only the
-/// NPC seller trades. The player's slots, buys and timers are kept in the player's blob.
+/// timers that refresh them, and the daily limit on buys. Offers go through the trading server
+/// (TradingManager): the player's own are posted once their goods are taken, fetched for the sell
+/// dialog and collected once sold; other sellers' are found by a search (global) or fetched by
+/// player (friends and co-op members) and bought there. The player's slots, buys and timers are
+/// kept in the player's blob.
 /// </summary>
 public class SeafarerManager : MonoBehaviour, IUserBlobCallbacks2
 {
@@ -30,6 +32,8 @@ public class SeafarerManager : MonoBehaviour, IUserBlobCallbacks2
 	/// <summary>Offers of other sellers by seller id, as last fetched.</summary>
 	private readonly Dictionary<string, List<SeafarerOffer>> _sellerOffers = new Dictionary<string, List<SeafarerOffer>>();
 	private readonly HashSet<string> _unlockedSlots = new HashSet<string>();
+	/// <summary>Offers the player has made whose goods are not taken yet; posted once they are.</summary>
+	private readonly List<SeafarerOffer> _unposted = new List<SeafarerOffer>();
 	private int _offerCounter;
 	private long _nextGlobalSync;
 	private long _buyDay;
@@ -83,10 +87,12 @@ public class SeafarerManager : MonoBehaviour, IUserBlobCallbacks2
 	private void Start()
 	{
 		SVGameManager.Instance.RegisterComponentForUserBlob(this, null);
+		SVGameNotifications.TradingSellItem += OnTradingSellItem;
 	}
 
 	private void OnDestroy()
 	{
+		SVGameNotifications.TradingSellItem -= OnTradingSellItem;
 		if (Instance == this)
 		{
 			Instance = null;
@@ -98,18 +104,119 @@ public class SeafarerManager : MonoBehaviour, IUserBlobCallbacks2
 		return SVLevelManager.Instance == null || SVLevelManager.Instance.Level < UnlockLevel;
 	}
 
-	/// <summary>A new offer of the player's; allianceOnly keeps it for the co-op's members.</summary>
+	/// <summary>
+	/// A new offer of the player's; allianceOnly keeps it for the co-op's members. It is posted to
+	/// the trading server once its goods are taken (TradingSellItem) while the player is still its
+	/// seller; offers that callers give another seller stay on this device.
+	/// </summary>
 	public SeafarerOffer CreateOffer(string itemId, int amount, int price, bool allianceOnly = false)
 	{
 		SeafarerOffer offer = new SeafarerOffer();
-		offer.id = SVGameManager.PlayerIDString + "_" + SVTime.CurrentUnix() + "_" + (_offerCounter++);
+		offer.id = TradingManager.Instance != null ? TradingManager.Instance.service.GetNextOfferID() : SVGameManager.PlayerIDString + "_" + SVTime.CurrentUnix() + "_" + (_offerCounter++);
 		offer.seller = SVGameManager.PlayerIDString;
 		offer.itemId = itemId;
 		offer.amount = amount;
 		offer.price = price;
 		offer.costItem = (string)SVProtoDatabase.GetSetting("SoftCostCurrency");
 		offer.allianceOnly = allianceOnly;
+		_unposted.Add(offer);
 		return offer;
+	}
+
+	private void OnTradingSellItem(string itemId, int amount, bool allianceOnly)
+	{
+		SeafarerOffer offer = _unposted.FindLast(o => o.itemId == itemId && o.amount == amount && o.allianceOnly == allianceOnly && o.seller == SVGameManager.PlayerIDString);
+		_unposted.Clear();
+		if (offer == null || TradingManager.Instance == null)
+		{
+			return;
+		}
+		OffersOf(offer.seller).Add(offer);
+		TradingManager.Instance.PostOffer(ToTradingOffer(offer), true, TradingService.STYLE_VALUE_NORMAL, null, null);
+	}
+
+	/// <summary>
+	/// Opens the sell dialog and fills it with the player's own offers from the trading server (as
+	/// a bad connection when they cannot be fetched).
+	/// </summary>
+	public TradeSellDialog OpenSellDialog(bool directToMoreInfo = false)
+	{
+		TradeSellDialog dialog = SVUIManager.Instance.OpenCustomDialog<TradeSellDialog>();
+		if (dialog == null)
+		{
+			return null;
+		}
+		dialog.EarlySetup(directToMoreInfo);
+		TradingManager.Instance.service.FetchOffersByZid(TradingService.PlayerId, true, delegate(string zid, List<TradingOffer> offers)
+		{
+			List<SeafarerOffer> mine = StoreOffers(zid, offers);
+			if (dialog != null)
+			{
+				dialog.Setup(mine, false);
+			}
+		}, delegate(TradingService.AuctionError error)
+		{
+			if (dialog != null)
+			{
+				dialog.Setup(null, true);
+			}
+			return false;
+		});
+		return dialog;
+	}
+
+	private List<SeafarerOffer> OffersOf(string playerId)
+	{
+		List<SeafarerOffer> offers;
+		if (!_sellerOffers.TryGetValue(playerId, out offers))
+		{
+			offers = new List<SeafarerOffer>();
+			_sellerOffers[playerId] = offers;
+		}
+		return offers;
+	}
+
+	/// <summary>Keeps the seller's offers as fetched from the server (open and sold ones) and returns them.</summary>
+	private List<SeafarerOffer> StoreOffers(string playerId, List<TradingOffer> offers)
+	{
+		List<SeafarerOffer> stored = OffersOf(playerId);
+		stored.Clear();
+		foreach (TradingOffer offer in offers ?? new List<TradingOffer>())
+		{
+			if (offer.IsReverseAuction || (offer.state != TradingOffer.State.OPEN && offer.state != TradingOffer.State.CLOSED))
+			{
+				continue;
+			}
+			SeafarerOffer seafarerOffer = new SeafarerOffer();
+			seafarerOffer.id = offer.id;
+			seafarerOffer.seller = playerId;
+			seafarerOffer.itemId = offer.itemId;
+			seafarerOffer.amount = offer.amount;
+			seafarerOffer.price = offer.price;
+			seafarerOffer.costItem = offer.costItem;
+			seafarerOffer.allianceOnly = offer.allianceOnly;
+			if (offer.state == TradingOffer.State.CLOSED)
+			{
+				seafarerOffer.status = SeafarerOffer.STATUS_SOLD;
+				seafarerOffer.buyer = offer.buyerZid;
+			}
+			stored.Add(seafarerOffer);
+		}
+		return stored;
+	}
+
+	private static TradingOffer ToTradingOffer(SeafarerOffer offer)
+	{
+		TradingOffer tradingOffer = new TradingOffer();
+		tradingOffer.id = offer.id;
+		tradingOffer.itemId = offer.itemId;
+		tradingOffer.amount = offer.amount;
+		tradingOffer.sellerZid = offer.seller;
+		tradingOffer.price = offer.price;
+		tradingOffer.costItem = offer.costItem;
+		tradingOffer.allianceOnly = offer.allianceOnly;
+		tradingOffer.state = TradingOffer.State.OPEN;
+		return tradingOffer;
 	}
 
 	public void GetFriend(string playerId, GetFriendDelegate callback)
@@ -174,16 +281,57 @@ public class SeafarerManager : MonoBehaviour, IUserBlobCallbacks2
 		return _sellerOffers.TryGetValue(playerId ?? string.Empty, out offers) ? offers.Where(o => o.status != SeafarerOffer.STATUS_SOLD) : Enumerable.Empty<SeafarerOffer>();
 	}
 
-	/// <summary>Fetches the offers of global sellers; the callback hears the sellers found.</summary>
+	/// <summary>
+	/// Searches the trading server for the open offers of other players; the callback hears the
+	/// sellers found (none when the search fails).
+	/// </summary>
 	public void FetchGlobalUsers(Action<HashSet<string>> callback)
 	{
-		callback(new HashSet<string>(_sellerOffers.Keys.Where(u => !isFriendOrClanMember(u))));
+		GlobalSellersSearch search = new GlobalSellersSearch(SVZRuntime.GetOrDefault(ZRT_GLOBAL_SELLERS_TO_DISPLAY, 15), delegate(List<TradingOffer> found)
+		{
+			HashSet<string> sellers = new HashSet<string>();
+			foreach (IGrouping<string, TradingOffer> seller in found.GroupBy(o => o.sellerZid))
+			{
+				if (seller.Key != null && seller.Key != TradingService.PlayerId)
+				{
+					StoreOffers(seller.Key, seller.ToList());
+					sellers.Add(seller.Key);
+				}
+			}
+			callback(new HashSet<string>(sellers.Where(u => !isFriendOrClanMember(u))));
+		});
+		TradingManager.Instance.service.SearchRandomOffers(search, null);
 	}
 
-	/// <summary>Fetches the offers of friends and co-op members; the callback hears the sellers found.</summary>
+	/// <summary>
+	/// Fetches the offers of the player's friends and co-op members from the trading server; the
+	/// callback hears those who have offers.
+	/// </summary>
 	public void FetchFriendsAndClanMembers(Action<HashSet<string>> callback)
 	{
-		callback(new HashSet<string>(_sellerOffers.Keys.Where(isFriendOrClanMember)));
+		HashSet<string> ids = new HashSet<string>();
+		if (SocialManager.Instance != null)
+		{
+			ids.UnionWith(SocialManager.Instance.AppUserFriends.Keys);
+		}
+		AllianceInfo alliance = AllianceManager.CurrentAlliance;
+		if (alliance != null)
+		{
+			ids.UnionWith(alliance.Members.Select(m => m.Id));
+		}
+		ids.Remove(TradingService.PlayerId);
+		TradingManager.Instance.service.FetchOffersByZids(ids.ToList(), true, delegate(Dictionary<string, List<TradingOffer>> users)
+		{
+			foreach (KeyValuePair<string, List<TradingOffer>> user in users)
+			{
+				StoreOffers(user.Key, user.Value);
+			}
+			callback(new HashSet<string>(users.Keys.Where(u => ids.Contains(u) && OffersOf(u).Count > 0)));
+		}, delegate(TradingService.AuctionError error)
+		{
+			callback(new HashSet<string>());
+			return false;
+		});
 	}
 
 	public int SecondsUntilNextSync()
@@ -251,16 +399,27 @@ public class SeafarerManager : MonoBehaviour, IUserBlobCallbacks2
 		}
 	}
 
-	/// <summary>Buys another seller's offer; the response tells whether it was still for sale.</summary>
+	/// <summary>
+	/// Buys another seller's offer on the trading server; the response tells whether it was still
+	/// for sale there.
+	/// </summary>
 	public void SetSold(SeafarerOffer offer, Action<bool> onResponse)
 	{
-		bool available = offer.status != SeafarerOffer.STATUS_SOLD;
-		if (available)
+		if (offer.status == SeafarerOffer.STATUS_SOLD)
+		{
+			onResponse(false);
+			return;
+		}
+		TradingManager.Instance.service.BuyOffer(ToTradingOffer(offer), delegate(TradingOffer failed, TradingService.AuctionError error)
+		{
+			onResponse(false);
+			return false;
+		}, delegate(string userZid, List<TradingOffer> offers)
 		{
 			offer.status = SeafarerOffer.STATUS_SOLD;
 			offer.buyer = SVGameManager.PlayerIDString;
-		}
-		onResponse(available);
+			onResponse(true);
+		});
 	}
 
 	/// <summary>The game itself buys the player's offer (during the tutorial).</summary>
@@ -272,10 +431,18 @@ public class SeafarerManager : MonoBehaviour, IUserBlobCallbacks2
 		SVGameManager.RequestSaveUserBlob();
 	}
 
-	/// <summary>The player has collected the coins of a sold offer; the offer is done.</summary>
+	/// <summary>
+	/// The player has collected the coins of a sold offer; the offer is done, on the trading server
+	/// too unless the game bought it itself.
+	/// </summary>
 	public void SetCollected(SeafarerOffer offer)
 	{
 		offer.status = SeafarerOffer.STATUS_SOLD;
+		OffersOf(offer.seller ?? string.Empty).Remove(offer);
+		if (!offer.autoBuy && TradingManager.Instance != null)
+		{
+			TradingManager.Instance.service.CollectOffer(ToTradingOffer(offer), null, null);
+		}
 		SVGameManager.RequestSaveUserBlob();
 	}
 
@@ -328,5 +495,67 @@ public class SeafarerManager : MonoBehaviour, IUserBlobCallbacks2
 		_nextGlobalSync = membersAndValues.GetOrDefault("nextSync", 0L);
 		_buyDay = membersAndValues.GetOrDefault("buyDay", 0L);
 		_boughtToday = membersAndValues.GetOrDefault("bought", 0);
+	}
+
+	/// <summary>One round of the trading server's search of players with open offers.</summary>
+	private class GlobalSellersSearch : ITradingSearch
+	{
+		private readonly List<TradingOffer> _results = new List<TradingOffer>();
+		private readonly Action<List<TradingOffer>> _done;
+		private int _numPlayers;
+
+		public GlobalSellersSearch(int numPlayers, Action<List<TradingOffer>> done)
+		{
+			_numPlayers = numPlayers;
+			_done = done;
+		}
+
+		public string QueryId
+		{
+			get { return "players_with_offers"; }
+		}
+
+		public Dictionary<string, object> GetParams()
+		{
+			return new Dictionary<string, object> { { "numPlayers", _numPlayers }, { "playerId", TradingService.PlayerId } };
+		}
+
+		public bool IsComplete()
+		{
+			return false;
+		}
+
+		public void ProcessResult(TradingOffer offer)
+		{
+			if (offer != null && !_results.Contains(offer))
+			{
+				_results.Add(offer);
+			}
+		}
+
+		public ITradingSearch Next()
+		{
+			return null;
+		}
+
+		public List<TradingOffer> GetResults()
+		{
+			return _results;
+		}
+
+		public void SetNewNumSearch(int numSearch)
+		{
+			_numPlayers = numSearch;
+		}
+
+		public void OnSuccess()
+		{
+			_done(_results);
+		}
+
+		public void OnFailure()
+		{
+			_done(new List<TradingOffer>());
+		}
 	}
 }

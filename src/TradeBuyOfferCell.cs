@@ -2,8 +2,8 @@ using UnityEngine;
 
 /// <summary>
 /// One offer in the trading buy list: the item's icon, amount and price, and the buy button. A
-/// tap on it asks the panel to buy the offer; once bought (or for an empty slot, given no offer)
-/// the cell shows as sold.
+/// tap on it asks the panel to buy the offer, paid for once bought; once bought (or for an empty
+/// slot, given no offer) the cell shows as sold.
 /// </summary>
 public class TradeBuyOfferCell : MonoBehaviour
 {
@@ -69,8 +69,26 @@ public class TradeBuyOfferCell : MonoBehaviour
 		{
 			return;
 		}
-		_panel.SetSold(this, _offer, delegate(bool success)
+		// The player pays the offer's price for its whole amount once the seller's offer is bought;
+		// without the coins, or past today's buys, nothing is bought.
+		SeafarerOffer offer = _offer;
+		int cost = offer.price * offer.amount;
+		SVInventory currency = InventoryHelper.Currency;
+		if (!SeafarerManager.Instance.CanBuy())
 		{
+			return;
+		}
+		if (!string.IsNullOrEmpty(offer.costItem) && currency.GetCount(offer.costItem) < cost)
+		{
+			SVEngineNotifications.RaiseNeedMoreSoftCurrency("social_trading", "buy", cost - currency.GetCount(offer.costItem));
+			return;
+		}
+		_panel.SetSold(this, offer, delegate(bool success)
+		{
+			if (success && !string.IsNullOrEmpty(offer.costItem))
+			{
+				currency.Remove(offer.costItem, cost, "TradingBuy", offer.itemId);
+			}
 			if (success && this != null)
 			{
 				ShowSold(true);

@@ -1,9 +1,9 @@
 using System.Collections.Generic;
 
 /// <summary>
-/// One offer on the trading server: a seller puts up an amount of an item; a buyer closes it and
-/// the seller collects. A reverse auction (a help request) carries the request's data instead of
-/// a price. Load and Save read and write the server's dictionary form.
+/// One offer on the trading server: a seller puts up an amount of an item at a price per unit in
+/// costItem; a buyer closes it and the seller collects. A reverse auction (a help request) carries
+/// the request's data instead. Load and Save read and write the server's dictionary form.
 /// </summary>
 public class TradingOffer
 {
@@ -26,6 +26,7 @@ public class TradingOffer
 	private const string kAdvertiseEndKey = "rankEndTime";
 	private const string kReverseKey = "reverseAuction";
 	private const string kAllianceOnlyKey = "allianceOnly";
+	private const string kCostItemKey = "costItem";
 
 	public string id;
 	public string itemId;
@@ -36,6 +37,8 @@ public class TradingOffer
 	public long expires;
 	public int activeSeconds;
 	public bool allianceOnly;
+	public int price;
+	public string costItem;
 	public long advertiseEndTime;
 	public bool watched;
 	public string _reverseAuctionData;
@@ -105,6 +108,8 @@ public class TradingOffer
 		activeSeconds = offerDict.GetOrDefault(kActiveSecondsKey, activeSeconds);
 		advertiseEndTime = offerDict.GetOrDefault(kAdvertiseEndKey, advertiseEndTime);
 		allianceOnly = offerDict.GetOrDefault(kAllianceOnlyKey, allianceOnly);
+		price = offerDict.GetOrDefault(TradingService.ZOOM_PRICE_ID_KEY, price);
+		costItem = offerDict.GetOrDefault(kCostItemKey, costItem);
 		_reverseAuctionData = offerDict.GetOrDefault(kReverseKey, _reverseAuctionData);
 	}
 
@@ -121,6 +126,8 @@ public class TradingOffer
 		offerDict[kActiveSecondsKey] = activeSeconds;
 		offerDict[kAdvertiseEndKey] = advertiseEndTime;
 		offerDict[kAllianceOnlyKey] = allianceOnly;
+		offerDict[TradingService.ZOOM_PRICE_ID_KEY] = price;
+		offerDict[kCostItemKey] = costItem;
 		if (_reverseAuctionData != null)
 		{
 			offerDict[kReverseKey] = _reverseAuctionData;
