@@ -3,12 +3,14 @@ using UnityEngine;
 
 /// <summary>
 /// One art schedule at runtime: while it is active its HUD, game board and record art is shown,
-/// and the art's IArtScheduleCallbacks components are told so.
+/// and the art's IArtScheduleCallbacks components are told so. When it ends, the record art that
+/// is cleaned up is counted, with the market value (sellPrice) of its records as the cash-out.
 /// </summary>
 public class ArtSchedule
 {
 	private readonly ProtoArtSchedule _data;
 	private readonly List<GameObject> _spawned = new List<GameObject>();
+	private readonly Dictionary<GameObject, string> _recordIds = new Dictionary<GameObject, string>();
 
 	public ArtSchedule(ProtoArtSchedule data, ArtScheduleRespawnGroup respawnGroup)
 	{
@@ -32,6 +34,10 @@ public class ArtSchedule
 	public ArtScheduleRespawnGroup RespawnGroup { get; private set; }
 
 	public bool IsActive { get; private set; }
+
+	/// <summary>How many record objects the last Deactivate cleaned up, and their cash-out value.</summary>
+	public int CleanedUpCount { get; private set; }
+	public int CashOutValue { get; private set; }
 
 	public long EndTime
 	{
@@ -98,6 +104,7 @@ public class ArtSchedule
 			GameObject obj = ArtScheduleProtoData.Spawn(this, art);
 			if (obj != null)
 			{
+				_recordIds[obj] = art.protoId;
 				Spawned(obj, art.param1);
 			}
 		}
@@ -118,6 +125,8 @@ public class ArtSchedule
 	public void Deactivate()
 	{
 		IsActive = false;
+		CleanedUpCount = 0;
+		CashOutValue = 0;
 		if (_data.hudArt != null)
 		{
 			foreach (ProtoArtScheduleHud art in _data.hudArt)
@@ -140,9 +149,17 @@ public class ArtSchedule
 			{
 				((IArtScheduleCallbacks)component).ArtScheduleCleanup();
 			}
+			string recordId;
+			if (_recordIds.TryGetValue(obj, out recordId))
+			{
+				ProtoMarketItem record = SVProtoDatabase.GetDataByID(recordId) as ProtoMarketItem;
+				CleanedUpCount++;
+				CashOutValue += record != null ? record.sellPrice : 0;
+			}
 			ArtScheduleProtoData.Forget(obj);
 			Object.Destroy(obj);
 		}
 		_spawned.Clear();
+		_recordIds.Clear();
 	}
 }

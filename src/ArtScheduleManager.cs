@@ -5,7 +5,8 @@ using UnityEngine;
 /// Runs the art schedules of the database: once the game has loaded, and then every few seconds
 /// or on the events each schedule lists (ArtScheduleUpdateEventTypes), it activates the schedules
 /// whose time window and requirements hold and deactivates those that no longer do, opening a
-/// schedule's cleanup dialog when it ends.
+/// schedule's cleanup dialog when it ends: the record art cleaned up is paid out in coins at its
+/// cash-out value and the dialog shows how many items and coins.
 /// </summary>
 public class ArtScheduleManager : MonoBehaviour
 {
@@ -141,9 +142,18 @@ public class ArtScheduleManager : MonoBehaviour
 			else if (!shouldBeActive && schedule.IsActive)
 			{
 				schedule.Deactivate();
+				if (schedule.CashOutValue > 0)
+				{
+					InventoryHelper.Currency.Add(GameProtoDatabase.GetSoftCostCurrencyName(), schedule.CashOutValue, "ArtScheduleCleanup");
+				}
 				if (!string.IsNullOrEmpty(schedule.Data.cleanupDialogPrefab))
 				{
-					SVUIManager.Instance.OpenDialogByName(schedule.Data.cleanupDialogPrefab);
+					GameObject dialog = SVUIManager.Instance.OpenDialogByName(schedule.Data.cleanupDialogPrefab);
+					ArtScheduleCleanupDialog cleanup = dialog != null ? dialog.GetComponent<ArtScheduleCleanupDialog>() : null;
+					if (cleanup != null)
+					{
+						cleanup.Setup(schedule.id, schedule.CleanedUpCount, schedule.CashOutValue);
+					}
 				}
 			}
 			else if (schedule.IsActive)

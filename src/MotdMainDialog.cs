@@ -37,11 +37,17 @@ public class MotdMainDialog : SVDialog
 		MotdMainDialog dialog = SVUIManager.Instance.OpenCustomDialog<MotdMainDialog>();
 		if (dialog != null)
 		{
-			dialog._motds.Clear();
-			dialog._motds.Add(motd);
-			dialog.PopulateMotdCards();
+			dialog.Show(new List<ProtoMotd> { motd });
 		}
 		return dialog;
+	}
+
+	/// <summary>Shows a card for each of the MOTDs.</summary>
+	public void Show(List<ProtoMotd> motds)
+	{
+		_motds.Clear();
+		_motds.AddRange(motds);
+		PopulateMotdCards();
 	}
 
 	/// <summary>

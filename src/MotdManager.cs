@@ -5,8 +5,11 @@ using UnityEngine;
 
 /// <summary>
 /// Messages of the day: picks the cards the player may see now (level reached, requirements met,
-/// not cooling down), runs each card's limited-time countdown and cooldown, and remembers which
-/// cards were seen. The cards' runtime state is kept in the player's blob.
+/// not cooling down) when the game has loaded and at each level-up, runs each card's limited-time
+/// countdown and cooldown, and remembers which cards were seen. Once the game has loaded it pops
+/// the message dialog up by itself with the cards due to autopop: shown fewer than autopopMaxViews
+/// times, past their autopop cooldown and meeting autopopRequirements. The cards' runtime state
+/// is kept in the player's blob.
 /// </summary>
 public class MotdManager : MonoBehaviour, IUserBlobCallbacks2
 {
@@ -34,11 +37,15 @@ public class MotdManager : MonoBehaviour, IUserBlobCallbacks2
 	private void Start()
 	{
 		SVGameManager.Instance.RegisterComponentForUserBlob(this, null);
+		SVEngineNotifications.GameDidLoad += OnGameDidLoad;
+		SVLevelManager.LevelUp += OnLevelUp;
 		PickCards();
 	}
 
 	private void OnDestroy()
 	{
+		SVEngineNotifications.GameDidLoad -= OnGameDidLoad;
+		SVLevelManager.LevelUp -= OnLevelUp;
 		if (Instance == this)
 		{
 			Instance = null;
@@ -73,6 +80,46 @@ public class MotdManager : MonoBehaviour, IUserBlobCallbacks2
 			}
 			_activeCards.Add(motd);
 		}
+	}
+
+	private void OnGameDidLoad()
+	{
+		PickCards();
+		Autopop();
+	}
+
+	private void OnLevelUp(SVLevelManager levelManager, ProtoLevel protoLevel)
+	{
+		PickCards();
+	}
+
+	/// <summary>
+	/// Opens the message dialog with the active cards that are due to pop up by themselves, and
+	/// counts the view and starts each one's autopop cooldown; returns the dialog, or null when no
+	/// card is due.
+	/// </summary>
+	public MotdMainDialog Autopop()
+	{
+		long now = Now;
+		List<ProtoMotd> due = _activeCards.Where(motd => motd.runtimeAutopopViewedCount < motd.autopopMaxViews
+			&& now >= motd.runtimeNextAllowedAutopop && motd.autopopRequirements.EvaluateOrDefault(true)).ToList();
+		if (due.Count == 0)
+		{
+			return null;
+		}
+		MotdMainDialog dialog = SVUIManager.Instance.OpenCustomDialog<MotdMainDialog>();
+		if (dialog == null)
+		{
+			return null;
+		}
+		foreach (ProtoMotd motd in due)
+		{
+			motd.runtimeAutopopViewedCount++;
+			motd.runtimeNextAllowedAutopop = now + motd.autopopCooldownSeconds;
+		}
+		dialog.Show(due);
+		SVGameManager.RequestSaveUserBlob();
+		return dialog;
 	}
 
 	/// <summary>Starts the card's limited-time countdown the first time it is shown.</summary>
@@ -139,12 +186,14 @@ public class MotdManager : MonoBehaviour, IUserBlobCallbacks2
 		BlobSaveDictionary cards = new BlobSaveDictionary();
 		foreach (ProtoMotd motd in SVProtoDatabase.GetDataByType<ProtoMotd>().Values)
 		{
-			if (motd.runtimeViewed || motd.runtimeCooldownExpiration != 0 || motd.runtimeLimitedTimeExpiration != 0)
+			if (motd.runtimeViewed || motd.runtimeCooldownExpiration != 0 || motd.runtimeLimitedTimeExpiration != 0 || motd.runtimeAutopopViewedCount != 0)
 			{
 				BlobSaveDictionary card = new BlobSaveDictionary();
 				card.Add("v", motd.runtimeViewed);
 				card.Add("c", motd.runtimeCooldownExpiration);
 				card.Add("l", motd.runtimeLimitedTimeExpiration);
+				card.Add("a", motd.runtimeAutopopViewedCount);
+				card.Add("n", motd.runtimeNextAllowedAutopop);
 				cards.Add(motd.id, card);
 			}
 		}
@@ -170,6 +219,8 @@ public class MotdManager : MonoBehaviour, IUserBlobCallbacks2
 				motd.runtimeViewed = card.GetOrDefault("v", false);
 				motd.runtimeCooldownExpiration = card.GetOrDefault("c", 0L);
 				motd.runtimeLimitedTimeExpiration = card.GetOrDefault("l", 0L);
+				motd.runtimeAutopopViewedCount = card.GetOrDefault("a", 0);
+				motd.runtimeNextAllowedAutopop = card.GetOrDefault("n", 0L);
 			}
 		}
 	}
