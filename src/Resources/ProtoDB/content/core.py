@@ -1,0 +1,3 @@
+"""The core part's content records (see make_protodb.py for how to write them)."""
+
+RECORDS = []

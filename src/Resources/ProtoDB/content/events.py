@@ -1,0 +1,3 @@
+"""The events part's content records (see make_protodb.py for how to write them)."""
+
+RECORDS = []

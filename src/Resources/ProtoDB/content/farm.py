@@ -1,0 +1,3 @@
+"""The farm part's content records (see make_protodb.py for how to write them)."""
+
+RECORDS = []
