@@ -1,51 +1,56 @@
 #!/usr/bin/env python3
 """Writes ProtoDB.bytes, the content database that GameProtoDatabase loads ("ProtoDB/ProtoDB"), and
-../Atlases/IconAtlas.prefab.txt, the placeholder icon atlas. Run it after changing any content file:
+../Atlases/IconAtlas.prefab.txt, the placeholder icon atlas. Run it after changing any content file
+and commit what it writes (both are generated: on a merge conflict in them, take either side and
+run the script again):
 
-    python3 src/Resources/ProtoDB/make_protodb.py
+    python3 src/Resources/ProtoDB/make_protodb.py                   # writes both files
+    python3 src/Resources/ProtoDB/make_protodb.py --members ProtoCrop   # lists a type's members
 
 The wire format is read from the game's own readers (src/SVProtoSerializer2*.cs): for each message
-type, which field number sets which member and how it is read. Content is written with member names
-and never with field numbers.
+type, which field number sets which member and how it is read. Content is written with member
+names, never with field numbers.
 
 Content files: content/<part>.py, one per part (settings, core, farm, farm2, economy, social, events,
-views). Each is plain Python run with record(), message() and expression() already defined; it sets
+views). Each is plain Python, run with record() and message() defined; it sets
 
     RECORDS = [
-        record("wheat", "ProtoCrop", prefab="Crops/Wheat", icon="icon_wheat", levelUnlock=1),
-        record("mill", "ProtoMill", recipeList=[{"outputItem": "flour", "inputItems": {"wheat": 2}}]),
+        record("crop_wheat", "ProtoCrop", prefab="Crops/Wheat", icon="icon_wheat", waitTime=60,
+               costType="coins", costAmount=5, lootItem="wheat"),
+        record("mill", "ProtoMill", prefab="Buildings/Mill", levelUnlock=3, purchaseCosts={"coins": 100},
+               recipeList=[{"costs": {"wheat": 3}, "waitTime": 120, "lootItem": "flour"}]),
     ]
 
-and may also set STRINGS and EXPRESSIONS (settings, see below) and EXTRA_SPRITES (a list of sprite
-names the atlas must hold that no record names). A record id is unique across all parts.
+and may also set STRINGS and EXPRESSIONS (settings, below) and EXTRA_SPRITES (sprite names that the
+atlas must hold although no record names them). A record id is unique across all parts.
 
-record(id, type, **members): a record of the database. type is a record kind that ProtoData reads
-    (ProtoCrop, ProtoInventoryItem, ProtoLevel, ProtoMill, ProtoSetting ...). A member that the type's
-    reader does not read itself but one of its base parts does (e.g. levelUnlock of ProtoMarketItem,
-    read under field 1001 of ProtoMill) goes into that base part on its own.
+record(id, type, **members): a record of the database; type is a kind that ProtoData reads
+    (ProtoInventoryItem, ProtoCrop, ProtoLevel, ProtoMill, ProtoSetting ...). A member that the
+    type's reader does not read itself but a base part does (a sub-message that the reader reads into
+    the same object, e.g. ProtoMill's field 1001, its ProtoMarketItem part) goes into that part.
 Values, by how the reader reads the member:
     string: str. int/long: int. bool: True/False. float/double: int or float. bytes: bytes or str.
-    enum: an int, or the name of one of the enum's values (looked up in src/), e.g. type="Critter".
-    nested message: a dict of its member names, {"outputItem": "flour", "amount": 1}. Where the member
-        is declared as a base type (a ProtoData, a ProtoMarketItem ...), give message(type, **members)
-        to say which kind it is, e.g. reward=message("ProtoLootTable", ...).
-    list (a repeated field): a list of values of the element kind.
+    enum: an int, or the name of a value of the enum (looked up in src/): uiBackground="JUNGLE".
+    nested message: a dict of its members, {"waitTime": 120, "lootItem": "flour"}. Where a member is
+        declared as a base type (ProtoData, ProtoMarketItem ...), message(type, **members) says
+        which derived kind the value is.
+    list (repeated): a list of values of the element's kind.
     map (a Dictionary, or an array of KeyValuePair): a dict {key: value}, or a list of (key, value).
     range (min and max): a tuple (min, max) or a dict.
-    expression (ProtoExpression): its tokens in reverse Polish order (see src/ProtoExpression.cs), as a
-        list ["level", "5", ">="], or one string split at spaces ("level 5 >="), or a bool/number;
-        expression("'two words", "x", "==") builds one from tokens as well.
+    expression (ProtoExpression): its tokens in reverse Polish order (src/ProtoExpression.cs), as a
+        list ["level", "5", ">="], or one string split at spaces ("level 5 >="), or a bool/number.
+    None: the member is left unset.
 A member name that the readers do not know, or a value of the wrong kind, stops the script with an
 error that names the part, the record and the member, so nothing is silently dropped.
 
-Settings (ProtoSetting records, read through SVProtoDatabase's settings): in any part file,
-    STRINGS = {"SoftCostCurrency": "coins"}          # the setting's string value
-    EXPRESSIONS = {"ConsumablesAvailable": ["false"]} # the setting's expression value, as its tokens
+Settings (ProtoSetting records, that the managers read by name), in any part file:
+    STRINGS = {"SoftCostCurrency": "coins"}             # the setting's string value
+    EXPRESSIONS = {"ConsumablesAvailable": ["false"]}   # its expression value, as tokens
 or record("X", "ProtoSetting", stringValue="...", expressionValue=[...]).
 
-The icon atlas (Resources/Atlases/IconAtlas.prefab.txt, loaded as "Atlases/IconAtlas") is a prefab
-with one UIAtlas whose spriteList holds every sprite name the content uses: the string values of
-members whose name says icon or sprite (any case), and every part's EXTRA_SPRITES. No pixels.
+The icon atlas (Resources/Atlases/IconAtlas.prefab.txt, Resources.Load("Atlases/IconAtlas")) is a
+prefab with one UIAtlas whose spriteList holds every sprite name that the content uses: the string
+values of members whose name says icon or sprite (any case), and every part's EXTRA_SPRITES. No pixels.
 """
 import difflib
 import glob
@@ -372,10 +377,6 @@ def message(type, /, **members):
     return Value(type, members)
 
 
-def expression(*tokens):
-    return list(tokens)
-
-
 def varint(n):
     if n < 0:
         n += 1 << 64
@@ -547,7 +548,7 @@ def load_parts(content_dir):
         path = os.path.join(content_dir, part + ".py")
         if not os.path.exists(path):
             continue
-        scope = {"record": record, "message": message, "expression": expression, "__file__": path}
+        scope = {"record": record, "message": message, "__file__": path}
         with open(path, encoding="utf-8") as f:
             exec(compile(f.read(), path, "exec"), scope)
         own = []
@@ -577,9 +578,34 @@ def atlas_text(sprites):
             "spriteList = [%s]\n" % items)
 
 
+def describe(schema, name):
+    """The members of a message type, as the content names them."""
+    msg = schema.message(name)
+    lines = ["%s (read by %s):" % (msg.name, msg.reader)]
+    def kind(f):
+        if f.enum:
+            return "enum %s (%s)" % (f.enum, ", ".join(schema.enum_values(f.enum) or ["ints"]))
+        if f.kind == "message" and schema.messages[f.type].is_pair("key", "value"):
+            pair = schema.messages[f.type].fields
+            return "map %s -> %s" % (kind(pair["key"]), kind(pair["value"]))
+        return f.type
+
+    for f in sorted(msg.fields.values(), key=lambda f: f.number):
+        map_ = f.kind == "message" and schema.messages[f.type].is_pair("key", "value")
+        lines.append("  %-36s %s%s" % (f.member, "list of " if f.repeated and not map_ else "", kind(f)))
+    for number, base in msg.bases:
+        lines.append("  (field %d: base part %s; --members %s lists it)" % (number, base.name, base.name))
+    if msg.subtypes:
+        lines.append("  derived kinds: " + ", ".join(sub.name for _, sub in msg.subtypes))
+    return "\n".join(lines)
+
+
 def main():
     try:
         schema = Schema(SRC)
+        if sys.argv[1:2] == ["--members"]:
+            print("\n".join(describe(schema, name) for name in sys.argv[2:]))
+            return
         records, extra = load_parts(os.path.join(HERE, "content"))
         writer = Writer(schema)
         data = writer.database(records)
