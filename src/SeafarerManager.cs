@@ -422,9 +422,16 @@ public class SeafarerManager : MonoBehaviour, IUserBlobCallbacks2
 		});
 	}
 
-	/// <summary>The game itself buys the player's offer (during the tutorial).</summary>
+	/// <summary>
+	/// The game itself buys the player's offer (during the tutorial); it leaves the trading server,
+	/// so no player buys it too.
+	/// </summary>
 	public void AutoBuyOffer(SeafarerOffer offer)
 	{
+		if (TradingManager.Instance != null)
+		{
+			TradingManager.Instance.CancelOffer(ToTradingOffer(offer), null, null);
+		}
 		offer.status = SeafarerOffer.STATUS_SOLD;
 		offer.buyer = kNPCSellerId;
 		offer.autoBuy = true;
