@@ -600,6 +600,12 @@ public class CritterHabitat
 
         SetupFastFinishPick();
 
+        // A habitat placed after the farm has loaded joins the critter center now.
+        if (SVEntityChunkManager.AllEntitiesLoaded)
+        {
+            SVEntityChunkManager_LoadAddedEntitiesComplete();
+        }
+
     }
 
     /// <summary>

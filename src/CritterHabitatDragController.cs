@@ -3,7 +3,8 @@ using UnityEngine;
 
 /// <summary>
 /// Runs the drag mode in which the player drags items from the window of a critter habitat's feed onto the map.
-/// EndInteractionMode closes the window and raises OnEndInteractionMode, which the drag tools hear.
+/// EnterInteractionMode opens the window (CritterHabitatFeedWindow) for a habitat; EndInteractionMode
+/// closes it and raises OnEndInteractionMode, which the drag tools hear.
 /// </summary>
 public class CritterHabitatDragController : MonoBehaviour
 {
@@ -12,6 +13,8 @@ public class CritterHabitatDragController : MonoBehaviour
 	public static event Action OnEndInteractionMode;
 
 	public GameObject SeedWindow;
+
+	public GameObject CurrentTarget { get; private set; }
 
 	private void Awake()
 	{
@@ -26,6 +29,17 @@ public class CritterHabitatDragController : MonoBehaviour
 		}
 	}
 
+	public void EnterInteractionMode(GameObject target)
+	{
+		CurrentTarget = target;
+		if (SeedWindow != null)
+		{
+			// Shown afresh, so the window builds its cells for this habitat.
+			SeedWindow.SetActive(false);
+			SeedWindow.SetActive(true);
+		}
+	}
+
 	public void HideSeedWindow()
 	{
 		if (SeedWindow != null)
@@ -37,6 +51,7 @@ public class CritterHabitatDragController : MonoBehaviour
 	public void EndInteractionMode()
 	{
 		HideSeedWindow();
+		CurrentTarget = null;
 		if (OnEndInteractionMode != null)
 		{
 			OnEndInteractionMode();

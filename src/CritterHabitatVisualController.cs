@@ -1,5 +1,8 @@
+using UnityEngine;
+
 /// <summary>
-/// View model of a critter habitat's look, which follows the habitat's state.
+/// View model of a critter habitat's look, which follows the habitat's state. A tap on the
+/// habitat (OnTap) opens the feed window while it is idle and collects its run once done.
 /// </summary>
 public class CritterHabitatVisualController : ViewModelBase
 {
@@ -8,5 +11,61 @@ public class CritterHabitatVisualController : ViewModelBase
 		Idle,
 		Active,
 		Done
+	}
+
+	private CritterHabitat _habitat;
+
+	private CritterHabitat Habitat
+	{
+		get
+		{
+			if (_habitat == null)
+			{
+				_habitat = GetComponent<CritterHabitat>();
+			}
+			return _habitat;
+		}
+	}
+
+	public CritterHabitatState CurrentState
+	{
+		get { return Habitat == null ? CritterHabitatState.Idle : Habitat.CurrentState; }
+	}
+
+	public VisualState CurrentVisualState
+	{
+		get
+		{
+			switch (CurrentState)
+			{
+				case CritterHabitatState.Active:
+					return VisualState.Active;
+				case CritterHabitatState.Done:
+					return VisualState.Done;
+				default:
+					return VisualState.Idle;
+			}
+		}
+	}
+
+	public void OnTap()
+	{
+		if (Habitat == null || SVGameManager.VisitMode)
+		{
+			return;
+		}
+		if (Habitat.CurrentState == CritterHabitatState.Idle)
+		{
+			CritterHabitatDragController.Instance.EnterInteractionMode(Habitat.gameObject);
+		}
+		else if (Habitat.CurrentState == CritterHabitatState.Done)
+		{
+			Habitat.Complete();
+		}
+	}
+
+	private void Start()
+	{
+		Initialize(null);
 	}
 }

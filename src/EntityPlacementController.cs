@@ -5,6 +5,10 @@ using UnityEngine;
 /// of the farm picked up to edit), whether it may be sold, and where its UI sits above it.
 /// SwitchEntityEnabled says whether another object may be picked meanwhile; JustDragFromMarket
 /// marks an object dragged from the market, which may not be put away in storage.
+/// While an object is held, PlacementUIPrefab (its buttons send Confirm, Cancel, Rotate, Store and
+/// Sell here) follows it. Confirming puts it down where its cells are free and raises
+/// SVEngineNotifications.PlacementDone with true; cancelling puts an edited object back where it
+/// was and raises it with false (a market purchase is then given up by MarketController).
 /// </summary>
 public class EntityPlacementController : MonoBehaviour
 {
@@ -14,6 +18,8 @@ public class EntityPlacementController : MonoBehaviour
 
 	public bool JustDragFromMarket;
 
+	public GameObject PlacementUIPrefab;
+
 	public GameObject SelectedEntity { get; private set; }
 
 	public bool SellEnabled { get; private set; }
@@ -22,6 +28,21 @@ public class EntityPlacementController : MonoBehaviour
 	public bool IsPlacedEntity { get; private set; }
 
 	public int UIOffset { get; private set; }
+
+	/// <summary>An edited object may be stored on the back porch; one just bought may not.</summary>
+	public bool CanStore
+	{
+		get { return SelectedEntity != null && IsPlacedEntity && !JustDragFromMarket; }
+	}
+
+	public bool CanSell
+	{
+		get { return SelectedEntity != null && IsPlacedEntity && SellEnabled; }
+	}
+
+	private GameObject _placementUI;
+	private Vector3 _startPosition;
+	private Quaternion _startRotation;
 
 	private void Awake()
 	{
@@ -46,10 +67,206 @@ public class EntityPlacementController : MonoBehaviour
 		{
 			return;
 		}
+		if (SelectedEntity != null && SelectedEntity != entity)
+		{
+			Cancel();
+		}
 		SelectedEntity = entity;
 		SellEnabled = sellEnabled;
 		IsPlacedEntity = isPlacedEntity;
 		UIOffset = uiOffset;
 		JustDragFromMarket = false;
+		_startPosition = entity.transform.position;
+		_startRotation = entity.transform.rotation;
+		// Its own cells are free while it is held, so it can be put down where it stood.
+		SVObstruction obstruction = entity.GetComponent<SVObstruction>();
+		if (obstruction != null)
+		{
+			obstruction.Remove();
+		}
+		ShowPlacementUI();
+	}
+
+	/// <summary>Moves the held object to the ground cell under position.</summary>
+	public void Move(Vector3 position)
+	{
+		if (SelectedEntity == null)
+		{
+			return;
+		}
+		SelectedEntity.transform.position = new Vector3(Mathf.Round(position.x), SelectedEntity.transform.position.y, Mathf.Round(position.z));
+	}
+
+	/// <summary>Turns the held object a quarter turn; its footprint turns with it.</summary>
+	public void Rotate()
+	{
+		if (SelectedEntity == null)
+		{
+			return;
+		}
+		SelectedEntity.transform.Rotate(0f, 90f, 0f);
+		SVObstruction obstruction = SelectedEntity.GetComponent<SVObstruction>();
+		if (obstruction != null)
+		{
+			int sizeX = obstruction.sizeX;
+			obstruction.sizeX = obstruction.sizeZ;
+			obstruction.sizeZ = sizeX;
+		}
+	}
+
+	/// <summary>Whether the held object's cells are free where it stands now.</summary>
+	public bool CanPlace
+	{
+		get
+		{
+			if (SelectedEntity == null)
+			{
+				return false;
+			}
+			SVObstruction obstruction = SelectedEntity.GetComponent<SVObstruction>();
+			return obstruction == null || obstruction.CanPlaceHere();
+		}
+	}
+
+	/// <summary>Puts the held object down where it stands; nothing happens while its cells are taken.</summary>
+	public void Confirm()
+	{
+		if (!CanPlace)
+		{
+			return;
+		}
+		GameObject entity = SelectedEntity;
+		bool placed = IsPlacedEntity;
+		SVObstruction obstruction = entity.GetComponent<SVObstruction>();
+		if (obstruction != null)
+		{
+			obstruction.Add();
+		}
+		Deselect();
+		if (placed)
+		{
+			SVEntitiesManager.Instance.MoveEntity(entity);
+			SVGameStateManager.Instance.PopGameState(EditState.Instance);
+		}
+		SVEngineNotifications.RaisePlacementDone(entity, true);
+	}
+
+	/// <summary>Gives up the move: an edited object goes back where it was.</summary>
+	public void Cancel()
+	{
+		GameObject entity = SelectedEntity;
+		if (entity == null)
+		{
+			return;
+		}
+		bool placed = IsPlacedEntity;
+		if (placed)
+		{
+			entity.transform.position = _startPosition;
+			entity.transform.rotation = _startRotation;
+			SVObstruction obstruction = entity.GetComponent<SVObstruction>();
+			if (obstruction != null)
+			{
+				obstruction.Add();
+			}
+		}
+		Deselect();
+		if (placed)
+		{
+			SVGameStateManager.Instance.PopGameState(EditState.Instance);
+		}
+		SVEngineNotifications.RaisePlacementDone(entity, false);
+	}
+
+	/// <summary>Puts the edited object away on the back porch; the market places it again for free.</summary>
+	public void Store()
+	{
+		if (!CanStore)
+		{
+			return;
+		}
+		GameObject entity = SelectedEntity;
+		Deselect();
+		BackPorchManager.Instance.StoreItem(ProtoId(entity));
+		Destroy(entity);
+		SVGameStateManager.Instance.PopGameState(EditState.Instance);
+	}
+
+	/// <summary>Sells the edited object for its record's sell price in soft currency.</summary>
+	public void Sell()
+	{
+		if (!CanSell)
+		{
+			return;
+		}
+		GameObject entity = SelectedEntity;
+		string protoId = ProtoId(entity);
+		Deselect();
+		ProtoMarketItem item = SVProtoDatabase.GetDataByTypeAndId<ProtoMarketItem>(protoId);
+		if (item != null && item.sellPrice > 0)
+		{
+			InventoryHelper.Currency.Add(GameProtoDatabase.GetSoftCostCurrencyName(), item.sellPrice, "EntitySell", false, protoId);
+		}
+		SVEngineNotifications.RaiseEntitySell(protoId);
+		Destroy(entity);
+		SVGameStateManager.Instance.PopGameState(EditState.Instance);
+	}
+
+	private static string ProtoId(GameObject entity)
+	{
+		SVDataScript data = entity.GetComponent<SVDataScript>();
+		return data == null ? null : data.ProtoInstanceName;
+	}
+
+	private void Deselect()
+	{
+		SelectedEntity = null;
+		if (_placementUI != null)
+		{
+			_placementUI.SetActive(false);
+		}
+	}
+
+	private void ShowPlacementUI()
+	{
+		if (_placementUI == null && PlacementUIPrefab != null && SVUIManager.Instance != null)
+		{
+			_placementUI = SVUIManager.Instance.CreateUIElement(PlacementUIPrefab);
+			foreach (UIButtonMessage button in _placementUI.GetComponentsInChildren<UIButtonMessage>(true))
+			{
+				button.target = gameObject;
+			}
+		}
+		if (_placementUI == null)
+		{
+			return;
+		}
+		SVUIFollowTarget follow = _placementUI.GetComponent<SVUIFollowTarget>();
+		if (follow != null)
+		{
+			follow.Target = SelectedEntity.transform;
+			follow.UIOffsetY = UIOffset;
+		}
+		_placementUI.SetActive(true);
+	}
+
+	private void Update()
+	{
+		if (_placementUI == null || SelectedEntity == null)
+		{
+			return;
+		}
+		// Store and sell are offered only where they may be used.
+		foreach (UIButtonMessage button in _placementUI.GetComponentsInChildren<UIButtonMessage>(true))
+		{
+			if (button.functionName == "Store")
+			{
+				button.gameObject.SetActive(CanStore);
+			}
+			else if (button.functionName == "Sell")
+			{
+				button.gameObject.SetActive(CanSell);
+			}
+		}
 	}
 }

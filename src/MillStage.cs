@@ -1010,6 +1010,23 @@ public class MillStage : ViewModelBase, IToolInteractDelegate, ICustomUpdate, IU
 		ToolInteractController.Instance.EndInteractionMode();
 	}
 
+	/// <summary>A tap on the mill: an idle one opens its recipes to drag from, a done one is harvested.</summary>
+	public void OnTap()
+	{
+		if (Visit)
+		{
+			return;
+		}
+		if (Interact && !IsDoobering)
+		{
+			MillRecipeDragController.Instance.EnterInteractionMode(gameObject);
+		}
+		else if (Tap)
+		{
+			Harvest();
+		}
+	}
+
 
 	private bool _queueRUXReady = false;
 

@@ -37,6 +37,8 @@ public class ObstacleDragController : MonoBehaviour
 		CurrentObstacle = obstacle;
 		if (SeedWindow != null)
 		{
+			// Shown afresh, so the window builds its cells for this obstacle.
+			SeedWindow.SetActive(false);
 			SeedWindow.SetActive(true);
 		}
 	}

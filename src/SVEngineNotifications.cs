@@ -184,6 +184,17 @@ public static class SVEngineNotifications
 		if (EntityStored != null) EntityStored(itemId);
 	}
 
+	public static void RaiseEntitySell(string itemId)
+	{
+		if (EntitySell != null) EntitySell(itemId);
+	}
+
+	/// <summary>An object held for placing was put down (true) or its placing was given up (false).</summary>
+	public static void RaisePlacementDone(GameObject item, bool result)
+	{
+		if (PlacementDone != null) PlacementDone(item, result);
+	}
+
 	public static void RaiseFriendsDataUpdated(bool error)
 	{
 		if (FriendsDataUpdated != null) FriendsDataUpdated(error);

@@ -35,7 +35,7 @@ public class SVEntitiesManager : MonoBehaviour
 		}
 	}
 
-	/// <summary>Makes a copy of the prefab in the world at the position, scaled evenly.</summary>
+	/// <summary>Makes a copy of the prefab in the world at the position, scaled evenly, named apart from the others.</summary>
 	public static GameObject CreateEntity(GameObject prefab, Vector3 position = default(Vector3), float scale = 1f)
 	{
 		GameObject entity = Instance != null
@@ -44,9 +44,26 @@ public class SVEntitiesManager : MonoBehaviour
 		entity.transform.localScale = new Vector3(scale, scale, scale);
 		if (Instance != null)
 		{
+			// Each entity's parts are saved under its name, so no two share one.
+			entity.name = Instance.UniqueName(prefab.name);
 			Instance.entities.Add(entity);
 		}
 		return entity;
+	}
+
+	private string UniqueName(string baseName)
+	{
+		HashSet<string> taken = new HashSet<string>();
+		foreach (GameObject entity in Entities)
+		{
+			taken.Add(entity.name);
+		}
+		int n = 1;
+		while (taken.Contains(baseName + "_" + n))
+		{
+			n++;
+		}
+		return baseName + "_" + n;
 	}
 
 	/// <summary>Records that the entity is in the world at its current place, to be saved there.</summary>
