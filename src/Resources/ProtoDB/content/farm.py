@@ -4,10 +4,6 @@ clears it, the silo and barn at their first level, and the market items that sel
 Wait times are seconds, kept short."""
 
 RECORDS = [
-    # The currencies that the farm pays with and earns (soft currency and experience).
-    record("coins", "ProtoInventoryItem", icon="icon_coins"),
-    record("xp", "ProtoInventoryItem", icon="icon_xp"),
-
     # Plots and crops. A harvest goes to the silo (wheat, corn), with xp; wheat also turns up the
     # shovel that clears a boulder.
     record("farm_plot", "ProtoDecoration", prefab="Entities/FarmPlot", icon="icon_farm_plot",
