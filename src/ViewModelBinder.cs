@@ -3,12 +3,14 @@ using System.Collections.Generic;
 /// <summary>
 /// A binder that hands values of its host view model (bindProperties) to another view model as
 /// that one's models. Spawning binders create the other view (OnSpawn) when they first bind and
-/// set _viewModel; each bind then initializes _viewModel with the present values.
+/// set _viewModel; a view placed in the prefab is set there. Each bind then initializes _viewModel
+/// with the present values.
 /// </summary>
 public class ViewModelBinder : UIBinderBase
 {
 	public BindPropertyIndexPair[] bindProperties = new BindPropertyIndexPair[0];
 
+	[UnityEngine.SerializeField]
 	protected ViewModelBase _viewModel;
 
 	private bool _spawning;
