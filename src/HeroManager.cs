@@ -219,7 +219,8 @@ public class HeroManager : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Spawns a hero lent by an alliance member and counts it among the visiting heroes.
+	/// Spawns a hero lent by an alliance member, keeping who sent it, and counts it among the
+	/// visiting heroes.
 	/// </summary>
 	public HeroBehavior SpawnAndRegisterVisitingHero(string heroProtoId, string senderId, long expiration, string playerName, string playerPic)
 	{
@@ -227,6 +228,9 @@ public class HeroManager : MonoBehaviour
 		if (hero != null)
 		{
 			hero.ExpirationTime = expiration;
+			hero.SenderId = senderId;
+			hero.SenderName = playerName;
+			hero.SenderPicture = playerPic;
 			_visitingHeroes.Add(hero);
 		}
 		return hero;
