@@ -73,6 +73,7 @@ static class Program
             HostLoop.RunFrame();
             frame++;
         }
+        if (SVStartupManager.Finished) GameServers.Configure();
         Debug.Log(SVStartupManager.Finished
             ? "Startup sequence finished after " + frame + " frames."
             : "Startup sequence not finished after " + frame + " frames.");

@@ -1,6 +1,7 @@
 // Stands in for the hosts of the game's web services: one in-memory server that the service client
 // (ServiceClientBase) and the HTTP client (HTTP.Request) send their requests to. It routes a
-// request by its method and URL path to the service that serves it (Experiments, Trading) and, as
+// request by its method and URL path to the service that serves it (Experiments, Trading, the
+// game server's cruise ship functions in CruiseShips) and, as
 // the real hosts do, puts the server's current Unix time in an X-Timestamp header of the reply to
 // any request that asks for it with an x-request-timestamp header. A path that no service serves
 // gets no reply (null); each client answers that in its own way.
@@ -33,7 +34,8 @@ namespace Wellezo.Zdk.Services.Common
 			string[] path = PathOf(url);
 			Dictionary<string, object> payload = body == null ? null : Json.Deserialize(body) as Dictionary<string, object>;
 
-			Reply reply = Experiments.Answer(method, path, payload) ?? Trading.Answer(method, path, payload);
+			Reply reply = Experiments.Answer(method, path, payload) ?? Trading.Answer(method, path, payload)
+				?? CruiseShips.Answer(method, path, payload, header);
 			if (header("x-request-timestamp") != null)
 			{
 				if (reply == null)
