@@ -1,11 +1,68 @@
 using UnityEngine;
 
 /// <summary>
-/// The house that the farm's heroes live in. The camera frames it from CameraOffset (x and y, in
-/// world units from the house) at CameraDistance.
+/// The house that the farm's heroes live in (an entity of a ProtoHeroHouse record). A tap opens the
+/// house's dialog with the heroes it can hold. When the houses are told to update, the house brings
+/// onto the farm the heroes of its own that the player owns and that are not there yet, as it does
+/// when it is placed. The camera
+/// frames it from CameraOffset (x and y, in world units from the house) at CameraDistance.
 /// </summary>
-public class HeroHouse : MonoBehaviour
+public class HeroHouse : SVTouchBehavior
 {
 	public Vector2 CameraOffset;
 	public float CameraDistance;
+
+	public ProtoHeroHouse ProtoData
+	{
+		get
+		{
+			SVDataScript dataScript = GetComponent<SVDataScript>();
+			return dataScript != null ? dataScript.Data as ProtoHeroHouse : null;
+		}
+	}
+
+	private void Awake()
+	{
+		SVEngineNotifications.NeedToUpdateHeroHouses += UpdateHeroes;
+	}
+
+	private void Start()
+	{
+		UpdateHeroes();
+	}
+
+	private void OnDestroy()
+	{
+		SVEngineNotifications.NeedToUpdateHeroHouses -= UpdateHeroes;
+	}
+
+	public override bool OnTouch(SVGestureEvent gesture)
+	{
+		if (SVGameManager.VisitMode || !(gesture is SVTapEvent) || ProtoData == null)
+		{
+			return false;
+		}
+		HeroHouseDialog dialog = SVUIManager.Instance.OpenCustomDialog<HeroHouseDialog>();
+		if (dialog != null)
+		{
+			dialog.Setup(ProtoData);
+		}
+		return true;
+	}
+
+	public void UpdateHeroes()
+	{
+		ProtoHeroHouse house = ProtoData;
+		if (house == null || HeroManager.Instance == null || InventoryHelper.Currency == null)
+		{
+			return;
+		}
+		foreach (ProtoHero hero in SVProtoDatabase.GetDataByType<ProtoHero>(true).Values)
+		{
+			if (hero.heroHouse == house.id && InventoryHelper.Currency.GetCount(hero.id) > 0 && HeroManager.Instance.GetHero(hero.id) == null)
+			{
+				HeroManager.Instance.SpawnAndIntroduceLocalHero(hero.id, -1L);
+			}
+		}
+	}
 }
