@@ -65,5 +65,19 @@ namespace Game.Tests
 		{
 			for (int i = 0; i < n; i++) HostLoop.RunFrame();
 		}
+
+		// The game's timers read the wall clock, as on a device: runs frames, a frame's step apart, for
+		// that many real seconds, or until done answers true.
+		public static bool RunFor(double seconds, Func<bool> done = null)
+		{
+			System.Diagnostics.Stopwatch clock = System.Diagnostics.Stopwatch.StartNew();
+			while (clock.Elapsed.TotalSeconds < seconds)
+			{
+				HostLoop.RunFrame();
+				if (done != null && done()) return true;
+				System.Threading.Thread.Sleep(33);
+			}
+			return done == null || done();
+		}
 	}
 }
