@@ -6,7 +6,8 @@ using UnityEngine;
 /// Keeps the farm world's entities in the user blob: each entity's proto record, name, place and
 /// scale. When the blob is loaded the saved entities that are not in the world yet are made again
 /// from their record's prefab. Once the game has loaded and every component has its saved data
-/// back (a fresh game too), SVGameManager has AllEntitiesLoaded set and LoadAddedEntitiesComplete raised.
+/// back (a fresh game too), SVGameManager has AllEntitiesLoaded set and LoadAddedEntitiesComplete
+/// raised.
 /// </summary>
 public class SVEntityChunkManager : MonoBehaviour, IUserBlobCallbacks2
 {

@@ -9,9 +9,9 @@ using UnityEngine;
 /// Keeps the player's saved game (the user blob). Components register to have their members
 /// saved; the blob is loaded in a startup step once the player is known, each registered
 /// component gets its part back (one with nothing saved keeps its starting state), and a requested save is written
-/// at the end of the frame. Once the game has loaded (after GameDidLoad) and every component has its
-/// data back, the entities count as loaded (SVEntityChunkManager). The blob is a JSON object with one entry per component plus
-/// "MetaData", which carries the cloud sync information.
+/// at the end of the frame. Once the game has loaded (after GameDidLoad) and every component has
+/// its data back, the entities count as loaded (SVEntityChunkManager). The blob is a JSON object
+/// with one entry per component plus "MetaData", which carries the cloud sync information.
 /// </summary>
 public class SVGameManager : MonoBehaviour
 {
