@@ -121,5 +121,17 @@ static class Program
         // The fields that the scene sets on its objects.
         ((SVGameStateManager)scene[typeof(SVGameStateManager)]).defaultGameState = (PlayState)scene[typeof(PlayState)];
         ((SVUIManager)scene[typeof(SVUIManager)]).HudCamera = uiCameraComponent;
+
+        // The farm's tool windows under the UI, shut until a farm object opens one, and the buttons
+        // over an object held for placing.
+        GameObject ui = scene[typeof(SVUIManager)].gameObject;
+        Func<string, GameObject> window = path => NGUITools.AddChild(ui, Resources.Load<GameObject>(path));
+        SeedDragController seeds = (SeedDragController)scene[typeof(SeedDragController)];
+        seeds.SeedWindow = window("UI/CropSeedWindow");
+        seeds.HarvestWindow = window("UI/CropHarvestWindow");
+        ((MillRecipeDragController)scene[typeof(MillRecipeDragController)]).SeedWindow = window("UI/MillRecipeWindow");
+        ((CritterHabitatDragController)scene[typeof(CritterHabitatDragController)]).SeedWindow = window("UI/CritterHabitatFeedWindow");
+        ((ObstacleDragController)scene[typeof(ObstacleDragController)]).SeedWindow = window("UI/ObstacleClearWindow");
+        ((EntityPlacementController)scene[typeof(EntityPlacementController)]).PlacementUIPrefab = Resources.Load<GameObject>("UIPrefabs/EntityPlacementUI");
     }
 }
