@@ -3,8 +3,8 @@ using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>
-/// Keeps the farm world's entities in the user blob: each entity's proto record, name, place and
-/// scale. When the blob is loaded the saved entities that are not in the world yet are made again
+/// Keeps the farm world's entities in the user blob: each entity's proto record, name, place, turn
+/// and scale. When the blob is loaded the saved entities that are not in the world yet are made again
 /// from their record's prefab. Once the game has loaded and every component has its saved data
 /// back (a fresh game too), SVGameManager has AllEntitiesLoaded set and LoadAddedEntitiesComplete
 /// raised.
@@ -43,6 +43,7 @@ public class SVEntityChunkManager : MonoBehaviour, IUserBlobCallbacks2
 				item.Add("y", position.y);
 				item.Add("z", position.z);
 				item.Add("s", entity.transform.localScale.x);
+				item.Add("r", entity.transform.eulerAngles.y);
 				saved.Add(item);
 			}
 		}
@@ -94,6 +95,21 @@ public class SVEntityChunkManager : MonoBehaviour, IUserBlobCallbacks2
 		Vector3 position = new Vector3(Convert.ToSingle(item["x"]), Convert.ToSingle(item["y"]), Convert.ToSingle(item["z"]));
 		GameObject entity = SVEntitiesManager.CreateEntity(prefab, position, Convert.ToSingle(item["s"]));
 		entity.name = Convert.ToString(item["n"]);
+		// Turned as it was placed, its footprint turned with it, covering its cells again.
+		object turn;
+		int quarters = item.TryGetValue("r", out turn) ? Mathf.RoundToInt(Convert.ToSingle(turn) / 90f) : 0;
+		entity.transform.rotation = Quaternion.Euler(0f, quarters * 90f, 0f);
+		SVObstruction obstruction = entity.GetComponent<SVObstruction>();
+		if (obstruction != null)
+		{
+			if (quarters % 2 != 0)
+			{
+				int sizeX = obstruction.sizeX;
+				obstruction.sizeX = obstruction.sizeZ;
+				obstruction.sizeZ = sizeX;
+			}
+			obstruction.Add();
+		}
 		SVDataScript dataScript = entity.GetComponent<SVDataScript>() ?? entity.AddComponent<SVDataScript>();
 		dataScript.ProtoInstanceName = protoId;
 	}
