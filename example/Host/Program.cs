@@ -124,8 +124,8 @@ static class Program
 
         // The farm's tool windows under the UI, shut until a farm object opens one, and the buttons
         // over an object held for placing.
-        GameObject ui = scene[typeof(SVUIManager)].gameObject;
-        Func<string, GameObject> window = path => NGUITools.AddChild(ui, Resources.Load<GameObject>(path));
+        GameObject uiObject = scene[typeof(SVUIManager)].gameObject;
+        Func<string, GameObject> window = path => NGUITools.AddChild(uiObject, Resources.Load<GameObject>(path));
         SeedDragController seeds = (SeedDragController)scene[typeof(SeedDragController)];
         seeds.SeedWindow = window("UI/CropSeedWindow");
         seeds.HarvestWindow = window("UI/CropHarvestWindow");
