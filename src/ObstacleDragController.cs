@@ -3,8 +3,8 @@ using UnityEngine;
 
 /// <summary>
 /// Runs the drag mode in which the player drags a clearing tool from the obstacle's window onto an
-/// obstacle. EnterInteractionMode opens the window for an obstacle; EndInteractionMode closes it
-/// and raises OnEndInteractionMode, which the drag tools and obstacles hear.
+/// obstacle. EnterInteractionMode opens the window for an obstacle (ending the mode still on);
+/// EndInteractionMode closes it and raises OnEndInteractionMode, which the drag tools and obstacles hear.
 /// </summary>
 public class ObstacleDragController : MonoBehaviour
 {
@@ -33,6 +33,11 @@ public class ObstacleDragController : MonoBehaviour
 
 	public void EnterInteractionMode(GameObject target, ProtoData obstacle)
 	{
+		// A mode still on (a tool dropped and refused) ends first, so its obstacle takes tools again.
+		if (CurrentTarget != null)
+		{
+			EndInteractionMode();
+		}
 		CurrentTarget = target;
 		CurrentObstacle = obstacle;
 		if (SeedWindow != null)
