@@ -9,13 +9,15 @@ using UnityEngine;
 /// Keeps the player's saved game (the user blob). Components register to have their members
 /// saved; the blob is loaded in a startup step once the player is known, each registered
 /// component gets its part back (one with nothing saved keeps its starting state), and a requested save is written
-/// at the end of the frame. Once the game has loaded (after GameDidLoad) and every component has
-/// its data back, the entities count as loaded (SVEntityChunkManager). The blob is a JSON object
+/// at the end of the frame. A new game starts from the default saved game in Resources
+/// (NewGameUserBlob: the starting inventory). Once the game has loaded (after GameDidLoad) and
+/// every component has its data back, the entities count as loaded (SVEntityChunkManager). The blob is a JSON object
 /// with one entry per component plus "MetaData", which carries the cloud sync information.
 /// </summary>
 public class SVGameManager : MonoBehaviour
 {
 	private const string kUserBlobFile = "userblob";
+	private const string kNewGameBlob = "NewGameUserBlob";
 	private const string kMetaData = "MetaData";
 
 	private class Registration
@@ -210,7 +212,9 @@ public class SVGameManager : MonoBehaviour
 		}
 		if (data == null)
 		{
-			data = new Dictionary<string, object>();
+			// A new game starts from the default saved game that ships with the content.
+			TextAsset newGame = Resources.Load<TextAsset>(kNewGameBlob);
+			data = (newGame != null ? Json.Deserialize(newGame.text) as Dictionary<string, object> : null) ?? new Dictionary<string, object>();
 		}
 
 		if (data.ContainsKey(kMetaData))

@@ -46,10 +46,12 @@ namespace Game.Tests
 			Assert.IsType<PlayState>(SVGameStateManager.Instance.CurrentState());
 			int level = SVLevelManager.Instance.Level;
 			Assert.True(level > 0);
-			Assert.Equal(new[] { "GameDidLoad", "LootTablesGenerated at level " + level, "loaded with " + Coins() + " coins" }, heard);
+			// A new game starts with the shipped starting inventory.
+			Assert.Equal(new[] { "GameDidLoad", "LootTablesGenerated at level " + level, "loaded with 100 coins" }, heard);
+			Assert.Equal(10, SVPlayer.Instance.GetInventory("currency").GetCount("cash"));
 			Assert.True(SVEntityChunkManager.AllEntitiesLoaded);
 
-			SVPlayer.Instance.GetInventory("currency").Add("coins", 25);
+			SVPlayer.Instance.GetInventory("currency").Remove("coins", 30);
 			File.WriteAllText(Saved("expected"), Coins() + " " + SVGameManager.PlayerID);
 			Assert.True(SVGameManager.Instance.InterruptAndSaveUserBlob());
 		}
@@ -60,7 +62,8 @@ namespace Game.Tests
 			List<string> heard = Listen();
 			GameWorld.Start();
 			GameWorld.Frames(30);
-			// The same player, and the coins were back before the game was announced as loaded.
+			// The same player, and the coins saved (not the starting ones again) were back before the
+			// game was announced as loaded.
 			Assert.Equal(expected[1], SVGameManager.PlayerIDString);
 			Assert.Equal(new[] { "GameDidLoad", "LootTablesGenerated at level " + SVLevelManager.Instance.Level, "loaded with " + expected[0] + " coins" }, heard);
 			Assert.IsType<PlayState>(SVGameStateManager.Instance.CurrentState());
