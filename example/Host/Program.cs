@@ -48,6 +48,7 @@ static class Program
         typeof(PlayState), typeof(EditState), typeof(MarketState), typeof(MarketPlacementState),
         typeof(MiniHudState), typeof(VisitState), typeof(ForcedMarketState), typeof(ForcedQuestFlowState),
         typeof(AllianceManager), typeof(SVAssetManager),
+        typeof(AllianceInviteManager),
     };
 
     // Objects that the scene names otherwise than after their component (found with GameObject.Find).

@@ -112,6 +112,26 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void AClubInviteFromAnotherPlayerReachesTheInvites() { GameWorld.Run(ClubInvite); }
+
+		static void ClubInvite()
+		{
+			GameWorld.Start();
+			// Another player's client posts the invite into this player's invite inbox.
+			Dictionary<string, object> invite = new Dictionary<string, object>
+			{
+				{ "senderPlayerId", "777" }, { "senderName", "Ann" }, { "guildId", "g1" }, { "allianceName", "Sunny Club" },
+			};
+			new SVPrivateMessenger("AllianceInvites_{0}", SVPrivateMessenger.FetchHistoryMode.Last50Messages, null)
+				.SendMessageTo(SVGameManager.PlayerIDString, "", invite);
+			GameWorld.Frames(10);
+
+			Assert.Single(AllianceInviteManager.ReceivedInvites);
+			Assert.Equal("Sunny Club", AllianceInviteManager.ReceivedInvites[0].AllianceName);
+			Assert.Equal(1, AllianceInviteManager.GetUnreadInvitesCount());
+		}
+
+		[Fact]
 		public void APrefabFromADownloadedBundleLoadsByItsResourcesPath() { GameWorld.Run(BundlePrefab); }
 
 		static void BundlePrefab()
