@@ -105,18 +105,27 @@ static class Program
         }
 
         // The cameras: the game board's, which SVRtsCameraController moves (looking down at the farm's
-        // centre from its distance), and the UI's, which NGUI's events go through.
+        // centre from its distance), and the UI's, which NGUI's events go through. The UI (SVUIManager's
+        // object, under which the HUD and dialogs go) and its camera sit on the UI layer high above the
+        // farm, so that the board camera's rays (all pointing down) never reach a widget and the UI
+        // camera's (level) never reach the farm. The UI camera shows the UI's 720 units (UIRoot's height)
+        // from in front of the widgets, as NGUI's 2D camera does.
         GameObject mainCamera = new GameObject("Main Camera");
         mainCamera.tag = "MainCamera";
         mainCamera.transform.position = new Vector3(0f, 21.21f, -21.21f);
         mainCamera.transform.rotation = Quaternion.Euler(45f, 0f, 0f);
         mainCamera.AddComponent<Camera>();
         mainCamera.AddComponent<SVRtsCameraController>();
+        Vector3 uiPosition = new Vector3(0f, 10000f, 0f);
+        scene[typeof(SVUIManager)].gameObject.layer = LayerMask.NameToLayer("UI");
+        scene[typeof(SVUIManager)].transform.position = uiPosition;
         GameObject uiCamera = new GameObject("UI Camera");
         uiCamera.layer = LayerMask.NameToLayer("UI");
+        uiCamera.transform.position = uiPosition;
         Camera uiCameraComponent = uiCamera.AddComponent<Camera>();
         uiCameraComponent.orthographic = true;
-        uiCameraComponent.orthographicSize = 1f;
+        uiCameraComponent.orthographicSize = 360f;
+        uiCameraComponent.nearClipPlane = -10f;
         uiCamera.AddComponent<UICamera>();
 
         // The fields that the scene sets on its objects.
