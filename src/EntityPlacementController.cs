@@ -248,15 +248,24 @@ public class EntityPlacementController : MonoBehaviour
 			follow.UIOffsetY = UIOffset;
 		}
 		_placementUI.SetActive(true);
+		ShowStoreAndSell();
 	}
 
 	private void Update()
 	{
-		if (_placementUI == null || SelectedEntity == null)
+		if (SelectedEntity != null)
+		{
+			ShowStoreAndSell();
+		}
+	}
+
+	/// <summary>Store and sell are offered only where they may be used.</summary>
+	private void ShowStoreAndSell()
+	{
+		if (_placementUI == null)
 		{
 			return;
 		}
-		// Store and sell are offered only where they may be used.
 		foreach (UIButtonMessage button in _placementUI.GetComponentsInChildren<UIButtonMessage>(true))
 		{
 			if (button.functionName == "Store")
