@@ -4,7 +4,9 @@ using UnityEngine;
 /// <summary>
 /// The game state of a tutorial step that locks play down to one interaction: a phase ("tap" ...)
 /// on one named world object. The step that activates it sets callback, to be run when that
-/// interaction happens, and frees the state when it is done.
+/// interaction happens, and frees the state when it is done. While a phase is forced, a gesture on
+/// any other object is taken from it (Handled), and a tap on the named object (or a part of it)
+/// reaches the object and runs the callback.
 /// </summary>
 public class ForcedQuestFlowState : SVGameState
 {
@@ -19,13 +21,36 @@ public class ForcedQuestFlowState : SVGameState
 	private void Awake()
 	{
 		Instance = this;
+		SVTouchManager.Gesture += OnGesture;
 	}
 
 	private void OnDestroy()
 	{
+		SVTouchManager.Gesture -= OnGesture;
 		if (Instance == this)
 		{
 			Instance = null;
+		}
+	}
+
+	private void OnGesture(SVGestureEvent gesture)
+	{
+		if (_phase == null || Instance != this)
+		{
+			return;
+		}
+		bool onForcedObject = false;
+		for (Transform t = gesture.Target != null ? gesture.Target.transform : null; t != null && !onForcedObject; t = t.parent)
+		{
+			onForcedObject = t.name == _objectName;
+		}
+		if (!onForcedObject)
+		{
+			gesture.Handled = true;
+		}
+		else if (_phase == "tap" && gesture is SVTapEvent && callback != null)
+		{
+			callback();
 		}
 	}
 

@@ -34,6 +34,8 @@ public class HoldToEdit : SVTouchBehavior, ICustomUpdate
 			RaiseStartHold(this);
 			StartHoldMeter();
 			_holdActive = true;
+			SVTouchManager.Gesture -= GlobalGestureHandler;
+			SVTouchManager.Gesture += GlobalGestureHandler;
 			return true;
 		}
 		

@@ -2,18 +2,35 @@ using System;
 using UnityEngine;
 
 /// <summary>
-/// The game board's touch input: Gesture reports the gestures it handles while ProcessInput is on.
-/// It also turns screen points into points on the ground (the plane y = 0) as the main camera sees
-/// them.
+/// The game board's touch input: it follows the first finger that touches the board (not the UI)
+/// and makes gestures of it while ProcessInput is on. A finger lifted where it went down is a tap; a
+/// finger held still on an object for HoldSeconds is a hold; a moving finger enters and leaves
+/// objects; every lift is a finger up; two fingers moving apart or together pinch. Each gesture is
+/// raised on Gesture, then handed to the touch behaviours of the object the main camera's ray hits
+/// (the collider's object first, then its parents) until one uses it. It also turns screen points
+/// into points on the ground (the plane y = 0) as the main camera sees them.
 /// </summary>
 public class SVTouchManager : MonoBehaviour
 {
+	private const float HoldSeconds = 0.5f;
+	private const float TapMoveTolerance = 20f;
+
 	public static SVTouchManager Instance { get; private set; }
 
 	/// <summary>Raised for every gesture the manager handles.</summary>
 	public static event Action<SVGestureEvent> Gesture;
 
 	public bool ProcessInput = true;
+
+	private int _fingerId = -1;
+	private bool _onUI;
+	private Vector2 _downPosition;
+	private float _downTime;
+	private GameObject _downObject;
+	private GameObject _hoverObject;
+	private bool _moved;
+	private bool _held;
+	private float _pinchDistance = -1f;
 
 	private void Awake()
 	{
@@ -26,6 +43,148 @@ public class SVTouchManager : MonoBehaviour
 		{
 			Instance = null;
 		}
+	}
+
+	private void Update()
+	{
+		if (!ProcessInput)
+		{
+			_fingerId = -1;
+			_pinchDistance = -1f;
+			return;
+		}
+		if (Input.touchCount >= 2 && !_onUI)
+		{
+			Pinch(Input.GetTouch(0), Input.GetTouch(1));
+		}
+		else
+		{
+			_pinchDistance = -1f;
+		}
+		for (int i = 0; i < Input.touchCount; i++)
+		{
+			Touch touch = Input.GetTouch(i);
+			if (touch.phase == TouchPhase.Began && _fingerId < 0)
+			{
+				FingerDown(touch);
+			}
+			else if (touch.fingerId == _fingerId)
+			{
+				if (touch.phase == TouchPhase.Ended || touch.phase == TouchPhase.Canceled)
+				{
+					FingerUp(touch);
+				}
+				else
+				{
+					FingerMoved(touch);
+				}
+			}
+		}
+	}
+
+	private void FingerDown(Touch touch)
+	{
+		_fingerId = touch.fingerId;
+		// A touch that lands on the UI is the UI's.
+		_onUI = UICamera.Raycast(touch.position);
+		_downPosition = touch.position;
+		_downTime = Time.time;
+		_downObject = _onUI ? null : ObjectAt(touch.position);
+		_hoverObject = _downObject;
+		_moved = false;
+		_held = false;
+	}
+
+	private void FingerMoved(Touch touch)
+	{
+		if (_onUI)
+		{
+			return;
+		}
+		if ((touch.position - _downPosition).sqrMagnitude > TapMoveTolerance * TapMoveTolerance || Input.touchCount > 1)
+		{
+			_moved = true;
+		}
+		GameObject under = ObjectAt(touch.position);
+		if (under != _hoverObject)
+		{
+			if (_hoverObject != null)
+			{
+				Send(new SVFingerHoverEvent { hoverPhase = HoverPhase.Exit, Phase = GesturePhase.Update, Position = touch.position }, _hoverObject);
+			}
+			if (under != null)
+			{
+				Send(new SVFingerHoverEvent { hoverPhase = HoverPhase.Enter, Phase = GesturePhase.Update, Position = touch.position }, under);
+			}
+			_hoverObject = under;
+		}
+		if (!_moved && !_held && _downObject != null && Time.time - _downTime >= HoldSeconds)
+		{
+			_held = true;
+			Send(new SVHoldEvent { Phase = GesturePhase.Begin, Position = touch.position }, _downObject);
+		}
+	}
+
+	private void FingerUp(Touch touch)
+	{
+		_fingerId = -1;
+		if (_onUI)
+		{
+			_onUI = false;
+			return;
+		}
+		GameObject under = ObjectAt(touch.position);
+		if (!_moved && !_held)
+		{
+			Send(new SVTapEvent(new TapGesture { Position = touch.position }), under);
+		}
+		Send(new SVFingerUpEvent { Position = touch.position }, under);
+	}
+
+	private void Pinch(Touch first, Touch second)
+	{
+		float distance = (first.position - second.position).sqrMagnitude;
+		if (_pinchDistance >= 0f && distance != _pinchDistance)
+		{
+			Send(new SVPinchEvent { Phase = GesturePhase.Update, Position = (first.position + second.position) / 2f }, null);
+		}
+		_pinchDistance = distance;
+	}
+
+	/// <summary>Raises the gesture, then hands it to the object's touch behaviours until one uses it.</summary>
+	private static void Send(SVGestureEvent gesture, GameObject target)
+	{
+		gesture.Target = target;
+		if (Gesture != null)
+		{
+			Gesture(gesture);
+		}
+		if (target == null || gesture.Handled)
+		{
+			return;
+		}
+		for (Transform t = target.transform; t != null; t = t.parent)
+		{
+			foreach (SVTouchBehavior behavior in t.GetComponents<SVTouchBehavior>())
+			{
+				if (behavior.isActiveAndEnabled && behavior.OnTouch(gesture))
+				{
+					return;
+				}
+			}
+		}
+	}
+
+	/// <summary>The board object whose collider the main camera's ray through the screen point hits first.</summary>
+	private static GameObject ObjectAt(Vector2 screenPosition)
+	{
+		Camera cam = Camera.main;
+		RaycastHit hit;
+		if (cam == null || !Physics.Raycast(cam.ScreenPointToRay(screenPosition), out hit, float.MaxValue, Physics.DefaultRaycastLayers & ~(1 << LayerMask.NameToLayer("UI"))))
+		{
+			return null;
+		}
+		return hit.collider.gameObject;
 	}
 
 	/// <summary>Where the main camera's ray through the screen point meets the ground.</summary>

@@ -1,8 +1,11 @@
 // A small replacement of the NGUI widget library's UICamera, written from its callers: the event
 // system of the UI. Each UICamera sits on a camera; the static side holds what the views read (the
 // main UI camera, the camera and hit of the current event, the one click and drag handler).
-// Nothing is rendered or ray-cast, so the host (or a test) reports a tap or drag on an object with
-// Click/Drag, and the messages go out as NGUI sends them: OnPress(true), OnPress(false), OnClick.
+// Nothing is rendered. A test may report a tap on an object with Click; the touches set on the
+// engine's Input reach the UI as NGUI's do: the first UI camera casts each new touch through its
+// camera onto the colliders of its eventReceiverMask layers, and the object hit gets OnPress(true),
+// OnDrag(delta) while the finger moves past the drag threshold, then OnPress(false) and, when it
+// did not drag, OnClick. A touch that hits no UI object is left to the game board (SVTouchManager).
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -25,8 +28,19 @@ public class UICamera : MonoBehaviour
 	/// <summary>Where the current (or last) event hit its object.</summary>
 	public static RaycastHit lastHit;
 
+	/// <summary>The UI object under the last touch cast by Raycast, or null.</summary>
+	public static GameObject hoveredObject;
+
 	/// <summary>The layers whose objects this camera's events reach.</summary>
 	public LayerMask eventReceiverMask = -1;
+
+	/// <summary>How far (in pixels) a finger moves before its touch is a drag, not a click.</summary>
+	public float touchDragThreshold = 40f;
+
+	static int touchId = -1;
+	static GameObject pressed;
+	static Vector2 pressPosition;
+	static bool dragging;
 
 	public Camera cachedCamera { get { return GetComponent<Camera>(); } }
 
@@ -48,6 +62,72 @@ public class UICamera : MonoBehaviour
 	void OnDisable()
 	{
 		list.Remove(this);
+	}
+
+	/// <summary>
+	/// Casts the screen point through each UI camera onto its layers' colliders; true when one is
+	/// hit, which hoveredObject and lastHit then hold.
+	/// </summary>
+	public static bool Raycast(Vector3 inPos)
+	{
+		hoveredObject = null;
+		list.RemoveAll(c => c == null);
+		foreach (UICamera uic in list)
+		{
+			Camera cam = uic.cachedCamera;
+			RaycastHit hit;
+			if (cam != null && cam.enabled && Physics.Raycast(cam.ScreenPointToRay(inPos), out hit, float.MaxValue, uic.eventReceiverMask))
+			{
+				hoveredObject = hit.collider.gameObject;
+				currentCamera = cam;
+				lastHit = hit;
+				return true;
+			}
+		}
+		return false;
+	}
+
+	void Update()
+	{
+		if (list.Count == 0 || list[0] != this)
+		{
+			return;
+		}
+		for (int i = 0; i < Input.touchCount; i++)
+		{
+			Touch touch = Input.GetTouch(i);
+			if (touch.phase == TouchPhase.Began && touchId < 0)
+			{
+				if (Raycast(touch.position))
+				{
+					touchId = touch.fingerId;
+					pressed = hoveredObject;
+					pressPosition = touch.position;
+					dragging = false;
+					Notify(pressed, "OnPress", true);
+				}
+			}
+			else if (touch.fingerId == touchId && touch.phase == TouchPhase.Moved)
+			{
+				dragging = dragging || (touch.position - pressPosition).sqrMagnitude > touchDragThreshold * touchDragThreshold;
+				if (dragging)
+				{
+					Raycast(touch.position);
+					if (onDrag != null) onDrag(pressed, touch.deltaPosition);
+					Notify(pressed, "OnDrag", touch.deltaPosition);
+				}
+			}
+			else if (touch.fingerId == touchId && (touch.phase == TouchPhase.Ended || touch.phase == TouchPhase.Canceled))
+			{
+				touchId = -1;
+				Notify(pressed, "OnPress", false);
+				if (!dragging)
+				{
+					if (onClick != null) onClick(pressed);
+					Notify(pressed, "OnClick", null);
+				}
+			}
+		}
 	}
 
 	/// <summary>The first UI camera whose events reach the layer, or null.</summary>

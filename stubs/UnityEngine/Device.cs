@@ -1,5 +1,5 @@
-// Stands in for UnityEngine's device-facing statics: Screen, SystemInfo and Input hold plain values of a
-// headless machine (no touches, the pointer at the origin); Random is Unity's Random on System.Random.
+// Stands in for UnityEngine's device-facing statics: Screen and SystemInfo hold plain values of a
+// headless machine; Random is Unity's Random on System.Random. Input is in Input.cs.
 using System;
 
 namespace UnityEngine
@@ -16,11 +16,6 @@ namespace UnityEngine
         public static string operatingSystem { get { return Environment.OSVersion.ToString(); } }
         public static int processorCount { get { return Environment.ProcessorCount; } }
         public static int systemMemorySize { get { return (int)(GC.GetGCMemoryInfo().TotalAvailableMemoryBytes / (1024 * 1024)); } }
-    }
-
-    public static class Input
-    {
-        public static Vector3 mousePosition { get { return Vector3.zero; } }
     }
 
     public static class Random

@@ -591,6 +591,7 @@ namespace UnityEngine
         internal static void RunFrame()
         {
             Time.Advance();
+            Input.NextFrame();
             SceneManagement.SceneManager.LoadPending();
             RunStarts();
             SendToAll(m => m.FixedUpdate);

@@ -1,5 +1,6 @@
 // Stands in for UnityEngine's physics types: Collider and BoxCollider (bounds and the ray test done for
-// real on the box), Ray, RaycastHit, Bounds, LayerMask, Rigidbody2D and its enums (values held only).
+// real on the box), Physics.Raycast (the nearest such collider on the ray), Ray, RaycastHit, Bounds,
+// LayerMask, Rigidbody2D and its enums (values held only).
 using System;
 using System.Collections.Generic;
 
@@ -77,6 +78,27 @@ namespace UnityEngine
 
         public static implicit operator int(LayerMask mask) { return mask.value; }
         public static implicit operator LayerMask(int intVal) { return new LayerMask { value = intVal }; }
+    }
+
+    public static class Physics
+    {
+        public const int DefaultRaycastLayers = ~(1 << 2);
+
+        // the nearest enabled collider on an active object of the mask's layers that the ray enters
+        public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance, int layerMask)
+        {
+            hitInfo = default(RaycastHit);
+            bool found = false;
+            foreach (Object o in Engine.FindObjectsOfType(typeof(Collider)))
+            {
+                Collider c = (Collider)o;
+                RaycastHit hit;
+                if ((layerMask & (1 << c.gameObject.layer)) == 0 || !c.Raycast(ray, out hit, maxDistance)) continue;
+                if (!found || hit.distance < hitInfo.distance) hitInfo = hit;
+                found = true;
+            }
+            return found;
+        }
     }
 
     public class Collider : Component

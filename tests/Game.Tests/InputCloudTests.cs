@@ -1,0 +1,166 @@
+using System.Collections.Generic;
+using UnityEngine;
+using Xunit;
+
+namespace Game.Tests
+{
+	// Taps, experiments and cloud saves, played from the start.
+	public class InputCloudTests
+	{
+		// The scene's main camera, or one put where the scene would have it.
+		static Camera MainCamera()
+		{
+			if (Camera.main != null) return Camera.main;
+			GameObject go = new GameObject("Main Camera") { tag = "MainCamera" };
+			go.transform.position = new Vector3(0f, 20f, -20f);
+			go.transform.rotation = Quaternion.LookRotation(new Vector3(0f, -20f, 20f));
+			return go.AddComponent<Camera>();
+		}
+
+		// A plain board object in front of the camera: a collider and a touch behaviour that keeps what reaches it.
+		static GameObject BoardObject(string name, float right, List<SVGestureEvent> into)
+		{
+			Camera cam = MainCamera();
+			GameObject go = new GameObject(name);
+			go.transform.position = cam.transform.position + cam.transform.rotation * new Vector3(right, 0f, 20f);
+			go.AddComponent<BoxCollider>().size = new Vector3(2f, 2f, 2f);
+			go.AddComponent<SVTouchDelegate>().TouchHandler = g => { into.Add(g); return g is SVTapEvent; };
+			return go;
+		}
+
+		static void Tap(GameObject go)
+		{
+			Vector3 p = Camera.main.WorldToScreenPoint(go.transform.position);
+			Input.Tap(p.x, p.y);
+			GameWorld.Frames(3);
+		}
+
+		static int Taps(List<SVGestureEvent> gestures)
+		{
+			return gestures.FindAll(g => g is SVTapEvent).Count;
+		}
+
+		[Fact]
+		public void ATapReachesTheTouchedObjectOnly() { GameWorld.Run(TapJob); }
+
+		static void TapJob()
+		{
+			GameWorld.Start();
+			List<SVGestureEvent> onA = new List<SVGestureEvent>(), onB = new List<SVGestureEvent>();
+			GameObject a = BoardObject("A", 0f, onA);
+			BoardObject("B", 5f, onB);
+
+			Tap(a);
+			Assert.Equal(1, Taps(onA));
+			Assert.Same(a, onA[0].Target);
+			Assert.Equal(0, onB.Count);
+
+			// A finger that slides off before it lifts is no tap.
+			Vector3 p = Camera.main.WorldToScreenPoint(a.transform.position);
+			Input.Press(0, p.x, p.y);
+			GameWorld.Frames(2);
+			Input.Press(0, p.x + 200f, p.y);
+			GameWorld.Frames(2);
+			Input.Release(0);
+			GameWorld.Frames(2);
+			Assert.Equal(1, Taps(onA));
+			Assert.Contains(onA, g => g is SVFingerHoverEvent && ((SVFingerHoverEvent)g).hoverPhase == HoverPhase.Exit);
+
+			// While the board ignores input (an intro plays), a tap reaches nothing.
+			SVTouchManager.Instance.ProcessInput = false;
+			Tap(a);
+			SVTouchManager.Instance.ProcessInput = true;
+			Assert.Equal(1, Taps(onA));
+		}
+
+		[Fact]
+		public void AButtonOverTheBoardTakesTheTap() { GameWorld.Run(ButtonJob); }
+
+		static void ButtonJob()
+		{
+			GameWorld.Start();
+			List<SVGestureEvent> onBoard = new List<SVGestureEvent>();
+			GameObject board = BoardObject("Board", 0f, onBoard);
+			Vector3 p = Camera.main.WorldToScreenPoint(board.transform.position);
+
+			// A UI camera and a button on the UI layer right over the board object.
+			GameObject uiCam = new GameObject("UI Camera") { layer = LayerMask.NameToLayer("UI") };
+			uiCam.transform.position = new Vector3(0f, 0f, -1000f);
+			Camera ui = uiCam.AddComponent<Camera>();
+			ui.orthographic = true;
+			ui.orthographicSize = 360f;
+			uiCam.AddComponent<UICamera>().eventReceiverMask = 1 << LayerMask.NameToLayer("UI");
+			GameObject button = new GameObject("Button") { layer = LayerMask.NameToLayer("UI") };
+			button.transform.position = ui.ScreenToWorldPoint(new Vector3(p.x, p.y, 1000f));
+			button.AddComponent<BoxCollider>().size = new Vector3(100f, 100f, 1f);
+			int clicks = 0;
+			UIEventListener.Get(button).onClick = go => clicks++;
+
+			Input.Tap(p.x, p.y);
+			GameWorld.Frames(3);
+			Assert.Equal(1, clicks);
+			Assert.Equal(0, Taps(onBoard));
+
+			// Once the button is switched off the tap goes through to the board.
+			button.SetActive(false);
+			Input.Tap(p.x, p.y);
+			GameWorld.Frames(3);
+			Assert.Equal(1, clicks);
+			Assert.Equal(1, Taps(onBoard));
+		}
+
+		[Fact]
+		public void HoldingAnObjectStartsAHoldAndAnEarlyLiftCancelsIt() { GameWorld.Run(HoldJob); }
+
+		static void HoldJob()
+		{
+			GameWorld.Start();
+			GameObject house = BoardObject("House", 0f, new List<SVGestureEvent>());
+			house.AddComponent<HoldToEdit>();
+			List<string> heard = new List<string>();
+			HoldToEdit.OnStartHold += h => heard.Add("start");
+			HoldToEdit.OnCancelHold += h => heard.Add("cancel");
+
+			Vector3 p = Camera.main.WorldToScreenPoint(house.transform.position);
+			Input.Press(0, p.x, p.y);
+			GameWorld.Frames(10);
+			Assert.Empty(heard);
+			GameWorld.Frames(10);
+			Assert.Equal(new[] { "start" }, heard);
+			Input.Release(0);
+			GameWorld.Frames(2);
+			Assert.Equal(new[] { "start", "cancel" }, heard);
+
+			// A quick tap is no hold.
+			Tap(house);
+			Assert.Equal(new[] { "start", "cancel" }, heard);
+		}
+
+		[Fact]
+		public void AForcedTutorialTapLetsOnlyTheNamedObjectBeTapped() { GameWorld.Run(ForcedTapJob); }
+
+		static void ForcedTapJob()
+		{
+			GameWorld.Start();
+			List<SVGestureEvent> onPlot = new List<SVGestureEvent>(), onOther = new List<SVGestureEvent>();
+			GameObject plot = BoardObject("Plot_1", 0f, onPlot);
+			GameObject other = BoardObject("Other", 5f, onOther);
+			int interacted = 0;
+			// what a tutorial step does (CropGameActions.ForceInteraction)
+			ForcedQuestFlowState.activateState().forcePhase("tap", "Plot_1", 0);
+			ForcedQuestFlowState.callback = () => { interacted++; ForcedQuestFlowState.FreeState(); };
+
+			Tap(other);
+			Assert.Equal(0, onOther.Count);
+			Assert.Equal(0, interacted);
+
+			Tap(plot);
+			Assert.Equal(1, Taps(onPlot));
+			Assert.Equal(1, interacted);
+
+			// Freed, the board answers every object again.
+			Tap(other);
+			Assert.Equal(1, Taps(onOther));
+		}
+	}
+}
