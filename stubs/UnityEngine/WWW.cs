@@ -1,5 +1,5 @@
-// Stands in for UnityEngine.WWW: fetches a URL in the background (file:// and plain paths from disk,
-// http(s) with HttpClient); isDone turns true when the answer is in, with text, bytes or an error.
+// Stands in for UnityEngine.WWW: fetches a URL (file:// and plain paths from disk at once, http(s) in
+// the background with HttpClient); isDone turns true when the answer is in, with text, bytes or an error.
 using System;
 using System.IO;
 using System.Net.Http;
@@ -17,7 +17,7 @@ namespace UnityEngine
         public WWW(string url)
         {
             this.url = url;
-            fetch = Task.Run(() => Fetch(url));
+            fetch = Fetch(url);
         }
 
         public string url { get; }
