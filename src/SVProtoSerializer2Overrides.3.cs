@@ -36,6 +36,26 @@ public static partial class SVProtoSerializer2Overrides {
   }
 
   /// <summary>
+  /// Field 2 is the setting's value, marked overridden so that a value that does not parse falls
+  /// back to the original; field 3 is its expression, the rest of the path going to the expression.
+  /// </summary>
+  public static string OverrideValue(this ProtoSetting pd, string field, object val) {
+    string ret = null;
+    string subfield;
+    switch (SplitField(field, out subfield)) {
+    case 2:
+      pd.stringValue = Convert.ToString(val, CultureInfo.InvariantCulture.NumberFormat);
+      pd.isOverridden = true;
+      ret = "stringValue";
+      break;
+    case 3:
+      ret = "expressionValue:" + pd.expressionValue.OverrideValue(subfield, val);
+      break;
+    }
+    return ret;
+  }
+
+  /// <summary>
   /// Field 1 is the token stream; the next path segment is the index of the token to replace.
   /// </summary>
   public static string OverrideValue(this ProtoExpression pd, string field, object val) {

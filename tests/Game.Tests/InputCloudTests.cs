@@ -1,5 +1,9 @@
+using System;
 using System.Collections.Generic;
+using System.IO;
+using System.Linq;
 using UnityEngine;
+using Wellezo.Zdk.Services.Common;
 using Xunit;
 
 namespace Game.Tests
@@ -161,6 +165,50 @@ namespace Game.Tests
 			// Freed, the board answers every object again.
 			Tap(other);
 			Assert.Equal(1, Taps(onOther));
+		}
+	
+		// The start, with records added to the shipped content database for this run.
+		static void StartWith(byte[] records)
+		{
+			string resources = Path.Combine(Path.GetTempPath(), "InputCloud-" + Guid.NewGuid().ToString("N"));
+			foreach (string file in Directory.GetFiles(Path.Combine(AppContext.BaseDirectory, "Resources"), "*", SearchOption.AllDirectories))
+			{
+				string to = Path.Combine(resources, Path.GetRelativePath(Path.Combine(AppContext.BaseDirectory, "Resources"), file));
+				Directory.CreateDirectory(Path.GetDirectoryName(to));
+				File.Copy(file, to);
+			}
+			string db = Path.Combine(resources, "ProtoDB", "ProtoDB.bytes");
+			File.WriteAllBytes(db, File.ReadAllBytes(db).Concat(records).ToArray());
+			Environment.SetEnvironmentVariable("UNITY_RESOURCES_PATH", resources);
+			GameWorld.Start();
+		}
+
+		[Fact]
+		public void AnAssignedExperimentOverridesASettingAndAnUnknownOneKeepsItsDefault()
+		{
+			try { GameWorld.Run(ExperimentJob); }
+			finally { Environment.SetEnvironmentVariable("UNITY_RESOURCES_PATH", null); }
+		}
+
+		static void ExperimentJob()
+		{
+			// Two experiments with their defaults, and what a variant of the club creation cost one changes.
+			Experiments.Assign("tt_club_creation_cost", "variant1");
+			StartWith(TestContent.Msg(
+				TestContent.Record("tt_club_creation_cost", 131, TestContent.Str(2, "control")),
+				TestContent.Record("tt_fbperms_email", 131, TestContent.Str(2, "variant2")),
+				TestContent.Setting("AllianceCreationHardCost", "50"),
+				TestContent.Record("ExperimentOverrides", 229, TestContent.Len(2, TestContent.Msg(
+					TestContent.Str(1, "tt_club_creation_cost"), TestContent.Str(3, "AllianceCreationHardCost"), TestContent.Str(4, "2"),
+					TestContent.Len(5, TestContent.Msg(TestContent.Str(1, "variant1"), TestContent.Str(2, "250"))))))));
+			Assert.Equal("variant1", EosManager.Instance.GetExperimentVariant("tt_club_creation_cost"));
+			Assert.Equal(250, AllianceManager.AllianceCreationCost);
+			Assert.Equal(new[] { new KeyValuePair<string, int>("cash", 250) }, AllianceManager.AllianceCreationRequirements.ToArray());
+			Assert.True(SVProtoDatabase.GetDataByTypeAndId<ProtoSetting>("AllianceCreationHardCost").isOverridden);
+
+			// The server does not know the other experiment: its default stays.
+			Assert.Equal("variant2", EosManager.Instance.GetExperimentVariant("tt_fbperms_email"));
+			Assert.Contains("tt_fbperms_email", EosManager.Instance.MissingExperiments);
 		}
 	}
 }
