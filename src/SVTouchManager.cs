@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>
@@ -6,8 +7,9 @@ using UnityEngine;
 /// and makes gestures of it while ProcessInput is on. A finger lifted where it went down is a tap; a
 /// finger held still on an object for HoldSeconds is a hold; a moving finger enters and leaves
 /// objects; every lift is a finger up; two fingers moving apart or together pinch. Each gesture is
-/// raised on Gesture, then handed to the touch behaviours of the object the main camera's ray hits
-/// (the collider's object first, then its parents) until one uses it. It also turns screen points
+/// raised on Gesture, then handed to the touch behaviours of the objects whose colliders the main
+/// camera's ray hits, nearest first (each collider's object, then its parents), until one uses it;
+/// the nearest is the gesture's Target. It also turns screen points
 /// into points on the ground (the plane y = 0) as the main camera sees them.
 /// </summary>
 public class SVTouchManager : MonoBehaviour
@@ -26,7 +28,7 @@ public class SVTouchManager : MonoBehaviour
 	private bool _onUI;
 	private Vector2 _downPosition;
 	private float _downTime;
-	private GameObject _downObject;
+	private GameObject[] _downObjects = new GameObject[0];
 	private GameObject _hoverObject;
 	private bool _moved;
 	private bool _held;
@@ -89,8 +91,8 @@ public class SVTouchManager : MonoBehaviour
 		_onUI = UICamera.Raycast(touch.position);
 		_downPosition = touch.position;
 		_downTime = Time.time;
-		_downObject = _onUI ? null : ObjectAt(touch.position);
-		_hoverObject = _downObject;
+		_downObjects = _onUI ? new GameObject[0] : ObjectsAt(touch.position);
+		_hoverObject = Nearest(_downObjects);
 		_moved = false;
 		_held = false;
 	}
@@ -105,23 +107,23 @@ public class SVTouchManager : MonoBehaviour
 		{
 			_moved = true;
 		}
-		GameObject under = ObjectAt(touch.position);
-		if (under != _hoverObject)
+		GameObject[] under = ObjectsAt(touch.position);
+		if (Nearest(under) != _hoverObject)
 		{
 			if (_hoverObject != null)
 			{
-				Send(new SVFingerHoverEvent { hoverPhase = HoverPhase.Exit, Phase = GesturePhase.Update, Position = touch.position }, _hoverObject);
+				Send(new SVFingerHoverEvent { hoverPhase = HoverPhase.Exit, Phase = GesturePhase.Update, Position = touch.position }, new GameObject[] { _hoverObject });
 			}
-			if (under != null)
+			if (under.Length > 0)
 			{
 				Send(new SVFingerHoverEvent { hoverPhase = HoverPhase.Enter, Phase = GesturePhase.Update, Position = touch.position }, under);
 			}
-			_hoverObject = under;
+			_hoverObject = Nearest(under);
 		}
-		if (!_moved && !_held && _downObject != null && Time.time - _downTime >= HoldSeconds)
+		if (!_moved && !_held && _downObjects.Length > 0 && Time.time - _downTime >= HoldSeconds)
 		{
 			_held = true;
-			Send(new SVHoldEvent { Phase = GesturePhase.Begin, Position = touch.position }, _downObject);
+			Send(new SVHoldEvent { Phase = GesturePhase.Begin, Position = touch.position }, _downObjects);
 		}
 	}
 
@@ -133,7 +135,7 @@ public class SVTouchManager : MonoBehaviour
 			_onUI = false;
 			return;
 		}
-		GameObject under = ObjectAt(touch.position);
+		GameObject[] under = ObjectsAt(touch.position);
 		if (!_moved && !_held)
 		{
 			Send(new SVTapEvent(new TapGesture { Position = touch.position }), under);
@@ -146,45 +148,58 @@ public class SVTouchManager : MonoBehaviour
 		float distance = (first.position - second.position).sqrMagnitude;
 		if (_pinchDistance >= 0f && distance != _pinchDistance)
 		{
-			Send(new SVPinchEvent { Phase = GesturePhase.Update, Position = (first.position + second.position) / 2f }, null);
+			Send(new SVPinchEvent { Phase = GesturePhase.Update, Position = (first.position + second.position) / 2f }, new GameObject[0]);
 		}
 		_pinchDistance = distance;
 	}
 
-	/// <summary>Raises the gesture, then hands it to the object's touch behaviours until one uses it.</summary>
-	private static void Send(SVGestureEvent gesture, GameObject target)
+	/// <summary>
+	/// Raises the gesture, then hands it to the touch behaviours of the objects (and their parents)
+	/// until one uses it; each behaviour gets it once.
+	/// </summary>
+	private static void Send(SVGestureEvent gesture, GameObject[] targets)
 	{
-		gesture.Target = target;
+		gesture.Target = Nearest(targets);
 		if (Gesture != null)
 		{
 			Gesture(gesture);
 		}
-		if (target == null || gesture.Handled)
+		if (gesture.Handled)
 		{
 			return;
 		}
-		for (Transform t = target.transform; t != null; t = t.parent)
+		HashSet<SVTouchBehavior> asked = new HashSet<SVTouchBehavior>();
+		foreach (GameObject target in targets)
 		{
-			foreach (SVTouchBehavior behavior in t.GetComponents<SVTouchBehavior>())
+			for (Transform t = target != null ? target.transform : null; t != null; t = t.parent)
 			{
-				if (behavior.isActiveAndEnabled && behavior.OnTouch(gesture))
+				foreach (SVTouchBehavior behavior in t.GetComponents<SVTouchBehavior>())
 				{
-					return;
+					if (asked.Add(behavior) && behavior.isActiveAndEnabled && behavior.OnTouch(gesture))
+					{
+						return;
+					}
 				}
 			}
 		}
 	}
 
-	/// <summary>The board object whose collider the main camera's ray through the screen point hits first.</summary>
-	private static GameObject ObjectAt(Vector2 screenPosition)
+	private static GameObject Nearest(GameObject[] objects)
+	{
+		return objects.Length > 0 ? objects[0] : null;
+	}
+
+	/// <summary>The board objects whose colliders the main camera's ray through the screen point hits, nearest first.</summary>
+	private static GameObject[] ObjectsAt(Vector2 screenPosition)
 	{
 		Camera cam = Camera.main;
-		RaycastHit hit;
-		if (cam == null || !Physics.Raycast(cam.ScreenPointToRay(screenPosition), out hit, float.MaxValue, Physics.DefaultRaycastLayers & ~(1 << LayerMask.NameToLayer("UI"))))
+		if (cam == null)
 		{
-			return null;
+			return new GameObject[0];
 		}
-		return hit.collider.gameObject;
+		RaycastHit[] hits = Physics.RaycastAll(cam.ScreenPointToRay(screenPosition), float.MaxValue, Physics.DefaultRaycastLayers & ~(1 << LayerMask.NameToLayer("UI")));
+		Array.Sort(hits, (a, b) => a.distance.CompareTo(b.distance));
+		return Array.ConvertAll(hits, hit => hit.collider.gameObject);
 	}
 
 	/// <summary>Where the main camera's ray through the screen point meets the ground.</summary>

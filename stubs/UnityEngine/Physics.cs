@@ -1,5 +1,5 @@
 // Stands in for UnityEngine's physics types: Collider and BoxCollider (bounds and the ray test done for
-// real on the box), Physics.Raycast (the nearest such collider on the ray), Ray, RaycastHit, Bounds,
+// real on the box), Physics.Raycast/RaycastAll (the nearest/every such collider on the ray), Ray, RaycastHit, Bounds,
 // LayerMask, Rigidbody2D and its enums (values held only).
 using System;
 using System.Collections.Generic;
@@ -88,16 +88,22 @@ namespace UnityEngine
         public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance, int layerMask)
         {
             hitInfo = default(RaycastHit);
-            bool found = false;
+            foreach (RaycastHit hit in RaycastAll(ray, maxDistance, layerMask))
+                if (hitInfo.collider == null || hit.distance < hitInfo.distance) hitInfo = hit;
+            return hitInfo.collider != null;
+        }
+
+        // every such collider that the ray enters, in no particular order
+        public static RaycastHit[] RaycastAll(Ray ray, float maxDistance, int layerMask)
+        {
+            List<RaycastHit> hits = new List<RaycastHit>();
             foreach (Object o in Engine.FindObjectsOfType(typeof(Collider)))
             {
                 Collider c = (Collider)o;
                 RaycastHit hit;
-                if ((layerMask & (1 << c.gameObject.layer)) == 0 || !c.Raycast(ray, out hit, maxDistance)) continue;
-                if (!found || hit.distance < hitInfo.distance) hitInfo = hit;
-                found = true;
+                if ((layerMask & (1 << c.gameObject.layer)) != 0 && c.Raycast(ray, out hit, maxDistance)) hits.Add(hit);
             }
-            return found;
+            return hits.ToArray();
         }
     }
 
