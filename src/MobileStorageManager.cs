@@ -6,8 +6,10 @@ using Legacy.Wellezo.Zdk;
 /// <summary>
 /// The client of the cloud blob storage. A blob is saved only when the client's CAS (the tag of
 /// the version it last saw) matches the stored one, so two devices cannot overwrite each other
-/// unseen. The storage service is an in-memory stand-in that keeps what was saved for this run.
-/// Responses have the service's form:
+/// unseen. The storage service is an in-memory stand-in that keeps what was saved for this run, per
+/// player and blob type; StoreBlob puts a blob there as another device of the player (or a friend's
+/// device) uploads it, so a caller or a test can set up a save made elsewhere. Responses have the
+/// service's form:
 /// { blobType: { playerId: { "value": { "data": { "blob": text } }, "status_code": code } } }.
 /// </summary>
 public class MobileStorageManager
@@ -104,6 +106,16 @@ public class MobileStorageManager
 		service[key] = stored;
 		RecordCAS(playerId, blobType, stored.Cas);
 		onSuccess(new List<string> { playerId }, Response(blobType, playerId, null, WellezoConstants.StorageStatusCodeSuccess));
+	}
+
+	/// <summary>
+	/// Keeps content (a blob as this client uploads it: the saved game compressed, in base64) as the
+	/// player's stored blob, uploaded from another device: it gets a new CAS, and this client's is
+	/// left as it was.
+	/// </summary>
+	public void StoreBlob(string blobType, string content, string playerId)
+	{
+		service[Key(playerId, blobType)] = new StoredBlob { Content = content, Cas = System.Guid.NewGuid().ToString("N") };
 	}
 
 	/// <summary>Adds the lines to the end of the player's append blob.</summary>

@@ -1174,11 +1174,10 @@ public class SVCloudSyncV2 {
 		// Decodes a standard response from our server-side cloud storage in the form:
 		// { blobType: { playerId: { "value":{"data":{"blob": <BlobAsString> }}, "status_code": <StatusCodeAsString> } } }
 		object[] nestedData = GetNestedData(blobDataResponse, BlobType, PlayerId, "status_code");
-		// The blob sits under "value" in the response, so index 1 of the outer lookup (the
-		// playerId entry) is the dictionary walked here. If that entry is missing, the cast yields
-		// null and the blob comes back null.
-		object[] nestedBlobData = GetNestedData(nestedData[1] as IDictionary, "data", "blob");
-		string blobDataString = nestedBlobData[1] as string;
+		// The blob sits under "value" in the playerId entry (index 1 of the outer lookup). If that
+		// entry is missing, the cast yields null and the blob comes back null.
+		object[] nestedBlobData = GetNestedData(nestedData[1] as IDictionary, "value", "data", "blob");
+		string blobDataString = nestedBlobData[2] as string;
 		// Index 2 is the "status_code" string next to "value". It is null whenever any earlier
 		// level of the response was absent.
 		status_code = nestedData[2] as string;

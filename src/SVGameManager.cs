@@ -68,6 +68,7 @@ public class SVGameManager : MonoBehaviour
 	{
 		Instance = this;
 		userBlob = new SVBlobIO(kUserBlobFile, true);
+		cloudSync = new Farm2CloudSync(() => PlayerIDString, kUserBlobFile, userBlob, new SVCloudSyncV2.UniqueIDTracker(kUserBlobFile + "_ids"));
 		LocalCloudSyncInfo = new Farm2CloudSync.CloudSyncInfo();
 		LocalCloudSyncInfo.Details = new Dictionary<string, object>();
 		SVStartupManager.AddInitializer(SVZDKInitializer.Initialize);
@@ -120,26 +121,37 @@ public class SVGameManager : MonoBehaviour
 		onComplete();
 	}
 
-	/// <summary>Saves and uploads the blob to cloud storage.</summary>
+	/// <summary>
+	/// Saves and uploads the blob to cloud storage. When the cloud holds a save made elsewhere
+	/// since, the sync settles which one stays (the player chooses where both changed); a save
+	/// that comes down replaces the running game, which then loads again from it.
+	/// </summary>
 	public static void CloudSyncNow(SVCloudSyncV2.SyncResultHandler callback)
 	{
 		SVGameManager manager = Instance;
 		manager.SaveUserBlob();
-		if (manager.cloudSync == null)
+		manager.cloudSync.NormalSync((result, extraData) =>
 		{
-			manager.cloudSync = new Farm2CloudSync(() => PlayerIDString, kUserBlobFile, manager.userBlob, new SVCloudSyncV2.UniqueIDTracker(kUserBlobFile + "_ids"));
-		}
-		manager.cloudSync.UploadOnly(false, (result, extraData) =>
-		{
-			if (result == SVCloudSyncV2.SyncResult.Uploaded && manager.CloudSyncUploadedSuccessfully != null)
-			{
-				manager.CloudSyncUploadedSuccessfully();
-			}
+			manager.OnCloudSynced(result);
 			if (callback != null)
 			{
 				callback(result, extraData);
 			}
 		});
+	}
+
+	private void OnCloudSynced(SVCloudSyncV2.SyncResult result)
+	{
+		if (result == SVCloudSyncV2.SyncResult.Uploaded && CloudSyncUploadedSuccessfully != null)
+		{
+			CloudSyncUploadedSuccessfully();
+		}
+		if (result == SVCloudSyncV2.SyncResult.Downloaded && blobData != null)
+		{
+			// The running game must not be saved over the download.
+			blobData = null;
+			Reload("a cloud save replaced the local one");
+		}
 	}
 
 	/// <summary>
@@ -183,6 +195,27 @@ public class SVGameManager : MonoBehaviour
 
 	private IEnumerator LoadUserBlob()
 	{
+		// This device's id in the saves it uploads, so that cloud sync knows its own uploads.
+		SVCloudSyncV2.UniqueIDTracker ids = cloudSync.IDTracker;
+		ids.Load();
+		if (ids.IDToUseOnNextUpload == null)
+		{
+			ids.IDToUseOnNextUpload = Guid.NewGuid().ToString("N");
+			ids.Save();
+		}
+		// The cloud save is synced first: one made on another device comes down (where both
+		// changed, the player chooses which stays) before the game loads.
+		bool synced = false;
+		cloudSync.StartupSync((result, extraData) =>
+		{
+			OnCloudSynced(result);
+			synced = true;
+		});
+		while (!synced)
+		{
+			yield return null;
+		}
+
 		Dictionary<string, object> data = null;
 		if (!userBlob.IsNew())
 		{
@@ -292,6 +325,7 @@ public class SVGameManager : MonoBehaviour
 		}
 
 		FillDetails(LocalCloudSyncInfo.Details);
+		LocalCloudSyncInfo.UniqueID = cloudSync.IDTracker.IDToUseOnNextUpload;
 		LocalCloudSyncInfo.OnSavingBlob();
 		Dictionary<string, object> metaData = new Dictionary<string, object>();
 		LocalCloudSyncInfo.SaveToBlobMetadata(metaData);

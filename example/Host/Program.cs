@@ -86,5 +86,7 @@ static class Program
         {
             new GameObject(manager.Name).AddComponent(manager);
         }
+        // The scene's dialog list holds the cloud save dialog, which cloud sync finds by its class and opens by name.
+        GameObject.FindObjectOfType<SVUIManager>().DialogPrefabs.Add(Resources.Load<SVDialog>("Dialogs/CloudSyncResolve"));
     }
 }

@@ -2,6 +2,9 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Reflection;
+using Ionic.Zlib;
+using Legacy.Wellezo.Zdk.ZMiniJSON;
 using UnityEngine;
 using Wellezo.Zdk.Services.Common;
 using Xunit;
@@ -209,6 +212,102 @@ namespace Game.Tests
 			// The server does not know the other experiment: its default stays.
 			Assert.Equal("variant2", EosManager.Instance.GetExperimentVariant("tt_fbperms_email"));
 			Assert.Contains("tt_fbperms_email", EosManager.Instance.MissingExperiments);
+		}
+	
+		// Cloud saves: the farm is played on this device, then on another one; the next start here
+		// finds both changed and asks the player which to keep.
+		[Fact]
+		public void AFarmPlayedOnAnotherDeviceIsKeptWhenThePlayerChoosesIt()
+		{
+			string folder = Path.Combine(Path.GetTempPath(), "GameWorld-" + Guid.NewGuid().ToString("N"));
+			GameWorld.Run(PlayHere, folder);
+			GameWorld.Run(KeepTheCloudSave, folder);
+		}
+
+		[Fact]
+		public void KeepingThisDevicesFarmPutsItInTheCloud()
+		{
+			string folder = Path.Combine(Path.GetTempPath(), "GameWorld-" + Guid.NewGuid().ToString("N"));
+			GameWorld.Run(PlayHere, folder);
+			GameWorld.Run(KeepThisDevicesSave, folder);
+		}
+
+		static void PlayHere()
+		{
+			GameWorld.Start();
+			GameWorld.Frames(30);
+			Assert.Equal(0, Coins());
+		}
+
+		static int Coins()
+		{
+			return SVPlayer.Instance.GetInventory("currency").GetCount("coins");
+		}
+
+		// Once the player is known, the cloud holds the farm that another device uploaded: this one's
+		// with 500 coins.
+		static void AnotherDeviceUploads()
+		{
+			SVEngineNotifications.Authenticate += (session, autoFlag) =>
+			{
+				SVBlobIO local = new SVBlobIO("userblob", true);
+				local.ReadContentsFromLocalStorageImmediate(true);
+				Dictionary<string, object> blob = (Dictionary<string, object>)Json.Deserialize(local.Contents);
+				((Dictionary<string, object>)((Dictionary<string, object>)blob["SVPlayer"])["currency"])["coins"] = 500;
+				Dictionary<string, object> meta = (Dictionary<string, object>)blob["MetaData"];
+				((Dictionary<string, object>)meta["CloudSyncInfo"])["UniqueID"] = "another device";
+				((Dictionary<string, object>)meta["Details"])["coins"] = "500";
+				byte[] compressed = ZlibStream.CompressBuffer(System.Text.Encoding.UTF8.GetBytes(Json.Serialize(blob)));
+				MobileStorageManager.Instance.StoreBlob("userblob", Convert.ToBase64String(compressed), SVGameManager.PlayerIDString);
+			};
+		}
+
+		// The start runs until the player is asked which farm to keep: the dialog that asks.
+		static Farm2CloudSyncResolveDialog StartUntilAsked()
+		{
+			AnotherDeviceUploads();
+			MethodInfo main = Assembly.Load("Host").GetType("Program").GetMethod("Main", BindingFlags.Static | BindingFlags.NonPublic | BindingFlags.Public);
+			Assert.Equal(1, (int)main.Invoke(null, new object[] { new[] { "300" } }));
+			SVDialog dialog = SVUIManager.Instance.GetOpenDialogs().Single();
+			return dialog.GetComponent<Farm2CloudSyncResolveDialog>();
+		}
+
+		static void FinishStart()
+		{
+			for (int i = 0; i < 5000 && !SVStartupManager.Finished; i++) HostLoop.RunFrame();
+			Assert.True(SVStartupManager.Finished);
+		}
+
+		static void KeepTheCloudSave()
+		{
+			Farm2CloudSyncResolveDialog dialog = StartUntilAsked();
+			Assert.Equal("0", dialog.LocalCoinsLabel.text);
+			Assert.Equal("500", dialog.RemoteCoinsLabel.text);
+			Assert.False(dialog.CancelButton.activeSelf);
+
+			Assert.True(UICamera.Click(dialog.transform.Find("KeepRemote").gameObject));
+			FinishStart();
+			Assert.Empty(SVUIManager.Instance.GetOpenDialogs());
+			Assert.Equal(500, Coins());
+
+			// Saved again, the farm keeps the coins and now carries this device's id.
+			Assert.True(SVGameManager.Instance.InterruptAndSaveUserBlob());
+			Assert.Equal("500", SVGameManager.Instance.LocalCloudSyncInfo.Details["coins"]);
+			Assert.NotEqual("another device", SVGameManager.Instance.LocalCloudSyncInfo.UniqueID);
+		}
+
+		static void KeepThisDevicesSave()
+		{
+			Farm2CloudSyncResolveDialog dialog = StartUntilAsked();
+			Assert.True(UICamera.Click(dialog.transform.Find("KeepLocal").gameObject));
+			FinishStart();
+			Assert.Equal(0, Coins());
+
+			// The cloud now holds this device's farm: a sync finds nothing to settle.
+			SVCloudSyncV2.SyncResult synced = SVCloudSyncV2.SyncResult.StorageError;
+			SVGameManager.CloudSyncNow((result, extraData) => synced = result);
+			Assert.Equal(SVCloudSyncV2.SyncResult.Uploaded, synced);
+			Assert.Empty(SVUIManager.Instance.GetOpenDialogs());
 		}
 	}
 }
