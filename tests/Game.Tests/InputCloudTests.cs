@@ -48,6 +48,24 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void ATapOnABoulderShowsTheToolsThatClearIt() { GameWorld.Run(BoulderJob); }
+
+		static void BoulderJob()
+		{
+			GameWorld.Start();
+			MainCamera();
+			// A boulder of the shipped content in the middle of the screen, as a saved game brings it back.
+			GameObject boulder = SVEntitiesManager.CreateEntity(SVAssetManager.Load<GameObject>("Entities/Boulder"),
+				SVTouchManager.GroundPositionFromScreen(new Vector3(Screen.width / 2, Screen.height / 2, 0)));
+			boulder.GetComponent<SVDataScript>().ProtoInstanceName = "boulder";
+			GameWorld.Frames(2);
+			Assert.Null(ObstacleDragController.Instance.CurrentTarget);
+
+			Tap(boulder);
+			Assert.Same(boulder, ObstacleDragController.Instance.CurrentTarget);
+		}
+
+		[Fact]
 		public void ATapReachesTheTouchedObjectOnly() { GameWorld.Run(TapJob); }
 
 		static void TapJob()
