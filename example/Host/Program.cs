@@ -3,6 +3,7 @@
 // holds), creates the bootstrap object with SVBootstrap on it and runs frames until the startup
 // sequence reports Finished or the frame limit passes. What the game logs goes to the console.
 using System;
+using System.Collections.Generic;
 using UnityEngine;
 
 static class Program
@@ -35,7 +36,7 @@ static class Program
         typeof(OrderboardManager), typeof(PickWindowManager), typeof(PlayerPurchaseTracker),
         typeof(PrizeBoxV2Manager), typeof(RUXManager), typeof(RewardWheelManager), typeof(SVActionManager),
         typeof(SVFlyOffTextManager), typeof(SVGuitarPickManager),
-        typeof(SVParticleEffectManager), typeof(SVQuestManager), typeof(SVRtsCameraController),
+        typeof(SVParticleEffectManager), typeof(SVQuestManager),
         typeof(SVSpecialEventManager), typeof(SVTouchManager), typeof(SeafarerManager),
         typeof(SeedDragController), typeof(SelfDestructingItems), typeof(SharedInstanceManager),
         typeof(SiloManager), typeof(SkinnedBakeManager), typeof(SocialBoostManager),
@@ -46,11 +47,19 @@ static class Program
         typeof(VisitorSpawnController), typeof(WelcomeWagonManager), typeof(WorkshopManager),
         typeof(PlayState), typeof(EditState), typeof(MarketState), typeof(MarketPlacementState),
         typeof(MiniHudState), typeof(VisitState), typeof(ForcedMarketState), typeof(ForcedQuestFlowState),
+        typeof(AllianceManager), typeof(SVAssetManager),
+    };
+
+    // Objects that the scene names otherwise than after their component (found with GameObject.Find).
+    static readonly Dictionary<Type, string> ObjectNames = new Dictionary<Type, string>
+    {
+        { typeof(EntityPlacementController), "EntityPlacement" },
     };
 
     static int Main(string[] args)
     {
         int frameLimit = args.Length > 0 ? int.Parse(args[0]) : 5000;
+        HostLoop.RegisterScene("Assets/Scenes/Bootstrap.unity", LoadFirstScene);
         HostLoop.RegisterScene("Assets/Scenes/Globals.unity", LoadGlobals);
         // The startup milestones, and what the loading screen would show.
         SVTimers.OnTimerMilestone += (name, group, extra, milliseconds) =>
@@ -58,14 +67,7 @@ static class Program
         SVStartupManager.LoadingScreenProgressFunc = (locKey, progress, replacements) =>
             Debug.Log(string.Format("[frame {0}] {1} {2:P0}", Time.frameCount, locKey, progress));
 
-        // The first scene: the bootstrap object, and the intro that it plays on a first run.
-        new GameObject("FirstTimeIntroSequence").AddComponent<FirstTimeIntroSequence>();
-        GameObject bootstrapObject = new GameObject("SVBootstrap");
-        SVBootstrap bootstrap = bootstrapObject.AddComponent<SVBootstrap>();
-        // A serialized array in a scene is never null; these lists are empty in the scene.
-        bootstrap.SceneNames = new string[0];
-        bootstrap.lowResWhitelist = new string[0];
-        bootstrap.highResWhitelist = new string[0];
+        LoadFirstScene();
 
         int frame = 0;
         while (!SVStartupManager.Finished && frame < frameLimit)
@@ -80,13 +82,46 @@ static class Program
         return SVStartupManager.Finished ? 0 : 1;
     }
 
+    // The first scene (build index 0): the bootstrap object, and the intro that it plays on a first run.
+    static void LoadFirstScene()
+    {
+        new GameObject("FirstTimeIntroSequence").AddComponent<FirstTimeIntroSequence>();
+        GameObject bootstrapObject = new GameObject("SVBootstrap");
+        SVBootstrap bootstrap = bootstrapObject.AddComponent<SVBootstrap>();
+        // A serialized array in a scene is never null; these lists are empty in the scene.
+        bootstrap.SceneNames = new string[0];
+        bootstrap.lowResWhitelist = new string[0];
+        bootstrap.highResWhitelist = new string[0];
+    }
+
     static void LoadGlobals()
     {
+        Dictionary<Type, Component> scene = new Dictionary<Type, Component>();
         foreach (Type manager in GlobalsScene)
         {
-            new GameObject(manager.Name).AddComponent(manager);
+            string name;
+            scene[manager] = new GameObject(ObjectNames.TryGetValue(manager, out name) ? name : manager.Name).AddComponent(manager);
         }
+
+        // The cameras: the game board's, which SVRtsCameraController moves (looking down at the farm's
+        // centre from its distance), and the UI's, which NGUI's events go through (those on the UI layer).
+        GameObject mainCamera = new GameObject("Main Camera");
+        mainCamera.tag = "MainCamera";
+        mainCamera.transform.position = new Vector3(0f, 21.21f, -21.21f);
+        mainCamera.transform.rotation = Quaternion.Euler(45f, 0f, 0f);
+        mainCamera.AddComponent<Camera>();
+        mainCamera.AddComponent<SVRtsCameraController>();
+        GameObject uiCamera = new GameObject("UI Camera");
+        uiCamera.layer = LayerMask.NameToLayer("UI");
+        Camera uiCameraComponent = uiCamera.AddComponent<Camera>();
+        uiCameraComponent.orthographic = true;
+        uiCameraComponent.orthographicSize = 1f;
+        uiCamera.AddComponent<UICamera>().eventReceiverMask = 1 << LayerMask.NameToLayer("UI");
+
+        // The fields that the scene sets on its objects.
+        ((SVGameStateManager)scene[typeof(SVGameStateManager)]).defaultGameState = (PlayState)scene[typeof(PlayState)];
+        ((SVUIManager)scene[typeof(SVUIManager)]).HudCamera = uiCameraComponent;
         // The scene's dialog list holds the cloud save dialog, which cloud sync finds by its class and opens by name.
-        GameObject.FindObjectOfType<SVUIManager>().DialogPrefabs.Add(Resources.Load<SVDialog>("Dialogs/CloudSyncResolve"));
+        ((SVUIManager)scene[typeof(SVUIManager)]).DialogPrefabs.Add(Resources.Load<SVDialog>("Dialogs/CloudSyncResolve"));
     }
 }
