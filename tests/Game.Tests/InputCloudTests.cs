@@ -262,32 +262,33 @@ namespace Game.Tests
 			return SVPlayer.Instance.GetInventory("currency").GetCount("coins");
 		}
 
-		// Once the player is known, the cloud holds the farm that another device uploaded: this one's
-		// with 500 coins.
+		// The cloud holds the farm that another device uploaded: this one's with 500 coins.
 		static void AnotherDeviceUploads()
 		{
-			SVEngineNotifications.Authenticate += (session, autoFlag) =>
-			{
-				SVBlobIO local = new SVBlobIO("userblob", true);
-				local.ReadContentsFromLocalStorageImmediate(true);
-				Dictionary<string, object> blob = (Dictionary<string, object>)Json.Deserialize(local.Contents);
-				((Dictionary<string, object>)((Dictionary<string, object>)blob["SVPlayer"])["currency"])["coins"] = 500;
-				Dictionary<string, object> meta = (Dictionary<string, object>)blob["MetaData"];
-				((Dictionary<string, object>)meta["CloudSyncInfo"])["UniqueID"] = "another device";
-				((Dictionary<string, object>)meta["Details"])["coins"] = "500";
-				byte[] compressed = ZlibStream.CompressBuffer(System.Text.Encoding.UTF8.GetBytes(Json.Serialize(blob)));
-				MobileStorageManager.Instance.StoreBlob("userblob", Convert.ToBase64String(compressed), SVGameManager.PlayerIDString);
-			};
+			SVBlobIO local = new SVBlobIO("userblob", true);
+			local.ReadContentsFromLocalStorageImmediate(true);
+			Dictionary<string, object> blob = (Dictionary<string, object>)Json.Deserialize(local.Contents);
+			((Dictionary<string, object>)((Dictionary<string, object>)blob["SVPlayer"])["currency"])["coins"] = 500;
+			Dictionary<string, object> meta = (Dictionary<string, object>)blob["MetaData"];
+			((Dictionary<string, object>)meta["CloudSyncInfo"])["UniqueID"] = "another device";
+			((Dictionary<string, object>)meta["Details"])["coins"] = "500";
+			byte[] compressed = ZlibStream.CompressBuffer(System.Text.Encoding.UTF8.GetBytes(Json.Serialize(blob)));
+			MobileStorageManager.Instance.StoreBlob("userblob", Convert.ToBase64String(compressed), SVGameManager.PlayerIDString);
 		}
 
 		// The start runs until the player is asked which farm to keep: the dialog that asks.
 		static Farm2CloudSyncResolveDialog StartUntilAsked()
 		{
-			AnotherDeviceUploads();
+			// once the player is known
+			SVEngineNotifications.Authenticate += (session, autoFlag) => AnotherDeviceUploads();
 			MethodInfo main = Assembly.Load("Host").GetType("Program").GetMethod("Main", BindingFlags.Static | BindingFlags.NonPublic | BindingFlags.Public);
 			Assert.Equal(1, (int)main.Invoke(null, new object[] { new[] { "300" } }));
-			SVDialog dialog = SVUIManager.Instance.GetOpenDialogs().Single();
-			return dialog.GetComponent<Farm2CloudSyncResolveDialog>();
+			return Asked();
+		}
+
+		static Farm2CloudSyncResolveDialog Asked()
+		{
+			return SVUIManager.Instance.GetOpenDialogs().Single().GetComponent<Farm2CloudSyncResolveDialog>();
 		}
 
 		static void FinishStart()
@@ -326,6 +327,25 @@ namespace Game.Tests
 			SVGameManager.CloudSyncNow((result, extraData) => synced = result);
 			Assert.Equal(SVCloudSyncV2.SyncResult.Uploaded, synced);
 			Assert.Empty(SVUIManager.Instance.GetOpenDialogs());
+		}
+	
+		[Fact]
+		public void ACloudSaveKeptDuringPlayReloadsTheGameFromIt() { GameWorld.Run(KeepTheCloudSaveDuringPlay); }
+
+		static void KeepTheCloudSaveDuringPlay()
+		{
+			GameWorld.Start();
+			GameWorld.Frames(30);
+			AnotherDeviceUploads();
+			// what a purchase does once granted
+			SVGameManager.CloudSyncNow(null);
+			Farm2CloudSyncResolveDialog dialog = Asked();
+			Assert.Equal("500", dialog.RemoteCoinsLabel.text);
+
+			Assert.True(UICamera.Click(dialog.transform.Find("KeepRemote").gameObject));
+			GameWorld.Frames(2);
+			FinishStart();
+			Assert.Equal(500, Coins());
 		}
 	}
 }
