@@ -14,20 +14,10 @@ namespace Game.Tests
 	// Taps, experiments and cloud saves, played from the start.
 	public class InputCloudTests
 	{
-		// The scene's main camera, or one put where the scene would have it.
-		static Camera MainCamera()
-		{
-			if (Camera.main != null) return Camera.main;
-			GameObject go = new GameObject("Main Camera") { tag = "MainCamera" };
-			go.transform.position = new Vector3(0f, 20f, -20f);
-			go.transform.rotation = Quaternion.LookRotation(new Vector3(0f, -20f, 20f));
-			return go.AddComponent<Camera>();
-		}
-
-		// A plain board object in front of the camera: a collider and a touch behaviour that keeps what reaches it.
+		// A plain board object in front of the scene's camera: a collider and a touch behaviour that keeps what reaches it.
 		static GameObject BoardObject(string name, float right, List<SVGestureEvent> into)
 		{
-			Camera cam = MainCamera();
+			Camera cam = Camera.main;
 			GameObject go = new GameObject(name);
 			go.transform.position = cam.transform.position + cam.transform.rotation * new Vector3(right, 0f, 20f);
 			go.AddComponent<BoxCollider>().size = new Vector3(2f, 2f, 2f);
@@ -53,7 +43,6 @@ namespace Game.Tests
 		static void BoulderJob()
 		{
 			GameWorld.Start();
-			MainCamera();
 			// A boulder of the shipped content in the middle of the screen, as a saved game brings it back.
 			GameObject boulder = SVEntitiesManager.CreateEntity(SVAssetManager.Load<GameObject>("Entities/Boulder"),
 				SVTouchManager.GroundPositionFromScreen(new Vector3(Screen.width / 2, Screen.height / 2, 0)));
@@ -108,16 +97,10 @@ namespace Game.Tests
 			GameObject board = BoardObject("Board", 0f, onBoard);
 			Vector3 p = Camera.main.WorldToScreenPoint(board.transform.position);
 
-			// A UI camera and a button on the UI layer right over the board object.
-			GameObject uiCam = new GameObject("UI Camera") { layer = LayerMask.NameToLayer("UI") };
-			uiCam.transform.position = new Vector3(0f, 0f, -1000f);
-			Camera ui = uiCam.AddComponent<Camera>();
-			ui.orthographic = true;
-			ui.orthographicSize = 360f;
-			uiCam.AddComponent<UICamera>().eventReceiverMask = 1 << LayerMask.NameToLayer("UI");
+			// A button on the UI layer, where the UI camera shows it right over the board object.
 			GameObject button = new GameObject("Button") { layer = LayerMask.NameToLayer("UI") };
-			button.transform.position = ui.ScreenToWorldPoint(new Vector3(p.x, p.y, 1000f));
-			button.AddComponent<BoxCollider>().size = new Vector3(100f, 100f, 1f);
+			button.transform.position = UICamera.mainCamera.ScreenToWorldPoint(new Vector3(p.x, p.y, 1f));
+			button.AddComponent<BoxCollider>().size = new Vector3(0.2f, 0.2f, 0.2f);
 			int clicks = 0;
 			UIEventListener.Get(button).onClick = go => clicks++;
 
@@ -187,7 +170,7 @@ namespace Game.Tests
 			Tap(other);
 			Assert.Equal(1, Taps(onOther));
 		}
-	
+
 		// The start, with records added to the shipped content database for this run.
 		static void StartWith(byte[] records)
 		{
@@ -231,7 +214,7 @@ namespace Game.Tests
 			Assert.Equal("variant2", EosManager.Instance.GetExperimentVariant("tt_fbperms_email"));
 			Assert.Contains("tt_fbperms_email", EosManager.Instance.MissingExperiments);
 		}
-	
+
 		// Cloud saves: the farm is played on this device, then on another one; the next start here
 		// finds both changed and asks the player which to keep.
 		[Fact]
@@ -328,7 +311,7 @@ namespace Game.Tests
 			Assert.Equal(SVCloudSyncV2.SyncResult.Uploaded, synced);
 			Assert.Empty(SVUIManager.Instance.GetOpenDialogs());
 		}
-	
+
 		[Fact]
 		public void ACloudSaveKeptDuringPlayReloadsTheGameFromIt() { GameWorld.Run(KeepTheCloudSaveDuringPlay); }
 
