@@ -43,11 +43,7 @@ namespace Game.Tests
 		static void BoulderJob()
 		{
 			GameWorld.Start();
-			// A boulder of the shipped content in the middle of the screen, as a saved game brings it back.
-			GameObject boulder = SVEntitiesManager.CreateEntity(SVAssetManager.Load<GameObject>("Entities/Boulder"),
-				SVTouchManager.GroundPositionFromScreen(new Vector3(Screen.width / 2, Screen.height / 2, 0)));
-			boulder.GetComponent<SVDataScript>().ProtoInstanceName = "boulder";
-			GameWorld.Frames(2);
+			GameObject boulder = Entity("Entities/Boulder", "boulder");
 			Assert.Null(ObstacleDragController.Instance.CurrentTarget);
 
 			Tap(boulder);
@@ -117,19 +113,30 @@ namespace Game.Tests
 			Assert.Equal(1, Taps(onBoard));
 		}
 
+		// An entity of the shipped content in the middle of the screen, as a saved game brings it back.
+		static GameObject Entity(string prefab, string protoId)
+		{
+			GameObject go = SVEntitiesManager.CreateEntity(SVAssetManager.Load<GameObject>(prefab),
+				SVTouchManager.GroundPositionFromScreen(new Vector3(Screen.width / 2, Screen.height / 2, 0)));
+			go.GetComponent<SVDataScript>().ProtoInstanceName = protoId;
+			GameWorld.Frames(2);
+			return go;
+		}
+
 		[Fact]
-		public void HoldingAnObjectStartsAHoldAndAnEarlyLiftCancelsIt() { GameWorld.Run(HoldJob); }
+		public void HoldingAPlotEditsItAndAnEarlyLiftDoesNot() { GameWorld.Run(HoldJob); }
 
 		static void HoldJob()
 		{
 			GameWorld.Start();
-			GameObject house = BoardObject("House", 0f, new List<SVGestureEvent>());
-			house.AddComponent<HoldToEdit>();
+			GameObject plot = Entity("Entities/FarmPlot", "farm_plot");
 			List<string> heard = new List<string>();
 			HoldToEdit.OnStartHold += h => heard.Add("start");
 			HoldToEdit.OnCancelHold += h => heard.Add("cancel");
+			HoldToEdit.OnStartEdit += h => heard.Add("edit");
 
-			Vector3 p = Camera.main.WorldToScreenPoint(house.transform.position);
+			// Lifted soon after the hold starts: no edit.
+			Vector3 p = Camera.main.WorldToScreenPoint(plot.transform.position);
 			Input.Press(0, p.x, p.y);
 			GameWorld.Frames(10);
 			Assert.Empty(heard);
@@ -138,10 +145,15 @@ namespace Game.Tests
 			Input.Release(0);
 			GameWorld.Frames(2);
 			Assert.Equal(new[] { "start", "cancel" }, heard);
+			Assert.IsType<PlayState>(SVGameStateManager.Instance.CurrentState());
 
-			// A quick tap is no hold.
-			Tap(house);
-			Assert.Equal(new[] { "start", "cancel" }, heard);
+			// Held on: the plot is picked up for editing.
+			Input.Press(0, p.x, p.y);
+			GameWorld.Frames(40);
+			Input.Release(0);
+			GameWorld.Frames(2);
+			Assert.Equal(new[] { "start", "cancel", "start", "edit" }, heard);
+			Assert.IsType<EditState>(SVGameStateManager.Instance.CurrentState());
 		}
 
 		[Fact]
