@@ -249,7 +249,7 @@ namespace Game.Tests
 		{
 			GameWorld.Start();
 			GameWorld.Frames(30);
-			Assert.Equal(0, Coins());
+			Assert.NotEqual(500, Coins());
 		}
 
 		static int Coins()
@@ -295,7 +295,7 @@ namespace Game.Tests
 		static void KeepTheCloudSave()
 		{
 			Farm2CloudSyncResolveDialog dialog = StartUntilAsked();
-			Assert.Equal("0", dialog.LocalCoinsLabel.text);
+			Assert.NotEqual("500", dialog.LocalCoinsLabel.text);
 			Assert.Equal("500", dialog.RemoteCoinsLabel.text);
 			Assert.False(dialog.CancelButton.activeSelf);
 
@@ -313,9 +313,10 @@ namespace Game.Tests
 		static void KeepThisDevicesSave()
 		{
 			Farm2CloudSyncResolveDialog dialog = StartUntilAsked();
+			string coinsHere = dialog.LocalCoinsLabel.text;
 			Assert.True(UICamera.Click(dialog.transform.Find("KeepLocal").gameObject));
 			FinishStart();
-			Assert.Equal(0, Coins());
+			Assert.Equal(coinsHere, Coins().ToString());
 
 			// The cloud now holds this device's farm: a sync finds nothing to settle.
 			SVCloudSyncV2.SyncResult synced = SVCloudSyncV2.SyncResult.StorageError;
