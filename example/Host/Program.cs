@@ -131,6 +131,8 @@ static class Program
         // The fields that the scene sets on its objects.
         ((SVGameStateManager)scene[typeof(SVGameStateManager)]).defaultGameState = (PlayState)scene[typeof(PlayState)];
         ((SVUIManager)scene[typeof(SVUIManager)]).HudCamera = uiCameraComponent;
+        // The scene's dialog list holds the cloud save dialog, which cloud sync finds by its class and opens by name.
+        ((SVUIManager)scene[typeof(SVUIManager)]).DialogPrefabs.Add(Resources.Load<SVDialog>("Dialogs/CloudSyncResolve"));
 
         // The farm's tool windows under the UI, shut until a farm object opens one, and the buttons
         // over an object held for placing.
