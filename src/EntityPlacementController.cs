@@ -6,7 +6,7 @@ using UnityEngine;
 /// SwitchEntityEnabled says whether another object may be picked meanwhile; JustDragFromMarket
 /// marks an object dragged from the market, which may not be put away in storage.
 /// While an object is held, PlacementUIPrefab (its buttons send Confirm, Cancel, Rotate, Store and
-/// Sell here) follows it. Confirming puts it down where its cells are free and raises
+/// Sell here) follows it, and a finger on it drags it over the board. Confirming puts it down where its cells are free and raises
 /// SVEngineNotifications.PlacementDone with true; cancelling puts an edited object back where it
 /// was and raises it with false (a market purchase is then given up by MarketController).
 /// </summary>
@@ -43,6 +43,7 @@ public class EntityPlacementController : MonoBehaviour
 	private GameObject _placementUI;
 	private Vector3 _startPosition;
 	private Quaternion _startRotation;
+	private int _dragFinger = -1;
 
 	private void Awake()
 	{
@@ -78,6 +79,8 @@ public class EntityPlacementController : MonoBehaviour
 		JustDragFromMarket = false;
 		_startPosition = entity.transform.position;
 		_startRotation = entity.transform.rotation;
+		// An object held to edit it is still under the finger that held it, and moves with it.
+		_dragFinger = Input.touchCount > 0 ? Input.GetTouch(0).fingerId : -1;
 		// Its own cells are free while it is held, so it can be put down where it stood.
 		SVObstruction obstruction = entity.GetComponent<SVObstruction>();
 		if (obstruction != null)
@@ -212,6 +215,52 @@ public class EntityPlacementController : MonoBehaviour
 		SVGameStateManager.Instance.PopGameState(EditState.Instance);
 	}
 
+	/// <summary>
+	/// A finger that goes down on the held object (not on the UI) drags it over the board, snapped to
+	/// the ground cells under the finger, until it is lifted.
+	/// </summary>
+	private void FollowFinger()
+	{
+		for (int i = 0; i < Input.touchCount; i++)
+		{
+			Touch touch = Input.GetTouch(i);
+			if (touch.phase == TouchPhase.Began && _dragFinger < 0 && !UICamera.Raycast(touch.position) && IsUnder(touch.position))
+			{
+				_dragFinger = touch.fingerId;
+			}
+			else if (touch.fingerId == _dragFinger)
+			{
+				if (touch.phase == TouchPhase.Ended || touch.phase == TouchPhase.Canceled)
+				{
+					_dragFinger = -1;
+				}
+				else if (touch.phase == TouchPhase.Moved)
+				{
+					Move(SVTouchManager.GroundPositionFromScreen(touch.position));
+				}
+			}
+		}
+	}
+
+	private bool IsUnder(Vector2 screenPosition)
+	{
+		Camera cam = Camera.main;
+		RaycastHit hit;
+		if (cam == null)
+		{
+			return false;
+		}
+		Ray ray = cam.ScreenPointToRay(screenPosition);
+		foreach (Collider collider in SelectedEntity.GetComponentsInChildren<Collider>())
+		{
+			if (collider.Raycast(ray, out hit, float.MaxValue))
+			{
+				return true;
+			}
+		}
+		return false;
+	}
+
 	private static string ProtoId(GameObject entity)
 	{
 		SVDataScript data = entity.GetComponent<SVDataScript>();
@@ -221,6 +270,7 @@ public class EntityPlacementController : MonoBehaviour
 	private void Deselect()
 	{
 		SelectedEntity = null;
+		_dragFinger = -1;
 		if (_placementUI != null)
 		{
 			_placementUI.SetActive(false);
@@ -253,10 +303,12 @@ public class EntityPlacementController : MonoBehaviour
 
 	private void Update()
 	{
-		if (SelectedEntity != null)
+		if (SelectedEntity == null)
 		{
-			ShowStoreAndSell();
+			return;
 		}
+		FollowFinger();
+		ShowStoreAndSell();
 	}
 
 	/// <summary>Store and sell are offered only where they may be used.</summary>
