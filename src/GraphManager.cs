@@ -2,14 +2,16 @@ using System;
 using System.Collections.Generic;
 using Legacy.Wellezo.Zdk.ZLocalization;
 using UnityEngine;
+using Wellezo.Zdk.Services.Common;
 using Wellezo.Zdk.Services.Graph;
 
 /// <summary>
 /// The player's friend graph: friends, invites both ways, blocked players, friend codes and the
-/// recommended friends that the game's features offer. Changed by the calls and saved with the
-/// player's data.
+/// recommended friends that the game's features offer. Friends, invites and blocks are the social
+/// graph service's (GraphService), read when the game has loaded and every 9 seconds after, and
+/// changed through it; the friends' records are loaded into SocialManager.
 /// </summary>
-public class GraphManager : MonoBehaviour, IUserBlobCallbacksSimple
+public class GraphManager : MonoBehaviour
 {
 	public enum FriendReason
 	{
@@ -56,18 +58,31 @@ public class GraphManager : MonoBehaviour, IUserBlobCallbacksSimple
 
 	private void Start()
 	{
-		SVGameManager.Instance.RegisterComponentForUserBlob(this);
-		Friends.Initialize();
-		Invites.Initialize();
+		SVEngineNotifications.GameDidLoad += Refresh;
+		SVGameNotifications.PeriodicUpdate9Sec += Refresh;
 		Recommended.Initialize();
 	}
 
 	private void OnDestroy()
 	{
+		SVEngineNotifications.GameDidLoad -= Refresh;
+		SVGameNotifications.PeriodicUpdate9Sec -= Refresh;
 		if (Instance == this)
 		{
 			Instance = null;
 		}
+	}
+
+	/// <summary>Reads the player's friends and invites from the graph service.</summary>
+	public void Refresh()
+	{
+		Friends.Initialize();
+		Invites.Initialize();
+	}
+
+	private static string Me
+	{
+		get { return SVGameManager.PlayerIDString; }
 	}
 
 	public static bool ShouldUseGraphService()
@@ -143,86 +158,10 @@ public class GraphManager : MonoBehaviour, IUserBlobCallbacksSimple
 		return Friends.GetAllFriends();
 	}
 
+	/// <summary>Invites the player whose friend code was entered; an unknown code is refused.</summary>
 	public void InviteFriendWithCode(string code, Action<bool, SendInviteResult> callback)
 	{
-		string playerId = FriendCodes.GetPlayerIdFromCode(code);
-		if (playerId == null || playerId == SVGameManager.PlayerIDString)
-		{
-			if (callback != null)
-			{
-				callback(false, Failure(GraphServiceError.PlayerIdNotFound, string.Empty));
-			}
-			return;
-		}
-		Invites.SendFriendInvite(playerId, callback);
-	}
-
-	public BlobSaveDictionary GetBlobDataToSave()
-	{
-		BlobSaveDictionary data = new BlobSaveDictionary();
-		data.Add("friends", new BlobSaveList(Friends.GetAllFriends().ConvertAll(f => f.PlayerId).GetEnumerator(), false));
-		data.Add("in", new BlobSaveList(Invites.GetIncomingInvites().ConvertAll(i => i.PlayerId).GetEnumerator(), false));
-		data.Add("out", new BlobSaveList(Invites.GetOutgoingInviteIds().GetEnumerator(), false));
-		data.Add("blocked", new BlobSaveList(Blocks.GetBlockedIds().GetEnumerator(), false));
-		return data;
-	}
-
-	public void RestoreFromBlobData(Dictionary<string, object> membersAndValues)
-	{
-		if (membersAndValues == null)
-		{
-			return;
-		}
-		foreach (string playerId in Ids(membersAndValues, "blocked"))
-		{
-			Blocks.BlockPid(playerId, null);
-		}
-		foreach (string playerId in Ids(membersAndValues, "friends"))
-		{
-			Friends.AddFriend(playerId);
-		}
-		foreach (string playerId in Ids(membersAndValues, "in"))
-		{
-			Invites.ReceiveInvite(playerId);
-		}
-		foreach (string playerId in Ids(membersAndValues, "out"))
-		{
-			Invites.AddOutgoingInvite(playerId);
-		}
-		SVEngineNotifications.RaiseFriendsDataUpdated(false);
-	}
-
-	private static List<string> Ids(Dictionary<string, object> data, string key)
-	{
-		List<string> ids = new List<string>();
-		List<object> saved = data.GetOrDefault<List<object>>(key, null);
-		if (saved != null)
-		{
-			foreach (object id in saved)
-			{
-				if (id != null)
-				{
-					ids.Add(id.ToString());
-				}
-			}
-		}
-		return ids;
-	}
-
-	private static SendInviteResult Failure(GraphServiceError error, string message)
-	{
-		return new SendInviteResult(new GraphErrorInfo(error, message));
-	}
-
-	private static Friend FriendFor(string playerId)
-	{
-		Friend friend = SocialManager.Instance != null ? SocialManager.Instance.GetFriendByPID(playerId, false) : null;
-		if (friend == null)
-		{
-			friend = new Friend();
-			friend.PlayerID = playerId;
-		}
-		return friend;
+		Invites.SendFriendInvite(FriendCodes.GetPlayerIdFromCode(code), callback);
 	}
 
 	public class FriendManager
@@ -232,12 +171,37 @@ public class GraphManager : MonoBehaviour, IUserBlobCallbacksSimple
 		private readonly Dictionary<string, GraphFriend> _friends = new Dictionary<string, GraphFriend>();
 		private bool _initialized;
 
+		/// <summary>
+		/// Takes the friends the graph service holds, loads their records and tells the listeners
+		/// when the list changed (and the first time).
+		/// </summary>
 		public void Initialize()
 		{
-			_initialized = true;
-			if (OnFullyInitialized != null)
+			List<string> ids = GraphService.Friends(Me);
+			bool changed = ids.Count != _friends.Count || ids.Exists(id => !_friends.ContainsKey(id));
+			if (changed)
 			{
-				OnFullyInitialized();
+				_friends.Clear();
+				foreach (string playerId in ids)
+				{
+					_friends[playerId] = new GraphFriend(new Bond(new Pid(playerId)));
+				}
+			}
+			if (SocialManager.Instance != null)
+			{
+				SocialManager.Instance.SetGraphFriends(ids);
+			}
+			if (changed && OnFriendsListUpdated != null)
+			{
+				OnFriendsListUpdated();
+			}
+			if (!_initialized)
+			{
+				_initialized = true;
+				if (OnFullyInitialized != null)
+				{
+					OnFullyInitialized();
+				}
 			}
 		}
 
@@ -262,24 +226,12 @@ public class GraphManager : MonoBehaviour, IUserBlobCallbacksSimple
 			return new List<GraphFriend>(_friends.Values);
 		}
 
-		public void AddFriend(string playerId)
-		{
-			if (!_friends.ContainsKey(playerId))
-			{
-				_friends[playerId] = new GraphFriend(FriendFor(playerId));
-				if (OnFriendsListUpdated != null)
-				{
-					OnFriendsListUpdated();
-				}
-			}
-		}
-
 		public void DeleteFriend(string playerId, Action<bool> callback)
 		{
-			bool removed = playerId != null && _friends.Remove(playerId);
-			if (removed && OnFriendsListUpdated != null)
+			bool removed = playerId != null && GraphService.Unfriend(Me, playerId);
+			if (removed)
 			{
-				OnFriendsListUpdated();
+				Initialize();
 			}
 			if (callback != null)
 			{
@@ -293,7 +245,7 @@ public class GraphManager : MonoBehaviour, IUserBlobCallbacksSimple
 		public static event Action OnFullyInitialized;
 
 		private readonly Dictionary<string, GraphIncomingInvite> _incoming = new Dictionary<string, GraphIncomingInvite>();
-		private readonly Dictionary<string, GraphOutgoingInvite> _outgoing = new Dictionary<string, GraphOutgoingInvite>();
+		private readonly List<string> _outgoing = new List<string>();
 		private bool _initialized;
 
 		public int NumOutgoingInvites
@@ -301,12 +253,32 @@ public class GraphManager : MonoBehaviour, IUserBlobCallbacksSimple
 			get { return _outgoing.Count; }
 		}
 
+		/// <summary>Takes the invites the graph service holds for and from the player.</summary>
 		public void Initialize()
 		{
-			_initialized = true;
-			if (OnFullyInitialized != null)
+			List<string> incoming = GraphService.IncomingInvites(Me);
+			bool changed = incoming.Count != _incoming.Count || incoming.Exists(id => !_incoming.ContainsKey(id));
+			if (changed)
 			{
-				OnFullyInitialized();
+				_incoming.Clear();
+				foreach (string playerId in incoming)
+				{
+					_incoming[playerId] = new GraphIncomingInvite(new IncomingInvite(new Pid(playerId)));
+				}
+			}
+			_outgoing.Clear();
+			_outgoing.AddRange(GraphService.OutgoingInvites(Me));
+			if (!_initialized)
+			{
+				_initialized = true;
+				if (OnFullyInitialized != null)
+				{
+					OnFullyInitialized();
+				}
+			}
+			if (changed)
+			{
+				RaiseIncomingChanged();
 			}
 		}
 
@@ -327,34 +299,17 @@ public class GraphManager : MonoBehaviour, IUserBlobCallbacksSimple
 
 		public List<string> GetOutgoingInviteIds()
 		{
-			return new List<string>(_outgoing.Keys);
-		}
-
-		public void AddOutgoingInvite(string playerId)
-		{
-			if (!_outgoing.ContainsKey(playerId))
-			{
-				_outgoing[playerId] = new GraphOutgoingInvite(FriendFor(playerId));
-			}
+			return new List<string>(_outgoing);
 		}
 
 		public bool SentInviteTo(string playerId)
 		{
-			return playerId != null && _outgoing.ContainsKey(playerId);
+			return playerId != null && _outgoing.Contains(playerId);
 		}
 
 		public bool HasInviteFrom(string playerId)
 		{
 			return playerId != null && _incoming.ContainsKey(playerId);
-		}
-
-		public void ReceiveInvite(string playerId)
-		{
-			if (!_incoming.ContainsKey(playerId) && !Instance.IsAlreadyFriend(playerId))
-			{
-				_incoming[playerId] = new GraphIncomingInvite(FriendFor(playerId));
-				RaiseIncomingChanged();
-			}
 		}
 
 		/// <summary>
@@ -363,45 +318,18 @@ public class GraphManager : MonoBehaviour, IUserBlobCallbacksSimple
 		/// </summary>
 		public void SendFriendInvite(string playerId, Action<bool, SendInviteResult> callback)
 		{
-			SendInviteResult failure = null;
-			if (string.IsNullOrEmpty(playerId) || Instance.Blocks.IsBlocked(playerId))
-			{
-				failure = Failure(GraphServiceError.Unknown, string.Empty);
-			}
-			else if (Instance.IsAlreadyFriend(playerId))
-			{
-				failure = Failure(GraphServiceError.FailedPrecondition, "IsFriend");
-			}
-			else if (_outgoing.ContainsKey(playerId))
-			{
-				failure = Failure(GraphServiceError.FailedPrecondition, "AlreadyExists");
-			}
-			bool success = failure == null;
-			if (success)
-			{
-				if (_incoming.Remove(playerId))
-				{
-					Instance.Friends.AddFriend(playerId);
-					RaiseIncomingChanged();
-				}
-				else
-				{
-					_outgoing[playerId] = new GraphOutgoingInvite(FriendFor(playerId));
-				}
-			}
+			GraphErrorInfo error = GraphService.Invite(Me, playerId);
+			Instance.Refresh();
 			if (callback != null)
 			{
-				callback(success, failure);
+				callback(error == null, error == null ? null : new SendInviteResult(error));
 			}
 		}
 
 		public void RejectIncomingInvite(string playerId, Action<bool> callback)
 		{
-			bool removed = playerId != null && _incoming.Remove(playerId);
-			if (removed)
-			{
-				RaiseIncomingChanged();
-			}
+			bool removed = playerId != null && GraphService.DeleteInvite(playerId, Me);
+			Initialize();
 			if (callback != null)
 			{
 				callback(removed);
@@ -410,7 +338,8 @@ public class GraphManager : MonoBehaviour, IUserBlobCallbacksSimple
 
 		public void CancelOutgoingInvite(string playerId, Action<bool> callback)
 		{
-			bool removed = playerId != null && _outgoing.Remove(playerId);
+			bool removed = playerId != null && GraphService.DeleteInvite(Me, playerId);
+			Initialize();
 			if (callback != null)
 			{
 				callback(removed);
@@ -513,25 +442,21 @@ public class GraphManager : MonoBehaviour, IUserBlobCallbacksSimple
 
 	public class BlockManager
 	{
-		private readonly HashSet<string> _blocked = new HashSet<string>();
-
 		public List<string> GetBlockedIds()
 		{
-			return new List<string>(_blocked);
+			return GraphService.Blocked(Me);
 		}
 
 		public bool IsBlocked(string playerId)
 		{
-			return playerId != null && _blocked.Contains(playerId);
+			return playerId != null && GraphService.Blocked(Me).Contains(playerId);
 		}
 
+		/// <summary>A block ends the friendship and the invites with that player.</summary>
 		public void BlockPid(string playerId, Action<bool, BlockPlayerResult> callback)
 		{
-			bool added = playerId != null && _blocked.Add(playerId);
-			if (added && Instance.IsAlreadyFriend(playerId))
-			{
-				Instance.Friends.DeleteFriend(playerId, null);
-			}
+			bool added = playerId != null && GraphService.Block(Me, playerId);
+			Instance.Refresh();
 			if (callback != null)
 			{
 				callback(added, new BlockPlayerResult());
@@ -540,7 +465,7 @@ public class GraphManager : MonoBehaviour, IUserBlobCallbacksSimple
 
 		public void UnblockPid(string playerId, Action<bool> callback)
 		{
-			bool removed = playerId != null && _blocked.Remove(playerId);
+			bool removed = playerId != null && GraphService.Unblock(Me, playerId);
 			if (callback != null)
 			{
 				callback(removed);

@@ -2,8 +2,9 @@ using System.Collections.Generic;
 using Wellezo.Zdk.Services.Common;
 
 /// <summary>
-/// Turns the friend-graph service's notifications (JSON: "type" and the other player's "pid")
-/// into changes of the player's graph: an invite received, an invite accepted, a friend removed.
+/// Turns the friend-graph service's notifications (JSON: "type" and the other player's "pid") of a
+/// change to the player's graph (an invite received, an invite accepted, a friend removed) into a
+/// fresh read of the graph.
 /// Subclasses say how the notifications arrive.
 /// </summary>
 public abstract class GraphNotifierCommon
@@ -29,18 +30,10 @@ public abstract class GraphNotifierCommon
 		{
 			return;
 		}
-		switch (type)
+		// The graph service holds the invites and friends; a notice of a change reads them again.
+		if (type == "invite" || type == "accept" || type == "remove")
 		{
-			case "invite":
-				graph.Invites.ReceiveInvite(playerId);
-				break;
-			case "accept":
-				graph.Invites.CancelOutgoingInvite(playerId, null);
-				graph.Friends.AddFriend(playerId);
-				break;
-			case "remove":
-				graph.Friends.DeleteFriend(playerId, null);
-				break;
+			graph.Refresh();
 		}
 	}
 }

@@ -2,14 +2,14 @@ using System;
 using System.Collections.Generic;
 using MarketV2 = Legacy.Wellezo.Zdk.MarketV2;
 using Legacy.Wellezo.Zdk.MarketV2Entity;
+using Legacy.Wellezo.Zdk.MarketV2Model;
 using UnityEngine;
 
 /// <summary>
 /// Gifts and gift requests between players, carried as social entities on the market: it fetches
 /// those addressed to the player, sorts them by where they show (inbox, sunshine tab, event),
 /// expires them, and remembers which were viewed and accepted (kept in the player's blob).
-/// Sending needs the market's create call, which this build's market client does not offer, so a
-/// send reports failure.
+/// A gift sent is listed on the market for its recipient.
 /// </summary>
 public class SocialGiftManager : MonoBehaviour, IUserBlobCallbacks2
 {
@@ -138,7 +138,7 @@ public class SocialGiftManager : MonoBehaviour, IUserBlobCallbacks2
 		{
 			return DestinationType.EVENT;
 		}
-		if (entity.Tags.Contains(kSunshineTag))
+		if (entity.HasTag(kSunshineTag))
 		{
 			return DestinationType.SUNSHINE;
 		}
@@ -194,13 +194,35 @@ public class SocialGiftManager : MonoBehaviour, IUserBlobCallbacks2
 		}
 	}
 
+	/// <summary>
+	/// Lists the gift (or request) on the market for the player: an item owned by the sender
+	/// whose entity names the recipient, tagged "dest_" with the recipient's id (and "sunshine"
+	/// for the sunshine tab). The callback hears whether the market took it.
+	/// </summary>
 	public void SendSocialEntityToPlayerId(string playerId, string itemId, int amount, RequestType requestType, DestinationType destination, Action<bool> callback = null, bool isEvergreen = false, List<string> tags = null)
 	{
-		Debug.LogWarning("SocialGiftManager: no market create call in this build; " + requestType + " of " + itemId + " to " + playerId + " not sent");
-		if (callback != null)
+		List<string> entityTags = new List<string> { "dest_" + playerId };
+		if (destination == DestinationType.SUNSHINE)
 		{
-			callback(false);
+			entityTags.Add(kSunshineTag);
 		}
+		if (tags != null)
+		{
+			entityTags.AddRange(tags);
+		}
+		string me = SVGameManager.PlayerIDString;
+		MarketV2EntitySocial entity = requestType == RequestType.SendInviteReward
+			? new MarketV2EntityInviteReward(me, playerId, itemId, amount, entityTags)
+			: new MarketV2EntitySocial(me, playerId, itemId, amount, entityTags, requestType == RequestType.RequestGift ? kRequestEntityType : 0);
+		MarketDataModel item = new MarketDataModel { OwnerId = me, StartTime = FeatureTime };
+		item.SetEntity(entity);
+		MarketV2.Item.Create(item, results =>
+		{
+			if (callback != null)
+			{
+				callback(results.Result == ErrorCode.SUCCESS);
+			}
+		});
 	}
 
 	public BlobSaveDictionary GetBlobDataToSave()

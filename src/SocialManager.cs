@@ -2,12 +2,14 @@ using System;
 using System.Collections.Generic;
 using Legacy.Wellezo.Zdk;
 using UnityEngine;
+using Wellezo.Zdk.Services.Graph;
 
 /// <summary>
 /// The player's social side: own name and picture, the friends known from the social networks and
 /// the game, likes, and when requests were last sent to whom. No social network sign-in happens in
 /// this build (see WellezoMiSocial), so every network reports signed out and a connect fails; the
-/// friends are those the game itself has learned about.
+/// friends are the social graph's (GraphManager), and the players' records come from the graph
+/// service.
 /// </summary>
 public class SocialManager : MonoBehaviour, IUserBlobCallbacks2
 {
@@ -59,6 +61,7 @@ public class SocialManager : MonoBehaviour, IUserBlobCallbacks2
 	private readonly Dictionary<string, long> _requestTimes = new Dictionary<string, long>();
 	private readonly HashSet<string> _likedPlayers = new HashSet<string>();
 	private readonly HashSet<string> _seenFriends = new HashSet<string>();
+	private readonly HashSet<string> _graphFriends = new HashSet<string>();
 	private Friend _playerAsFriend;
 
 	public bool ReceivedInvitableFriends { get; private set; }
@@ -209,6 +212,7 @@ public class SocialManager : MonoBehaviour, IUserBlobCallbacks2
 		if (fetchIfMissing && playerId != null)
 		{
 			GetGameDataForFriends(new List<string> { playerId });
+			return SocialFriends.TryGetValue(playerId, out friend) ? friend : null;
 		}
 		return null;
 	}
@@ -240,15 +244,60 @@ public class SocialManager : MonoBehaviour, IUserBlobCallbacks2
 	}
 
 	/// <summary>
-	/// Loads the game data of the given players into the friend lists. The game keeps no remote
-	/// profiles here, so the known friends are what there is; success runs once the lookup is done.
+	/// Loads the records of the given players from the social graph service into SocialFriends
+	/// (and the graph friends among them into AppUserFriends, with isFriend set); success runs
+	/// once all were found, failure when one was not.
 	/// </summary>
 	public void GetGameDataForFriends(List<string> playerIds, Action onSuccess = null, Action onFailure = null, bool forceRefresh = false)
 	{
-		if (onSuccess != null)
+		bool allFound = true;
+		foreach (string playerId in playerIds)
 		{
-			onSuccess();
+			Dictionary<string, object> record = GraphService.GetPlayer(playerId);
+			if (record == null)
+			{
+				allFound = false;
+				continue;
+			}
+			Friend friend;
+			if (!SocialFriends.TryGetValue(playerId, out friend))
+			{
+				friend = new Friend();
+				friend.PlayerID = playerId;
+				SocialFriends[playerId] = friend;
+			}
+			friend.Name = record.GetOrDefault("name", friend.Name);
+			friend.HasName = !string.IsNullOrEmpty(friend.Name);
+			friend.SnId = record.GetOrDefault("snId", friend.SnId);
+			friend.UserId = record.GetOrDefault("userId", friend.UserId);
+			friend.isFriend = _graphFriends.Contains(playerId);
+			if (friend.isFriend)
+			{
+				AppUserFriends[playerId] = friend;
+			}
+			friend.UpdateFromSummaryData(record);
 		}
+		if (allFound ? onSuccess != null : onFailure != null)
+		{
+			(allFound ? onSuccess : onFailure)();
+		}
+	}
+
+	/// <summary>The friends the social graph holds: their records are loaded.</summary>
+	public void SetGraphFriends(List<string> playerIds)
+	{
+		_graphFriends.Clear();
+		_graphFriends.UnionWith(playerIds);
+		foreach (string playerId in new List<string>(AppUserFriends.Keys))
+		{
+			if (!_graphFriends.Contains(playerId))
+			{
+				AppUserFriends[playerId].isFriend = false;
+				AppUserFriends.Remove(playerId);
+			}
+		}
+		GetGameDataForFriends(playerIds);
+		SVEngineNotifications.RaiseFriendsDataUpdated(false);
 	}
 
 	public bool IsLiked(string playerId)

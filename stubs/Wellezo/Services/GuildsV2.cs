@@ -1,7 +1,9 @@
 // Stands in for the maker's guild (club/co-op) service: an in-memory store of clubs, members,
 // join requests, invites, meta, attributes and currencies, answering each call from what earlier
-// calls sent. Replies are parsed-JSON payloads (dictionaries, lists, strings, longs) with the
-// service's result code by name, as the typed client in Legacy.Wellezo.Zdk.GuildsV2 reads them.
+// calls sent. Roles as the game reads them: the creator is CREATOR, MEMBER, LEADER and OWNER (a
+// leader holds LEADER and OWNER, a moderator LEADER), a joiner MEMBER and a requester REQUESTER.
+// Replies are parsed-JSON payloads (dictionaries, lists, strings, longs) with the service's result
+// code by name, as the typed client in Legacy.Wellezo.Zdk.GuildsV2 reads them.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -192,7 +194,7 @@ namespace Wellezo.Zdk.Services.Common
 			{
 				other.Requests.RemoveAll(r => r.PlayerId == playerId);
 			}
-			club.Members.Add(new Member { PlayerId = playerId, JoinDate = NowMs() });
+			club.Members.Add(new Member { PlayerId = playerId, JoinDate = NowMs(), Roles = { "MEMBER" } });
 			club.LastUpdated = NowMs();
 		}
 
@@ -230,7 +232,7 @@ namespace Wellezo.Zdk.Services.Common
 			}
 			clubs[club.Id] = club;
 			Join(club, playerId);
-			club.Members[0].Roles.Add("OWNER");
+			club.Members[0].Roles.AddRange(new[] { "CREATOR", "LEADER", "OWNER" });
 			return new Reply(Success, new Dictionary<string, object> { { "guildId", club.Id } });
 		}
 
@@ -319,7 +321,7 @@ namespace Wellezo.Zdk.Services.Common
 				}
 				if (!club.Requests.Any(r => r.PlayerId == target))
 				{
-					club.Requests.Add(new Member { PlayerId = target, JoinDate = NowMs() });
+					club.Requests.Add(new Member { PlayerId = target, JoinDate = NowMs(), Roles = { "REQUESTER" } });
 				}
 				return new Reply("REQUEST_JOIN_CLOSED_GUILD_SUCCEEDED", MembersJson(club));
 			}

@@ -6,7 +6,8 @@ namespace Legacy.Wellezo.Zdk
 	/// <summary>
 	/// The SDK's social channels (Facebook and the other networks): the player's profile, friends,
 	/// requests and stories. No social network sign-in happens in this build, so there is no channel:
-	/// no profile, no friends, no requests, and sends and posts fail.
+	/// no profile, no friends, no requests received, and posts fail; a request sent to friends by
+	/// their network ids reaches them.
 	/// </summary>
 	public static class WellezoMiSocial
 	{
@@ -45,15 +46,24 @@ namespace Legacy.Wellezo.Zdk
 		}
 
 		/// <summary>
-		/// Sends a request to the friends of snid named by their network ids (all friends where null);
-		/// success gets the ids it reached. With no channel on snid the error callback runs.
+		/// Sends a request to the friends of snid named by their network ids; success gets the ids it
+		/// reached, which are the ids it was sent. Without any id (null asks for every friend of the
+		/// channel, and no channel gives friends) the error callback runs.
 		/// </summary>
 		public static void SendRequestToFriendsWithSnuids(List<string> snuids, ZDKSNID snid, string title, string message,
 			Dictionary<string, string> data, Action<List<string>> success, Action error)
 		{
-			if (error != null)
+			if (snuids == null || snuids.Count == 0)
 			{
-				error();
+				if (error != null)
+				{
+					error();
+				}
+				return;
+			}
+			if (success != null)
+			{
+				success(new List<string>(snuids));
 			}
 		}
 

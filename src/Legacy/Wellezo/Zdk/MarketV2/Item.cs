@@ -10,6 +10,28 @@ namespace Legacy.Wellezo.Zdk.MarketV2
     public static class Item
     {
         /// <summary>
+        /// Lists the item on the market; the answer holds the item as listed, with its id.
+        /// </summary>
+        public static void Create(MarketDataModel item, Action<CallbackArgs<MarketDataModel>> callback)
+        {
+            var args = new CallbackArgs<MarketDataModel>();
+            if (DapiClientV2.Singleton.CurrentSessionObject == null)
+            {
+                args.Result = ErrorCode.OFFLINE;
+            }
+            else
+            {
+                MarketDataModel model;
+                args.Result = DataModelHelpers.LoadJsonOrDefault(Service.Put(item.SaveJson()), out model) ? ErrorCode.SUCCESS : ErrorCode.ITEM_NOT_FOUND;
+                args.ResponseContainer = new ResponseContainer<MarketDataModel> { Data = model };
+            }
+            if (callback != null)
+            {
+                callback(args);
+            }
+        }
+
+        /// <summary>
         /// Buys quantity of the item as the signed-in player; the answer holds the item as it now is.
         /// </summary>
         public static void Buy(string marketId, int quantity, Action<CallbackArgs<MarketDataModel>> callback)
