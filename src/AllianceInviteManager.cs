@@ -258,7 +258,10 @@ public class AllianceInviteManager : MonoBehaviour
 
             // done
             RaiseOnAllianceInvitesFiltered();
-            callback();
+            if (callback != null)
+            {
+                callback();
+            }
         });
     }
 

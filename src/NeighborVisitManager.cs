@@ -1,17 +1,25 @@
+using System;
 using System.Collections.Generic;
+using Ionic.Zlib;
+using System.Text;
+using Legacy.Wellezo.Zdk.ZMiniJSON;
 using UnityEngine;
 
 /// <summary>
 /// Visits to other players' farms: who is being visited (player, friend record, club, where the
 /// visit was started from), the friendship fertilizer shown on the visited farm, speed seeds the
-/// visitor uses there, and likes. Loading another player's farm needs the game server, which this
-/// build has no client for, so a requested visit is reported as failed and the player stays home.
+/// visitor uses there, and likes. The visited farm is the other player's saved game as cloud
+/// storage holds it: its farm objects take the place of the player's own until the player goes
+/// home (VisitState), and the player's own game is saved before and not while visiting. A player
+/// with no saved game can't be visited.
 /// </summary>
 public class NeighborVisitManager : MonoBehaviour
 {
 	private const string kSpeedSeedItem = "speedseed";
 	private const string kIntroDialog = "NeighborVisitIntro";
 	private const string kIntroSeenFlag = "NeighborVisitIntroSeen";
+	/// <summary>The cloud storage's name of a player's saved game.</summary>
+	private const string kSavedGameBlob = "userblob";
 
 	public static NeighborVisitManager Instance { get; private set; }
 
@@ -30,6 +38,7 @@ public class NeighborVisitManager : MonoBehaviour
 
 	private static bool _visitPending;
 	private readonly HashSet<string> _speedSeededObjects = new HashSet<string>();
+	private Dictionary<string, object> _homeFarm;
 
 	private void Awake()
 	{
@@ -44,10 +53,13 @@ public class NeighborVisitManager : MonoBehaviour
 		}
 	}
 
-	/// <summary>No new visit, or return home, while a visit is being set up or the game is offline.</summary>
+	/// <summary>
+	/// No new visit, or return home, while a visit is being set up, before the farm's objects have
+	/// all loaded or while the game is offline.
+	/// </summary>
 	public static bool VisitsAllowed()
 	{
-		return !_visitPending && NetStatus.IsOnline();
+		return !_visitPending && SVEntityChunkManager.AllEntitiesLoaded && NetStatus.IsOnline();
 	}
 
 	public static void GotoVisitState()
@@ -95,12 +107,75 @@ public class NeighborVisitManager : MonoBehaviour
 
 	private void StartVisit()
 	{
-		_visitPending = false;
-		Debug.LogWarning("NeighborVisitManager: the farm of player " + NeighborPlayerID + " cannot be loaded without the game server; the visit is cancelled");
+		string playerId = NeighborPlayerID.ToString();
+		MobileStorageManager.Instance.GetBlob(kSavedGameBlob, playerId, delegate(List<string> ids, Dictionary<string, object> response)
+		{
+			Dictionary<string, object> visitedGame = ReadSavedGame(response, playerId);
+			_visitPending = false;
+			if (visitedGame == null)
+			{
+				CancelVisit();
+				return;
+			}
+			SVEntityChunkManager chunks = FindObjectOfType<SVEntityChunkManager>();
+			if (!SVGameManager.VisitMode)
+			{
+				_homeFarm = Json.Deserialize(Json.Serialize(chunks.GetBlobDataToSave())) as Dictionary<string, object>;
+			}
+			SVGameManager.Instance.Visit(visitedGame, () => LoadFarm(chunks, visitedGame.GetDictionary(typeof(SVEntityChunkManager).Name)));
+			GotoVisitState();
+		}, delegate(string statusCode, string detail)
+		{
+			_visitPending = false;
+			CancelVisit();
+		});
+	}
+
+	/// <summary>Back home from the visit: the player's own farm objects are in place again.</summary>
+	public void EndVisit()
+	{
+		if (!SVGameManager.VisitMode)
+		{
+			return;
+		}
+		SVEntityChunkManager chunks = FindObjectOfType<SVEntityChunkManager>();
+		SVGameManager.Instance.Visit(null, () => LoadFarm(chunks, _homeFarm));
+		_homeFarm = null;
+		CancelVisit();
+	}
+
+	private static void CancelVisit()
+	{
 		NeighborFriend = null;
 		NeighborPlayerID = 0;
 		NeighborGuild = null;
 		NeighborVisitSource = null;
+	}
+
+	/// <summary>The farm's objects leave the world and the saved ones of farm take their place.</summary>
+	private static void LoadFarm(SVEntityChunkManager chunks, Dictionary<string, object> farm)
+	{
+		foreach (GameObject entity in SVEntitiesManager.Instance.Entities)
+		{
+			DestroyImmediate(entity);
+		}
+		chunks.RestoreFromBlobData(farm ?? new Dictionary<string, object>());
+	}
+
+	/// <summary>
+	/// The saved game in a cloud storage answer ({ blob: { player: { data: { blob } } } }, the blob
+	/// zlib-compressed and in base64, as cloud sync uploads it); null where the player has none.
+	/// </summary>
+	private static Dictionary<string, object> ReadSavedGame(Dictionary<string, object> response, string playerId)
+	{
+		Dictionary<string, object> player = response.GetDictionary(kSavedGameBlob) == null ? null : response.GetDictionary(kSavedGameBlob).GetDictionary(playerId);
+		string blob = player == null || player.GetDictionary("data") == null ? null : player.GetDictionary("data").GetOrDefault<string>("blob", null);
+		if (string.IsNullOrEmpty(blob))
+		{
+			return null;
+		}
+		byte[] json = SVZip.ConvertBytesZlib(Convert.FromBase64String(blob), CompressionMode.Decompress);
+		return Json.Deserialize(Encoding.UTF8.GetString(json)) as Dictionary<string, object>;
 	}
 
 	/// <summary>Shows the visiting introduction once, or again when forced.</summary>

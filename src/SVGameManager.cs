@@ -63,6 +63,7 @@ public class SVGameManager : MonoBehaviour
 	private SVBlobIO userBlob;
 	private Farm2CloudSync cloudSync;
 	private Dictionary<string, object> blobData;
+	private Dictionary<string, object> homeBlobData;
 
 	private void Awake()
 	{
@@ -161,6 +162,33 @@ public class SVGameManager : MonoBehaviour
 			}
 		}
 		new GameObject("SVBootstrap").AddComponent<SVBootstrap>();
+	}
+
+	/// <summary>
+	/// Starts a visit to the farm of the saved game given (null ends it): the game is saved first,
+	/// nothing is saved while visiting, objects made meanwhile get their data from the visited
+	/// game, and loadFarm puts the farm's objects in place between VisitModeChanging and
+	/// VisitModeChanged.
+	/// </summary>
+	public void Visit(Dictionary<string, object> visitedGame, Action loadFarm)
+	{
+		bool visiting = visitedGame != null;
+		if (VisitModeChanging != null)
+		{
+			VisitModeChanging(visiting);
+		}
+		if (visiting && !VisitMode)
+		{
+			SaveUserBlob();
+			homeBlobData = blobData;
+		}
+		blobData = visiting ? visitedGame : homeBlobData ?? blobData;
+		VisitMode = visiting;
+		loadFarm();
+		if (VisitModeChanged != null)
+		{
+			VisitModeChanged(visiting);
+		}
 	}
 
 	public GameObject FindExName(string objectName)
@@ -268,8 +296,9 @@ public class SVGameManager : MonoBehaviour
 
 	private bool SaveUserBlob()
 	{
-		// Nothing is written before the saved game is loaded, so a save can't wipe it.
-		if (blobData == null)
+		// Nothing is written before the saved game is loaded, so a save can't wipe it, nor while
+		// another player's farm is visited.
+		if (blobData == null || VisitMode)
 		{
 			return false;
 		}

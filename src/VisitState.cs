@@ -1,5 +1,5 @@
 /// <summary>
-/// The player is visiting a neighbour's farm.
+/// The player is visiting a neighbour's farm; leaving the state brings the player home.
 /// </summary>
 public class VisitState : SVGameState
 {
@@ -15,6 +15,15 @@ public class VisitState : SVGameState
 		if (Instance == this)
 		{
 			Instance = null;
+		}
+	}
+
+	protected internal override void OnExitState()
+	{
+		base.OnExitState();
+		if (NeighborVisitManager.Instance != null)
+		{
+			NeighborVisitManager.Instance.EndVisit();
 		}
 	}
 }
