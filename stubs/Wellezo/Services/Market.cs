@@ -1,8 +1,9 @@
 // Stands in for the maker's market service: an in-memory store of market items. An item is listed
-// as it is sent (by the game's create call, or by the server functions that list a club's items)
-// and gets an id, the ACTIVE state, no buys and its start time; a read by owner answers the items
-// listed by those owners or addressed to them (an entity's targetPlayerId); an item sells once: the
-// buy records the buyer and the quantity, and a second buy finds no item.
+// by the game's create call (Put: it gets an id, the ACTIVE state, no buys and its start time) or
+// by the game's servers as they are (the lambda service's stand-ins, e.g. CruiseShips, list them
+// with List and take them off with Remove); a read by owner answers the items listed by those
+// owners or addressed to them (an entity's targetPlayerId); an item sells once: the buy records
+// the buyer and the quantity, and a second buy finds no item.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -27,7 +28,18 @@ namespace Wellezo.Zdk.Services.Common
 			return entity == null ? null : entity.GetOrDefault("targetPlayerId", (string)null);
 		}
 
-		// Lists the item (its ownerId names the player or club whose market holds it); the answer
+		// Lists the item (the market's JSON of it, with marketId and ownerId), or updates it.
+		public static void List(Dictionary<string, object> item)
+		{
+			items[(string)item["marketId"]] = item;
+		}
+
+		public static void Remove(string marketId)
+		{
+			items.Remove(marketId);
+		}
+
+		// Lists a new item (its ownerId names the player or club whose market holds it); the answer
 		// is the item as kept.
 		public static Dictionary<string, object> Put(Dictionary<string, object> item)
 		{
@@ -43,7 +55,7 @@ namespace Wellezo.Zdk.Services.Common
 			{
 				kept["startTime"] = DateTimeOffset.UtcNow.ToUnixTimeSeconds();
 			}
-			items[(string)kept["marketId"]] = kept;
+			List(kept);
 			return Copy(kept);
 		}
 
@@ -59,7 +71,8 @@ namespace Wellezo.Zdk.Services.Common
 		public static Dictionary<string, object> Buy(string marketId, int quantity, string buyerId)
 		{
 			Dictionary<string, object> item;
-			if (marketId == null || !items.TryGetValue(marketId, out item) || (string)item["state"] != "ACTIVE" || (long)item["buys"] > 0 || quantity <= 0)
+			if (marketId == null || !items.TryGetValue(marketId, out item) || (string)item["state"] != "ACTIVE"
+				|| Convert.ToInt64(item.GetOrDefault("buys", 0L), CultureInfo.InvariantCulture) > 0 || quantity <= 0)
 			{
 				return null;
 			}
