@@ -3,9 +3,10 @@ using System.Collections.Generic;
 
 /// <summary>
 /// A chat conversation of the chat service: joining subscribes to it and fetches its recent
-/// history, sent messages are delivered to every subscriber (OnConversationMessageReceived), and
-/// the player's read mark and hidden senders are kept per conversation. The service is an
-/// in-memory stand-in: conversations hold what was sent to them during this run.
+/// history, sent messages (the player's, or another player's through Deliver) are delivered to
+/// every subscriber (OnConversationMessageReceived), and the player's read mark and hidden senders
+/// are kept per conversation. The service is an in-memory stand-in: conversations hold what was
+/// sent to them during this run.
 /// </summary>
 public class SVConversationInfo
 {
@@ -86,11 +87,21 @@ public class SVConversationInfo
 	/// <summary>Sends as the player; the callback gets an error message, or null when sent.</summary>
 	public void SendMessage(string text, Dictionary<string, object> meta, Action<string> callback)
 	{
+		Deliver(SVGameManager.PlayerIDString, text, meta);
+		if (callback != null)
+		{
+			callback(null);
+		}
+	}
+
+	/// <summary>A message that a player (this one or another) sent arrives in the conversation.</summary>
+	public void Deliver(string fromPlayerId, string text, Dictionary<string, object> meta)
+	{
 		SVConversationMessage message = new SVConversationMessage
 		{
 			MessageID = ++lastMessageId,
 			ConversationID = Id,
-			FromZid = SVGameManager.PlayerIDString,
+			FromZid = fromPlayerId,
 			CreationTime = SVTime.CurrentUnix(),
 			Text = text,
 			Meta = meta == null ? new Dictionary<string, object>() : new Dictionary<string, object>(meta),
@@ -104,10 +115,6 @@ public class SVConversationInfo
 			{
 				OnConversationMessageReceived(message);
 			}
-		}
-		if (callback != null)
-		{
-			callback(null);
 		}
 	}
 

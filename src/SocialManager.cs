@@ -88,6 +88,7 @@ public class SocialManager : MonoBehaviour, IUserBlobCallbacks2
 		get { return WellezoMiSocial.PictureURL; }
 	}
 
+	/// <summary>The player as the friend lists show them: id, names and level.</summary>
 	public Friend PlayerAsFriend
 	{
 		get
@@ -96,6 +97,12 @@ public class SocialManager : MonoBehaviour, IUserBlobCallbacks2
 			{
 				_playerAsFriend = new Friend();
 			}
+			_playerAsFriend.PlayerID = SVGameManager.PlayerIDString;
+			_playerAsFriend.Name = PlayerName;
+			_playerAsFriend.HasName = !string.IsNullOrEmpty(PlayerName);
+			_playerAsFriend.FarmName = FarmName;
+			_playerAsFriend.Level = SVLevelManager.Instance != null ? SVLevelManager.Instance.Level : 0;
+			_playerAsFriend.isAppUser = true;
 			return _playerAsFriend;
 		}
 	}
@@ -245,18 +252,16 @@ public class SocialManager : MonoBehaviour, IUserBlobCallbacks2
 
 	/// <summary>
 	/// Loads the records of the given players from the social graph service into SocialFriends
-	/// (and the graph friends among them into AppUserFriends, with isFriend set); success runs
-	/// once all were found, failure when one was not.
+	/// (and the graph friends among them into AppUserFriends, with isFriend set); a player the
+	/// service does not hold is left out. Success runs once the lookup is done.
 	/// </summary>
 	public void GetGameDataForFriends(List<string> playerIds, Action onSuccess = null, Action onFailure = null, bool forceRefresh = false)
 	{
-		bool allFound = true;
 		foreach (string playerId in playerIds)
 		{
 			Dictionary<string, object> record = GraphService.GetPlayer(playerId);
 			if (record == null)
 			{
-				allFound = false;
 				continue;
 			}
 			Friend friend;
@@ -277,9 +282,9 @@ public class SocialManager : MonoBehaviour, IUserBlobCallbacks2
 			}
 			friend.UpdateFromSummaryData(record);
 		}
-		if (allFound ? onSuccess != null : onFailure != null)
+		if (onSuccess != null)
 		{
-			(allFound ? onSuccess : onFailure)();
+			onSuccess();
 		}
 	}
 
