@@ -7,9 +7,9 @@ using UnityEngine;
 
 /// <summary>
 /// Gifts and gift requests between players, carried as social entities on the market: it fetches
-/// those addressed to the player, sorts them by where they show (inbox, sunshine tab, event),
-/// expires them, and remembers which were viewed and accepted (kept in the player's blob).
-/// A gift sent is listed on the market for its recipient.
+/// those addressed to the player (at the start and every 9 seconds), sorts them by where they
+/// show (inbox, sunshine tab, event), expires them, and remembers which were viewed and accepted
+/// (kept in the player's blob). A gift sent is listed on the market for its recipient.
 /// </summary>
 public class SocialGiftManager : MonoBehaviour, IUserBlobCallbacks2
 {
@@ -65,11 +65,13 @@ public class SocialGiftManager : MonoBehaviour, IUserBlobCallbacks2
 	private void Start()
 	{
 		SVGameManager.Instance.RegisterComponentForUserBlob(this, null);
+		SVGameNotifications.PeriodicUpdate9Sec += RefreshSocialCaches;
 		RefreshSocialCaches();
 	}
 
 	private void OnDestroy()
 	{
+		SVGameNotifications.PeriodicUpdate9Sec -= RefreshSocialCaches;
 		if (Instance == this)
 		{
 			Instance = null;
