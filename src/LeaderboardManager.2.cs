@@ -3,10 +3,10 @@ using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>
-/// Keeps the game's leaderboards (server leaderboards and faux ones), starts them with the save,
-/// updates them and reports their starts, ends, score updates and league changes. It also keeps
-/// what the player's league career adds up to: the best league reached and the weeks spent in
-/// Diamond. Leaderboards unlock at the level set in LeaderboardUnlockLevel; leagues run while the
+/// Keeps the game's leaderboards (server leaderboards and faux ones), starts them once the saved
+/// game has loaded, updates them and reports their starts, ends, score updates and league changes.
+/// It also keeps what the player's league career adds up to: the best league reached and the weeks
+/// spent in Diamond. Leaderboards unlock at the level set in LeaderboardUnlockLevel; leagues run while the
 /// LeaguesEnabled setting is on.
 /// </summary>
 public class LeaderboardManager : MonoBehaviour, IUserBlobCallbacks2
@@ -65,9 +65,16 @@ public class LeaderboardManager : MonoBehaviour, IUserBlobCallbacks2
 			}
 		}
 		SVGameManager.Instance.RegisterComponentForUserBlob(this, null);
+		SVLevelManager.LevelUp += OnLevelUp;
+		SVEngineNotifications.GameDidLoad += OnGameDidLoad;
+	}
+
+	/// <summary>The boards start once the saved game (the player, their level, the boards' data) is back.</summary>
+	private void OnGameDidLoad()
+	{
+		SVEngineNotifications.GameDidLoad -= OnGameDidLoad;
 		UpdateLeaguesEnabled();
 		UpdateUnlocked();
-		SVLevelManager.LevelUp += OnLevelUp;
 		foreach (AbstractLeaderboard leaderboard in _leaderboards.Values)
 		{
 			leaderboard.Initialize(_lastSeenTimestamp);
@@ -96,6 +103,7 @@ public class LeaderboardManager : MonoBehaviour, IUserBlobCallbacks2
 	private void OnDestroy()
 	{
 		SVLevelManager.LevelUp -= OnLevelUp;
+		SVEngineNotifications.GameDidLoad -= OnGameDidLoad;
 		foreach (AbstractLeaderboard leaderboard in _leaderboards.Values)
 		{
 			if (leaderboard is IDisposable)

@@ -21,6 +21,7 @@ public class RealLeaderboardMember : BaseLeaderboardMember
 
 	public RealLeaderboardMember(LeaderboardPlayerData data) : base(data.PlayerId)
 	{
+		Score = (int)data.Score;
 		Setup(data);
 	}
 
@@ -36,10 +37,13 @@ public class RealLeaderboardMember : BaseLeaderboardMember
 			BoostManager.Instance.ActiveBoost == null ? string.Empty : BoostManager.Instance.ActiveBoost.id);
 	}
 
+	/// <summary>
+	/// Takes the row's player and extra data from the server's data; the board decides whether the
+	/// server's score replaces the one shown (scores only go up).
+	/// </summary>
 	public void Setup(LeaderboardPlayerData data)
 	{
 		PlayerId = data.PlayerId;
-		Score = (int)data.Score;
 		SetExtra(data.Extra);
 	}
 

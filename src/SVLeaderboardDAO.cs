@@ -7,8 +7,8 @@ using Wellezo.Zdk.Services.Common;
 /// Reads and writes one tier of a leaderboard on the leaderboard service for the current player,
 /// keeping the last answers: the player's entry, the board around the player, the given players'
 /// entries and the number of players. A cached answer is reused for the runtime setting named by
-/// syncRateKey (seconds, default 60) when useCache is asked for; the runtime setting named by
-/// killSwitchKey turns the calls off.
+/// syncRateKey (seconds, default 60) unless forceRefresh is asked for; the runtime setting named
+/// by killSwitchKey turns the calls off.
 /// </summary>
 public class SVLeaderboardDAO : IDisposable
 {
@@ -63,14 +63,14 @@ public class SVLeaderboardDAO : IDisposable
 		callback(playerData != null, playerData);
 	}
 
-	public void GetCardinality(Action<bool, long> callback, bool useCache = true)
+	public void GetCardinality(Action<bool, long> callback, bool forceRefresh = false)
 	{
 		if (!Enabled)
 		{
 			callback(false, 0);
 			return;
 		}
-		if (!useCache || !Fresh(cardinalityTime))
+		if (forceRefresh || !Fresh(cardinalityTime))
 		{
 			cardinality = Parse(Leaderboards.Top(LeaderboardName, Tier, int.MaxValue, 0)).Count;
 			cardinalityTime = SVTime.CurrentUnix();
@@ -93,14 +93,14 @@ public class SVLeaderboardDAO : IDisposable
 	}
 
 	/// <summary>The entries around the player's rank.</summary>
-	public void GetScoreboardData(string playerId, Action<bool, List<LeaderboardPlayerData>> callback, bool useCache = true)
+	public void GetScoreboardData(string playerId, Action<bool, List<LeaderboardPlayerData>> callback, bool forceRefresh = false)
 	{
 		if (!Enabled)
 		{
 			callback(false, null);
 			return;
 		}
-		if (!useCache || scoreboard == null || !Fresh(scoreboardTime))
+		if (forceRefresh || scoreboard == null || !Fresh(scoreboardTime))
 		{
 			scoreboard = Parse(Leaderboards.AroundPlayer(playerId, LeaderboardName, kScoreboardSize / 2, kScoreboardSize / 2, kScoreboardSize, Tier, 0));
 			scoreboardTime = SVTime.CurrentUnix();
