@@ -47,7 +47,7 @@ static class Program
         typeof(VisitorSpawnController), typeof(WelcomeWagonManager), typeof(WorkshopManager),
         typeof(PlayState), typeof(EditState), typeof(MarketState), typeof(MarketPlacementState),
         typeof(MiniHudState), typeof(VisitState), typeof(ForcedMarketState), typeof(ForcedQuestFlowState),
-        typeof(AllianceManager), typeof(SVAssetManager),
+        typeof(AllianceManager), typeof(AllianceInviteManager), typeof(SVAssetManager),
     };
 
     // Objects that the scene names otherwise than after their component (found with GameObject.Find).
