@@ -163,13 +163,15 @@ public class NeighborVisitManager : MonoBehaviour
 	}
 
 	/// <summary>
-	/// The saved game in a cloud storage answer ({ blob: { player: { data: { blob } } } }, the blob
-	/// zlib-compressed and in base64, as cloud sync uploads it); null where the player has none.
+	/// The saved game in a cloud storage answer ({ blob: { player: { value: { data: { blob } } } } },
+	/// the blob zlib-compressed and in base64, as cloud sync uploads it); null where the player has
+	/// none.
 	/// </summary>
 	private static Dictionary<string, object> ReadSavedGame(Dictionary<string, object> response, string playerId)
 	{
 		Dictionary<string, object> player = response.GetDictionary(kSavedGameBlob) == null ? null : response.GetDictionary(kSavedGameBlob).GetDictionary(playerId);
-		string blob = player == null || player.GetDictionary("data") == null ? null : player.GetDictionary("data").GetOrDefault<string>("blob", null);
+		Dictionary<string, object> data = player == null || player.GetDictionary("value") == null ? null : player.GetDictionary("value").GetDictionary("data");
+		string blob = data == null ? null : data.GetOrDefault<string>("blob", null);
 		if (string.IsNullOrEmpty(blob))
 		{
 			return null;
