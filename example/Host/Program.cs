@@ -131,5 +131,7 @@ static class Program
         // The fields that the scene sets on its objects.
         ((SVGameStateManager)scene[typeof(SVGameStateManager)]).defaultGameState = (PlayState)scene[typeof(PlayState)];
         ((SVUIManager)scene[typeof(SVUIManager)]).HudCamera = uiCameraComponent;
+        // The scene's dialog list holds the cloud save dialog, which cloud sync finds by its class and opens by name.
+        ((SVUIManager)scene[typeof(SVUIManager)]).DialogPrefabs.Add(Resources.Load<SVDialog>("Dialogs/CloudSyncResolve"));
     }
 }
