@@ -56,6 +56,12 @@ static class Program
         { typeof(EntityPlacementController), "EntityPlacement" },
     };
 
+    // The farm's fixed objects that the scene holds, each placed from its prefab under src/Resources.
+    static readonly string[] FarmObjects =
+    {
+        "Entities/Merchant", "Entities/DailyTreasureChest", "Entities/MovieProjector",
+    };
+
     static int Main(string[] args)
     {
         int frameLimit = args.Length > 0 ? int.Parse(args[0]) : 5000;
@@ -101,6 +107,11 @@ static class Program
         {
             string name;
             scene[manager] = new GameObject(ObjectNames.TryGetValue(manager, out name) ? name : manager.Name).AddComponent(manager);
+        }
+        foreach (string path in FarmObjects)
+        {
+            GameObject prefab = Resources.Load<GameObject>(path);
+            GameObject.Instantiate(prefab).name = prefab.name;
         }
 
         // The cameras: the game board's, which SVRtsCameraController moves (looking down at the farm's
