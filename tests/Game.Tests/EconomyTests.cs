@@ -249,6 +249,51 @@ namespace Game.Tests
 			Assert.Equal(cash + 3, Currency.GetCount("cash"));
 		}
 
+		[Fact(Skip = "waits on the views part (its message dialog, rewards that fly) and the input part (the experiment service keeps the content's default variant)")]
+		public void TheRewardWheelWaitsForAWatchedVideoThenSpinsAndPaysItsSlot() { GameWorld.Run(WheelJob); }
+
+		static void WheelJob()
+		{
+			GameWorld.Start();
+			GameWorld.Frames(10);
+			GameObject projector = GameObject.Find("Movie_Projector_01");
+			int coins = Currency.GetCount("coins"), cash = Currency.GetCount("cash");
+
+			// No video to watch: the projector says so.
+			Tap(projector);
+			Assert.Equal(new[] { "SVGenericMultifunctionDialog" }, OpenDialogs());
+			SVUIManager.Instance.CloseAllDialogs();
+			GameWorld.Frames(2);
+
+			// The test's own call: a video of the game board's slot is ready and will be watched.
+			Wellezo.Ads.UnityAdsWrapper.UnityAdsService.ReadyWatchedAd(AdsPlatformManager.GAMEBOARD_SLOT_ID);
+			Tap(projector);
+			Assert.Equal(new[] { "WatchToEarnDialog" }, OpenDialogs());
+			RewardWheelModel wheel = RewardWheelManager.Instance.CurrentGameWheel;
+			Assert.Equal(RewardWheelModel.GameState.WATCHVIDEO, wheel.CurrentState);
+			Click(SVUIManager.Instance.GetOpenDialogsAsList()[0].gameObject, "btn-action");
+			GameWorld.Frames(5);
+			Assert.Equal(new[] { "WatchToEarnDialog" }, OpenDialogs());
+			Assert.Equal(RewardWheelModel.GameState.SPIN, wheel.CurrentState);
+
+			// A swipe spins the wheel; it slows down and stops on the slot it won.
+			GameObject wheelObject = GameObject.Find("Wheel");
+			UICamera.Notify(wheelObject, "OnPress", true);
+			GameWorld.Frames(2);
+			UICamera.Notify(wheelObject, "OnDrag", new Vector2(0f, -300f));
+			UICamera.Notify(wheelObject, "OnPress", false);
+			Assert.Equal(RewardWheelModel.GameState.SPINNING, wheel.CurrentState);
+			KeyValuePair<string, int> prize = wheel.GetSlotLootRewards(wheel.LastSlotWon).Single();
+			Assert.True(GameWorld.RunFor(20, () => wheel.CurrentState == RewardWheelModel.GameState.COLLECT));
+
+			Click(SVUIManager.Instance.GetOpenDialogsAsList()[0].gameObject, "btn-action");
+			LetRewardsLand();
+			// The prize is granted, and its rewards fly to the HUD as well (the wheel's own code does both).
+			Assert.True(Currency.GetCount(prize.Key) >= (prize.Key == "coins" ? coins : cash) + prize.Value);
+			Assert.Equal(prize.Key == "coins" ? cash : coins, Currency.GetCount(prize.Key == "coins" ? "cash" : "coins"));
+			Assert.Equal(1, wheel.NumViews);
+		}
+
 		// The rules the jobs rest on.
 
 		[Fact]
