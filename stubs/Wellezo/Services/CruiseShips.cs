@@ -266,7 +266,7 @@ namespace Wellezo.Zdk.Services.Common
 				: cruise.StartTimestamp + (long)(cruise.ExcursionAt(now) + 1) * cruise.ExcursionSeconds - cruise.ExcursionCooldownSeconds;
 			Dictionary<string, object> entity = new Dictionary<string, object>
 			{
-				{ "entityType", 5L }, { "tasks", tasks },
+				{ "entityType", 4L }, { "tasks", tasks },
 				{ "rewards", new Dictionary<string, object> { { "happiness", asked * 10 }, { "xp", asked * 5 } } },
 				{ "cruiseId", cruise.Id }, { "leaderboardId", cruise.Leaderboard }, { "hasCooldown", cooldown > 0 },
 				{ "visitorId", (long)random.Next(1000) }, { "startTime", now + cooldown }, { "endTime", Math.Min(excursionEnd, cruise.End) }
