@@ -2,7 +2,8 @@ using System;
 using UnityEngine;
 
 /// <summary>
-/// One task of a quest's status dialog, with a button that buys the task out for premium currency:
+/// One task of a quest's status dialog: its description and progress, with a button that buys the
+/// task out for premium currency:
 /// its hardCash less the share already done. The buy-out is confirmed, paid, the task
 /// fast-finished, and OnTaskBuyout raised with the currency and amount paid; without enough
 /// currency the player is offered more.
@@ -14,6 +15,25 @@ public class QuestStatusDialogCell : MonoBehaviour
 	public ProtoQuestTask Task;
 
 	public SVButtonCallDelegate BuyoutButton;
+	public UILabel DescriptionLabel;
+	public UILabel ProgressLabel;
+
+	public void Setup(ProtoQuestTask task, int taskIndex)
+	{
+		Task = task;
+		if (DescriptionLabel != null)
+		{
+			DescriptionLabel.text = task.GetQuestTaskDescription(taskIndex);
+		}
+		if (ProgressLabel != null)
+		{
+			ProgressLabel.text = Mathf.Min(task.runtimeProgress, task.amount).ToStringInvariant() + "/" + task.amount.ToStringInvariant();
+		}
+		if (BuyoutButton != null)
+		{
+			BuyoutButton.gameObject.SetActive(BuyoutCost > 0);
+		}
+	}
 
 	private void Start()
 	{

@@ -44,6 +44,7 @@ static class Program
         typeof(ToolInteractController), typeof(TradingManager), typeof(TreasureHuntingMode),
         typeof(TuningManager), typeof(TwitterManager), typeof(VaultManager), typeof(VilleRewardManager),
         typeof(VisitorSpawnController), typeof(WelcomeWagonManager), typeof(WorkshopManager),
+        typeof(SVQuestHooks),
         typeof(PlayState), typeof(EditState), typeof(MarketState), typeof(MarketPlacementState),
         typeof(MiniHudState), typeof(VisitState), typeof(ForcedMarketState), typeof(ForcedQuestFlowState),
     };

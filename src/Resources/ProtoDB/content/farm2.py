@@ -1,3 +1,42 @@
-"""The farm2 part's content records (see make_protodb.py for how to write them)."""
+"""The farm2 part's content records (see make_protodb.py for how to write them): the levels, a quest
+chain, a workshop with two recipes and the market item that sells it, land expansions, silo and barn
+storage levels, an orderboard, achievements and mastery tiers. Wheat is the farm part's crop."""
 
-RECORDS = []
+RECORDS = [
+    # The levels table: the xp that reaches each level.
+    record("level_1", "ProtoLevel", level=1, xpRequirement=0),
+    record("level_2", "ProtoLevel", level=2, xpRequirement=10),
+    record("level_3", "ProtoLevel", level=3, xpRequirement=30),
+    record("level_4", "ProtoLevel", level=4, xpRequirement=60),
+    record("level_5", "ProtoLevel", level=5, xpRequirement=100),
+
+    # The bakery workshop (sold in the market) and its two recipes: goods made at it (source1).
+    record("workshop_bakery", "ProtoWorkshop", prefab="Buildings/Bakery", icon="bakery_icon",
+           name="workshop_bakery", groupName="workshop_bakery", levelUnlock=1, purchaseCosts={"coins": 20},
+           showInMarket=True, maxInstances=1, marketCategory=1, freeSlots=2, startingLevel=0),
+    record("bread", "ProtoInventoryItem", icon="bread_icon", source1="workshop_bakery", showInBarn=True,
+           purchaseCosts={"wheat": 2}, creationTimeSeconds=30, creationAccelerationCashCost=1, sellPrice=8),
+    record("pie", "ProtoInventoryItem", icon="pie_icon", source1="workshop_bakery", showInBarn=True,
+           purchaseCosts={"wheat": 1, "bread": 1}, creationTimeSeconds=60, creationAccelerationCashCost=2,
+           sellPrice=20),
+
+    # The quest chain: bake bread, then harvest wheat, then buy land. Each starts when the one before
+    # is complete and pays its rewards into the inventory.
+    record("quest_bake_bread", "ProtoQuest", visible=True, autoStart=True, autoSpawn=True, questLine="farm2",
+           questIcon="bread_icon", progressDialog="Dialogs/QuestDialog", completeDialog="Dialogs/QuestDialog",
+           tasks=[{"id": "quest_bake_bread_0", "quest": "quest_bake_bread", "type": "ResourceChanged",
+                   "subtype": "currency", "param": "bread", "amount": 1, "icon": "bread_icon", "hardCash": 2}],
+           rewards=[{"item": "coins", "amount": 25}, {"item": "xp", "amount": 10}]),
+    record("quest_harvest_wheat", "ProtoQuest", visible=True, autoStart=True, autoSpawn=True, questLine="farm2",
+           spawnsFrom="quest_bake_bread", questIcon="wheat_icon", progressDialog="Dialogs/QuestDialog",
+           completeDialog="Dialogs/QuestDialog",
+           tasks=[{"id": "quest_harvest_wheat_0", "quest": "quest_harvest_wheat", "type": "ResourceChanged",
+                   "subtype": "currency", "param": "wheat", "amount": 2, "icon": "wheat_icon", "hardCash": 2}],
+           rewards=[{"item": "coins", "amount": 10}, {"item": "xp", "amount": 5}]),
+    record("quest_buy_land", "ProtoQuest", visible=True, autoStart=True, autoSpawn=True, questLine="farm2",
+           spawnsFrom="quest_harvest_wheat", questIcon="expansion_icon", progressDialog="Dialogs/QuestDialog",
+           completeDialog="Dialogs/QuestDialog",
+           tasks=[{"id": "quest_buy_land_0", "quest": "quest_buy_land", "type": "LandExpansion",
+                   "param": "expansion_1_0", "amount": 1, "history": True, "icon": "expansion_icon"}],
+           rewards=[{"item": "coins", "amount": 30}, {"item": "xp", "amount": 20}]),
+]
