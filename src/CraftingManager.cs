@@ -125,46 +125,20 @@ public class CraftingManager : MonoBehaviour, IUserBlobCallbacksSimple
 
 	/// <summary>
 	/// Queues a job in the workshop, taking its ingredients from the inventory. Missing ingredients
-	/// are bought with hard currency at their acceleration price when that costs no more than the
-	/// cap and the player can pay it; otherwise nothing is queued.
+	/// are bought with premium currency at their price, the whole buy costing no more than the cap
+	/// (none when 0); when the player cannot pay that, nothing is taken and nothing is queued.
 	/// </summary>
 	public bool StartWork(string workshopName, Dictionary<string, int> recipe, int seconds, string itemName, int itemCount, int accelerationCost, int ingredientCostCap)
 	{
-		SVInventory inventory = InventoryHelper.Currency;
-		List<string> missingIds = new List<string>();
-		List<int> missingCounts = new List<int>();
 		int buyoutCost = 0;
-		foreach (KeyValuePair<string, int> ingredient in recipe)
-		{
-			int missing = ingredient.Value - inventory.GetCount(ingredient.Key);
-			if (missing > 0)
-			{
-				ProtoInventoryItem item = SVProtoDatabase.GetDataByTypeAndId<ProtoInventoryItem>(ingredient.Key);
-				missingIds.Add(ingredient.Key);
-				missingCounts.Add(missing);
-				buyoutCost += missing * (item != null ? Mathf.Max(1, item.creationAccelerationCashCost) : 1);
-			}
-		}
-		string hardCurrency = GameProtoDatabase.GetHardCostCurrencyName();
-		if (missingIds.Count > 0 && (buyoutCost > ingredientCostCap || inventory.GetCount(hardCurrency) < buyoutCost))
+		Dictionary<string, int> bought = new Dictionary<string, int>();
+		if (!InventoryHelper.DeductRequirements(recipe, InventoryHelper.Currency, ref buyoutCost, bought, "Crafting", ingredientCostCap, itemName))
 		{
 			return false;
 		}
-		if (missingIds.Count > 0)
+		if (bought.Count > 0 && OnCraftRequirementsBuyout != null)
 		{
-			inventory.Remove(hardCurrency, buyoutCost, "CraftRequirementsBuyout");
-			if (OnCraftRequirementsBuyout != null)
-			{
-				OnCraftRequirementsBuyout(buyoutCost, hardCurrency, "crafting", workshopName, itemName, itemCount, missingIds, missingCounts);
-			}
-		}
-		foreach (KeyValuePair<string, int> ingredient in recipe)
-		{
-			int owned = Mathf.Min(ingredient.Value, inventory.GetCount(ingredient.Key));
-			if (owned > 0)
-			{
-				inventory.Remove(ingredient.Key, owned, "Crafting");
-			}
+			OnCraftRequirementsBuyout(buyoutCost, GameProtoDatabase.GetHardCostCurrencyName(), "crafting", workshopName, itemName, itemCount, new List<string>(bought.Keys), new List<int>(bought.Values));
 		}
 		CraftingJob job = new CraftingJob(workshopName, itemName, itemCount, seconds, accelerationCost);
 		_jobs.Add(job);

@@ -15,10 +15,17 @@ RECORDS = [
            name="workshop_bakery", groupName="workshop_bakery", levelUnlock=1, purchaseCosts={"coins": 20},
            showInMarket=True, maxInstances=1, marketCategory=1, freeSlots=2, startingLevel=0),
     record("bread", "ProtoInventoryItem", icon="bread_icon", source1="workshop_bakery", showInBarn=True,
-           purchaseCosts={"wheat": 2}, creationTimeSeconds=30, creationAccelerationCashCost=1, sellPrice=8),
+           purchaseCosts={"wheat": 2}, creationTimeSeconds=2, creationAccelerationCashCost=1, sellPrice=8),
     record("pie", "ProtoInventoryItem", icon="pie_icon", source1="workshop_bakery", showInBarn=True,
            purchaseCosts={"wheat": 1, "bread": 1}, creationTimeSeconds=60, creationAccelerationCashCost=2,
            sellPrice=20),
+
+    # Storage: the barn (goods) and the silo (crops) hold totalItems at each level; the next level's
+    # upgradeCosts are what an upgrade takes.
+    record("storage_barn_1", "ProtoStorageLevel", type="Barn", level=1, totalItems=20),
+    record("storage_barn_2", "ProtoStorageLevel", type="Barn", level=2, totalItems=40, upgradeCosts={"coins": 50}),
+    record("storage_silo_1", "ProtoStorageLevel", type="Silo", level=1, totalItems=20),
+    record("storage_silo_2", "ProtoStorageLevel", type="Silo", level=2, totalItems=40, upgradeCosts={"coins": 50}),
 
     # The quest chain: bake bread, then harvest wheat, then buy land. Each starts when the one before
     # is complete and pays its rewards into the inventory.
@@ -40,3 +47,11 @@ RECORDS = [
                    "param": "expansion_1_0", "amount": 1, "history": True, "icon": "expansion_icon"}],
            rewards=[{"item": "coins", "amount": 30}, {"item": "xp", "amount": 20}]),
 ]
+
+# Settings the workshops read: how many done goods a workshop holds, how long the out-of-storage
+# toaster waits, and the most premium currency a recipe's missing ingredients cost.
+STRINGS = {
+    "CraftingMaxDoobers": "5",
+    "CraftingStorageToasterCooldown": "60",
+    "WorkshopIngredientBuyoutCap": "20",
+}
