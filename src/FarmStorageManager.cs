@@ -5,7 +5,9 @@ using UnityEngine;
 /// The farm's storage buildings: the barn holds the items shown in the barn, the silo those shown
 /// in the silo, both out of the currency inventory. A building's capacity is the totalItems of the
 /// ProtoStorageLevel of its type at its level (VaultManager's for the barn, SiloManager's for the
-/// silo), and the next level's upgradeCosts are what an upgrade takes.
+/// silo), and the next level's upgradeCosts are what an upgrade takes: Upgrade takes them and raises
+/// the building's level (StorageUpgrade); BuyAndUpgrade first buys the missing ones with premium
+/// currency (OnStorageUpgradeItemBuyout for each).
 /// </summary>
 public class FarmStorageManager : MonoBehaviour
 {
@@ -65,6 +67,69 @@ public class FarmStorageManager : MonoBehaviour
 	{
 		ProtoStorageLevel data = GetLevelData(type, CurrentLevel(type) + 1);
 		return (data == null) ? null : data.upgradeCosts;
+	}
+
+	/// <summary>
+	/// Raises the building to its next level, taking the level's costs; false at the top level or
+	/// when the player lacks them.
+	/// </summary>
+	public bool Upgrade(FarmStorageType type)
+	{
+		KeyValuePair<string, int>[] requirements = LevelUpRequirements(type);
+		if (requirements == null || !InventoryHelper.CheckItems(requirements, InventoryHelper.Currency)
+			|| !InventoryHelper.DeductRequirements(requirements, InventoryHelper.Currency, "StorageUpgrade", 0, type.ToString()))
+		{
+			return false;
+		}
+		SetLevel(type, CurrentLevel(type) + 1);
+		return true;
+	}
+
+	/// <summary>
+	/// Upgrades the building, buying the costs the player lacks with premium currency; false when
+	/// the player cannot pay for them.
+	/// </summary>
+	public bool BuyAndUpgrade(FarmStorageType type)
+	{
+		KeyValuePair<string, int>[] requirements = LevelUpRequirements(type);
+		int premiumCost = 0;
+		Dictionary<string, int> bought = new Dictionary<string, int>();
+		if (requirements == null || !InventoryHelper.DeductRequirements(requirements, InventoryHelper.Currency, ref premiumCost, bought, "StorageUpgrade", 0, type.ToString()))
+		{
+			return false;
+		}
+		SetLevel(type, CurrentLevel(type) + 1);
+		foreach (KeyValuePair<string, int> item in bought)
+		{
+			SVGameNotifications.RaiseStorageUpgradeRequirementBuyout(GameProtoDatabase.GetHardCostCurrencyName(), ItemManager.Instance.GetItemCost(item.Key, item.Value),
+				CurrentItemLimit(type), type.ToString(), item.Key);
+		}
+		return true;
+	}
+
+	private void SetLevel(FarmStorageType type, int level)
+	{
+		if (type == FarmStorageType.Silo)
+		{
+			SiloManager.Instance.Level = level;
+		}
+		else
+		{
+			VaultManager.Instance.Level = level;
+		}
+		SVGameManager.RequestSaveUserBlob();
+		SVGameNotifications.RaiseStorageUpgrade(type);
+	}
+
+	/// <summary>Throws amount of the item out of the building; false when it holds less.</summary>
+	public bool DeleteItem(FarmStorageType type, string itemId, int amount)
+	{
+		if (amount <= 0 || GetItemCount(type, itemId) < amount || !InventoryHelper.Currency.Remove(itemId, amount, "StorageDelete"))
+		{
+			return false;
+		}
+		SVGameNotifications.RaiseStorageDeleteResource(type, itemId, amount);
+		return true;
 	}
 
 	private static bool IsStoredIn(ProtoInventoryItem item, FarmStorageType type)

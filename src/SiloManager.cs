@@ -2,8 +2,9 @@ using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>
-/// The silo building: whether it stands on the farm, whether its construction is done, and its
-/// upgrade level, kept in the player's blob.
+/// The silo building: whether it stands on the farm (set when a silo is placed), whether its
+/// construction is done (when a silo that needs none is placed, or its construction completes),
+/// and its upgrade level, kept in the player's blob.
 /// </summary>
 public class SiloManager : MonoBehaviour, IUserBlobCallbacks2
 {
@@ -17,7 +18,7 @@ public class SiloManager : MonoBehaviour, IUserBlobCallbacks2
 	private bool _placed;
 	private bool _built;
 
-	public int Level { get; private set; } = 1;
+	public int Level { get; internal set; } = 1;
 
 	public static int SiloUnlockLevel()
 	{
@@ -43,10 +44,36 @@ public class SiloManager : MonoBehaviour, IUserBlobCallbacks2
 	private void Start()
 	{
 		SVGameManager.Instance.RegisterComponentForUserBlob(this, null);
+		SVEngineNotifications.PlacementDone += OnPlacementDone;
+		SVGameNotifications.BuildingConstructionComplete += OnBuildingConstructionComplete;
+	}
+
+	private void OnPlacementDone(GameObject entity, bool success)
+	{
+		SVDataScript data = entity == null ? null : entity.GetComponent<SVDataScript>();
+		if (!success || data == null || data.ProtoInstanceName != kSiloProtoId || _placed)
+		{
+			return;
+		}
+		_placed = true;
+		IProtoMultiStageBuilding building = data.Data as IProtoMultiStageBuilding;
+		_built |= building == null || building.constructionTimeSeconds <= 0;
+		SVGameManager.RequestSaveUserBlob();
+	}
+
+	private void OnBuildingConstructionComplete(string itemId)
+	{
+		if (itemId == kSiloProtoId)
+		{
+			_built = true;
+			SVGameManager.RequestSaveUserBlob();
+		}
 	}
 
 	private void OnDestroy()
 	{
+		SVEngineNotifications.PlacementDone -= OnPlacementDone;
+		SVGameNotifications.BuildingConstructionComplete -= OnBuildingConstructionComplete;
 		if (Instance == this)
 		{
 			Instance = null;

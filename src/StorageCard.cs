@@ -2,7 +2,8 @@ using UnityEngine;
 
 /// <summary>
 /// One item card of a storage dialog (barn or silo): the item's icon and amount. A tap hands the
-/// item to the dialog's override action when it has one, and otherwise shows the item's tooltip.
+/// item to the dialog's override action when it has one, and otherwise selects the item in the
+/// dialog and shows its tooltip.
 /// Subclasses show particular kinds of items; the dialog uses the first card prefab whose
 /// DoesApply accepts an item.
 /// </summary>
@@ -95,6 +96,10 @@ public class StorageCard : SVTouchGridCell
 		}
 		else
 		{
+			if (Dialog != null)
+			{
+				Dialog.Select(Item.id);
+			}
 			ShowTooltip();
 		}
 	}

@@ -5,8 +5,10 @@ using UnityEngine;
 /// <summary>
 /// The item list of a storage building (barn or silo): a card for each item the building holds,
 /// with its amount. Filter hides items, BackFortyFilter changes the amount shown (0 hides the
-/// item); with an OverrideAction a tapped card hands its item id to it. Without AllowItemRemoval
-/// nothing can be thrown out of storage from here. The list follows the inventory while open.
+/// item); with an OverrideAction a tapped card hands its item id to it, otherwise it selects its
+/// item, and DeleteButton throws one of the selected item out of the building. Without
+/// AllowItemRemoval nothing can be thrown out of storage from here. The list follows the inventory
+/// while open.
 /// </summary>
 public class StorageDialog : MonoBehaviour
 {
@@ -21,9 +23,31 @@ public class StorageDialog : MonoBehaviour
 	public Func<ProtoInventoryItem, bool> Filter;
 	public Func<ProtoInventoryItem, int, int> BackFortyFilter;
 	public bool AllowItemRemoval = true;
+	public SVButtonCallDelegate DeleteButton;
+
+	public string SelectedItem { get; private set; }
 
 	private readonly List<StorageCard> _cards = new List<StorageCard>();
 	private bool _ftueActive;
+
+	void Start()
+	{
+		if (DeleteButton != null)
+		{
+			DeleteButton.OnActivateMethod = button => DeleteSelected();
+		}
+	}
+
+	public void Select(string itemId)
+	{
+		SelectedItem = itemId;
+	}
+
+	/// <summary>Throws one of the selected item out of the building; false when nothing is thrown out.</summary>
+	public bool DeleteSelected()
+	{
+		return AllowItemRemoval && !string.IsNullOrEmpty(SelectedItem) && FarmStorageManager.Instance.DeleteItem(StorageType, SelectedItem, 1);
+	}
 
 	void OnEnable()
 	{

@@ -10,7 +10,7 @@ public class VaultManager : MonoBehaviour, IUserBlobCallbacks2
 
 	public static VaultManager Instance { get; private set; }
 
-	public int Level { get; private set; } = 1;
+	public int Level { get; internal set; } = 1;
 
 	private void Awake()
 	{

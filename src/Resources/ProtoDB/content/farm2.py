@@ -22,10 +22,15 @@ RECORDS = [
 
     # Storage: the barn (goods) and the silo (crops) hold totalItems at each level; the next level's
     # upgradeCosts are what an upgrade takes.
+    # The silo is a building the market sells; nails are the part that upgrades take (bought with
+    # premium currency when missing).
     record("storage_barn_1", "ProtoStorageLevel", type="Barn", level=1, totalItems=20),
-    record("storage_barn_2", "ProtoStorageLevel", type="Barn", level=2, totalItems=40, upgradeCosts={"coins": 50}),
+    record("storage_barn_2", "ProtoStorageLevel", type="Barn", level=2, totalItems=40, upgradeCosts={"nails": 2}),
     record("storage_silo_1", "ProtoStorageLevel", type="Silo", level=1, totalItems=20),
-    record("storage_silo_2", "ProtoStorageLevel", type="Silo", level=2, totalItems=40, upgradeCosts={"coins": 50}),
+    record("storage_silo_2", "ProtoStorageLevel", type="Silo", level=2, totalItems=40, upgradeCosts={"nails": 2}),
+    record("Silo_01", "ProtoDecoration", prefab="Buildings/Silo", icon="silo_icon", levelUnlock=1,
+           purchaseCosts={"coins": 10}, showInMarket=True, maxInstances=1, marketCategory=1),
+    record("nails", "ProtoInventoryItem", icon="nails_icon", showInBarn=True, hardCashPrice=2, sellPrice=5),
 
     # The quest chain: bake bread, then harvest wheat, then buy land. Each starts when the one before
     # is complete and pays its rewards into the inventory.
