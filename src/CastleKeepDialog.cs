@@ -1,7 +1,9 @@
+using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>
-/// The castle keep dialog, with its tabs; Setup selects the default tab.
+/// The castle keep dialog, with its tabs; Setup selects the default tab and lists a card for each
+/// achievement the player has unlocked (in group and sequence order) under the achievements tab.
 /// </summary>
 public class CastleKeepDialog : MonoBehaviour
 {
@@ -12,6 +14,10 @@ public class CastleKeepDialog : MonoBehaviour
 
 	public GameSettingsTab achievementsTab;
 	public GameSettingsTab defaultTab;
+	public UIGrid AchievementGrid;
+	public CastleKeepAchievementCard AchievementCardPrefab;
+
+	private readonly List<CastleKeepAchievementCard> _cards = new List<CastleKeepAchievementCard>();
 
 	public void Setup()
 	{
@@ -23,5 +29,37 @@ public class CastleKeepDialog : MonoBehaviour
 		{
 			defaultTab.Select();
 		}
+		ListAchievements();
+	}
+
+	private void ListAchievements()
+	{
+		foreach (CastleKeepAchievementCard card in _cards)
+		{
+			NGUITools.Destroy(card.gameObject);
+		}
+		_cards.Clear();
+		SVAchievementManager manager = SVAchievementManager.Instance;
+		if (AchievementGrid == null || AchievementCardPrefab == null || manager == null)
+		{
+			return;
+		}
+		List<ProtoAchievement> achievements = new List<ProtoAchievement>();
+		foreach (ProtoAchievement achievement in SVProtoDatabase.GetDataByType<ProtoAchievement>().Values)
+		{
+			if (manager.IsUnlocked(achievement.id))
+			{
+				achievements.Add(achievement);
+			}
+		}
+		achievements.Sort((a, b) => a.group == b.group ? a.sequence.CompareTo(b.sequence) : string.CompareOrdinal(a.group, b.group));
+		foreach (ProtoAchievement achievement in achievements)
+		{
+			CastleKeepAchievementCard card = NGUITools.AddChild(AchievementGrid.gameObject, AchievementCardPrefab.gameObject).GetComponent<CastleKeepAchievementCard>();
+			card.name = "Achievement_" + achievement.id;
+			card.Setup(achievement);
+			_cards.Add(card);
+		}
+		AchievementGrid.Reposition();
 	}
 }

@@ -5,7 +5,8 @@ using UnityEngine;
 /// <summary>
 /// The player's achievements. An achievement (ProtoAchievement) is unlocked from its level on
 /// while its active expression holds, and complete once its progress expression reaches its steps;
-/// completion raises SVEngineNotifications.AchievementCompleted once. The completed and collected
+/// completion raises SVEngineNotifications.AchievementCompleted once. Collecting a completed
+/// achievement grants its loot table's rewards into the inventory, once. The completed and collected
 /// achievements are kept in the user blob; the state is checked when the game has loaded
 /// (then OnAchievementsSynched is raised) and on every periodic update.
 /// </summary>
@@ -64,6 +65,32 @@ public class SVAchievementManager : MonoBehaviour, IUserBlobCallbacks2
 	public bool IsCollected(string achievementId)
 	{
 		return collected.Contains(achievementId);
+	}
+
+	/// <summary>
+	/// Grants a completed achievement's loot into the inventory and marks it collected; false when
+	/// it is not complete or already collected.
+	/// </summary>
+	public bool Collect(string achievementId)
+	{
+		ProtoAchievement achievement = SVProtoDatabase.GetDataByTypeAndId<ProtoAchievement>(achievementId);
+		if (achievement == null || !IsComplete(achievementId) || !collected.Add(achievementId))
+		{
+			return false;
+		}
+		if (!string.IsNullOrEmpty(achievement.loot) && LootTableManager.Instance != null)
+		{
+			foreach (BaseReward reward in LootTableManager.Instance.RollRewards(achievement.loot))
+			{
+				ItemReward item = reward as ItemReward;
+				if (item != null)
+				{
+					item.GrantSilently();
+				}
+			}
+		}
+		SVGameManager.RequestSaveUserBlob();
+		return true;
 	}
 
 	private void OnGameDidLoad()

@@ -32,6 +32,14 @@ RECORDS = [
            purchaseCosts={"coins": 10}, showInMarket=True, maxInstances=1, marketCategory=1),
     record("nails", "ProtoInventoryItem", icon="nails_icon", showInBarn=True, hardCashPrice=2, sellPrice=5),
 
+    # Achievements: complete once their progress reaches their steps; collecting one pays its loot.
+    record("ach_baker", "ProtoAchievement", icon="bread_icon", group="farm2", sequence=1, levelUnlock=1, steps=1,
+           progress=["'bread", "1", "getInventoryItemCount", "()"], loot="loot_ach_baker"),
+    record("ach_orders", "ProtoAchievement", icon="orders_icon", group="farm2", sequence=2, levelUnlock=1, steps=1,
+           progress=["'ob_OrdersFilled", "1", "getFlag", "()"], loot="loot_ach_orders"),
+    record("loot_ach_baker", "ProtoLootTable", fixedDrops=[{"item": "cash", "amount": 5}, {"item": "nails", "amount": 2}]),
+    record("loot_ach_orders", "ProtoLootTable", fixedDrops=[{"item": "cash", "amount": 5}, {"item": "xp", "amount": 10}]),
+
     # The quest chain: bake bread, then harvest wheat, then buy land. Each starts when the one before
     # is complete and pays its rewards into the inventory.
     record("quest_bake_bread", "ProtoQuest", visible=True, autoStart=True, autoSpawn=True, questLine="farm2",
