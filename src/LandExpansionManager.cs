@@ -4,9 +4,11 @@ using UnityEngine;
 
 /// <summary>
 /// The farm's land expansions: the world is cut into square tiles of _cellsPerTile cells, each the
-/// plot of one expansion (ProtoLandExpansion at tile x, y). Plots that cost nothing belong to the
-/// player from the start; the others once purchased or unlocked. Purchases are kept in the
-/// player's blob.
+/// plot of one expansion (ProtoLandExpansion at tile x, y, the last two numbers of its id, as in
+/// "expansion_1_0"). Plots that cost nothing belong to the player from the start; the others once
+/// purchased or unlocked. A tap on the open ground of a plot not yet the player's opens its locked
+/// panel, whose land expansion part buys it: Purchase takes its coins and parts, spawns its loot as
+/// doobers and places its obstacles. Purchases are kept in the player's blob.
 /// </summary>
 public class LandExpansionManager : MonoBehaviour, IUserBlobCallbacks2
 {
@@ -37,6 +39,17 @@ public class LandExpansionManager : MonoBehaviour, IUserBlobCallbacks2
 	private void Start()
 	{
 		SVGameManager.Instance.RegisterComponentForUserBlob(this, null);
+		foreach (ProtoLandExpansion expansion in SVProtoDatabase.GetDataByType<ProtoLandExpansion>().Values)
+		{
+			string[] parts = expansion.id.Split('_');
+			if (parts.Length >= 2)
+			{
+				int.TryParse(parts[parts.Length - 2], out expansion.x);
+				int.TryParse(parts[parts.Length - 1], out expansion.y);
+			}
+			expansion.position = new Vector3((expansion.x + 0.5f) * _cellsPerTile, 0f, (expansion.y + 0.5f) * _cellsPerTile);
+			expansion.dc_plotContains = expansion.dc_plotContains ?? string.Empty;
+		}
 	}
 
 	private void OnDestroy()
@@ -125,6 +138,96 @@ public class LandExpansionManager : MonoBehaviour, IUserBlobCallbacks2
 			SVGameManager.RequestSaveUserBlob();
 		}
 		return unlocked;
+	}
+
+	/// <summary>The coins and parts the expansion takes.</summary>
+	public List<KeyValuePair<string, int>> GetCosts(ProtoLandExpansion expansion)
+	{
+		List<KeyValuePair<string, int>> costs = new List<KeyValuePair<string, int>>();
+		if (expansion.unlockCoins > 0)
+		{
+			costs.Add(new KeyValuePair<string, int>(GameProtoDatabase.GetSoftCostCurrencyName(), expansion.unlockCoins));
+		}
+		if (expansion.HasCostRequirements() || expansion.dc_plotContains.Contains("CritterHabitat"))
+		{
+			costs.AddRange(expansion.GetCostRequirements());
+		}
+		return costs;
+	}
+
+	/// <summary>Whether a plot next to the expansion (sharing a side) is the player's.</summary>
+	public bool IsAdjacentToPurchased(ProtoLandExpansion expansion)
+	{
+		foreach (ProtoLandExpansion other in SVProtoDatabase.GetDataByType<ProtoLandExpansion>().Values)
+		{
+			if (Mathf.Abs(other.x - expansion.x) + Mathf.Abs(other.y - expansion.y) == 1 && IsPurchased(other.id))
+			{
+				return true;
+			}
+		}
+		return false;
+	}
+
+	/// <summary>
+	/// Buys the expansion: takes its coins and parts, makes it the player's (OnExpansionPurchased),
+	/// spawns its loot table's doobers over it (OnDoobersSpawned), places its new obstacles (as many as
+	/// the LandExpansionObstaclesCount setting says) and
+	/// raises LandExpansion. False, changing nothing, when it is the player's already, the level is
+	/// below its unlock level, it must border the player's land and does not (OnViewAdjacentWarn)
+	/// or the player lacks its costs.
+	/// </summary>
+	public bool Purchase(ProtoLandExpansion expansion)
+	{
+		if (expansion == null || IsPurchased(expansion.id) || SVLevelManager.Instance.Level < expansion.unlockLevel)
+		{
+			return false;
+		}
+		if (expansion.enforceAdjacency && !IsAdjacentToPurchased(expansion))
+		{
+			if (OnViewAdjacentWarn != null)
+			{
+				OnViewAdjacentWarn(expansion);
+			}
+			return false;
+		}
+		List<KeyValuePair<string, int>> costs = GetCosts(expansion);
+		if (!InventoryHelper.CheckItems(costs, InventoryHelper.Currency) || !InventoryHelper.DeductRequirements(costs, InventoryHelper.Currency, "LandExpansion", 0, expansion.id))
+		{
+			return false;
+		}
+		_purchased.Add(expansion.id);
+		if (OnExpansionPurchased != null)
+		{
+			OnExpansionPurchased(expansion, expansion.unlockCoins);
+		}
+		Dictionary<string, int> doobers = LootTableManager.Instance.SpawnDoobersAt(new LootArgs(expansion.lootTableId), expansion.position);
+		if (OnDoobersSpawned != null)
+		{
+			OnDoobersSpawned(expansion, doobers);
+		}
+		if (LandExpansionObstacles.GetObstaclesCount() > 0)
+		{
+			LandExpansionObstacles.AddObstacles(expansion);
+		}
+		SVGameNotifications.RaiseLandExpansion(expansion.id, null);
+		SVGameManager.RequestSaveUserBlob();
+		return true;
+	}
+
+	/// <summary>
+	/// Opens the locked panel of the expansion with its land expansion part, whose buy button
+	/// purchases it.
+	/// </summary>
+	public void ShowPurchaseDialog(ProtoLandExpansion expansion)
+	{
+		SVDialog dialog = GenericLockedPanel.SpawnGenericLockedDialog(expansion.unlockLevel, "LandExpansion_Title", "LandExpansion_LevelLocked",
+			null, GenericLockedPanel.IconType.LandExpansion);
+		GenericLockedPanel panel = dialog == null ? null : dialog.GetComponent<GenericLockedPanel>();
+		if (panel != null)
+		{
+			panel.LandExpansionScript.gameObject.SetActive(true);
+			panel.LandExpansionScript.Setup(expansion, bought => Purchase(bought));
+		}
 	}
 
 	private static bool IsFree(ProtoLandExpansion expansion)

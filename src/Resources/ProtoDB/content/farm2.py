@@ -32,6 +32,13 @@ RECORDS = [
            purchaseCosts={"coins": 10}, showInMarket=True, maxInstances=1, marketCategory=1),
     record("nails", "ProtoInventoryItem", icon="nails_icon", showInBarn=True, hardCashPrice=2, sellPrice=5),
 
+    # Land: the first plot is the player's from the start; the one beside it is bought with coins.
+    record("expansion_0_0", "ProtoLandExpansion", lootTableId="loot_expansion_0_0"),
+    record("expansion_1_0", "ProtoLandExpansion", unlockLevel=1, unlockCoins=30, enforceAdjacency=True,
+           lootTableId="loot_expansion_1_0"),
+    record("loot_expansion_0_0", "ProtoLootTable"),
+    record("loot_expansion_1_0", "ProtoLootTable", fixedDrops=[{"item": "xp", "amount": 5}, {"item": "nails", "amount": 1}]),
+
     # Achievements: complete once their progress reaches their steps; collecting one pays its loot.
     record("ach_baker", "ProtoAchievement", icon="bread_icon", group="farm2", sequence=1, levelUnlock=1, steps=1,
            progress=["'bread", "1", "getInventoryItemCount", "()"], loot="loot_ach_baker"),
