@@ -1,6 +1,7 @@
 """The farm2 part's content records (see make_protodb.py for how to write them): the levels, a quest
 chain, a workshop with two recipes and the market item that sells it, land expansions, silo and barn
-storage levels, an orderboard, achievements and mastery tiers. Wheat is the farm part's crop."""
+storage levels, an orderboard, achievements and mastery tiers. Wheat (the farm part's crop) is
+what the bakery bakes with."""
 
 RECORDS = [
     # The levels table: the xp that reaches each level.
@@ -11,7 +12,7 @@ RECORDS = [
     record("level_5", "ProtoLevel", level=5, xpRequirement=100),
 
     # The bakery workshop (sold in the market) and its two recipes: goods made at it (source1).
-    record("workshop_bakery", "ProtoWorkshop", prefab="Buildings/Bakery", icon="bakery_icon",
+    record("workshop_bakery", "ProtoWorkshop", prefab="Entities/Bakery", icon="bakery_icon",
            name="workshop_bakery", groupName="workshop_bakery", levelUnlock=1, purchaseCosts={"coins": 20},
            showInMarket=True, maxInstances=1, marketCategory=1, freeSlots=2, startingLevel=0),
     record("bread", "ProtoInventoryItem", icon="bread_icon", source1="workshop_bakery", showInBarn=True,
@@ -24,11 +25,10 @@ RECORDS = [
     # upgradeCosts are what an upgrade takes.
     # The silo is a building the market sells; nails are the part that upgrades take (bought with
     # premium currency when missing).
-    record("storage_barn_1", "ProtoStorageLevel", type="Barn", level=1, totalItems=20),
-    record("storage_barn_2", "ProtoStorageLevel", type="Barn", level=2, totalItems=40, upgradeCosts={"nails": 2}),
-    record("storage_silo_1", "ProtoStorageLevel", type="Silo", level=1, totalItems=20),
-    record("storage_silo_2", "ProtoStorageLevel", type="Silo", level=2, totalItems=40, upgradeCosts={"nails": 2}),
-    record("Silo_01", "ProtoDecoration", prefab="Buildings/Silo", icon="silo_icon", levelUnlock=1,
+    # (level 1 is the farm part's).
+    record("storage_barn_2", "ProtoStorageLevel", type="Barn", level=2, totalItems=100, upgradeCosts={"nails": 2}),
+    record("storage_silo_2", "ProtoStorageLevel", type="Silo", level=2, totalItems=100, upgradeCosts={"nails": 2}),
+    record("Silo_01", "ProtoDecoration", prefab="Entities/Silo", icon="silo_icon", levelUnlock=1,
            purchaseCosts={"coins": 10}, showInMarket=True, maxInstances=1, marketCategory=1),
     record("nails", "ProtoInventoryItem", icon="nails_icon", showInBarn=True, hardCashPrice=2, sellPrice=5),
 
