@@ -1,10 +1,13 @@
 using System;
 using System.Collections.Generic;
+using Legacy.Wellezo.Zdk.ZLocalization;
 using UnityEngine;
 
 /// <summary>
-/// Keeps every orderboard of the content database (plain, timed and wholesale boards), updates
-/// them, saves them in the player's blob, and does what the player pays premium currency for:
+/// Keeps every orderboard of the content database (plain, timed and wholesale boards), starts them
+/// once the game has loaded (the player's level and saved orders known), updates them, saves them
+/// in the player's blob, fills orders (taking their goods from the inventory; their rewards wait on
+/// the board until granted) and does what the player pays premium currency for:
 /// buying an order's missing items, skipping, refreshing a skipped order, extending a wholesale
 /// visit. Each payment is reported through its event with the board, amount, currency and items.
 /// </summary>
@@ -35,6 +38,11 @@ public class OrderboardManager : MonoBehaviour, IUserBlobCallbacks2
 			_orderboards[data.id] = AbstractOrderboard.CreateOrderboardFromData(data);
 		}
 		SVGameManager.Instance.RegisterComponentForUserBlob(this, null);
+		SVEngineNotifications.GameDidLoad += OnGameDidLoad;
+	}
+
+	private void OnGameDidLoad()
+	{
 		foreach (AbstractOrderboard board in _orderboards.Values)
 		{
 			board.Initialize();
@@ -60,6 +68,7 @@ public class OrderboardManager : MonoBehaviour, IUserBlobCallbacks2
 
 	private void OnDestroy()
 	{
+		SVEngineNotifications.GameDidLoad -= OnGameDidLoad;
 		foreach (AbstractOrderboard board in _orderboards.Values)
 		{
 			board.OnDestroy();
@@ -92,7 +101,7 @@ public class OrderboardManager : MonoBehaviour, IUserBlobCallbacks2
 	public List<ItemReward> GetPendingRewards(string orderboardId)
 	{
 		AbstractOrderboard board = GetOrderboard(orderboardId);
-		return (board == null) ? new List<ItemReward>() : board.GetPendingRewards();
+		return (board == null || board.GetPendingRewards() == null) ? new List<ItemReward>() : board.GetPendingRewards();
 	}
 
 	public void ClearPendingRewards(string orderboardId)
@@ -133,10 +142,13 @@ public class OrderboardManager : MonoBehaviour, IUserBlobCallbacks2
 		}
 	}
 
+	/// <summary>Delivers the order's goods from the inventory and fills it; false when it is not active or the player lacks them.</summary>
 	public bool FillOrder(string orderboardId, int orderIndex)
 	{
 		AbstractOrderboard board = GetOrderboard(orderboardId);
-		bool filled = board != null && board.FillOrder(orderIndex);
+		Order order = board == null ? null : board.GetOrderAt(orderIndex);
+		bool filled = order != null && order.IsActive && InventoryHelper.Currency.DeductInventory(order.GetTaskCostDictionary(), "OrderFilled:" + orderboardId)
+			&& board.FillOrder(orderIndex);
 		if (filled)
 		{
 			SVGameManager.RequestSaveUserBlob();
@@ -177,7 +189,8 @@ public class OrderboardManager : MonoBehaviour, IUserBlobCallbacks2
 	}
 
 	/// <summary>
-	/// Fills the order if the player has its items; otherwise opens the out-of-resources dialog.
+	/// Fills the order if the player has its items; otherwise opens the out-of-resources dialog,
+	/// which offers the missing items for premium currency and then fills the order.
 	/// </summary>
 	public void TryBuythroughOrder(string orderboardId, int orderIndex, Action onDelivered, SVDialog outOfResourcesPrefab)
 	{
@@ -195,7 +208,16 @@ public class OrderboardManager : MonoBehaviour, IUserBlobCallbacks2
 		}
 		else if (outOfResourcesPrefab != null)
 		{
-			SVUIManager.Instance.OpenDialog(outOfResourcesPrefab);
+			GameObject dialog = SVUIManager.Instance.OpenDialog(outOfResourcesPrefab);
+			OutOfResourceDialog outOfResources = dialog == null ? null : dialog.GetComponent<OutOfResourceDialog>();
+			if (outOfResources != null)
+			{
+				Dictionary<string, int> required = order.GetTaskCostDictionary();
+				Dictionary<string, int> missing = order.GetTaskMissingItemsDictionary();
+				int cost = InventoryHelper.GetRemainingItemsCost(required, InventoryHelper.Currency);
+				outOfResources.Setup(ZLoc.T("Dialogs", "Orderboard_OORMany_Title"), ZLoc.T("Dialogs", "Orderboard_OORMany_Description"), missing,
+					ZLoc.T("App", "BuyEm"), cost.ToStringInvariant(), () => BuythroughOrder(orderboardId, orderIndex, required, cost, onDelivered));
+			}
 		}
 	}
 
@@ -211,7 +233,7 @@ public class OrderboardManager : MonoBehaviour, IUserBlobCallbacks2
 		}
 		GrantMissingItems(order);
 		string bought = BoughtString(requiredItems);
-		bool filled = GetOrderboard(orderboardId).FillOrder(orderIndex);
+		bool filled = FillOrder(orderboardId, orderIndex);
 		Raise(OrderBuythrough, orderboardId, cost, bought);
 		SVGameManager.RequestSaveUserBlob();
 		if (filled && onDelivered != null)
@@ -332,7 +354,7 @@ public class OrderboardManager : MonoBehaviour, IUserBlobCallbacks2
 
 	private static void GrantMissingItems(Order order)
 	{
-		SVInventory items = InventoryHelper.Items;
+		SVInventory items = InventoryHelper.Currency;
 		foreach (KeyValuePair<string, int> missing in order.GetTaskMissingItemsDictionary())
 		{
 			items.Add(missing.Key, missing.Value, "OrderBuythrough");

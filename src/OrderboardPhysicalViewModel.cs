@@ -74,8 +74,12 @@ public class OrderboardPhysicalViewModel : OrderboardViewModel
 	public void Start()
 	{
 		// Initialization waits for entity chunks to load; the handler unsubscribes itself so it
-		// runs only once.
+		// runs only once. A board placed after the load initializes at once.
 		SVEntityChunkManager.LoadAddedEntitiesComplete += OnLoadEntityComplete;
+		if (SVEntityChunkManager.AllEntitiesLoaded)
+		{
+			OnLoadEntityComplete();
+		}
 	}
 
 	public void OnLoadEntityComplete()

@@ -3,8 +3,8 @@ using System.Collections.Generic;
 /// <summary>
 /// A binder that hands values of its host view model (bindProperties) to another view model as
 /// that one's models. Spawning binders create the other view (OnSpawn) when they first bind and
-/// set _viewModel; a view placed in the prefab is set there. Each bind then initializes _viewModel
-/// with the present values.
+/// set _viewModel; a view placed in the prefab is set there. Each bind (and each change of a bound
+/// property) then initializes _viewModel with the present values.
 /// </summary>
 public class ViewModelBinder : UIBinderBase
 {
@@ -14,6 +14,15 @@ public class ViewModelBinder : UIBinderBase
 	protected ViewModelBase _viewModel;
 
 	private bool _spawning;
+
+	/// <summary>A change of one of the bound properties binds again.</summary>
+	protected override void HandlePropertyChanged(object sender, System.ComponentModel.PropertyChangedEventArgs e)
+	{
+		if (e != null && _viewModel != null && System.Array.Exists(bindProperties, pair => pair.property == e.PropertyName))
+		{
+			CheckAndBind();
+		}
+	}
 
 	protected override void OnBind()
 	{

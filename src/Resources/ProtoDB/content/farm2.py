@@ -16,10 +16,11 @@ RECORDS = [
            name="workshop_bakery", groupName="workshop_bakery", levelUnlock=1, purchaseCosts={"coins": 20},
            showInMarket=True, maxInstances=1, marketCategory=1, freeSlots=2, startingLevel=0),
     record("bread", "ProtoInventoryItem", icon="bread_icon", source1="workshop_bakery", showInBarn=True,
-           purchaseCosts={"wheat": 2}, creationTimeSeconds=2, creationAccelerationCashCost=1, sellPrice=8),
+           purchaseCosts={"wheat": 2}, creationTimeSeconds=2, creationAccelerationCashCost=1, sellPrice=8,
+           offerPrice=8, hardCashPrice=2),
     record("pie", "ProtoInventoryItem", icon="pie_icon", source1="workshop_bakery", showInBarn=True,
            purchaseCosts={"wheat": 1, "bread": 1}, creationTimeSeconds=60, creationAccelerationCashCost=2,
-           sellPrice=20),
+           sellPrice=20, offerPrice=20, hardCashPrice=4),
 
     # Storage: the barn (goods) and the silo (crops) hold totalItems at each level; the next level's
     # upgradeCosts are what an upgrade takes.
@@ -38,6 +39,24 @@ RECORDS = [
            lootTableId="loot_expansion_1_0"),
     record("loot_expansion_0_0", "ProtoLootTable"),
     record("loot_expansion_1_0", "ProtoLootTable", fixedDrops=[{"item": "xp", "amount": 5}, {"item": "nails", "amount": 1}]),
+
+    # The orderboard (a building the market sells) asks for the farm's goods: first the scripted
+    # order (two wheat), then orders built from its item sources by its schema. Filled orders pay
+    # coins and xp, collected from the board.
+    record("orderboard_building", "ProtoDecoration", prefab="Entities/Orderboard", icon="orderboard_icon",
+           levelUnlock=1, purchaseCosts={"coins": 5}, showInMarket=True, maxInstances=1, marketCategory=1),
+    record("Default_Orderboard_01", "ProtoOrderboard", tuningsPrefix="ob_", isUnlockedExpression="true", rewardMultiplier=1,
+           numOrderSlotsExpression="3", globalMaxNumTasksExpression="2", allowSkippingExpression="true",
+           skipRefreshSecondsExpression="30", deliveryWaitSeconds=0,
+           defaultItemSources=[{"itemId": "wheat", "type": "crop", "chooseWeight": "2"},
+                               {"itemId": "bread", "type": "craft", "chooseWeight": "1"}],
+           orderSchemaSources=[{"schemaId": "order_schema_basic", "percentChanceExpression": "100"}],
+           backupSchemaId="order_schema_basic", orderSequenceId="ob_intro", scriptedRewardSchemaId="order_schema_basic",
+           scriptedOrderSequences=[{"sequenceId": "ob_intro", "tasks": "wheat,2", "rewards": "coins,15;xp,5"}]),
+    record("order_schema_basic", "ProtoOrderSchema", numTasksRange=(1, 2), maxNumCropTasks=1, maxNumMillTasks=1,
+           maxNumCraftTasks=1, taskBuilders=[{"quantityWeights": [1, 1, 1]}],
+           rewardCalculator={"type": "xpRatio", "xpRatioRange": (0.2, 0.3), "staticMultiplier": 3,
+                             "dynamicMultipliers": [1], "dynamicMultiplierWeights": [1]}),
 
     # Achievements: complete once their progress reaches their steps; collecting one pays its loot.
     record("ach_baker", "ProtoAchievement", icon="bread_icon", group="farm2", sequence=1, levelUnlock=1, steps=1,
