@@ -3,11 +3,11 @@ using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>
-/// Item mastery: each mastery (ProtoMastery) has tiers of tasks to collect amounts of items. Every
-/// doober of a task's item that the player collects counts towards the current tier; when all its
-/// tasks are done the tier completes and pays its loot. A group whose masteries are all complete is
-/// mastered. Mastery raises the coins paid for the item by a bonus per completed tier
-/// (MasteryCoinBonusPercentPerTier). Progress is kept in the player's blob.
+/// Item mastery: each mastery (ProtoMastery) has tiers of tasks to collect amounts of items. The
+/// amount of every doober of a task's item that lands in the inventory counts towards the current
+/// tier; when all its tasks are done the tier completes and pays its loot. A group whose masteries
+/// are all complete is mastered. Each completed tier whose boostType is BonusSellCoins raises the
+/// coins paid for the item by MasteryCoinBonusPercentPerTier. Progress is kept in the player's blob.
 /// </summary>
 public class MasteryManager : MonoBehaviour, IUserBlobCallbacks2
 {
@@ -56,12 +56,12 @@ public class MasteryManager : MonoBehaviour, IUserBlobCallbacks2
 	private void Start()
 	{
 		SVGameManager.Instance.RegisterComponentForUserBlob(this, null);
-		SVDoober.DooberCollected += OnDooberCollected;
+		SVEngineNotifications.InventoryCurrencyChangedEvent += OnInventoryCurrencyChanged;
 	}
 
 	private void OnDestroy()
 	{
-		SVDoober.DooberCollected -= OnDooberCollected;
+		SVEngineNotifications.InventoryCurrencyChangedEvent -= OnInventoryCurrencyChanged;
 		if (Instance == this)
 		{
 			Instance = null;
@@ -86,7 +86,15 @@ public class MasteryManager : MonoBehaviour, IUserBlobCallbacks2
 		{
 			return 0;
 		}
-		int tiers = Instance.GetMasteryTierNumberForItem(itemId) + 1;
+		ProtoMastery mastery = Instance.GetMasteryForItem(itemId);
+		int tiers = 0;
+		for (int i = 0; mastery != null && i < Instance.CompletedTierCount(mastery); i++)
+		{
+			if (mastery.tiers[i].boostType == BoostModifierType.BonusSellCoins)
+			{
+				tiers++;
+			}
+		}
 		int percentPerTier = SVProtoDatabase.GetSettingOrDefault("MasteryCoinBonusPercentPerTier", 0);
 		return coins * tiers * percentPerTier / 100;
 	}
@@ -125,7 +133,16 @@ public class MasteryManager : MonoBehaviour, IUserBlobCallbacks2
 		return rate;
 	}
 
-	private void OnDooberCollected(string itemId)
+	/// <summary>A doober's amount landing in the inventory (its grant reasons start with "doober").</summary>
+	private void OnInventoryCurrencyChanged(string reason, string itemId, int amount, string description)
+	{
+		if (amount > 0 && reason != null && reason.StartsWith("doober"))
+		{
+			OnDooberCollected(itemId, amount);
+		}
+	}
+
+	private void OnDooberCollected(string itemId, int amount)
 	{
 		foreach (ProtoMastery mastery in SVProtoDatabase.GetDataByType<ProtoMastery>().Values)
 		{
@@ -143,7 +160,8 @@ public class MasteryManager : MonoBehaviour, IUserBlobCallbacks2
 				_progress.TryGetValue(key, out progress);
 				if (task.itemId == itemId && progress < task.amount)
 				{
-					_progress[key] = ++progress;
+					progress = Math.Min(task.amount, progress + amount);
+					_progress[key] = progress;
 					counted = true;
 				}
 				tierDone &= progress >= task.amount;

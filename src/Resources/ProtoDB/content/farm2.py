@@ -1,6 +1,6 @@
 """The farm2 part's content records (see make_protodb.py for how to write them): the levels, a quest
 chain, a workshop with two recipes and the market item that sells it, land expansions, silo and barn
-storage levels, an orderboard, achievements and mastery tiers. Wheat (the farm part's crop) is
+storage levels, an orderboard, achievements and bread's mastery tiers. Wheat (the farm part's crop) is
 what the bakery bakes with."""
 
 RECORDS = [
@@ -66,6 +66,16 @@ RECORDS = [
     record("loot_ach_baker", "ProtoLootTable", fixedDrops=[{"item": "cash", "amount": 5}, {"item": "nails", "amount": 2}]),
     record("loot_ach_orders", "ProtoLootTable", fixedDrops=[{"item": "cash", "amount": 5}, {"item": "xp", "amount": 10}]),
 
+    # Bread mastery: each tier is done once that much bread has landed in the inventory; the first
+    # tier adds a sell bonus, both pay loot.
+    record("mastery_bread", "ProtoMastery", itemId="bread", groupName="farm2_bakery",
+           tiers=[{"boostType": "BonusSellCoins", "lootTableId": "loot_mastery_bread_1", "rewardIcon": "bread_icon",
+                   "tasks": [{"itemId": "bread", "amount": 2}]},
+                  {"boostType": "Doobers", "lootTableId": "loot_mastery_bread_2", "rewardIcon": "bread_icon",
+                   "tasks": [{"itemId": "bread", "amount": 5}]}]),
+    record("loot_mastery_bread_1", "ProtoLootTable", fixedDrops=[{"item": "coins", "amount": 10}]),
+    record("loot_mastery_bread_2", "ProtoLootTable", fixedDrops=[{"item": "cash", "amount": 2}]),
+
     # The quest chain: bake bread, then harvest wheat, then buy land. Each starts when the one before
     # is complete and pays its rewards into the inventory.
     record("quest_bake_bread", "ProtoQuest", visible=True, autoStart=True, autoSpawn=True, questLine="farm2",
@@ -93,4 +103,5 @@ STRINGS = {
     "CraftingMaxDoobers": "5",
     "CraftingStorageToasterCooldown": "60",
     "WorkshopIngredientBuyoutCap": "20",
+    "MasteryCoinBonusPercentPerTier": "10",
 }
