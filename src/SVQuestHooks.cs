@@ -5,9 +5,9 @@ using UnityEngine;
 /// Joins the game's doings to the quests' tasks. When SVQuestManager raises QuestHooks (at its
 /// Start), the history of each task type is registered and the game's events are heard: each one
 /// adds progress to the listening tasks of its type whose subtype and param it matches.
-///   ResourceChanged: an item of an inventory changed (subtype the inventory, all when empty;
-///     param the item); the change counts, so a goal below zero counts spending. Its history is
-///     the amount held.
+///   ResourceChanged: an item of an inventory changed (subtype the inventory, the currency
+///     inventory when empty; param the item); the change counts, so a goal below zero counts
+///     spending. Its history is the amount held.
 ///   BuildingConstructionComplete: a building of the param's record or group was built; its
 ///     history is how many stand on the farm.
 ///   LandExpansion: the param's expansion (any when empty) was bought; its history is whether it
@@ -72,8 +72,11 @@ public class SVQuestHooks : MonoBehaviour
 		return expansions.IsPurchased(expansionId) ? 1 : 0;
 	}
 
-	/// <summary>Adds amount to every listening task of the type whose subtype and param match.</summary>
-	private static void Progress(QuestTaskType type, string subtype, string param, int amount)
+	/// <summary>
+	/// Adds amount to every listening task of the type whose subtype (defaultSubtype when it names
+	/// none; any when that is null too) and param (any when empty) match.
+	/// </summary>
+	private static void Progress(QuestTaskType type, string subtype, string param, int amount, string defaultSubtype = null)
 	{
 		SVQuestManager quests = SVQuestManager.Instance;
 		if (quests == null || amount == 0)
@@ -82,7 +85,8 @@ public class SVQuestHooks : MonoBehaviour
 		}
 		foreach (ProtoQuestTask task in new List<ProtoQuestTask>(quests.GetTasksByNotificationType(type)))
 		{
-			if ((string.IsNullOrEmpty(task.subtype) || task.subtype == subtype) && (string.IsNullOrEmpty(task.param) || task.param == param))
+			string wanted = string.IsNullOrEmpty(task.subtype) ? defaultSubtype : task.subtype;
+			if ((wanted == null || wanted == subtype) && (string.IsNullOrEmpty(task.param) || task.param == param))
 			{
 				quests.AddProgress(task, amount);
 			}
@@ -91,7 +95,7 @@ public class SVQuestHooks : MonoBehaviour
 
 	private void OnResourceChanged(string inventoryName, string itemName, int amount, int delta, bool updateHud)
 	{
-		Progress(QuestTaskType.ResourceChanged, inventoryName, itemName, delta);
+		Progress(QuestTaskType.ResourceChanged, inventoryName, itemName, delta, "currency");
 	}
 
 	private void OnBuildingConstructionComplete(string itemId)
