@@ -33,9 +33,12 @@ RECORDS = [
            purchaseCosts={"coins": 10}, showInMarket=True, maxInstances=1, marketCategory=1),
     record("nails", "ProtoInventoryItem", icon="nails_icon", showInBarn=True, hardCashPrice=2, sellPrice=5),
 
-    # Land: the first plot is the player's from the start; the one beside it is bought with coins.
+    # Land: the first plot is the player's from the start; the next ones, each beside the one before,
+    # are bought with coins.
     record("expansion_0_0", "ProtoLandExpansion", lootTableId="loot_expansion_0_0"),
     record("expansion_1_0", "ProtoLandExpansion", unlockLevel=1, unlockCoins=30, enforceAdjacency=True,
+           lootTableId="loot_expansion_1_0"),
+    record("expansion_2_0", "ProtoLandExpansion", unlockLevel=1, unlockCoins=60, enforceAdjacency=True,
            lootTableId="loot_expansion_1_0"),
     record("loot_expansion_0_0", "ProtoLootTable"),
     record("loot_expansion_1_0", "ProtoLootTable", fixedDrops=[{"item": "xp", "amount": 5}, {"item": "nails", "amount": 1}]),
