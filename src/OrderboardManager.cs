@@ -142,7 +142,10 @@ public class OrderboardManager : MonoBehaviour, IUserBlobCallbacks2
 		}
 	}
 
-	/// <summary>Delivers the order's goods from the inventory and fills it; false when it is not active or the player lacks them.</summary>
+	/// <summary>
+	/// Delivers the order's goods from the inventory and fills it; false when it is not active or
+	/// the player lacks them.
+	/// </summary>
 	public bool FillOrder(string orderboardId, int orderIndex)
 	{
 		AbstractOrderboard board = GetOrderboard(orderboardId);
