@@ -46,10 +46,12 @@ namespace Game.Tests
 			Assert.IsType<PlayState>(SVGameStateManager.Instance.CurrentState());
 			int level = SVLevelManager.Instance.Level;
 			Assert.True(level > 0);
-			Assert.Equal(new[] { "GameDidLoad", "LootTablesGenerated at level " + level, "loaded with " + Coins() + " coins" }, heard);
+			// A new game starts with the shipped starting inventory.
+			Assert.Equal(new[] { "GameDidLoad", "LootTablesGenerated at level " + level, "loaded with 100 coins" }, heard);
+			Assert.Equal(10, SVPlayer.Instance.GetInventory("currency").GetCount("cash"));
 			Assert.True(SVEntityChunkManager.AllEntitiesLoaded);
 
-			SVPlayer.Instance.GetInventory("currency").Add("coins", 25);
+			SVPlayer.Instance.GetInventory("currency").Remove("coins", 30);
 			File.WriteAllText(Saved("expected"), Coins() + " " + SVGameManager.PlayerID);
 			Assert.True(SVGameManager.Instance.InterruptAndSaveUserBlob());
 		}
@@ -60,7 +62,8 @@ namespace Game.Tests
 			List<string> heard = Listen();
 			GameWorld.Start();
 			GameWorld.Frames(30);
-			// The same player, and the coins were back before the game was announced as loaded.
+			// The same player, and the coins saved (not the starting ones again) were back before the
+			// game was announced as loaded.
 			Assert.Equal(expected[1], SVGameManager.PlayerIDString);
 			Assert.Equal(new[] { "GameDidLoad", "LootTablesGenerated at level " + SVLevelManager.Instance.Level, "loaded with " + expected[0] + " coins" }, heard);
 			Assert.IsType<PlayState>(SVGameStateManager.Instance.CurrentState());
@@ -106,6 +109,54 @@ namespace Game.Tests
 			Assert.True(game3 >= 6);
 			Assert.Equal(engine3, game3);
 			Assert.Equal(game3 / 3, game9);
+		}
+
+		[Fact]
+		public void AClubInviteFromAnotherPlayerReachesTheInvites() { GameWorld.Run(ClubInvite); }
+
+		static void ClubInvite()
+		{
+			GameWorld.Start();
+			// Another player's client posts the invite into this player's invite inbox.
+			Dictionary<string, object> invite = new Dictionary<string, object>
+			{
+				{ "senderPlayerId", "777" }, { "senderName", "Ann" }, { "guildId", "g1" }, { "allianceName", "Sunny Club" },
+			};
+			new SVPrivateMessenger("AllianceInvites_{0}", SVPrivateMessenger.FetchHistoryMode.Last50Messages, null)
+				.SendMessageTo(SVGameManager.PlayerIDString, "", invite);
+			GameWorld.Frames(10);
+
+			Assert.Single(AllianceInviteManager.ReceivedInvites);
+			Assert.Equal("Sunny Club", AllianceInviteManager.ReceivedInvites[0].AllianceName);
+			Assert.Equal(1, AllianceInviteManager.GetUnreadInvitesCount());
+		}
+
+		[Fact]
+		public void TheBoardCameraSeesNoWidgetAndTheUICameraNoPartOfTheFarm() { GameWorld.Run(UIApart); }
+
+		static void UIApart()
+		{
+			GameWorld.Start();
+			// Something on the farm under the middle of the screen, and a button in the middle of the UI.
+			Vector3 middle = new Vector3(Screen.width / 2, Screen.height / 2, 0f);
+			GameObject farm = new GameObject("Farm object");
+			farm.transform.position = SVTouchManager.GroundPositionFromScreen(middle);
+			BoxCollider farmBox = farm.AddComponent<BoxCollider>();
+			GameObject button = NGUITools.AddChild(SVUIManager.Instance.gameObject, new GameObject("Button"));
+			BoxCollider buttonBox = button.AddComponent<BoxCollider>();
+			buttonBox.size = new Vector3(100f, 100f, 0f);
+			Assert.Equal(LayerMask.NameToLayer("UI"), button.layer);
+
+			RaycastHit hit;
+			Ray board = Camera.main.ScreenPointToRay(middle);
+			Assert.True(farmBox.Raycast(board, out hit, float.MaxValue));
+			Assert.False(buttonBox.Raycast(board, out hit, float.MaxValue));
+			Ray ui = SVUIManager.Instance.HudCamera.ScreenPointToRay(middle);
+			Assert.True(buttonBox.Raycast(ui, out hit, float.MaxValue));
+			Assert.False(farmBox.Raycast(ui, out hit, float.MaxValue));
+			// A button at the UI's corner is at the screen's corner.
+			button.transform.localPosition = new Vector3(-590f, 310f, 0f);
+			Assert.True(buttonBox.Raycast(SVUIManager.Instance.HudCamera.ScreenPointToRay(new Vector3(50f, Screen.height - 50f, 0f)), out hit, float.MaxValue));
 		}
 
 		[Fact]
