@@ -50,10 +50,27 @@ public class LandExpansionManager : MonoBehaviour, IUserBlobCallbacks2
 			expansion.position = new Vector3((expansion.x + 0.5f) * _cellsPerTile, 0f, (expansion.y + 0.5f) * _cellsPerTile);
 			expansion.dc_plotContains = expansion.dc_plotContains ?? string.Empty;
 		}
+		SVTouchManager.Gesture += OnGesture;
+	}
+
+	/// <summary>A tap on the open ground of a plot that is not the player's opens its locked panel.</summary>
+	private void OnGesture(SVGestureEvent gesture)
+	{
+		if (!(gesture is SVTapEvent) || gesture.Target != null || gesture.Handled || SVGameManager.VisitMode)
+		{
+			return;
+		}
+		ProtoLandExpansion expansion = GetLandExpansion(GetId(SVTouchManager.GroundPositionFromScreen(gesture.Position)));
+		if (expansion != null && !IsPurchased(expansion.id))
+		{
+			gesture.Handled = true;
+			ShowPurchaseDialog(expansion);
+		}
 	}
 
 	private void OnDestroy()
 	{
+		SVTouchManager.Gesture -= OnGesture;
 		if (Instance == this)
 		{
 			Instance = null;

@@ -4,7 +4,7 @@ using UnityEngine;
 /// <summary>
 /// The silo building: whether it stands on the farm (set when a silo is placed), whether its
 /// construction is done (when a silo that needs none is placed, or its construction completes),
-/// and its upgrade level, kept in the player's blob.
+/// and its upgrade level, kept in the player's blob. A tap on a built silo opens its storage.
 /// </summary>
 public class SiloManager : MonoBehaviour, IUserBlobCallbacks2
 {
@@ -46,6 +46,18 @@ public class SiloManager : MonoBehaviour, IUserBlobCallbacks2
 		SVGameManager.Instance.RegisterComponentForUserBlob(this, null);
 		SVEngineNotifications.PlacementDone += OnPlacementDone;
 		SVGameNotifications.BuildingConstructionComplete += OnBuildingConstructionComplete;
+		SVTouchManager.Gesture += OnGesture;
+	}
+
+	private void OnGesture(SVGestureEvent gesture)
+	{
+		SVDataScript data = gesture.Target == null ? null : gesture.Target.GetComponentInParent<SVDataScript>();
+		if (gesture is SVTapEvent && !gesture.Handled && _built && data != null && data.ProtoInstanceName == kSiloProtoId && !SVGameManager.VisitMode)
+		{
+			gesture.Handled = true;
+			SVUIManager.Instance.OpenDialogByName("Silo-New");
+			SVGameNotifications.RaiseOpenStorageUI(FarmStorageType.Silo);
+		}
 	}
 
 	private void OnPlacementDone(GameObject entity, bool success)
@@ -74,6 +86,7 @@ public class SiloManager : MonoBehaviour, IUserBlobCallbacks2
 	{
 		SVEngineNotifications.PlacementDone -= OnPlacementDone;
 		SVGameNotifications.BuildingConstructionComplete -= OnBuildingConstructionComplete;
+		SVTouchManager.Gesture -= OnGesture;
 		if (Instance == this)
 		{
 			Instance = null;

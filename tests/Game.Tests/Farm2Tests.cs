@@ -18,22 +18,17 @@ namespace Game.Tests
 			Currency.ForceSet(item, amount);
 		}
 
-		// A tap on a board object: the gesture its touch behaviours get from the touch manager.
+		// A finger's tap on the screen where the farm's camera sees the point.
+		static void Tap(Vector3 position)
+		{
+			Vector3 p = Camera.main.WorldToScreenPoint(position);
+			Input.Tap(p.x, p.y);
+			GameWorld.Frames(3);
+		}
+
 		static void Tap(GameObject go)
 		{
-			SVTapEvent tap = new SVTapEvent(new TapGesture { Position = Vector2.zero });
-			for (Transform t = go.transform; t != null; t = t.parent)
-			{
-				foreach (SVTouchBehavior behavior in t.GetComponents<SVTouchBehavior>())
-				{
-					if (behavior.isActiveAndEnabled && behavior.OnTouch(tap))
-					{
-						GameWorld.Frames(3);
-						return;
-					}
-				}
-			}
-			GameWorld.Frames(3);
+			Tap(go.transform.position);
 		}
 
 		// A tap on a button of the UI.
@@ -72,15 +67,15 @@ namespace Game.Tests
 		{
 			GameWorld.Start();
 			Hold("coins", 10);
-			BuyAndPlace("Silo_01");
+			GameObject silo = BuyAndPlace("Silo_01");
 			Assert.True(SiloManager.Instance.isSiloPlaced());
 			Assert.True(SiloManager.Instance.isSiloBuilt());
 			Hold("nails", 1);
 			List<FarmStorageType> upgraded = new List<FarmStorageType>();
 			SVGameNotifications.StorageUpgrade += type => upgraded.Add(type);
 
-			StorageUpgradeDialog dialog = SVUIManager.Instance.OpenDialogByName("Silo-New").GetComponent<StorageUpgradeDialog>();
-			GameWorld.Frames(2);
+			Tap(silo);
+			StorageUpgradeDialog dialog = Open<StorageUpgradeDialog>();
 			Assert.Equal("1/2", dialog.Guide.UpgradeRequirements[0].CountLabel.text);
 
 			// One nail of two: the silo stays as it is and the missing nail is offered.
