@@ -3,7 +3,7 @@ using UnityEngine;
 
 /// <summary>
 /// The stack of game states: the top one is current, and the default state is current when the
-/// stack is empty.
+/// stack is empty; the default state is entered once the game has loaded.
 /// </summary>
 public class SVGameStateManager : MonoBehaviour
 {
@@ -16,13 +16,23 @@ public class SVGameStateManager : MonoBehaviour
 	private void Awake()
 	{
 		Instance = this;
+		SVEngineNotifications.GameDidLoad += OnGameDidLoad;
 	}
 
 	private void OnDestroy()
 	{
+		SVEngineNotifications.GameDidLoad -= OnGameDidLoad;
 		if (Instance == this)
 		{
 			Instance = null;
+		}
+	}
+
+	private void OnGameDidLoad()
+	{
+		if (stack.Count == 0 && defaultGameState != null)
+		{
+			defaultGameState.OnEnterState();
 		}
 	}
 

@@ -14,18 +14,17 @@ public class SVHudResourceDisplay : MonoBehaviour, ISVHudResourceDisplay
 
 	public int Amount { get; private set; }
 
-	/// <summary>Shows totalAmount plus deltaAmount; a negative total means the amount shown now.</summary>
+	/// <summary>
+	/// Shows totalAmount (the new count, deltaAmount being the change that led to it); a negative
+	/// total means the amount shown now plus deltaAmount.
+	/// </summary>
 	public void SetDisplayAmount(string resource, int totalAmount, int deltaAmount)
 	{
 		if (!DisplaysResource(resource))
 		{
 			return;
 		}
-		if (totalAmount < 0)
-		{
-			totalAmount = Amount;
-		}
-		Amount = totalAmount + deltaAmount;
+		Amount = totalAmount < 0 ? Amount + deltaAmount : totalAmount;
 		if (AmountLabel != null)
 		{
 			AmountLabel.text = Amount.ToString();

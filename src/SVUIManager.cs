@@ -49,6 +49,8 @@ public class SVUIManager : MonoBehaviour
 
 	public SVHud CurrentHud { get; private set; }
 
+	private GameObject _currentHudPrefab;
+
 	private void Awake()
 	{
 		Instance = this;
@@ -355,9 +357,20 @@ public class SVUIManager : MonoBehaviour
 		box.size = FullScreenDimensions;
 	}
 
-	/// <summary>Replaces the HUD with a copy of prefab.</summary>
+	/// <summary>
+	/// Replaces the HUD with a copy of prefab; with no prefab, of the default state's HUD. The HUD
+	/// stays when it is already a copy of that prefab.
+	/// </summary>
 	public void SwitchHUD(GameObject prefab)
 	{
+		if (prefab == null && SVGameStateManager.Instance != null && SVGameStateManager.Instance.defaultGameState != null)
+		{
+			prefab = SVGameStateManager.Instance.defaultGameState.HudPrefab;
+		}
+		if (prefab == null || (CurrentHud != null && prefab == _currentHudPrefab))
+		{
+			return;
+		}
 		if (CurrentHud != null)
 		{
 			GameObject old = CurrentHud.gameObject;
@@ -366,6 +379,7 @@ public class SVUIManager : MonoBehaviour
 		}
 		GameObject hud = NGUITools.AddChild(HudRoot != null ? HudRoot : gameObject, prefab);
 		CurrentHud = hud != null ? hud.GetComponent<SVHud>() : null;
+		_currentHudPrefab = prefab;
 	}
 
 	/// <summary>The atlas named atlasName, or with no name the first atlas that holds the sprite.</summary>

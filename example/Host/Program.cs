@@ -85,5 +85,19 @@ static class Program
         {
             new GameObject(manager.Name).AddComponent(manager);
         }
+
+        // The views' fields: the HUD of each state that has one, the doober and its panel, the icon
+        // atlas, the timer pick and the pick window, prefabs from Resources as the scene references them.
+        SVUIManager ui = GameObject.FindObjectOfType<SVUIManager>();
+        ui.DooberPrefab = Resources.Load<GameObject>("UIPrefabFolder/Doober");
+        ui.DooberPanel = new GameObject("DooberPanel");
+        ui.DooberPanel.transform.parent = ui.transform;
+        ui.Atlases.Add(Resources.Load<UIAtlas>("Atlases/IconAtlas"));
+        GameObject.FindObjectOfType<PlayState>().HudPrefab = Resources.Load<GameObject>("HUD/Hud");
+        GameObject.FindObjectOfType<VisitState>().HudPrefab = Resources.Load<GameObject>("HUD/VisitHud");
+        GameObject.FindObjectOfType<MiniHudState>().HudPrefab = Resources.Load<GameObject>("HUD/MiniHud");
+        GameObject.FindObjectOfType<SVGameStateManager>().defaultGameState = GameObject.FindObjectOfType<PlayState>();
+        GameObject.FindObjectOfType<SVGuitarPickManager>().PickPrefab = Resources.Load<GameObject>("UIPrefabFolder/GuitarPick");
+        GameObject.FindObjectOfType<PickWindowManager>().PickWindowPrefab = Resources.Load<PickWindow>("UIPrefabFolder/PickWindow");
     }
 }

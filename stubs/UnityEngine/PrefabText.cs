@@ -8,7 +8,9 @@
 //   <member> = <value>       sets a field or property of the current component: numbers, true/false,
 //                            enum names, "quoted text" or bare text, vectors/colours as "x y z [w]", null,
 //                            @<path> for an object of the prefab (its GameObject, or the component of the
-//                            member's type on it; @<path>:<Type> names the component), [a, b, ...] for
+//                            member's type on it; @<path>:<Type> names the component), &<asset path> for
+//                            another asset of the Resources folder (a prefab's GameObject, or the component
+//                            of the member's type on its root; null when there is none), [a, b, ...] for
 //                            arrays and lists, { field = value; field = value } for a [Serializable] class
 //                            or struct, [time value inTangent outTangent, ...] for an AnimationCurve and
 //                            "<name> <length in seconds>" for an AnimationClip.
@@ -173,6 +175,7 @@ namespace UnityEngine
                 return list;
             }
             if (text.StartsWith("@")) return Reference(text.Substring(1), type, byPath);
+            if (text.StartsWith("&")) return Resources.Load(text.Substring(1).Trim(), type);
             if (type == typeof(string))
             {
                 if (text.Length >= 2 && text.StartsWith("\"") && text.EndsWith("\""))
