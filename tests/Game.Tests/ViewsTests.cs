@@ -1,0 +1,177 @@
+using System.Collections.Generic;
+using UnityEngine;
+using Xunit;
+
+namespace Game.Tests
+{
+	// The views: the HUD of each game state, rewards that fly to it (doobers), timer picks and their
+	// pay prompt, and the generic dialogs, each reached from the start as a player reaches it.
+	public class ViewsTests
+	{
+		static SVInventory Currency { get { return SVPlayer.Instance.GetInventory("currency"); } }
+
+		static SVInventory Doobers { get { return SVPlayer.Instance.GetInventory("doobers"); } }
+
+		static int Shown(string resource)
+		{
+			return SVUIManager.Instance.CurrentHud.GetHudDisplayForResourceName(resource).Amount;
+		}
+
+		[Fact]
+		public void ARewardFliesToTheHudAndLandsInTheInventory() { GameWorld.Run(RewardLands); }
+
+		static void RewardLands()
+		{
+			GameWorld.Start();
+			Assert.Equal("Hud(Clone)", SVUIManager.Instance.CurrentHud.name);
+
+			// A coin reward, tapped, and xp shared among two doobers, left to collect themselves.
+			GameObject coins = UIHelper.DooberReward("coins", 25, Vector3.zero);
+			SVUIManager.Instance.SprayDoobersForResource("xp", 7, 2, new Vector3(2f, 0f, 1f));
+			GameObject unknown = UIHelper.DooberReward("no_such_item", 3, Vector3.zero);
+			GameWorld.Frames(2);
+			Assert.Equal(25, Doobers.GetCount("coins"));
+			Assert.Equal(7, Doobers.GetCount("xp"));
+			Assert.Equal(0, Currency.GetCount("coins"));
+			Assert.True(unknown == null);
+			Assert.Equal(0, Doobers.GetCount("no_such_item"));
+
+			Assert.True(UICamera.Click(coins));
+			GameWorld.Frames(30);
+			Assert.Equal(25, Currency.GetCount("coins"));
+			Assert.Equal(25, Shown("coins"));
+			Assert.Equal(0, Doobers.GetCount("coins"));
+			Assert.True(coins == null);
+
+			SVUIManager.Instance.SprayDoobersForResource("xp", 5, 1, Vector3.zero);
+			GameWorld.Frames(150);
+			Assert.Equal(12, Currency.GetCount("xp"));
+			Assert.Equal(12, Shown("xp"));
+			Assert.Equal(0, Doobers.GetCount("xp"));
+		}
+
+		[Fact]
+		public void EachGameStateShowsItsHud() { GameWorld.Run(StatesShowTheirHud); }
+
+		static void StatesShowTheirHud()
+		{
+			GameWorld.Start();
+			SVGameStateManager states = SVGameStateManager.Instance;
+			Assert.Same(PlayState.Instance, states.CurrentState());
+			SVHud farmHud = SVUIManager.Instance.CurrentHud;
+			Assert.Equal("Hud(Clone)", farmHud.name);
+			Currency.Add("coins", 40, "test");
+			Assert.Equal(40, Shown("coins"));
+
+			// A neighbour's farm: its HUD, and its home button back to the farm's.
+			NeighborVisitManager.GotoVisitState();
+			GameWorld.Frames(1);
+			Assert.Equal("VisitHud(Clone)", SVUIManager.Instance.CurrentHud.name);
+			Assert.True(farmHud == null);
+			Assert.True(UICamera.Click(HUD.getHUDElementByName("btn-home")));
+			GameWorld.Frames(1);
+			Assert.Same(PlayState.Instance, states.CurrentState());
+			Assert.Equal("Hud(Clone)", SVUIManager.Instance.CurrentHud.name);
+			Assert.Equal(40, Shown("coins"));
+
+			// A full-screen panel's mini HUD; a state without a HUD of its own keeps the farm's.
+			states.PushGameState(MiniHudState.Instance);
+			Assert.Equal("MiniHud(Clone)", SVUIManager.Instance.CurrentHud.name);
+			states.PopGameState(MiniHudState.Instance);
+			SVHud back = SVUIManager.Instance.CurrentHud;
+			Assert.Equal("Hud(Clone)", back.name);
+			states.PushGameState(MarketState.Instance);
+			Assert.Same(back, SVUIManager.Instance.CurrentHud);
+		}
+
+		// The plainest timed task, joined to its FastFinish as TimeConstructionStage joins its own: a
+		// tap on the pick opens the pay prompt, whose button pays with gems.
+		class TimedTask
+		{
+			public FastFinish FastFinish;
+			public bool Finished;
+			public int Paid = -1;
+
+			public TimedTask(string name, int secondsLeft)
+			{
+				FastFinish = new GameObject(name).AddComponent<FastFinish>();
+				long end = SVTime.CurrentUnix() + secondsLeft;
+				FastFinish.Setup(GameProtoDatabase.GetHardCostCurrencyName(), 0);
+				FastFinish.SetupPick(FastFinish.transform, "ShieldCraftable_02_Icon", () => FastFinish.ShowFastFinishPrompt(), null);
+				FastFinish.IsIdle = (out bool idle) => idle = Finished;
+				FastFinish.GetTime = (out int duration, out long endTime) => { duration = 2 * secondsLeft; endTime = end; };
+				FastFinish.OnFastFinish = (left, total, cost) => { Finished = true; Paid = cost; };
+			}
+
+			// Taps the pick and then the prompt's pay button; the prompt's cost label, read between.
+			public string TapPickAndPay()
+			{
+				Assert.True(UICamera.Click(FastFinish.Pick.gameObject));
+				GameWorld.Frames(1);
+				Assert.Null(FastFinish.Pick);
+				PickWindow window = Object.FindObjectOfType<PickWindow>();
+				string cost = UIHelper.FindInChildren(window.gameObject, "lbl-FinishForY").GetComponent<UILabel>().text;
+				Assert.True(UICamera.Click(UIHelper.FindInChildren(window.gameObject, "btn-action")));
+				GameWorld.Frames(2);
+				Assert.Null(Object.FindObjectOfType<PickWindow>());
+				return cost;
+			}
+		}
+
+		[Fact]
+		public void ARunningTimerShowsItsPickAndIsRushedWithGems() { GameWorld.Run(TimerRushed); }
+
+		static void TimerRushed()
+		{
+			GameWorld.Start();
+			Currency.Add("cash", 5, "test");
+			TimedTask task = new TimedTask("Task", 90 * 60);
+			GameWorld.Frames(2);
+			SVGuitarPick pick = task.FastFinish.Pick;
+			Assert.Equal("ShieldCraftable_02_Icon", pick.Icon.spriteName);
+			Assert.InRange(pick.Progress.value, 0.49f, 0.51f);
+
+			Assert.Equal("FastFinish_Finish", task.TapPickAndPay());
+			Assert.True(task.Finished);
+			Assert.Equal(2, task.Paid);
+			Assert.Equal(3, Currency.GetCount("cash"));
+
+			// Too few gems: nothing is paid and the task runs on, its pick back over it.
+			TimedTask dear = new TimedTask("Dear", 5 * 60 * 60);
+			GameWorld.Frames(2);
+			dear.TapPickAndPay();
+			Assert.False(dear.Finished);
+			Assert.Equal(3, Currency.GetCount("cash"));
+			GameWorld.Frames(2);
+			Assert.NotNull(dear.FastFinish.Pick);
+		}
+
+		[Fact]
+		public void TheMultifunctionDialogAnswersItsButtonsAndTheBackButton() { GameWorld.Run(MultifunctionDialog); }
+
+		static void MultifunctionDialog()
+		{
+			GameWorld.Start();
+			List<int> pressed = new List<int>();
+			SVGenericMultifunctionDialog dialog = SVGenericMultifunctionDialog.OpenLocalizedWithRedButton("Title", "Body", true, "No", "Yes");
+			dialog.SetButtonCallbacks(() => pressed.Add(0), () => pressed.Add(1));
+			Assert.True(dialog.Buttons[1].gameObject.activeSelf);
+			Assert.False(dialog.Buttons[2].gameObject.activeSelf);
+			dialog.SwitchToWaiting();
+			UICamera.Click(dialog.Buttons[0].gameObject);
+			Assert.Empty(pressed);
+			dialog.SwitchToReady();
+			Assert.True(UICamera.Click(dialog.Buttons[0].gameObject));
+			Assert.Equal(new[] { 0 }, pressed);
+			Assert.True(SVUIManager.Instance.AnyOpenDialogs());
+
+			// The hardware back button presses its button and closes the dialog.
+			dialog.HardwareBackButtonIndex = 1;
+			BackButtonFlags flags = new BackButtonFlags();
+			dialog.OnHardwareBackButtonPressed(ref flags);
+			GameWorld.Frames(1);
+			Assert.Equal(new[] { 0, 1 }, pressed);
+			Assert.False(SVUIManager.Instance.AnyOpenDialogs());
+		}
+	}
+}
