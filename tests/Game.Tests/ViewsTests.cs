@@ -74,13 +74,16 @@ namespace Game.Tests
 			Assert.Equal("Hud(Clone)", SVUIManager.Instance.CurrentHud.name);
 			Assert.Equal(40, Shown("coins"));
 
-			// A full-screen panel's mini HUD; a state without a HUD of its own keeps the farm's.
+			// A full-screen panel's mini HUD; the market, a state without a HUD of its own, keeps the farm's.
 			states.PushGameState(MiniHudState.Instance);
 			Assert.Equal("MiniHud(Clone)", SVUIManager.Instance.CurrentHud.name);
 			states.PopGameState(MiniHudState.Instance);
 			SVHud back = SVUIManager.Instance.CurrentHud;
 			Assert.Equal("Hud(Clone)", back.name);
-			states.PushGameState(MarketState.Instance);
+			Assert.True(UICamera.Click(HUD.getHUDElementByName("btn-market")));
+			GameWorld.Frames(2);
+			Assert.True(SVUIManager.isDialogOpen("Market"));
+			Assert.Same(MarketState.Instance, states.CurrentState());
 			Assert.Same(back, SVUIManager.Instance.CurrentHud);
 		}
 
@@ -144,6 +147,25 @@ namespace Game.Tests
 			Assert.Equal(3, Currency.GetCount("cash"));
 			GameWorld.Frames(2);
 			Assert.NotNull(dear.FastFinish.Pick);
+		}
+
+		[Fact]
+		public void AnActionWaitsOnTheGenericDialog() { GameWorld.Run(ActionWaitsOnDialog); }
+
+		static void ActionWaitsOnDialog()
+		{
+			GameWorld.Start();
+			bool done = false;
+			SVActionSequence sequence = SVActionManager.Instance.StartSequence(new[] { new SVProtoAction { actionType = "ShowDebugDialogAction", param1 = "Hello" } });
+			sequence.OnComplete += s => done = true;
+			GameWorld.Frames(5);
+			SVGenericDialog dialog = SVUIManager.Instance.GetOpenDialogByType<SVGenericDialog>();
+			Assert.Equal("Hello", dialog.BodyLabel.text);
+			Assert.False(done);
+			Assert.True(UICamera.Click(dialog.Button.gameObject));
+			GameWorld.Frames(5);
+			Assert.True(done);
+			Assert.False(SVUIManager.Instance.AnyOpenDialogs());
 		}
 
 		[Fact]
