@@ -5,6 +5,9 @@ RECORDS = [
     record("coins", "ProtoInventoryItem", icon="coins_icon"),
     record("cash", "ProtoInventoryItem", icon="cash_icon"),
     record("xp", "ProtoInventoryItem", icon="xp_icon"),
+    # Whether a gem spend asks for confirmation first (InventoryHelper.ConfirmCurrencyDeduction asks
+    # in variant 2); the players who are not in it do not.
+    record("tt_key_spend_confirmation", "ProtoEosExperiment", defaultValue="control"),
 ]
 
 # SVDoober shows the soft currency with this sprite; FastFinish's pick shows this one by default.
