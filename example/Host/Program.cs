@@ -122,9 +122,11 @@ static class Program
         ((SVGameStateManager)scene[typeof(SVGameStateManager)]).defaultGameState = (PlayState)scene[typeof(PlayState)];
         ((SVUIManager)scene[typeof(SVUIManager)]).HudCamera = uiCameraComponent;
 
-        // The views' fields: the HUD of each state that has one, the doober and its panel, the icon
-        // atlas, the timer pick and the pick window, prefabs from Resources as the scene references them.
+        // The UI under its root, and the views' fields: the HUD of each state that has one, the doober and
+        // its panel, the icon atlas, the timer pick and the pick window, prefabs from Resources as the
+        // scene references them.
         SVUIManager ui = (SVUIManager)scene[typeof(SVUIManager)];
+        ui.transform.parent = new GameObject("UI Root").AddComponent<UIRoot>().transform;
         ui.DooberPrefab = Resources.Load<GameObject>("UIPrefabFolder/Doober");
         ui.DooberPanel = new GameObject("DooberPanel");
         ui.DooberPanel.transform.parent = ui.transform;

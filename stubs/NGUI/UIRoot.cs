@@ -1,5 +1,6 @@
 // A small replacement of the NGUI widget library's UIRoot, written from its callers: the top of the UI
-// tree, which sets how many UI units the screen is high.
+// tree, which sets how many UI units the screen is high: as NGUI's does, it scales itself so that
+// activeHeight UI units fill the two world units that an orthographic UI camera of size 1 shows.
 using UnityEngine;
 
 public class UIRoot : MonoBehaviour
@@ -23,5 +24,13 @@ public class UIRoot : MonoBehaviour
 			if (scalingStyle == Scaling.FixedSize) return manualHeight;
 			return Mathf.Clamp(Screen.height, minimumHeight, maximumHeight);
 		}
+	}
+
+	void Awake() { Update(); }
+
+	void Update()
+	{
+		float size = 2f / activeHeight;
+		transform.localScale = new Vector3(size, size, size);
 	}
 }
