@@ -476,8 +476,18 @@ public class SVUIManager : MonoBehaviour
 		{
 			return null;
 		}
-		GameObject go = onUI && DooberPanel != null ? NGUITools.AddChild(DooberPanel, prefab) : Instantiate<GameObject>(prefab);
-		go.transform.position = position;
+		GameObject go = NGUITools.AddChild(DooberPanel != null ? DooberPanel : gameObject, prefab);
+		if (onUI)
+		{
+			go.transform.position = position;
+		}
+		else
+		{
+			// A doober on the map shows on the UI over a marker left at position, which goes with it.
+			GameObject marker = new GameObject("DooberTarget");
+			marker.transform.position = position;
+			go.GetComponent<SVUIFollowTarget>().Target = marker.transform;
+		}
 		SVDoober doober = go.GetComponent<SVDoober>();
 		doober.ResourceType = resourceType;
 		doober.Amount = amount;

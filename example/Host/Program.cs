@@ -116,6 +116,7 @@ static class Program
         Camera uiCameraComponent = uiCamera.AddComponent<Camera>();
         uiCameraComponent.orthographic = true;
         uiCameraComponent.orthographicSize = 1f;
+        uiCameraComponent.nearClipPlane = -10f; // NGUI's UI camera sees the UI that lies at its own depth
         uiCamera.AddComponent<UICamera>();
 
         // The fields that the scene sets on its objects.
@@ -127,9 +128,11 @@ static class Program
         // scene references them.
         SVUIManager ui = (SVUIManager)scene[typeof(SVUIManager)];
         ui.transform.parent = new GameObject("UI Root").AddComponent<UIRoot>().transform;
+        ui.gameObject.layer = LayerMask.NameToLayer("UI");
         ui.DooberPrefab = Resources.Load<GameObject>("UIPrefabFolder/Doober");
         ui.DooberPanel = new GameObject("DooberPanel");
         ui.DooberPanel.transform.parent = ui.transform;
+        ui.DooberPanel.layer = ui.gameObject.layer;
         ui.Atlases.Add(Resources.Load<UIAtlas>("Atlases/IconAtlas"));
         ((PlayState)scene[typeof(PlayState)]).HudPrefab = Resources.Load<GameObject>("HUD/Hud");
         ((VisitState)scene[typeof(VisitState)]).HudPrefab = Resources.Load<GameObject>("HUD/VisitHud");
