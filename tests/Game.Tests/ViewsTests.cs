@@ -24,6 +24,8 @@ namespace Game.Tests
 		{
 			GameWorld.Start();
 			Assert.Equal("Hud(Clone)", SVUIManager.Instance.CurrentHud.name);
+			int coinsBefore = Currency.GetCount("coins"), xpBefore = Currency.GetCount("xp");
+			Assert.Equal(coinsBefore, Shown("coins"));
 
 			// A coin reward, tapped, and xp shared among two doobers, left to collect themselves.
 			GameObject coins = UIHelper.DooberReward("coins", 25, Vector3.zero);
@@ -32,21 +34,21 @@ namespace Game.Tests
 			GameWorld.Frames(2);
 			Assert.Equal(25, Doobers.GetCount("coins"));
 			Assert.Equal(7, Doobers.GetCount("xp"));
-			Assert.Equal(0, Currency.GetCount("coins"));
+			Assert.Equal(coinsBefore, Currency.GetCount("coins"));
 			Assert.True(unknown == null);
 			Assert.Equal(0, Doobers.GetCount("no_such_item"));
 
 			Assert.True(UICamera.Click(coins));
 			GameWorld.Frames(30);
-			Assert.Equal(25, Currency.GetCount("coins"));
-			Assert.Equal(25, Shown("coins"));
+			Assert.Equal(coinsBefore + 25, Currency.GetCount("coins"));
+			Assert.Equal(coinsBefore + 25, Shown("coins"));
 			Assert.Equal(0, Doobers.GetCount("coins"));
 			Assert.True(coins == null);
 
 			SVUIManager.Instance.SprayDoobersForResource("xp", 5, 1, Vector3.zero);
 			GameWorld.Frames(150);
-			Assert.Equal(12, Currency.GetCount("xp"));
-			Assert.Equal(12, Shown("xp"));
+			Assert.Equal(xpBefore + 12, Currency.GetCount("xp"));
+			Assert.Equal(xpBefore + 12, Shown("xp"));
 			Assert.Equal(0, Doobers.GetCount("xp"));
 		}
 
@@ -61,7 +63,8 @@ namespace Game.Tests
 			SVHud farmHud = SVUIManager.Instance.CurrentHud;
 			Assert.Equal("Hud(Clone)", farmHud.name);
 			Currency.Add("coins", 40, "test");
-			Assert.Equal(40, Shown("coins"));
+			int coins = Currency.GetCount("coins");
+			Assert.Equal(coins, Shown("coins"));
 
 			// A neighbour's farm: its HUD, and its home button back to the farm's.
 			NeighborVisitManager.GotoVisitState();
@@ -72,7 +75,7 @@ namespace Game.Tests
 			GameWorld.Frames(1);
 			Assert.Same(PlayState.Instance, states.CurrentState());
 			Assert.Equal("Hud(Clone)", SVUIManager.Instance.CurrentHud.name);
-			Assert.Equal(40, Shown("coins"));
+			Assert.Equal(coins, Shown("coins"));
 
 			// A full-screen panel's mini HUD; the market, a state without a HUD of its own, keeps the farm's.
 			states.PushGameState(MiniHudState.Instance);
@@ -127,7 +130,7 @@ namespace Game.Tests
 		static void TimerRushed()
 		{
 			GameWorld.Start();
-			Currency.Add("cash", 5, "test");
+			Currency.ForceSet("cash", 5);
 			TimedTask task = new TimedTask("Task", 90 * 60);
 			GameWorld.Frames(2);
 			SVGuitarPick pick = task.FastFinish.Pick;
