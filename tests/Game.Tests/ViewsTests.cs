@@ -17,6 +17,14 @@ namespace Game.Tests
 			return SVUIManager.Instance.CurrentHud.GetHudDisplayForResourceName(resource).Amount;
 		}
 
+		// A finger's tap on what the UI camera shows of the object's collider.
+		static void Touch(GameObject go)
+		{
+			Vector3 p = UICamera.mainCamera.WorldToScreenPoint(go.GetComponent<Collider>().bounds.center);
+			Input.Tap(p.x, p.y);
+			GameWorld.Frames(2);
+		}
+
 		[Fact]
 		public void ARewardFliesToTheHudAndLandsInTheInventory() { GameWorld.Run(RewardLands); }
 
@@ -38,7 +46,7 @@ namespace Game.Tests
 			Assert.True(unknown == null);
 			Assert.Equal(0, Doobers.GetCount("no_such_item"));
 
-			Assert.True(UICamera.Click(coins));
+			Touch(coins);
 			GameWorld.Frames(30);
 			Assert.Equal(coinsBefore + 25, Currency.GetCount("coins"));
 			Assert.Equal(coinsBefore + 25, Shown("coins"));
@@ -71,7 +79,7 @@ namespace Game.Tests
 			GameWorld.Frames(1);
 			Assert.Equal("VisitHud(Clone)", SVUIManager.Instance.CurrentHud.name);
 			Assert.True(farmHud == null);
-			Assert.True(UICamera.Click(HUD.getHUDElementByName("btn-home")));
+			Touch(HUD.getHUDElementByName("btn-home"));
 			GameWorld.Frames(1);
 			Assert.Same(PlayState.Instance, states.CurrentState());
 			Assert.Equal("Hud(Clone)", SVUIManager.Instance.CurrentHud.name);
@@ -81,10 +89,10 @@ namespace Game.Tests
 			states.PushGameState(MiniHudState.Instance);
 			Assert.Equal("MiniHud(Clone)", SVUIManager.Instance.CurrentHud.name);
 			states.PopGameState(MiniHudState.Instance);
+			GameWorld.Frames(1);
 			SVHud back = SVUIManager.Instance.CurrentHud;
 			Assert.Equal("Hud(Clone)", back.name);
-			Assert.True(UICamera.Click(HUD.getHUDElementByName("btn-market")));
-			GameWorld.Frames(2);
+			Touch(HUD.getHUDElementByName("btn-market"));
 			Assert.True(SVUIManager.isDialogOpen("Market"));
 			Assert.Same(MarketState.Instance, states.CurrentState());
 			Assert.Same(back, SVUIManager.Instance.CurrentHud);
@@ -112,13 +120,11 @@ namespace Game.Tests
 			// Taps the pick and then the prompt's pay button; the prompt's cost label, read between.
 			public string TapPickAndPay()
 			{
-				Assert.True(UICamera.Click(FastFinish.Pick.gameObject));
-				GameWorld.Frames(1);
+				Touch(FastFinish.Pick.gameObject);
 				Assert.Null(FastFinish.Pick);
 				PickWindow window = Object.FindObjectOfType<PickWindow>();
 				string cost = UIHelper.FindInChildren(window.gameObject, "lbl-FinishForY").GetComponent<UILabel>().text;
-				Assert.True(UICamera.Click(UIHelper.FindInChildren(window.gameObject, "btn-action")));
-				GameWorld.Frames(2);
+				Touch(UIHelper.FindInChildren(window.gameObject, "btn-action"));
 				Assert.Null(Object.FindObjectOfType<PickWindow>());
 				return cost;
 			}
@@ -153,6 +159,35 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void ThePlayersOfTheSpendConfirmationGroupConfirmTheRushFirst() { GameWorld.Run(RushConfirmed); }
+
+		static void RushConfirmed()
+		{
+			Wellezo.Zdk.Services.Common.Experiments.Assign("tt_key_spend_confirmation", "variant2");
+			GameWorld.Start();
+			Currency.ForceSet("cash", 5);
+			TimedTask task = new TimedTask("Task", 90 * 60);
+			GameWorld.Frames(2);
+
+			// Declined: nothing is paid and the task runs on.
+			task.TapPickAndPay();
+			SpendConfirmDialog confirm = SVUIManager.Instance.GetOpenDialogByType<SpendConfirmDialog>();
+			Assert.Equal(5, Currency.GetCount("cash"));
+			Touch(UIHelper.FindInChildren(confirm.gameObject, "btn-cancel"));
+			Assert.False(SVUIManager.Instance.AnyOpenDialogs());
+			Assert.False(task.Finished);
+			Assert.Equal(5, Currency.GetCount("cash"));
+
+			// Confirmed: paid and finished.
+			GameWorld.Frames(2);
+			task.TapPickAndPay();
+			confirm = SVUIManager.Instance.GetOpenDialogByType<SpendConfirmDialog>();
+			Touch(UIHelper.FindInChildren(confirm.gameObject, "btn-confirm"));
+			Assert.True(task.Finished);
+			Assert.Equal(3, Currency.GetCount("cash"));
+		}
+
+		[Fact]
 		public void AnActionWaitsOnTheGenericDialog() { GameWorld.Run(ActionWaitsOnDialog); }
 
 		static void ActionWaitsOnDialog()
@@ -165,8 +200,8 @@ namespace Game.Tests
 			SVGenericDialog dialog = SVUIManager.Instance.GetOpenDialogByType<SVGenericDialog>();
 			Assert.Equal("Hello", dialog.BodyLabel.text);
 			Assert.False(done);
-			Assert.True(UICamera.Click(dialog.Button.gameObject));
-			GameWorld.Frames(5);
+			Touch(dialog.Button.gameObject);
+			GameWorld.Frames(3);
 			Assert.True(done);
 			Assert.False(SVUIManager.Instance.AnyOpenDialogs());
 		}
@@ -183,10 +218,10 @@ namespace Game.Tests
 			Assert.True(dialog.Buttons[1].gameObject.activeSelf);
 			Assert.False(dialog.Buttons[2].gameObject.activeSelf);
 			dialog.SwitchToWaiting();
-			UICamera.Click(dialog.Buttons[0].gameObject);
+			Touch(dialog.Buttons[0].gameObject);
 			Assert.Empty(pressed);
 			dialog.SwitchToReady();
-			Assert.True(UICamera.Click(dialog.Buttons[0].gameObject));
+			Touch(dialog.Buttons[0].gameObject);
 			Assert.Equal(new[] { 0 }, pressed);
 			Assert.True(SVUIManager.Instance.AnyOpenDialogs());
 
