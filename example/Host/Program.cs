@@ -145,5 +145,19 @@ static class Program
         ((SVUIManager)scene[typeof(SVUIManager)]).HudCamera = uiCameraComponent;
         // The scene's dialog list holds the cloud save dialog, which cloud sync finds by its class and opens by name.
         ((SVUIManager)scene[typeof(SVUIManager)]).DialogPrefabs.Add(Resources.Load<SVDialog>("Dialogs/CloudSyncResolve"));
+
+        // The views' fields: the HUD of each state that has one, the doober and its panel, the icon
+        // atlas, the timer pick and the pick window, prefabs from Resources as the scene references them.
+        SVUIManager ui = (SVUIManager)scene[typeof(SVUIManager)];
+        ui.DooberPrefab = Resources.Load<GameObject>("UIPrefabFolder/Doober");
+        ui.DooberPanel = new GameObject("DooberPanel");
+        ui.DooberPanel.transform.SetParent(ui.transform, false);
+        ui.DooberPanel.layer = ui.gameObject.layer;
+        ui.Atlases.Add(Resources.Load<UIAtlas>("Atlases/IconAtlas"));
+        ((PlayState)scene[typeof(PlayState)]).HudPrefab = Resources.Load<GameObject>("HUD/Hud");
+        ((VisitState)scene[typeof(VisitState)]).HudPrefab = Resources.Load<GameObject>("HUD/VisitHud");
+        ((MiniHudState)scene[typeof(MiniHudState)]).HudPrefab = Resources.Load<GameObject>("HUD/MiniHud");
+        ((SVGuitarPickManager)scene[typeof(SVGuitarPickManager)]).PickPrefab = Resources.Load<GameObject>("UIPrefabFolder/GuitarPick");
+        ((PickWindowManager)scene[typeof(PickWindowManager)]).PickWindowPrefab = Resources.Load<PickWindow>("UIPrefabFolder/PickWindow");
     }
 }
