@@ -60,6 +60,129 @@ namespace Game.Tests
 			return SVEntitiesManager.GetWorldEntitiesByProtoId(id).Single();
 		}
 
+		// The quest log, opened from the HUD's quests button, and the dialog of its quest's cell.
+		static SVQuestDialog OpenQuest(string questId)
+		{
+			Click(SVUIManager.Instance.CurrentHud.transform.Find("btn-quests"));
+			QuestLogCell cell = Open<QuestLog>().GetComponentsInChildren<QuestLogCell>().Single(c => c.Quest.id == questId);
+			Click(cell);
+			return Open<SVQuestDialog>();
+		}
+
+		[Fact]
+		public void AQuestIsCompletedFromPlayAndItsRewardLevelsUp() { GameWorld.Run(QuestJob); }
+
+		static void QuestJob()
+		{
+			GameWorld.Start();
+			Hold("coins", 10);
+			Hold("wheat", 1);
+			Hold("xp", 0);
+			List<int> levels = new List<int>();
+			SVLevelManager.LevelUp += (manager, level) => levels.Add(level.level);
+			GenericCropStage plot = BuyAndPlace("farm_plot").GetComponent<GenericCropStage>();
+			ProtoQuest quest = SVQuestManager.Instance.GetQuest("quest_harvest_wheat");
+			Assert.Equal(ProtoQuestState.Active, quest.runtimeState);
+
+			// Its task is not done: the quest shows its progress and stays active.
+			SVQuestDialog dialog = OpenQuest(quest.id);
+			Assert.Equal(SVQuestDialogType.ACTIVE, dialog.DialogType);
+			Click(dialog.CloseButton);
+			Assert.Equal(ProtoQuestState.Active, quest.runtimeState);
+			SVUIManager.Instance.CloseAllDialogs();
+
+			// The seed dropped on the plot, grown, and harvested with the harvest tool.
+			plot.OnInteract("crop_wheat");
+			Assert.True(GameWorld.RunFor(6, () => plot.CurrentState == GenericCropState.Grown));
+			plot.OnInteract("harvest_drag_tool");
+			GameWorld.Frames(200);
+			Assert.Equal(2, Currency.GetCount("wheat"));
+			Assert.Equal(2, quest.tasks[0].runtimeProgress);
+			Assert.Equal(1, SVLevelManager.Instance.Level);
+
+			dialog = OpenQuest(quest.id);
+			Assert.Equal(SVQuestDialogType.COMPLETE, dialog.DialogType);
+			Click(dialog.CloseButton);
+			Assert.Equal(ProtoQuestState.Complete, quest.runtimeState);
+			Assert.Equal(25, Currency.GetCount("coins"));
+			Assert.Equal(2, SVLevelManager.Instance.Level);
+			Assert.Equal(new[] { 2 }, levels);
+			Assert.Equal(ProtoQuestState.Active, SVQuestManager.Instance.GetState("quest_bake_bread"));
+			Assert.Contains(Open<QuestLog>().GetComponentsInChildren<QuestLogCell>(), c => c.Quest.id == "quest_bake_bread");
+		}
+
+		[Fact]
+		public void TheWorkshopCraftsAndItsGoodIsCollected() { GameWorld.Run(WorkshopJob); }
+
+		static void WorkshopJob()
+		{
+			GameWorld.Start();
+			Hold("coins", 20);
+			Hold("wheat", 1);
+			GameObject bakery = BuyAndPlace("workshop_bakery");
+			WorkshopCollect workshop = bakery.GetComponent<WorkshopCollect>();
+			Assert.Equal(0, Currency.GetCount("coins"));
+
+			Tap(bakery.transform.Find("Touch").gameObject);
+			CraftingDialog crafting = Open<CraftingDialog>();
+			Assert.Equal(new[] { "bread", "pie" }, crafting.Recipes);
+			Assert.Equal("bread", crafting.SelectedItemId);
+
+			// One wheat is short of bread's two: nothing is made, and the missing wheat is offered.
+			Click(crafting.CraftButton);
+			Assert.NotNull(Open<OutOfResourceDialog>());
+			Assert.Equal(WorkshopCollectState.None, workshop.QueryCurrentState);
+			Assert.Equal(1, Currency.GetCount("wheat"));
+			SVUIManager.Instance.CloseDialog(Open<OutOfResourceDialog>().gameObject);
+
+			Currency.Add("wheat", 1);
+			Click(crafting.CraftButton);
+			Assert.Equal(0, Currency.GetCount("wheat"));
+			Assert.Equal(WorkshopCollectState.Working, workshop.QueryCurrentState);
+			SVUIManager.Instance.CloseDialog(crafting.gameObject);
+
+			Assert.True(GameWorld.RunFor(5, () => workshop.QueryCurrentState == WorkshopCollectState.AllDone));
+			Tap(bakery.transform.Find("Touch").gameObject);
+			GameWorld.Frames(200);
+			Assert.Equal(1, Currency.GetCount("bread"));
+			Assert.Equal(WorkshopCollectState.None, workshop.QueryCurrentState);
+		}
+
+		[Fact]
+		public void LandIsBought() { GameWorld.Run(LandJob); }
+
+		static void LandJob()
+		{
+			GameWorld.Start();
+			LandExpansionManager land = LandExpansionManager.Instance;
+			ProtoLandExpansion next = land.GetLandExpansion("expansion_1_0");
+			Assert.True(land.IsPurchased("expansion_0_0"));
+			Assert.Equal("expansion_1_0", land.GetId(new Vector3(20f, 0f, 5f)));
+			Hold("coins", 20);
+			Hold("nails", 0);
+			int askedForCoins = 0;
+			SVEngineNotifications.NeedMoreSoftCurrency += (a, b, c, d) => askedForCoins++;
+
+			// A tap on the ground of the plot that is not the player's yet.
+			Tap(next.position);
+			LandExpansionDialog panel = Open<GenericLockedPanel>().LandExpansionScript;
+			Assert.Equal("30", panel.CostLabel.text);
+
+			// 20 coins are short of 30: the player is asked for more and the land stays locked.
+			Click(panel.BuyButton);
+			Assert.Equal(1, askedForCoins);
+			Assert.False(land.IsPurchased("expansion_1_0"));
+			Assert.Equal(20, Currency.GetCount("coins"));
+
+			Currency.Add("coins", 15);
+			Click(panel.BuyButton);
+			Assert.True(land.IsPurchased("expansion_1_0"));
+			Assert.Equal(5, Currency.GetCount("coins"));
+			Assert.Null(Open<GenericLockedPanel>());
+			GameWorld.Frames(200);
+			Assert.Equal(1, Currency.GetCount("nails"));
+		}
+
 		[Fact]
 		public void TheSiloIsUpgraded() { GameWorld.Run(SiloJob); }
 
@@ -121,6 +244,39 @@ namespace Game.Tests
 			Assert.Equal(2, Currency.GetCount("nails"));
 			Assert.False(SVAchievementManager.Instance.Collect("ach_baker"));
 			Assert.Equal(5, Currency.GetCount("cash"));
+		}
+
+		[Fact]
+		public void AnOrderIsFilled() { GameWorld.Run(OrderJob); }
+
+		static void OrderJob()
+		{
+			GameWorld.Start();
+			Hold("coins", 5);
+			Hold("xp", 0);
+			Hold("wheat", 0);
+			GameObject board = BuyAndPlace("orderboard_building");
+			Tap(board.transform.Find("Touch").gameObject);
+			OrderboardViewModel dialog = Open<OrderboardViewModel>();
+			UpdateableOrderDetailViewModel detail = dialog.GetComponentInChildren<UpdateableOrderDetailViewModel>();
+			Assert.Equal("wheat", detail.Tasks[0].ItemId);
+			Assert.Equal(2, detail.Tasks[0].Quantity);
+			GameObject deliver = detail.transform.Find("btn-deliver").gameObject;
+
+			// Without the wheat the order stays open and the wheat is offered.
+			Click(deliver.transform);
+			Assert.NotNull(Open<OutOfResourceDialog>());
+			Assert.True(OrderboardManager.Instance.GetSpecificOrder("Default_Orderboard_01", 0).IsActive);
+			SVUIManager.Instance.CloseDialog(Open<OutOfResourceDialog>().gameObject);
+
+			Currency.Add("wheat", 3);
+			Click(deliver.transform);
+			Assert.Equal(1, Currency.GetCount("wheat"));
+			Assert.Null(Open<OrderboardViewModel>());
+			Assert.Equal(1, InventoryHelper.Flags.GetCount("ob_OrdersFilled"));
+			GameWorld.Frames(200);
+			Assert.Equal(15, Currency.GetCount("coins"));
+			Assert.Equal(5, Currency.GetCount("xp"));
 		}
 
 		static ProtoQuest TestQuest(string id, QuestTaskType type, string subtype, string param, int amount, bool history = false)
@@ -229,5 +385,26 @@ namespace Game.Tests
 			Assert.Single(CraftingManager.Instance.GetJobsByName("workshop_bakery#9"));
 		}
 
+		[Fact]
+		public void MasteryCountsWhatDoobersBringAndPaysItsSellBonus() { GameWorld.Run(MasteryRules); }
+
+		static void MasteryRules()
+		{
+			GameWorld.Start();
+			MasteryManager mastery = MasteryManager.Instance;
+			Hold("coins", 0);
+			Currency.Add("bread", 5, "CraftFinish");
+			Assert.Equal(-1, mastery.GetMasteryTierNumberForItem("bread"));
+			UIHelper.DooberReward("bread", 2, Vector3.zero);
+			GameWorld.Frames(200);
+			Assert.Equal(0, mastery.GetMasteryTierNumberForItem("bread"));
+			Assert.Equal(10, Currency.GetCount("coins"));
+			Assert.Equal(10, MasteryManager.CalculateBonusCoins("bread", 100));
+			UIHelper.DooberReward("bread", 5, Vector3.zero);
+			GameWorld.Frames(200);
+			Assert.Equal(1, mastery.GetMasteryTierNumberForItem("bread"));
+			// The second tier is a doober boost, not a sell bonus.
+			Assert.Equal(10, MasteryManager.CalculateBonusCoins("bread", 100));
+		}
 	}
 }
