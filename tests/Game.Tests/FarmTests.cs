@@ -238,10 +238,13 @@ namespace Game.Tests
 			GameObject boulder = Buy("boulder", new Vector3(10f, 0f, 4f));
 			GameObject tools = ObstacleDragController.Instance.SeedWindow;
 
-			// Without a shovel the boulder stays.
+			// A tap shows its tools and brings the view over it; without a shovel, the one dropped on it
+			// (the window gives way as it lands) leaves it standing.
 			Tap(boulder);
 			Assert.True(tools.activeSelf);
+			GameWorld.Frames(60);
 			DropOn(tools.GetComponentInChildren<ObstacleClearTool>(), boulder);
+			Assert.False(tools.activeSelf);
 			GameWorld.Frames(10);
 			Assert.True(boulder != null);
 
