@@ -6,9 +6,10 @@ using UnityEngine;
 /// SwitchEntityEnabled says whether another object may be picked meanwhile; JustDragFromMarket
 /// marks an object dragged from the market, which may not be put away in storage.
 /// While an object is held, PlacementUIPrefab (its buttons send Confirm, Cancel, Rotate, Store and
-/// Sell here) follows it, and a finger on it drags it over the board. Confirming puts it down where its cells are free and raises
-/// SVEngineNotifications.PlacementDone with true; cancelling puts an edited object back where it
-/// was and raises it with false (a market purchase is then given up by MarketController).
+/// Sell here) follows it, and a finger on it drags it over the board. Confirming puts it down where
+/// its cells are free and raises SVEngineNotifications.PlacementDone with true; cancelling puts an
+/// edited object back where it was and raises it with false (a market purchase is then given up by
+/// MarketController).
 /// </summary>
 public class EntityPlacementController : MonoBehaviour
 {

@@ -4,7 +4,8 @@ using UnityEngine;
 /// <summary>
 /// Runs the drag mode in which the player drags a clearing tool from the obstacle's window onto an
 /// obstacle. EnterInteractionMode opens the window for an obstacle (ending the mode still on);
-/// EndInteractionMode closes it and raises OnEndInteractionMode, which the drag tools and obstacles hear.
+/// EndInteractionMode closes it and raises OnEndInteractionMode, which the drag tools and obstacles
+/// hear.
 /// </summary>
 public class ObstacleDragController : MonoBehaviour
 {
