@@ -15,8 +15,6 @@ namespace Game.Tests
 	// login series, art schedules and the returning player's daily reward.
 	public class EconomyTests
 	{
-		const string WaitsOnViews = "waits on the views part (rewards that fly to the inventory, the HUD's buttons)";
-
 		static SVInventory Currency { get { return SVPlayer.Instance.GetInventory("currency"); } }
 
 		static string[] OpenDialogs()
@@ -24,10 +22,19 @@ namespace Game.Tests
 			return SVUIManager.Instance.GetOpenDialogsAsList().Select(d => d.name.Replace("(Clone)", string.Empty)).ToArray();
 		}
 
-		// A tap on a board object: the first of its touch behaviours (its own or its children's) that takes it.
+		// A finger's tap on a board object, where the farm's camera shows it.
 		static void Tap(GameObject target)
 		{
-			Assert.Contains(target.GetComponentsInChildren<SVTouchBehavior>(), t => t.OnTouch(new SVTapEvent(null)));
+			Vector3 p = Camera.main.WorldToScreenPoint(target.transform.position);
+			Input.Tap(p.x, p.y);
+			GameWorld.Frames(3);
+		}
+
+		// A finger's tap on what the UI camera shows of a HUD button's collider.
+		static void Touch(GameObject button)
+		{
+			Vector3 p = UICamera.mainCamera.WorldToScreenPoint(button.GetComponent<Collider>().bounds.center);
+			Input.Tap(p.x, p.y);
 			GameWorld.Frames(3);
 		}
 
@@ -58,56 +65,75 @@ namespace Game.Tests
 			File.WriteAllBytes(path, ZlibStream.CompressBuffer(Encoding.UTF8.GetBytes(Json.Serialize(blob))));
 		}
 
-		// The farm boost's card among the messages of the day, and its buy button in the boost dialog.
+		// A HUD button that shows while its view model says so (its Button child).
+		static void TouchHudButton(string name)
+		{
+			Touch(UIHelper.FindInChildren(UIHelper.FindInChildren(SVUIManager.Instance.CurrentHud.gameObject, name), "Button"));
+		}
+
+		// A finger's drag from one screen point to another.
+		static void Drag(Vector3 from, Vector3 to)
+		{
+			Input.Press(0, from.x, from.y);
+			GameWorld.Frames(2);
+			for (int i = 1; i <= 8; i++)
+			{
+				Vector3 p = Vector3.Lerp(from, to, i / 8f);
+				Input.Press(0, p.x, p.y);
+				GameWorld.Frames(1);
+			}
+			Input.Release(0);
+			GameWorld.Frames(3);
+		}
+
+		// The HUD's messages of the day, the farm boost's card among them, and its buy button in the boost dialog.
 		static void BuyFarmBoost()
 		{
-			MotdMainDialog motd = MotdMainDialog.OpenCustomMotd(SVProtoDatabase.GetDataByTypeAndId<ProtoMotd>("MOTD_Boost_Farm"));
-			GameWorld.Frames(2);
-			Click(motd.gameObject, "btn-open");
+			TouchHudButton("btn-motd");
+			Assert.Equal(new[] { "MotdMainDialog" }, OpenDialogs());
+			Click(UnityEngine.Object.FindObjectOfType<BoostMOTDViewModel>().gameObject, "btn-open");
 			Assert.Equal(new[] { "BoostDialog" }, OpenDialogs());
 			Click(SVUIManager.Instance.GetOpenDialogsAsList()[0].gameObject, "btn-buy");
 		}
 
-		[Fact(Skip = "waits on the farm part's tool windows in the Globals scene")]
-		public void ABoughtBoostHalvesTheCropsGrowTimeWhileItRuns() { GameWorld.Run(BoostJob); }
+		[Fact(Skip = "waits on the farm part's tool windows in the Globals scene (SeedDragController.SeedWindow), on the farm branch")]
+		public void ABoughtBoostShortensAPlantedCropsGrowTimeWhileItRuns() { GameWorld.Run(BoostJob); }
 
 		static void BoostJob()
 		{
 			GameWorld.Start();
-			// A plot, bought in the market and placed; a tap on it shows the seeds and how long each grows.
-			Currency.Add("coins", 10, "test");
-			Market.OpenDialog("farm_plot");
-			GameWorld.Frames(1);
-			Assert.True(UICamera.Click(GameObject.Find("farm_plot")));
-			GameWorld.Frames(1);
+			// A plot, bought in the market, dragged to a free spot and put down.
+			Touch(HUD.getHUDElementByName("btn-market"));
+			Touch(GameObject.Find("farm_plot"));
 			GameObject plot = EntityPlacementController.Instance.SelectedEntity;
-			EntityPlacementController.Instance.Confirm();
-			GameWorld.Frames(2);
+			Drag(Camera.main.WorldToScreenPoint(plot.transform.position), Camera.main.WorldToScreenPoint(new Vector3(2f, 0f, 2f)));
+			Touch(UIHelper.FindInChildren(GameObject.Find("EntityPlacementUI(Clone)"), "Confirm"));
+
+			// A tap on it shows the seeds and how long each grows; wheat dragged onto it grows 3 s.
 			Tap(plot);
 			CropSeedCell wheat = SeedDragController.Instance.SeedWindow.GetComponentsInChildren<CropSeedCell>().First(c => c._protoCrop.id == "crop_wheat");
 			Assert.Equal("3s", wheat.GrowTime.Trim());
-			SeedDragController.Instance.EndInteractionMode();
+			Drag(UICamera.mainCamera.WorldToScreenPoint(wheat._cellModel.transform.position), Camera.main.WorldToScreenPoint(plot.transform.position));
+			GenericCropStage crop = plot.GetComponent<GenericCropStage>();
+			Assert.Equal(GenericCropState.Seeded, crop.CurrentState);
+			Assert.Equal(3, crop.GetWaitTime());
 
 			// Too little cash for the boost (2): nothing is taken and nothing changes.
 			Currency.Add("cash", 1 - Currency.GetCount("cash"), "test: one cash");
 			BuyFarmBoost();
 			Assert.Equal(1, Currency.GetCount("cash"));
 			Assert.Null(BoostManager.GetActiveBoostById("boost_farm_grow"));
+			Assert.Equal(3, crop.GetWaitTime());
 
+			// Bought: the wheat already growing and the wheat still to plant grow in half the time.
 			Currency.Add("cash", 2, "test: enough cash");
 			SVUIManager.Instance.CloseAllDialogs();
 			BuyFarmBoost();
 			Assert.Equal(1, Currency.GetCount("cash"));
 			Assert.Empty(OpenDialogs());
 			Assert.NotNull(BoostManager.GetActiveBoostById("boost_farm_grow"));
-			Tap(plot);
-			Assert.Equal("2s", wheat.GrowTime.Trim());
-
-			// Ten seconds later the boost has run out.
-			SeedDragController.Instance.EndInteractionMode();
-			Assert.True(GameWorld.RunFor(15, () => BoostManager.GetActiveBoostById("boost_farm_grow") == null));
-			Tap(plot);
-			Assert.Equal("3s", wheat.GrowTime.Trim());
+			Assert.Equal(2, crop.GetWaitTime());
+			Assert.True(GameWorld.RunFor(5, () => crop.CurrentState == GenericCropState.Grown));
 		}
 
 		[Fact]
@@ -145,7 +171,7 @@ namespace Game.Tests
 			Assert.Equal(coins + 8, Currency.GetCount("coins"));
 		}
 
-		[Fact(Skip = WaitsOnViews)]
+		[Fact]
 		public void TheMerchantBuysTheGoodsThePlayerHoldsAndPays() { GameWorld.Run(MerchantJob); }
 
 		static void MerchantJob()
@@ -178,7 +204,7 @@ namespace Game.Tests
 			Assert.Equal(MerchantOffer.STATE_COMPLETE, shop.Offers.First(o => o.itemId == "wheat").state);
 		}
 
-		[Fact(Skip = WaitsOnViews)]
+		[Fact]
 		public void ADayAfterTheLastChestTheNextIsOnTheFarmAndItsPrizeBoxPays()
 		{
 			string folder = Path.Combine(Path.GetTempPath(), "Economy-" + Guid.NewGuid().ToString("N"));
@@ -226,15 +252,15 @@ namespace Game.Tests
 			Assert.Null(UnityEngine.Object.FindObjectOfType<TreasureChestController>());
 		}
 
-		[Fact(Skip = WaitsOnViews)]
+		[Fact]
 		public void ALoginSeriesDayPaysOnce() { GameWorld.Run(LoginSeriesJob); }
 
 		static void LoginSeriesJob()
 		{
 			GameWorld.Start();
 			int cash = Currency.GetCount("cash");
-			LoginSeriesReward_Series_ViewModel series = SVUIManager.Instance.OpenCustomDialog<LoginSeriesReward_Series_ViewModel>();
-			GameWorld.Frames(3);
+			TouchHudButton("btn-loginseries");
+			LoginSeriesReward_Series_ViewModel series = UnityEngine.Object.FindObjectOfType<LoginSeriesReward_Series_ViewModel>();
 			GameObject day = UIHelper.FindInChildren(series.gameObject, "Day0");
 			Assert.Equal("Active", UIHelper.FindInChildren(day, "State").GetComponent<UILabel>().text);
 
@@ -249,7 +275,7 @@ namespace Game.Tests
 			Assert.Equal(cash + 3, Currency.GetCount("cash"));
 		}
 
-		[Fact(Skip = "waits on the views part (its message dialog, rewards that fly) and the input part (the experiment service keeps the content's default variant)")]
+		[Fact]
 		public void TheRewardWheelWaitsForAWatchedVideoThenSpinsAndPaysItsSlot() { GameWorld.Run(WheelJob); }
 
 		static void WheelJob()
@@ -292,6 +318,31 @@ namespace Game.Tests
 			Assert.True(Currency.GetCount(prize.Key) >= (prize.Key == "coins" ? coins : cash) + prize.Value);
 			Assert.Equal(prize.Key == "coins" ? cash : coins, Currency.GetCount(prize.Key == "coins" ? "cash" : "coins"));
 			Assert.Equal(1, wheel.NumViews);
+		}
+
+		[Fact]
+		public void AReturningPlayerCollectsADaysRewardOnce() { GameWorld.Run(ReturningPlayerJob); }
+
+		static void ReturningPlayerJob()
+		{
+			// The experiment service puts the player among the returning (lapsed) players.
+			Wellezo.Zdk.Services.Common.Experiments.Assign("tt_rux_lapser_experience", "1");
+			GameWorld.Start();
+			GameWorld.Frames(60);
+			Assert.Equal(RUXManager.RUXState.Lapsed, RUXManager.Instance.CurrentRUXState);
+			int coins = Currency.GetCount("coins"), cash = Currency.GetCount("cash");
+
+			TouchHudButton("btn-rux");
+			Assert.Equal(new[] { "MotdMainDialog" }, OpenDialogs());
+			GameObject card = UnityEngine.Object.FindObjectOfType<RUXMOTDViewModel>().gameObject;
+			Click(card, "btn-collect");
+			Assert.Equal(coins + 50, Currency.GetCount("coins"));
+			Assert.Equal(cash + 1, Currency.GetCount("cash"));
+
+			// Today's reward is collected: the next is a day away.
+			Click(card, "btn-collect");
+			Assert.Equal(coins + 50, Currency.GetCount("coins"));
+			Assert.InRange(RUXManager.Instance.TimeUntilNextDailyDrip, SVTime.DAY_SECONDS - 5, SVTime.DAY_SECONDS);
 		}
 
 		// The rules the jobs rest on.
