@@ -45,7 +45,11 @@ public class PopOffDoober : MonoBehaviour
 			}
 			from /= sources.Count;
 		}
-		UIHelper.DooberReward(itemId, quantity, from, 0, !grant, false, false, false, true, true, 0f, description);
+		GameObject doober = UIHelper.DooberReward(itemId, quantity, from, 0, false, false, false, false, true, true, 0f, description);
+		if (doober != null)
+		{
+			doober.GetComponent<SVDoober>().disableGrant = !grant;
+		}
 		return popOff;
 	}
 

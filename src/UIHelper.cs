@@ -189,12 +189,12 @@ public static class UIHelper
 	}
 
 	/// <summary>
-	/// A reward doober of amount of itemId at position. With done the reward is already in the
-	/// inventory and the doober only shows it; source is recorded as the grant's description.
+	/// A reward doober of amount of itemId at position. With done the reward is granted at once, as
+	/// the doober appears, and the doober only shows it; source is recorded as the grant's description.
 	/// </summary>
 	public static GameObject DooberReward(string itemId, int amount, Vector3 position, int index = 0, bool done = false, bool allowMaxOverflow = false, bool isBoosted = false, bool grantImmediately = false, bool onUI = false, bool showFlyoffText = false, float pauseTime = 0f, string source = null)
 	{
-		GameObject go = SVUIManager.Instance.CreateDooberForResource(itemId, amount, position, pauseTime, grantImmediately, index, allowMaxOverflow, 0, 0f, isBoosted);
+		GameObject go = SVUIManager.Instance.CreateDooberForResource(itemId, amount, position, pauseTime, grantImmediately || done, index, allowMaxOverflow, 0, 0f, isBoosted);
 		if (go == null)
 		{
 			return null;
@@ -205,7 +205,6 @@ public static class UIHelper
 			go.transform.position = position;
 		}
 		SVDoober doober = go.GetComponent<SVDoober>();
-		doober.disableGrant = done;
 		doober.ShowFlyoffText = showFlyoffText;
 		if (source != null)
 		{
