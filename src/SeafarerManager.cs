@@ -10,9 +10,10 @@ using UnityEngine;
 /// (TradingManager): the player's own are posted once their goods are taken, fetched for the sell
 /// dialog and collected once sold; other sellers' are found by a search (global) or fetched by
 /// player (friends and co-op members) and bought there. The player's slots, buys and timers are
-/// kept in the player's blob.
+/// kept in the player's blob. It sits on the trading dock on the farm, where a tap opens the sell
+/// dialog.
 /// </summary>
-public class SeafarerManager : MonoBehaviour, IUserBlobCallbacks2
+public class SeafarerManager : SVTouchBehavior, IUserBlobCallbacks2
 {
 	public delegate void GetFriendDelegate(Friend friend);
 
@@ -163,6 +164,16 @@ public class SeafarerManager : MonoBehaviour, IUserBlobCallbacks2
 			return false;
 		});
 		return dialog;
+	}
+
+	public override bool OnTouch(SVGestureEvent gesture)
+	{
+		if (!(gesture is SVTapEvent))
+		{
+			return false;
+		}
+		OpenSellDialog();
+		return true;
 	}
 
 	private List<SeafarerOffer> OffersOf(string playerId)

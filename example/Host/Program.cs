@@ -37,7 +37,7 @@ static class Program
         typeof(PrizeBoxV2Manager), typeof(RUXManager), typeof(RewardWheelManager), typeof(SVActionManager),
         typeof(SVFlyOffTextManager), typeof(SVGuitarPickManager),
         typeof(SVParticleEffectManager), typeof(SVQuestManager),
-        typeof(SVSpecialEventManager), typeof(SVTouchManager), typeof(SeafarerManager),
+        typeof(SVSpecialEventManager), typeof(SVTouchManager),
         typeof(SeedDragController), typeof(SelfDestructingItems), typeof(SharedInstanceManager),
         typeof(SiloManager), typeof(SkinnedBakeManager), typeof(SocialBoostManager),
         typeof(SocialCenterCacheManager), typeof(SocialCenterNewsManager), typeof(SocialGiftManager),
@@ -61,7 +61,7 @@ static class Program
     // The farm's fixed objects that the scene holds, each placed from its prefab under src/Resources.
     static readonly string[] FarmObjects =
     {
-        "Entities/Merchant", "Entities/DailyTreasureChest", "Entities/MovieProjector",
+        "Entities/Merchant", "Entities/DailyTreasureChest", "Entities/MovieProjector", "Entities/TradingDock",
     };
 
     static int Main(string[] args)
