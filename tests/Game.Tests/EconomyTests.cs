@@ -86,6 +86,22 @@ namespace Game.Tests
 			GameWorld.Frames(3);
 		}
 
+		// The trading server's answer (its data) to a call a player makes at path under the game's app.
+		static object Trading(string method, string path, string body)
+		{
+			Wellezo.Zdk.Services.Common.ServiceHost.Reply reply = Wellezo.Zdk.Services.Common.ServiceHost.Answer(method,
+				"https://trading.example/auctions/app/" + Legacy.Wellezo.Zdk.WellezoConstants.AppId + "/" + path, body, header => null);
+			Assert.Equal(200, reply.Status);
+			return ((Dictionary<string, object>)Json.Deserialize(reply.Text))["data"];
+		}
+
+		// The offers that the trading server holds of a player.
+		static List<Dictionary<string, object>> OffersOf(string playerId)
+		{
+			List<object> players = (List<object>)Trading("POST", "market/select/player", "{\"playerIds\":[\"" + playerId + "\"],\"filters\":[]}");
+			return ((List<object>)((Dictionary<string, object>)players[0])["data"]).Cast<Dictionary<string, object>>().ToList();
+		}
+
 		// The HUD's messages of the day, the farm boost's card among them, and its buy button in the boost dialog.
 		static void BuyFarmBoost()
 		{
@@ -343,6 +359,68 @@ namespace Game.Tests
 			Click(card, "btn-collect");
 			Assert.Equal(coins + 50, Currency.GetCount("coins"));
 			Assert.InRange(RUXManager.Instance.TimeUntilNextDailyDrip, SVTime.DAY_SECONDS - 5, SVTime.DAY_SECONDS);
+		}
+
+		[Fact]
+		public void AtTheDockThePlayerPutsGoodsUpThatAnotherPlayerBuysAndBuysAnothersGoods() { GameWorld.Run(SeaTradingJob); }
+
+		static void SeaTradingJob()
+		{
+			GameWorld.Start();
+			// Another player has put 2 corn up for sale, at 3 coins each.
+			Trading("PUT", "player/777/market/o777", "{\"itemId\":\"corn\",\"amount\":2,\"price\":3,\"costItem\":\"coins\",\"sellerId\":\"777\"}");
+			string me = TradingService.PlayerId;
+			int coins = Currency.GetCount("coins");
+
+			// A tap on the dock opens its sell dialog, with the trading tutorial: one slot, and an apple
+			// to sell, as the boathouse holds nothing.
+			GameObject dock = GameObject.Find("TradingDock");
+			Tap(dock);
+			TradeSellDialog sell = UnityEngine.Object.FindObjectOfType<TradeSellDialog>();
+			Click(sell.GetComponentsInChildren<TradeSellOfferCell>()[0].gameObject, "btn-cell");
+			TradeSellPopup sale = UnityEngine.Object.FindObjectOfType<TradeSellPopup>();
+			Assert.Equal(1, Currency.GetCount("Apple_01"));
+			// Nothing picked yet: nothing to sell.
+			Assert.False(UICamera.Click(sale.PreSaleButton.gameObject));
+			Assert.Empty(OffersOf(me));
+
+			// The apple picked, it goes up for its value, 5 coins.
+			Assert.True(UICamera.Click(sale.GetComponentsInChildren<StorageCard>().Single(c => c.Item.id == "Apple_01").gameObject));
+			Click(sale.gameObject, "btn-sell");
+			Assert.Equal(0, Currency.GetCount("Apple_01"));
+			Dictionary<string, object> mine = OffersOf(me).Single();
+			Assert.Equal(new object[] { "Apple_01", 1L, 5L, 0L }, new[] { mine["itemId"], mine["amount"], mine["price"], mine["state"] });
+
+			// The tutorial over, the dock's buy button leads to the trading board: the other player's
+			// corn is there, the player's own apple is not.
+			GameWorld.Frames(90);
+			Click(sell.gameObject, "btn-close");
+			Tap(dock);
+			Click(UnityEngine.Object.FindObjectOfType<TradeSellDialog>().gameObject, "btn-buy-goods");
+			Assert.Equal(new[] { "CommunityDialog" }, OpenDialogs());
+			TradeBuyOfferCell corn = UnityEngine.Object.FindObjectsOfType<TradeBuyOfferCell>().Single(c => c.BuyButton.gameObject.activeSelf);
+			Assert.Equal("x2", corn.AmountLabel.text);
+
+			// Too few coins (the test leaves 5): nothing is bought.
+			Currency.Remove("coins", coins - 5, "test: five coins left");
+			Click(corn.gameObject, "btn-buy");
+			Assert.Equal(0, Currency.GetCount("corn"));
+			Assert.Equal(0L, OffersOf("777").Single()["state"]);
+
+			// With the coins, the corn is bought: 6 coins paid, the offer closed to the player.
+			Currency.Add("coins", coins - 5, "test: the coins back");
+			Click(corn.gameObject, "btn-buy");
+			Assert.Equal(2, Currency.GetCount("corn"));
+			Assert.Equal(coins - 6, Currency.GetCount("coins"));
+			Assert.Equal(new object[] { 2L, me }, new[] { OffersOf("777").Single()["state"], OffersOf("777").Single()["buyerId"] });
+			Click(UnityEngine.Object.FindObjectOfType<CommunityDialog>().gameObject, "btn-close");
+
+			// A third player buys the player's apple; at the dock the player collects its 5 coins, once.
+			Trading("PUT", "player/888/market/" + mine["marketId"] + "/buy", "{\"buyCount\":\"1\"}");
+			Tap(dock);
+			Click(UnityEngine.Object.FindObjectOfType<TradeSellDialog>().GetComponentsInChildren<TradeSellOfferCell>()[0].gameObject, "btn-cell");
+			Assert.Equal(coins - 1, Currency.GetCount("coins"));
+			Assert.Equal(5L, OffersOf(me).Single()["state"]);
 		}
 
 		// The rules the jobs rest on.
