@@ -30,7 +30,7 @@ namespace Game.Tests
 			GameWorld.Frames(3);
 		}
 
-		// A finger's tap on what the UI camera shows of a HUD button's collider.
+		// A finger's tap on what the UI camera shows of a button's collider.
 		static void Touch(GameObject button)
 		{
 			Vector3 p = UICamera.mainCamera.WorldToScreenPoint(button.GetComponent<Collider>().bounds.center);
@@ -38,10 +38,10 @@ namespace Game.Tests
 			GameWorld.Frames(3);
 		}
 
+		// A finger's tap on a dialog's button.
 		static void Click(GameObject dialog, string button)
 		{
-			Assert.True(UICamera.Click(UIHelper.FindInChildren(dialog, button)));
-			GameWorld.Frames(3);
+			Touch(UIHelper.FindInChildren(dialog, button));
 		}
 
 		// Rewards that fly to the HUD have landed.
