@@ -112,7 +112,7 @@ namespace Game.Tests
 			Click(SVUIManager.Instance.GetOpenDialogsAsList()[0].gameObject, "btn-buy");
 		}
 
-		[Fact(Skip = "waits on the farm part's tool windows in the Globals scene (SeedDragController.SeedWindow), on the farm branch")]
+		[Fact]
 		public void ABoughtBoostShortensAPlantedCropsGrowTimeWhileItRuns() { GameWorld.Run(BoostJob); }
 
 		static void BoostJob()
