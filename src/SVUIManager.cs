@@ -435,8 +435,9 @@ public class SVUIManager : MonoBehaviour
 		}
 	}
 
-	/// <summary>amount of resourceType shared among count doobers at position on the UI (doober panel).</summary>
-	public void SprayUIDoobersForResource(string resourceType, int amount, int count, Vector3 position, float delay = 0f, bool grantImmediately = false, int index = 0, Color textColor = default(Color), bool showFlyoffText = true, bool destinationIsHud = true, float customSize = 0f, float pauseTime = 0f)
+	/// <summary>amount of resourceType shared among count doobers at position on the UI (doober panel);
+	/// with disableGrant they only show a reward that the caller grants.</summary>
+	public void SprayUIDoobersForResource(string resourceType, int amount, int count, Vector3 position, float delay = 0f, bool grantImmediately = false, int index = 0, Color textColor = default(Color), bool showFlyoffText = true, bool destinationIsHud = true, float customSize = 0f, float pauseTime = 0f, bool disableGrant = false)
 	{
 		foreach (int share in Shares(amount, count))
 		{
@@ -444,6 +445,7 @@ public class SVUIManager : MonoBehaviour
 			if (go != null)
 			{
 				go.GetComponent<SVDoober>().DisperseOnMap = false;
+				go.GetComponent<SVDoober>().disableGrant = disableGrant;
 			}
 		}
 	}

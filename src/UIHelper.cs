@@ -213,9 +213,10 @@ public static class UIHelper
 		return go;
 	}
 
-	/// <summary>One UI doober of amount of itemId at position, flying to the HUD.</summary>
+	/// <summary>One UI doober of amount of itemId at position, flying to the HUD; it shows a reward that its
+	/// caller grants (ItemReward.DooberWithoutGrant), and grants nothing itself.</summary>
 	public static void SimpleDooberReward(string itemId, int amount, Vector3 position, int index, float delay, bool grantImmediately, bool showFlyoffText, float pauseTime)
 	{
-		SVUIManager.Instance.SprayUIDoobersForResource(itemId, amount, 1, position, delay, grantImmediately, index, default(Color), showFlyoffText, true, 0f, pauseTime);
+		SVUIManager.Instance.SprayUIDoobersForResource(itemId, amount, 1, position, delay, grantImmediately, index, default(Color), showFlyoffText, true, 0f, pauseTime, true);
 	}
 }
