@@ -54,7 +54,7 @@ public class OutOfCurrencyDialog : MonoBehaviour
 		_toStore = true;
 		StatManager.Instance.TrackCount("game_actions", _statsClass, _statsFamily, "out_of_currency_store", 1);
 		SVUIManager.Instance.CloseDialog(gameObject);
-		SVUIManager.Instance.OpenCustomDialog<BuyPageDialog>();
+		IAPManager.OpenBuyPage(IAPPageCurrencyType.HardCurrency);
 	}
 
 	private void OnClosed()

@@ -2,8 +2,9 @@ using UnityEngine;
 
 /// <summary>
 /// A scroll panel that comes to rest with one item of its grid centred: SnapNow springs the
-/// panel (Panel) to the item nearest its centre, along the rows (Horizontal) or the columns;
-/// setting SelectedItem springs to that item. Each snap is announced with
+/// panel (Panel) to the item nearest its centre (where the panel is heading), along the rows
+/// (Horizontal) or the columns, the other way keeping its course; setting SelectedItem springs to
+/// that item. A snap to another item than the last is announced with
 /// SVEngineNotifications.PanelSnapped. With TargetClampingEnabled the panel never scrolls past
 /// the ends of its content.
 /// </summary>
@@ -38,6 +39,13 @@ public class SVSnappedPanel : MonoBehaviour
 		return new Vector3(clip.x, clip.y, 0f);
 	}
 
+	/// <summary>How far the panel has yet to go: to its spring's target while that runs.</summary>
+	private Vector3 StillToGo(Transform t)
+	{
+		SpringPanel spring = Panel.GetComponent<SpringPanel>();
+		return spring != null && spring.enabled ? spring.target - t.localPosition : Vector3.zero;
+	}
+
 	private Transform Nearest()
 	{
 		UIPanel panel = Panel != null ? Panel.GetComponent<UIPanel>() : null;
@@ -45,7 +53,7 @@ public class SVSnappedPanel : MonoBehaviour
 		{
 			return null;
 		}
-		Vector3 center = ClipCenter(panel);
+		Vector3 center = ClipCenter(panel) - StillToGo(panel.cachedTransform);
 		Transform best = null;
 		float bestDistance = float.MaxValue;
 		foreach (Transform item in Grid.transform)
@@ -55,7 +63,7 @@ public class SVSnappedPanel : MonoBehaviour
 				continue;
 			}
 			Vector3 p = panel.cachedTransform.InverseTransformPoint(item.position);
-			float d = Horizontal ? Mathf.Abs(p.x - center.x) : Mathf.Abs(p.y - center.y);
+			float d = new Vector2(p.x - center.x, p.y - center.y).sqrMagnitude;
 			if (d < bestDistance)
 			{
 				bestDistance = d;
@@ -74,13 +82,14 @@ public class SVSnappedPanel : MonoBehaviour
 		}
 		Transform t = panel.cachedTransform;
 		Vector3 offset = t.InverseTransformPoint(item.position) - ClipCenter(panel);
+		Vector3 course = StillToGo(t);
 		if (Horizontal)
 		{
-			offset.y = 0f;
+			offset.y = -course.y;
 		}
 		else
 		{
-			offset.x = 0f;
+			offset.x = -course.x;
 		}
 		offset.z = 0f;
 		if (TargetClampingEnabled && Grid != null)
@@ -93,8 +102,12 @@ public class SVSnappedPanel : MonoBehaviour
 			Vector3 keepInside = NGUIMath.ConstrainRect(min, max, content.min, content.max);
 			offset += keepInside;
 		}
+		bool changed = _selected != item;
 		_selected = item;
 		SpringPanel.Begin(Panel, t.localPosition - offset, Strength);
-		SVEngineNotifications.RaisePanelSnapped(Panel, item.gameObject);
+		if (changed)
+		{
+			SVEngineNotifications.RaisePanelSnapped(Panel, item.gameObject);
+		}
 	}
 }

@@ -50,6 +50,7 @@ static class Program
         typeof(MiniHudState), typeof(VisitState), typeof(ForcedMarketState), typeof(ForcedQuestFlowState),
         typeof(AllianceManager), typeof(SVAssetManager),
         typeof(AllianceInviteManager),
+        typeof(InAppPurchaseInitializer),
     };
 
     // Objects that the scene names otherwise than after their component (found with GameObject.Find).

@@ -1,7 +1,8 @@
 // Stands in for the maker's in-app purchase SDK purchaser (Wellezo.Payments.IAP): the catalog views,
 // purchase calls and purchase events a purchaser provides, and the package that holds the game's
-// purchaser. Until one is given, the package holds a purchaser with no store: its catalog is empty
-// and every purchase fails unpaid.
+// purchaser. Until one is given, the package holds a purchaser with no store: its catalog lists the
+// products of the initial catalog that the game ships (Resources "IAP/catalog"), none priced by a
+// store, and every purchase fails unpaid.
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
@@ -109,7 +110,8 @@ namespace Wellezo.Payments.IAP
 		}
 	}
 
-	// No store is reachable: nothing is for sale and a purchase fails without charging.
+	// No store is reachable: the catalog holds the game's initial catalog (as the SDK's purchaser
+	// reads it from the Resources folder) and a purchase fails without charging.
 	sealed class StorelessPurchaser : InAppPurchaserBase
 	{
 		public override event EventHandler<TransactionEventArgs> PurchaseWarningOccurred;
@@ -122,9 +124,30 @@ namespace Wellezo.Payments.IAP
 
 		public StorelessPurchaser()
 		{
-			PurchasableItems = new ReadOnlyCollection<PurchasableItem>(new List<PurchasableItem>());
-			PurchasableItemsById = new Wellezo.Core.Util.ReadOnlyDictionary<string, PurchasableItem>(new Dictionary<string, PurchasableItem>());
-			PurchasableItemsByProductId = new Wellezo.Core.Util.ReadOnlyDictionary<string, PurchasableItem>(new Dictionary<string, PurchasableItem>());
+			List<PurchasableItem> items = new List<PurchasableItem>();
+			Dictionary<string, PurchasableItem> byId = new Dictionary<string, PurchasableItem>();
+			Dictionary<string, PurchasableItem> byProductId = new Dictionary<string, PurchasableItem>();
+			UnityEngine.TextAsset catalog = UnityEngine.Resources.Load<UnityEngine.TextAsset>("IAP/catalog");
+			FetchCatalogProductsResult read = catalog == null ? null : new CatalogServiceBase().ParseProducts(catalog.text);
+			if (read != null && read.IsSuccessful)
+			{
+				foreach (CatalogProduct product in read.CatalogProducts)
+				{
+					// The first of the same id or product id wins, as the SDK's purchaser keeps it.
+					if (byId.ContainsKey(product.Id) || byProductId.ContainsKey(product.ProductId))
+					{
+						continue;
+					}
+					PurchasableItem item = new PurchasableItem(product, null);
+					items.Add(item);
+					byId[item.Id] = item;
+					byProductId[item.ProductId] = item;
+				}
+				CatalogTimestamp = read.CatalogTimestamp;
+			}
+			PurchasableItems = new ReadOnlyCollection<PurchasableItem>(items);
+			PurchasableItemsById = new Wellezo.Core.Util.ReadOnlyDictionary<string, PurchasableItem>(byId);
+			PurchasableItemsByProductId = new Wellezo.Core.Util.ReadOnlyDictionary<string, PurchasableItem>(byProductId);
 		}
 
 		public override ReadOnlyCollection<PurchasableItem> PurchasableItems { get; protected set; }

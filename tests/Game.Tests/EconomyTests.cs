@@ -401,11 +401,12 @@ namespace Game.Tests
 			TradeBuyOfferCell corn = UnityEngine.Object.FindObjectsOfType<TradeBuyOfferCell>().Single(c => c.BuyButton.gameObject.activeSelf);
 			Assert.Equal("x2", corn.AmountLabel.text);
 
-			// Too few coins (the test leaves 5): nothing is bought.
+			// Too few coins (the test leaves 5): nothing is bought; the store that it offers is closed.
 			Currency.Remove("coins", coins - 5, "test: five coins left");
 			Click(corn.gameObject, "btn-buy");
 			Assert.Equal(0, Currency.GetCount("corn"));
 			Assert.Equal(0L, OffersOf("777").Single()["state"]);
+			Click(UnityEngine.Object.FindObjectOfType<IAPv2Dialog>().gameObject, "btn-close");
 
 			// With the coins, the corn is bought: 6 coins paid, the offer closed to the player.
 			Currency.Add("coins", coins - 5, "test: the coins back");
