@@ -2,7 +2,7 @@
 the HUD counts and that doobers carry, and the sprites that the views name in code."""
 
 RECORDS = [
-    record("coins", "ProtoInventoryItem", icon="coins_icon"),
+    record("coins", "ProtoInventoryItem", icon="coins_icon", hardCashPrice=1),
     record("cash", "ProtoInventoryItem", icon="cash_icon"),
     record("xp", "ProtoInventoryItem", icon="xp_icon"),
     # Whether a gem spend asks for confirmation first (InventoryHelper.ConfirmCurrencyDeduction asks
