@@ -1,7 +1,14 @@
 """The social part's content records (see make_protodb.py for how to write them): the speed seed
 that friends send each other as the sunshine gift, the farm hand (knight) that club members lend
 each other, the welcome wagon's message of the day (opened from the messages, not popped up), and
-the main leaderboard: weekly periods from a Monday, one league of 30 players in one tier."""
+the main leaderboard: weekly periods from a Monday, one league of 30 players in one tier; the
+experiments poll's club bucket (the club id modulo this value) and the speed seeds that the speed
+seed intro grants."""
+
+STRINGS = {
+    "GuildExperimentModValue": "10",
+    "GiftingInitialSpeedSeedGrant": "3",
+}
 
 RECORDS = [
     record("speedseed", "ProtoInventoryItem", icon="icon_speedseed"),
