@@ -185,7 +185,7 @@ public class BeachClubChatContents : ViewModelBase
 		{
 			return;
 		}
-		if (!AllianceChatManager.AllConversationsAreValid())
+		if (!AllianceChatManager.AllConversationsAreValid() || chatMessageCursor == null)
 		{
 			return;
 		}
