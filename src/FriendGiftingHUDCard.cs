@@ -14,7 +14,7 @@ public class FriendGiftingHUDCard : MonoBehaviour
 	public GameObject InviteIcon;
 
 	/// <summary>
-	/// A new card on the UI, hidden until its owner shows it; null when the prefab is missing.
+	/// A new card on the UI, shown (its owner may hide it); null when the prefab is missing.
 	/// </summary>
 	public static GameObject CreateInstance()
 	{
@@ -23,12 +23,7 @@ public class FriendGiftingHUDCard : MonoBehaviour
 		{
 			return null;
 		}
-		GameObject card = SVUIManager.Instance.CreateUIElement(prefab);
-		if (card != null)
-		{
-			card.SetActive(false);
-		}
-		return card;
+		return SVUIManager.Instance.CreateUIElement(prefab);
 	}
 
 	public void Setup(List<Friend> friends, bool isInvite = false)

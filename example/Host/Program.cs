@@ -62,6 +62,7 @@ static class Program
     static readonly string[] FarmObjects =
     {
         "Entities/Merchant", "Entities/DailyTreasureChest", "Entities/MovieProjector",
+        "Entities/WelcomeSign",
     };
 
     static int Main(string[] args)
