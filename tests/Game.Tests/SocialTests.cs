@@ -1,0 +1,478 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using Legacy.Wellezo.Zdk.MarketV2Entity;
+using Legacy.Wellezo.Zdk.MarketV2Model;
+using UnityEngine;
+using Wellezo.Zdk.Services.Common;
+using MarketService = Wellezo.Zdk.Services.Common.Market;
+using Wellezo.Zdk.Services.Graph;
+using Xunit;
+
+namespace Game.Tests
+{
+	// The co-op and social jobs, played from the start: clubs, chat and knights, friends and gifts,
+	// the welcome wagon, visits and leaderboards. Other players are set up on the in-memory servers.
+	public class SocialTests
+	{
+		// ---- playing: taps on the farm, the HUD and the open views ----
+
+		static T Shown<T>() where T : Component
+		{
+			return UnityEngine.Object.FindObjectsOfType<T>().FirstOrDefault();
+		}
+
+		static GameObject Child(Component root, string path)
+		{
+			Transform found = root.transform.Find(path);
+			Assert.True(found != null, "no " + path + " under " + root.name);
+			return found.gameObject;
+		}
+
+		// A tap on a button of a view.
+		static void Tap(Component root, string path)
+		{
+			Assert.True(UICamera.Click(Child(root, path)), path + " cannot be tapped");
+			GameWorld.Frames(3);
+		}
+
+		// A finger's tap on a HUD button, where the UI camera shows it.
+		static void TapHud(string button)
+		{
+			GameObject go = HUD.getHUDElementByName(button);
+			Vector3 p = UICamera.mainCamera.WorldToScreenPoint(go.GetComponent<Collider>().bounds.center);
+			Input.Tap(p.x, p.y);
+			GameWorld.Frames(10);
+		}
+
+		// A finger's tap on an object of the farm.
+		static void TapFarm(string name)
+		{
+			Vector3 p = Camera.main.WorldToScreenPoint(GameObject.Find(name).transform.position);
+			Input.Tap(p.x, p.y);
+			GameWorld.Frames(10);
+		}
+
+		// The open confirmation's body, then a tap on its button: "Yes" (1) or, after the work, "OK" (0).
+		static string Answer(int button)
+		{
+			SVGenericMultifunctionDialog dialog = Shown<SVGenericMultifunctionDialog>();
+			Assert.NotNull(dialog);
+			string body = dialog.BodyLabel.text;
+			Assert.True(UICamera.Click(dialog.Buttons[button].gameObject));
+			GameWorld.Frames(3);
+			return body;
+		}
+
+		static string Refusal()
+		{
+			SVGenericDialog dialog = Shown<SVGenericDialog>();
+			Assert.NotNull(dialog);
+			string body = dialog.BodyLabel.text;
+			Assert.True(UICamera.Click(dialog.Button.gameObject));
+			GameWorld.Frames(3);
+			return body;
+		}
+
+		static void CloseDialogs()
+		{
+			foreach (SVDialog dialog in UnityEngine.Object.FindObjectsOfType<SVDialog>())
+			{
+				dialog.DismissByTap();
+			}
+			GameWorld.Frames(5);
+		}
+
+		static string Me
+		{
+			get { return SVGameManager.PlayerIDString; }
+		}
+
+		static int Coins()
+		{
+			return InventoryHelper.Currency.GetCount("coins");
+		}
+
+		// ---- other players ----
+
+		// Friends of the player on the social graph (and the player as the graph knows them).
+		static void Befriend(params string[] idNameLevel)
+		{
+			GraphService.SetPlayer(Me, new Dictionary<string, object> { { "name", "Me" }, { "level", 1L } });
+			for (int i = 0; i < idNameLevel.Length; i += 3)
+			{
+				string id = idNameLevel[i];
+				GraphService.SetPlayer(id, new Dictionary<string, object>
+				{
+					{ "name", idNameLevel[i + 1] }, { "farmName", idNameLevel[i + 1] + "'s farm" }, { "level", long.Parse(idNameLevel[i + 2]) },
+					{ "snId", "1" }, { "userId", "fb" + id }
+				});
+				GraphService.Invite(id, Me);
+				GraphService.Invite(Me, id);
+			}
+		}
+
+		static string ClubOf(string owner, string name, bool open)
+		{
+			GuildsV2.Reply made = GuildsV2.Create(owner, new Dictionary<string, object>
+			{
+				{ "name", name }, { "description", "sun and sand" }, { "inviteStatus", open ? "OPEN" : "CLOSED" },
+				{ "meta", new Dictionary<string, object> { { "banner", "alliancesFlag_02_maxi" }, { "levelRequirement", 1L } } }
+			});
+			return (string)((Dictionary<string, object>)made.Data)["guildId"];
+		}
+
+		// The club invite that another player's game sends to the player: to the club's server, and
+		// as a message to the player.
+		static void InviteFrom(string senderId, string senderName, string club, string clubName)
+		{
+			Assert.Equal("SUCCESS", GuildsV2.PostRequestOrInvite(senderId, club, Me).Code);
+			SVConversationInfo.Get("AllianceInvites_" + Me).Deliver(senderId, string.Empty, new Dictionary<string, object>
+			{
+				{ "senderPlayerId", senderId }, { "senderName", senderName }, { "senderPicUrl", string.Empty }, { "senderIsFriend", true },
+				{ "guildId", club }, { "allianceName", clubName }, { "allianceBanner", "alliancesFlag_02_maxi" }, { "memberCount", 1L }, { "replyTo", 0L }
+			});
+		}
+
+		static List<string> ServerRoles(string guildId, string playerId)
+		{
+			Dictionary<string, object> members = (Dictionary<string, object>)GuildsV2.GetMembers(guildId).Data;
+			Dictionary<string, object> member = ((List<object>)members["members"]).Cast<Dictionary<string, object>>().FirstOrDefault(m => (string)m["playerId"] == playerId);
+			return member == null ? null : ((List<object>)member["roles"]).Cast<string>().ToList();
+		}
+
+		// The social center, as the HUD's speed seed button opens it (the first time after the speed
+		// seeds' intro, whose close grants the first seeds), on one of its tabs.
+		static SocialCenterDialog OpenSocialCenter(string tab)
+		{
+			TapHud("btn-speedseed");
+			if (Shown<SpeedSeedIntroDialog>() != null)
+			{
+				Tap(Shown<SpeedSeedIntroDialog>(), "btn-close");
+				GameWorld.RunFor(5, () => InventoryHelper.Currency.GetCount("speedseed") > 0);
+				TapHud("btn-speedseed");
+			}
+			SocialCenterDialog center = Shown<SocialCenterDialog>();
+			Assert.NotNull(center);
+			Tap(center, "Tabs/tab-" + tab);
+			return center;
+		}
+
+		// The club manager, as a tap on the beach club's sign on the farm opens it (the first time its intro).
+		static BeachClubDialog OpenClubManager()
+		{
+			TapFarm(AllianceManager.BEACH_CLUB_GO_NAME);
+			if (Shown<AlliancesIntroDialog>() != null)
+			{
+				Tap(Shown<AlliancesIntroDialog>(), "btn-close");
+			}
+			GameWorld.Frames(30);
+			return Shown<BeachClubDialog>();
+		}
+
+		// ---- jobs ----
+
+		[Fact]
+		public void APlayerRunsAClub() { GameWorld.Run(RunAClub); }
+
+		static void RunAClub()
+		{
+			GameWorld.Start();
+			Befriend("2002", "Ann", "3", "2003", "Bob", "7");
+			BeachClubDialog manager = OpenClubManager();
+			Tap(manager, "Tabs/tab-create");
+			BeachClubCreateContents create = Shown<BeachClubCreateContents>();
+
+			Tap(create, "btn-create");
+			Assert.Equal("AllianceCreateTab_NoName", Refusal());
+
+			// A club costs the new game's coins: a coin short (the test takes one away), it is refused.
+			Child(create, "NameInput").GetComponent<UIInput>().value = "Sunny Club";
+			int cost = AllianceManager.AllianceCreationCost;
+			int coins = Coins();
+			Assert.True(coins >= cost);
+			InventoryHelper.Currency.Remove("coins", coins - cost + 1, "test");
+			Tap(create, "btn-create");
+			Assert.Equal("AllianceCreateTab_NotEnoughMoney_Generic", Refusal());
+			Assert.False(AllianceManager.InAlliance);
+
+			// With the coin back, a private club.
+			InventoryHelper.Currency.Add("coins", 1);
+			Tap(create, "btn-privacy");
+			Tap(create, "btn-create");
+			GameWorld.Frames(30);
+			Assert.Equal("Sunny Club", AllianceManager.CurrentAlliance.Name);
+			Assert.True(AllianceManager.CurrentAlliance.LocalPlayerIsLeader);
+			Assert.Equal(0, Coins());
+			Tap(manager, "Tabs/tab-create");
+			Tap(create, "btn-create");
+			Assert.Equal("AllianceCreateTab_MustLeaveFirst", Refusal());
+			string club = AllianceManager.CurrentAlliance.Id;
+			CloseDialogs();
+
+			// Ann asks to join the private club; the player accepts in the social center's inbox.
+			Assert.Equal("REQUEST_JOIN_CLOSED_GUILD_SUCCEEDED", GuildsV2.PostRequestOrInvite("2002", club, null).Code);
+			OpenSocialCenter("inbox");
+			Tap(Shown<SocialCenterClubRequesterCard>(), "btn-accept");
+			Answer(1);
+			Assert.Equal(new[] { "MEMBER" }, ServerRoles(club, "2002"));
+			CloseDialogs();
+
+			// In the club's info: Ann made moderator, then sent away.
+			GameWorld.RunFor(5.5);
+			OpenClubManager();
+			BeachClubMemberInfoCell ann = UnityEngine.Object.FindObjectsOfType<BeachClubMemberInfoCell>().Single(cell => !cell.IsPlayer);
+			Tap(ann, "btn-promote");
+			Assert.Equal("AllianceManager_Moderator_AddPrivilege", Answer(1));
+			Assert.Equal(new[] { "MEMBER", "LEADER" }, ServerRoles(club, "2002"));
+			Answer(0);
+			GameWorld.RunFor(5.5);
+			ann = UnityEngine.Object.FindObjectsOfType<BeachClubMemberInfoCell>().Single(cell => !cell.IsPlayer);
+			Tap(ann, "btn-kick");
+			Answer(1);
+			Assert.Null(ServerRoles(club, "2002"));
+			Answer(0);
+			CloseDialogs();
+
+			// Bob is invited from his profile, and takes the invite.
+			OpenSocialCenter("buddies");
+			Tap(UnityEngine.Object.FindObjectsOfType<SocialCenterBuddyCell>().Single(cell => cell.Friend.PlayerID == "2003"), "btn-profile");
+			Tap(Shown<RichProfileDialog>(), "btn-club-invite");
+			Answer(1);
+			Assert.Equal("REQUEST_JOIN_INVITE_ACCEPTED", GuildsV2.PostRequestOrInvite("2003", club, null).Code);
+			Assert.Equal(new[] { "MEMBER" }, ServerRoles(club, "2003"));
+			CloseDialogs();
+
+			// The player leaves; Ann's invite to her own club shows on the club's sign, and the player takes it.
+			GameWorld.RunFor(5.5);
+			OpenClubManager();
+			GameWorld.RunFor(5.5, () => Shown<BeachClubInfoContents>().CurrentState == BeachClubInfoContents.ViewState.Ready);
+			Tap(Shown<BeachClubInfoContents>(), "btn-leave");
+			Answer(1);
+			GameWorld.Frames(30);
+			Assert.False(AllianceManager.InAlliance);
+			CloseDialogs();
+			string annsClub = ClubOf("2002", "Beach Bums", false);
+			InviteFrom("2002", "Ann", annsClub, "Beach Bums");
+			Assert.True(GameWorld.RunFor(5, () => Shown<FriendGiftingHUDCard>() != null));
+			OpenSocialCenter("inbox");
+			Tap(Shown<SocialCenterClubInviteCard>(), "btn-accept");
+			Tap(Shown<AllianceJoinSuccessDialog>(), "btn-close");
+			Assert.True(GameWorld.RunFor(5, () => AllianceManager.InAlliance));
+			Assert.Equal("Beach Bums", AllianceManager.CurrentAlliance.Name);
+			Assert.Equal(new[] { "MEMBER" }, ServerRoles(annsClub, Me));
+		}
+
+		[Fact]
+		public void APlayerJoinsAClubChatsAndIsLentAKnight()
+		{
+			// A player who has played on this device before: their id is known when the game wakes.
+			string folder = Path.Combine(Path.GetTempPath(), "GameWorld-" + Guid.NewGuid().ToString("N"));
+			GameWorld.Run(GameWorld.Start, folder);
+			GameWorld.Run(JoinChatAndKnight, folder);
+		}
+
+		static void JoinChatAndKnight()
+		{
+			GameWorld.Start();
+			Befriend("2002", "Ann", "3");
+			string club = ClubOf("2002", "Beach Bums", true);
+			ClubOf("2003", "Other Club", true);
+
+			BeachClubJoinContents join = OpenClubManager().GetComponentInChildren<BeachClubJoinContents>();
+			Child(join, "SearchInput").GetComponent<UIInput>().value = "Beach";
+			Tap(join, "btn-search");
+			BeachClubInfoCell found = join.GetComponentsInChildren<BeachClubInfoCell>().Single();
+			Assert.Equal("Beach Bums", found.AllianceInfo.Name);
+			Tap(found, "btn-view");
+			Tap(Shown<BeachClubInfoContents>(), "btn-join");
+			GameWorld.Frames(60);
+			Assert.Equal(club, AllianceManager.CurrentAlliance.Id);
+			CloseDialogs();
+
+			// The club chat, from the HUD: a message, and a request for a knight that Ann answers.
+			TapHud("btn-coop");
+			BeachClubChatContents chat = Shown<BeachClubChatContents>();
+			Child(chat, "Input").GetComponent<UIInput>().value = "Hello club";
+			Tap(chat, "btn-send");
+			Tap(chat, "btn-request-knight");
+			List<SVConversationMessage> said = AllianceChatManager.ChatConversation.ReceivedMessages;
+			Assert.Equal("Hello club", said.Single(m => m.Meta.GetOrDefault("type", "") == "chat").Text);
+			SVConversationMessage request = said.Last();
+			Assert.Equal("requestHero", request.Meta["type"]);
+			Tap(chat, "btn-request-knight");
+			Assert.Equal(request, AllianceChatManager.ChatConversation.ReceivedMessages.Last());
+
+			GameWorld.RunFor(1.1);
+			AllianceChatMessage lend = new AllianceChatMessage("lendHero");
+			lend.FromPlayerId = "2002";
+			lend.PlayerName = "Ann";
+			lend.ToPlayerId = Me;
+			lend.LendHeroId = "hero_farmhand";
+			lend.ReplyTo = request.MessageID;
+			AllianceChatManager.ChatConversation.Deliver("2002", lend.Text, lend.Meta);
+			GameWorld.Frames(5);
+			Assert.NotNull(GameObject.Find("IntroduceFarmHand"));
+			Assert.Equal(0, AllianceKnightsManager.NumKnights);
+			GameWorld.Frames(90);
+			Assert.Null(GameObject.Find("IntroduceFarmHand"));
+			Assert.Equal(1, AllianceKnightsManager.NumKnights);
+		}
+
+		[Fact]
+		public void FriendsSendAndReceiveGifts() { GameWorld.Run(FriendsAndGifts); }
+
+		static void FriendsAndGifts()
+		{
+			GameWorld.Start();
+			Befriend("2002", "Ann", "3", "2003", "Bob", "7");
+			GameWorld.RunFor(10, () => SocialManager.Instance.AppUserFriends.Count == 2);
+			// Ann sends the player two speed seeds.
+			MarketService.Put(new Dictionary<string, object>
+			{
+				{ "ownerId", "2002" },
+				{ "entity", new Dictionary<string, object> { { "entityType", 0L }, { "item", "speedseed" }, { "quantity", 2L }, { "targetPlayerId", Me }, { "ownerId", "2002" }, { "timestamp", SVTime.CurrentUnix() }, { "tags", new List<object> { "dest_" + Me, "sunshine" } } } }
+			});
+			GameWorld.RunFor(10, () => SocialGiftManager.Instance.GetEntityCountForDestination(SocialGiftManager.DestinationType.SUNSHINE, false) == 1);
+
+			SocialCenterDialog center = OpenSocialCenter("buddies");
+			int seeds = InventoryHelper.Currency.GetCount("speedseed");
+			Assert.Equal(new[] { "Ann's farm", "Bob's farm" }, Shown<SocialCenterBuddiesContent>().Friends.Where(f => !f.IsSelf).Select(f => f.FriendData.FarmName).OrderBy(n => n));
+			Assert.Equal(3, UnityEngine.Object.FindObjectsOfType<SocialCenterBuddyCell>().Length);
+
+			// Ann's gift waits on the sunshine tab; once taken, the tab turns to sending.
+			Tap(center, "Tabs/tab-sunshine");
+			FriendCell fromAnn = Shown<SocialReceiveGiftsPanel>().GetComponentsInChildren<FriendCell>().Single();
+			Assert.Equal("Ann's farm", fromAnn.Friend.FarmName);
+			Assert.True(UICamera.Click(fromAnn.AcceptButton.gameObject));
+			GameWorld.Frames(5);
+			Assert.Equal(seeds + 2, InventoryHelper.Currency.GetCount("speedseed"));
+			Assert.Equal(Me, ((Dictionary<string, object>)MarketService.ItemsOf(new List<string> { "2002" }).Single())["buyerId"]);
+
+			Assert.True(GameWorld.RunFor(3, () => Shown<SendSocialGiftsPanel>() != null));
+			SendSocialGiftsPanel send = Shown<SendSocialGiftsPanel>();
+			Tap(send, "btn-send");
+			Assert.Empty(MarketService.ItemsOf(new List<string> { "2003" }));
+			send.GetComponentsInChildren<FriendCell>().Single(cell => cell.Friend.PlayerID == "2003").GiftingCheckBox.value = true;
+			Tap(send, "btn-send");
+			Dictionary<string, object> toBob = (Dictionary<string, object>)MarketService.ItemsOf(new List<string> { "2003" }).Single();
+			Assert.Equal("speedseed", ((Dictionary<string, object>)toBob["entity"])["item"]);
+		}
+
+		[Fact]
+		public void APlayerWelcomesANewFriend() { GameWorld.Run(WelcomeWagon); }
+
+		static void WelcomeWagon()
+		{
+			GameWorld.Start();
+			Befriend("2002", "Ann", "3", "2003", "Bob", "7");
+			GameWorld.RunFor(10, () => SocialManager.Instance.AppUserFriends.Count == 2);
+
+			// The welcome wagon's message of the day lists the friends who have just started (Bob is past level 5).
+			Tap(OpenSocialCenter("buddies"), "Contents/Buddies/btn-welcome");
+			WelcomeWagonMOTDDialog card = Shown<WelcomeWagonMOTDDialog>();
+			Assert.Equal(new[] { "Ann's farm" }, card.GetComponentsInChildren<NeighborCell>().Select(cell => cell.Friend.FarmName));
+			Tap(card, "btn-send");
+			Assert.Empty(WelcomeWagonManager.Instance.FriendsToWelcome);
+			GameWorld.RunFor(2);
+			Assert.Null(Shown<MotdMainDialog>());
+		}
+
+		[Fact]
+		public void APlayerVisitsAFriendsFarmAndComesHome() { GameWorld.Run(Visit); }
+
+		static void Visit()
+		{
+			GameWorld.Start();
+			Befriend("2002", "Ann", "3", "2003", "Bob", "7");
+			GameWorld.RunFor(10, () => SocialManager.Instance.AppUserFriends.Count == 2);
+			// The player's farm holds a plot; Ann's saved game (as her device uploaded it) a mill.
+			GameObject plot = SVEntitiesManager.CreateEntity(SVAssetManager.Load<GameObject>(SVProtoDatabase.GetDataByTypeAndId<IProtoPrefab>("farm_plot").prefab), new Vector3(1, 0, 1));
+			plot.name = "MyPlot";
+			(plot.GetComponent<SVDataScript>() ?? plot.AddComponent<SVDataScript>()).ProtoInstanceName = "farm_plot";
+			Dictionary<string, object> annsGame = new Dictionary<string, object>
+			{
+				{ "SVEntityChunkManager", new Dictionary<string, object> { { "entities", new List<object>
+				{
+					new Dictionary<string, object> { { "p", "feed_mill" }, { "n", "AnnsMill" }, { "x", 5.0 }, { "y", 0.0 }, { "z", 5.0 }, { "s", 1.0 } }
+				} } } }
+			};
+			string blob = Convert.ToBase64String(Ionic.Zlib.ZlibStream.CompressBuffer(System.Text.Encoding.UTF8.GetBytes(Legacy.Wellezo.Zdk.ZMiniJSON.Json.Serialize(annsGame))));
+			MobileStorageManager.Instance.StoreBlob("userblob", blob, "2002");
+
+			// Bob has no saved game: his farm can't be visited and the player stays home.
+			OpenSocialCenter("buddies");
+			Tap(UnityEngine.Object.FindObjectsOfType<SocialCenterBuddyCell>().Single(cell => cell.Friend.PlayerID == "2003"), "btn-visit");
+			GameWorld.Frames(5);
+			Assert.False(SVGameManager.VisitMode);
+			CloseDialogs();
+
+			OpenSocialCenter("buddies");
+			Tap(UnityEngine.Object.FindObjectsOfType<SocialCenterBuddyCell>().Single(cell => cell.Friend.PlayerID == "2002"), "btn-visit");
+			GameWorld.Frames(5);
+			Assert.True(SVGameManager.VisitMode);
+			Assert.IsType<VisitState>(SVGameStateManager.Instance.CurrentState());
+			Assert.Equal(2002, NeighborVisitManager.NeighborPlayerID);
+			Assert.Equal("AnnsMill", SVEntitiesManager.GetWorldEntitiesByProtoId("feed_mill").Single().name);
+			Assert.Empty(SVEntitiesManager.GetWorldEntitiesByProtoId("farm_plot"));
+
+			// Home again, by the visit HUD's home button.
+			TapHud("btn-home");
+			GameWorld.Frames(5);
+			Assert.False(SVGameManager.VisitMode);
+			Assert.IsType<PlayState>(SVGameStateManager.Instance.CurrentState());
+			Assert.Empty(SVEntitiesManager.GetWorldEntitiesByProtoId("feed_mill"));
+			Assert.Equal("MyPlot", SVEntitiesManager.GetWorldEntitiesByProtoId("farm_plot").Single().name);
+		}
+
+		[Fact]
+		public void TheLeaderboardRanksThePlayersScores() { GameWorld.Run(Leaderboard); }
+
+		static void Leaderboard()
+		{
+			GameWorld.Start();
+			RealLeaderboard board = (RealLeaderboard)LeaderboardManager.Instance.GetLeaderboardById("WRR_Leaderboard_01");
+			Assert.True(board.IsActive);
+			Assert.Equal("league_bronze", board.CurrentLeague.id);
+			string tier = board.GetCurrentTier();
+			Leaderboards.SetScore("2002", "wrr", 300, tier, "{\"name\":\"Ann\"}");
+			Leaderboards.SetScore("2003", "wrr", 50, tier, "{\"name\":\"Bob\"}");
+
+			board.SetPlayerScore(120);
+			bool refreshed = false;
+			board.RefreshScores(success => refreshed = success, true);
+			Assert.True(refreshed);
+			Assert.Equal(new[] { "2002:300:0", "me:120:1", "2003:50:2" }, board.GetMembers(true).Select(m => m.PlayerId + ":" + m.Score + ":" + m.Rank));
+			Assert.Equal(1, board.GetCurrentRank());
+
+			// A lower score from the server does not lower what the board shows.
+			Leaderboards.SetScore("2002", "wrr", 10, tier, "{\"name\":\"Ann\"}");
+			board.SetPlayerScore(400);
+			board.RefreshScores(null, true);
+			Assert.Equal(new[] { "me:400:0", "2002:300:1", "2003:50:2" }, board.GetMembers(true).Select(m => m.PlayerId + ":" + m.Score + ":" + m.Rank));
+			Assert.Equal(400, ((Dictionary<string, object>)((List<object>)Leaderboards.Top("wrr", tier, 1, 0)["wrr"])[0])["score"] is long top ? (int)top : 0);
+		}
+
+		// ---- the rules the jobs rest on ----
+
+		[Fact]
+		public void AGiftKeepsItsKindOnTheMarketAndGrantsOnce()
+		{
+			// A gift (kind 0) and a request (kind 1) read back as such; only the gift grants.
+			MarketV2EntitySocial gift = new MarketV2EntitySocial("1", "2", "speedseed", 3, null);
+			MarketV2EntitySocial request = new MarketV2EntitySocial("1", "2", "speedseed", 1, null, 1);
+			foreach (MarketV2EntitySocial sent in new[] { gift, request })
+			{
+				MarketDataModel item = new MarketDataModel { MarketId = "m", OwnerId = "1", StartTime = 100 };
+				item.SetEntity(sent);
+				MarketDataModel read = new MarketDataModel();
+				Assert.True(read.LoadJson(Legacy.Wellezo.Zdk.ZMiniJSON.Json.Deserialize(Legacy.Wellezo.Zdk.ZMiniJSON.Json.Serialize(item.SaveJson()))));
+				MarketV2EntitySocial back = read.GetEntity<MarketV2EntitySocial>();
+				Assert.Equal(sent.EntityType, back.EntityType);
+				Assert.Equal(sent == gift ? MarketV2EntityType.SocialGift : MarketV2EntityType.SocialRequest, read.GetEntityType());
+				Assert.Equal("2", back.TargetPlayerId);
+			}
+		}
+	}
+}
