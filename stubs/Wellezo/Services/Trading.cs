@@ -3,7 +3,8 @@
 // owned by that player and at rank 0. Under that offer's path a player buys it (PUT .../buy: the
 // offer closes, sold to the buyer), the owner cancels it (POST .../cancel) or collects the coins of
 // a sold one (POST .../reward), and a player claims an open one (POST .../claim: it is reserved
-// for the claimer). A select of players' offers (auctions/app/{app}/market/select/player) answers,
+// for the claimer; an offer put active for no one, a request for help, any other player may buy).
+// A select of players' offers (auctions/app/{app}/market/select/player) answers,
 // for each player asked for, the player's offers that pass the request's "range,field,low,high"
 // and "term,field,value" filters; a search (market/search) answers the offers of other players
 // whose fields match the query's params; a search of players (market/search/players) answers,
@@ -99,7 +100,7 @@ namespace Wellezo.Zdk.Services.Common
 			long state = (long)offer["state"];
 			if (action == "buy" && method == "PUT")
 			{
-				if (owner || !(state == Open || (state == Active && Equals(offer["buyerId"], playerId))))
+				if (owner || !(state == Open || (state == Active && (offer["buyerId"] == null || Equals(offer["buyerId"], playerId)))))
 				{
 					return Refused(409, owner ? "own offer" : "offer not for sale");
 				}
