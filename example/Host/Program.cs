@@ -37,7 +37,7 @@ static class Program
         typeof(PrizeBoxV2Manager), typeof(RUXManager), typeof(RewardWheelManager), typeof(SVActionManager),
         typeof(SVFlyOffTextManager), typeof(SVGuitarPickManager),
         typeof(SVParticleEffectManager), typeof(SVQuestManager),
-        typeof(SVSpecialEventManager), typeof(SVTouchManager), typeof(SeafarerManager),
+        typeof(SVSpecialEventManager), typeof(SVTouchManager),
         typeof(SeedDragController), typeof(SelfDestructingItems), typeof(SharedInstanceManager),
         typeof(SiloManager), typeof(SkinnedBakeManager), typeof(SocialBoostManager),
         typeof(SocialCenterCacheManager), typeof(SocialCenterNewsManager), typeof(SocialGiftManager),
@@ -61,7 +61,7 @@ static class Program
     // The farm's fixed objects that the scene holds, each placed from its prefab under src/Resources.
     static readonly string[] FarmObjects =
     {
-        "Entities/Merchant", "Entities/DailyTreasureChest", "Entities/MovieProjector",
+        "Entities/Merchant", "Entities/DailyTreasureChest", "Entities/MovieProjector", "Entities/TradingDock",
         "Entities/WelcomeSign",
     };
 
@@ -160,5 +160,17 @@ static class Program
         ((MiniHudState)scene[typeof(MiniHudState)]).HudPrefab = Resources.Load<GameObject>("HUD/MiniHud");
         ((SVGuitarPickManager)scene[typeof(SVGuitarPickManager)]).PickPrefab = Resources.Load<GameObject>("UIPrefabFolder/GuitarPick");
         ((PickWindowManager)scene[typeof(PickWindowManager)]).PickWindowPrefab = Resources.Load<PickWindow>("UIPrefabFolder/PickWindow");
+
+        // The farm's tool windows under the UI, shut until a farm object opens one, and the buttons
+        // over an object held for placing.
+        GameObject uiObject = scene[typeof(SVUIManager)].gameObject;
+        Func<string, GameObject> window = path => NGUITools.AddChild(uiObject, Resources.Load<GameObject>(path));
+        SeedDragController seeds = (SeedDragController)scene[typeof(SeedDragController)];
+        seeds.SeedWindow = window("UI/CropSeedWindow");
+        seeds.HarvestWindow = window("UI/CropHarvestWindow");
+        ((MillRecipeDragController)scene[typeof(MillRecipeDragController)]).SeedWindow = window("UI/MillRecipeWindow");
+        ((CritterHabitatDragController)scene[typeof(CritterHabitatDragController)]).SeedWindow = window("UI/CritterHabitatFeedWindow");
+        ((ObstacleDragController)scene[typeof(ObstacleDragController)]).SeedWindow = window("UI/ObstacleClearWindow");
+        ((EntityPlacementController)scene[typeof(EntityPlacementController)]).PlacementUIPrefab = Resources.Load<GameObject>("UIPrefabs/EntityPlacementUI");
     }
 }
