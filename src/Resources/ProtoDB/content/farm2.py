@@ -61,6 +61,28 @@ RECORDS = [
            rewardCalculator={"type": "xpRatio", "xpRatioRange": (0.2, 0.3), "staticMultiplier": 3,
                              "dynamicMultipliers": [1], "dynamicMultiplierWeights": [1]}),
 
+    # The wholesaler (a visitor on the farm, board One_Eyed_Jack_Wholesaler, settings prefixed Jack):
+    # while it stays (JackActiveTimeMinutes) it asks for one kind of crop, in two crates (two orders
+    # alike); an order is filled with the player's own goods (its coins and xp paid at once), or the
+    # player asks friends for help on it. Once every order is done it leaves for JackWaitTimeMinutes, and its
+    # bonus (xp and a special currency drawn from the deck) waits for the player to collect.
+    record("One_Eyed_Jack_Wholesaler", "ProtoOrderboard", tuningsPrefix="Jack", isUnlockedExpression="true",
+           rewardMultiplier=1, isTimed=True, sellOrdersWholesale=True, cratesPerOrder=2, successBonusXPRatio=0.5,
+           globalMaxNumTasksExpression="1",
+           creationMinutesBucketSettings=["JackCropBucketMinutes"], schemaIdBucketMappings=["jack_schema"],
+           defaultItemSources=[{"itemId": "wheat", "type": "crop", "chooseWeight": "1"},
+                               {"itemId": "corn", "type": "crop", "chooseWeight": "1"}],
+           orderSchemaSources=[{"schemaId": "jack_schema", "percentChanceExpression": "100"}],
+           backupSchemaId="jack_schema"),
+    record("jack_schema", "ProtoOrderSchema", numTasksRange=(1, 1), maxNumCropTasks=1, maxNumMillTasks=1,
+           taskBuilders=[{"quantityWeights": [1, 1, 1]}],
+           rewardCalculator={"type": "xpRatio", "xpRatioRange": (0.2, 0.3), "staticMultiplier": 3,
+                             "dynamicMultipliers": [1], "dynamicMultiplierWeights": [1]}),
+    record("special_currency_deck", "ProtoDeckOfCards", deckSize=2,
+           cards=[{"item": "pearls_red", "chance": 1, "amount": 1}, {"item": "pearls_blue", "chance": 1, "amount": 1}]),
+    record("pearls_red", "ProtoInventoryItem", icon="pearls_red_icon"),
+    record("pearls_blue", "ProtoInventoryItem", icon="pearls_blue_icon"),
+
     # Achievements: complete once their progress reaches their steps; collecting one pays its loot.
     record("ach_baker", "ProtoAchievement", icon="bread_icon", group="farm2", sequence=1, levelUnlock=1, steps=1,
            progress=["'bread", "1", "getInventoryItemCount", "()"], loot="loot_ach_baker"),
@@ -107,4 +129,12 @@ STRINGS = {
     "CraftingStorageToasterCooldown": "60",
     "WorkshopIngredientBuyoutCap": "20",
     "MasteryCoinBonusPercentPerTier": "10",
+    # The wholesaler: how long it stays and is away (minutes; a help request lasts as long as it
+    # stays), the crops its orders ask for (made in more than 0 minutes), how often a player's help
+    # requests are fetched again (seconds), and the deck the special currency is drawn from.
+    "JackActiveTimeMinutes": "10",
+    "JackWaitTimeMinutes": "1",
+    "JackCropBucketMinutes": "0",
+    "FetchSocialRequestsCooldown": "5",
+    "SpecialCurrencyDeckOfCardsKey": "special_currency_deck",
 }
