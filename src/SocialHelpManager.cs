@@ -123,8 +123,10 @@ public class SocialHelpManager : MonoBehaviour, IUserBlobCallbacks2
     
         if (DapiClientV2.Singleton.CurrentSessionObject != null)
         {
-            // Loads this player's own requests once a session exists.
-            FetchSocialRequestsByZids(DapiClientV2.Singleton.CurrentSessionObject.PlayerId.ToString());
+            // Loads this player's own requests once a session exists and the game has loaded: a
+            // help collected fills an order of the saved game.
+            string playerId = DapiClientV2.Singleton.CurrentSessionObject.PlayerId.ToString();
+            SVStartupManager.CallWhenComplete(() => FetchSocialRequestsByZids(playerId));
         }
     }
 
