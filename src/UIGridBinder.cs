@@ -6,7 +6,8 @@ using UnityEngine;
 /// <summary>
 /// A binder that shows a list property of its host view model (bindProperty) in the UIGrid on its
 /// object: one copy of CellPrefab an element, whose view model is initialized with the element
-/// (and the host as parent). Cells are reused when the property changes; extra ones go.
+/// and its index in the list (and the host as parent). Cells are reused when the property
+/// changes; extra ones go.
 /// </summary>
 public class UIGridBinder : UIBinderBase
 {
@@ -46,7 +47,7 @@ public class UIGridBinder : UIBinderBase
 			ViewModelBase cell = _cells[i].GetComponent<ViewModelBase>();
 			if (cell != null)
 			{
-				cell.Initialize(hostViewModel, items[i]);
+				cell.Initialize(hostViewModel, items[i], i);
 			}
 		}
 		while (_cells.Count > items.Count)
