@@ -63,6 +63,7 @@ static class Program
     {
         "Entities/Merchant", "Entities/DailyTreasureChest", "Entities/MovieProjector", "Entities/TradingDock",
         "Entities/WelcomeSign",
+        "Entities/Wholesaler",
     };
 
     static int Main(string[] args)
