@@ -63,6 +63,8 @@ static class Program
     static readonly string[] FarmObjects =
     {
         "Entities/Merchant", "Entities/DailyTreasureChest", "Entities/MovieProjector", "Entities/TradingDock",
+        "Entities/WelcomeSign",
+        "Entities/Wholesaler",
     };
 
     static int Main(string[] args)
