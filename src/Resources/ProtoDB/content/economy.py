@@ -51,6 +51,9 @@ RECORDS = [
     # has nothing to sell: 1 to 5 of it go up at a time, at 1 to 10 coins each (its value, 5, first).
     record("Apple_01", "ProtoInventoryItem", icon="icon_apple", showInBarn=True, offerPrice=5,
            minSeafaringAmount=1, maxSeafaringAmount=5, minSeafaringPrice=1, maxSeafaringPrice=10),
+    # The pineapples that the trading board's tutorial offers (TradeBuyPanel.PerformFetch), two at
+    # its value each.
+    record("Pineapple", "ProtoInventoryItem", icon="icon_pineapple", showInBarn=True, offerPrice=4),
 
     # The merchant's stand on the farm (a scene object): it asks for wheat and corn, one an offer,
     # and pays their offer price and xp with half as much again in coins and as much again in xp.
