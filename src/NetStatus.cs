@@ -21,7 +21,9 @@ public static class NetStatus
 
 	static NetStatus()
 	{
-		online = NetworkInterface.GetIsNetworkAvailable();
+		// The game's servers answer in this process (the in-memory stand-ins), so they are reached whether or
+		// not this machine has a network; the system's reports of a change still apply.
+		online = true;
 		// The system reports changes on its own thread; they are handled on the main thread.
 		NetworkChange.NetworkAvailabilityChanged += (sender, args) =>
 		{
