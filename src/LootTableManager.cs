@@ -5,7 +5,8 @@ using UnityEngine;
 /// <summary>
 /// Rolls the content database's loot tables. A table gives all of its fixed drops (those whose
 /// filter passes), each random drop with its drop rate (one at most from each xor group), and the
-/// hero drops of the heroes taking part. Boosts add random drops to tables while they run; what
+/// hero drops of the heroes taking part; the content's changes to a table (ProtoLootTableChanges)
+/// add their drops to it. Boosts add random drops to tables while they run; what
 /// such a drop gives is reported under its boost. Peeking gives the certain drops without rolling;
 /// the potential rewards are everything a table can give.
 /// </summary>
@@ -224,7 +225,12 @@ public class LootTableManager : MonoBehaviour
 			return loot;
 		}
 		int multiple = Math.Max(1, args.Multiple);
-		foreach (ProtoFixedLootInfo drop in table.fixedDrops)
+		List<ProtoFixedLootInfo> fixedDrops = new List<ProtoFixedLootInfo>(table.fixedDrops);
+		foreach (ProtoLootTableChanges changes in Changes(args.LootTableName))
+		{
+			fixedDrops.AddRange(changes.fixedDrops);
+		}
+		foreach (ProtoFixedLootInfo drop in fixedDrops)
 		{
 			if (Passes(drop))
 			{
@@ -281,12 +287,28 @@ public class LootTableManager : MonoBehaviour
 		{
 			drops.AddRange(table.randomDrops);
 		}
+		foreach (ProtoLootTableChanges changes in Changes(lootTableId))
+		{
+			drops.AddRange(changes.randomDrops);
+		}
 		List<ProtoRandomLootInfo> added;
 		if (_addedDrops.TryGetValue(lootTableId, out added))
 		{
 			drops.AddRange(added);
 		}
 		return drops;
+	}
+
+	/// <summary>The content's changes to a table (an event adding its points to a harvest, say).</summary>
+	private static IEnumerable<ProtoLootTableChanges> Changes(string lootTableId)
+	{
+		foreach (ProtoLootTableChanges changes in SVProtoDatabase.GetDataByType<ProtoLootTableChanges>().Values)
+		{
+			if (changes.tableName == lootTableId)
+			{
+				yield return changes;
+			}
+		}
 	}
 
 	/// <summary>

@@ -56,6 +56,12 @@ static class Program
         { typeof(EntityPlacementController), "EntityPlacement" },
     };
 
+    // The farm's fixed objects, as the scene holds them: each placed from its prefab under Resources.
+    static readonly string[] FarmObjects =
+    {
+        "Entities/EventBoard", "Entities/HirableForager", "Entities/CruiseDock", "Entities/HeroHouse",
+    };
+
     static int Main(string[] args)
     {
         int frameLimit = args.Length > 0 ? int.Parse(args[0]) : 5000;
@@ -121,5 +127,11 @@ static class Program
         // The fields that the scene sets on its objects.
         ((SVGameStateManager)scene[typeof(SVGameStateManager)]).defaultGameState = (PlayState)scene[typeof(PlayState)];
         ((SVUIManager)scene[typeof(SVUIManager)]).HudCamera = uiCameraComponent;
+
+        foreach (string path in FarmObjects)
+        {
+            GameObject prefab = Resources.Load<GameObject>(path);
+            UnityEngine.Object.Instantiate(prefab).name = prefab.name;
+        }
     }
 }

@@ -1,3 +1,108 @@
-"""The events part's content records (see make_protodb.py for how to write them)."""
+"""The events part's content records (see make_protodb.py for how to write them): the hirable
+forager, a hero and its house, the back forty, and the goods they handle. Timers are seconds,
+kept short."""
 
-RECORDS = []
+STRINGS = {
+    # The forager's hire options ("seconds,cash" a choice), its free trial and rehire discounts (%).
+    "ForagerHireOptions": "3600,5;7200,9",
+    "ForagerTrialDuration": "600",
+    "ForagerRehireDiscounts": "10",
+    # The back forty: how many goods go in one sending, and the level that opens it.
+    "BackFortyOfferSlots": "3",
+    "BackFortyLevelLock": "1",
+}
+
+RECORDS = [
+    # Goods that the forager finds and the back forty carries: berries sell at sea for 4 coins.
+    record("berries", "ProtoInventoryItem", icon="icon_berries", levelUnlock=1, showInBarn=True,
+           sellPrice=3, maxSeafaringPrice=4, canSendToBackForty=True),
+    record("twine", "ProtoInventoryItem", icon="icon_twine", levelUnlock=1, showInBarn=True,
+           sellPrice=2, maxSeafaringPrice=3),
+
+    # The hirable forager: hired (a free trial first), it searches for the goods picked, then
+    # gathers one of the amounts found (lootOptions) at half their sea price; twine is never searched.
+    record("hirable_forager", "ProtoHirableForager", hireOptionsGameSettingsKey="ForagerHireOptions",
+           trialDurationsGameSettingsKey="ForagerTrialDuration",
+           rehireDiscountGameSettingsKey="ForagerRehireDiscounts", cooldownDuration=60,
+           lootPriceDiscountPct=50, levelLock=1, blacklistedParts=["twine"],
+           cooldownDoneLocalNotifKey="Forager_CooldownDone", lootOptions=[(2, 4), (5, 8)]),
+
+    # The hero house on the farm and the heroes it holds (hero kind Hero). A hero is the player's
+    # once it is in the currency inventory (a reward grants it); the house brings it onto the farm.
+    record("hero_house", "ProtoHeroHouse", icon="icon_hero_house", prefab="Entities/HeroHouse",
+           heroTypes=[{"heroType": "Hero"}]),
+    record("hero_farmhand", "ProtoHero", icon="icon_hero_farmhand", heroType="Hero",
+           heroHouse="hero_house", levelUnlock=1, isGranted=True),
+    record("hero_explorer", "ProtoHero", icon="icon_hero_explorer", heroType="Hero",
+           heroHouse="hero_house", levelUnlock=5, isGranted=True),
+]
+
+# Timed events (events V2): each kind's event runs from a past start to a far end, behind its own
+# experiment whose default variant turns it on. The player's farm doings count for an event
+# through its points, which the harvest's loot gives while the event is active for the player.
+START = 1700000000
+END = 2000000000
+
+
+def active_for_me(event_id):
+    return "'%s 1 isEventV2ActiveForMe ()" % event_id
+
+
+def in_state(event_id, state):
+    return "'%s 1 getEventV2StateName () '%s ==" % (event_id, state)
+
+
+def intro_motd(motd_id, event_id, prefab, state):
+    """The event's intro card: pops up (once) when the game loads while the event waits for the
+    player to start it."""
+    return record(motd_id, "ProtoMotd", prefab=prefab, cardDataProtoId=event_id, levelRequirement=1,
+                  customRequirements=in_state(event_id, state), autopopMaxViews=1)
+
+
+RECORDS += [
+    # The weekly challenge: 30-second rounds with 5 seconds between them; each wheat harvest in a
+    # round gives 5 points; the round's tiers (10, 20, 30 points at the base of 10) each pay their
+    # reward card when the round is collected at the challenge's building.
+    record("exp_weekly_challenge", "ProtoEosExperiment", defaultValue="variant1"),
+    record("wc_points", "ProtoInventoryItem", icon="icon_wc_points", isEventPoint=True,
+           forEventId="WeeklyChallenge_1"),
+    record("wc_points_wheat", "ProtoLootTableChanges", tableName="loot_crop_wheat",
+           fixedDrops=[{"item": "wc_points", "amount": 5,
+                        "filterExpression": active_for_me("WeeklyChallenge_1")}]),
+    record("WeeklyChallenge_1", "ProtoWeeklyChallengeEventV2", startTimestamp=START,
+           endTimestamp=END, levelUnlock=1, experiment="exp_weekly_challenge",
+           RewardDialog="WeeklyChallengeRewardDialog", challengeTimeSeconds=30,
+           coolDownTimeSeconds=5, eventPointsItemId="wc_points", numSlotsPerTier=1,
+           challengeIcon="icon_wc_points",
+           thresholds=[{"tierBaseValue": 10, "tierMultipliers": [1, 2, 3],
+                        "prevProgressPercentSubtract": 0, "prevProgressPercentMultiplier": 0,
+                        "LvlPctAdd_MinLvl": 1, "LvlPctAdd_MaxLvl": 100, "LvlPctAdd_MinPct": 0,
+                        "LvlPctAdd_MaxPct": 0, "madMultipliers": [1, 1, 1]}],
+           rewardTiers=[{"tierIdx": 0, "lootTableId": "wc_tier_1"},
+                        {"tierIdx": 1, "lootTableId": "wc_tier_2"},
+                        {"tierIdx": 2, "lootTableId": "wc_tier_3"}],
+           tournamentConfigs=[{"id": "wc_tournament", "fauxLeaderboardId": "wc_tournament_faux",
+                               "realLeaderboardId": "wc_tournament_real"}]),
+    record("wc_tier_1", "ProtoWeightedListOfProtoIds",
+           weightedList=[{"protoId": "loot_wc_tier_1", "weight": 1}]),
+    record("wc_tier_2", "ProtoWeightedListOfProtoIds",
+           weightedList=[{"protoId": "loot_wc_tier_2", "weight": 1}]),
+    record("wc_tier_3", "ProtoWeightedListOfProtoIds",
+           weightedList=[{"protoId": "loot_wc_tier_3", "weight": 1}]),
+    record("loot_wc_tier_1", "ProtoLootTable", fixedDrops=[{"item": "coins", "amount": 20}]),
+    record("loot_wc_tier_2", "ProtoLootTable", fixedDrops=[{"item": "berries", "amount": 3}]),
+    record("loot_wc_tier_3", "ProtoLootTable", fixedDrops=[{"item": "coins", "amount": 50}]),
+    intro_motd("motd_weekly_challenge_intro", "WeeklyChallenge_1", "UI/Motd/WeeklyChallengeIntro",
+               "WeeklyChallengeEventV2ActiveForMeState"),
+    record("art_weekly_challenge", "ProtoArtSchedule", startTime=START, endTime=END,
+           gameBoardArt=[{"id": "weekly_challenge_building", "prefab": "Entities/WeeklyChallengeBuilding",
+                          "param1": "WeeklyChallenge_1"}]),
+]
+
+STRINGS.update({
+    # The weekly challenge's threshold base (used when a threshold names none), the first round's
+    # raise (none), and the engagement thresholds (rounds a week) that pick the multiplier.
+    "WeeklyChallenge_DefaultTierBase": "10",
+    "WRR_FirstWeekMultiplier": "0",
+    "WeeklyChallengeEngagementThresholds": "1;2",
+})
