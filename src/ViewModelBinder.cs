@@ -13,6 +13,12 @@ public class ViewModelBinder : UIBinderBase
 	[UnityEngine.SerializeField]
 	protected ViewModelBase _viewModel;
 
+	/// <summary>
+	/// A host property naming a dialog (an event's getGEMDialogName, getOrderBoardDialogName ...):
+	/// binding opens that dialog and binds its view model, opening it again once it has closed.
+	/// </summary>
+	public string dialogNameProperty;
+
 	private bool _spawning;
 
 	protected override void OnBind()
@@ -49,5 +55,12 @@ public class ViewModelBinder : UIBinderBase
 	/// <summary>Creates the bound view and sets _viewModel; binders that spawn a view override it.</summary>
 	protected virtual void OnSpawn()
 	{
+		string dialogName = string.IsNullOrEmpty(dialogNameProperty) ? null : GetPropertyValue<string>(dialogNameProperty);
+		UnityEngine.GameObject dialog = string.IsNullOrEmpty(dialogName) ? null : SVUIManager.Instance.OpenDialogByName(dialogName);
+		if (dialog != null)
+		{
+			_viewModel = dialog.GetComponent<ViewModelBase>();
+			OnBind();
+		}
 	}
 }

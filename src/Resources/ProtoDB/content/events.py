@@ -106,3 +106,62 @@ STRINGS.update({
     "WRR_FirstWeekMultiplier": "0",
     "WeeklyChallengeEngagementThresholds": "1;2",
 })
+
+RECORDS += [
+    # Connect 4: started from its intro card, its building opens the board; each offer hands in
+    # goods for coins, xp and points, and a full line (a row, column or diagonal of the 2 x 2
+    # board) pays the line's points and a chest.
+    record("exp_connect4", "ProtoEosExperiment", defaultValue="variant1"),
+    record("c4_points", "ProtoInventoryItem", icon="icon_c4_points", isEventPoint=True,
+           forEventId="Connect4_1"),
+    record("c4_chest", "ProtoInventoryItem", icon="icon_c4_chest"),
+    record("c4_board_1", "ProtoConnect4OfferSet", minLevel=1, maxLevel=100, fastFinishTimeSeconds=600,
+           fastFinishBonus=5, buyThroughPrice=2, priority=1,
+           offers=[{"id": "c4_berries", "item": "berries", "amount": 1, "points": 5, "coins": 2, "xp": 1},
+                   {"id": "c4_twine", "item": "twine", "amount": 1, "points": 5, "coins": 2, "xp": 1},
+                   {"id": "c4_wheat", "item": "wheat", "amount": 2, "points": 5, "coins": 2, "xp": 1},
+                   {"id": "c4_corn", "item": "corn", "amount": 2, "points": 5, "coins": 2, "xp": 1}]),
+    record("Connect4_1", "ProtoConnect4EventV2", startTimestamp=START, endTimestamp=END, levelUnlock=1,
+           experiment="exp_connect4", offerSets=["c4_board_1"], eventPointsItem="c4_points",
+           OrderBoardDialog="Connect4OrderBoard", pointsReward1x=10, pointsReward2x=20,
+           pointsReward3x=30, prizeBoxReward1x="c4_chest", prizeBoxReward2x="c4_chest",
+           prizeBoxReward3x="c4_chest"),
+    intro_motd("motd_connect4_intro", "Connect4_1", "UI/Motd/Connect4Intro",
+               "Connect4EventV2ActiveForAllState"),
+    record("art_connect4", "ProtoArtSchedule", startTime=START, endTime=END,
+           gameBoardArt=[{"id": "connect4_building", "prefab": "Entities/Connect4Building",
+                          "param1": "Connect4_1"}]),
+]
+
+# The leaderboard event's stage ends 40 seconds after its intro quest starts (when the player
+# starts the stage); before that its end lies at the event's end.
+LB_STAGE_END = ("'lb_stage_1_intro 1 isQuestStarted () 'lb_stage_1_intro 1 getQuestStartTime () 40 + "
+                "%d 3 if ()" % END)
+
+RECORDS += [
+    # The leaderboard event: one stage, started from its intro card once its cooldown is over; the
+    # stage's points (5 a wheat harvest) rank the player on the stage's leaderboard, and when the
+    # stage ends the reward dialog pays the tier of the player's rank.
+    record("exp_leaderboard_event", "ProtoEosExperiment", defaultValue="variant1"),
+    record("lb_points", "ProtoInventoryItem", icon="icon_lb_points", isEventPoint=True,
+           forEventId="Leaderboard_1"),
+    record("lb_points_wheat", "ProtoLootTableChanges", tableName="loot_crop_wheat",
+           fixedDrops=[{"item": "lb_points", "amount": 5,
+                        "filterExpression": active_for_me("Leaderboard_1")}]),
+    # The stage's intro: complete once started, and kept (with its start time) for an hour.
+    record("lb_stage_1_intro", "ProtoQuest", autoComplete=True, invisibleAutoComplete=True,
+           durationSeconds=3600, showAfterCompleteUntilExpire=True),
+    record("lb_stage_1", "ProtoLeaderboard", startTime=START, endTime=LB_STAGE_END,
+           leaderboardServerKey="lb_stage_1", leaderboardServerKeySuffix="'",
+           inventoryPointKey="lb_points",
+           rewardTiers=[{"tierId": "gold", "lootTableId": "loot_lb_gold", "rankPercentile": 0.1},
+                        {"tierId": "silver", "lootTableId": "loot_lb_silver", "rankPercentile": 1}]),
+    record("loot_lb_gold", "ProtoLootTable", fixedDrops=[{"item": "coins", "amount": 40}]),
+    record("loot_lb_silver", "ProtoLootTable", fixedDrops=[{"item": "coins", "amount": 10}]),
+    record("Leaderboard_1", "ProtoLeaderboardEventV2", startTimestamp=START, endTimestamp=END,
+           levelUnlock=1, experiment="exp_leaderboard_event", RewardDialog="LeaderboardRewardDialog",
+           leaderboardStages=[{"leaderboardId": "lb_stage_1", "introFTUEQuestId": "lb_stage_1_intro"}],
+           eventPointsItemId="lb_points"),
+    intro_motd("motd_leaderboard_intro", "Leaderboard_1", "UI/Motd/LeaderboardIntro",
+               "LeaderboardEventV2CoolDownState"),
+]
