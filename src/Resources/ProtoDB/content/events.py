@@ -165,3 +165,37 @@ RECORDS += [
     intro_motd("motd_leaderboard_intro", "Leaderboard_1", "UI/Motd/LeaderboardIntro",
                "LeaderboardEventV2CoolDownState"),
 ]
+
+STRINGS.update({
+    # The event board: open from level 1; the dialog of each kind of board event, and of none.
+    "EventBoardLevelRequired": "1",
+    "EventBoardGoalEventDialogId": "EventBoardGoalDialog",
+    "EventBoardBoostedGoalEventDialogId": "EventBoardGoalDialog",
+    "EventBoardBonusEventDialogId": "EventBoardGoalDialog",
+    "EventBoardNoEventDialogId": "EventBoardNoEventDialog",
+    "EventBoardFTUEDialogId": "EventBoardNoEventDialog",
+    "EventBoardEventEndingNotifTimeOffset": "3600",
+    "EventBoardEventEndingHudReminderDuration": "3600",
+})
+
+RECORDS += [
+    # The event board's pool: one goal event for the whole pool, a harvest goal whose quest counts
+    # the wheat the player gathers; every 2 wheat a milestone, each paying its loot.
+    record("eb_pool_1", "ProtoEventBoardEventPool", startTimestamp=START, secondsActive=END - START,
+           poolItemId="eb_pool_1",
+           poolItems=[{"poolItemId": "eb_item_harvest", "template": "eb_harvest", "minLevel": 1,
+                       "weight": 1}]),
+    record("eb_harvest", "ProtoEventBoardEvent", eventID="eb_harvest", type="GOAL",
+           milestones=["2", "2", "2"],
+           milestoneLootTables=["loot_eb_milestone_1", "loot_eb_milestone_2", "loot_eb_milestone_3"],
+           milestoneIncompleteIcons=["icon_eb_milestone", "icon_eb_milestone", "icon_eb_milestone"],
+           milestoneIncompleteRewardId=["coins", "berries", "coins"], icon="icon_eb_harvest",
+           descriptionTitleKey="EventBoard_Harvest_Title", descriptionKey="EventBoard_Harvest_Desc",
+           quests=[{"eventName": "eb_harvest", "questId": "eb_quest_harvest", "minLevel": 1,
+                    "maxLevel": 0}]),
+    record("eb_quest_harvest", "ProtoQuest",
+           tasks=[{"id": "eb_task_wheat", "type": "ResourceChanged", "param": "wheat", "amount": 6}]),
+    record("loot_eb_milestone_1", "ProtoLootTable", fixedDrops=[{"item": "coins", "amount": 15}]),
+    record("loot_eb_milestone_2", "ProtoLootTable", fixedDrops=[{"item": "berries", "amount": 2}]),
+    record("loot_eb_milestone_3", "ProtoLootTable", fixedDrops=[{"item": "coins", "amount": 30}]),
+]
