@@ -199,3 +199,37 @@ RECORDS += [
     record("loot_eb_milestone_2", "ProtoLootTable", fixedDrops=[{"item": "berries", "amount": 2}]),
     record("loot_eb_milestone_3", "ProtoLootTable", fixedDrops=[{"item": "coins", "amount": 30}]),
 ]
+
+STRINGS.update({
+    # The cruise ship: open from level 1 (to a club's members); its excursions last two minutes
+    # with 10 seconds between them and 2 seconds to prepare; the cruise server is asked every 5 s.
+    "CruiseShipUnlockLevel": "1",
+    "CruiseShipExcursionPeriodSeconds": "120",
+    "CruiseShipExcursionCooldownSeconds": "10",
+    "CruiseShipExcursionPrepSeconds": "2",
+    "CruiseShipLeaderboardPeriodSeconds": "120",
+    "CruiseShipMinimumStaggerSeconds": "1",
+    "CruiseShip_DAO_Update_Period_Seconds": "5",
+    "CruiseShip_Use_DLC": "0",
+    "CruiseShipMilestoneGoalPercents": "0.01,0.5,1",
+})
+
+RECORDS += [
+    # The cruise ship: a cruise running for the whole content, its theme's visitors, who ask for
+    # the club's orders; each order handed in adds happiness; the milestones pay their loot.
+    record("cruise_theme_1", "ProtoCruiseShipTheme", shipVisualPath="Entities/CruiseShip",
+           dockDressingVisualPath="Entities/CruiseShip",
+           visitors=[{"themeId": "cruise_theme_1", "visitorPrefab": "Entities/CruiseVisitor",
+                      "visitorNames": ["Visitor_Name_1", "Visitor_Name_2"],
+                      "requestDialogKeys": ["Visitor_Request_1"], "rewardDialogKeys": ["Visitor_Reward_1"]}]),
+    record("cruise_1", "ProtoCruiseShip", themeId="cruise_theme_1", startTimestamp=START,
+           durationSeconds=END - START, orderCooldownSeconds=5, trashCooldownSeconds=5, personalGoal=1,
+           numExcursion=100000, skipCoolDownCost=1, skipTrashCooldownCost=1, startNumOrderSlots=2,
+           maxNumOrderSlots=2, bonusHappiness=5, mainDialog="CruiseShipOrderboard",
+           rewardMilestoneLootIds=["loot_cruise_milestone_1", "loot_cruise_milestone_2",
+                                   "loot_cruise_milestone_3"], cruiseIcon="icon_cruise"),
+    record("happiness", "ProtoInventoryItem", icon="icon_happiness", forCruiseShip=True),
+    record("loot_cruise_milestone_1", "ProtoLootTable", fixedDrops=[{"item": "coins", "amount": 25}]),
+    record("loot_cruise_milestone_2", "ProtoLootTable", fixedDrops=[{"item": "berries", "amount": 3}]),
+    record("loot_cruise_milestone_3", "ProtoLootTable", fixedDrops=[{"item": "coins", "amount": 60}]),
+]
