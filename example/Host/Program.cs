@@ -57,9 +57,10 @@ static class Program
         { typeof(EntityPlacementController), "EntityPlacement" },
     };
 
-    // The farm's fixed objects, as the scene holds them: each placed from its prefab under Resources.
+    // The farm's fixed objects that the scene holds, each placed from its prefab under src/Resources.
     static readonly string[] FarmObjects =
     {
+        "Entities/Merchant", "Entities/DailyTreasureChest", "Entities/MovieProjector",
         "Entities/EventBoard", "Entities/HirableForager", "Entities/CruiseDock", "Entities/HeroHouse",
     };
 
@@ -109,6 +110,11 @@ static class Program
             string name;
             scene[manager] = new GameObject(ObjectNames.TryGetValue(manager, out name) ? name : manager.Name).AddComponent(manager);
         }
+        foreach (string path in FarmObjects)
+        {
+            GameObject prefab = Resources.Load<GameObject>(path);
+            GameObject.Instantiate(prefab).name = prefab.name;
+        }
 
         // The cameras: the game board's, which SVRtsCameraController moves (looking down at the farm's
         // centre from its distance), and the UI's, which NGUI's events go through. The UI (SVUIManager's
@@ -137,11 +143,7 @@ static class Program
         // The fields that the scene sets on its objects.
         ((SVGameStateManager)scene[typeof(SVGameStateManager)]).defaultGameState = (PlayState)scene[typeof(PlayState)];
         ((SVUIManager)scene[typeof(SVUIManager)]).HudCamera = uiCameraComponent;
-
-        foreach (string path in FarmObjects)
-        {
-            GameObject prefab = Resources.Load<GameObject>(path);
-            UnityEngine.Object.Instantiate(prefab).name = prefab.name;
-        }
+        // The scene's dialog list holds the cloud save dialog, which cloud sync finds by its class and opens by name.
+        ((SVUIManager)scene[typeof(SVUIManager)]).DialogPrefabs.Add(Resources.Load<SVDialog>("Dialogs/CloudSyncResolve"));
     }
 }

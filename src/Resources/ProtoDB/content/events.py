@@ -31,7 +31,7 @@ RECORDS = [
     # once it is in the currency inventory (a reward grants it); the house brings it onto the farm.
     record("hero_house", "ProtoHeroHouse", icon="icon_hero_house", prefab="Entities/HeroHouse",
            heroTypes=[{"heroType": "Hero"}]),
-    record("hero_farmhand", "ProtoHero", icon="icon_hero_farmhand", heroType="Hero",
+    record("hero_gardener", "ProtoHero", icon="icon_hero_gardener", heroType="Hero",
            heroHouse="hero_house", levelUnlock=1, isGranted=True),
     record("hero_explorer", "ProtoHero", icon="icon_hero_explorer", heroType="Hero",
            heroHouse="hero_house", levelUnlock=5, isGranted=True),
