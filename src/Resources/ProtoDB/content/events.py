@@ -53,10 +53,9 @@ def in_state(event_id, state):
 
 
 def intro_motd(motd_id, event_id, prefab, state):
-    """The event's intro card: pops up (once) when the game loads while the event waits for the
-    player to start it."""
-    return record(motd_id, "ProtoMotd", prefab=prefab, cardDataProtoId=event_id, levelRequirement=1,
-                  customRequirements=in_state(event_id, state), autopopMaxViews=1)
+    """The event's intro card, which its building opens while the event waits for the player."""
+    return record(motd_id, "ProtoMotd", cardType="GenericIntro", prefab=prefab, cardDataProtoId=event_id,
+                  levelRequirement=1, customRequirements=in_state(event_id, state))
 
 
 RECORDS += [
@@ -96,7 +95,7 @@ RECORDS += [
                "WeeklyChallengeEventV2ActiveForMeState"),
     record("art_weekly_challenge", "ProtoArtSchedule", startTime=START, endTime=END,
            gameBoardArt=[{"id": "weekly_challenge_building", "prefab": "Entities/WeeklyChallengeBuilding",
-                          "param1": "WeeklyChallenge_1"}]),
+                          "param1": "WeeklyChallenge_1", "usePrefabPosition": True}]),
 ]
 
 STRINGS.update({
@@ -130,7 +129,7 @@ RECORDS += [
                "Connect4EventV2ActiveForAllState"),
     record("art_connect4", "ProtoArtSchedule", startTime=START, endTime=END,
            gameBoardArt=[{"id": "connect4_building", "prefab": "Entities/Connect4Building",
-                          "param1": "Connect4_1"}]),
+                          "param1": "Connect4_1", "usePrefabPosition": True}]),
 ]
 
 # The leaderboard event's stage ends 40 seconds after its intro quest starts (when the player
@@ -164,6 +163,9 @@ RECORDS += [
            eventPointsItemId="lb_points"),
     intro_motd("motd_leaderboard_intro", "Leaderboard_1", "UI/Motd/LeaderboardIntro",
                "LeaderboardEventV2CoolDownState"),
+    record("art_leaderboard_event", "ProtoArtSchedule", startTime=START, endTime=END,
+           gameBoardArt=[{"id": "leaderboard_building", "prefab": "Entities/LeaderboardBuilding",
+                          "param1": "Leaderboard_1", "usePrefabPosition": True}]),
 ]
 
 STRINGS.update({
