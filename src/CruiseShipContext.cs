@@ -98,6 +98,11 @@ public class CruiseShipContext : IUserBlobCallbacksSimple
 	public void AssignToSlot(VisitorSlotModel slot, MarketV2EntityCruiseShipOrder order)
 	{
 		slot.SetData(order);
+		// The order's visitor comes ashore at the dock's arrival spot.
+		if (VisitorSpawnController.Instance != null && slot.SpawnNode == null)
+		{
+			VisitorSpawnController.Instance.SpawnVisitor(slot);
+		}
 		OrdersClaimedThisExcursion++;
 		if (SlotAssigned != null)
 		{

@@ -32,7 +32,7 @@ public class CruiseShipCooldownState : CruiseShipStateBase
 
 	private void CheckForNextCruise()
 	{
-		if (CanDoStateChanges && _manager.MyCruiseShipDAO.CurrentCruise != null && _manager.CanParticipateInCruise(_manager.MyCruiseShipDAO.CurrentCruise))
+		if (_machine.CurrentState == this && CanDoStateChanges && _manager.MyCruiseShipDAO.CurrentCruise != null && _manager.CanParticipateInCruise(_manager.MyCruiseShipDAO.CurrentCruise))
 		{
 			_machine.Trigger(CruiseShipTrigger.Reset);
 		}

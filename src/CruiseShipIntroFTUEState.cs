@@ -63,7 +63,7 @@ public class CruiseShipIntroFTUEState : CruiseShipStateBase
 	private void CheckFtueComplete()
 	{
 		ProtoQuest quest = FtueQuest;
-		if (_manager.IsIntroFtueInProgress() && (quest == null || quest.runtimeState == ProtoQuestState.Complete))
+		if (_machine.CurrentState == this && _manager.IsIntroFtueInProgress() && (quest == null || quest.runtimeState == ProtoQuestState.Complete))
 		{
 			_manager.SetIntroFtueInProgress(false);
 			_manager.IsIntroFtueDone = true;

@@ -62,7 +62,7 @@ public class CruiseShipIntroState : CruiseShipStateBase
 
 	private void CheckAnimationDone()
 	{
-		if (AnimationStarted)
+		if (AnimationStarted && _machine.CurrentState == this)
 		{
 			_machine.Trigger(CruiseShipTrigger.Activate);
 		}

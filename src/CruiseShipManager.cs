@@ -342,10 +342,20 @@ public class CruiseShipManager : MonoBehaviour, IUserBlobCallbacksSimple
 		LambdaService.CruiseShip.ClaimOrder(orderId, delegate(LambdaService.CallbackArgs<GenericDataModel> response)
 		{
 			bool success = response.Result == LambdaService.Result.Success;
-			if (success)
+			if (!success)
+			{
+				if (callback != null)
+				{
+					callback(false);
+				}
+				return;
+			}
+			// The club's market is read again, so the order is known claimed by the player before
+			// its visitor takes a slot.
+			AllianceMarketV2Manager.Instance.Refresh(delegate
 			{
 				VisitorSlotModel slot = MyContext.Slots.Find(s => s.State == VisitorSlotModel.VisitorSlotState.EMPTY);
-				MarketV2EntityCruiseShipOrder entity = order.GetMarketEntity();
+				MarketV2EntityCruiseShipOrder entity = AllianceMarketV2Manager.Instance.GetEntity<MarketV2EntityCruiseShipOrder>(MarketV2EntityType.CruiseShipOrder, orderId) ?? order.GetMarketEntity();
 				if (slot != null && entity != null)
 				{
 					MyContext.AssignToSlot(slot, entity);
@@ -354,11 +364,11 @@ public class CruiseShipManager : MonoBehaviour, IUserBlobCallbacksSimple
 				{
 					ClaimedOrder(orderId);
 				}
-			}
-			if (callback != null)
-			{
-				callback(success);
-			}
+				if (callback != null)
+				{
+					callback(true);
+				}
+			});
 		});
 	}
 
@@ -423,8 +433,8 @@ public class CruiseShipManager : MonoBehaviour, IUserBlobCallbacksSimple
 	}
 
 	/// <summary>
-	/// Hands the order in: the player's counts grow and the order's happiness goes to the
-	/// cruise's scores.
+	/// Hands the order in: its goods leave the inventory, the player's counts grow and the order's
+	/// happiness goes to the cruise's scores.
 	/// </summary>
 	public void CompleteOrder(string orderId, Action<bool> callback)
 	{
@@ -436,6 +446,7 @@ public class CruiseShipManager : MonoBehaviour, IUserBlobCallbacksSimple
 				CruiseShipOrderModel model;
 				if (CruiseShipOrders.TryGetValue(orderId, out model))
 				{
+					TakeOrderGoods(model.GetMarketEntity());
 					model = new CruiseShipOrderModel(model.GetMarketEntity(), true);
 					CruiseShipOrders[orderId] = model;
 					if (MyContext.CurrentCruise != null)
@@ -454,6 +465,27 @@ public class CruiseShipManager : MonoBehaviour, IUserBlobCallbacksSimple
 				callback(success);
 			}
 		});
+	}
+
+	/// <summary>
+	/// The goods an order asks for leave the inventory as it is handed in (what a buy-through paid
+	/// for is not there to take).
+	/// </summary>
+	private static void TakeOrderGoods(MarketV2EntityCruiseShipOrder entity)
+	{
+		Order order = entity != null ? entity.ImplicitOrder : null;
+		if (order == null || order.Tasks == null)
+		{
+			return;
+		}
+		foreach (OrderTask task in order.Tasks)
+		{
+			int owned = Mathf.Min(task.Quantity, InventoryHelper.Currency.GetCount(task.ItemId));
+			if (owned > 0)
+			{
+				InventoryHelper.Currency.Remove(task.ItemId, owned, "CruiseShipOrder");
+			}
+		}
 	}
 
 	public void CompleteOrder_FTUE(string orderId, MarketV2EntityCruiseShipOrder order, int happiness, Action callback)

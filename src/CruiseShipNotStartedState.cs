@@ -36,7 +36,7 @@ public class CruiseShipNotStartedState : CruiseShipStateBase
 
 	private void CheckForStart()
 	{
-		if (!CanDoStateChanges || !CruiseShipManager.IsFeatureEnabled() || AllianceManager.CurrentAlliance == null)
+		if (_machine.CurrentState != this || !CanDoStateChanges || !CruiseShipManager.IsFeatureEnabled() || AllianceManager.CurrentAlliance == null)
 		{
 			return;
 		}

@@ -82,7 +82,8 @@ public static class DelegateSupport
 				}
 			}
 		}
-		return target => method.Invoke(target, null);
+		object[] defaults = Array.ConvertAll(method.GetParameters(), p => p.DefaultValue);
+		return target => method.Invoke(target, defaults);
 	}
 
 	private static Func<MethodInfo, Func<object, object>> FindFactory(Type owner, Type resultType)

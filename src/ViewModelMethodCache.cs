@@ -87,7 +87,8 @@ public class ViewModelMethodCache
 		{
 			foreach (MethodInfo method in t.GetMethods(kDeclaredInstance))
 			{
-				if (method.GetParameters().Length == 0 && !method.IsSpecialName && !method.ContainsGenericParameters
+				// A method whose arguments all have defaults is called as a binding calls it, with none.
+				if (Array.TrueForAll(method.GetParameters(), p => p.IsOptional) && !method.IsSpecialName && !method.ContainsGenericParameters
 				    && !functions.ContainsKey(method.Name))
 				{
 					functions.Add(method.Name, method);
