@@ -45,6 +45,7 @@ static class Program
         typeof(ToolInteractController), typeof(TradingManager), typeof(TreasureHuntingMode),
         typeof(TuningManager), typeof(TwitterManager), typeof(VaultManager), typeof(VilleRewardManager),
         typeof(VisitorSpawnController), typeof(WelcomeWagonManager), typeof(WorkshopManager),
+        typeof(SVQuestHooks),
         typeof(PlayState), typeof(EditState), typeof(MarketState), typeof(MarketPlacementState),
         typeof(MiniHudState), typeof(VisitState), typeof(ForcedMarketState), typeof(ForcedQuestFlowState),
         typeof(AllianceManager), typeof(SVAssetManager),
@@ -145,5 +146,31 @@ static class Program
         ((SVUIManager)scene[typeof(SVUIManager)]).HudCamera = uiCameraComponent;
         // The scene's dialog list holds the cloud save dialog, which cloud sync finds by its class and opens by name.
         ((SVUIManager)scene[typeof(SVUIManager)]).DialogPrefabs.Add(Resources.Load<SVDialog>("Dialogs/CloudSyncResolve"));
+
+        // The views' fields: the HUD of each state that has one, the doober and its panel, the icon
+        // atlas, the timer pick and the pick window, prefabs from Resources as the scene references them.
+        SVUIManager ui = (SVUIManager)scene[typeof(SVUIManager)];
+        ui.DooberPrefab = Resources.Load<GameObject>("UIPrefabFolder/Doober");
+        ui.DooberPanel = new GameObject("DooberPanel");
+        ui.DooberPanel.transform.SetParent(ui.transform, false);
+        ui.DooberPanel.layer = ui.gameObject.layer;
+        ui.Atlases.Add(Resources.Load<UIAtlas>("Atlases/IconAtlas"));
+        ((PlayState)scene[typeof(PlayState)]).HudPrefab = Resources.Load<GameObject>("HUD/Hud");
+        ((VisitState)scene[typeof(VisitState)]).HudPrefab = Resources.Load<GameObject>("HUD/VisitHud");
+        ((MiniHudState)scene[typeof(MiniHudState)]).HudPrefab = Resources.Load<GameObject>("HUD/MiniHud");
+        ((SVGuitarPickManager)scene[typeof(SVGuitarPickManager)]).PickPrefab = Resources.Load<GameObject>("UIPrefabFolder/GuitarPick");
+        ((PickWindowManager)scene[typeof(PickWindowManager)]).PickWindowPrefab = Resources.Load<PickWindow>("UIPrefabFolder/PickWindow");
+
+        // The farm's tool windows under the UI, shut until a farm object opens one, and the buttons
+        // over an object held for placing.
+        GameObject uiObject = scene[typeof(SVUIManager)].gameObject;
+        Func<string, GameObject> window = path => NGUITools.AddChild(uiObject, Resources.Load<GameObject>(path));
+        SeedDragController seeds = (SeedDragController)scene[typeof(SeedDragController)];
+        seeds.SeedWindow = window("UI/CropSeedWindow");
+        seeds.HarvestWindow = window("UI/CropHarvestWindow");
+        ((MillRecipeDragController)scene[typeof(MillRecipeDragController)]).SeedWindow = window("UI/MillRecipeWindow");
+        ((CritterHabitatDragController)scene[typeof(CritterHabitatDragController)]).SeedWindow = window("UI/CritterHabitatFeedWindow");
+        ((ObstacleDragController)scene[typeof(ObstacleDragController)]).SeedWindow = window("UI/ObstacleClearWindow");
+        ((EntityPlacementController)scene[typeof(EntityPlacementController)]).PlacementUIPrefab = Resources.Load<GameObject>("UIPrefabs/EntityPlacementUI");
     }
 }
