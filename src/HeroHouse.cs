@@ -4,7 +4,7 @@ using UnityEngine;
 /// The house that the farm's heroes live in (an entity of a ProtoHeroHouse record). A tap opens the
 /// house's dialog with the heroes it can hold. When the houses are told to update, the house brings
 /// onto the farm the heroes of its own that the player owns and that are not there yet, as it does
-/// when it is placed. The camera
+/// when it is placed and when the player gets one of its heroes. The camera
 /// frames it from CameraOffset (x and y, in world units from the house) at CameraDistance.
 /// </summary>
 public class HeroHouse : SVTouchBehavior
@@ -24,6 +24,17 @@ public class HeroHouse : SVTouchBehavior
 	private void Awake()
 	{
 		SVEngineNotifications.NeedToUpdateHeroHouses += UpdateHeroes;
+		SVEngineNotifications.ResourceChanged += OnResourceChanged;
+	}
+
+	/// <summary>A hero of the house that the player gets (a reward) comes to live there.</summary>
+	private void OnResourceChanged(string inventoryName, string itemName, int amount, int delta, bool updateHud)
+	{
+		ProtoHero hero = delta > 0 ? SVProtoDatabase.GetDataByTypeAndId<ProtoHero>(itemName) : null;
+		if (hero != null && ProtoData != null && hero.heroHouse == ProtoData.id)
+		{
+			UpdateHeroes();
+		}
 	}
 
 	private void Start()
@@ -34,6 +45,7 @@ public class HeroHouse : SVTouchBehavior
 	private void OnDestroy()
 	{
 		SVEngineNotifications.NeedToUpdateHeroHouses -= UpdateHeroes;
+		SVEngineNotifications.ResourceChanged -= OnResourceChanged;
 	}
 
 	public override bool OnTouch(SVGestureEvent gesture)

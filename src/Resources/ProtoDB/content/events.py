@@ -59,9 +59,9 @@ def intro_motd(motd_id, event_id, prefab, state):
 
 
 RECORDS += [
-    # The weekly challenge: 30-second rounds with 5 seconds between them; each wheat harvest in a
-    # round gives 5 points; the round's tiers (10, 20, 30 points at the base of 10) each pay their
-    # reward card when the round is collected at the challenge's building.
+    # The weekly challenge: 20-second rounds with 2 seconds between them; each wheat harvest in a
+    # round gives 5 points; the round's tiers (5, 10, 15 points) each pay their reward card when
+    # the round is collected at the challenge's building.
     record("exp_weekly_challenge", "ProtoEosExperiment", defaultValue="variant1"),
     record("wc_points", "ProtoInventoryItem", icon="icon_wc_points", isEventPoint=True,
            forEventId="WeeklyChallenge_1"),
@@ -70,10 +70,10 @@ RECORDS += [
                         "filterExpression": active_for_me("WeeklyChallenge_1")}]),
     record("WeeklyChallenge_1", "ProtoWeeklyChallengeEventV2", startTimestamp=START,
            endTimestamp=END, levelUnlock=1, experiment="exp_weekly_challenge",
-           RewardDialog="WeeklyChallengeRewardDialog", challengeTimeSeconds=30,
-           coolDownTimeSeconds=5, eventPointsItemId="wc_points", numSlotsPerTier=1,
+           RewardDialog="WeeklyChallengeRewardDialog", challengeTimeSeconds=20,
+           coolDownTimeSeconds=2, eventPointsItemId="wc_points", numSlotsPerTier=1,
            challengeIcon="icon_wc_points",
-           thresholds=[{"tierBaseValue": 10, "tierMultipliers": [1, 2, 3],
+           thresholds=[{"tierBaseValue": 5, "tierMultipliers": [1, 2, 3],
                         "prevProgressPercentSubtract": 0, "prevProgressPercentMultiplier": 0,
                         "LvlPctAdd_MinLvl": 1, "LvlPctAdd_MaxLvl": 100, "LvlPctAdd_MinPct": 0,
                         "LvlPctAdd_MaxPct": 0, "madMultipliers": [1, 1, 1]}],
@@ -101,7 +101,7 @@ RECORDS += [
 STRINGS.update({
     # The weekly challenge's threshold base (used when a threshold names none), the first round's
     # raise (none), and the engagement thresholds (rounds a week) that pick the multiplier.
-    "WeeklyChallenge_DefaultTierBase": "10",
+    "WeeklyChallenge_DefaultTierBase": "5",
     "WRR_FirstWeekMultiplier": "0",
     "WeeklyChallengeEngagementThresholds": "1;2",
 })
@@ -132,9 +132,9 @@ RECORDS += [
                           "param1": "Connect4_1", "usePrefabPosition": True}]),
 ]
 
-# The leaderboard event's stage ends 40 seconds after its intro quest starts (when the player
+# The leaderboard event's stage ends 20 seconds after its intro quest starts (when the player
 # starts the stage); before that its end lies at the event's end.
-LB_STAGE_END = ("'lb_stage_1_intro 1 isQuestStarted () 'lb_stage_1_intro 1 getQuestStartTime () 40 + "
+LB_STAGE_END = ("'lb_stage_1_intro 1 isQuestStarted () 'lb_stage_1_intro 1 getQuestStartTime () 20 + "
                 "%d 3 if ()" % END)
 
 RECORDS += [
@@ -178,11 +178,22 @@ STRINGS.update({
     "EventBoardFTUEDialogId": "EventBoardNoEventDialog",
     "EventBoardEventEndingNotifTimeOffset": "3600",
     "EventBoardEventEndingHudReminderDuration": "3600",
+    # The special events queue (the quests' dialogs): first after 3 s, then each second, uncapped.
+    "SpecialEventInitialWaitSeconds": "3",
+    "SpecialEventBetweenWaitSeconds": "1",
+    "SpecialEvent_COMPLETE_QUEST_Limit": "-1",
+    "SpecialEvent_EXPIRED_QUEST_Limit": "-1",
+    "SpecialEvent_EXPIRING_QUEST_Limit": "-1",
+    "SpecialEvent_NEW_QUEST_Limit": "-1",
 })
+
+# The HUD's event board button shows while a pool of the board would be running.
+EXPRESSIONS = {"EventBoardHUDIconExpression": "0 wouldEventBoardPoolBeActive ()"}
 
 RECORDS += [
     # The event board's pool: one goal event for the whole pool, a harvest goal whose quest counts
-    # the wheat the player gathers; every 2 wheat a milestone, each paying its loot.
+    # the wheat the player gathers; every 2 wheat a milestone, each paying its loot (the first a
+    # hero, who comes to live in the hero house).
     record("eb_pool_1", "ProtoEventBoardEventPool", startTimestamp=START, secondsActive=END - START,
            poolItemId="eb_pool_1",
            poolItems=[{"poolItemId": "eb_item_harvest", "template": "eb_harvest", "minLevel": 1,
@@ -191,13 +202,13 @@ RECORDS += [
            milestones=["2", "2", "2"],
            milestoneLootTables=["loot_eb_milestone_1", "loot_eb_milestone_2", "loot_eb_milestone_3"],
            milestoneIncompleteIcons=["icon_eb_milestone", "icon_eb_milestone", "icon_eb_milestone"],
-           milestoneIncompleteRewardId=["coins", "berries", "coins"], icon="icon_eb_harvest",
+           milestoneIncompleteRewardId=["hero_gardener", "berries", "coins"], icon="icon_eb_harvest",
            descriptionTitleKey="EventBoard_Harvest_Title", descriptionKey="EventBoard_Harvest_Desc",
            quests=[{"eventName": "eb_harvest", "questId": "eb_quest_harvest", "minLevel": 1,
                     "maxLevel": 0}]),
     record("eb_quest_harvest", "ProtoQuest",
            tasks=[{"id": "eb_task_wheat", "type": "ResourceChanged", "param": "wheat", "amount": 6}]),
-    record("loot_eb_milestone_1", "ProtoLootTable", fixedDrops=[{"item": "coins", "amount": 15}]),
+    record("loot_eb_milestone_1", "ProtoLootTable", fixedDrops=[{"item": "hero_gardener", "amount": 1}]),
     record("loot_eb_milestone_2", "ProtoLootTable", fixedDrops=[{"item": "berries", "amount": 2}]),
     record("loot_eb_milestone_3", "ProtoLootTable", fixedDrops=[{"item": "coins", "amount": 30}]),
 ]

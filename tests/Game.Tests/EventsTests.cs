@@ -1,0 +1,200 @@
+using System;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+namespace Game.Tests
+{
+	// The events part's jobs, played from the start with the shipped content: the forager, the back
+	// forty, the timed events (weekly challenge, Connect 4, leaderboard), the event board, heroes
+	// and the cruise ship. A finger taps the farm and the HUD; a dialog's buttons are clicked. The
+	// events count the wheat a plot (bought, seeded and harvested as the farm's jobs do) gives.
+	public class EventsTests
+	{
+		static SVInventory Currency { get { return SVPlayer.Instance.GetInventory("currency"); } }
+
+		static Vector3 OnScreen(Vector3 world)
+		{
+			return Camera.main.WorldToScreenPoint(world);
+		}
+
+		static Vector3 OnScreen(Component widget)
+		{
+			return UICamera.mainCamera.WorldToScreenPoint(widget.transform.position);
+		}
+
+		// A tap on an object of the farm.
+		static void Tap(GameObject farmObject)
+		{
+			Vector3 p = OnScreen(farmObject.transform.position);
+			Input.Tap(p.x, p.y);
+			GameWorld.Frames(3);
+		}
+
+		static void Tap(Component farmObject, string part)
+		{
+			Tap(farmObject.transform.Find(part).gameObject);
+		}
+
+		// A tap on a button of the HUD.
+		static void Press(GameObject button)
+		{
+			Assert.True(button != null && button.activeInHierarchy);
+			Vector3 p = UICamera.mainCamera.WorldToScreenPoint(button.transform.position);
+			Input.Tap(p.x, p.y);
+			GameWorld.Frames(3);
+		}
+
+		// A click on a button of a dialog.
+		static void Click(Component dialog, string button)
+		{
+			Assert.NotNull(dialog);
+			Assert.True(UICamera.Click(dialog.transform.Find(button).gameObject));
+			GameWorld.Frames(3);
+		}
+
+		static T Shown<T>() where T : Component
+		{
+			return UnityEngine.Object.FindObjectsOfType<T>().LastOrDefault();
+		}
+
+		static string EventState(string eventId)
+		{
+			return EventV2Manager.Instance.GetEventStateName(eventId);
+		}
+
+		static void Drag(Vector3 from, Vector3 to)
+		{
+			Input.Press(0, from.x, from.y);
+			GameWorld.Frames(2);
+			for (int i = 1; i <= 8; i++)
+			{
+				Vector3 p = Vector3.Lerp(from, to, i / 8f);
+				Input.Press(0, p.x, p.y);
+				GameWorld.Frames(1);
+			}
+			Input.Release(0);
+			GameWorld.Frames(3);
+		}
+
+		// A plot bought in the market and put down at the cell at.
+		static GameObject BuyPlot(Vector3 at)
+		{
+			Press(HUD.getHUDElementByName("btn-market"));
+			Press(GameObject.Find("farm_plot"));
+			GameObject held = EntityPlacementController.Instance.SelectedEntity;
+			Drag(OnScreen(held.transform.position), OnScreen(at));
+			Press(GameObject.Find("Confirm"));
+			return held;
+		}
+
+		// Wheat sown on the plot, grown and harvested; returns once its loot has landed.
+		static void HarvestWheat(GameObject plot)
+		{
+			GenericCropStage crop = plot.GetComponent<GenericCropStage>();
+			int wheat = FarmStorageManager.Instance.GetItemCount(FarmStorageType.Silo, "wheat");
+			Tap(plot);
+			CropSeedCell seed = SeedDragController.Instance.SeedWindow.GetComponentsInChildren<CropSeedCell>().First(c => c._protoCrop.id == "crop_wheat");
+			Drag(OnScreen(seed._cellModel), OnScreen(plot.transform.position));
+			Assert.True(GameWorld.RunFor(10, () => crop.CurrentState == GenericCropState.Grown));
+			Tap(plot);
+			Drag(OnScreen(SeedDragController.Instance.HarvestWindow.GetComponentInChildren<CropHarvestTool>()), OnScreen(plot.transform.position));
+			Assert.True(GameWorld.RunFor(10, () => FarmStorageManager.Instance.GetItemCount(FarmStorageType.Silo, "wheat") > wheat));
+		}
+
+		[Fact]
+		public void TheForagerIsHiredSearchesAndGathers() { GameWorld.Run(Forager); }
+
+		static void Forager()
+		{
+			GameWorld.Start();
+			HirableForager forager = Shown<HirableForager>();
+			Assert.Equal(HirableForagerState.ReadyToHire, forager.State);
+
+			// The free trial hire.
+			Tap(forager, "Touch");
+			HirableForagerDialog dialog = Shown<HirableForagerDialog>();
+			Assert.Equal(HirableForagerHireOptionState.TrialHire, dialog.HireOptions.Single().State);
+			Click(dialog, "Hire0/Button");
+			Assert.Equal(HirableForagerState.ReadyToSearch, forager.State);
+
+			// A search needs goods picked: twine is never searched for, berries are.
+			Tap(forager, "Touch");
+			dialog = Shown<HirableForagerDialog>();
+			Assert.Equal(new[] { "berries" }, dialog.SearchOptions.Select(o => o.ItemName));
+			Click(dialog, "SearchButton");
+			Assert.Equal(HirableForagerState.ReadyToSearch, forager.State);
+			Click(dialog, "Search0/Button");
+			Click(dialog, "SearchButton");
+			Assert.Equal(HirableForagerState.Searching, forager.State);
+
+			// What it found is gathered for coins (half the berries' sea price), then collected.
+			Assert.True(GameWorld.RunFor(15, () => forager.State == HirableForagerState.SearchComplete));
+			Tap(forager, "Touch");
+			HirableForagerGatherOption gather = Shown<HirableForagerDialog>().GatherOptions[0];
+			int coins = Currency.GetCount("coins");
+			Click(Shown<HirableForagerDialog>(), "Gather0/Button");
+			Assert.Equal(HirableForagerState.Gathering, forager.State);
+			Assert.Equal(coins - gather.Cost, Currency.GetCount("coins"));
+			Assert.True(GameWorld.RunFor(15, () => forager.State == HirableForagerState.GatherComplete));
+			Tap(forager, "Touch");
+			Assert.Equal(HirableForagerState.Cooldown, forager.State);
+			Assert.True(GameWorld.RunFor(10, () => Currency.GetCount("berries") == gather.Quantity));
+		}
+	
+
+		const string Weekly = "WeeklyChallenge_1";
+
+		// The finished round collected at the challenge's building: its reward dialog's collect
+		// button, or its scrim when no tier was reached.
+		static void CollectRound(WeeklyChallengeEventV2BuildingViewModel building)
+		{
+			Tap(building, "Touch");
+			Assert.True(GameWorld.RunFor(3, () => Shown<WeeklyChallengeEventV2_RatingsRewardViewModel>() != null));
+			Click(Shown<WeeklyChallengeEventV2_RatingsRewardViewModel>(), WeeklyChallengeEventV2Manager.GetCurrentContext().getTierAttained() >= 0 ? "CollectButton" : "Scrim");
+		}
+
+		[Fact]
+		public void TheWeeklyChallengeCountsHarvestsAndPaysItsTier() { GameWorld.Run(WeeklyChallenge); }
+
+		static void WeeklyChallenge()
+		{
+			GameWorld.Start();
+			GameObject plot = BuyPlot(new Vector3(10f, 0f, 4f));
+			Assert.True(GameWorld.RunFor(15, () => EventState(Weekly) == "WeeklyChallengeEventV2ActiveForMeState"));
+
+			// The challenge's sign opens its intro card, whose button starts it.
+			WeeklyChallengeEventV2BuildingViewModel building = Shown<WeeklyChallengeEventV2BuildingViewModel>();
+			Tap(building, "IntroSign");
+			Click(Shown<WeeklyChallengeEventV2_IntroMOTDViewModel>(), "StartButton");
+			Assert.True(EventV2Manager.Instance.IsEventActiveForMe(Weekly));
+
+			// A round with time left to play (one that ended meanwhile is collected, empty).
+			WeeklyChallengeEventV2Manager.EventContext challenge = WeeklyChallengeEventV2Manager.GetCurrentContext();
+			Assert.True(GameWorld.RunFor(30, () =>
+			{
+				if (EventState(Weekly) == "WeeklyChallengeEventV2RewardState")
+				{
+					CollectRound(building);
+				}
+				return EventState(Weekly) == "WeeklyChallengeEventV2ActiveState" && challenge.ChallengeEndTimestamp - SVTime.CurrentUnix() >= 12;
+			}));
+			Assert.Equal(new[] { 5, 10, 15 }, challenge.GetRewardThresholdFromSaveData);
+
+			// While the round runs its building pays nothing; a wheat harvest brings 5 points.
+			Tap(building, "Touch");
+			Assert.Null(Shown<WeeklyChallengeEventV2_RatingsRewardViewModel>());
+			HarvestWheat(plot);
+			Assert.True(GameWorld.RunFor(5, () => Currency.GetCount("wc_points") == 5));
+			Assert.Equal(0, challenge.getTierAttained());
+
+			// The round over, its first tier's reward (20 coins) is collected; the points are spent.
+			Assert.True(GameWorld.RunFor(20, () => EventState(Weekly) == "WeeklyChallengeEventV2RewardState"));
+			int coins = Currency.GetCount("coins");
+			CollectRound(building);
+			Assert.Equal(coins + 20, Currency.GetCount("coins"));
+			Assert.Equal(0, Currency.GetCount("wc_points"));
+			Assert.NotEqual("WeeklyChallengeEventV2RewardState", EventState(Weekly));
+		}
+	}
+}
