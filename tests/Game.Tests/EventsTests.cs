@@ -155,7 +155,7 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void TheWeeklyChallengeCountsHarvestsAndPaysItsTier() { GameWorld.Run(WeeklyChallenge); }
+		public void TheWeeklyChallengeCountsHarvestsAndPaysAHeroWhoMovesIntoItsHouse() { GameWorld.Run(WeeklyChallenge); }
 
 		static void WeeklyChallenge()
 		{
@@ -188,13 +188,87 @@ namespace Game.Tests
 			Assert.True(GameWorld.RunFor(5, () => Currency.GetCount("wc_points") == 5));
 			Assert.Equal(0, challenge.getTierAttained());
 
-			// The round over, its first tier's reward (20 coins) is collected; the points are spent.
+			// The round over, its first tier's reward, a hero, is collected; the points are spent,
+			// and the hero comes to live in the hero house.
+			Assert.Null(HeroManager.Instance.GetHero("hero_gardener"));
 			Assert.True(GameWorld.RunFor(20, () => EventState(Weekly) == "WeeklyChallengeEventV2RewardState"));
-			int coins = Currency.GetCount("coins");
 			CollectRound(building);
-			Assert.Equal(coins + 20, Currency.GetCount("coins"));
 			Assert.Equal(0, Currency.GetCount("wc_points"));
 			Assert.NotEqual("WeeklyChallengeEventV2RewardState", EventState(Weekly));
+			HeroBehavior hero = HeroManager.Instance.GetHero("hero_gardener");
+			Assert.True(hero != null && hero.IsPlayers);
+
+			// A tap on the house lists the heroes of its kind, the player's first.
+			Tap(Shown<HeroHouse>().gameObject);
+			HeroHouseDialog house = Shown<HeroHouseDialog>();
+			Assert.Equal(SVProtoDatabase.GetDataByType<ProtoHero>(true).Values.Count(h => h.heroType == HeroType.Hero), house.heroGrid.transform.childCount);
+			Assert.Equal(SVProtoDatabase.GetDataByTypeAndId<ProtoHero>("hero_gardener").GetItemName(), house.heroGrid.transform.GetChild(0).GetComponent<CastleKeepCard>().NameLabel.text);
+		}
+
+		[Fact]
+		public void AConnect4BoardTakesGoodsAndPaysALine() { GameWorld.Run(Connect4); }
+
+		static void Connect4()
+		{
+			GameWorld.Start();
+			const string id = "Connect4_1";
+			Assert.True(GameWorld.RunFor(15, () => EventState(id) == "Connect4EventV2ActiveForAllState"));
+			Connect4EventV2_OrderBoardBuildingViewModel building = Shown<Connect4EventV2_OrderBoardBuildingViewModel>();
+			Tap(building, "IntroSign");
+			Click(Shown<Connect4EventV2_IntroMOTDViewModel>(), "StartButton");
+			Assert.True(EventV2Manager.Instance.IsEventActiveForMe(id));
+
+			// The board: berries, twine, wheat and corn; an offer without its goods stays open.
+			Tap(building, "Touch");
+			Connect4EventV2_OrderBoardOfferViewModel[] offers = Shown<Connect4EventV2_OrderBoardViewModel>().GetComponentsInChildren<Connect4EventV2_OrderBoardOfferViewModel>();
+			Assert.Equal(4, offers.Length);
+			Click(offers[0], "SellButton");
+			Assert.True(offers[0].isOfferIncomplete);
+
+			// With the goods (the test gives what the forager brings) the first row is filled: each
+			// offer pays 2 coins and 5 points, the line 10 points, 5 more for its fast finish, and a
+			// chest.
+			Currency.Add("berries", 1, "test");
+			Currency.Add("twine", 1, "test");
+			int coins = Currency.GetCount("coins");
+			Click(offers[0], "SellButton");
+			Click(offers[1], "SellButton");
+			Assert.Equal(0, Currency.GetCount("berries") + Currency.GetCount("twine"));
+			Assert.True(GameWorld.RunFor(10, () => Currency.GetCount("c4_points") == 25 && Currency.GetCount("c4_chest") == 1));
+			Assert.Equal(coins + 4, Currency.GetCount("coins"));
+			Assert.False(offers[2].isOfferComplete);
+		}
+	
+
+		[Fact]
+		public void TheEventBoardCountsAHarvestAndPaysAMilestone() { GameWorld.Run(EventBoard); }
+
+		static void EventBoard()
+		{
+			GameWorld.Start();
+			GameObject plot = BuyPlot(new Vector3(10f, 0f, 4f));
+
+			// The HUD's event board button takes the camera to the board and opens the pool's goal
+			// event, once: pressed again, no second dialog opens.
+			GameObject button = HUD.getHUDElementByName("btn-eventboard/Button");
+			Assert.True(GameWorld.RunFor(5, () => button.activeInHierarchy));
+			Press(button);
+			Assert.True(GameWorld.RunFor(5, () => Shown<EventBoardEventViewModel>() != null));
+			Press(button);
+			GameWorld.RunFor(3);
+			EventBoardEventViewModel board = Shown<EventBoardEventViewModel>();
+			Assert.Single(UnityEngine.Object.FindObjectsOfType<EventBoardEventViewModel>());
+			Assert.Equal("eb_pool_1", board.EventBoardEventPool.Data.id);
+			Assert.Equal("0/2", board.transform.Find("Progress").GetComponent<UILabel>().text);
+			Click(board, "CloseButton");
+
+			// The harvest's 2 wheat reach the first milestone: its toaster, then its 15 coins.
+			int coins = Currency.GetCount("coins");
+			HarvestWheat(plot);
+			Assert.Equal(1, EventBoardManager.Instance.CurrentEvent.CurrentMilestoneIndex);
+			Assert.NotNull(Shown<TwoIconToasterViewModel>());
+			Assert.True(GameWorld.RunFor(10, () => Currency.GetCount("coins") == coins + 15));
+			Assert.Equal("coins", EventBoardManager.Instance.CurrentEvent.GetMilestoneRewardID(0));
 		}
 	}
 }

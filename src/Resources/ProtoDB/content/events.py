@@ -61,7 +61,8 @@ def intro_motd(motd_id, event_id, prefab, state):
 RECORDS += [
     # The weekly challenge: 20-second rounds with 2 seconds between them; each wheat harvest in a
     # round gives 5 points; the round's tiers (5, 10, 15 points) each pay their reward card when
-    # the round is collected at the challenge's building.
+    # the round is collected at the challenge's building: the first a hero (who comes to live in
+    # the hero house), then coins.
     record("exp_weekly_challenge", "ProtoEosExperiment", defaultValue="variant1"),
     record("wc_points", "ProtoInventoryItem", icon="icon_wc_points", isEventPoint=True,
            forEventId="WeeklyChallenge_1"),
@@ -88,8 +89,8 @@ RECORDS += [
            weightedList=[{"protoId": "loot_wc_tier_2", "weight": 1}]),
     record("wc_tier_3", "ProtoWeightedListOfProtoIds",
            weightedList=[{"protoId": "loot_wc_tier_3", "weight": 1}]),
-    record("loot_wc_tier_1", "ProtoLootTable", fixedDrops=[{"item": "coins", "amount": 20}]),
-    record("loot_wc_tier_2", "ProtoLootTable", fixedDrops=[{"item": "berries", "amount": 3}]),
+    record("loot_wc_tier_1", "ProtoLootTable", fixedDrops=[{"item": "hero_gardener", "amount": 1}]),
+    record("loot_wc_tier_2", "ProtoLootTable", fixedDrops=[{"item": "coins", "amount": 20}]),
     record("loot_wc_tier_3", "ProtoLootTable", fixedDrops=[{"item": "coins", "amount": 50}]),
     intro_motd("motd_weekly_challenge_intro", "WeeklyChallenge_1", "UI/Motd/WeeklyChallengeIntro",
                "WeeklyChallengeEventV2ActiveForMeState"),
@@ -192,8 +193,7 @@ EXPRESSIONS = {"EventBoardHUDIconExpression": "0 wouldEventBoardPoolBeActive ()"
 
 RECORDS += [
     # The event board's pool: one goal event for the whole pool, a harvest goal whose quest counts
-    # the wheat the player gathers; every 2 wheat a milestone, each paying its loot (the first a
-    # hero, who comes to live in the hero house).
+    # the wheat the player gathers; every 2 wheat a milestone, each paying its loot.
     record("eb_pool_1", "ProtoEventBoardEventPool", startTimestamp=START, secondsActive=END - START,
            poolItemId="eb_pool_1",
            poolItems=[{"poolItemId": "eb_item_harvest", "template": "eb_harvest", "minLevel": 1,
@@ -202,13 +202,14 @@ RECORDS += [
            milestones=["2", "2", "2"],
            milestoneLootTables=["loot_eb_milestone_1", "loot_eb_milestone_2", "loot_eb_milestone_3"],
            milestoneIncompleteIcons=["icon_eb_milestone", "icon_eb_milestone", "icon_eb_milestone"],
-           milestoneIncompleteRewardId=["hero_gardener", "berries", "coins"], icon="icon_eb_harvest",
+           milestoneIncompleteRewardId=["coins", "berries", "coins"], icon="icon_eb_harvest",
            descriptionTitleKey="EventBoard_Harvest_Title", descriptionKey="EventBoard_Harvest_Desc",
            quests=[{"eventName": "eb_harvest", "questId": "eb_quest_harvest", "minLevel": 1,
                     "maxLevel": 0}]),
     record("eb_quest_harvest", "ProtoQuest",
-           tasks=[{"id": "eb_task_wheat", "type": "ResourceChanged", "param": "wheat", "amount": 6}]),
-    record("loot_eb_milestone_1", "ProtoLootTable", fixedDrops=[{"item": "hero_gardener", "amount": 1}]),
+           tasks=[{"id": "eb_task_wheat", "quest": "eb_quest_harvest", "type": "ResourceChanged",
+                   "subtype": "currency", "param": "wheat", "amount": 6}]),
+    record("loot_eb_milestone_1", "ProtoLootTable", fixedDrops=[{"item": "coins", "amount": 15}]),
     record("loot_eb_milestone_2", "ProtoLootTable", fixedDrops=[{"item": "berries", "amount": 2}]),
     record("loot_eb_milestone_3", "ProtoLootTable", fixedDrops=[{"item": "coins", "amount": 30}]),
 ]
