@@ -1,6 +1,8 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
+using Wellezo.Zdk.Services.Common;
 using Xunit;
 
 namespace Game.Tests
@@ -269,6 +271,111 @@ namespace Game.Tests
 			Assert.NotNull(Shown<TwoIconToasterViewModel>());
 			Assert.True(GameWorld.RunFor(10, () => Currency.GetCount("coins") == coins + 15));
 			Assert.Equal("coins", EventBoardManager.Instance.CurrentEvent.GetMilestoneRewardID(0));
+		}
+	
+
+		[Fact]
+		public void ALeaderboardStageRanksTheHarvestAndPaysItsTier() { GameWorld.Run(Leaderboard); }
+
+		static void Leaderboard()
+		{
+			GameWorld.Start();
+			const string id = "Leaderboard_1";
+			GameObject plot = BuyPlot(new Vector3(10f, 0f, 4f));
+			Assert.True(GameWorld.RunFor(20, () => EventState(id) == "LeaderboardEventV2CoolDownState"));
+
+			// The intro card starts the stage (its intro quest, then play); while it runs the card
+			// is not offered again.
+			LeaderboardEventV2_BuildingViewModel building = Shown<LeaderboardEventV2_BuildingViewModel>();
+			Tap(building, "IntroSign");
+			Click(Shown<LeaderboardEventV2_IntroMOTDViewModel>(), "StartButton");
+			Assert.True(GameWorld.RunFor(5, () => EventState(id) == "LeaderboardEventV2ActiveState"));
+			Tap(building, "IntroSign");
+			Assert.Null(Shown<LeaderboardEventV2_IntroMOTDViewModel>());
+
+			// The harvest's 5 points are the player's score on the stage's board, first of one.
+			LeaderboardEventV2Manager.EventContext stage = (LeaderboardEventV2Manager.EventContext)EventV2Manager.Instance.GetEventContext(id);
+			HarvestWheat(plot);
+			Assert.True(GameWorld.RunFor(5, () => stage.CurrentStageData.score == 5));
+
+			// The stage over, its reward dialog pays the top tier's 40 coins.
+			Assert.True(GameWorld.RunFor(40, () => Shown<LeaderboardEventV2_RewardDialogViewModel>() != null));
+			int coins = Currency.GetCount("coins");
+			Click(Shown<LeaderboardEventV2_RewardDialogViewModel>(), "CollectButton");
+			Assert.True(GameWorld.RunFor(10, () => Currency.GetCount("coins") == coins + 40));
+			Assert.True(stage.StageData(0).isRewarded);
+		}
+	
+
+		// The player joins a club that another player opened (on the clubs' server) through the club
+		// manager (as the club chat's button opens it): searched, viewed and joined.
+		static void JoinClub()
+		{
+			GuildsV2.Create("2002", new Dictionary<string, object>
+			{
+				{ "name", "Cruisers" }, { "description", "at sea" }, { "inviteStatus", "OPEN" },
+				{ "meta", new Dictionary<string, object> { { "banner", "alliancesFlag_02_maxi" }, { "levelRequirement", 1L } } }
+			});
+			AllianceManager.OpenManagerOrLockedDialog(false, null, BeachClubDialog.ViewState.Join);
+			GameWorld.Frames(3);
+			Click(Shown<AlliancesIntroDialog>(), "btn-close");
+			GameWorld.Frames(30);
+			BeachClubJoinContents join = Shown<BeachClubDialog>().GetComponentInChildren<BeachClubJoinContents>();
+			join.transform.Find("SearchInput").GetComponent<UIInput>().value = "Cruisers";
+			Click(join, "btn-search");
+			Click(join.GetComponentsInChildren<BeachClubInfoCell>().Single(), "btn-view");
+			Click(Shown<BeachClubInfoContents>(), "btn-join");
+			Assert.True(GameWorld.RunFor(5, () => AllianceManager.CurrentAlliance != null));
+			SVUIManager.Instance.CloseAllDialogs();
+		}
+
+		[Fact]
+		public void TheCruiseShipArrivesTakesAnOrderAndBringsItsVisitor() { GameWorld.Run(CruiseShip); }
+
+		static void CruiseShip()
+		{
+			GameWorld.Start();
+			CruiseShipManager cruise = CruiseShipManager.Instance;
+			CruiseShipGameboardViewModel dock = Shown<CruiseShipGameboardViewModel>();
+
+			// Outside a club the ship is locked: a tap shows why.
+			Tap(dock, "Ship");
+			Assert.NotNull(Shown<GenericLockedPanel>());
+			SVUIManager.Instance.CloseAllDialogs();
+
+			// In a club, the club's cruise is there; a tap on the ship brings it in.
+			JoinClub();
+			Assert.True(GameWorld.RunFor(15, () => cruise.GetState() is CruiseShipIntroState));
+			Tap(dock, "Ship");
+			Assert.True(GameWorld.RunFor(20, () => cruise.GetActiveSubStateName() == "PlayState"));
+
+			// The order board lists the excursion's orders; the first is claimed and its visitor
+			// comes ashore.
+			Tap(dock, "OrderBoard");
+			CruiseShipOrderboardDialogViewModel board = Shown<CruiseShipOrderboardDialogViewModel>();
+			Assert.Equal(CruiseShips.OrdersPerExcursion, board.GetOrders.Count);
+			Click(board.GetComponentsInChildren<CruiseShipOrderCellViewModel>()[0], "Select");
+			Click(board.GetComponentInChildren<CruiseShipUpdateableOrderViewModel>(), "ClaimButton");
+			Assert.True(GameWorld.RunFor(5, () => Shown<VisitorGameboardViewModel>() != null));
+			VisitorSlotModel slot = cruise.MyContext.Slots.Single(s => s.State == VisitorSlotModel.VisitorSlotState.ACTIVE);
+
+			// The visitor's request: refused without the goods; with them (the test gives what the
+			// farm grows) handed in, the goods leave, the club's score grows and the visitor goes.
+			Tap(Shown<VisitorGameboardViewModel>(), "Touch");
+			VisitorRequestViewModel request = Shown<VisitorRequestViewModel>();
+			Click(request, "FulfillButton");
+			Assert.Equal(0, cruise.MyContext.OrdersFulfilledThisExcursion);
+			OrderTask[] goods = slot.Order.Tasks.ToArray();
+			foreach (OrderTask task in goods)
+			{
+				Currency.Add(task.ItemId, task.Quantity, "test");
+			}
+			long score = cruise.MyContext.CurrentCruise.GuildScore;
+			Click(request, "FulfillButton");
+			Assert.True(GameWorld.RunFor(5, () => cruise.MyContext.OrdersFulfilledThisExcursion == 1));
+			Assert.All(goods, task => Assert.Equal(0, Currency.GetCount(task.ItemId)));
+			Assert.True(cruise.MyContext.CurrentCruise.GuildScore > score);
+			Assert.Null(Shown<VisitorGameboardViewModel>());
 		}
 	}
 }
