@@ -377,5 +377,48 @@ namespace Game.Tests
 			Assert.True(cruise.MyContext.CurrentCruise.GuildScore > score);
 			Assert.Null(Shown<VisitorGameboardViewModel>());
 		}
+	
+
+		[Fact]
+		public void BackFortyGoodsAreSentAndReceived() { GameWorld.Run(BackFortyJob); }
+
+		static void BackFortyJob()
+		{
+			GameWorld.Start();
+			Currency.Add("berries", 5, "test");
+			string me = SVGameManager.PlayerIDString;
+
+			// The HUD's back forty button: its intro, closed, leads to the send dialog.
+			Press(HUD.getHUDElementByName("btn-backforty"));
+			Click(Shown<BackFortyIntroDialog>(), "btn-close");
+			BackFortyDialog dialog = Shown<BackFortyDialog>();
+			Assert.Equal(3, dialog.SendGrid.transform.childCount);
+
+			// A slot, the berries from the storage, packed and sent to the web farm.
+			Assert.True(UICamera.Click(dialog.SendGrid.transform.GetChild(0).gameObject));
+			Assert.True(UICamera.Click(dialog.VaultPanel.Grid.transform.GetChild(0).gameObject));
+			Assert.True(UICamera.Click(dialog.PreSendButton.gameObject));
+			Assert.True(UICamera.Click(dialog.SendButton));
+			GameWorld.Frames(5);
+			Assert.Equal(4, Currency.GetCount("berries"));
+			Assert.Equal(new[] { new System.Collections.Generic.KeyValuePair<string, int>("berries", 1) }, BackForty.Take(BackForty.WebFarm, me));
+			SVUIManager.Instance.CloseAllDialogs();
+
+			// Goods the web farm sends arrive, and the player is told.
+			BackForty.Post(BackForty.MobileFarm, me, "berries", 3);
+			Assert.True(GameWorld.RunFor(10, () => Shown<BackFortyGoodsWaitingDialog>() != null));
+			Assert.Equal(7, Currency.GetCount("berries"));
+			SVUIManager.Instance.CloseAllDialogs();
+
+			// More than the barn holds waits (its dialog says so), and is sold from there.
+			BackForty.Post(BackForty.MobileFarm, me, "berries", 100);
+			Assert.True(GameWorld.RunFor(10, () => Shown<BackFortyInventoryFullDialog>() != null));
+			Assert.Equal(7, Currency.GetCount("berries"));
+			Assert.True(BackFortyManager.Instance.HasWaitingGoods());
+			int coins = Currency.GetCount("coins");
+			Click(Shown<BackFortyInventoryFullDialog>(), "SellButton");
+			Assert.True(GameWorld.RunFor(5, () => Currency.GetCount("coins") == coins + 300));
+			Assert.False(BackFortyManager.Instance.HasWaitingGoods());
+		}
 	}
 }
