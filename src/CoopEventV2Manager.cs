@@ -2,8 +2,10 @@ using System.Collections.Generic;
 using Solid.State;
 
 /// <summary>
-/// A co-op event: open to players in a co-op between its start and end times. When it ends, a
-/// co-op that met the event's win condition earns each member the mega reward.
+/// A co-op event: open to players in a co-op between its start and end times. The player's event
+/// points count towards the running challenge, whose rewards are paid once the player's part
+/// (up to a member's most) reaches its goal. When the event ends, a co-op that met the event's win
+/// condition earns each member the mega reward.
 /// </summary>
 public class CoopEventV2Manager : EventTypeV2Manager
 {
@@ -113,9 +115,73 @@ public class CoopEventV2Manager : EventTypeV2Manager
 
 		public bool MegaRewardGranted { get; set; }
 
+		private readonly HashSet<string> _rewardedChallenges = new HashSet<string>();
+
 		public ProtoCoopEventV2 MyData
 		{
 			get { return ProtoEventV2 as ProtoCoopEventV2; }
+		}
+
+		/// <summary>
+		/// The challenge running now: the first whose start time (the event's start when it has
+		/// none) has come and whose duration (to the event's end when none) has not run out.
+		/// </summary>
+		public ProtoCoopChallenge CurrentChallenge
+		{
+			get
+			{
+				if (MyData == null || MyData.challenges == null)
+				{
+					return null;
+				}
+				long now = SVTime.CurrentUnix();
+				foreach (ProtoCoopChallenge challenge in MyData.challenges)
+				{
+					long start = challenge.startTime.EvaluateOrDefault(StartTimestamp);
+					long duration = challenge.duration.EvaluateOrDefault(EndTimestamp - start);
+					if (now >= start && now < start + duration)
+					{
+						return challenge;
+					}
+				}
+				return null;
+			}
+		}
+
+		/// <summary>
+		/// What the player gives to a challenge: the event's points, up to a member's most.
+		/// </summary>
+		public int Contribution(ProtoCoopChallenge challenge)
+		{
+			int points = string.IsNullOrEmpty(MyData.eventPointItemId) ? 0 : InventoryHelper.Currency.GetCount(MyData.eventPointItemId);
+			return challenge.maxContribution > 0 ? System.Math.Min(points, challenge.maxContribution) : points;
+		}
+
+		/// <summary>
+		/// Pays the running challenge's rewards, once, when the player's contribution reaches its goal.
+		/// </summary>
+		public void GrantChallengeRewardIfReached()
+		{
+			ProtoCoopChallenge challenge = CurrentChallenge;
+			if (challenge == null || _rewardedChallenges.Contains(challenge.challengeId) || Contribution(challenge) < challenge.baseGoal)
+			{
+				return;
+			}
+			_rewardedChallenges.Add(challenge.challengeId);
+			Grant(challenge.rewardsLootTableId);
+			SVGameManager.RequestSaveUserBlob();
+		}
+
+		private static void Grant(string lootTableId)
+		{
+			foreach (BaseReward reward in LootTableManager.Instance.RollRewards(lootTableId))
+			{
+				IGrantableReward grantable = reward as IGrantableReward;
+				if (grantable != null)
+				{
+					grantable.Grant();
+				}
+			}
 		}
 
 		/// <summary>
@@ -129,14 +195,7 @@ public class CoopEventV2Manager : EventTypeV2Manager
 				return;
 			}
 			MegaRewardGranted = true;
-			foreach (BaseReward reward in LootTableManager.Instance.RollRewards(MyData.megaRewardLootTableId))
-			{
-				IGrantableReward grantable = reward as IGrantableReward;
-				if (grantable != null)
-				{
-					grantable.Grant();
-				}
-			}
+			Grant(MyData.megaRewardLootTableId);
 			SVGameManager.RequestSaveUserBlob();
 		}
 
@@ -144,6 +203,7 @@ public class CoopEventV2Manager : EventTypeV2Manager
 		{
 			BlobSaveDictionary data = new BlobSaveDictionary();
 			data.Add("mega", MegaRewardGranted);
+			data.Add("rewarded", new BlobSaveList(_rewardedChallenges.GetEnumerator(), false));
 			return data;
 		}
 
@@ -152,6 +212,15 @@ public class CoopEventV2Manager : EventTypeV2Manager
 			if (savedData != null)
 			{
 				MegaRewardGranted = savedData.GetOrDefault("mega", false);
+				_rewardedChallenges.Clear();
+				List<object> rewarded = savedData.GetOrDefault<List<object>>("rewarded", null);
+				if (rewarded != null)
+				{
+					foreach (object challengeId in rewarded)
+					{
+						_rewardedChallenges.Add(challengeId as string);
+					}
+				}
 			}
 		}
 	}
@@ -175,11 +244,21 @@ public class CoopEventV2Manager : EventTypeV2Manager
 		{
 			base.RegisterHandlers();
 			SVGameNotifications.PeriodicUpdate9Sec += Tick;
+			SVEngineNotifications.ResourceChanged += OnResourceChanged;
 		}
 
 		protected override void UnregisterHandlers()
 		{
 			SVGameNotifications.PeriodicUpdate9Sec -= Tick;
+			SVEngineNotifications.ResourceChanged -= OnResourceChanged;
+		}
+
+		private void OnResourceChanged(string inventoryName, string itemName, int amount, int delta, bool updateHud)
+		{
+			if (IsActiveForMeState && _context.MyData != null && itemName == _context.MyData.eventPointItemId)
+			{
+				_context.GrantChallengeRewardIfReached();
+			}
 		}
 
 		private void Tick()

@@ -3,8 +3,8 @@ using Solid.State;
 
 /// <summary>
 /// A crafting event: once the event is open to the player, its phases run one after another, each
-/// as a quest of crafting tasks; a phase may wait behind a time gate (its unlock expression) that
-/// can be bought through. The event ends at its end time.
+/// as a quest of crafting tasks whose completion pays the phase's rewards; a phase may wait behind
+/// a time gate (its unlock expression) that can be bought through. The event ends at its end time.
 /// </summary>
 public class CraftingEventV2Manager : EventTypeV2Manager
 {
@@ -137,7 +137,7 @@ public class CraftingEventV2Manager : EventTypeV2Manager
 
 		/// <summary>
 		/// Starts the current phase's quest when its gate is open; moves past a phase whose quest
-		/// is complete.
+		/// is complete, paying its rewards.
 		/// </summary>
 		public void AdvancePhases()
 		{
@@ -148,6 +148,10 @@ public class CraftingEventV2Manager : EventTypeV2Manager
 				if (quest == null || quest.runtimeState == ProtoQuestState.Complete)
 				{
 					PhaseIndex++;
+					if (quest != null)
+					{
+						GrantPhaseRewards(phase);
+					}
 					SVGameManager.RequestSaveUserBlob();
 					continue;
 				}
@@ -156,6 +160,23 @@ public class CraftingEventV2Manager : EventTypeV2Manager
 					SVQuestManager.Instance.StartQuest(quest, false);
 				}
 				return;
+			}
+		}
+
+		/// <summary>A finished phase pays its rewards.</summary>
+		private static void GrantPhaseRewards(ProtoCraftingEventV2Phase phase)
+		{
+			if (string.IsNullOrEmpty(phase.rewardsLootTableId))
+			{
+				return;
+			}
+			foreach (BaseReward reward in LootTableManager.Instance.RollRewards(phase.rewardsLootTableId))
+			{
+				IGrantableReward grantable = reward as IGrantableReward;
+				if (grantable != null)
+				{
+					grantable.Grant();
+				}
 			}
 		}
 

@@ -264,13 +264,12 @@ namespace Game.Tests
 			Assert.Equal("0/2", board.transform.Find("Progress").GetComponent<UILabel>().text);
 			Click(board, "CloseButton");
 
-			// The harvest's 2 wheat reach the first milestone: its toaster, then its 15 coins.
-			int coins = Currency.GetCount("coins");
+			// The harvest's 2 wheat reach the first milestone: its toaster, then its 2 berries.
 			HarvestWheat(plot);
 			Assert.Equal(1, EventBoardManager.Instance.CurrentEvent.CurrentMilestoneIndex);
 			Assert.NotNull(Shown<TwoIconToasterViewModel>());
-			Assert.True(GameWorld.RunFor(10, () => Currency.GetCount("coins") == coins + 15));
-			Assert.Equal("coins", EventBoardManager.Instance.CurrentEvent.GetMilestoneRewardID(0));
+			Assert.True(GameWorld.RunFor(10, () => Currency.GetCount("berries") == 2));
+			Assert.Equal("berries", EventBoardManager.Instance.CurrentEvent.GetMilestoneRewardID(0));
 		}
 	
 
@@ -327,6 +326,7 @@ namespace Game.Tests
 			Click(Shown<BeachClubInfoContents>(), "btn-join");
 			Assert.True(GameWorld.RunFor(5, () => AllianceManager.CurrentAlliance != null));
 			SVUIManager.Instance.CloseAllDialogs();
+			GameWorld.Frames(10);
 		}
 
 		[Fact]
@@ -419,6 +419,59 @@ namespace Game.Tests
 			Click(Shown<BackFortyInventoryFullDialog>(), "SellButton");
 			Assert.True(GameWorld.RunFor(5, () => Currency.GetCount("coins") == coins + 300));
 			Assert.False(BackFortyManager.Instance.HasWaitingGoods());
+		}
+	
+
+		[Fact]
+		public void TheCoopEventCountsAClubMembersHarvestTowardsItsChallenge() { GameWorld.Run(CoopEvent); }
+
+		static void CoopEvent()
+		{
+			GameWorld.Start();
+			const string id = "CoopEvent_1";
+			GameObject plot = BuyPlot(new Vector3(10f, 0f, 4f));
+			Assert.True(GameWorld.RunFor(12, () => EventV2Manager.Instance.IsEventActiveForAll(id)));
+			Assert.False(EventV2Manager.Instance.IsEventActiveForMe(id));
+
+			// In a club the event is the player's; a harvest's 5 points reach the challenge's goal,
+			// which pays 30 coins.
+			JoinClub();
+			Assert.True(EventV2Manager.Instance.IsEventActiveForMe(id));
+			int coins = Currency.GetCount("coins");
+			HarvestWheat(plot);
+			Assert.True(GameWorld.RunFor(5, () => Currency.GetCount("coop_points") == 5));
+			Assert.True(GameWorld.RunFor(5, () => Currency.GetCount("coins") >= coins + 30));
+		}
+
+		[Fact]
+		public void TheCraftingEventCountsTheMillsFeedAndPaysItsPhase() { GameWorld.Run(CraftingEvent); }
+
+		static void CraftingEvent()
+		{
+			GameWorld.Start();
+			CraftingEventV2Manager.EventContext crafting = (CraftingEventV2Manager.EventContext)EventV2Manager.Instance.GetEventContext("CraftingEvent_1");
+			Assert.True(GameWorld.RunFor(20, () => SVQuestManager.isQuestStarted("craft_phase_1_quest")));
+
+			// The first phase: a chicken feed from the feed mill (the test gives a harvest's wheat).
+			Press(HUD.getHUDElementByName("btn-market"));
+			Press(GameObject.Find("feed_mill"));
+			GameObject mill = EntityPlacementController.Instance.SelectedEntity;
+			Drag(OnScreen(mill.transform.position), OnScreen(new Vector3(10f, 0f, 4f)));
+			Press(GameObject.Find("Confirm"));
+			Currency.Add("wheat", 1, "test");
+			Tap(mill);
+			MillRecipeCell recipe = MillRecipeDragController.Instance.SeedWindow.GetComponentsInChildren<MillRecipeCell>().First(c => c.LootItem == "chicken_feed");
+			Drag(OnScreen(recipe.GetComponentInChildren<CritterHabitatFeedTool>()), OnScreen(mill.transform.position));
+			MillStage stage = mill.GetComponent<MillStage>();
+			Assert.True(GameWorld.RunFor(10, () => stage.CurrentState == MillStageState.Done));
+			int coins = Currency.GetCount("coins");
+			Tap(mill);
+
+			// Its quest complete, the phase pays 25 coins; the second phase waits behind its gate.
+			Assert.True(GameWorld.RunFor(15, () => crafting.PhaseIndex == 1));
+			Assert.True(GameWorld.RunFor(5, () => Currency.GetCount("coins") >= coins + 25));
+			GameWorld.RunFor(10);
+			Assert.False(SVQuestManager.isQuestStarted("craft_phase_2_quest"));
 		}
 	}
 }

@@ -202,15 +202,15 @@ RECORDS += [
            milestones=["2", "2", "2"],
            milestoneLootTables=["loot_eb_milestone_1", "loot_eb_milestone_2", "loot_eb_milestone_3"],
            milestoneIncompleteIcons=["icon_eb_milestone", "icon_eb_milestone", "icon_eb_milestone"],
-           milestoneIncompleteRewardId=["coins", "berries", "coins"], icon="icon_eb_harvest",
+           milestoneIncompleteRewardId=["berries", "coins", "coins"], icon="icon_eb_harvest",
            descriptionTitleKey="EventBoard_Harvest_Title", descriptionKey="EventBoard_Harvest_Desc",
            quests=[{"eventName": "eb_harvest", "questId": "eb_quest_harvest", "minLevel": 1,
                     "maxLevel": 0}]),
     record("eb_quest_harvest", "ProtoQuest",
            tasks=[{"id": "eb_task_wheat", "quest": "eb_quest_harvest", "type": "ResourceChanged",
                    "subtype": "currency", "param": "wheat", "amount": 6}]),
-    record("loot_eb_milestone_1", "ProtoLootTable", fixedDrops=[{"item": "coins", "amount": 15}]),
-    record("loot_eb_milestone_2", "ProtoLootTable", fixedDrops=[{"item": "berries", "amount": 2}]),
+    record("loot_eb_milestone_1", "ProtoLootTable", fixedDrops=[{"item": "berries", "amount": 2}]),
+    record("loot_eb_milestone_2", "ProtoLootTable", fixedDrops=[{"item": "coins", "amount": 15}]),
     record("loot_eb_milestone_3", "ProtoLootTable", fixedDrops=[{"item": "coins", "amount": 30}]),
 ]
 
@@ -246,4 +246,41 @@ RECORDS += [
     record("loot_cruise_milestone_1", "ProtoLootTable", fixedDrops=[{"item": "coins", "amount": 25}]),
     record("loot_cruise_milestone_2", "ProtoLootTable", fixedDrops=[{"item": "berries", "amount": 3}]),
     record("loot_cruise_milestone_3", "ProtoLootTable", fixedDrops=[{"item": "coins", "amount": 60}]),
+]
+
+RECORDS += [
+    # The co-op event, for players in a club: each wheat harvest gives 5 points; the running
+    # challenge pays 30 coins once the player's points reach its goal of 5.
+    record("exp_coop_event", "ProtoEosExperiment", defaultValue="variant1"),
+    record("coop_points", "ProtoInventoryItem", icon="icon_coop_points", isEventPoint=True,
+           forEventId="CoopEvent_1"),
+    record("coop_points_wheat", "ProtoLootTableChanges", tableName="loot_crop_wheat",
+           fixedDrops=[{"item": "coop_points", "amount": 5,
+                        "filterExpression": active_for_me("CoopEvent_1")}]),
+    record("CoopEvent_1", "ProtoCoopEventV2", startTimestamp=START, endTimestamp=END, levelUnlock=1,
+           experiment="exp_coop_event", eventPointItemId="coop_points",
+           challenges=[{"challengeId": "coop_challenge_1", "baseGoal": 5, "maxContribution": 50,
+                        "rewardsLootTableId": "loot_coop_challenge_1"}],
+           megaRewardLootTableId="loot_coop_mega", megaRewardWinCondition="'coop_points 1 getInventoryItemCount () 50 >="),
+    record("loot_coop_challenge_1", "ProtoLootTable", fixedDrops=[{"item": "coins", "amount": 30}]),
+    record("loot_coop_mega", "ProtoLootTable", fixedDrops=[{"item": "coins", "amount": 100}]),
+
+    # The crafting event: its first phase asks for a chicken feed made at the feed mill and pays
+    # 25 coins; the second waits behind a time gate that has not opened.
+    record("exp_crafting_event", "ProtoEosExperiment", defaultValue="variant1"),
+    record("CraftingEvent_1", "ProtoCraftingEventV2", startTimestamp=START, endTimestamp=END,
+           levelUnlock=1, experiment="exp_crafting_event",
+           phases=[{"phaseId": "craft_phase_1", "phaseQuestId": "craft_phase_1_quest",
+                    "rewardsLootTableId": "loot_craft_phase_1"},
+                   {"phaseId": "craft_phase_2", "phaseQuestId": "craft_phase_2_quest",
+                    "rewardsLootTableId": "loot_craft_phase_2", "unlockExpression": "false",
+                    "unlockPrice": 5}]),
+    record("craft_phase_1_quest", "ProtoQuest", invisibleAutoComplete=True,
+           tasks=[{"id": "craft_phase_1_feed", "quest": "craft_phase_1_quest", "type": "ResourceChanged",
+                   "subtype": "currency", "param": "chicken_feed", "amount": 1}]),
+    record("craft_phase_2_quest", "ProtoQuest", invisibleAutoComplete=True,
+           tasks=[{"id": "craft_phase_2_feed", "quest": "craft_phase_2_quest", "type": "ResourceChanged",
+                   "subtype": "currency", "param": "cow_feed", "amount": 1}]),
+    record("loot_craft_phase_1", "ProtoLootTable", fixedDrops=[{"item": "coins", "amount": 25}]),
+    record("loot_craft_phase_2", "ProtoLootTable", fixedDrops=[{"item": "coins", "amount": 40}]),
 ]
