@@ -473,5 +473,59 @@ namespace Game.Tests
 			GameWorld.RunFor(10);
 			Assert.False(SVQuestManager.isQuestStarted("craft_phase_2_quest"));
 		}
+	
+
+		// ---- the rules the jobs rest on ----
+
+		[Fact]
+		public void ATablesContentChangesAddTheirDropsWhileTheirFilterHolds()
+		{
+			// The table gives 2 wheat; one change adds points (its filter holds) and a sure random
+			// drop, another a bonus (its filter does not), a third belongs to another table.
+			GameObject database = TestContent.LoadDatabase(TestContent.Msg(
+				TestContent.Record("table", 201, TestContent.Len(2, TestContent.Msg(TestContent.Str(1, "wheat"), TestContent.Int(2, 2)))),
+				TestContent.Record("points_change", 236,
+					TestContent.Len(2, TestContent.Msg(TestContent.Str(1, "points"), TestContent.Int(2, 5), TestContent.Expression(6, "true"))),
+					TestContent.Len(3, TestContent.Msg(TestContent.Str(1, "gem"), TestContent.Int(2, 1), TestContent.Expression(12, "1"))),
+					TestContent.Str(5, "table")),
+				TestContent.Record("bonus_change", 236,
+					TestContent.Len(2, TestContent.Msg(TestContent.Str(1, "bonus"), TestContent.Int(2, 9), TestContent.Expression(6, "false"))),
+					TestContent.Str(5, "table")),
+				TestContent.Record("other_change", 236,
+					TestContent.Len(2, TestContent.Msg(TestContent.Str(1, "other"), TestContent.Int(2, 1))),
+					TestContent.Str(5, "other_table"))));
+			GameObject loot = new GameObject("LootTableManager");
+			try
+			{
+				LootTableManager manager = loot.AddComponent<LootTableManager>();
+				System.Collections.Generic.Dictionary<string, int> rolled = manager.RollDoobers("table");
+				Assert.Equal(new[] { "gem=1", "points=5", "wheat=2" }, rolled.Select(kvp => kvp.Key + "=" + kvp.Value).OrderBy(x => x));
+			}
+			finally
+			{
+				UnityEngine.Object.DestroyImmediate(loot);
+				UnityEngine.Object.DestroyImmediate(database);
+			}
+		}
+
+		[Fact]
+		public void AWeeklyChallengesRoundsRepeatFromItsStart()
+		{
+			WeeklyChallengeEventV2Manager.EventContext challenge = new WeeklyChallengeEventV2Manager.EventContext();
+			challenge.ProtoEventV2 = new ProtoWeeklyChallengeEventV2 { challengeTimeSeconds = 600, coolDownTimeSeconds = 100 };
+
+			// Rounds of 600 s play and 100 s rest from 1000: at 2500 the third round, from 2400.
+			challenge.StartTimestamp = 1000;
+			Assert.Equal(2400, challenge.CalculateCurrentChallengeStartTimestamp(2500));
+			Assert.Equal(3000, challenge.CalculateCurrentChallengeEndTimestamp(2500));
+			Assert.Equal(-1, challenge.CalculateCurrentChallengeStartTimestamp(999));
+
+			// A round runs during its play, not during its rest.
+			long now = SVTime.CurrentUnix();
+			challenge.StartTimestamp = now - 100;
+			Assert.True(WeeklyChallengeEventV2LeaguePromoteState.IsRoundRunning(challenge));
+			challenge.StartTimestamp = now - 650;
+			Assert.False(WeeklyChallengeEventV2LeaguePromoteState.IsRoundRunning(challenge));
+		}
 	}
 }
