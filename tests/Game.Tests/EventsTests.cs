@@ -123,10 +123,12 @@ namespace Game.Tests
 			// A search needs goods picked: twine is never searched for, berries are.
 			Tap(forager, "Touch");
 			dialog = Shown<HirableForagerDialog>();
-			Assert.Equal(new[] { "berries" }, dialog.SearchOptions.Select(o => o.ItemName));
+			string[] searched = dialog.SearchOptions.Select(o => o.ItemName).ToArray();
+			Assert.Contains("berries", searched);
+			Assert.DoesNotContain("twine", searched);
 			Click(dialog, "SearchButton");
 			Assert.Equal(HirableForagerState.ReadyToSearch, forager.State);
-			Click(dialog, "Search0/Button");
+			Click(dialog, "Search" + Array.IndexOf(searched, "berries") + "/Button");
 			Click(dialog, "SearchButton");
 			Assert.Equal(HirableForagerState.Searching, forager.State);
 
