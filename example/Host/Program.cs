@@ -63,7 +63,7 @@ static class Program
     {
         "Entities/Merchant", "Entities/DailyTreasureChest", "Entities/MovieProjector", "Entities/TradingDock",
         "Entities/WelcomeSign",
-        "Entities/EventBoard", "Entities/HirableForager", "Entities/CruiseDock", "Entities/HeroHouse",
+        "Entities/EventBoard", "Entities/HirableForager", "Entities/CruiseDock", "Entities/HeroHouse", "Entities/Lighthouse",
     };
 
     static int Main(string[] args)

@@ -27,6 +27,11 @@ RECORDS = [
            lootPriceDiscountPct=50, levelLock=1, blacklistedParts=["twine"],
            cooldownDoneLocalNotifKey="Forager_CooldownDone", lootOptions=[(2, 4), (5, 8)]),
 
+    # The lighthouse's merchant, who buys the forager's finds.
+    record("Lighthouse_01", "ProtoMerchant", prefab="Entities/Lighthouse", icon="icon_lighthouse",
+           levelUnlock=1, maxOffers=2, activeSeconds=600, waitSeconds=5, goldBonusMultiplier=1.5,
+           xpBonusMultiplier=2, sources=[{"merchantId": "Lighthouse_01", "itemId": "berries", "chance": 1}]),
+
     # The hero house on the farm and the heroes it holds (hero kind Hero). A hero is the player's
     # once it is in the currency inventory (a reward grants it); the house brings it onto the farm.
     record("hero_house", "ProtoHeroHouse", icon="icon_hero_house", prefab="Entities/HeroHouse",
