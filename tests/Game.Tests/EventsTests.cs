@@ -349,7 +349,9 @@ namespace Game.Tests
 			JoinClub();
 			Assert.True(GameWorld.RunFor(15, () => cruise.GetState() is CruiseShipIntroState));
 			Tap(dock, "Ship");
-			Assert.True(GameWorld.RunFor(20, () => cruise.GetActiveSubStateName() == "PlayState"));
+			Assert.True(GameWorld.RunFor(20, () => cruise.GetState() is CruiseShipActiveState));
+			// An excursion with time left to play (one about to end is waited out).
+			Assert.True(GameWorld.RunFor(35, () => cruise.GetActiveSubStateName() == "PlayState" && cruise.MyContext.CurrentCruise.ExcursionTimeRemaining >= 12));
 
 			// The order board lists the excursion's orders; the first is claimed and its visitor
 			// comes ashore.

@@ -220,13 +220,13 @@ RECORDS += [
 ]
 
 STRINGS.update({
-    # The cruise ship: open from level 1 (to a club's members); its excursions last two minutes
+    # The cruise ship: open from level 1 (to a club's members); its excursions last ten minutes
     # with 10 seconds between them and 2 seconds to prepare; the cruise server is asked every 5 s.
     "CruiseShipUnlockLevel": "1",
-    "CruiseShipExcursionPeriodSeconds": "120",
+    "CruiseShipExcursionPeriodSeconds": "600",
     "CruiseShipExcursionCooldownSeconds": "10",
     "CruiseShipExcursionPrepSeconds": "2",
-    "CruiseShipLeaderboardPeriodSeconds": "120",
+    "CruiseShipLeaderboardPeriodSeconds": "600",
     "CruiseShipMinimumStaggerSeconds": "1",
     "CruiseShip_DAO_Update_Period_Seconds": "5",
     "CruiseShip_Use_DLC": "0",
