@@ -55,8 +55,7 @@ public class ViewModelBinder : UIBinderBase
 		{
 			foreach (BindPropertyIndexPair pair in bindProperties)
 			{
-				// A pair without a property hands on its index (a list cell's place).
-				models.Add(string.IsNullOrEmpty(pair.property) ? pair.bindIndex : GetPropertyValue<object>(pair.property, pair.bindIndex));
+				models.Add(GetPropertyValue<object>(pair.property, pair.bindIndex));
 			}
 		}
 		_viewModel.Initialize(hostViewModel, models.ToArray());
