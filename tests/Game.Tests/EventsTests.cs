@@ -1,0 +1,535 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine;
+using Wellezo.Zdk.Services.Common;
+using Xunit;
+
+namespace Game.Tests
+{
+	// The events part's jobs, played from the start with the shipped content: the forager, the back
+	// forty, the timed events (weekly challenge, Connect 4, leaderboard), the event board, heroes
+	// and the cruise ship. A finger taps the farm and the HUD; a dialog's buttons are clicked. The
+	// events count the wheat a plot (bought, seeded and harvested as the farm's jobs do) gives.
+	public class EventsTests
+	{
+		static SVInventory Currency { get { return SVPlayer.Instance.GetInventory("currency"); } }
+
+		static Vector3 OnScreen(Vector3 world)
+		{
+			return Camera.main.WorldToScreenPoint(world);
+		}
+
+		static Vector3 OnScreen(Component widget)
+		{
+			return UICamera.mainCamera.WorldToScreenPoint(widget.transform.position);
+		}
+
+		// A tap on an object of the farm.
+		static void Tap(GameObject farmObject)
+		{
+			Vector3 p = OnScreen(farmObject.transform.position);
+			Input.Tap(p.x, p.y);
+			GameWorld.Frames(3);
+		}
+
+		static void Tap(Component farmObject, string part)
+		{
+			Tap(farmObject.transform.Find(part).gameObject);
+		}
+
+		// A tap on a button of the HUD.
+		static void Press(GameObject button)
+		{
+			Assert.True(button != null && button.activeInHierarchy);
+			Vector3 p = UICamera.mainCamera.WorldToScreenPoint(button.transform.position);
+			Input.Tap(p.x, p.y);
+			GameWorld.Frames(3);
+		}
+
+		// A click on a button of a dialog.
+		static void Click(Component dialog, string button)
+		{
+			Assert.NotNull(dialog);
+			Assert.True(UICamera.Click(dialog.transform.Find(button).gameObject));
+			GameWorld.Frames(3);
+		}
+
+		static T Shown<T>() where T : Component
+		{
+			return UnityEngine.Object.FindObjectsOfType<T>().LastOrDefault();
+		}
+
+		static string EventState(string eventId)
+		{
+			return EventV2Manager.Instance.GetEventStateName(eventId);
+		}
+
+		static void Drag(Vector3 from, Vector3 to)
+		{
+			Input.Press(0, from.x, from.y);
+			GameWorld.Frames(2);
+			for (int i = 1; i <= 8; i++)
+			{
+				Vector3 p = Vector3.Lerp(from, to, i / 8f);
+				Input.Press(0, p.x, p.y);
+				GameWorld.Frames(1);
+			}
+			Input.Release(0);
+			GameWorld.Frames(3);
+		}
+
+		// A plot bought in the market and put down at the cell at.
+		static GameObject BuyPlot(Vector3 at)
+		{
+			Press(HUD.getHUDElementByName("btn-market"));
+			Press(GameObject.Find("farm_plot"));
+			GameObject held = EntityPlacementController.Instance.SelectedEntity;
+			Drag(OnScreen(held.transform.position), OnScreen(at));
+			Press(GameObject.Find("Confirm"));
+			return held;
+		}
+
+		// Wheat sown on the plot, grown and harvested; returns once its loot has landed.
+		static void HarvestWheat(GameObject plot)
+		{
+			GenericCropStage crop = plot.GetComponent<GenericCropStage>();
+			int wheat = FarmStorageManager.Instance.GetItemCount(FarmStorageType.Silo, "wheat");
+			Tap(plot);
+			CropSeedCell seed = SeedDragController.Instance.SeedWindow.GetComponentsInChildren<CropSeedCell>().First(c => c._protoCrop.id == "crop_wheat");
+			Drag(OnScreen(seed._cellModel), OnScreen(plot.transform.position));
+			Assert.True(GameWorld.RunFor(10, () => crop.CurrentState == GenericCropState.Grown));
+			Tap(plot);
+			Drag(OnScreen(SeedDragController.Instance.HarvestWindow.GetComponentInChildren<CropHarvestTool>()), OnScreen(plot.transform.position));
+			Assert.True(GameWorld.RunFor(10, () => FarmStorageManager.Instance.GetItemCount(FarmStorageType.Silo, "wheat") > wheat));
+		}
+
+		[Fact]
+		public void TheForagerIsHiredSearchesAndGathers() { GameWorld.Run(Forager); }
+
+		static void Forager()
+		{
+			GameWorld.Start();
+			HirableForager forager = Shown<HirableForager>();
+			Assert.Equal(HirableForagerState.ReadyToHire, forager.State);
+
+			// The free trial hire.
+			Tap(forager, "Touch");
+			HirableForagerDialog dialog = Shown<HirableForagerDialog>();
+			Assert.Equal(HirableForagerHireOptionState.TrialHire, dialog.HireOptions.Single().State);
+			Click(dialog, "Hire0/Button");
+			Assert.Equal(HirableForagerState.ReadyToSearch, forager.State);
+
+			// A search needs goods picked: twine is never searched for, berries are.
+			Tap(forager, "Touch");
+			dialog = Shown<HirableForagerDialog>();
+			string[] searched = dialog.SearchOptions.Select(o => o.ItemName).ToArray();
+			Assert.Contains("berries", searched);
+			Assert.DoesNotContain("twine", searched);
+			Click(dialog, "SearchButton");
+			Assert.Equal(HirableForagerState.ReadyToSearch, forager.State);
+			Click(dialog, "Search" + Array.IndexOf(searched, "berries") + "/Button");
+			Click(dialog, "SearchButton");
+			Assert.Equal(HirableForagerState.Searching, forager.State);
+
+			// What it found is gathered for coins (half the berries' sea price), then collected.
+			Assert.True(GameWorld.RunFor(15, () => forager.State == HirableForagerState.SearchComplete));
+			Tap(forager, "Touch");
+			HirableForagerGatherOption gather = Shown<HirableForagerDialog>().GatherOptions[0];
+			int coins = Currency.GetCount("coins");
+			Click(Shown<HirableForagerDialog>(), "Gather0/Button");
+			Assert.Equal(HirableForagerState.Gathering, forager.State);
+			Assert.Equal(coins - gather.Cost, Currency.GetCount("coins"));
+			Assert.True(GameWorld.RunFor(15, () => forager.State == HirableForagerState.GatherComplete));
+			Tap(forager, "Touch");
+			Assert.Equal(HirableForagerState.Cooldown, forager.State);
+			Assert.True(GameWorld.RunFor(10, () => Currency.GetCount("berries") == gather.Quantity));
+		}
+	
+
+		const string Weekly = "WeeklyChallenge_1";
+
+		// The finished round collected at the challenge's building: its reward dialog's collect
+		// button, or its scrim when no tier was reached.
+		static void CollectRound(WeeklyChallengeEventV2BuildingViewModel building)
+		{
+			Tap(building, "Touch");
+			Assert.True(GameWorld.RunFor(3, () => Shown<WeeklyChallengeEventV2_RatingsRewardViewModel>() != null));
+			Click(Shown<WeeklyChallengeEventV2_RatingsRewardViewModel>(), WeeklyChallengeEventV2Manager.GetCurrentContext().getTierAttained() >= 0 ? "CollectButton" : "Scrim");
+		}
+
+		[Fact]
+		public void TheWeeklyChallengeCountsHarvestsAndPaysAHeroWhoMovesIntoItsHouse() { GameWorld.Run(WeeklyChallenge); }
+
+		static void WeeklyChallenge()
+		{
+			GameWorld.Start();
+			GameObject plot = BuyPlot(new Vector3(10f, 0f, 4f));
+			Assert.True(GameWorld.RunFor(15, () => EventState(Weekly) == "WeeklyChallengeEventV2ActiveForMeState"));
+
+			// The challenge's sign opens its intro card, whose button starts it.
+			WeeklyChallengeEventV2BuildingViewModel building = Shown<WeeklyChallengeEventV2BuildingViewModel>();
+			Tap(building, "IntroSign");
+			Click(Shown<WeeklyChallengeEventV2_IntroMOTDViewModel>(), "StartButton");
+			Assert.True(EventV2Manager.Instance.IsEventActiveForMe(Weekly));
+
+			// A round with time left to play (one that ended meanwhile is collected, empty).
+			WeeklyChallengeEventV2Manager.EventContext challenge = WeeklyChallengeEventV2Manager.GetCurrentContext();
+			Assert.True(GameWorld.RunFor(30, () =>
+			{
+				if (EventState(Weekly) == "WeeklyChallengeEventV2RewardState")
+				{
+					CollectRound(building);
+				}
+				return EventState(Weekly) == "WeeklyChallengeEventV2ActiveState" && challenge.ChallengeEndTimestamp - SVTime.CurrentUnix() >= 12;
+			}));
+			Assert.Equal(new[] { 5, 10, 15 }, challenge.GetRewardThresholdFromSaveData);
+
+			// While the round runs its building pays nothing; a wheat harvest brings 5 points.
+			Tap(building, "Touch");
+			Assert.Null(Shown<WeeklyChallengeEventV2_RatingsRewardViewModel>());
+			HarvestWheat(plot);
+			Assert.True(GameWorld.RunFor(5, () => Currency.GetCount("wc_points") == 5));
+			Assert.Equal(0, challenge.getTierAttained());
+
+			// The round over, its first tier's reward, a hero, is collected; the points are spent,
+			// and the hero comes to live in the hero house.
+			Assert.Null(HeroManager.Instance.GetHero("hero_gardener"));
+			Assert.True(GameWorld.RunFor(20, () => EventState(Weekly) == "WeeklyChallengeEventV2RewardState"));
+			CollectRound(building);
+			Assert.Equal(0, Currency.GetCount("wc_points"));
+			Assert.NotEqual("WeeklyChallengeEventV2RewardState", EventState(Weekly));
+			HeroBehavior hero = HeroManager.Instance.GetHero("hero_gardener");
+			Assert.True(hero != null && hero.IsPlayers);
+
+			// A tap on the house lists the heroes of its kind, the player's first.
+			Tap(Shown<HeroHouse>().gameObject);
+			HeroHouseDialog house = Shown<HeroHouseDialog>();
+			Assert.Equal(SVProtoDatabase.GetDataByType<ProtoHero>(true).Values.Count(h => h.heroType == HeroType.Hero), house.heroGrid.transform.childCount);
+			Assert.Equal(SVProtoDatabase.GetDataByTypeAndId<ProtoHero>("hero_gardener").GetItemName(), house.heroGrid.transform.GetChild(0).GetComponent<CastleKeepCard>().NameLabel.text);
+		}
+
+		[Fact]
+		public void AConnect4BoardTakesGoodsAndPaysALine() { GameWorld.Run(Connect4); }
+
+		static void Connect4()
+		{
+			GameWorld.Start();
+			const string id = "Connect4_1";
+			Assert.True(GameWorld.RunFor(15, () => EventState(id) == "Connect4EventV2ActiveForAllState"));
+			Connect4EventV2_OrderBoardBuildingViewModel building = Shown<Connect4EventV2_OrderBoardBuildingViewModel>();
+			Tap(building, "IntroSign");
+			Click(Shown<Connect4EventV2_IntroMOTDViewModel>(), "StartButton");
+			Assert.True(EventV2Manager.Instance.IsEventActiveForMe(id));
+
+			// The board: berries, twine, wheat and corn; an offer without its goods stays open.
+			Tap(building, "Touch");
+			Connect4EventV2_OrderBoardOfferViewModel[] offers = Shown<Connect4EventV2_OrderBoardViewModel>().GetComponentsInChildren<Connect4EventV2_OrderBoardOfferViewModel>();
+			Assert.Equal(4, offers.Length);
+			Click(offers[0], "SellButton");
+			Assert.True(offers[0].isOfferIncomplete);
+
+			// With the goods (the test gives what the forager brings) the first row is filled: each
+			// offer pays 2 coins and 5 points, the line 10 points, 5 more for its fast finish, and a
+			// chest.
+			Currency.Add("berries", 1, "test");
+			Currency.Add("twine", 1, "test");
+			int coins = Currency.GetCount("coins");
+			Click(offers[0], "SellButton");
+			Click(offers[1], "SellButton");
+			Assert.Equal(0, Currency.GetCount("berries") + Currency.GetCount("twine"));
+			Assert.True(GameWorld.RunFor(10, () => Currency.GetCount("c4_points") == 25 && Currency.GetCount("c4_chest") == 1));
+			Assert.Equal(coins + 4, Currency.GetCount("coins"));
+			Assert.False(offers[2].isOfferComplete);
+		}
+	
+
+		[Fact]
+		public void TheEventBoardCountsAHarvestAndPaysAMilestone() { GameWorld.Run(EventBoard); }
+
+		static void EventBoard()
+		{
+			GameWorld.Start();
+			GameObject plot = BuyPlot(new Vector3(10f, 0f, 4f));
+
+			// The HUD's event board button takes the camera to the board and opens the pool's goal
+			// event, once: pressed again, no second dialog opens.
+			GameObject button = HUD.getHUDElementByName("btn-eventboard/Button");
+			Assert.True(GameWorld.RunFor(5, () => button.activeInHierarchy));
+			Press(button);
+			Assert.True(GameWorld.RunFor(5, () => Shown<EventBoardEventViewModel>() != null));
+			Press(button);
+			GameWorld.RunFor(3);
+			EventBoardEventViewModel board = Shown<EventBoardEventViewModel>();
+			Assert.Single(UnityEngine.Object.FindObjectsOfType<EventBoardEventViewModel>());
+			Assert.Equal("eb_pool_1", board.EventBoardEventPool.Data.id);
+			Assert.Equal("0/2", board.transform.Find("Progress").GetComponent<UILabel>().text);
+			Click(board, "CloseButton");
+
+			// The harvest's 2 wheat reach the first milestone: its toaster, then its 2 berries.
+			HarvestWheat(plot);
+			Assert.Equal(1, EventBoardManager.Instance.CurrentEvent.CurrentMilestoneIndex);
+			Assert.NotNull(Shown<TwoIconToasterViewModel>());
+			Assert.True(GameWorld.RunFor(10, () => Currency.GetCount("berries") == 2));
+			Assert.Equal("berries", EventBoardManager.Instance.CurrentEvent.GetMilestoneRewardID(0));
+		}
+	
+
+		[Fact]
+		public void ALeaderboardStageRanksTheHarvestAndPaysItsTier() { GameWorld.Run(Leaderboard); }
+
+		static void Leaderboard()
+		{
+			GameWorld.Start();
+			const string id = "Leaderboard_1";
+			GameObject plot = BuyPlot(new Vector3(10f, 0f, 4f));
+			Assert.True(GameWorld.RunFor(20, () => EventState(id) == "LeaderboardEventV2CoolDownState"));
+
+			// The intro card starts the stage (its intro quest, then play); while it runs the card
+			// is not offered again.
+			LeaderboardEventV2_BuildingViewModel building = Shown<LeaderboardEventV2_BuildingViewModel>();
+			Tap(building, "IntroSign");
+			Click(Shown<LeaderboardEventV2_IntroMOTDViewModel>(), "StartButton");
+			Assert.True(GameWorld.RunFor(5, () => EventState(id) == "LeaderboardEventV2ActiveState"));
+			Tap(building, "IntroSign");
+			Assert.Null(Shown<LeaderboardEventV2_IntroMOTDViewModel>());
+
+			// The harvest's 5 points are the player's score on the stage's board, first of one.
+			LeaderboardEventV2Manager.EventContext stage = (LeaderboardEventV2Manager.EventContext)EventV2Manager.Instance.GetEventContext(id);
+			HarvestWheat(plot);
+			Assert.True(GameWorld.RunFor(5, () => stage.CurrentStageData.score == 5));
+
+			// The stage over, its reward dialog pays the top tier's 40 coins.
+			Assert.True(GameWorld.RunFor(40, () => Shown<LeaderboardEventV2_RewardDialogViewModel>() != null));
+			int coins = Currency.GetCount("coins");
+			Click(Shown<LeaderboardEventV2_RewardDialogViewModel>(), "CollectButton");
+			Assert.True(GameWorld.RunFor(10, () => Currency.GetCount("coins") == coins + 40));
+			Assert.True(stage.StageData(0).isRewarded);
+		}
+	
+
+		// The player joins a club that another player opened (on the clubs' server) through the club
+		// manager (as the club chat's button opens it): searched, viewed and joined.
+		static void JoinClub()
+		{
+			GuildsV2.Create("2002", new Dictionary<string, object>
+			{
+				{ "name", "Cruisers" }, { "description", "at sea" }, { "inviteStatus", "OPEN" },
+				{ "meta", new Dictionary<string, object> { { "banner", "alliancesFlag_02_maxi" }, { "levelRequirement", 1L } } }
+			});
+			AllianceManager.OpenManagerOrLockedDialog(false, null, BeachClubDialog.ViewState.Join);
+			GameWorld.Frames(3);
+			Click(Shown<AlliancesIntroDialog>(), "btn-close");
+			GameWorld.Frames(30);
+			BeachClubJoinContents join = Shown<BeachClubDialog>().GetComponentInChildren<BeachClubJoinContents>();
+			join.transform.Find("SearchInput").GetComponent<UIInput>().value = "Cruisers";
+			Click(join, "btn-search");
+			Click(join.GetComponentsInChildren<BeachClubInfoCell>().Single(), "btn-view");
+			Click(Shown<BeachClubInfoContents>(), "btn-join");
+			Assert.True(GameWorld.RunFor(5, () => AllianceManager.CurrentAlliance != null));
+			SVUIManager.Instance.CloseAllDialogs();
+			GameWorld.Frames(10);
+		}
+
+		[Fact]
+		public void TheCruiseShipArrivesTakesAnOrderAndBringsItsVisitor() { GameWorld.Run(CruiseShip); }
+
+		static void CruiseShip()
+		{
+			GameWorld.Start();
+			CruiseShipManager cruise = CruiseShipManager.Instance;
+			CruiseShipGameboardViewModel dock = Shown<CruiseShipGameboardViewModel>();
+
+			// Outside a club the ship is locked: a tap shows why.
+			Tap(dock, "Ship");
+			Assert.NotNull(Shown<GenericLockedPanel>());
+			SVUIManager.Instance.CloseAllDialogs();
+
+			// In a club, the club's cruise is there; a tap on the ship brings it in.
+			JoinClub();
+			Assert.True(GameWorld.RunFor(15, () => cruise.GetState() is CruiseShipIntroState));
+			Tap(dock, "Ship");
+			Assert.True(GameWorld.RunFor(20, () => cruise.GetState() is CruiseShipActiveState));
+			// An excursion with time left to play (one about to end is waited out).
+			Assert.True(GameWorld.RunFor(35, () => cruise.GetActiveSubStateName() == "PlayState" && cruise.MyContext.CurrentCruise.ExcursionTimeRemaining >= 12));
+
+			// The order board lists the excursion's orders; the first is claimed and its visitor
+			// comes ashore.
+			Tap(dock, "OrderBoard");
+			CruiseShipOrderboardDialogViewModel board = Shown<CruiseShipOrderboardDialogViewModel>();
+			Assert.Equal(CruiseShips.OrdersPerExcursion, board.GetOrders.Count);
+			Click(board.GetComponentsInChildren<CruiseShipOrderCellViewModel>()[0], "Select");
+			Click(board.GetComponentInChildren<CruiseShipUpdateableOrderViewModel>(), "ClaimButton");
+			Assert.True(GameWorld.RunFor(5, () => Shown<VisitorGameboardViewModel>() != null));
+			VisitorSlotModel slot = cruise.MyContext.Slots.Single(s => s.State == VisitorSlotModel.VisitorSlotState.ACTIVE);
+
+			// The visitor's request: refused without the goods; with them (the test gives what the
+			// farm grows) handed in, the goods leave, the club's score grows and the visitor goes.
+			Tap(Shown<VisitorGameboardViewModel>(), "Touch");
+			VisitorRequestViewModel request = Shown<VisitorRequestViewModel>();
+			Click(request, "FulfillButton");
+			Assert.Equal(0, cruise.MyContext.OrdersFulfilledThisExcursion);
+			OrderTask[] goods = slot.Order.Tasks.ToArray();
+			foreach (OrderTask task in goods)
+			{
+				Currency.Add(task.ItemId, task.Quantity, "test");
+			}
+			long score = cruise.MyContext.CurrentCruise.GuildScore;
+			Click(request, "FulfillButton");
+			Assert.True(GameWorld.RunFor(5, () => cruise.MyContext.OrdersFulfilledThisExcursion == 1));
+			Assert.All(goods, task => Assert.Equal(0, Currency.GetCount(task.ItemId)));
+			Assert.True(cruise.MyContext.CurrentCruise.GuildScore > score);
+			Assert.Null(Shown<VisitorGameboardViewModel>());
+		}
+	
+
+		[Fact]
+		public void BackFortyGoodsAreSentAndReceived() { GameWorld.Run(BackFortyJob); }
+
+		static void BackFortyJob()
+		{
+			GameWorld.Start();
+			Currency.Add("berries", 5, "test");
+			string me = SVGameManager.PlayerIDString;
+
+			// The HUD's back forty button: its intro, closed, leads to the send dialog.
+			Press(HUD.getHUDElementByName("btn-backforty"));
+			Click(Shown<BackFortyIntroDialog>(), "btn-close");
+			BackFortyDialog dialog = Shown<BackFortyDialog>();
+			Assert.Equal(3, dialog.SendGrid.transform.childCount);
+
+			// A slot, the berries from the storage, packed and sent to the web farm.
+			Assert.True(UICamera.Click(dialog.SendGrid.transform.GetChild(0).gameObject));
+			Assert.True(UICamera.Click(dialog.VaultPanel.Grid.transform.GetChild(0).gameObject));
+			Assert.True(UICamera.Click(dialog.PreSendButton.gameObject));
+			Assert.True(UICamera.Click(dialog.SendButton));
+			GameWorld.Frames(5);
+			Assert.Equal(4, Currency.GetCount("berries"));
+			Assert.Equal(new[] { new System.Collections.Generic.KeyValuePair<string, int>("berries", 1) }, BackForty.Take(BackForty.WebFarm, me));
+			SVUIManager.Instance.CloseAllDialogs();
+
+			// Goods the web farm sends arrive, and the player is told.
+			BackForty.Post(BackForty.MobileFarm, me, "berries", 3);
+			Assert.True(GameWorld.RunFor(10, () => Shown<BackFortyGoodsWaitingDialog>() != null));
+			Assert.Equal(7, Currency.GetCount("berries"));
+			SVUIManager.Instance.CloseAllDialogs();
+
+			// More than the barn holds waits (its dialog says so), and is sold from there.
+			BackForty.Post(BackForty.MobileFarm, me, "berries", 100);
+			Assert.True(GameWorld.RunFor(10, () => Shown<BackFortyInventoryFullDialog>() != null));
+			Assert.Equal(7, Currency.GetCount("berries"));
+			Assert.True(BackFortyManager.Instance.HasWaitingGoods());
+			int coins = Currency.GetCount("coins");
+			Click(Shown<BackFortyInventoryFullDialog>(), "SellButton");
+			Assert.True(GameWorld.RunFor(5, () => Currency.GetCount("coins") == coins + 300));
+			Assert.False(BackFortyManager.Instance.HasWaitingGoods());
+		}
+	
+
+		[Fact]
+		public void TheCoopEventCountsAClubMembersHarvestTowardsItsChallenge() { GameWorld.Run(CoopEvent); }
+
+		static void CoopEvent()
+		{
+			GameWorld.Start();
+			const string id = "CoopEvent_1";
+			GameObject plot = BuyPlot(new Vector3(10f, 0f, 4f));
+			Assert.True(GameWorld.RunFor(12, () => EventV2Manager.Instance.IsEventActiveForAll(id)));
+			Assert.False(EventV2Manager.Instance.IsEventActiveForMe(id));
+
+			// In a club the event is the player's; a harvest's 5 points reach the challenge's goal,
+			// which pays 30 coins.
+			JoinClub();
+			Assert.True(EventV2Manager.Instance.IsEventActiveForMe(id));
+			int coins = Currency.GetCount("coins");
+			HarvestWheat(plot);
+			Assert.True(GameWorld.RunFor(5, () => Currency.GetCount("coop_points") == 5));
+			Assert.True(GameWorld.RunFor(5, () => Currency.GetCount("coins") >= coins + 30));
+		}
+
+		[Fact]
+		public void TheCraftingEventCountsTheMillsFeedAndPaysItsPhase() { GameWorld.Run(CraftingEvent); }
+
+		static void CraftingEvent()
+		{
+			GameWorld.Start();
+			CraftingEventV2Manager.EventContext crafting = (CraftingEventV2Manager.EventContext)EventV2Manager.Instance.GetEventContext("CraftingEvent_1");
+			Assert.True(GameWorld.RunFor(20, () => SVQuestManager.isQuestStarted("craft_phase_1_quest")));
+
+			// The first phase: a chicken feed from the feed mill (the test gives a harvest's wheat).
+			Press(HUD.getHUDElementByName("btn-market"));
+			Press(GameObject.Find("feed_mill"));
+			GameObject mill = EntityPlacementController.Instance.SelectedEntity;
+			Drag(OnScreen(mill.transform.position), OnScreen(new Vector3(10f, 0f, 4f)));
+			Press(GameObject.Find("Confirm"));
+			Currency.Add("wheat", 1, "test");
+			Tap(mill);
+			MillRecipeCell recipe = MillRecipeDragController.Instance.SeedWindow.GetComponentsInChildren<MillRecipeCell>().First(c => c.LootItem == "chicken_feed");
+			Drag(OnScreen(recipe.GetComponentInChildren<CritterHabitatFeedTool>()), OnScreen(mill.transform.position));
+			MillStage stage = mill.GetComponent<MillStage>();
+			Assert.True(GameWorld.RunFor(10, () => stage.CurrentState == MillStageState.Done));
+			int coins = Currency.GetCount("coins");
+			Tap(mill);
+
+			// Its quest complete, the phase pays 25 coins; the second phase waits behind its gate.
+			Assert.True(GameWorld.RunFor(15, () => crafting.PhaseIndex == 1));
+			Assert.True(GameWorld.RunFor(5, () => Currency.GetCount("coins") >= coins + 25));
+			GameWorld.RunFor(10);
+			Assert.False(SVQuestManager.isQuestStarted("craft_phase_2_quest"));
+		}
+	
+
+		// ---- the rules the jobs rest on ----
+
+		[Fact]
+		public void ATablesContentChangesAddTheirDropsWhileTheirFilterHolds()
+		{
+			// The table gives 2 wheat; one change adds points (its filter holds) and a sure random
+			// drop, another a bonus (its filter does not), a third belongs to another table.
+			GameObject database = TestContent.LoadDatabase(TestContent.Msg(
+				TestContent.Record("table", 201, TestContent.Len(2, TestContent.Msg(TestContent.Str(1, "wheat"), TestContent.Int(2, 2)))),
+				TestContent.Record("points_change", 236,
+					TestContent.Len(2, TestContent.Msg(TestContent.Str(1, "points"), TestContent.Int(2, 5), TestContent.Expression(6, "true"))),
+					TestContent.Len(3, TestContent.Msg(TestContent.Str(1, "gem"), TestContent.Int(2, 1), TestContent.Expression(12, "1"))),
+					TestContent.Str(5, "table")),
+				TestContent.Record("bonus_change", 236,
+					TestContent.Len(2, TestContent.Msg(TestContent.Str(1, "bonus"), TestContent.Int(2, 9), TestContent.Expression(6, "false"))),
+					TestContent.Str(5, "table")),
+				TestContent.Record("other_change", 236,
+					TestContent.Len(2, TestContent.Msg(TestContent.Str(1, "other"), TestContent.Int(2, 1))),
+					TestContent.Str(5, "other_table"))));
+			GameObject loot = new GameObject("LootTableManager");
+			try
+			{
+				LootTableManager manager = loot.AddComponent<LootTableManager>();
+				System.Collections.Generic.Dictionary<string, int> rolled = manager.RollDoobers("table");
+				Assert.Equal(new[] { "gem=1", "points=5", "wheat=2" }, rolled.Select(kvp => kvp.Key + "=" + kvp.Value).OrderBy(x => x));
+			}
+			finally
+			{
+				UnityEngine.Object.DestroyImmediate(loot);
+				UnityEngine.Object.DestroyImmediate(database);
+			}
+		}
+
+		[Fact]
+		public void AWeeklyChallengesRoundsRepeatFromItsStart()
+		{
+			WeeklyChallengeEventV2Manager.EventContext challenge = new WeeklyChallengeEventV2Manager.EventContext();
+			challenge.ProtoEventV2 = new ProtoWeeklyChallengeEventV2 { challengeTimeSeconds = 600, coolDownTimeSeconds = 100 };
+
+			// Rounds of 600 s play and 100 s rest from 1000: at 2500 the third round, from 2400.
+			challenge.StartTimestamp = 1000;
+			Assert.Equal(2400, challenge.CalculateCurrentChallengeStartTimestamp(2500));
+			Assert.Equal(3000, challenge.CalculateCurrentChallengeEndTimestamp(2500));
+			Assert.Equal(-1, challenge.CalculateCurrentChallengeStartTimestamp(999));
+
+			// A round runs during its play, not during its rest.
+			long now = SVTime.CurrentUnix();
+			challenge.StartTimestamp = now - 100;
+			Assert.True(WeeklyChallengeEventV2LeaguePromoteState.IsRoundRunning(challenge));
+			challenge.StartTimestamp = now - 650;
+			Assert.False(WeeklyChallengeEventV2LeaguePromoteState.IsRoundRunning(challenge));
+		}
+	}
+}
