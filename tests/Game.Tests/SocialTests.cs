@@ -30,26 +30,36 @@ namespace Game.Tests
 			return found.gameObject;
 		}
 
-		// A tap on a button of a view.
-		static void Tap(Component root, string path)
+		// A finger's tap on a widget, where the UI camera shows it: on the dialog in front (if one is
+		// open), with no other widget over it.
+		static void Touch(GameObject go)
 		{
-			Assert.True(UICamera.Click(Child(root, path)), path + " cannot be tapped");
+			Vector3 p = UICamera.mainCamera.WorldToScreenPoint(go.GetComponent<Collider>().bounds.center);
+			Assert.True(UICamera.Raycast(p) && UICamera.hoveredObject == go, go.name + " is not what a finger there touches");
+			SVDialog front = SVUIManager.Instance.GetOpenDialogsAsList().LastOrDefault();
+			Assert.True(front == null || go.GetComponentInParent<SVDialog>() == front, go.name + " lies behind " + (front == null ? "" : front.name));
+			Input.Tap(p.x, p.y);
 			GameWorld.Frames(3);
 		}
 
-		// A finger's tap on a HUD button, where the UI camera shows it.
-		static void TapHud(string button)
+		// A tap on a button of a view.
+		static void Tap(Component root, string path)
 		{
-			GameObject go = HUD.getHUDElementByName(button);
-			Vector3 p = UICamera.mainCamera.WorldToScreenPoint(go.GetComponent<Collider>().bounds.center);
-			Input.Tap(p.x, p.y);
-			GameWorld.Frames(10);
+			Touch(Child(root, path));
 		}
 
-		// A finger's tap on an object of the farm.
+		// A tap on a button of the HUD.
+		static void TapHud(string button)
+		{
+			Touch(HUD.getHUDElementByName(button));
+			GameWorld.Frames(7);
+		}
+
+		// A finger's tap on an object of the farm, where no widget lies over it.
 		static void TapFarm(string name)
 		{
 			Vector3 p = Camera.main.WorldToScreenPoint(GameObject.Find(name).transform.position);
+			Assert.False(UICamera.Raycast(p), name + " lies under " + UICamera.hoveredObject?.name);
 			Input.Tap(p.x, p.y);
 			GameWorld.Frames(10);
 		}
@@ -60,8 +70,7 @@ namespace Game.Tests
 			SVGenericMultifunctionDialog dialog = Shown<SVGenericMultifunctionDialog>();
 			Assert.NotNull(dialog);
 			string body = dialog.BodyLabel.text;
-			Assert.True(UICamera.Click(dialog.Buttons[button].gameObject));
-			GameWorld.Frames(3);
+			Touch(dialog.Buttons[button].gameObject);
 			return body;
 		}
 
@@ -70,18 +79,19 @@ namespace Game.Tests
 			SVGenericDialog dialog = Shown<SVGenericDialog>();
 			Assert.NotNull(dialog);
 			string body = dialog.BodyLabel.text;
-			Assert.True(UICamera.Click(dialog.Button.gameObject));
-			GameWorld.Frames(3);
+			Touch(dialog.Button.gameObject);
 			return body;
 		}
 
+		// The open dialogs closed by their close buttons, the one in front first.
 		static void CloseDialogs()
 		{
-			foreach (SVDialog dialog in UnityEngine.Object.FindObjectsOfType<SVDialog>())
+			foreach (SVDialog dialog in Enumerable.Reverse(SVUIManager.Instance.GetOpenDialogsAsList()))
 			{
-				dialog.DismissByTap();
+				Tap(dialog, "btn-close");
 			}
 			GameWorld.Frames(5);
+			Assert.Empty(SVUIManager.Instance.GetOpenDialogsAsList());
 		}
 
 		static string Me
@@ -150,7 +160,7 @@ namespace Game.Tests
 			if (Shown<SpeedSeedIntroDialog>() != null)
 			{
 				Tap(Shown<SpeedSeedIntroDialog>(), "btn-close");
-				GameWorld.RunFor(5, () => InventoryHelper.Currency.GetCount("speedseed") > 0);
+				Assert.True(GameWorld.RunFor(5, () => InventoryHelper.Currency.GetCount("speedseed") > 0, sleep: false));
 				TapHud("btn-speedseed");
 			}
 			SocialCenterDialog center = Shown<SocialCenterDialog>();
@@ -159,15 +169,28 @@ namespace Game.Tests
 			return center;
 		}
 
-		// The club manager, as a tap on the beach club's sign on the farm opens it (the first time its intro).
+		// The club manager, as a tap on the beach club's sign on the farm opens it, or on the card over
+		// the sign while one shows there (the first time its intro; once, in front of it, the prompt to
+		// connect to Facebook, which the player closes).
 		static BeachClubDialog OpenClubManager()
 		{
-			TapFarm(AllianceManager.BEACH_CLUB_GO_NAME);
+			if (Shown<FriendGiftingHUDCard>() != null)
+			{
+				Touch(Shown<FriendGiftingHUDCard>().gameObject);
+			}
+			else
+			{
+				TapFarm(AllianceManager.BEACH_CLUB_GO_NAME);
+			}
 			if (Shown<AlliancesIntroDialog>() != null)
 			{
 				Tap(Shown<AlliancesIntroDialog>(), "btn-close");
 			}
 			GameWorld.Frames(30);
+			if (Shown<FriendsConnectDialog>() != null)
+			{
+				Tap(Shown<FriendsConnectDialog>(), "btn-close");
+			}
 			return Shown<BeachClubDialog>();
 		}
 
@@ -205,6 +228,7 @@ namespace Game.Tests
 			Assert.Equal("Sunny Club", AllianceManager.CurrentAlliance.Name);
 			Assert.True(AllianceManager.CurrentAlliance.LocalPlayerIsLeader);
 			Assert.Equal(0, Coins());
+			Tap(Shown<AllianceCreationIntroDialog>(), "btn-close");
 			Tap(manager, "Tabs/tab-create");
 			Tap(create, "btn-create");
 			Assert.Equal("AllianceCreateTab_MustLeaveFirst", Refusal());
@@ -219,7 +243,8 @@ namespace Game.Tests
 			Assert.Equal(new[] { "MEMBER" }, ServerRoles(club, "2002"));
 			CloseDialogs();
 
-			// In the club's info: Ann made moderator, then sent away.
+			// In the club's info (which reads the club's members from the server at most every 5 s of the
+			// clock, AllianceInfo): Ann made moderator, then sent away.
 			GameWorld.RunFor(5.5);
 			OpenClubManager();
 			BeachClubMemberInfoCell ann = UnityEngine.Object.FindObjectsOfType<BeachClubMemberInfoCell>().Single(cell => !cell.IsPlayer);
@@ -227,7 +252,6 @@ namespace Game.Tests
 			Assert.Equal("AllianceManager_Moderator_AddPrivilege", Answer(1));
 			Assert.Equal(new[] { "MEMBER", "LEADER" }, ServerRoles(club, "2002"));
 			Answer(0);
-			GameWorld.RunFor(5.5);
 			ann = UnityEngine.Object.FindObjectsOfType<BeachClubMemberInfoCell>().Single(cell => !cell.IsPlayer);
 			Tap(ann, "btn-kick");
 			Answer(1);
@@ -245,7 +269,6 @@ namespace Game.Tests
 			CloseDialogs();
 
 			// The player leaves; Ann's invite to her own club shows on the club's sign, and the player takes it.
-			GameWorld.RunFor(5.5);
 			OpenClubManager();
 			GameWorld.RunFor(5.5, () => Shown<BeachClubInfoContents>().CurrentState == BeachClubInfoContents.ViewState.Ready);
 			Tap(Shown<BeachClubInfoContents>(), "btn-leave");
@@ -254,8 +277,10 @@ namespace Game.Tests
 			Assert.False(AllianceManager.InAlliance);
 			CloseDialogs();
 			string annsClub = ClubOf("2002", "Beach Bums", false);
+			FriendGiftingHUDCard before = Shown<FriendGiftingHUDCard>();
 			InviteFrom("2002", "Ann", annsClub, "Beach Bums");
-			Assert.True(GameWorld.RunFor(5, () => Shown<FriendGiftingHUDCard>() != null));
+			// The sign's card, made again at most every 3 s of the clock, now for the invite.
+			Assert.True(GameWorld.RunFor(6, () => Shown<FriendGiftingHUDCard>() != null && Shown<FriendGiftingHUDCard>() != before));
 			OpenSocialCenter("inbox");
 			Tap(Shown<SocialCenterClubInviteCard>(), "btn-accept");
 			Tap(Shown<AllianceJoinSuccessDialog>(), "btn-close");
@@ -304,7 +329,9 @@ namespace Game.Tests
 			Tap(chat, "btn-request-knight");
 			Assert.Equal(request, AllianceChatManager.ChatConversation.ReceivedMessages.Last());
 
-			GameWorld.RunFor(1.1);
+			// Ann's answer comes in a later second than the request: the knights manager takes only
+			// messages newer than the last it saw, by their whole seconds.
+			Assert.True(GameWorld.RunFor(2, () => SVTime.CurrentUnix() > request.CreationTime));
 			AllianceChatMessage lend = new AllianceChatMessage("lendHero");
 			lend.FromPlayerId = "2002";
 			lend.PlayerName = "Ann";
@@ -327,14 +354,13 @@ namespace Game.Tests
 		{
 			GameWorld.Start();
 			Befriend("2002", "Ann", "3", "2003", "Bob", "7");
-			GameWorld.RunFor(10, () => SocialManager.Instance.AppUserFriends.Count == 2);
 			// Ann sends the player two speed seeds.
 			MarketService.Put(new Dictionary<string, object>
 			{
 				{ "ownerId", "2002" },
 				{ "entity", new Dictionary<string, object> { { "entityType", 0L }, { "item", "speedseed" }, { "quantity", 2L }, { "targetPlayerId", Me }, { "ownerId", "2002" }, { "timestamp", SVTime.CurrentUnix() }, { "tags", new List<object> { "dest_" + Me, "sunshine" } } } }
 			});
-			GameWorld.RunFor(10, () => SocialGiftManager.Instance.GetEntityCountForDestination(SocialGiftManager.DestinationType.SUNSHINE, false) == 1);
+			Assert.True(GameWorld.RunFor(10, () => SocialManager.Instance.AppUserFriends.Count == 2 && SocialGiftManager.Instance.GetEntityCountForDestination(SocialGiftManager.DestinationType.SUNSHINE, false) == 1, sleep: false));
 
 			SocialCenterDialog center = OpenSocialCenter("buddies");
 			int seeds = InventoryHelper.Currency.GetCount("speedseed");
@@ -345,16 +371,16 @@ namespace Game.Tests
 			Tap(center, "Tabs/tab-sunshine");
 			FriendCell fromAnn = Shown<SocialReceiveGiftsPanel>().GetComponentsInChildren<FriendCell>().Single();
 			Assert.Equal("Ann's farm", fromAnn.Friend.FarmName);
-			Assert.True(UICamera.Click(fromAnn.AcceptButton.gameObject));
-			GameWorld.Frames(5);
+			Touch(fromAnn.AcceptButton.gameObject);
+			GameWorld.Frames(2);
 			Assert.Equal(seeds + 2, InventoryHelper.Currency.GetCount("speedseed"));
 			Assert.Equal(Me, ((Dictionary<string, object>)MarketService.ItemsOf(new List<string> { "2002" }).Single())["buyerId"]);
 
-			Assert.True(GameWorld.RunFor(3, () => Shown<SendSocialGiftsPanel>() != null));
+			Assert.True(GameWorld.RunFor(3, () => Shown<SendSocialGiftsPanel>() != null, sleep: false));
 			SendSocialGiftsPanel send = Shown<SendSocialGiftsPanel>();
 			Tap(send, "btn-send");
 			Assert.Empty(MarketService.ItemsOf(new List<string> { "2003" }));
-			send.GetComponentsInChildren<FriendCell>().Single(cell => cell.Friend.PlayerID == "2003").GiftingCheckBox.value = true;
+			Touch(send.GetComponentsInChildren<FriendCell>().Single(cell => cell.Friend.PlayerID == "2003").GiftingCheckBox.gameObject);
 			Tap(send, "btn-send");
 			Dictionary<string, object> toBob = (Dictionary<string, object>)MarketService.ItemsOf(new List<string> { "2003" }).Single();
 			Assert.Equal("speedseed", ((Dictionary<string, object>)toBob["entity"])["item"]);
@@ -367,7 +393,7 @@ namespace Game.Tests
 		{
 			GameWorld.Start();
 			Befriend("2002", "Ann", "3", "2003", "Bob", "7");
-			GameWorld.RunFor(10, () => SocialManager.Instance.AppUserFriends.Count == 2);
+			Assert.True(GameWorld.RunFor(10, () => SocialManager.Instance.AppUserFriends.Count == 2, sleep: false));
 
 			// The welcome wagon's message of the day lists the friends who have just started (Bob is past level 5).
 			Tap(OpenSocialCenter("buddies"), "Contents/Buddies/btn-welcome");
@@ -375,8 +401,7 @@ namespace Game.Tests
 			Assert.Equal(new[] { "Ann's farm" }, card.GetComponentsInChildren<NeighborCell>().Select(cell => cell.Friend.FarmName));
 			Tap(card, "btn-send");
 			Assert.Empty(WelcomeWagonManager.Instance.FriendsToWelcome);
-			GameWorld.RunFor(2);
-			Assert.Null(Shown<MotdMainDialog>());
+			Assert.True(GameWorld.RunFor(2, () => Shown<MotdMainDialog>() == null, sleep: false));
 		}
 
 		[Fact]
@@ -386,7 +411,7 @@ namespace Game.Tests
 		{
 			GameWorld.Start();
 			Befriend("2002", "Ann", "3", "2003", "Bob", "7");
-			GameWorld.RunFor(10, () => SocialManager.Instance.AppUserFriends.Count == 2);
+			Assert.True(GameWorld.RunFor(10, () => SocialManager.Instance.AppUserFriends.Count == 2, sleep: false));
 			// The player's farm holds a plot; Ann's saved game (as her device uploaded it) a mill.
 			GameObject plot = SVEntitiesManager.CreateEntity(SVAssetManager.Load<GameObject>(SVProtoDatabase.GetDataByTypeAndId<IProtoPrefab>("farm_plot").prefab), new Vector3(1, 0, 1));
 			plot.name = "MyPlot";
