@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using Solid.State;
 using UnityEngine;
 
 /// <summary>
@@ -7,7 +6,7 @@ using UnityEngine;
 /// handing offers in earns coins, xp and event points, and lines of handed-in offers earn the
 /// board's Connect 4 rewards. The event's reward phases run as quests, one after another.
 /// </summary>
-public class Connect4EventV2Manager : EventTypeV2Manager
+public class Connect4EventV2Manager : EventTypeV2MachineManager<Connect4EventV2Manager.Trigger, Connect4EventV2Manager.EventContext>
 {
 	public enum Trigger
 	{
@@ -17,32 +16,8 @@ public class Connect4EventV2Manager : EventTypeV2Manager
 		EndEvent,
 	}
 
-	private SolidMachine<Trigger> _machine;
-
-	public override IEventTypeV2Context Context { get; protected set; }
-
-	public EventContext GetContext()
+	protected override void ConfigureStates()
 	{
-		return Context as EventContext;
-	}
-
-	public override EventV2StateBase GetState()
-	{
-		return _machine != null ? _machine.CurrentState as EventV2StateBase : null;
-	}
-
-	public override string GetStateName()
-	{
-		return _machine != null && _machine.CurrentState != null ? _machine.CurrentState.GetType().Name : string.Empty;
-	}
-
-	public override void Awake()
-	{
-		EventContext context = new EventContext();
-		_machine = new SolidMachine<Trigger>(context);
-		context.Machine = _machine;
-		Context = context;
-
 		_machine.State<NotStartedState>().IsInitialState()
 			.On(Trigger.Reset).GoesTo<NotStartedState>()
 			.On(Trigger.ActivateForAll).GoesTo<Connect4EventV2ActiveForAllState>();
@@ -55,64 +30,12 @@ public class Connect4EventV2Manager : EventTypeV2Manager
 			.On(Trigger.EndEvent).GoesTo<EndState>();
 		_machine.State<EndState>()
 			.On(Trigger.Reset).GoesTo<NotStartedState>();
-
-		SVEntityChunkManager.LoadAddedEntitiesComplete += OnEntitiesLoaded;
-	}
-
-	public override void OnDestroy()
-	{
-		base.OnDestroy();
-		SVEntityChunkManager.LoadAddedEntitiesComplete -= OnEntitiesLoaded;
-		if (_machine != null)
-		{
-			_machine.Stop();
-		}
 	}
 
 	public override void Initialize(ProtoEventV2 protoData)
 	{
 		base.Initialize(protoData);
 		GetContext().Setup();
-		SVGameManager.Instance.RegisterComponentForUserBlob(this);
-	}
-
-	private void OnEntitiesLoaded()
-	{
-		if (SVGameManager.VisitMode || _machine == null)
-		{
-			return;
-		}
-		_machine.Start();
-		EventV2Manager.Instance.RaiseEventSessionStart(Context, _machine.CurrentState as EventV2StateBase);
-	}
-
-	public override BlobSaveDictionary GetBlobDataToSave()
-	{
-		EventContext context = GetContext();
-		if (context == null || _machine == null || _machine.CurrentState == null)
-		{
-			return null;
-		}
-		return new BlobSaveDictionary
-		{
-			{ "st", _machine.CurrentState.GetType().ToString() },
-			{ "data", context.GetBlobDataToSave() },
-		};
-	}
-
-	public override void RestoreFromBlobData(Dictionary<string, object> savedData)
-	{
-		EventContext context = GetContext();
-		if (context == null || savedData == null)
-		{
-			return;
-		}
-		context.RestoreFromBlobData(savedData.GetDictionary("data"));
-		string state = savedData.GetOrDefault<string>("st", string.Empty);
-		if (!string.IsNullOrEmpty(state))
-		{
-			_machine.SetStateFromStorage(state);
-		}
 	}
 
 	public class EventContext : EventTypeV2Context

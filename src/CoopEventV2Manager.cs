@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using Solid.State;
 
 /// <summary>
 /// A co-op event: open to players in a co-op between its start and end times. The player's event
@@ -7,7 +6,7 @@ using Solid.State;
 /// (up to a member's most) reaches its goal. When the event ends, a co-op that met the event's win
 /// condition earns each member the mega reward.
 /// </summary>
-public class CoopEventV2Manager : EventTypeV2Manager
+public class CoopEventV2Manager : EventTypeV2MachineManager<CoopEventV2Manager.Trigger, CoopEventV2Manager.EventContext>
 {
 	public enum Trigger
 	{
@@ -16,32 +15,8 @@ public class CoopEventV2Manager : EventTypeV2Manager
 		EndEvent,
 	}
 
-	private SolidMachine<Trigger> _machine;
-
-	public override IEventTypeV2Context Context { get; protected set; }
-
-	public EventContext GetContext()
+	protected override void ConfigureStates()
 	{
-		return Context as EventContext;
-	}
-
-	public override EventV2StateBase GetState()
-	{
-		return _machine != null ? _machine.CurrentState as EventV2StateBase : null;
-	}
-
-	public override string GetStateName()
-	{
-		return _machine != null && _machine.CurrentState != null ? _machine.CurrentState.GetType().Name : string.Empty;
-	}
-
-	public override void Awake()
-	{
-		EventContext context = new EventContext();
-		_machine = new SolidMachine<Trigger>(context);
-		context.Machine = _machine;
-		Context = context;
-
 		_machine.State<NotStartedState>().IsInitialState()
 			.On(Trigger.Reset).GoesTo<NotStartedState>()
 			.On(Trigger.ActivateForAll).GoesTo<ActiveState>();
@@ -50,63 +25,6 @@ public class CoopEventV2Manager : EventTypeV2Manager
 			.On(Trigger.EndEvent).GoesTo<EndState>();
 		_machine.State<EndState>()
 			.On(Trigger.Reset).GoesTo<NotStartedState>();
-
-		SVEntityChunkManager.LoadAddedEntitiesComplete += OnEntitiesLoaded;
-	}
-
-	public override void OnDestroy()
-	{
-		base.OnDestroy();
-		SVEntityChunkManager.LoadAddedEntitiesComplete -= OnEntitiesLoaded;
-		if (_machine != null)
-		{
-			_machine.Stop();
-		}
-	}
-
-	public override void Initialize(ProtoEventV2 protoData)
-	{
-		base.Initialize(protoData);
-		SVGameManager.Instance.RegisterComponentForUserBlob(this);
-	}
-
-	private void OnEntitiesLoaded()
-	{
-		if (SVGameManager.VisitMode || _machine == null)
-		{
-			return;
-		}
-		_machine.Start();
-		EventV2Manager.Instance.RaiseEventSessionStart(Context, _machine.CurrentState as EventV2StateBase);
-	}
-
-	public override BlobSaveDictionary GetBlobDataToSave()
-	{
-		EventContext context = GetContext();
-		if (context == null || _machine == null || _machine.CurrentState == null)
-		{
-			return null;
-		}
-		return new BlobSaveDictionary
-		{
-			{ "st", _machine.CurrentState.GetType().ToString() },
-			{ "data", context.GetBlobDataToSave() },
-		};
-	}
-
-	public override void RestoreFromBlobData(Dictionary<string, object> savedData)
-	{
-		EventContext context = GetContext();
-		if (context == null || savedData == null)
-		{
-			return;
-		}
-		context.RestoreFromBlobData(savedData.GetDictionary("data"));
-		string state = savedData.GetOrDefault<string>("st", string.Empty);
-		if (!string.IsNullOrEmpty(state))
-		{
-			_machine.SetStateFromStorage(state);
-		}
 	}
 
 	public class EventContext : EventTypeV2Context

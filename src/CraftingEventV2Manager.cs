@@ -1,12 +1,11 @@
 using System.Collections.Generic;
-using Solid.State;
 
 /// <summary>
 /// A crafting event: once the event is open to the player, its phases run one after another, each
 /// as a quest of crafting tasks whose completion pays the phase's rewards; a phase may wait behind
 /// a time gate (its unlock expression) that can be bought through. The event ends at its end time.
 /// </summary>
-public class CraftingEventV2Manager : EventTypeV2Manager
+public class CraftingEventV2Manager : EventTypeV2MachineManager<CraftingEventV2Manager.Trigger, CraftingEventV2Manager.EventContext>
 {
 	public enum Trigger
 	{
@@ -15,32 +14,8 @@ public class CraftingEventV2Manager : EventTypeV2Manager
 		EndEvent,
 	}
 
-	private SolidMachine<Trigger> _machine;
-
-	public override IEventTypeV2Context Context { get; protected set; }
-
-	public EventContext GetContext()
+	protected override void ConfigureStates()
 	{
-		return Context as EventContext;
-	}
-
-	public override EventV2StateBase GetState()
-	{
-		return _machine != null ? _machine.CurrentState as EventV2StateBase : null;
-	}
-
-	public override string GetStateName()
-	{
-		return _machine != null && _machine.CurrentState != null ? _machine.CurrentState.GetType().Name : string.Empty;
-	}
-
-	public override void Awake()
-	{
-		EventContext context = new EventContext();
-		_machine = new SolidMachine<Trigger>(context);
-		context.Machine = _machine;
-		Context = context;
-
 		_machine.State<NotStartedState>().IsInitialState()
 			.On(Trigger.Reset).GoesTo<NotStartedState>()
 			.On(Trigger.ActivateForAll).GoesTo<ActiveState>();
@@ -49,63 +24,6 @@ public class CraftingEventV2Manager : EventTypeV2Manager
 			.On(Trigger.EndEvent).GoesTo<EndState>();
 		_machine.State<EndState>()
 			.On(Trigger.Reset).GoesTo<NotStartedState>();
-
-		SVEntityChunkManager.LoadAddedEntitiesComplete += OnEntitiesLoaded;
-	}
-
-	public override void OnDestroy()
-	{
-		base.OnDestroy();
-		SVEntityChunkManager.LoadAddedEntitiesComplete -= OnEntitiesLoaded;
-		if (_machine != null)
-		{
-			_machine.Stop();
-		}
-	}
-
-	public override void Initialize(ProtoEventV2 protoData)
-	{
-		base.Initialize(protoData);
-		SVGameManager.Instance.RegisterComponentForUserBlob(this);
-	}
-
-	private void OnEntitiesLoaded()
-	{
-		if (SVGameManager.VisitMode || _machine == null)
-		{
-			return;
-		}
-		_machine.Start();
-		EventV2Manager.Instance.RaiseEventSessionStart(Context, _machine.CurrentState as EventV2StateBase);
-	}
-
-	public override BlobSaveDictionary GetBlobDataToSave()
-	{
-		EventContext context = GetContext();
-		if (context == null || _machine == null || _machine.CurrentState == null)
-		{
-			return null;
-		}
-		return new BlobSaveDictionary
-		{
-			{ "st", _machine.CurrentState.GetType().ToString() },
-			{ "data", context.GetBlobDataToSave() },
-		};
-	}
-
-	public override void RestoreFromBlobData(Dictionary<string, object> savedData)
-	{
-		EventContext context = GetContext();
-		if (context == null || savedData == null)
-		{
-			return;
-		}
-		context.RestoreFromBlobData(savedData.GetDictionary("data"));
-		string state = savedData.GetOrDefault<string>("st", string.Empty);
-		if (!string.IsNullOrEmpty(state))
-		{
-			_machine.SetStateFromStorage(state);
-		}
 	}
 
 	public class EventContext : EventTypeV2Context
