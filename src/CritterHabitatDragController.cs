@@ -1,4 +1,3 @@
-using System;
 using UnityEngine;
 
 /// <summary>
@@ -6,55 +5,10 @@ using UnityEngine;
 /// EnterInteractionMode opens the window (CritterHabitatFeedWindow) for a habitat; EndInteractionMode
 /// closes it and raises OnEndInteractionMode, which the drag tools hear.
 /// </summary>
-public class CritterHabitatDragController : MonoBehaviour
+public class CritterHabitatDragController : DragInteractionController<CritterHabitatDragController>
 {
-	public static CritterHabitatDragController Instance { get; private set; }
-
-	public static event Action OnEndInteractionMode;
-
-	public GameObject SeedWindow;
-
-	public GameObject CurrentTarget { get; private set; }
-
-	private void Awake()
-	{
-		Instance = this;
-	}
-
-	private void OnDestroy()
-	{
-		if (Instance == this)
-		{
-			Instance = null;
-		}
-	}
-
 	public void EnterInteractionMode(GameObject target)
 	{
-		CurrentTarget = target;
-		if (SeedWindow != null)
-		{
-			// Shown afresh, so the window builds its cells for this habitat.
-			SeedWindow.SetActive(false);
-			SeedWindow.SetActive(true);
-		}
-	}
-
-	public void HideSeedWindow()
-	{
-		if (SeedWindow != null)
-		{
-			SeedWindow.SetActive(false);
-		}
-	}
-
-	public void EndInteractionMode()
-	{
-		HideSeedWindow();
-		CurrentTarget = null;
-		if (OnEndInteractionMode != null)
-		{
-			OnEndInteractionMode();
-		}
+		ShowSeedWindowFor(target);
 	}
 }

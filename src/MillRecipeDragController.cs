@@ -1,4 +1,3 @@
-using System;
 using UnityEngine;
 
 /// <summary>
@@ -7,29 +6,8 @@ using UnityEngine;
 /// inactive template) a recipe; EndInteractionMode closes it and raises OnEndInteractionMode, which
 /// the drag tools hear.
 /// </summary>
-public class MillRecipeDragController : MonoBehaviour
+public class MillRecipeDragController : DragInteractionController<MillRecipeDragController>
 {
-	public static MillRecipeDragController Instance { get; private set; }
-
-	public static event Action OnEndInteractionMode;
-
-	public GameObject SeedWindow;
-
-	public GameObject CurrentTarget { get; private set; }
-
-	private void Awake()
-	{
-		Instance = this;
-	}
-
-	private void OnDestroy()
-	{
-		if (Instance == this)
-		{
-			Instance = null;
-		}
-	}
-
 	public void EnterInteractionMode(GameObject target)
 	{
 		CurrentTarget = target;
@@ -53,23 +31,5 @@ public class MillRecipeDragController : MonoBehaviour
 			cell.GetComponentInChildren<CritterHabitatFeedTool>().Setup(feedId, recipeCell, SeedWindow.transform, target, false);
 		}
 		grid.Reposition();
-	}
-
-	public void HideSeedWindow()
-	{
-		if (SeedWindow != null)
-		{
-			SeedWindow.SetActive(false);
-		}
-	}
-
-	public void EndInteractionMode()
-	{
-		HideSeedWindow();
-		CurrentTarget = null;
-		if (OnEndInteractionMode != null)
-		{
-			OnEndInteractionMode();
-		}
 	}
 }

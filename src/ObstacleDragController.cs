@@ -1,4 +1,3 @@
-using System;
 using UnityEngine;
 
 /// <summary>
@@ -7,30 +6,9 @@ using UnityEngine;
 /// EndInteractionMode closes it and raises OnEndInteractionMode, which the drag tools and obstacles
 /// hear.
 /// </summary>
-public class ObstacleDragController : MonoBehaviour
+public class ObstacleDragController : DragInteractionController<ObstacleDragController>
 {
-	public static ObstacleDragController Instance { get; private set; }
-
-	public static event Action OnEndInteractionMode;
-
-	public GameObject SeedWindow;
-
-	public GameObject CurrentTarget { get; private set; }
-
 	public ProtoData CurrentObstacle { get; private set; }
-
-	private void Awake()
-	{
-		Instance = this;
-	}
-
-	private void OnDestroy()
-	{
-		if (Instance == this)
-		{
-			Instance = null;
-		}
-	}
 
 	public void EnterInteractionMode(GameObject target, ProtoData obstacle)
 	{
@@ -39,32 +17,13 @@ public class ObstacleDragController : MonoBehaviour
 		{
 			EndInteractionMode();
 		}
-		CurrentTarget = target;
 		CurrentObstacle = obstacle;
-		if (SeedWindow != null)
-		{
-			// Shown afresh, so the window builds its cells for this obstacle.
-			SeedWindow.SetActive(false);
-			SeedWindow.SetActive(true);
-		}
+		ShowSeedWindowFor(target);
 	}
 
-	public void HideSeedWindow()
+	public override void EndInteractionMode()
 	{
-		if (SeedWindow != null)
-		{
-			SeedWindow.SetActive(false);
-		}
-	}
-
-	public void EndInteractionMode()
-	{
-		HideSeedWindow();
-		CurrentTarget = null;
 		CurrentObstacle = null;
-		if (OnEndInteractionMode != null)
-		{
-			OnEndInteractionMode();
-		}
+		base.EndInteractionMode();
 	}
 }

@@ -1,4 +1,3 @@
-using System;
 using UnityEngine;
 
 /// <summary>
@@ -6,7 +5,7 @@ using UnityEngine;
 /// onto crop plots. EnterInteractionMode opens the window for a plot; EndInteractionMode closes it
 /// and raises OnEndInteractionMode, which the drag tools and quest steps hear.
 /// </summary>
-public class SeedDragController : MonoBehaviour
+public class SeedDragController : DragInteractionController<SeedDragController>
 {
 	public enum SeedDragToolTypes
 	{
@@ -17,30 +16,9 @@ public class SeedDragController : MonoBehaviour
 	/// <summary>The entity group of the crop plots.</summary>
 	public const string CROP_GROUP = "crops";
 
-	public static SeedDragController Instance { get; private set; }
-
-	public static event Action OnEndInteractionMode;
-
-	public GameObject SeedWindow;
-
 	public GameObject HarvestWindow;
 
-	public GameObject CurrentTarget { get; private set; }
-
 	public SeedDragToolTypes CurrentTool { get; private set; }
-
-	private void Awake()
-	{
-		Instance = this;
-	}
-
-	private void OnDestroy()
-	{
-		if (Instance == this)
-		{
-			Instance = null;
-		}
-	}
 
 	/// <summary>Opens the seed window (or the harvest tool's) for the plot target.</summary>
 	public void EnterInteractionMode(GameObject target, SeedDragToolTypes tool)
@@ -57,25 +35,12 @@ public class SeedDragController : MonoBehaviour
 		}
 	}
 
-	public void HideSeedWindow()
+	public override void HideSeedWindow()
 	{
-		if (SeedWindow != null)
-		{
-			SeedWindow.SetActive(false);
-		}
+		base.HideSeedWindow();
 		if (HarvestWindow != null)
 		{
 			HarvestWindow.SetActive(false);
-		}
-	}
-
-	public void EndInteractionMode()
-	{
-		HideSeedWindow();
-		CurrentTarget = null;
-		if (OnEndInteractionMode != null)
-		{
-			OnEndInteractionMode();
 		}
 	}
 
