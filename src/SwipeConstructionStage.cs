@@ -1,29 +1,7 @@
-using UnityEngine;
-
 /// <summary>
 /// A construction stage that the player finishes with a swipe on the building, once it is unlocked.
 /// </summary>
-public class SwipeConstructionStage : ConstructionStage
+public class SwipeConstructionStage : GestureConstructionStage
 {
 	protected override string saveName { get { return "swipe"; } }
-
-	protected override void ActiveUpdate()
-	{
-	}
-
-	protected override void OnActivated()
-	{
-	}
-
-	public override void Setup(IProtoMultiStageBuilding protoData)
-	{
-	}
-
-	public override void OnInteract()
-	{
-		if (IsActive && Unlocked)
-		{
-			CompleteStage();
-		}
-	}
 }
