@@ -5,18 +5,8 @@ using System;
 /// score is kept in step every three seconds, and once the round's end has come (and a real
 /// tournament has its final scores) the round ends.
 /// </summary>
-public class WeeklyChallengeEventV2ActiveState : EventV2State<WeeklyChallengeEventV2Manager.Trigger, WeeklyChallengeEventV2Manager.EventContext>
+public class WeeklyChallengeEventV2ActiveState : WeeklyChallengeEventV2RoundState
 {
-    public override bool IsActiveForMeState
-    {
-        get { return true; }
-    }
-
-    public override bool IsActiveForAllState
-    {
-        get { return true; }
-    }
-
     protected override void DoEnteringFromStorage()
     {
         Enter();

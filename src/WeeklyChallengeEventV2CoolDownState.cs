@@ -2,18 +2,8 @@
 /// The wait between weekly challenge rounds: the next round's start is noted, and every three
 /// seconds the clock is checked until that round is running.
 /// </summary>
-public class WeeklyChallengeEventV2CoolDownState : EventV2State<WeeklyChallengeEventV2Manager.Trigger, WeeklyChallengeEventV2Manager.EventContext>
+public class WeeklyChallengeEventV2CoolDownState : WeeklyChallengeEventV2RoundState
 {
-    public override bool IsActiveForMeState
-    {
-        get { return true; }
-    }
-
-    public override bool IsActiveForAllState
-    {
-        get { return true; }
-    }
-
     protected override void DoEnteringFromStorage()
     {
         Enter();

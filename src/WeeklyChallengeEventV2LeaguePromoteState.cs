@@ -6,18 +6,8 @@ using System;
 /// machine goes on to a new round if one is already running, to cooldown otherwise, or is
 /// disabled once the event is no longer eligible.
 /// </summary>
-public class WeeklyChallengeEventV2LeaguePromoteState : EventV2State<WeeklyChallengeEventV2Manager.Trigger, WeeklyChallengeEventV2Manager.EventContext>
+public class WeeklyChallengeEventV2LeaguePromoteState : WeeklyChallengeEventV2RoundState
 {
-    public override bool IsActiveForMeState
-    {
-        get { return true; }
-    }
-
-    public override bool IsActiveForAllState
-    {
-        get { return true; }
-    }
-
     protected override void DoEnteringFromStorage()
     {
         MoveOn();

@@ -5,18 +5,8 @@ using System.Collections.Generic;
 /// the score history; once the reward dialog reports the collection the earned tiers are granted
 /// and the machine moves on to the tournament rewards.
 /// </summary>
-public class WeeklyChallengeEventV2RewardState : EventV2State<WeeklyChallengeEventV2Manager.Trigger, WeeklyChallengeEventV2Manager.EventContext>
+public class WeeklyChallengeEventV2RewardState : WeeklyChallengeEventV2RoundState
 {
-    public override bool IsActiveForMeState
-    {
-        get { return true; }
-    }
-
-    public override bool IsActiveForAllState
-    {
-        get { return true; }
-    }
-
     protected override void DoEnteringFromStorage()
     {
         WeeklyChallengeEventV2Manager.OnRewardCollected += OnRewardCollected;

@@ -5,18 +5,8 @@ using System.Collections.Generic;
 /// dialog is queued), and once collected, or where nothing is due, the reels expire and the
 /// machine moves on to the league promotion.
 /// </summary>
-public class WeeklyChallengeEventV2TournamentRewardState : EventV2State<WeeklyChallengeEventV2Manager.Trigger, WeeklyChallengeEventV2Manager.EventContext>
+public class WeeklyChallengeEventV2TournamentRewardState : WeeklyChallengeEventV2RoundState
 {
-    public override bool IsActiveForMeState
-    {
-        get { return true; }
-    }
-
-    public override bool IsActiveForAllState
-    {
-        get { return true; }
-    }
-
     protected override void DoEnteringFromStorage()
     {
         Enter();
