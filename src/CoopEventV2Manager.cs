@@ -86,20 +86,8 @@ public class CoopEventV2Manager : EventTypeV2MachineManager<CoopEventV2Manager.T
 				return;
 			}
 			_rewardedChallenges.Add(challenge.challengeId);
-			Grant(challenge.rewardsLootTableId);
+			GrantLootTableRewards(challenge.rewardsLootTableId);
 			SVGameManager.RequestSaveUserBlob();
-		}
-
-		private static void Grant(string lootTableId)
-		{
-			foreach (BaseReward reward in LootTableManager.Instance.RollRewards(lootTableId))
-			{
-				IGrantableReward grantable = reward as IGrantableReward;
-				if (grantable != null)
-				{
-					grantable.Grant();
-				}
-			}
 		}
 
 		/// <summary>
@@ -113,7 +101,7 @@ public class CoopEventV2Manager : EventTypeV2MachineManager<CoopEventV2Manager.T
 				return;
 			}
 			MegaRewardGranted = true;
-			Grant(MyData.megaRewardLootTableId);
+			GrantLootTableRewards(MyData.megaRewardLootTableId);
 			SVGameManager.RequestSaveUserBlob();
 		}
 

@@ -66,9 +66,10 @@ public class CraftingEventV2Manager : EventTypeV2MachineManager<CraftingEventV2M
 				if (quest == null || quest.runtimeState == ProtoQuestState.Complete)
 				{
 					PhaseIndex++;
-					if (quest != null)
+					// A finished phase pays its rewards.
+					if (quest != null && !string.IsNullOrEmpty(phase.rewardsLootTableId))
 					{
-						GrantPhaseRewards(phase);
+						GrantLootTableRewards(phase.rewardsLootTableId);
 					}
 					SVGameManager.RequestSaveUserBlob();
 					continue;
@@ -78,23 +79,6 @@ public class CraftingEventV2Manager : EventTypeV2MachineManager<CraftingEventV2M
 					SVQuestManager.Instance.StartQuest(quest, false);
 				}
 				return;
-			}
-		}
-
-		/// <summary>A finished phase pays its rewards.</summary>
-		private static void GrantPhaseRewards(ProtoCraftingEventV2Phase phase)
-		{
-			if (string.IsNullOrEmpty(phase.rewardsLootTableId))
-			{
-				return;
-			}
-			foreach (BaseReward reward in LootTableManager.Instance.RollRewards(phase.rewardsLootTableId))
-			{
-				IGrantableReward grantable = reward as IGrantableReward;
-				if (grantable != null)
-				{
-					grantable.Grant();
-				}
 			}
 		}
 

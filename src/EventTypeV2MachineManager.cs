@@ -98,4 +98,19 @@ public abstract class EventTypeV2MachineManager<TTrigger, TContext> : EventTypeV
 			_machine.SetStateFromStorage(state);
 		}
 	}
+
+	/// <summary>
+	/// Rolls the loot table and grants each of its rewards that can be granted.
+	/// </summary>
+	protected static void GrantLootTableRewards(string lootTableId)
+	{
+		foreach (BaseReward reward in LootTableManager.Instance.RollRewards(lootTableId))
+		{
+			IGrantableReward grantable = reward as IGrantableReward;
+			if (grantable != null)
+			{
+				grantable.Grant();
+			}
+		}
+	}
 }
