@@ -2,6 +2,7 @@ using System.IO;
 using System.Linq;
 using UnityEngine;
 using Xunit;
+using static Game.Tests.Player;
 
 namespace Game.Tests
 {
@@ -12,66 +13,6 @@ namespace Game.Tests
 	// (merchant, chest, projector) stand left of x = 8, so the jobs use the ground right of them.
 	public class FarmTests
 	{
-		static SVInventory Currency { get { return SVPlayer.Instance.GetInventory("currency"); } }
-
-		static Vector3 OnScreen(Vector3 world)
-		{
-			return Camera.main.WorldToScreenPoint(world);
-		}
-
-		static Vector3 OnScreen(Component widget)
-		{
-			return UICamera.mainCamera.WorldToScreenPoint(widget.transform.position);
-		}
-
-		// A tap on an object of the farm.
-		static void Tap(GameObject farmObject)
-		{
-			Vector3 p = OnScreen(farmObject.transform.position);
-			Input.Tap(p.x, p.y);
-			GameWorld.Frames(3);
-		}
-
-		// A finger put down at from, moved to to and lifted.
-		static void Drag(Vector3 from, Vector3 to)
-		{
-			Input.Press(0, from.x, from.y);
-			GameWorld.Frames(2);
-			for (int i = 1; i <= 8; i++)
-			{
-				Vector3 p = Vector3.Lerp(from, to, i / 8f);
-				Input.Press(0, p.x, p.y);
-				GameWorld.Frames(1);
-			}
-			Input.Release(0);
-			GameWorld.Frames(3);
-		}
-
-		static void DropOn(Component tool, GameObject farmObject)
-		{
-			Drag(OnScreen(tool), OnScreen(farmObject.transform.position));
-		}
-
-		// A tap on a button of the UI.
-		static void Press(GameObject button)
-		{
-			Assert.True(button != null && button.activeInHierarchy);
-			Vector3 p = UICamera.mainCamera.WorldToScreenPoint(button.transform.position);
-			Input.Tap(p.x, p.y);
-			GameWorld.Frames(3);
-		}
-
-		static void Press(string name)
-		{
-			Press(GameObject.Find(name));
-		}
-
-		static void Press(Component dialog, string button)
-		{
-			Assert.NotNull(dialog);
-			Press(dialog.transform.Find(button).gameObject);
-		}
-
 		// The HUD's market button, the item's buy button, the bought object dragged to the cell at and put down.
 		static GameObject Buy(string item, Vector3 at, bool confirm = true)
 		{
@@ -86,11 +27,6 @@ namespace Game.Tests
 				Press("Confirm");
 			}
 			return held;
-		}
-
-		static T Open<T>() where T : Component
-		{
-			return SVUIManager.Instance.GetOpenDialogByType<T>();
 		}
 
 		// The out-of-resource dialog that a refusal opens, closed.

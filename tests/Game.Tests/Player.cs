@@ -1,0 +1,162 @@
+using System.Collections.Generic;
+using System.Linq;
+using Legacy.Wellezo.Zdk.ZMiniJSON;
+using UnityEngine;
+using Wellezo.Zdk.Services.Common;
+using Xunit;
+
+namespace Game.Tests
+{
+	// What a player does in a job test, and what the tests read of it: a finger's taps on the farm and
+	// on the UI, drags, and what the views and the inventory show. The job tests take it with
+	// `using static Game.Tests.Player;`.
+	public static class Player
+	{
+		public static SVInventory Currency { get { return SVPlayer.Instance.GetInventory("currency"); } }
+
+		public static int Coins()
+		{
+			return Currency.GetCount("coins");
+		}
+
+		// Where the farm's camera shows a point of the farm, on the screen.
+		public static Vector3 OnScreen(Vector3 world)
+		{
+			return Camera.main.WorldToScreenPoint(world);
+		}
+
+		// Where the UI camera shows a widget, on the screen.
+		public static Vector3 OnScreen(Component widget)
+		{
+			return UICamera.mainCamera.WorldToScreenPoint(widget.transform.position);
+		}
+
+		// A finger's tap on the farm, where its camera shows the point; then frames run.
+		public static void Tap(Vector3 position, int frames = 3)
+		{
+			Vector3 p = OnScreen(position);
+			Input.Tap(p.x, p.y);
+			GameWorld.Frames(frames);
+		}
+
+		// A finger's tap on an object of the farm.
+		public static void Tap(GameObject farmObject, int frames = 3)
+		{
+			Tap(farmObject.transform.position, frames);
+		}
+
+		// A finger put down at from, moved to to and lifted.
+		public static void Drag(Vector3 from, Vector3 to)
+		{
+			Input.Press(0, from.x, from.y);
+			GameWorld.Frames(2);
+			for (int i = 1; i <= 8; i++)
+			{
+				Vector3 p = Vector3.Lerp(from, to, i / 8f);
+				Input.Press(0, p.x, p.y);
+				GameWorld.Frames(1);
+			}
+			Input.Release(0);
+			GameWorld.Frames(3);
+		}
+
+		// A tool of the UI dragged onto an object of the farm.
+		public static void DropOn(Component tool, GameObject farmObject)
+		{
+			Drag(OnScreen(tool), OnScreen(farmObject.transform.position));
+		}
+
+		// The view's child at the path (or, where none stands there, its first descendant of that name).
+		public static GameObject Child(Component root, string path)
+		{
+			Assert.True(root != null, "no view to find " + path + " in");
+			Transform found = root.transform.Find(path);
+			GameObject child = found != null ? found.gameObject : UIHelper.FindInChildren(root.gameObject, path);
+			Assert.True(child != null, "no " + path + " under " + root.name);
+			return child;
+		}
+
+		public static GameObject Child(GameObject root, string path)
+		{
+			return Child(root == null ? null : root.transform, path);
+		}
+
+		// A finger's tap on a shown widget, where the UI camera shows its collider: the UI camera's ray
+		// there must hit that widget, not one over it.
+		public static void Press(GameObject widget, int frames = 3)
+		{
+			Assert.True(widget != null && widget.activeInHierarchy, (widget == null ? "the widget" : widget.name) + " is not shown");
+			Collider collider = widget.GetComponent<Collider>();
+			Assert.True(collider != null, widget.name + " has no collider to touch");
+			Vector3 p = UICamera.mainCamera.WorldToScreenPoint(collider.bounds.center);
+			Assert.True(UICamera.Raycast(p) && UICamera.hoveredObject == widget, widget.name + " is not what the finger touches there");
+			Input.Tap(p.x, p.y);
+			GameWorld.Frames(frames);
+		}
+
+		// The shown widget of that name.
+		public static void Press(string name)
+		{
+			Press(GameObject.Find(name));
+		}
+
+		// A view's button at the path.
+		public static void Press(Component root, string path)
+		{
+			Press(Child(root, path));
+		}
+
+		public static void Press(GameObject root, string path)
+		{
+			Press(Child(root, path));
+		}
+
+		// A tap that the UI reports on the widget itself (UICamera.Click); false where it cannot be hit
+		// (hidden, its collider or button switched off).
+		public static bool Click(GameObject widget)
+		{
+			bool hit = UICamera.Click(widget);
+			GameWorld.Frames(3);
+			return hit;
+		}
+
+		public static bool Click(Component widget)
+		{
+			return Click(widget.gameObject);
+		}
+
+		// A view's button at the path, which takes the tap.
+		public static void Click(Component root, string path)
+		{
+			Assert.True(Click(Child(root, path)), path + " cannot be tapped");
+		}
+
+		// The open dialog of the type, or null.
+		public static T Open<T>() where T : Component
+		{
+			return SVUIManager.Instance.GetOpenDialogByType<T>();
+		}
+
+		// The view of the type that shows, the last shown where there are more; null where none shows.
+		public static T Shown<T>() where T : Component
+		{
+			return Object.FindObjectsOfType<T>().LastOrDefault();
+		}
+
+		// The trading server's answer (its data) to a call that a player's game makes at path under the game's app.
+		public static object Trading(string method, string path, string body)
+		{
+			ServiceHost.Reply reply = ServiceHost.Answer(method, "https://trading.example/auctions/app/" + Legacy.Wellezo.Zdk.WellezoConstants.AppId + "/" + path,
+				body, header => null);
+			Assert.Equal(200, reply.Status);
+			return ((Dictionary<string, object>)Json.Deserialize(reply.Text))["data"];
+		}
+
+		// The offers that the trading server holds of a player.
+		public static List<Dictionary<string, object>> OffersOf(string playerId)
+		{
+			List<object> players = (List<object>)Trading("POST", "market/select/player", "{\"playerIds\":[\"" + playerId + "\"],\"filters\":[]}");
+			return ((List<object>)((Dictionary<string, object>)players[0])["data"]).Cast<Dictionary<string, object>>().ToList();
+		}
+	}
+}
