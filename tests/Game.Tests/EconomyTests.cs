@@ -7,6 +7,7 @@ using Ionic.Zlib;
 using Legacy.Wellezo.Zdk.ZMiniJSON;
 using UnityEngine;
 using Xunit;
+using static Game.Tests.Player;
 
 namespace Game.Tests
 {
@@ -15,33 +16,9 @@ namespace Game.Tests
 	// login series, art schedules and the returning player's daily reward.
 	public class EconomyTests
 	{
-		static SVInventory Currency { get { return SVPlayer.Instance.GetInventory("currency"); } }
-
 		static string[] OpenDialogs()
 		{
 			return SVUIManager.Instance.GetOpenDialogsAsList().Select(d => d.name.Replace("(Clone)", string.Empty)).ToArray();
-		}
-
-		// A finger's tap on a board object, where the farm's camera shows it.
-		static void Tap(GameObject target)
-		{
-			Vector3 p = Camera.main.WorldToScreenPoint(target.transform.position);
-			Input.Tap(p.x, p.y);
-			GameWorld.Frames(3);
-		}
-
-		// A finger's tap on what the UI camera shows of a button's collider.
-		static void Touch(GameObject button)
-		{
-			Vector3 p = UICamera.mainCamera.WorldToScreenPoint(button.GetComponent<Collider>().bounds.center);
-			Input.Tap(p.x, p.y);
-			GameWorld.Frames(3);
-		}
-
-		// A finger's tap on a dialog's button.
-		static void Click(GameObject dialog, string button)
-		{
-			Touch(UIHelper.FindInChildren(dialog, button));
 		}
 
 		// Rewards that fly to the HUD have landed.
@@ -68,38 +45,7 @@ namespace Game.Tests
 		// A HUD button that shows while its view model says so (its Button child).
 		static void TouchHudButton(string name)
 		{
-			Touch(UIHelper.FindInChildren(UIHelper.FindInChildren(SVUIManager.Instance.CurrentHud.gameObject, name), "Button"));
-		}
-
-		// A finger's drag from one screen point to another.
-		static void Drag(Vector3 from, Vector3 to)
-		{
-			Input.Press(0, from.x, from.y);
-			GameWorld.Frames(2);
-			for (int i = 1; i <= 8; i++)
-			{
-				Vector3 p = Vector3.Lerp(from, to, i / 8f);
-				Input.Press(0, p.x, p.y);
-				GameWorld.Frames(1);
-			}
-			Input.Release(0);
-			GameWorld.Frames(3);
-		}
-
-		// The trading server's answer (its data) to a call a player makes at path under the game's app.
-		static object Trading(string method, string path, string body)
-		{
-			Wellezo.Zdk.Services.Common.ServiceHost.Reply reply = Wellezo.Zdk.Services.Common.ServiceHost.Answer(method,
-				"https://trading.example/auctions/app/" + Legacy.Wellezo.Zdk.WellezoConstants.AppId + "/" + path, body, header => null);
-			Assert.Equal(200, reply.Status);
-			return ((Dictionary<string, object>)Json.Deserialize(reply.Text))["data"];
-		}
-
-		// The offers that the trading server holds of a player.
-		static List<Dictionary<string, object>> OffersOf(string playerId)
-		{
-			List<object> players = (List<object>)Trading("POST", "market/select/player", "{\"playerIds\":[\"" + playerId + "\"],\"filters\":[]}");
-			return ((List<object>)((Dictionary<string, object>)players[0])["data"]).Cast<Dictionary<string, object>>().ToList();
+			Press(Child(SVUIManager.Instance.CurrentHud, name), "Button");
 		}
 
 		// The HUD's messages of the day, the farm boost's card among them, and its buy button in the boost dialog.
@@ -107,9 +53,9 @@ namespace Game.Tests
 		{
 			TouchHudButton("btn-motd");
 			Assert.Equal(new[] { "MotdMainDialog" }, OpenDialogs());
-			Click(UnityEngine.Object.FindObjectOfType<BoostMOTDViewModel>().gameObject, "btn-open");
+			Press(UnityEngine.Object.FindObjectOfType<BoostMOTDViewModel>(), "btn-open");
 			Assert.Equal(new[] { "BoostDialog" }, OpenDialogs());
-			Click(SVUIManager.Instance.GetOpenDialogsAsList()[0].gameObject, "btn-buy");
+			Press(SVUIManager.Instance.GetOpenDialogsAsList()[0], "btn-buy");
 		}
 
 		[Fact]
@@ -119,17 +65,17 @@ namespace Game.Tests
 		{
 			GameWorld.Start();
 			// A plot, bought in the market, dragged to a free spot and put down.
-			Touch(HUD.getHUDElementByName("btn-market"));
-			Touch(GameObject.Find("farm_plot"));
+			Press(HUD.getHUDElementByName("btn-market"));
+			Press("farm_plot");
 			GameObject plot = EntityPlacementController.Instance.SelectedEntity;
-			Drag(Camera.main.WorldToScreenPoint(plot.transform.position), Camera.main.WorldToScreenPoint(new Vector3(2f, 0f, 2f)));
-			Touch(UIHelper.FindInChildren(GameObject.Find("EntityPlacementUI(Clone)"), "Confirm"));
+			Drag(OnScreen(plot.transform.position), OnScreen(new Vector3(2f, 0f, 2f)));
+			Press(GameObject.Find("EntityPlacementUI(Clone)"), "Confirm");
 
 			// A tap on it shows the seeds and how long each grows; wheat dragged onto it grows 3 s.
 			Tap(plot);
 			CropSeedCell wheat = SeedDragController.Instance.SeedWindow.GetComponentsInChildren<CropSeedCell>().First(c => c._protoCrop.id == "crop_wheat");
 			Assert.Equal("3s", wheat.GrowTime.Trim());
-			Drag(UICamera.mainCamera.WorldToScreenPoint(wheat._cellModel.transform.position), Camera.main.WorldToScreenPoint(plot.transform.position));
+			DropOn(wheat._cellModel, plot);
 			GenericCropStage crop = plot.GetComponent<GenericCropStage>();
 			Assert.Equal(GenericCropState.Seeded, crop.CurrentState);
 			Assert.Equal(3, crop.GetWaitTime());
@@ -179,7 +125,7 @@ namespace Game.Tests
 			Assert.False(ArtScheduleManager.IsArtScheduleActive("art_boost_scarecrow"));
 			GameWorld.Frames(1);
 			Assert.Equal(0, stand.childCount);
-			Click(cleanup.gameObject, "btn-ok");
+			Press(cleanup, "btn-ok");
 			Assert.Empty(OpenDialogs());
 
 			// Over: later checks pay nothing more.
@@ -258,7 +204,7 @@ namespace Game.Tests
 			Assert.Equal(0, Currency.GetCount("cash") - cash);
 
 			// Its prizes are paid as it closes; the box itself is used up.
-			Click(box.gameObject, "btn-collect");
+			Press(box, "btn-collect");
 			Assert.Equal(cash + 2, Currency.GetCount("cash"));
 			Assert.Equal(3, Currency.GetCount("corn"));
 			Assert.Equal(0, Currency.GetCount("prize_box_daily"));
@@ -280,13 +226,13 @@ namespace Game.Tests
 			GameObject day = UIHelper.FindInChildren(series.gameObject, "Day0");
 			Assert.Equal("Active", UIHelper.FindInChildren(day, "State").GetComponent<UILabel>().text);
 
-			Click(day, "btn-collect");
+			Press(day, "btn-collect");
 			LetRewardsLand();
 			Assert.Equal(cash + 3, Currency.GetCount("cash"));
 			Assert.Equal("Collected", UIHelper.FindInChildren(day, "State").GetComponent<UILabel>().text);
 
 			// A day pays once.
-			Click(day, "btn-collect");
+			Press(day, "btn-collect");
 			LetRewardsLand();
 			Assert.Equal(cash + 3, Currency.GetCount("cash"));
 		}
@@ -313,7 +259,7 @@ namespace Game.Tests
 			Assert.Equal(new[] { "WatchToEarnDialog" }, OpenDialogs());
 			RewardWheelModel wheel = RewardWheelManager.Instance.CurrentGameWheel;
 			Assert.Equal(RewardWheelModel.GameState.WATCHVIDEO, wheel.CurrentState);
-			Click(SVUIManager.Instance.GetOpenDialogsAsList()[0].gameObject, "btn-action");
+			Press(SVUIManager.Instance.GetOpenDialogsAsList()[0], "btn-action");
 			GameWorld.Frames(5);
 			Assert.Equal(new[] { "WatchToEarnDialog" }, OpenDialogs());
 			Assert.Equal(RewardWheelModel.GameState.SPIN, wheel.CurrentState);
@@ -328,7 +274,7 @@ namespace Game.Tests
 			KeyValuePair<string, int> prize = wheel.GetSlotLootRewards(wheel.LastSlotWon).Single();
 			Assert.True(GameWorld.RunFor(20, () => wheel.CurrentState == RewardWheelModel.GameState.COLLECT));
 
-			Click(SVUIManager.Instance.GetOpenDialogsAsList()[0].gameObject, "btn-action");
+			Press(SVUIManager.Instance.GetOpenDialogsAsList()[0], "btn-action");
 			LetRewardsLand();
 			// The prize is granted, and its rewards fly to the HUD as well (the wheel's own code does both).
 			Assert.True(Currency.GetCount(prize.Key) >= (prize.Key == "coins" ? coins : cash) + prize.Value);
@@ -351,12 +297,12 @@ namespace Game.Tests
 			TouchHudButton("btn-rux");
 			Assert.Equal(new[] { "MotdMainDialog" }, OpenDialogs());
 			GameObject card = UnityEngine.Object.FindObjectOfType<RUXMOTDViewModel>().gameObject;
-			Click(card, "btn-collect");
+			Press(card, "btn-collect");
 			Assert.Equal(coins + 50, Currency.GetCount("coins"));
 			Assert.Equal(cash + 1, Currency.GetCount("cash"));
 
 			// Today's reward is collected: the next is a day away.
-			Click(card, "btn-collect");
+			Press(card, "btn-collect");
 			Assert.Equal(coins + 50, Currency.GetCount("coins"));
 			Assert.InRange(RUXManager.Instance.TimeUntilNextDailyDrip, SVTime.DAY_SECONDS - 5, SVTime.DAY_SECONDS);
 		}
@@ -377,7 +323,7 @@ namespace Game.Tests
 			GameObject dock = GameObject.Find("TradingDock");
 			Tap(dock);
 			TradeSellDialog sell = UnityEngine.Object.FindObjectOfType<TradeSellDialog>();
-			Click(sell.GetComponentsInChildren<TradeSellOfferCell>()[0].gameObject, "btn-cell");
+			Press(sell.GetComponentsInChildren<TradeSellOfferCell>()[0], "btn-cell");
 			TradeSellPopup sale = UnityEngine.Object.FindObjectOfType<TradeSellPopup>();
 			Assert.Equal(1, Currency.GetCount("Apple_01"));
 			// Nothing picked yet: nothing to sell.
@@ -386,7 +332,7 @@ namespace Game.Tests
 
 			// The apple picked, it goes up for its value, 5 coins.
 			Assert.True(UICamera.Click(sale.GetComponentsInChildren<StorageCard>().Single(c => c.Item.id == "Apple_01").gameObject));
-			Click(sale.gameObject, "btn-sell");
+			Press(sale, "btn-sell");
 			Assert.Equal(0, Currency.GetCount("Apple_01"));
 			Dictionary<string, object> mine = OffersOf(me).Single();
 			Assert.Equal(new object[] { "Apple_01", 1L, 5L, 0L }, new[] { mine["itemId"], mine["amount"], mine["price"], mine["state"] });
@@ -394,32 +340,32 @@ namespace Game.Tests
 			// The tutorial over, the dock's buy button leads to the trading board: the other player's
 			// corn is there, the player's own apple is not.
 			GameWorld.Frames(90);
-			Click(sell.gameObject, "btn-close");
+			Press(sell, "btn-close");
 			Tap(dock);
-			Click(UnityEngine.Object.FindObjectOfType<TradeSellDialog>().gameObject, "btn-buy-goods");
+			Press(UnityEngine.Object.FindObjectOfType<TradeSellDialog>(), "btn-buy-goods");
 			Assert.Equal(new[] { "CommunityDialog" }, OpenDialogs());
 			TradeBuyOfferCell corn = UnityEngine.Object.FindObjectsOfType<TradeBuyOfferCell>().Single(c => c.BuyButton.gameObject.activeSelf);
 			Assert.Equal("x2", corn.AmountLabel.text);
 
 			// Too few coins (the test leaves 5): nothing is bought; the store that it offers is closed.
 			Currency.Remove("coins", coins - 5, "test: five coins left");
-			Click(corn.gameObject, "btn-buy");
+			Press(corn, "btn-buy");
 			Assert.Equal(0, Currency.GetCount("corn"));
 			Assert.Equal(0L, OffersOf("777").Single()["state"]);
-			Click(UnityEngine.Object.FindObjectOfType<IAPv2Dialog>().gameObject, "btn-close");
+			Press(UnityEngine.Object.FindObjectOfType<IAPv2Dialog>(), "btn-close");
 
 			// With the coins, the corn is bought: 6 coins paid, the offer closed to the player.
 			Currency.Add("coins", coins - 5, "test: the coins back");
-			Click(corn.gameObject, "btn-buy");
+			Press(corn, "btn-buy");
 			Assert.Equal(2, Currency.GetCount("corn"));
 			Assert.Equal(coins - 6, Currency.GetCount("coins"));
 			Assert.Equal(new object[] { 2L, me }, new[] { OffersOf("777").Single()["state"], OffersOf("777").Single()["buyerId"] });
-			Click(UnityEngine.Object.FindObjectOfType<CommunityDialog>().gameObject, "btn-close");
+			Press(UnityEngine.Object.FindObjectOfType<CommunityDialog>(), "btn-close");
 
 			// A third player buys the player's apple; at the dock the player collects its 5 coins, once.
 			Trading("PUT", "player/888/market/" + mine["marketId"] + "/buy", "{\"buyCount\":\"1\"}");
 			Tap(dock);
-			Click(UnityEngine.Object.FindObjectOfType<TradeSellDialog>().GetComponentsInChildren<TradeSellOfferCell>()[0].gameObject, "btn-cell");
+			Press(UnityEngine.Object.FindObjectOfType<TradeSellDialog>().GetComponentsInChildren<TradeSellOfferCell>()[0], "btn-cell");
 			Assert.Equal(coins - 1, Currency.GetCount("coins"));
 			Assert.Equal(5L, OffersOf(me).Single()["state"]);
 		}
