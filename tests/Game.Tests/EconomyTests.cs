@@ -55,7 +55,7 @@ namespace Game.Tests
 			Assert.Equal(new[] { "MotdMainDialog" }, OpenDialogs());
 			Press(UnityEngine.Object.FindObjectOfType<BoostMOTDViewModel>(), "btn-open");
 			Assert.Equal(new[] { "BoostDialog" }, OpenDialogs());
-			Press(SVUIManager.Instance.GetOpenDialogsAsList()[0], "btn-buy");
+			Press(SVUIManager.Instance.GetOpenDialogsAsList()[0], "Slot0/btn-buy");
 		}
 
 		[Fact]
@@ -332,7 +332,7 @@ namespace Game.Tests
 
 			// The apple picked, it goes up for its value, 5 coins.
 			Assert.True(UICamera.Click(sale.GetComponentsInChildren<StorageCard>().Single(c => c.Item.id == "Apple_01").gameObject));
-			Press(sale, "btn-sell");
+			Press(sale, "Sale/btn-sell");
 			Assert.Equal(0, Currency.GetCount("Apple_01"));
 			Dictionary<string, object> mine = OffersOf(me).Single();
 			Assert.Equal(new object[] { "Apple_01", 1L, 5L, 0L }, new[] { mine["itemId"], mine["amount"], mine["price"], mine["state"] });

@@ -66,14 +66,13 @@ namespace Game.Tests
 			Drag(OnScreen(tool), OnScreen(farmObject.transform.position));
 		}
 
-		// The view's child at the path (or, where none stands there, its first descendant of that name).
+		// The view's child at the path.
 		public static GameObject Child(Component root, string path)
 		{
 			Assert.True(root != null, "no view to find " + path + " in");
 			Transform found = root.transform.Find(path);
-			GameObject child = found != null ? found.gameObject : UIHelper.FindInChildren(root.gameObject, path);
-			Assert.True(child != null, "no " + path + " under " + root.name);
-			return child;
+			Assert.True(found != null, "no " + path + " under " + root.name);
+			return found.gameObject;
 		}
 
 		public static GameObject Child(GameObject root, string path)
