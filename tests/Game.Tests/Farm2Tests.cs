@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using Xunit;
+using static Game.Tests.Player;
 
 namespace Game.Tests
 {
@@ -10,38 +11,10 @@ namespace Game.Tests
 	// and levels, each played from the start with the shipped content.
 	public class Farm2Tests
 	{
-		static SVInventory Currency { get { return InventoryHelper.Currency; } }
-
 		// What the player holds of the item, whatever the new game started with.
 		static void Hold(string item, int amount)
 		{
 			Currency.ForceSet(item, amount);
-		}
-
-		// A finger's tap on the screen where the farm's camera sees the point.
-		static void Tap(Vector3 position)
-		{
-			Vector3 p = Camera.main.WorldToScreenPoint(position);
-			Input.Tap(p.x, p.y);
-			GameWorld.Frames(3);
-		}
-
-		static void Tap(GameObject go)
-		{
-			Tap(go.transform.position);
-		}
-
-		// A tap on a button of the UI.
-		static bool Click(Component button)
-		{
-			bool hit = UICamera.Click(button.gameObject);
-			GameWorld.Frames(3);
-			return hit;
-		}
-
-		static T Open<T>() where T : Component
-		{
-			return SVUIManager.Instance.GetOpenDialogByType<T>();
 		}
 
 		static int placed;
@@ -63,7 +36,7 @@ namespace Game.Tests
 		// The quest log, opened from the HUD's quests button, and the dialog of its quest's cell.
 		static SVQuestDialog OpenQuest(string questId)
 		{
-			Click(SVUIManager.Instance.CurrentHud.transform.Find("btn-quests"));
+			Click(SVUIManager.Instance.CurrentHud, "btn-quests");
 			QuestLogCell cell = Open<QuestLog>().GetComponentsInChildren<QuestLogCell>().Single(c => c.Quest.id == questId);
 			Click(cell);
 			return Open<SVQuestDialog>();
