@@ -4,9 +4,9 @@ using System.IO;
 using System.Linq;
 using Legacy.Wellezo.Zdk.ZMiniJSON;
 using UnityEngine;
-using Wellezo.Zdk.Services.Common;
 using Wellezo.Zdk.Services.Graph;
 using Xunit;
+using static Game.Tests.Player;
 
 namespace Game.Tests
 {
@@ -17,32 +17,6 @@ namespace Game.Tests
 	public class HelpTests
 	{
 		const string Board = "One_Eyed_Jack_Wholesaler";
-
-		static T Shown<T>() where T : Component
-		{
-			return UnityEngine.Object.FindObjectsOfType<T>().FirstOrDefault();
-		}
-
-		static void Tap(Component root, string path)
-		{
-			Transform found = root.transform.Find(path);
-			Assert.True(found != null && UICamera.Click(found.gameObject), path + " cannot be tapped");
-			GameWorld.Frames(3);
-		}
-
-		static int Count(string item)
-		{
-			return InventoryHelper.Currency.GetCount(item);
-		}
-
-		// What the trading server answers a call made under the game's app.
-		static object Trading(string method, string path, string body)
-		{
-			ServiceHost.Reply reply = ServiceHost.Answer(method, "https://trading.example/auctions/app/" + Legacy.Wellezo.Zdk.WellezoConstants.AppId + "/" + path,
-				body, header => null);
-			Assert.Equal(200, reply.Status);
-			return ((Dictionary<string, object>)Json.Deserialize(reply.Text))["data"];
-		}
 
 		// The server outlives a session, its in-memory stand-in does not outlive a world: what it holds
 		// of the player is kept beside the saved game and put back before the next session starts.
@@ -73,44 +47,40 @@ namespace Game.Tests
 			Assert.True(GameWorld.RunFor(10, () => SocialManager.Instance.AppUserFriends.Count == 2));
 
 			// The first tap on the wholesaler shows its intro; closing it opens its orders.
-			Vector3 p = Camera.main.WorldToScreenPoint(GameObject.Find("Wholesaler").transform.position);
-			Input.Tap(p.x, p.y);
-			GameWorld.Frames(10);
-			Tap(Shown<WholesalerInfoDialog>(), "btn-close");
+			Tap(GameObject.Find("Wholesaler"), 10);
+			Click(Shown<WholesalerInfoDialog>(), "btn-close");
 			Assert.True(GameWorld.RunFor(3, () => Shown<WholesalerActiveViewModel>() != null));
 			SingleTaskCellViewModel[] cells = Shown<WholesalerActiveViewModel>().GetComponentsInChildren<SingleTaskCellViewModel>();
 			Assert.Equal(2, cells.Length);
 			List<Order> orders = OrderboardManager.Instance.GetOrders(Board);
 
 			// Without the goods the order is not filled: the missing ones are offered for cash.
-			Tap(cells[0], "btn-sell");
+			Click(cells[0], "btn-sell");
 			Assert.NotNull(Shown<OutOfResourceDialog>());
 			Assert.True(orders[0].IsActive);
 			Shown<OutOfResourceDialog>().GetComponent<SVDialog>().DismissByTap();
 			GameWorld.Frames(3);
 
 			// With them (as harvested: the test puts them in the silo) it is filled and pays at once.
-			InventoryHelper.Currency.Add("wheat", 5, "test");
-			InventoryHelper.Currency.Add("corn", 5, "test");
+			Currency.Add("wheat", 5, "test");
+			Currency.Add("corn", 5, "test");
 			GameWorld.Frames(3);
 			OrderTask task = orders[0].Tasks[0];
-			int coins = Count("coins"), xp = Count("xp"), goods = Count(task.ItemId);
-			Tap(cells[0], "btn-sell");
+			int coins = Currency.GetCount("coins"), xp = Currency.GetCount("xp"), goods = Currency.GetCount(task.ItemId);
+			Click(cells[0], "btn-sell");
 			Assert.False(orders[0].IsActive);
-			Assert.Equal(goods - task.Quantity, Count(task.ItemId));
-			Assert.Equal(coins + orders[0].CoinAmt, Count("coins"));
-			Assert.Equal(xp + orders[0].XpAmt, Count("xp"));
+			Assert.Equal(goods - task.Quantity, Currency.GetCount(task.ItemId));
+			Assert.Equal(coins + orders[0].CoinAmt, Currency.GetCount("coins"));
+			Assert.Equal(xp + orders[0].XpAmt, Currency.GetCount("xp"));
 
 			// Help is asked on the other: the request goes up to the trading server and both friends
 			// hear of it; asking again on it sends nothing more.
-			Tap(cells[1], "btn-ask");
+			Click(cells[1], "btn-ask");
 			Assert.Equal(SocialHelpButtonState.Requested, cells[1].RequestButtonState);
-			Tap(cells[1], "btn-ask");
+			Click(cells[1], "btn-ask");
 			Assert.Equal(1, SocialHelpManager.Instance.GetTotalRequestsSent());
 			Assert.Equal(new[] { "2002", "2003" }, SVZoomClient.Instance.Sent.Where(kv => kv.Value == "updatesocialhelp").Select(kv => kv.Key).OrderBy(k => k));
-			List<object> held = (List<object>)((Dictionary<string, object>)((List<object>)Trading("POST", "market/select/player",
-				"{\"playerIds\":[\"" + me + "\"],\"filters\":[]}"))[0])["data"];
-			Dictionary<string, object> request = (Dictionary<string, object>)held.Single();
+			Dictionary<string, object> request = OffersOf(me).Single();
 			Assert.Equal(orders[1].Tasks[0].ItemId, request["itemId"]);
 
 			// Ann fulfils it (what her game does with the request it fetched).
@@ -137,11 +107,11 @@ namespace Game.Tests
 			List<ItemReward> bonus = OrderboardManager.Instance.GetPendingRewards(Board);
 			int bonusXp = bonus.Single(reward => reward.IsXp).Quantity;
 			string special = ItemReward.PeekSpecial();
-			int xp = Count("xp");
-			Assert.Equal(0, Count(special));
+			int xp = Currency.GetCount("xp");
+			Assert.Equal(0, Currency.GetCount(special));
 
-			Tap(Shown<DragonMerchantCompleteDialog>(), "btn-collect");
-			Assert.True(GameWorld.RunFor(5, () => Count("xp") == xp + bonusXp && Count(special) == 1));
+			Click(Shown<DragonMerchantCompleteDialog>(), "btn-collect");
+			Assert.True(GameWorld.RunFor(5, () => Currency.GetCount("xp") == xp + bonusXp && Currency.GetCount(special) == 1));
 			Assert.Empty(OrderboardManager.Instance.GetPendingRewards(Board));
 		}
 	}
