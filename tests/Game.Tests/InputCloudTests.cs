@@ -8,6 +8,7 @@ using Legacy.Wellezo.Zdk.ZMiniJSON;
 using UnityEngine;
 using Wellezo.Zdk.Services.Common;
 using Xunit;
+using static Game.Tests.Player;
 
 namespace Game.Tests
 {
@@ -23,13 +24,6 @@ namespace Game.Tests
 			go.AddComponent<BoxCollider>().size = new Vector3(2f, 2f, 2f);
 			go.AddComponent<SVTouchDelegate>().TouchHandler = g => { into.Add(g); return g is SVTapEvent; };
 			return go;
-		}
-
-		static void Tap(GameObject go)
-		{
-			Vector3 p = Camera.main.WorldToScreenPoint(go.transform.position);
-			Input.Tap(p.x, p.y);
-			GameWorld.Frames(3);
 		}
 
 		static int Taps(List<SVGestureEvent> gestures)
@@ -250,11 +244,6 @@ namespace Game.Tests
 			GameWorld.Start();
 			GameWorld.Frames(30);
 			Assert.NotEqual(500, Coins());
-		}
-
-		static int Coins()
-		{
-			return SVPlayer.Instance.GetInventory("currency").GetCount("coins");
 		}
 
 		// The cloud holds the farm that another device uploaded: this one's with 500 coins.

@@ -4,6 +4,7 @@ using System.IO;
 using System.IO.Compression;
 using UnityEngine;
 using Xunit;
+using static Game.Tests.Player;
 
 namespace Game.Tests
 {
@@ -19,11 +20,6 @@ namespace Game.Tests
 			LootTableManager.LootTablesGenerated += () => heard.Add("LootTablesGenerated at level " + SVLevelManager.Instance.Level);
 			SVEntityChunkManager.LoadAddedEntitiesComplete += () => heard.Add("loaded with " + Coins() + " coins");
 			return heard;
-		}
-
-		static int Coins()
-		{
-			return SVPlayer.Instance.GetInventory("currency").GetCount("coins");
 		}
 
 		static string Saved(string name)
@@ -48,10 +44,10 @@ namespace Game.Tests
 			Assert.True(level > 0);
 			// A new game starts with the shipped starting inventory.
 			Assert.Equal(new[] { "GameDidLoad", "LootTablesGenerated at level " + level, "loaded with 100 coins" }, heard);
-			Assert.Equal(10, SVPlayer.Instance.GetInventory("currency").GetCount("cash"));
+			Assert.Equal(10, Currency.GetCount("cash"));
 			Assert.True(SVEntityChunkManager.AllEntitiesLoaded);
 
-			SVPlayer.Instance.GetInventory("currency").Remove("coins", 30);
+			Currency.Remove("coins", 30);
 			File.WriteAllText(Saved("expected"), Coins() + " " + SVGameManager.PlayerID);
 			Assert.True(SVGameManager.Instance.InterruptAndSaveUserBlob());
 		}
@@ -75,7 +71,7 @@ namespace Game.Tests
 		static void Reload()
 		{
 			GameWorld.Start();
-			SVPlayer.Instance.GetInventory("currency").Add("coins", 5);
+			Currency.Add("coins", 5);
 			int coins = Coins();
 			List<string> heard = Listen();
 
