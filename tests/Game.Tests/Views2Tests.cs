@@ -1,6 +1,7 @@
 using System.Linq;
 using UnityEngine;
 using Xunit;
+using static Game.Tests.Player;
 
 namespace Game.Tests
 {
@@ -8,21 +9,6 @@ namespace Game.Tests
 	// rush the player has too little cash for, each played from the start as a player reaches it.
 	public class Views2Tests
 	{
-		static SVInventory Currency { get { return SVPlayer.Instance.GetInventory("currency"); } }
-
-		// A finger's tap on what the UI camera shows of the object's collider.
-		static void Touch(GameObject go)
-		{
-			Vector3 p = UICamera.mainCamera.WorldToScreenPoint(go.GetComponent<Collider>().bounds.center);
-			Input.Tap(p.x, p.y);
-			GameWorld.Frames(3);
-		}
-
-		static T Open<T>() where T : Component
-		{
-			return SVUIManager.Instance.GetOpenDialogByType<T>();
-		}
-
 		// The page that the store shows, once its panel has come to rest, and the codes of its cards.
 		static string ShownPage(IAPv2Dialog store, out string[] cards)
 		{
@@ -40,7 +26,7 @@ namespace Game.Tests
 		{
 			GameWorld.Start();
 			int cash = Currency.GetCount("cash");
-			Touch(SVUIManager.Instance.CurrentHud.transform.Find("Cash/btn-buy").gameObject);
+			Press(SVUIManager.Instance.CurrentHud, "Cash/btn-buy");
 			IAPv2Dialog store = Open<IAPv2Dialog>();
 			string[] cards;
 			Assert.Equal("Cash", ShownPage(store, out cards));
@@ -48,17 +34,17 @@ namespace Game.Tests
 			Assert.Equal("cash_icon", store.bannerIcon.spriteName);
 
 			// The arrows step to the coins' page and back.
-			Touch(store.leftNavigateButton.gameObject);
+			Press(store.leftNavigateButton.gameObject);
 			Assert.Equal("Coins", ShownPage(store, out cards));
 			Assert.Equal(new[] { "coins_pack_1", "coins_pack_2" }, cards);
 			Assert.False(store.leftNavigateButton.gameObject.activeSelf);
-			Touch(store.rightNavigateButton.gameObject);
+			Press(store.rightNavigateButton.gameObject);
 			Assert.Equal("Cash", ShownPage(store, out cards));
 
 			// A card's purchase: the store closes and billing refuses it; nothing is paid out.
 			InAppPurchaseCell card = store.GetComponentsInChildren<InAppPurchaseCell>().First(c => c.Code == "cash_pack_2");
 			Assert.Equal("$4.99", card.priceLabel.text);
-			Touch(card.purchaseButton.gameObject);
+			Press(card.purchaseButton.gameObject);
 			GameWorld.Frames(10);
 			Assert.Null(Open<IAPv2Dialog>());
 			SVGenericMultifunctionDialog refused = Open<SVGenericMultifunctionDialog>();
@@ -86,8 +72,8 @@ namespace Game.Tests
 		// A tap on the task's pick, then on its pay prompt's pay button.
 		static void TapPickAndPay(FastFinish task)
 		{
-			Touch(task.Pick.gameObject);
-			Touch(UIHelper.FindInChildren(Object.FindObjectOfType<PickWindow>().gameObject, "btn-action"));
+			Press(task.Pick.gameObject);
+			Press(UIHelper.FindInChildren(Object.FindObjectOfType<PickWindow>().gameObject, "btn-action"));
 		}
 
 		[Fact]
@@ -103,13 +89,13 @@ namespace Game.Tests
 
 			// Given up: the dialog closes, nothing is paid.
 			TapPickAndPay(task);
-			Touch(Open<OutOfCurrencyDialog>().transform.Find("btn-close").gameObject);
+			Press(Open<OutOfCurrencyDialog>(), "btn-close");
 			Assert.False(SVUIManager.Instance.AnyOpenDialogs());
 
 			// To the store: its cash page opens; the task runs on.
 			GameWorld.Frames(2);
 			TapPickAndPay(task);
-			Touch(Open<OutOfCurrencyDialog>().StoreButton.gameObject);
+			Press(Open<OutOfCurrencyDialog>().StoreButton.gameObject);
 			Assert.Null(Open<OutOfCurrencyDialog>());
 			string[] cards;
 			Assert.Equal("Cash", ShownPage(Open<IAPv2Dialog>(), out cards));

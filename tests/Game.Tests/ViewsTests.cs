@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using UnityEngine;
 using Xunit;
+using static Game.Tests.Player;
 
 namespace Game.Tests
 {
@@ -8,21 +9,11 @@ namespace Game.Tests
 	// pay prompt, and the generic dialogs, each reached from the start as a player reaches it.
 	public class ViewsTests
 	{
-		static SVInventory Currency { get { return SVPlayer.Instance.GetInventory("currency"); } }
-
 		static SVInventory Doobers { get { return SVPlayer.Instance.GetInventory("doobers"); } }
 
 		static int Shown(string resource)
 		{
 			return SVUIManager.Instance.CurrentHud.GetHudDisplayForResourceName(resource).Amount;
-		}
-
-		// A finger's tap on what the UI camera shows of the object's collider.
-		static void Touch(GameObject go)
-		{
-			Vector3 p = UICamera.mainCamera.WorldToScreenPoint(go.GetComponent<Collider>().bounds.center);
-			Input.Tap(p.x, p.y);
-			GameWorld.Frames(2);
 		}
 
 		[Fact]
@@ -46,7 +37,7 @@ namespace Game.Tests
 			Assert.True(unknown == null);
 			Assert.Equal(0, Doobers.GetCount("no_such_item"));
 
-			Touch(coins);
+			Press(coins);
 			GameWorld.Frames(30);
 			Assert.Equal(coinsBefore + 25, Currency.GetCount("coins"));
 			Assert.Equal(coinsBefore + 25, Shown("coins"));
@@ -79,7 +70,7 @@ namespace Game.Tests
 			GameWorld.Frames(1);
 			Assert.Equal("VisitHud(Clone)", SVUIManager.Instance.CurrentHud.name);
 			Assert.True(farmHud == null);
-			Touch(HUD.getHUDElementByName("btn-home"));
+			Press(HUD.getHUDElementByName("btn-home"));
 			GameWorld.Frames(1);
 			Assert.Same(PlayState.Instance, states.CurrentState());
 			Assert.Equal("Hud(Clone)", SVUIManager.Instance.CurrentHud.name);
@@ -92,7 +83,7 @@ namespace Game.Tests
 			GameWorld.Frames(1);
 			SVHud back = SVUIManager.Instance.CurrentHud;
 			Assert.Equal("Hud(Clone)", back.name);
-			Touch(HUD.getHUDElementByName("btn-market"));
+			Press(HUD.getHUDElementByName("btn-market"));
 			Assert.True(SVUIManager.isDialogOpen("Market"));
 			Assert.Same(MarketState.Instance, states.CurrentState());
 			Assert.Same(back, SVUIManager.Instance.CurrentHud);
@@ -120,11 +111,11 @@ namespace Game.Tests
 			// Taps the pick and then the prompt's pay button; the prompt's cost label, read between.
 			public string TapPickAndPay()
 			{
-				Touch(FastFinish.Pick.gameObject);
+				Press(FastFinish.Pick.gameObject);
 				Assert.Null(FastFinish.Pick);
 				PickWindow window = Object.FindObjectOfType<PickWindow>();
 				string cost = UIHelper.FindInChildren(window.gameObject, "lbl-FinishForY").GetComponent<UILabel>().text;
-				Touch(UIHelper.FindInChildren(window.gameObject, "btn-action"));
+				Press(UIHelper.FindInChildren(window.gameObject, "btn-action"));
 				Assert.Null(Object.FindObjectOfType<PickWindow>());
 				return cost;
 			}
@@ -173,7 +164,7 @@ namespace Game.Tests
 			task.TapPickAndPay();
 			SpendConfirmDialog confirm = SVUIManager.Instance.GetOpenDialogByType<SpendConfirmDialog>();
 			Assert.Equal(5, Currency.GetCount("cash"));
-			Touch(UIHelper.FindInChildren(confirm.gameObject, "btn-cancel"));
+			Press(confirm, "btn-cancel");
 			Assert.False(SVUIManager.Instance.AnyOpenDialogs());
 			Assert.False(task.Finished);
 			Assert.Equal(5, Currency.GetCount("cash"));
@@ -182,7 +173,7 @@ namespace Game.Tests
 			GameWorld.Frames(2);
 			task.TapPickAndPay();
 			confirm = SVUIManager.Instance.GetOpenDialogByType<SpendConfirmDialog>();
-			Touch(UIHelper.FindInChildren(confirm.gameObject, "btn-confirm"));
+			Press(confirm, "btn-confirm");
 			Assert.True(task.Finished);
 			Assert.Equal(3, Currency.GetCount("cash"));
 		}
@@ -200,7 +191,7 @@ namespace Game.Tests
 			SVGenericDialog dialog = SVUIManager.Instance.GetOpenDialogByType<SVGenericDialog>();
 			Assert.Equal("Hello", dialog.BodyLabel.text);
 			Assert.False(done);
-			Touch(dialog.Button.gameObject);
+			Press(dialog.Button.gameObject);
 			GameWorld.Frames(3);
 			Assert.True(done);
 			Assert.False(SVUIManager.Instance.AnyOpenDialogs());
@@ -217,11 +208,14 @@ namespace Game.Tests
 			dialog.SetButtonCallbacks(() => pressed.Add(0), () => pressed.Add(1));
 			Assert.True(dialog.Buttons[1].gameObject.activeSelf);
 			Assert.False(dialog.Buttons[2].gameObject.activeSelf);
+			// Waiting, it hides its buttons: a tap where one stood presses nothing.
 			dialog.SwitchToWaiting();
-			Touch(dialog.Buttons[0].gameObject);
+			Vector3 p = OnScreen(dialog.Buttons[0]);
+			Input.Tap(p.x, p.y);
+			GameWorld.Frames(2);
 			Assert.Empty(pressed);
 			dialog.SwitchToReady();
-			Touch(dialog.Buttons[0].gameObject);
+			Press(dialog.Buttons[0].gameObject);
 			Assert.Equal(new[] { 0 }, pressed);
 			Assert.True(SVUIManager.Instance.AnyOpenDialogs());
 
