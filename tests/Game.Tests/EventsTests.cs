@@ -98,10 +98,10 @@ namespace Game.Tests
 			Tap(plot);
 			CropSeedCell seed = SeedDragController.Instance.SeedWindow.GetComponentsInChildren<CropSeedCell>().First(c => c._protoCrop.id == "crop_wheat");
 			Drag(OnScreen(seed._cellModel), OnScreen(plot.transform.position));
-			Assert.True(GameWorld.RunFor(10, () => crop.CurrentState == GenericCropState.Grown));
+			Assert.True(GameWorld.RunFor(10, () => crop.CurrentState == GenericCropState.Grown, backToBack: true));
 			Tap(plot);
 			Drag(OnScreen(SeedDragController.Instance.HarvestWindow.GetComponentInChildren<CropHarvestTool>()), OnScreen(plot.transform.position));
-			Assert.True(GameWorld.RunFor(10, () => FarmStorageManager.Instance.GetItemCount(FarmStorageType.Silo, "wheat") > wheat));
+			Assert.True(GameWorld.RunFor(10, () => FarmStorageManager.Instance.GetItemCount(FarmStorageType.Silo, "wheat") > wheat, backToBack: true));
 		}
 
 		[Fact]
@@ -133,17 +133,17 @@ namespace Game.Tests
 			Assert.Equal(HirableForagerState.Searching, forager.State);
 
 			// What it found is gathered for coins (half the berries' sea price), then collected.
-			Assert.True(GameWorld.RunFor(15, () => forager.State == HirableForagerState.SearchComplete));
+			Assert.True(GameWorld.RunFor(15, () => forager.State == HirableForagerState.SearchComplete, backToBack: true));
 			Tap(forager, "Touch");
 			HirableForagerGatherOption gather = Shown<HirableForagerDialog>().GatherOptions[0];
 			int coins = Currency.GetCount("coins");
 			Click(Shown<HirableForagerDialog>(), "Gather0/Button");
 			Assert.Equal(HirableForagerState.Gathering, forager.State);
 			Assert.Equal(coins - gather.Cost, Currency.GetCount("coins"));
-			Assert.True(GameWorld.RunFor(15, () => forager.State == HirableForagerState.GatherComplete));
+			Assert.True(GameWorld.RunFor(15, () => forager.State == HirableForagerState.GatherComplete, backToBack: true));
 			Tap(forager, "Touch");
 			Assert.Equal(HirableForagerState.Cooldown, forager.State);
-			Assert.True(GameWorld.RunFor(10, () => Currency.GetCount("berries") == gather.Quantity));
+			Assert.True(GameWorld.RunFor(10, () => Currency.GetCount("berries") == gather.Quantity, backToBack: true));
 		}
 	
 
@@ -154,7 +154,7 @@ namespace Game.Tests
 		static void CollectRound(WeeklyChallengeEventV2BuildingViewModel building)
 		{
 			Tap(building, "Touch");
-			Assert.True(GameWorld.RunFor(3, () => Shown<WeeklyChallengeEventV2_RatingsRewardViewModel>() != null));
+			Assert.True(GameWorld.RunFor(3, () => Shown<WeeklyChallengeEventV2_RatingsRewardViewModel>() != null, backToBack: true));
 			Click(Shown<WeeklyChallengeEventV2_RatingsRewardViewModel>(), WeeklyChallengeEventV2Manager.GetCurrentContext().getTierAttained() >= 0 ? "CollectButton" : "Scrim");
 		}
 
@@ -165,7 +165,7 @@ namespace Game.Tests
 		{
 			GameWorld.Start();
 			GameObject plot = BuyPlot(new Vector3(10f, 0f, 4f));
-			Assert.True(GameWorld.RunFor(15, () => EventState(Weekly) == "WeeklyChallengeEventV2ActiveForMeState"));
+			Assert.True(GameWorld.RunFor(15, () => EventState(Weekly) == "WeeklyChallengeEventV2ActiveForMeState", backToBack: true));
 
 			// The challenge's sign opens its intro card, whose button starts it.
 			WeeklyChallengeEventV2BuildingViewModel building = Shown<WeeklyChallengeEventV2BuildingViewModel>();
@@ -173,29 +173,29 @@ namespace Game.Tests
 			Click(Shown<WeeklyChallengeEventV2_IntroMOTDViewModel>(), "StartButton");
 			Assert.True(EventV2Manager.Instance.IsEventActiveForMe(Weekly));
 
-			// A round with time left to play (one that ended meanwhile is collected, empty).
+			// A round with time left for a harvest (one that ends first is collected, empty).
 			WeeklyChallengeEventV2Manager.EventContext challenge = WeeklyChallengeEventV2Manager.GetCurrentContext();
-			Assert.True(GameWorld.RunFor(30, () =>
+			Assert.True(GameWorld.RunFor(20, () =>
 			{
 				if (EventState(Weekly) == "WeeklyChallengeEventV2RewardState")
 				{
 					CollectRound(building);
 				}
-				return EventState(Weekly) == "WeeklyChallengeEventV2ActiveState" && challenge.ChallengeEndTimestamp - SVTime.CurrentUnix() >= 12;
-			}));
+				return EventState(Weekly) == "WeeklyChallengeEventV2ActiveState" && challenge.ChallengeEndTimestamp - SVTime.CurrentUnix() >= 7;
+			}, backToBack: true));
 			Assert.Equal(new[] { 5, 10, 15 }, challenge.GetRewardThresholdFromSaveData);
 
 			// While the round runs its building pays nothing; a wheat harvest brings 5 points.
 			Tap(building, "Touch");
 			Assert.Null(Shown<WeeklyChallengeEventV2_RatingsRewardViewModel>());
 			HarvestWheat(plot);
-			Assert.True(GameWorld.RunFor(5, () => Currency.GetCount("wc_points") == 5));
+			Assert.True(GameWorld.RunFor(5, () => Currency.GetCount("wc_points") == 5, backToBack: true));
 			Assert.Equal(0, challenge.getTierAttained());
 
 			// The round over, its first tier's reward, a hero, is collected; the points are spent,
 			// and the hero comes to live in the hero house.
 			Assert.Null(HeroManager.Instance.GetHero("hero_gardener"));
-			Assert.True(GameWorld.RunFor(20, () => EventState(Weekly) == "WeeklyChallengeEventV2RewardState"));
+			Assert.True(GameWorld.RunFor(10, () => EventState(Weekly) == "WeeklyChallengeEventV2RewardState", backToBack: true));
 			CollectRound(building);
 			Assert.Equal(0, Currency.GetCount("wc_points"));
 			Assert.NotEqual("WeeklyChallengeEventV2RewardState", EventState(Weekly));
@@ -216,7 +216,7 @@ namespace Game.Tests
 		{
 			GameWorld.Start();
 			const string id = "Connect4_1";
-			Assert.True(GameWorld.RunFor(15, () => EventState(id) == "Connect4EventV2ActiveForAllState"));
+			Assert.True(GameWorld.RunFor(15, () => EventState(id) == "Connect4EventV2ActiveForAllState", backToBack: true));
 			Connect4EventV2_OrderBoardBuildingViewModel building = Shown<Connect4EventV2_OrderBoardBuildingViewModel>();
 			Tap(building, "IntroSign");
 			Click(Shown<Connect4EventV2_IntroMOTDViewModel>(), "StartButton");
@@ -238,7 +238,7 @@ namespace Game.Tests
 			Click(offers[0], "SellButton");
 			Click(offers[1], "SellButton");
 			Assert.Equal(0, Currency.GetCount("berries") + Currency.GetCount("twine"));
-			Assert.True(GameWorld.RunFor(10, () => Currency.GetCount("c4_points") == 25 && Currency.GetCount("c4_chest") == 1));
+			Assert.True(GameWorld.RunFor(10, () => Currency.GetCount("c4_points") == 25 && Currency.GetCount("c4_chest") == 1, backToBack: true));
 			Assert.Equal(coins + 4, Currency.GetCount("coins"));
 			Assert.False(offers[2].isOfferComplete);
 		}
@@ -255,11 +255,11 @@ namespace Game.Tests
 			// The HUD's event board button takes the camera to the board and opens the pool's goal
 			// event, once: pressed again, no second dialog opens.
 			GameObject button = HUD.getHUDElementByName("btn-eventboard/Button");
-			Assert.True(GameWorld.RunFor(5, () => button.activeInHierarchy));
+			Assert.True(GameWorld.RunFor(5, () => button.activeInHierarchy, backToBack: true));
 			Press(button);
-			Assert.True(GameWorld.RunFor(5, () => Shown<EventBoardEventViewModel>() != null));
+			Assert.True(GameWorld.RunFor(5, () => Shown<EventBoardEventViewModel>() != null, backToBack: true));
 			Press(button);
-			GameWorld.RunFor(3);
+			GameWorld.Frames(90);
 			EventBoardEventViewModel board = Shown<EventBoardEventViewModel>();
 			Assert.Single(UnityEngine.Object.FindObjectsOfType<EventBoardEventViewModel>());
 			Assert.Equal("eb_pool_1", board.EventBoardEventPool.Data.id);
@@ -270,7 +270,7 @@ namespace Game.Tests
 			HarvestWheat(plot);
 			Assert.Equal(1, EventBoardManager.Instance.CurrentEvent.CurrentMilestoneIndex);
 			Assert.NotNull(Shown<TwoIconToasterViewModel>());
-			Assert.True(GameWorld.RunFor(10, () => Currency.GetCount("berries") == 2));
+			Assert.True(GameWorld.RunFor(10, () => Currency.GetCount("berries") == 2, backToBack: true));
 			Assert.Equal("berries", EventBoardManager.Instance.CurrentEvent.GetMilestoneRewardID(0));
 		}
 	
@@ -283,27 +283,27 @@ namespace Game.Tests
 			GameWorld.Start();
 			const string id = "Leaderboard_1";
 			GameObject plot = BuyPlot(new Vector3(10f, 0f, 4f));
-			Assert.True(GameWorld.RunFor(20, () => EventState(id) == "LeaderboardEventV2CoolDownState"));
+			Assert.True(GameWorld.RunFor(20, () => EventState(id) == "LeaderboardEventV2CoolDownState", backToBack: true));
 
 			// The intro card starts the stage (its intro quest, then play); while it runs the card
 			// is not offered again.
 			LeaderboardEventV2_BuildingViewModel building = Shown<LeaderboardEventV2_BuildingViewModel>();
 			Tap(building, "IntroSign");
 			Click(Shown<LeaderboardEventV2_IntroMOTDViewModel>(), "StartButton");
-			Assert.True(GameWorld.RunFor(5, () => EventState(id) == "LeaderboardEventV2ActiveState"));
+			Assert.True(GameWorld.RunFor(5, () => EventState(id) == "LeaderboardEventV2ActiveState", backToBack: true));
 			Tap(building, "IntroSign");
 			Assert.Null(Shown<LeaderboardEventV2_IntroMOTDViewModel>());
 
 			// The harvest's 5 points are the player's score on the stage's board, first of one.
 			LeaderboardEventV2Manager.EventContext stage = (LeaderboardEventV2Manager.EventContext)EventV2Manager.Instance.GetEventContext(id);
 			HarvestWheat(plot);
-			Assert.True(GameWorld.RunFor(5, () => stage.CurrentStageData.score == 5));
+			Assert.True(GameWorld.RunFor(5, () => stage.CurrentStageData.score == 5, backToBack: true));
 
 			// The stage over, its reward dialog pays the top tier's 40 coins.
-			Assert.True(GameWorld.RunFor(40, () => Shown<LeaderboardEventV2_RewardDialogViewModel>() != null));
+			Assert.True(GameWorld.RunFor(15, () => Shown<LeaderboardEventV2_RewardDialogViewModel>() != null, backToBack: true));
 			int coins = Currency.GetCount("coins");
 			Click(Shown<LeaderboardEventV2_RewardDialogViewModel>(), "CollectButton");
-			Assert.True(GameWorld.RunFor(10, () => Currency.GetCount("coins") == coins + 40));
+			Assert.True(GameWorld.RunFor(10, () => Currency.GetCount("coins") == coins + 40, backToBack: true));
 			Assert.True(stage.StageData(0).isRewarded);
 		}
 	
@@ -326,7 +326,7 @@ namespace Game.Tests
 			Click(join, "btn-search");
 			Click(join.GetComponentsInChildren<BeachClubInfoCell>().Single(), "btn-view");
 			Click(Shown<BeachClubInfoContents>(), "btn-join");
-			Assert.True(GameWorld.RunFor(5, () => AllianceManager.CurrentAlliance != null));
+			Assert.True(GameWorld.RunFor(5, () => AllianceManager.CurrentAlliance != null, backToBack: true));
 			SVUIManager.Instance.CloseAllDialogs();
 			GameWorld.Frames(10);
 		}
@@ -347,11 +347,11 @@ namespace Game.Tests
 
 			// In a club, the club's cruise is there; a tap on the ship brings it in.
 			JoinClub();
-			Assert.True(GameWorld.RunFor(15, () => cruise.GetState() is CruiseShipIntroState));
+			Assert.True(GameWorld.RunFor(15, () => cruise.GetState() is CruiseShipIntroState, backToBack: true));
 			Tap(dock, "Ship");
-			Assert.True(GameWorld.RunFor(20, () => cruise.GetState() is CruiseShipActiveState));
-			// An excursion with time left to play (one about to end is waited out).
-			Assert.True(GameWorld.RunFor(35, () => cruise.GetActiveSubStateName() == "PlayState" && cruise.MyContext.CurrentCruise.ExcursionTimeRemaining >= 12));
+			Assert.True(GameWorld.RunFor(20, () => cruise.GetState() is CruiseShipActiveState, backToBack: true));
+			// Its excursion, as long as the cruise, under way.
+			Assert.True(GameWorld.RunFor(20, () => cruise.GetActiveSubStateName() == "PlayState", backToBack: true));
 
 			// The order board lists the excursion's orders; the first is claimed and its visitor
 			// comes ashore.
@@ -360,7 +360,7 @@ namespace Game.Tests
 			Assert.Equal(CruiseShips.OrdersPerExcursion, board.GetOrders.Count);
 			Click(board.GetComponentsInChildren<CruiseShipOrderCellViewModel>()[0], "Select");
 			Click(board.GetComponentInChildren<CruiseShipUpdateableOrderViewModel>(), "ClaimButton");
-			Assert.True(GameWorld.RunFor(5, () => Shown<VisitorGameboardViewModel>() != null));
+			Assert.True(GameWorld.RunFor(5, () => Shown<VisitorGameboardViewModel>() != null, backToBack: true));
 			VisitorSlotModel slot = cruise.MyContext.Slots.Single(s => s.State == VisitorSlotModel.VisitorSlotState.ACTIVE);
 
 			// The visitor's request: refused without the goods; with them (the test gives what the
@@ -376,7 +376,7 @@ namespace Game.Tests
 			}
 			long score = cruise.MyContext.CurrentCruise.GuildScore;
 			Click(request, "FulfillButton");
-			Assert.True(GameWorld.RunFor(5, () => cruise.MyContext.OrdersFulfilledThisExcursion == 1));
+			Assert.True(GameWorld.RunFor(5, () => cruise.MyContext.OrdersFulfilledThisExcursion == 1, backToBack: true));
 			Assert.All(goods, task => Assert.Equal(0, Currency.GetCount(task.ItemId)));
 			Assert.True(cruise.MyContext.CurrentCruise.GuildScore > score);
 			Assert.Null(Shown<VisitorGameboardViewModel>());
@@ -410,18 +410,18 @@ namespace Game.Tests
 
 			// Goods the web farm sends arrive, and the player is told.
 			BackForty.Post(BackForty.MobileFarm, me, "berries", 3);
-			Assert.True(GameWorld.RunFor(10, () => Shown<BackFortyGoodsWaitingDialog>() != null));
+			Assert.True(GameWorld.RunFor(10, () => Shown<BackFortyGoodsWaitingDialog>() != null, backToBack: true));
 			Assert.Equal(7, Currency.GetCount("berries"));
 			SVUIManager.Instance.CloseAllDialogs();
 
 			// More than the barn holds waits (its dialog says so), and is sold from there.
 			BackForty.Post(BackForty.MobileFarm, me, "berries", 100);
-			Assert.True(GameWorld.RunFor(10, () => Shown<BackFortyInventoryFullDialog>() != null));
+			Assert.True(GameWorld.RunFor(10, () => Shown<BackFortyInventoryFullDialog>() != null, backToBack: true));
 			Assert.Equal(7, Currency.GetCount("berries"));
 			Assert.True(BackFortyManager.Instance.HasWaitingGoods());
 			int coins = Currency.GetCount("coins");
 			Click(Shown<BackFortyInventoryFullDialog>(), "SellButton");
-			Assert.True(GameWorld.RunFor(5, () => Currency.GetCount("coins") == coins + 300));
+			Assert.True(GameWorld.RunFor(5, () => Currency.GetCount("coins") == coins + 300, backToBack: true));
 			Assert.False(BackFortyManager.Instance.HasWaitingGoods());
 		}
 	
@@ -434,7 +434,7 @@ namespace Game.Tests
 			GameWorld.Start();
 			const string id = "CoopEvent_1";
 			GameObject plot = BuyPlot(new Vector3(10f, 0f, 4f));
-			Assert.True(GameWorld.RunFor(12, () => EventV2Manager.Instance.IsEventActiveForAll(id)));
+			Assert.True(GameWorld.RunFor(12, () => EventV2Manager.Instance.IsEventActiveForAll(id), backToBack: true));
 			Assert.False(EventV2Manager.Instance.IsEventActiveForMe(id));
 
 			// In a club the event is the player's; a harvest's 5 points reach the challenge's goal,
@@ -443,8 +443,8 @@ namespace Game.Tests
 			Assert.True(EventV2Manager.Instance.IsEventActiveForMe(id));
 			int coins = Currency.GetCount("coins");
 			HarvestWheat(plot);
-			Assert.True(GameWorld.RunFor(5, () => Currency.GetCount("coop_points") == 5));
-			Assert.True(GameWorld.RunFor(5, () => Currency.GetCount("coins") >= coins + 30));
+			Assert.True(GameWorld.RunFor(5, () => Currency.GetCount("coop_points") == 5, backToBack: true));
+			Assert.True(GameWorld.RunFor(5, () => Currency.GetCount("coins") >= coins + 30, backToBack: true));
 		}
 
 		[Fact]
@@ -454,7 +454,7 @@ namespace Game.Tests
 		{
 			GameWorld.Start();
 			CraftingEventV2Manager.EventContext crafting = (CraftingEventV2Manager.EventContext)EventV2Manager.Instance.GetEventContext("CraftingEvent_1");
-			Assert.True(GameWorld.RunFor(20, () => SVQuestManager.isQuestStarted("craft_phase_1_quest")));
+			Assert.True(GameWorld.RunFor(20, () => SVQuestManager.isQuestStarted("craft_phase_1_quest"), backToBack: true));
 
 			// The first phase: a chicken feed from the feed mill (the test gives a harvest's wheat).
 			Press(HUD.getHUDElementByName("btn-market"));
@@ -467,14 +467,14 @@ namespace Game.Tests
 			MillRecipeCell recipe = MillRecipeDragController.Instance.SeedWindow.GetComponentsInChildren<MillRecipeCell>().First(c => c.LootItem == "chicken_feed");
 			Drag(OnScreen(recipe.GetComponentInChildren<CritterHabitatFeedTool>()), OnScreen(mill.transform.position));
 			MillStage stage = mill.GetComponent<MillStage>();
-			Assert.True(GameWorld.RunFor(10, () => stage.CurrentState == MillStageState.Done));
+			Assert.True(GameWorld.RunFor(10, () => stage.CurrentState == MillStageState.Done, backToBack: true));
 			int coins = Currency.GetCount("coins");
 			Tap(mill);
 
 			// Its quest complete, the phase pays 25 coins; the second phase waits behind its gate.
-			Assert.True(GameWorld.RunFor(15, () => crafting.PhaseIndex == 1));
-			Assert.True(GameWorld.RunFor(5, () => Currency.GetCount("coins") >= coins + 25));
-			GameWorld.RunFor(10);
+			Assert.True(GameWorld.RunFor(15, () => crafting.PhaseIndex == 1, backToBack: true));
+			Assert.True(GameWorld.RunFor(5, () => Currency.GetCount("coins") >= coins + 25, backToBack: true));
+			GameWorld.Frames(300);
 			Assert.False(SVQuestManager.isQuestStarted("craft_phase_2_quest"));
 		}
 	

@@ -67,15 +67,16 @@ namespace Game.Tests
 		}
 
 		// The game's timers read the wall clock, as on a device: runs frames, a frame's step apart, for
-		// that many real seconds, or until done answers true.
-		public static bool RunFor(double seconds, Func<bool> done = null)
+		// that many real seconds, or until done answers true. backToBack runs them with no pause, so the
+		// engine's clock (Time.time: periodic ticks, tweens, doobers in flight) runs ahead of the wall clock.
+		public static bool RunFor(double seconds, Func<bool> done = null, bool backToBack = false)
 		{
 			System.Diagnostics.Stopwatch clock = System.Diagnostics.Stopwatch.StartNew();
 			while (clock.Elapsed.TotalSeconds < seconds)
 			{
 				HostLoop.RunFrame();
 				if (done != null && done()) return true;
-				System.Threading.Thread.Sleep(33);
+				if (!backToBack) System.Threading.Thread.Sleep(33);
 			}
 			return done == null || done();
 		}

@@ -64,7 +64,7 @@ def intro_motd(motd_id, event_id, prefab, state):
 
 
 RECORDS += [
-    # The weekly challenge: 20-second rounds with 2 seconds between them; each wheat harvest in a
+    # The weekly challenge: 8-second rounds with 1 second between them; each wheat harvest in a
     # round gives 5 points; the round's tiers (5, 10, 15 points) each pay their reward card when
     # the round is collected at the challenge's building: the first a hero (who comes to live in
     # the hero house), then coins.
@@ -76,8 +76,8 @@ RECORDS += [
                         "filterExpression": active_for_me("WeeklyChallenge_1")}]),
     record("WeeklyChallenge_1", "ProtoWeeklyChallengeEventV2", startTimestamp=START,
            endTimestamp=END, levelUnlock=1, experiment="exp_weekly_challenge",
-           RewardDialog="WeeklyChallengeRewardDialog", challengeTimeSeconds=20,
-           coolDownTimeSeconds=2, eventPointsItemId="wc_points", numSlotsPerTier=1,
+           RewardDialog="WeeklyChallengeRewardDialog", challengeTimeSeconds=8,
+           coolDownTimeSeconds=1, eventPointsItemId="wc_points", numSlotsPerTier=1,
            challengeIcon="icon_wc_points",
            thresholds=[{"tierBaseValue": 5, "tierMultipliers": [1, 2, 3],
                         "prevProgressPercentSubtract": 0, "prevProgressPercentMultiplier": 0,
@@ -138,9 +138,9 @@ RECORDS += [
                           "param1": "Connect4_1", "usePrefabPosition": True}]),
 ]
 
-# The leaderboard event's stage ends 20 seconds after its intro quest starts (when the player
+# The leaderboard event's stage ends 8 seconds after its intro quest starts (when the player
 # starts the stage); before that its end lies at the event's end.
-LB_STAGE_END = ("'lb_stage_1_intro 1 isQuestStarted () 'lb_stage_1_intro 1 getQuestStartTime () 20 + "
+LB_STAGE_END = ("'lb_stage_1_intro 1 isQuestStarted () 'lb_stage_1_intro 1 getQuestStartTime () 8 + "
                 "%d 3 if ()" % END)
 
 RECORDS += [
@@ -220,10 +220,10 @@ RECORDS += [
 ]
 
 STRINGS.update({
-    # The cruise ship: open from level 1 (to a club's members); its excursions last ten minutes
-    # with 10 seconds between them and 2 seconds to prepare; the cruise server is asked every 5 s.
+    # The cruise ship: open from level 1 (to a club's members); its one excursion lasts the whole
+    # cruise, less 10 seconds at its end (2 to prepare); the cruise server is asked every 5 s.
     "CruiseShipUnlockLevel": "1",
-    "CruiseShipExcursionPeriodSeconds": "600",
+    "CruiseShipExcursionPeriodSeconds": str(END - START),
     "CruiseShipExcursionCooldownSeconds": "10",
     "CruiseShipExcursionPrepSeconds": "2",
     "CruiseShipLeaderboardPeriodSeconds": "600",
@@ -243,7 +243,7 @@ RECORDS += [
                       "requestDialogKeys": ["Visitor_Request_1"], "rewardDialogKeys": ["Visitor_Reward_1"]}]),
     record("cruise_1", "ProtoCruiseShip", themeId="cruise_theme_1", startTimestamp=START,
            durationSeconds=END - START, orderCooldownSeconds=5, trashCooldownSeconds=5, personalGoal=1,
-           numExcursion=100000, skipCoolDownCost=1, skipTrashCooldownCost=1, startNumOrderSlots=2,
+           numExcursion=1, skipCoolDownCost=1, skipTrashCooldownCost=1, startNumOrderSlots=2,
            maxNumOrderSlots=2, bonusHappiness=5, mainDialog="CruiseShipOrderboard",
            rewardMilestoneLootIds=["loot_cruise_milestone_1", "loot_cruise_milestone_2",
                                    "loot_cruise_milestone_3"], cruiseIcon="icon_cruise"),
