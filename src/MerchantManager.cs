@@ -33,6 +33,8 @@ public class MerchantManager : MonoBehaviour, IUserBlobCallbacks2
 	private void Start()
 	{
 		SVGameManager.Instance.RegisterComponentForUserBlob(this, null);
+		// The boards filled when their merchants started, before the game (and the player's level) loaded.
+		SVEngineNotifications.GameDidLoad += () => { foreach (MerchantManagerComponent merchant in _merchants.Values) merchant.RefreshOffers(); };
 	}
 
 	private void OnDestroy()

@@ -479,6 +479,28 @@ namespace Game.Tests
 		}
 	
 
+		[Fact]
+		public void TheLighthouseMerchantBuysBerriesAndCountsItsOrders() { GameWorld.Run(Lighthouse); }
+
+		static void Lighthouse()
+		{
+			GameWorld.Start();
+			Currency.Add("berries", 2, "test: what the forager finds");
+			int coins = Currency.GetCount("coins"), xp = Currency.GetCount("xp");
+
+			// A tap on the lighthouse opens its shop, whose one offer is for a berry.
+			Tap(GameObject.Find("Lighthouse"));
+			LighthouseMerchantDialog shop = Shown<LighthouseMerchantDialog>();
+			Assert.Equal("berries", shop.Offers.Single().itemId);
+
+			// Sold: a berry goes for its price (4) and half again in coins, its xp (1) and as much
+			// again; the shipment's orders all done count toward the lighthouse's level.
+			Assert.True(UICamera.Click(shop.SellButtons[0].gameObject));
+			Assert.True(GameWorld.RunFor(5, () => Currency.GetCount("coins") == coins + 6 && Currency.GetCount("xp") == xp + 2, backToBack: true));
+			Assert.Equal(1, Currency.GetCount("berries"));
+			Assert.Equal(1, InventoryHelper.GetFlag(LighthouseMerchantBehavior.OrdersCompletedFlag));
+		}
+
 		// ---- the rules the jobs rest on ----
 
 		[Fact]

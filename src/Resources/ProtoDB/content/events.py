@@ -13,9 +13,10 @@ STRINGS = {
 }
 
 RECORDS = [
-    # Goods that the forager finds and the back forty carries: berries sell at sea for 4 coins.
+    # Goods that the forager finds and the back forty carries: berries sell at sea for 4 coins,
+    # and to a merchant for 4 coins and 1 xp.
     record("berries", "ProtoInventoryItem", icon="icon_berries", levelUnlock=1, showInBarn=True,
-           sellPrice=3, maxSeafaringPrice=4, canSendToBackForty=True),
+           sellPrice=3, maxSeafaringPrice=4, offerPrice=4, offerXp=1, canSendToBackForty=True),
     record("twine", "ProtoInventoryItem", icon="icon_twine", levelUnlock=1, showInBarn=True,
            sellPrice=2, maxSeafaringPrice=3),
 
