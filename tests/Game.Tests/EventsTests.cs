@@ -501,6 +501,27 @@ namespace Game.Tests
 			Assert.Equal(1, InventoryHelper.GetFlag(LighthouseMerchantBehavior.OrdersCompletedFlag));
 		}
 
+		[Fact]
+		public void TheSpeedSeedIntroGrantsFiveSeedsOnce() { GameWorld.Run(SpeedSeeds); }
+
+		static void SpeedSeeds()
+		{
+			GameWorld.Start();
+
+			// The HUD's speed seed button opens the intro; closed, it grants its five seeds.
+			Press(HUD.getHUDElementByName("btn-speedseed"));
+			Click(Shown<SpeedSeedIntroDialog>(), "btn-close");
+			Assert.True(GameWorld.RunFor(5, () => Currency.GetCount("speedseed") == 5, backToBack: true));
+
+			// Pressed again, the intro is not offered again and grants nothing more.
+			SVUIManager.Instance.CloseAllDialogs();
+			Press(HUD.getHUDElementByName("btn-speedseed"));
+			Assert.Null(Shown<SpeedSeedIntroDialog>());
+			GameWorld.Frames(150);
+			Assert.Equal(5, Currency.GetCount("speedseed"));
+		}
+	
+
 		// ---- the rules the jobs rest on ----
 
 		[Fact]

@@ -7,7 +7,7 @@ seed intro grants."""
 
 STRINGS = {
     "GuildExperimentModValue": "10",
-    "GiftingInitialSpeedSeedGrant": "3",
+    "GiftingInitialSpeedSeedGrant": "5",
 }
 
 RECORDS = [
