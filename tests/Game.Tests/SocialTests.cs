@@ -160,7 +160,7 @@ namespace Game.Tests
 			if (Shown<SpeedSeedIntroDialog>() != null)
 			{
 				Tap(Shown<SpeedSeedIntroDialog>(), "btn-close");
-				Assert.True(GameWorld.RunFor(5, () => InventoryHelper.Currency.GetCount("speedseed") > 0, sleep: false));
+				Assert.True(GameWorld.RunFor(5, () => InventoryHelper.Currency.GetCount("speedseed") > 0, backToBack: true));
 				TapHud("btn-speedseed");
 			}
 			SocialCenterDialog center = Shown<SocialCenterDialog>();
@@ -360,7 +360,7 @@ namespace Game.Tests
 				{ "ownerId", "2002" },
 				{ "entity", new Dictionary<string, object> { { "entityType", 0L }, { "item", "speedseed" }, { "quantity", 2L }, { "targetPlayerId", Me }, { "ownerId", "2002" }, { "timestamp", SVTime.CurrentUnix() }, { "tags", new List<object> { "dest_" + Me, "sunshine" } } } }
 			});
-			Assert.True(GameWorld.RunFor(10, () => SocialManager.Instance.AppUserFriends.Count == 2 && SocialGiftManager.Instance.GetEntityCountForDestination(SocialGiftManager.DestinationType.SUNSHINE, false) == 1, sleep: false));
+			Assert.True(GameWorld.RunFor(10, () => SocialManager.Instance.AppUserFriends.Count == 2 && SocialGiftManager.Instance.GetEntityCountForDestination(SocialGiftManager.DestinationType.SUNSHINE, false) == 1, backToBack: true));
 
 			SocialCenterDialog center = OpenSocialCenter("buddies");
 			int seeds = InventoryHelper.Currency.GetCount("speedseed");
@@ -376,7 +376,7 @@ namespace Game.Tests
 			Assert.Equal(seeds + 2, InventoryHelper.Currency.GetCount("speedseed"));
 			Assert.Equal(Me, ((Dictionary<string, object>)MarketService.ItemsOf(new List<string> { "2002" }).Single())["buyerId"]);
 
-			Assert.True(GameWorld.RunFor(3, () => Shown<SendSocialGiftsPanel>() != null, sleep: false));
+			Assert.True(GameWorld.RunFor(3, () => Shown<SendSocialGiftsPanel>() != null, backToBack: true));
 			SendSocialGiftsPanel send = Shown<SendSocialGiftsPanel>();
 			Tap(send, "btn-send");
 			Assert.Empty(MarketService.ItemsOf(new List<string> { "2003" }));
@@ -393,7 +393,7 @@ namespace Game.Tests
 		{
 			GameWorld.Start();
 			Befriend("2002", "Ann", "3", "2003", "Bob", "7");
-			Assert.True(GameWorld.RunFor(10, () => SocialManager.Instance.AppUserFriends.Count == 2, sleep: false));
+			Assert.True(GameWorld.RunFor(10, () => SocialManager.Instance.AppUserFriends.Count == 2, backToBack: true));
 
 			// The welcome wagon's message of the day lists the friends who have just started (Bob is past level 5).
 			Tap(OpenSocialCenter("buddies"), "Contents/Buddies/btn-welcome");
@@ -401,7 +401,7 @@ namespace Game.Tests
 			Assert.Equal(new[] { "Ann's farm" }, card.GetComponentsInChildren<NeighborCell>().Select(cell => cell.Friend.FarmName));
 			Tap(card, "btn-send");
 			Assert.Empty(WelcomeWagonManager.Instance.FriendsToWelcome);
-			Assert.True(GameWorld.RunFor(2, () => Shown<MotdMainDialog>() == null, sleep: false));
+			Assert.True(GameWorld.RunFor(2, () => Shown<MotdMainDialog>() == null, backToBack: true));
 		}
 
 		[Fact]
@@ -411,7 +411,7 @@ namespace Game.Tests
 		{
 			GameWorld.Start();
 			Befriend("2002", "Ann", "3", "2003", "Bob", "7");
-			Assert.True(GameWorld.RunFor(10, () => SocialManager.Instance.AppUserFriends.Count == 2, sleep: false));
+			Assert.True(GameWorld.RunFor(10, () => SocialManager.Instance.AppUserFriends.Count == 2, backToBack: true));
 			// The player's farm holds a plot; Ann's saved game (as her device uploaded it) a mill.
 			GameObject plot = SVEntitiesManager.CreateEntity(SVAssetManager.Load<GameObject>(SVProtoDatabase.GetDataByTypeAndId<IProtoPrefab>("farm_plot").prefab), new Vector3(1, 0, 1));
 			plot.name = "MyPlot";
