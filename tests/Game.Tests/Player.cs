@@ -31,10 +31,12 @@ namespace Game.Tests
 			return UICamera.mainCamera.WorldToScreenPoint(widget.transform.position);
 		}
 
-		// A finger's tap on the farm, where its camera shows the point; then frames run.
+		// A finger's tap on the farm, where its camera shows the point and no widget lies over it; then
+		// frames run.
 		public static void Tap(Vector3 position, int frames = 3)
 		{
 			Vector3 p = OnScreen(position);
+			Assert.False(UICamera.Raycast(p), position + " lies under " + UICamera.hoveredObject?.name);
 			Input.Tap(p.x, p.y);
 			GameWorld.Frames(frames);
 		}
@@ -81,7 +83,7 @@ namespace Game.Tests
 		}
 
 		// A finger's tap on a shown widget, where the UI camera shows its collider: the UI camera's ray
-		// there must hit that widget, not one over it.
+		// there must hit that widget, not one over it, and it lies on the dialog in front (if one is open).
 		public static void Press(GameObject widget, int frames = 3)
 		{
 			Assert.True(widget != null && widget.activeInHierarchy, (widget == null ? "the widget" : widget.name) + " is not shown");
@@ -89,6 +91,16 @@ namespace Game.Tests
 			Assert.True(collider != null, widget.name + " has no collider to touch");
 			Vector3 p = UICamera.mainCamera.WorldToScreenPoint(collider.bounds.center);
 			Assert.True(UICamera.Raycast(p) && UICamera.hoveredObject == widget, widget.name + " is not what the finger touches there");
+			List<SVDialog> open = SVUIManager.Instance.GetOpenDialogsAsList();
+			Transform on = widget.transform;
+			while (on != null && !open.Contains(on.GetComponent<SVDialog>()))
+			{
+				on = on.parent;
+			}
+			// The dialog in front covers the screen behind it; a tutorial's speech bubble without its scrim
+			// covers only itself.
+			SVDialog front = open.LastOrDefault(d => d.transform == on || d.GetComponent<FTUENotifDialog>() == null || (d.dialogScrim != null && d.dialogScrim.activeSelf));
+			Assert.True(front == null || front.transform == on, widget.name + " lies behind " + (front == null ? "" : front.name));
 			Input.Tap(p.x, p.y);
 			GameWorld.Frames(frames);
 		}
@@ -128,6 +140,17 @@ namespace Game.Tests
 		public static void Click(Component root, string path)
 		{
 			Assert.True(Click(Child(root, path)), path + " cannot be tapped");
+		}
+
+		// The open dialogs closed by their close buttons, the one in front first.
+		public static void CloseDialogs()
+		{
+			foreach (SVDialog dialog in Enumerable.Reverse(SVUIManager.Instance.GetOpenDialogsAsList()))
+			{
+				Press(dialog, "btn-close");
+			}
+			GameWorld.Frames(5);
+			Assert.Empty(SVUIManager.Instance.GetOpenDialogsAsList());
 		}
 
 		// The open dialog of the type, or null.

@@ -9,6 +9,7 @@ using Wellezo.Zdk.Services.Common;
 using MarketService = Wellezo.Zdk.Services.Common.Market;
 using Wellezo.Zdk.Services.Graph;
 using Xunit;
+using static Game.Tests.Player;
 
 namespace Game.Tests
 {
@@ -16,53 +17,7 @@ namespace Game.Tests
 	// the welcome wagon, visits and leaderboards. Other players are set up on the in-memory servers.
 	public class SocialTests
 	{
-		// ---- playing: taps on the farm, the HUD and the open views ----
-
-		static T Shown<T>() where T : Component
-		{
-			return UnityEngine.Object.FindObjectsOfType<T>().FirstOrDefault();
-		}
-
-		static GameObject Child(Component root, string path)
-		{
-			Transform found = root.transform.Find(path);
-			Assert.True(found != null, "no " + path + " under " + root.name);
-			return found.gameObject;
-		}
-
-		// A finger's tap on a widget, where the UI camera shows it: on the dialog in front (if one is
-		// open), with no other widget over it.
-		static void Touch(GameObject go)
-		{
-			Vector3 p = UICamera.mainCamera.WorldToScreenPoint(go.GetComponent<Collider>().bounds.center);
-			Assert.True(UICamera.Raycast(p) && UICamera.hoveredObject == go, go.name + " is not what a finger there touches");
-			SVDialog front = SVUIManager.Instance.GetOpenDialogsAsList().LastOrDefault();
-			Assert.True(front == null || go.GetComponentInParent<SVDialog>() == front, go.name + " lies behind " + (front == null ? "" : front.name));
-			Input.Tap(p.x, p.y);
-			GameWorld.Frames(3);
-		}
-
-		// A tap on a button of a view.
-		static void Tap(Component root, string path)
-		{
-			Touch(Child(root, path));
-		}
-
-		// A tap on a button of the HUD.
-		static void TapHud(string button)
-		{
-			Touch(HUD.getHUDElementByName(button));
-			GameWorld.Frames(7);
-		}
-
-		// A finger's tap on an object of the farm, where no widget lies over it.
-		static void TapFarm(string name)
-		{
-			Vector3 p = Camera.main.WorldToScreenPoint(GameObject.Find(name).transform.position);
-			Assert.False(UICamera.Raycast(p), name + " lies under " + UICamera.hoveredObject?.name);
-			Input.Tap(p.x, p.y);
-			GameWorld.Frames(10);
-		}
+		// ---- playing: the answers to the open dialogs ----
 
 		// The open confirmation's body, then a tap on its button: "Yes" (1) or, after the work, "OK" (0).
 		static string Answer(int button)
@@ -70,7 +25,7 @@ namespace Game.Tests
 			SVGenericMultifunctionDialog dialog = Shown<SVGenericMultifunctionDialog>();
 			Assert.NotNull(dialog);
 			string body = dialog.BodyLabel.text;
-			Touch(dialog.Buttons[button].gameObject);
+			Press(dialog.Buttons[button].gameObject);
 			return body;
 		}
 
@@ -79,29 +34,13 @@ namespace Game.Tests
 			SVGenericDialog dialog = Shown<SVGenericDialog>();
 			Assert.NotNull(dialog);
 			string body = dialog.BodyLabel.text;
-			Touch(dialog.Button.gameObject);
+			Press(dialog.Button.gameObject);
 			return body;
-		}
-
-		// The open dialogs closed by their close buttons, the one in front first.
-		static void CloseDialogs()
-		{
-			foreach (SVDialog dialog in Enumerable.Reverse(SVUIManager.Instance.GetOpenDialogsAsList()))
-			{
-				Tap(dialog, "btn-close");
-			}
-			GameWorld.Frames(5);
-			Assert.Empty(SVUIManager.Instance.GetOpenDialogsAsList());
 		}
 
 		static string Me
 		{
 			get { return SVGameManager.PlayerIDString; }
-		}
-
-		static int Coins()
-		{
-			return InventoryHelper.Currency.GetCount("coins");
 		}
 
 		// ---- other players ----
@@ -156,16 +95,16 @@ namespace Game.Tests
 		// seeds' intro, whose close grants the first seeds), on one of its tabs.
 		static SocialCenterDialog OpenSocialCenter(string tab)
 		{
-			TapHud("btn-speedseed");
+			Press(HUD.getHUDElementByName("btn-speedseed"), 10);
 			if (Shown<SpeedSeedIntroDialog>() != null)
 			{
-				Tap(Shown<SpeedSeedIntroDialog>(), "btn-close");
-				Assert.True(GameWorld.RunFor(5, () => InventoryHelper.Currency.GetCount("speedseed") > 0, backToBack: true));
-				TapHud("btn-speedseed");
+				Press(Shown<SpeedSeedIntroDialog>(), "btn-close");
+				Assert.True(GameWorld.RunFor(5, () => Currency.GetCount("speedseed") > 0, backToBack: true));
+				Press(HUD.getHUDElementByName("btn-speedseed"), 10);
 			}
 			SocialCenterDialog center = Shown<SocialCenterDialog>();
 			Assert.NotNull(center);
-			Tap(center, "Tabs/tab-" + tab);
+			Press(center, "Tabs/tab-" + tab);
 			return center;
 		}
 
@@ -176,20 +115,20 @@ namespace Game.Tests
 		{
 			if (Shown<FriendGiftingHUDCard>() != null)
 			{
-				Touch(Shown<FriendGiftingHUDCard>().gameObject);
+				Press(Shown<FriendGiftingHUDCard>().gameObject);
 			}
 			else
 			{
-				TapFarm(AllianceManager.BEACH_CLUB_GO_NAME);
+				Tap(GameObject.Find(AllianceManager.BEACH_CLUB_GO_NAME), 10);
 			}
 			if (Shown<AlliancesIntroDialog>() != null)
 			{
-				Tap(Shown<AlliancesIntroDialog>(), "btn-close");
+				Press(Shown<AlliancesIntroDialog>(), "btn-close");
 			}
 			GameWorld.Frames(30);
 			if (Shown<FriendsConnectDialog>() != null)
 			{
-				Tap(Shown<FriendsConnectDialog>(), "btn-close");
+				Press(Shown<FriendsConnectDialog>(), "btn-close");
 			}
 			return Shown<BeachClubDialog>();
 		}
@@ -204,10 +143,10 @@ namespace Game.Tests
 			GameWorld.Start();
 			Befriend("2002", "Ann", "3", "2003", "Bob", "7");
 			BeachClubDialog manager = OpenClubManager();
-			Tap(manager, "Tabs/tab-create");
+			Press(manager, "Tabs/tab-create");
 			BeachClubCreateContents create = Shown<BeachClubCreateContents>();
 
-			Tap(create, "btn-create");
+			Press(create, "btn-create");
 			Assert.Equal("AllianceCreateTab_NoName", Refusal());
 
 			// A club costs the new game's coins: a coin short (the test takes one away), it is refused.
@@ -215,22 +154,22 @@ namespace Game.Tests
 			int cost = AllianceManager.AllianceCreationCost;
 			int coins = Coins();
 			Assert.True(coins >= cost);
-			InventoryHelper.Currency.Remove("coins", coins - cost + 1, "test");
-			Tap(create, "btn-create");
+			Currency.Remove("coins", coins - cost + 1, "test");
+			Press(create, "btn-create");
 			Assert.Equal("AllianceCreateTab_NotEnoughMoney_Generic", Refusal());
 			Assert.False(AllianceManager.InAlliance);
 
 			// With the coin back, a private club.
-			InventoryHelper.Currency.Add("coins", 1);
-			Tap(create, "btn-privacy");
-			Tap(create, "btn-create");
+			Currency.Add("coins", 1);
+			Press(create, "btn-privacy");
+			Press(create, "btn-create");
 			GameWorld.Frames(30);
 			Assert.Equal("Sunny Club", AllianceManager.CurrentAlliance.Name);
 			Assert.True(AllianceManager.CurrentAlliance.LocalPlayerIsLeader);
 			Assert.Equal(0, Coins());
-			Tap(Shown<AllianceCreationIntroDialog>(), "btn-close");
-			Tap(manager, "Tabs/tab-create");
-			Tap(create, "btn-create");
+			Press(Shown<AllianceCreationIntroDialog>(), "btn-close");
+			Press(manager, "Tabs/tab-create");
+			Press(create, "btn-create");
 			Assert.Equal("AllianceCreateTab_MustLeaveFirst", Refusal());
 			string club = AllianceManager.CurrentAlliance.Id;
 			CloseDialogs();
@@ -238,7 +177,7 @@ namespace Game.Tests
 			// Ann asks to join the private club; the player accepts in the social center's inbox.
 			Assert.Equal("REQUEST_JOIN_CLOSED_GUILD_SUCCEEDED", GuildsV2.PostRequestOrInvite("2002", club, null).Code);
 			OpenSocialCenter("inbox");
-			Tap(Shown<SocialCenterClubRequesterCard>(), "btn-accept");
+			Press(Shown<SocialCenterClubRequesterCard>(), "btn-accept");
 			Answer(1);
 			Assert.Equal(new[] { "MEMBER" }, ServerRoles(club, "2002"));
 			CloseDialogs();
@@ -248,12 +187,12 @@ namespace Game.Tests
 			GameWorld.RunFor(5.5);
 			OpenClubManager();
 			BeachClubMemberInfoCell ann = UnityEngine.Object.FindObjectsOfType<BeachClubMemberInfoCell>().Single(cell => !cell.IsPlayer);
-			Tap(ann, "btn-promote");
+			Press(ann, "btn-promote");
 			Assert.Equal("AllianceManager_Moderator_AddPrivilege", Answer(1));
 			Assert.Equal(new[] { "MEMBER", "LEADER" }, ServerRoles(club, "2002"));
 			Answer(0);
 			ann = UnityEngine.Object.FindObjectsOfType<BeachClubMemberInfoCell>().Single(cell => !cell.IsPlayer);
-			Tap(ann, "btn-kick");
+			Press(ann, "btn-kick");
 			Answer(1);
 			Assert.Null(ServerRoles(club, "2002"));
 			Answer(0);
@@ -261,8 +200,8 @@ namespace Game.Tests
 
 			// Bob is invited from his profile, and takes the invite.
 			OpenSocialCenter("buddies");
-			Tap(UnityEngine.Object.FindObjectsOfType<SocialCenterBuddyCell>().Single(cell => cell.Friend.PlayerID == "2003"), "btn-profile");
-			Tap(Shown<RichProfileDialog>(), "btn-club-invite");
+			Press(UnityEngine.Object.FindObjectsOfType<SocialCenterBuddyCell>().Single(cell => cell.Friend.PlayerID == "2003"), "btn-profile");
+			Press(Shown<RichProfileDialog>(), "btn-club-invite");
 			Answer(1);
 			Assert.Equal("REQUEST_JOIN_INVITE_ACCEPTED", GuildsV2.PostRequestOrInvite("2003", club, null).Code);
 			Assert.Equal(new[] { "MEMBER" }, ServerRoles(club, "2003"));
@@ -271,7 +210,7 @@ namespace Game.Tests
 			// The player leaves; Ann's invite to her own club shows on the club's sign, and the player takes it.
 			OpenClubManager();
 			GameWorld.RunFor(5.5, () => Shown<BeachClubInfoContents>().CurrentState == BeachClubInfoContents.ViewState.Ready);
-			Tap(Shown<BeachClubInfoContents>(), "btn-leave");
+			Press(Shown<BeachClubInfoContents>(), "btn-leave");
 			Answer(1);
 			GameWorld.Frames(30);
 			Assert.False(AllianceManager.InAlliance);
@@ -282,8 +221,8 @@ namespace Game.Tests
 			// The sign's card, made again at most every 3 s of the clock, now for the invite.
 			Assert.True(GameWorld.RunFor(6, () => Shown<FriendGiftingHUDCard>() != null && Shown<FriendGiftingHUDCard>() != before));
 			OpenSocialCenter("inbox");
-			Tap(Shown<SocialCenterClubInviteCard>(), "btn-accept");
-			Tap(Shown<AllianceJoinSuccessDialog>(), "btn-close");
+			Press(Shown<SocialCenterClubInviteCard>(), "btn-accept");
+			Press(Shown<AllianceJoinSuccessDialog>(), "btn-close");
 			Assert.True(GameWorld.RunFor(5, () => AllianceManager.InAlliance));
 			Assert.Equal("Beach Bums", AllianceManager.CurrentAlliance.Name);
 			Assert.Equal(new[] { "MEMBER" }, ServerRoles(annsClub, Me));
@@ -307,26 +246,26 @@ namespace Game.Tests
 
 			BeachClubJoinContents join = OpenClubManager().GetComponentInChildren<BeachClubJoinContents>();
 			Child(join, "SearchInput").GetComponent<UIInput>().value = "Beach";
-			Tap(join, "btn-search");
+			Press(join, "btn-search");
 			BeachClubInfoCell found = join.GetComponentsInChildren<BeachClubInfoCell>().Single();
 			Assert.Equal("Beach Bums", found.AllianceInfo.Name);
-			Tap(found, "btn-view");
-			Tap(Shown<BeachClubInfoContents>(), "btn-join");
+			Press(found, "btn-view");
+			Press(Shown<BeachClubInfoContents>(), "btn-join");
 			GameWorld.Frames(60);
 			Assert.Equal(club, AllianceManager.CurrentAlliance.Id);
 			CloseDialogs();
 
 			// The club chat, from the HUD: a message, and a request for a knight that Ann answers.
-			TapHud("btn-coop");
+			Press(HUD.getHUDElementByName("btn-coop"), 10);
 			BeachClubChatContents chat = Shown<BeachClubChatContents>();
 			Child(chat, "Input").GetComponent<UIInput>().value = "Hello club";
-			Tap(chat, "btn-send");
-			Tap(chat, "btn-request-knight");
+			Press(chat, "btn-send");
+			Press(chat, "btn-request-knight");
 			List<SVConversationMessage> said = AllianceChatManager.ChatConversation.ReceivedMessages;
 			Assert.Equal("Hello club", said.Single(m => m.Meta.GetOrDefault("type", "") == "chat").Text);
 			SVConversationMessage request = said.Last();
 			Assert.Equal("requestHero", request.Meta["type"]);
-			Tap(chat, "btn-request-knight");
+			Press(chat, "btn-request-knight");
 			Assert.Equal(request, AllianceChatManager.ChatConversation.ReceivedMessages.Last());
 
 			// Ann's answer comes in a later second than the request: the knights manager takes only
@@ -363,25 +302,25 @@ namespace Game.Tests
 			Assert.True(GameWorld.RunFor(10, () => SocialManager.Instance.AppUserFriends.Count == 2 && SocialGiftManager.Instance.GetEntityCountForDestination(SocialGiftManager.DestinationType.SUNSHINE, false) == 1, backToBack: true));
 
 			SocialCenterDialog center = OpenSocialCenter("buddies");
-			int seeds = InventoryHelper.Currency.GetCount("speedseed");
+			int seeds = Currency.GetCount("speedseed");
 			Assert.Equal(new[] { "Ann's farm", "Bob's farm" }, Shown<SocialCenterBuddiesContent>().Friends.Where(f => !f.IsSelf).Select(f => f.FriendData.FarmName).OrderBy(n => n));
 			Assert.Equal(3, UnityEngine.Object.FindObjectsOfType<SocialCenterBuddyCell>().Length);
 
 			// Ann's gift waits on the sunshine tab; once taken, the tab turns to sending.
-			Tap(center, "Tabs/tab-sunshine");
+			Press(center, "Tabs/tab-sunshine");
 			FriendCell fromAnn = Shown<SocialReceiveGiftsPanel>().GetComponentsInChildren<FriendCell>().Single();
 			Assert.Equal("Ann's farm", fromAnn.Friend.FarmName);
-			Touch(fromAnn.AcceptButton.gameObject);
+			Press(fromAnn.AcceptButton.gameObject);
 			GameWorld.Frames(2);
-			Assert.Equal(seeds + 2, InventoryHelper.Currency.GetCount("speedseed"));
+			Assert.Equal(seeds + 2, Currency.GetCount("speedseed"));
 			Assert.Equal(Me, ((Dictionary<string, object>)MarketService.ItemsOf(new List<string> { "2002" }).Single())["buyerId"]);
 
 			Assert.True(GameWorld.RunFor(3, () => Shown<SendSocialGiftsPanel>() != null, backToBack: true));
 			SendSocialGiftsPanel send = Shown<SendSocialGiftsPanel>();
-			Tap(send, "btn-send");
+			Press(send, "btn-send");
 			Assert.Empty(MarketService.ItemsOf(new List<string> { "2003" }));
-			Touch(send.GetComponentsInChildren<FriendCell>().Single(cell => cell.Friend.PlayerID == "2003").GiftingCheckBox.gameObject);
-			Tap(send, "btn-send");
+			Press(send.GetComponentsInChildren<FriendCell>().Single(cell => cell.Friend.PlayerID == "2003").GiftingCheckBox.gameObject);
+			Press(send, "btn-send");
 			Dictionary<string, object> toBob = (Dictionary<string, object>)MarketService.ItemsOf(new List<string> { "2003" }).Single();
 			Assert.Equal("speedseed", ((Dictionary<string, object>)toBob["entity"])["item"]);
 		}
@@ -396,10 +335,10 @@ namespace Game.Tests
 			Assert.True(GameWorld.RunFor(10, () => SocialManager.Instance.AppUserFriends.Count == 2, backToBack: true));
 
 			// The welcome wagon's message of the day lists the friends who have just started (Bob is past level 5).
-			Tap(OpenSocialCenter("buddies"), "Contents/Buddies/btn-welcome");
+			Press(OpenSocialCenter("buddies"), "Contents/Buddies/btn-welcome");
 			WelcomeWagonMOTDDialog card = Shown<WelcomeWagonMOTDDialog>();
 			Assert.Equal(new[] { "Ann's farm" }, card.GetComponentsInChildren<NeighborCell>().Select(cell => cell.Friend.FarmName));
-			Tap(card, "btn-send");
+			Press(card, "btn-send");
 			Assert.Empty(WelcomeWagonManager.Instance.FriendsToWelcome);
 			Assert.True(GameWorld.RunFor(2, () => Shown<MotdMainDialog>() == null, backToBack: true));
 		}
@@ -428,13 +367,13 @@ namespace Game.Tests
 
 			// Bob has no saved game: his farm can't be visited and the player stays home.
 			OpenSocialCenter("buddies");
-			Tap(UnityEngine.Object.FindObjectsOfType<SocialCenterBuddyCell>().Single(cell => cell.Friend.PlayerID == "2003"), "btn-visit");
+			Press(UnityEngine.Object.FindObjectsOfType<SocialCenterBuddyCell>().Single(cell => cell.Friend.PlayerID == "2003"), "btn-visit");
 			GameWorld.Frames(5);
 			Assert.False(SVGameManager.VisitMode);
 			CloseDialogs();
 
 			OpenSocialCenter("buddies");
-			Tap(UnityEngine.Object.FindObjectsOfType<SocialCenterBuddyCell>().Single(cell => cell.Friend.PlayerID == "2002"), "btn-visit");
+			Press(UnityEngine.Object.FindObjectsOfType<SocialCenterBuddyCell>().Single(cell => cell.Friend.PlayerID == "2002"), "btn-visit");
 			GameWorld.Frames(5);
 			Assert.True(SVGameManager.VisitMode);
 			Assert.IsType<VisitState>(SVGameStateManager.Instance.CurrentState());
@@ -443,7 +382,7 @@ namespace Game.Tests
 			Assert.Empty(SVEntitiesManager.GetWorldEntitiesByProtoId("farm_plot"));
 
 			// Home again, by the visit HUD's home button.
-			TapHud("btn-home");
+			Press(HUD.getHUDElementByName("btn-home"), 10);
 			GameWorld.Frames(5);
 			Assert.False(SVGameManager.VisitMode);
 			Assert.IsType<PlayState>(SVGameStateManager.Instance.CurrentState());
