@@ -65,11 +65,7 @@ namespace Game.Tests
 		{
 			GameWorld.Start();
 			// A plot, bought in the market, dragged to a free spot and put down.
-			Press(HUD.getHUDElementByName("btn-market"));
-			Press("farm_plot");
-			GameObject plot = EntityPlacementController.Instance.SelectedEntity;
-			Drag(OnScreen(plot.transform.position), OnScreen(new Vector3(2f, 0f, 2f)));
-			Press(GameObject.Find("EntityPlacementUI(Clone)"), "Confirm");
+			GameObject plot = Buy("farm_plot", new Vector3(2f, 0f, 2f));
 
 			// A tap on it shows the seeds and how long each grows; wheat dragged onto it grows 3 s.
 			Tap(plot);

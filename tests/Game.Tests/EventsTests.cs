@@ -4,6 +4,7 @@ using System.Linq;
 using UnityEngine;
 using Wellezo.Zdk.Services.Common;
 using Xunit;
+using static Game.Tests.Player;
 
 namespace Game.Tests
 {
@@ -13,81 +14,9 @@ namespace Game.Tests
 	// events count the wheat a plot (bought, seeded and harvested as the farm's jobs do) gives.
 	public class EventsTests
 	{
-		static SVInventory Currency { get { return SVPlayer.Instance.GetInventory("currency"); } }
-
-		static Vector3 OnScreen(Vector3 world)
-		{
-			return Camera.main.WorldToScreenPoint(world);
-		}
-
-		static Vector3 OnScreen(Component widget)
-		{
-			return UICamera.mainCamera.WorldToScreenPoint(widget.transform.position);
-		}
-
-		// A tap on an object of the farm.
-		static void Tap(GameObject farmObject)
-		{
-			Vector3 p = OnScreen(farmObject.transform.position);
-			Input.Tap(p.x, p.y);
-			GameWorld.Frames(3);
-		}
-
-		static void Tap(Component farmObject, string part)
-		{
-			Tap(farmObject.transform.Find(part).gameObject);
-		}
-
-		// A tap on a button of the HUD.
-		static void Press(GameObject button)
-		{
-			Assert.True(button != null && button.activeInHierarchy);
-			Vector3 p = UICamera.mainCamera.WorldToScreenPoint(button.transform.position);
-			Input.Tap(p.x, p.y);
-			GameWorld.Frames(3);
-		}
-
-		// A click on a button of a dialog.
-		static void Click(Component dialog, string button)
-		{
-			Assert.NotNull(dialog);
-			Assert.True(UICamera.Click(dialog.transform.Find(button).gameObject));
-			GameWorld.Frames(3);
-		}
-
-		static T Shown<T>() where T : Component
-		{
-			return UnityEngine.Object.FindObjectsOfType<T>().LastOrDefault();
-		}
-
 		static string EventState(string eventId)
 		{
 			return EventV2Manager.Instance.GetEventStateName(eventId);
-		}
-
-		static void Drag(Vector3 from, Vector3 to)
-		{
-			Input.Press(0, from.x, from.y);
-			GameWorld.Frames(2);
-			for (int i = 1; i <= 8; i++)
-			{
-				Vector3 p = Vector3.Lerp(from, to, i / 8f);
-				Input.Press(0, p.x, p.y);
-				GameWorld.Frames(1);
-			}
-			Input.Release(0);
-			GameWorld.Frames(3);
-		}
-
-		// A plot bought in the market and put down at the cell at.
-		static GameObject BuyPlot(Vector3 at)
-		{
-			Press(HUD.getHUDElementByName("btn-market"));
-			Press(GameObject.Find("farm_plot"));
-			GameObject held = EntityPlacementController.Instance.SelectedEntity;
-			Drag(OnScreen(held.transform.position), OnScreen(at));
-			Press(GameObject.Find("Confirm"));
-			return held;
 		}
 
 		// Wheat sown on the plot, grown and harvested; returns once its loot has landed.
@@ -97,10 +26,10 @@ namespace Game.Tests
 			int wheat = FarmStorageManager.Instance.GetItemCount(FarmStorageType.Silo, "wheat");
 			Tap(plot);
 			CropSeedCell seed = SeedDragController.Instance.SeedWindow.GetComponentsInChildren<CropSeedCell>().First(c => c._protoCrop.id == "crop_wheat");
-			Drag(OnScreen(seed._cellModel), OnScreen(plot.transform.position));
+			DropOn(seed._cellModel, plot);
 			Assert.True(GameWorld.RunFor(10, () => crop.CurrentState == GenericCropState.Grown, backToBack: true));
 			Tap(plot);
-			Drag(OnScreen(SeedDragController.Instance.HarvestWindow.GetComponentInChildren<CropHarvestTool>()), OnScreen(plot.transform.position));
+			DropOn(SeedDragController.Instance.HarvestWindow.GetComponentInChildren<CropHarvestTool>(), plot);
 			Assert.True(GameWorld.RunFor(10, () => FarmStorageManager.Instance.GetItemCount(FarmStorageType.Silo, "wheat") > wheat, backToBack: true));
 		}
 
@@ -136,10 +65,10 @@ namespace Game.Tests
 			Assert.True(GameWorld.RunFor(15, () => forager.State == HirableForagerState.SearchComplete, backToBack: true));
 			Tap(forager, "Touch");
 			HirableForagerGatherOption gather = Shown<HirableForagerDialog>().GatherOptions[0];
-			int coins = Currency.GetCount("coins");
+			int coins = Coins();
 			Click(Shown<HirableForagerDialog>(), "Gather0/Button");
 			Assert.Equal(HirableForagerState.Gathering, forager.State);
-			Assert.Equal(coins - gather.Cost, Currency.GetCount("coins"));
+			Assert.Equal(coins - gather.Cost, Coins());
 			Assert.True(GameWorld.RunFor(15, () => forager.State == HirableForagerState.GatherComplete, backToBack: true));
 			Tap(forager, "Touch");
 			Assert.Equal(HirableForagerState.Cooldown, forager.State);
@@ -164,7 +93,7 @@ namespace Game.Tests
 		static void WeeklyChallenge()
 		{
 			GameWorld.Start();
-			GameObject plot = BuyPlot(new Vector3(10f, 0f, 4f));
+			GameObject plot = Buy("farm_plot", new Vector3(10f, 0f, 4f));
 			Assert.True(GameWorld.RunFor(15, () => EventState(Weekly) == "WeeklyChallengeEventV2ActiveForMeState", backToBack: true));
 
 			// The challenge's sign opens its intro card, whose button starts it.
@@ -234,12 +163,12 @@ namespace Game.Tests
 			// chest.
 			Currency.Add("berries", 1, "test");
 			Currency.Add("twine", 1, "test");
-			int coins = Currency.GetCount("coins");
+			int coins = Coins();
 			Click(offers[0], "SellButton");
 			Click(offers[1], "SellButton");
 			Assert.Equal(0, Currency.GetCount("berries") + Currency.GetCount("twine"));
 			Assert.True(GameWorld.RunFor(10, () => Currency.GetCount("c4_points") == 25 && Currency.GetCount("c4_chest") == 1, backToBack: true));
-			Assert.Equal(coins + 4, Currency.GetCount("coins"));
+			Assert.Equal(coins + 4, Coins());
 			Assert.False(offers[2].isOfferComplete);
 		}
 	
@@ -250,20 +179,21 @@ namespace Game.Tests
 		static void EventBoard()
 		{
 			GameWorld.Start();
-			GameObject plot = BuyPlot(new Vector3(10f, 0f, 4f));
+			GameObject plot = Buy("farm_plot", new Vector3(10f, 0f, 4f));
 
 			// The HUD's event board button takes the camera to the board and opens the pool's goal
-			// event, once: pressed again, no second dialog opens.
+			// event, once: pressed again (a tap on the button itself, as the dialog lies in front of
+			// the HUD), no second dialog opens.
 			GameObject button = HUD.getHUDElementByName("btn-eventboard/Button");
 			Assert.True(GameWorld.RunFor(5, () => button.activeInHierarchy, backToBack: true));
 			Press(button);
 			Assert.True(GameWorld.RunFor(5, () => Shown<EventBoardEventViewModel>() != null, backToBack: true));
-			Press(button);
+			Assert.True(Click(button));
 			GameWorld.Frames(90);
 			EventBoardEventViewModel board = Shown<EventBoardEventViewModel>();
 			Assert.Single(UnityEngine.Object.FindObjectsOfType<EventBoardEventViewModel>());
 			Assert.Equal("eb_pool_1", board.EventBoardEventPool.Data.id);
-			Assert.Equal("0/2", board.transform.Find("Progress").GetComponent<UILabel>().text);
+			Assert.Equal("0/2", Child(board, "Progress").GetComponent<UILabel>().text);
 			Click(board, "CloseButton");
 
 			// The harvest's 2 wheat reach the first milestone: its toaster, then its 2 berries.
@@ -282,7 +212,7 @@ namespace Game.Tests
 		{
 			GameWorld.Start();
 			const string id = "Leaderboard_1";
-			GameObject plot = BuyPlot(new Vector3(10f, 0f, 4f));
+			GameObject plot = Buy("farm_plot", new Vector3(10f, 0f, 4f));
 			Assert.True(GameWorld.RunFor(20, () => EventState(id) == "LeaderboardEventV2CoolDownState", backToBack: true));
 
 			// The intro card starts the stage (its intro quest, then play); while it runs the card
@@ -301,9 +231,9 @@ namespace Game.Tests
 
 			// The stage over, its reward dialog pays the top tier's 40 coins.
 			Assert.True(GameWorld.RunFor(15, () => Shown<LeaderboardEventV2_RewardDialogViewModel>() != null, backToBack: true));
-			int coins = Currency.GetCount("coins");
+			int coins = Coins();
 			Click(Shown<LeaderboardEventV2_RewardDialogViewModel>(), "CollectButton");
-			Assert.True(GameWorld.RunFor(10, () => Currency.GetCount("coins") == coins + 40, backToBack: true));
+			Assert.True(GameWorld.RunFor(10, () => Coins() == coins + 40, backToBack: true));
 			Assert.True(stage.StageData(0).isRewarded);
 		}
 	
@@ -322,7 +252,7 @@ namespace Game.Tests
 			Click(Shown<AlliancesIntroDialog>(), "btn-close");
 			GameWorld.Frames(30);
 			BeachClubJoinContents join = Shown<BeachClubDialog>().GetComponentInChildren<BeachClubJoinContents>();
-			join.transform.Find("SearchInput").GetComponent<UIInput>().value = "Cruisers";
+			Child(join, "SearchInput").GetComponent<UIInput>().value = "Cruisers";
 			Click(join, "btn-search");
 			Click(join.GetComponentsInChildren<BeachClubInfoCell>().Single(), "btn-view");
 			Click(Shown<BeachClubInfoContents>(), "btn-join");
@@ -399,11 +329,11 @@ namespace Game.Tests
 			Assert.Equal(3, dialog.SendGrid.transform.childCount);
 
 			// A slot, the berries from the storage, packed and sent to the web farm.
-			Assert.True(UICamera.Click(dialog.SendGrid.transform.GetChild(0).gameObject));
-			Assert.True(UICamera.Click(dialog.VaultPanel.Grid.transform.GetChild(0).gameObject));
-			Assert.True(UICamera.Click(dialog.PreSendButton.gameObject));
-			Assert.True(UICamera.Click(dialog.SendButton));
-			GameWorld.Frames(5);
+			Assert.True(Click(dialog.SendGrid.transform.GetChild(0)));
+			Assert.True(Click(dialog.VaultPanel.Grid.transform.GetChild(0)));
+			Assert.True(Click(dialog.PreSendButton));
+			Assert.True(Click(dialog.SendButton));
+			GameWorld.Frames(2);
 			Assert.Equal(4, Currency.GetCount("berries"));
 			Assert.Equal(new[] { new System.Collections.Generic.KeyValuePair<string, int>("berries", 1) }, BackForty.Take(BackForty.WebFarm, me));
 			SVUIManager.Instance.CloseAllDialogs();
@@ -419,9 +349,9 @@ namespace Game.Tests
 			Assert.True(GameWorld.RunFor(10, () => Shown<BackFortyInventoryFullDialog>() != null, backToBack: true));
 			Assert.Equal(7, Currency.GetCount("berries"));
 			Assert.True(BackFortyManager.Instance.HasWaitingGoods());
-			int coins = Currency.GetCount("coins");
+			int coins = Coins();
 			Click(Shown<BackFortyInventoryFullDialog>(), "SellButton");
-			Assert.True(GameWorld.RunFor(5, () => Currency.GetCount("coins") == coins + 300, backToBack: true));
+			Assert.True(GameWorld.RunFor(5, () => Coins() == coins + 300, backToBack: true));
 			Assert.False(BackFortyManager.Instance.HasWaitingGoods());
 		}
 	
@@ -433,7 +363,7 @@ namespace Game.Tests
 		{
 			GameWorld.Start();
 			const string id = "CoopEvent_1";
-			GameObject plot = BuyPlot(new Vector3(10f, 0f, 4f));
+			GameObject plot = Buy("farm_plot", new Vector3(10f, 0f, 4f));
 			Assert.True(GameWorld.RunFor(12, () => EventV2Manager.Instance.IsEventActiveForAll(id), backToBack: true));
 			Assert.False(EventV2Manager.Instance.IsEventActiveForMe(id));
 
@@ -441,10 +371,10 @@ namespace Game.Tests
 			// which pays 30 coins.
 			JoinClub();
 			Assert.True(EventV2Manager.Instance.IsEventActiveForMe(id));
-			int coins = Currency.GetCount("coins");
+			int coins = Coins();
 			HarvestWheat(plot);
 			Assert.True(GameWorld.RunFor(5, () => Currency.GetCount("coop_points") == 5, backToBack: true));
-			Assert.True(GameWorld.RunFor(5, () => Currency.GetCount("coins") >= coins + 30, backToBack: true));
+			Assert.True(GameWorld.RunFor(5, () => Coins() >= coins + 30, backToBack: true));
 		}
 
 		[Fact]
@@ -457,23 +387,19 @@ namespace Game.Tests
 			Assert.True(GameWorld.RunFor(20, () => SVQuestManager.isQuestStarted("craft_phase_1_quest"), backToBack: true));
 
 			// The first phase: a chicken feed from the feed mill (the test gives a harvest's wheat).
-			Press(HUD.getHUDElementByName("btn-market"));
-			Press(GameObject.Find("feed_mill"));
-			GameObject mill = EntityPlacementController.Instance.SelectedEntity;
-			Drag(OnScreen(mill.transform.position), OnScreen(new Vector3(10f, 0f, 4f)));
-			Press(GameObject.Find("Confirm"));
+			GameObject mill = Buy("feed_mill", new Vector3(10f, 0f, 4f));
 			Currency.Add("wheat", 1, "test");
 			Tap(mill);
 			MillRecipeCell recipe = MillRecipeDragController.Instance.SeedWindow.GetComponentsInChildren<MillRecipeCell>().First(c => c.LootItem == "chicken_feed");
-			Drag(OnScreen(recipe.GetComponentInChildren<CritterHabitatFeedTool>()), OnScreen(mill.transform.position));
+			DropOn(recipe.GetComponentInChildren<CritterHabitatFeedTool>(), mill);
 			MillStage stage = mill.GetComponent<MillStage>();
 			Assert.True(GameWorld.RunFor(10, () => stage.CurrentState == MillStageState.Done, backToBack: true));
-			int coins = Currency.GetCount("coins");
+			int coins = Coins();
 			Tap(mill);
 
 			// Its quest complete, the phase pays 25 coins; the second phase waits behind its gate.
 			Assert.True(GameWorld.RunFor(15, () => crafting.PhaseIndex == 1, backToBack: true));
-			Assert.True(GameWorld.RunFor(5, () => Currency.GetCount("coins") >= coins + 25, backToBack: true));
+			Assert.True(GameWorld.RunFor(5, () => Coins() >= coins + 25, backToBack: true));
 			GameWorld.Frames(300);
 			Assert.False(SVQuestManager.isQuestStarted("craft_phase_2_quest"));
 		}

@@ -13,22 +13,6 @@ namespace Game.Tests
 	// (merchant, chest, projector) stand left of x = 8, so the jobs use the ground right of them.
 	public class FarmTests
 	{
-		// The HUD's market button, the item's buy button, the bought object dragged to the cell at and put down.
-		static GameObject Buy(string item, Vector3 at, bool confirm = true)
-		{
-			Press(HUD.getHUDElementByName("btn-market"));
-			Press(item);
-			GameObject held = EntityPlacementController.Instance.SelectedEntity;
-			Assert.NotNull(held);
-			Drag(OnScreen(held.transform.position), OnScreen(at));
-			Assert.Equal(at, held.transform.position);
-			if (confirm)
-			{
-				Press("Confirm");
-			}
-			return held;
-		}
-
 		// The out-of-resource dialog that a refusal opens, closed.
 		static void CloseOutOfResource()
 		{

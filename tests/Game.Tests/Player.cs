@@ -47,6 +47,12 @@ namespace Game.Tests
 			Tap(farmObject.transform.position, frames);
 		}
 
+		// A finger's tap on a part of an object of the farm.
+		public static void Tap(Component farmObject, string part)
+		{
+			Tap(Child(farmObject, part));
+		}
+
 		// A finger put down at from, moved to to and lifted.
 		public static void Drag(Vector3 from, Vector3 to)
 		{
@@ -66,6 +72,22 @@ namespace Game.Tests
 		public static void DropOn(Component tool, GameObject farmObject)
 		{
 			Drag(OnScreen(tool), OnScreen(farmObject.transform.position));
+		}
+
+		// The HUD's market button, the item's buy button, the bought object dragged to the cell at and put down.
+		public static GameObject Buy(string item, Vector3 at, bool confirm = true)
+		{
+			Press(HUD.getHUDElementByName("btn-market"));
+			Press(item);
+			GameObject held = EntityPlacementController.Instance.SelectedEntity;
+			Assert.NotNull(held);
+			Drag(OnScreen(held.transform.position), OnScreen(at));
+			Assert.Equal(at, held.transform.position);
+			if (confirm)
+			{
+				Press("Confirm");
+			}
+			return held;
 		}
 
 		// The view's child at the path.
