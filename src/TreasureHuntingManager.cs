@@ -38,19 +38,12 @@ public static class TreasureHuntingManager
 	/// </summary>
 	public static void GoThere(bool startRound)
 	{
-		GameObject lighthouse = null;
-		foreach (GameObject entity in SVEntitiesManager.GetWorldEntitiesByProtoId(LighthouseMerchantBehavior.LighthouseMerchantId))
-		{
-			if (entity != null)
-			{
-				lighthouse = entity;
-				break;
-			}
-		}
-		if (lighthouse == null)
+		LighthouseMerchantBehavior standing = UnityEngine.Object.FindObjectOfType<LighthouseMerchantBehavior>();
+		if (standing == null)
 		{
 			return;
 		}
+		GameObject lighthouse = standing.gameObject;
 		float zoomDistance = SVRtsCameraController.GetNonNormalizedDistance(1.0f);
 		SVRtsCameraController.FocusCameraAt(lighthouse.transform.position, zoomDistance, (Action)null, 2.0f, false);
 		if (startRound)

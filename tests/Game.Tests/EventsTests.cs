@@ -488,8 +488,16 @@ namespace Game.Tests
 			Currency.Add("berries", 2, "test: what the forager finds");
 			int coins = Currency.GetCount("coins"), xp = Currency.GetCount("xp");
 
-			// A tap on the lighthouse opens its shop, whose one offer is for a berry.
-			Tap(GameObject.Find("Lighthouse"));
+			// The HUD's lighthouse button takes the camera to the lighthouse, where a tap opens its
+			// shop, whose one offer is for a berry.
+			GameObject lighthouse = GameObject.Find("Lighthouse");
+			Press(HUD.getHUDElementByName("btn-lighthouse"));
+			Assert.True(GameWorld.RunFor(5, () =>
+			{
+				Vector3 p = OnScreen(lighthouse.transform.position);
+				return Mathf.Abs(p.x - Screen.width / 2f) < 2f && Mathf.Abs(p.y - Screen.height / 2f) < 2f;
+			}, backToBack: true));
+			Tap(lighthouse);
 			LighthouseMerchantDialog shop = Shown<LighthouseMerchantDialog>();
 			Assert.Equal("berries", shop.Offers.Single().itemId);
 
