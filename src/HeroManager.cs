@@ -202,7 +202,8 @@ public class HeroManager : MonoBehaviour
 
 	/// <summary>
 	/// Puts the hero on the farm (or returns the one already there) with the given expiration;
-	/// -1 or 0 means it does not expire.
+	/// -1 or 0 means it does not expire. A hero new on the farm is introduced: next to the player's
+	/// hero that it overrides, or else with its house where that is not on the farm.
 	/// </summary>
 	public HeroBehavior SpawnAndIntroduceLocalHero(string heroId, long expiration)
 	{
@@ -210,6 +211,7 @@ public class HeroManager : MonoBehaviour
 		if (hero == null)
 		{
 			hero = Spawn(heroId);
+			Introduce(hero != null ? hero.ProtoData : null);
 		}
 		if (hero != null)
 		{
@@ -234,6 +236,19 @@ public class HeroManager : MonoBehaviour
 			_visitingHeroes.Add(hero);
 		}
 		return hero;
+	}
+
+	private void Introduce(ProtoHero proto)
+	{
+		HeroBehavior old = (proto != null) ? GetHero(proto.overrideHeroId) : null;
+		if (old != null && old.IsPlayers)
+		{
+			SVUIManager.Instance.OpenCustomDialog<HeroOverrideDialog>().Setup(old.ProtoData, proto);
+		}
+		else if (proto != null && !string.IsNullOrEmpty(proto.heroHouse) && GetHouse(proto.heroHouse) == null)
+		{
+			SVUIManager.Instance.OpenCustomDialog<HeroHouseIntroDialog>().Setup(proto.heroHouse);
+		}
 	}
 
 	private HeroBehavior Spawn(string heroId)

@@ -41,6 +41,9 @@ RECORDS = [
            heroHouse="hero_house", levelUnlock=1, isGranted=True),
     record("hero_explorer", "ProtoHero", icon="icon_hero_explorer", heroType="Hero",
            heroHouse="hero_house", levelUnlock=5, isGranted=True),
+    # A hero that overrides the gardener: got by a player who has the gardener, it is shown next to him.
+    record("hero_head_gardener", "ProtoHero", icon="icon_hero_head_gardener", heroType="Hero",
+           heroHouse="hero_house", levelUnlock=5, isGranted=True, overrideHeroId="hero_gardener"),
 ]
 
 # Timed events (events V2): each kind's event runs from a past start to a far end, behind its own

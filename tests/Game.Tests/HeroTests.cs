@@ -1,0 +1,36 @@
+using UnityEngine;
+using Xunit;
+using static Game.Tests.Player;
+
+namespace Game.Tests
+{
+	// Heroes met as they arrive on the farm: a hero that overrides one the player has is shown next to it.
+	public class HeroTests
+	{
+		[Fact]
+		public void AHeroThatOverridesTheGardenerIsShownNextToHim() { GameWorld.Run(Override); }
+
+		static void Override()
+		{
+			GameWorld.Start();
+
+			// The test gives the heroes as a reward pays them (into the currency inventory); the hero
+			// house brings each onto the farm. The gardener replaces no one: no dialog.
+			Currency.Add("hero_gardener", 1, "test");
+			GameWorld.Frames(3);
+			Assert.NotNull(HeroManager.Instance.GetHero("hero_gardener"));
+			Assert.Null(Shown<HeroOverrideDialog>());
+
+			// The head gardener overrides him: the two are shown side by side, and the dialog closes.
+			Currency.Add("hero_head_gardener", 1, "test");
+			GameWorld.Frames(3);
+			HeroOverrideDialog dialog = Shown<HeroOverrideDialog>();
+			Assert.NotNull(dialog);
+			Assert.Equal(SVProtoDatabase.GetDataByTypeAndId<ProtoHero>("hero_gardener").GetItemName(), dialog.oldHeroCell.ItemNameLabels[0].text);
+			Assert.Equal(SVProtoDatabase.GetDataByTypeAndId<ProtoHero>("hero_head_gardener").GetItemName(), dialog.newHeroCell.ItemNameLabels[0].text);
+			Press(dialog, "btn-close");
+			GameWorld.Frames(30);
+			Assert.Null(Shown<HeroOverrideDialog>());
+		}
+	}
+}
