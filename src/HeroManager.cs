@@ -52,9 +52,17 @@ public class HeroManager : MonoBehaviour
 		return FindInWorld<RuinBehavior>(ruinId);
 	}
 
+	/// <summary>The house on the farm, placed by the player or standing there (a fixed object).</summary>
 	public HeroHouse GetHouse(string houseId)
 	{
-		return FindInWorld<HeroHouse>(houseId);
+		foreach (HeroHouse house in FindObjectsOfType<HeroHouse>())
+		{
+			if (house.ProtoData != null && house.ProtoData.id == houseId)
+			{
+				return house;
+			}
+		}
+		return null;
 	}
 
 	/// <summary>

@@ -20,6 +20,7 @@ namespace Game.Tests
 			GameWorld.Frames(3);
 			Assert.NotNull(HeroManager.Instance.GetHero("hero_gardener"));
 			Assert.Null(Shown<HeroOverrideDialog>());
+			Assert.Null(Shown<HeroHouseIntroDialog>());
 
 			// The head gardener overrides him: the two are shown side by side, and the dialog closes.
 			Currency.Add("hero_head_gardener", 1, "test");
