@@ -31,10 +31,12 @@ namespace Game.Tests
 			return UICamera.mainCamera.WorldToScreenPoint(widget.transform.position);
 		}
 
-		// A finger's tap on the farm, where its camera shows the point; then frames run.
+		// A finger's tap on the farm, where its camera shows the point and no widget lies over it; then
+		// frames run.
 		public static void Tap(Vector3 position, int frames = 3)
 		{
 			Vector3 p = OnScreen(position);
+			Assert.False(UICamera.Raycast(p), position + " lies under " + UICamera.hoveredObject?.name);
 			Input.Tap(p.x, p.y);
 			GameWorld.Frames(frames);
 		}
@@ -43,6 +45,12 @@ namespace Game.Tests
 		public static void Tap(GameObject farmObject, int frames = 3)
 		{
 			Tap(farmObject.transform.position, frames);
+		}
+
+		// A finger's tap on a part of an object of the farm.
+		public static void Tap(Component farmObject, string part)
+		{
+			Tap(Child(farmObject, part));
 		}
 
 		// A finger put down at from, moved to to and lifted.
@@ -66,6 +74,22 @@ namespace Game.Tests
 			Drag(OnScreen(tool), OnScreen(farmObject.transform.position));
 		}
 
+		// The HUD's market button, the item's buy button, the bought object dragged to the cell at and put down.
+		public static GameObject Buy(string item, Vector3 at, bool confirm = true)
+		{
+			Press(HUD.getHUDElementByName("btn-market"));
+			Press(item);
+			GameObject held = EntityPlacementController.Instance.SelectedEntity;
+			Assert.NotNull(held);
+			Drag(OnScreen(held.transform.position), OnScreen(at));
+			Assert.Equal(at, held.transform.position);
+			if (confirm)
+			{
+				Press("Confirm");
+			}
+			return held;
+		}
+
 		// The view's child at the path.
 		public static GameObject Child(Component root, string path)
 		{
@@ -81,7 +105,7 @@ namespace Game.Tests
 		}
 
 		// A finger's tap on a shown widget, where the UI camera shows its collider: the UI camera's ray
-		// there must hit that widget, not one over it.
+		// there must hit that widget, not one over it, and it lies on the dialog in front (if one is open).
 		public static void Press(GameObject widget, int frames = 3)
 		{
 			Assert.True(widget != null && widget.activeInHierarchy, (widget == null ? "the widget" : widget.name) + " is not shown");
@@ -89,6 +113,16 @@ namespace Game.Tests
 			Assert.True(collider != null, widget.name + " has no collider to touch");
 			Vector3 p = UICamera.mainCamera.WorldToScreenPoint(collider.bounds.center);
 			Assert.True(UICamera.Raycast(p) && UICamera.hoveredObject == widget, widget.name + " is not what the finger touches there");
+			List<SVDialog> open = SVUIManager.Instance.GetOpenDialogsAsList();
+			Transform on = widget.transform;
+			while (on != null && !open.Contains(on.GetComponent<SVDialog>()))
+			{
+				on = on.parent;
+			}
+			// The dialog in front covers the screen behind it; a tutorial's speech bubble without its scrim
+			// covers only itself.
+			SVDialog front = open.LastOrDefault(d => d.transform == on || d.GetComponent<FTUENotifDialog>() == null || (d.dialogScrim != null && d.dialogScrim.activeSelf));
+			Assert.True(front == null || front.transform == on, widget.name + " lies behind " + (front == null ? "" : front.name));
 			Input.Tap(p.x, p.y);
 			GameWorld.Frames(frames);
 		}
@@ -128,6 +162,17 @@ namespace Game.Tests
 		public static void Click(Component root, string path)
 		{
 			Assert.True(Click(Child(root, path)), path + " cannot be tapped");
+		}
+
+		// The open dialogs closed by their close buttons, the one in front first.
+		public static void CloseDialogs()
+		{
+			foreach (SVDialog dialog in Enumerable.Reverse(SVUIManager.Instance.GetOpenDialogsAsList()))
+			{
+				Press(dialog, "btn-close");
+			}
+			GameWorld.Frames(5);
+			Assert.Empty(SVUIManager.Instance.GetOpenDialogsAsList());
 		}
 
 		// The open dialog of the type, or null.
