@@ -33,12 +33,18 @@ public class MerchantManager : MonoBehaviour, IUserBlobCallbacks2
 	private void Start()
 	{
 		SVGameManager.Instance.RegisterComponentForUserBlob(this, null);
-		// The boards filled when their merchants started, before the game (and the player's level) loaded.
-		SVEngineNotifications.GameDidLoad += () => { foreach (MerchantManagerComponent merchant in _merchants.Values) merchant.RefreshOffers(); };
+		SVEngineNotifications.GameDidLoad += OnGameDidLoad;
+	}
+
+	// The boards filled when their merchants started, before the game (and the player's level) loaded.
+	private void OnGameDidLoad()
+	{
+		foreach (MerchantManagerComponent merchant in _merchants.Values) merchant.RefreshOffers();
 	}
 
 	private void OnDestroy()
 	{
+		SVEngineNotifications.GameDidLoad -= OnGameDidLoad;
 		if (Instance == this)
 		{
 			Instance = null;
