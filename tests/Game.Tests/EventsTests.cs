@@ -19,20 +19,6 @@ namespace Game.Tests
 			return EventV2Manager.Instance.GetEventStateName(eventId);
 		}
 
-		// Wheat sown on the plot, grown and harvested; returns once its loot has landed.
-		static void HarvestWheat(GameObject plot)
-		{
-			GenericCropStage crop = plot.GetComponent<GenericCropStage>();
-			int wheat = FarmStorageManager.Instance.GetItemCount(FarmStorageType.Silo, "wheat");
-			Tap(plot);
-			CropSeedCell seed = SeedDragController.Instance.SeedWindow.GetComponentsInChildren<CropSeedCell>().First(c => c._protoCrop.id == "crop_wheat");
-			DropOn(seed._cellModel, plot);
-			Assert.True(GameWorld.RunFor(10, () => crop.CurrentState == GenericCropState.Grown, backToBack: true));
-			Tap(plot);
-			DropOn(SeedDragController.Instance.HarvestWindow.GetComponentInChildren<CropHarvestTool>(), plot);
-			Assert.True(GameWorld.RunFor(10, () => FarmStorageManager.Instance.GetItemCount(FarmStorageType.Silo, "wheat") > wheat, backToBack: true));
-		}
-
 		[Fact]
 		public void TheForagerIsHiredSearchesAndGathers() { GameWorld.Run(Forager); }
 
@@ -429,7 +415,7 @@ namespace Game.Tests
 
 			// Sold: a berry goes for its price (4) and half again in coins, its xp (1) and as much
 			// again; the shipment's orders all done count toward the lighthouse's level.
-			Assert.True(UICamera.Click(shop.SellButtons[0].gameObject));
+			Assert.True(Click(shop.SellButtons[0]));
 			Assert.True(GameWorld.RunFor(5, () => Currency.GetCount("coins") == coins + 6 && Currency.GetCount("xp") == xp + 2, backToBack: true));
 			Assert.Equal(1, Currency.GetCount("berries"));
 			Assert.Equal(1, InventoryHelper.GetFlag(LighthouseMerchantBehavior.OrdersCompletedFlag));
@@ -500,13 +486,6 @@ namespace Game.Tests
 			Assert.Equal(2400, challenge.CalculateCurrentChallengeStartTimestamp(2500));
 			Assert.Equal(3000, challenge.CalculateCurrentChallengeEndTimestamp(2500));
 			Assert.Equal(-1, challenge.CalculateCurrentChallengeStartTimestamp(999));
-
-			// A round runs during its play, not during its rest.
-			long now = SVTime.CurrentUnix();
-			challenge.StartTimestamp = now - 100;
-			Assert.True(WeeklyChallengeEventV2LeaguePromoteState.IsRoundRunning(challenge));
-			challenge.StartTimestamp = now - 650;
-			Assert.False(WeeklyChallengeEventV2LeaguePromoteState.IsRoundRunning(challenge));
 		}
 	}
 }

@@ -17,22 +17,6 @@ namespace Game.Tests
 			Currency.ForceSet(item, amount);
 		}
 
-		static int placed;
-
-		// Buys a record in the market and places it on the farm, moved to a free spot of its own.
-		static GameObject BuyAndPlace(string id)
-		{
-			EntityPlacementController placement = GameObject.Find("EntityPlacement").GetComponent<EntityPlacementController>();
-			Market.OpenDialog(id);
-			GameWorld.Frames(2);
-			ButtonBuy buy = Open<Market>().GetComponentsInChildren<ButtonBuy>(true).First(b => ((ProtoData)b.buyableItem).id == id);
-			Click(buy);
-			placement.Move(new Vector3(4f + 3f * placed++, 0f, 4f));
-			placement.Confirm();
-			GameWorld.Frames(3);
-			return SVEntitiesManager.GetWorldEntitiesByProtoId(id).Single();
-		}
-
 		// The quest log, opened from the HUD's quests button, and the dialog of its quest's cell.
 		static SVQuestDialog OpenQuest(string questId)
 		{
@@ -53,7 +37,7 @@ namespace Game.Tests
 			Hold("xp", 0);
 			List<int> levels = new List<int>();
 			SVLevelManager.LevelUp += (manager, level) => levels.Add(level.level);
-			GenericCropStage plot = BuyAndPlace("farm_plot").GetComponent<GenericCropStage>();
+			GenericCropStage plot = Buy("farm_plot", new Vector3(10f, 0f, 4f)).GetComponent<GenericCropStage>();
 			ProtoQuest quest = SVQuestManager.Instance.GetQuest("quest_harvest_wheat");
 			Assert.Equal(ProtoQuestState.Active, quest.runtimeState);
 
@@ -65,9 +49,7 @@ namespace Game.Tests
 			SVUIManager.Instance.CloseAllDialogs();
 
 			// The seed dropped on the plot, grown, and harvested with the harvest tool.
-			plot.OnInteract("crop_wheat");
-			Assert.True(GameWorld.RunFor(6, () => plot.CurrentState == GenericCropState.Grown));
-			plot.OnInteract("harvest_drag_tool");
+			HarvestWheat(plot.gameObject);
 			GameWorld.Frames(200);
 			Assert.Equal(2, Currency.GetCount("wheat"));
 			Assert.Equal(2, quest.tasks[0].runtimeProgress);
@@ -92,7 +74,7 @@ namespace Game.Tests
 			GameWorld.Start();
 			Hold("coins", 20);
 			Hold("wheat", 1);
-			GameObject bakery = BuyAndPlace("workshop_bakery");
+			GameObject bakery = Buy("workshop_bakery", new Vector3(10f, 0f, 4f));
 			WorkshopCollect workshop = bakery.GetComponent<WorkshopCollect>();
 			Assert.Equal(0, Currency.GetCount("coins"));
 
@@ -163,7 +145,7 @@ namespace Game.Tests
 		{
 			GameWorld.Start();
 			Hold("coins", 10);
-			GameObject silo = BuyAndPlace("Silo_01");
+			GameObject silo = Buy("Silo_01", new Vector3(10f, 0f, 4f));
 			Assert.True(SiloManager.Instance.isSiloPlaced());
 			Assert.True(SiloManager.Instance.isSiloBuilt());
 			Hold("nails", 1);
@@ -228,7 +210,7 @@ namespace Game.Tests
 			Hold("coins", 5);
 			Hold("xp", 0);
 			Hold("wheat", 0);
-			GameObject board = BuyAndPlace("orderboard_building");
+			GameObject board = Buy("orderboard_building", new Vector3(10f, 0f, 4f));
 			Tap(board.transform.Find("Touch").gameObject);
 			OrderboardViewModel dialog = Open<OrderboardViewModel>();
 			UpdateableOrderDetailViewModel detail = dialog.GetComponentInChildren<UpdateableOrderDetailViewModel>();

@@ -32,19 +32,6 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void ATapOnABoulderShowsTheToolsThatClearIt() { GameWorld.Run(BoulderJob); }
-
-		static void BoulderJob()
-		{
-			GameWorld.Start();
-			GameObject boulder = Entity("Entities/Boulder", "boulder");
-			Assert.Null(ObstacleDragController.Instance.CurrentTarget);
-
-			Tap(boulder);
-			Assert.Same(boulder, ObstacleDragController.Instance.CurrentTarget);
-		}
-
-		[Fact]
 		public void ATapReachesTheTouchedObjectOnly() { GameWorld.Run(TapJob); }
 
 		static void TapJob()

@@ -90,6 +90,20 @@ namespace Game.Tests
 			return held;
 		}
 
+		// Wheat sown on the plot, grown and harvested; returns once its loot has landed.
+		public static void HarvestWheat(GameObject plot)
+		{
+			GenericCropStage crop = plot.GetComponent<GenericCropStage>();
+			int wheat = FarmStorageManager.Instance.GetItemCount(FarmStorageType.Silo, "wheat");
+			Tap(plot);
+			CropSeedCell seed = SeedDragController.Instance.SeedWindow.GetComponentsInChildren<CropSeedCell>().First(c => c._protoCrop.id == "crop_wheat");
+			DropOn(seed._cellModel, plot);
+			Assert.True(GameWorld.RunFor(10, () => crop.CurrentState == GenericCropState.Grown, backToBack: true));
+			Tap(plot);
+			DropOn(SeedDragController.Instance.HarvestWindow.GetComponentInChildren<CropHarvestTool>(), plot);
+			Assert.True(GameWorld.RunFor(10, () => FarmStorageManager.Instance.GetItemCount(FarmStorageType.Silo, "wheat") > wheat, backToBack: true));
+		}
+
 		// The view's child at the path.
 		public static GameObject Child(Component root, string path)
 		{

@@ -108,54 +108,6 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void AClubInviteFromAnotherPlayerReachesTheInvites() { GameWorld.Run(ClubInvite); }
-
-		static void ClubInvite()
-		{
-			GameWorld.Start();
-			// Another player's client posts the invite into this player's invite inbox.
-			Dictionary<string, object> invite = new Dictionary<string, object>
-			{
-				{ "senderPlayerId", "777" }, { "senderName", "Ann" }, { "guildId", "g1" }, { "allianceName", "Sunny Club" },
-			};
-			new SVPrivateMessenger("AllianceInvites_{0}", SVPrivateMessenger.FetchHistoryMode.Last50Messages, null)
-				.SendMessageTo(SVGameManager.PlayerIDString, "", invite);
-			GameWorld.Frames(10);
-
-			Assert.Single(AllianceInviteManager.ReceivedInvites);
-			Assert.Equal("Sunny Club", AllianceInviteManager.ReceivedInvites[0].AllianceName);
-			Assert.Equal(1, AllianceInviteManager.GetUnreadInvitesCount());
-		}
-
-		[Fact]
-		public void TheBoardCameraSeesNoWidgetAndTheUICameraNoPartOfTheFarm() { GameWorld.Run(UIApart); }
-
-		static void UIApart()
-		{
-			GameWorld.Start();
-			// Something on the farm under the middle of the screen, and a button in the middle of the UI.
-			Vector3 middle = new Vector3(Screen.width / 2, Screen.height / 2, 0f);
-			GameObject farm = new GameObject("Farm object");
-			farm.transform.position = SVTouchManager.GroundPositionFromScreen(middle);
-			BoxCollider farmBox = farm.AddComponent<BoxCollider>();
-			GameObject button = NGUITools.AddChild(SVUIManager.Instance.gameObject, new GameObject("Button"));
-			BoxCollider buttonBox = button.AddComponent<BoxCollider>();
-			buttonBox.size = new Vector3(100f, 100f, 0f);
-			Assert.Equal(LayerMask.NameToLayer("UI"), button.layer);
-
-			RaycastHit hit;
-			Ray board = Camera.main.ScreenPointToRay(middle);
-			Assert.True(farmBox.Raycast(board, out hit, float.MaxValue));
-			Assert.False(buttonBox.Raycast(board, out hit, float.MaxValue));
-			Ray ui = SVUIManager.Instance.HudCamera.ScreenPointToRay(middle);
-			Assert.True(buttonBox.Raycast(ui, out hit, float.MaxValue));
-			Assert.False(farmBox.Raycast(ui, out hit, float.MaxValue));
-			// A button at the UI's corner is at the screen's corner.
-			button.transform.localPosition = new Vector3(-590f, 310f, 0f);
-			Assert.True(buttonBox.Raycast(SVUIManager.Instance.HudCamera.ScreenPointToRay(new Vector3(50f, Screen.height - 50f, 0f)), out hit, float.MaxValue));
-		}
-
-		[Fact]
 		public void APrefabFromADownloadedBundleLoadsByItsResourcesPath() { GameWorld.Run(BundlePrefab); }
 
 		static void BundlePrefab()

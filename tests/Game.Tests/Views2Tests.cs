@@ -56,26 +56,6 @@ namespace Game.Tests
 			Assert.Equal(cash, Currency.GetCount("cash"));
 		}
 
-		// A running timed task with its pick, joined to its FastFinish as TimeConstructionStage joins its own.
-		static FastFinish TimedTask(int secondsLeft)
-		{
-			FastFinish task = new GameObject("Task").AddComponent<FastFinish>();
-			long end = SVTime.CurrentUnix() + secondsLeft;
-			task.Setup(GameProtoDatabase.GetHardCostCurrencyName(), 0);
-			task.SetupPick(task.transform, "ShieldCraftable_02_Icon", () => task.ShowFastFinishPrompt(), null);
-			task.IsIdle = (out bool idle) => idle = false;
-			task.GetTime = (out int duration, out long endTime) => { duration = 2 * secondsLeft; endTime = end; };
-			GameWorld.Frames(2);
-			return task;
-		}
-
-		// A tap on the task's pick, then on its pay prompt's pay button.
-		static void TapPickAndPay(FastFinish task)
-		{
-			Press(task.Pick.gameObject);
-			Press(UIHelper.FindInChildren(Object.FindObjectOfType<PickWindow>().gameObject, "btn-action"));
-		}
-
 		[Fact]
 		public void ARushWithTooLittleCashOffersTheStore() { GameWorld.Run(OutOfCashJob); }
 
@@ -83,23 +63,22 @@ namespace Game.Tests
 		{
 			GameWorld.Start();
 			Currency.ForceSet("cash", 1);
-			FastFinish task = TimedTask(5 * 60 * 60);
-			bool rushed = false;
-			task.OnFastFinish = (left, total, cost) => rushed = true;
+			ViewsTests.TimedTask task = new ViewsTests.TimedTask("Task", 5 * 60 * 60);
+			GameWorld.Frames(2);
 
 			// Given up: the dialog closes, nothing is paid.
-			TapPickAndPay(task);
+			task.TapPickAndPay();
 			Press(Open<OutOfCurrencyDialog>(), "btn-close");
 			Assert.False(SVUIManager.Instance.AnyOpenDialogs());
 
 			// To the store: its cash page opens; the task runs on.
 			GameWorld.Frames(2);
-			TapPickAndPay(task);
+			task.TapPickAndPay();
 			Press(Open<OutOfCurrencyDialog>().StoreButton.gameObject);
 			Assert.Null(Open<OutOfCurrencyDialog>());
 			string[] cards;
 			Assert.Equal("Cash", ShownPage(Open<IAPv2Dialog>(), out cards));
-			Assert.False(rushed);
+			Assert.False(task.Finished);
 			Assert.Equal(1, Currency.GetCount("cash"));
 		}
 	}

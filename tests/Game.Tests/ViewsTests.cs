@@ -91,7 +91,7 @@ namespace Game.Tests
 
 		// The plainest timed task, joined to its FastFinish as TimeConstructionStage joins its own: a
 		// tap on the pick opens the pay prompt, whose button pays with gems.
-		class TimedTask
+		internal class TimedTask
 		{
 			public FastFinish FastFinish;
 			public bool Finished;
