@@ -179,9 +179,8 @@ namespace Game.Tests
 			GameWorld.Start();
 			Hold("cash", 0);
 			Hold("nails", 0);
-			ButtonOpenAchievements button = new GameObject("btn-achievements").AddComponent<ButtonOpenAchievements>();
-			button.dialogPrefab = SVUIManager.Instance.GetCustomDialogPrefab("CastleKeepDialog");
-			Click(button);
+			GameObject button = HUD.getHUDElementByName("btn-achievements");
+			Press(button);
 			CastleKeepAchievementCard baker = Open<CastleKeepDialog>().GetComponentsInChildren<CastleKeepAchievementCard>(true).First(c => c.Achievement.id == "ach_baker");
 
 			// Not yet complete: nothing to collect.
@@ -191,7 +190,7 @@ namespace Game.Tests
 			Currency.Add("bread", 1);
 			GameWorld.RunFor(4, () => SVAchievementManager.Instance.IsComplete("ach_baker"));
 			SVUIManager.Instance.CloseAllDialogs();
-			Click(button);
+			Press(button);
 			baker = Open<CastleKeepDialog>().GetComponentsInChildren<CastleKeepAchievementCard>(true).First(c => c.Achievement.id == "ach_baker");
 			Assert.True(Click(baker.CollectButton));
 			Assert.True(SVAchievementManager.Instance.IsCollected("ach_baker"));
