@@ -421,9 +421,9 @@ namespace Game.Tests
 		// ---- the rules the jobs rest on ----
 
 		[Fact]
-		public void AGiftKeepsItsKindOnTheMarketAndGrantsOnce()
+		public void AGiftAndARequestKeepTheirKindOnTheMarket()
 		{
-			// A gift (kind 0) and a request (kind 1) read back as such; only the gift grants.
+			// A gift (kind 0) and a request (kind 1) read back as such, for the player they are meant for.
 			MarketV2EntitySocial gift = new MarketV2EntitySocial("1", "2", "speedseed", 3, null);
 			MarketV2EntitySocial request = new MarketV2EntitySocial("1", "2", "speedseed", 1, null, 1);
 			foreach (MarketV2EntitySocial sent in new[] { gift, request })
