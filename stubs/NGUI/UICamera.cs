@@ -3,9 +3,9 @@
 // main UI camera, the camera and hit of the current event, the one click and drag handler).
 // Nothing is rendered. A test may report a tap on an object with Click; the touches set on the
 // engine's Input reach the UI as NGUI's do: the first UI camera casts each new touch through its
-// camera onto the colliders of its eventReceiverMask layers, and the object hit gets OnPress(true),
-// OnDrag(delta) while the finger moves past the drag threshold, then OnPress(false) and, when it
-// did not drag, OnClick. A touch that hits no UI object is left to the game board (SVTouchManager).
+// camera onto the colliders of its eventReceiverMask layers, and the object hit (in the panel drawn
+// in front) gets OnPress(true), OnDrag(delta) while the finger moves past the drag threshold, then
+// OnPress(false) and, when it did not drag, OnClick. A touch that hits no UI object is left to the game board (SVTouchManager).
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -66,7 +66,9 @@ public class UICamera : MonoBehaviour
 
 	/// <summary>
 	/// Casts the screen point through each UI camera onto its layers' colliders; true when one is
-	/// hit, which hoveredObject and lastHit then hold.
+	/// hit, which hoveredObject and lastHit then hold. Of the colliders hit, the one in the panel
+	/// drawn in front takes the touch (the highest depth of its nearest UIPanel; an object under no
+	/// panel lies behind every panel), then the nearest.
 	/// </summary>
 	public static bool Raycast(Vector3 inPos)
 	{
@@ -75,16 +77,37 @@ public class UICamera : MonoBehaviour
 		foreach (UICamera uic in list)
 		{
 			Camera cam = uic.cachedCamera;
-			RaycastHit hit;
-			if (cam != null && cam.enabled && Physics.Raycast(cam.ScreenPointToRay(inPos), out hit, float.MaxValue, uic.eventReceiverMask))
+			if (cam == null || !cam.enabled)
 			{
-				hoveredObject = hit.collider.gameObject;
-				currentCamera = cam;
-				lastHit = hit;
-				return true;
+				continue;
 			}
+			RaycastHit[] hits = Physics.RaycastAll(cam.ScreenPointToRay(inPos), float.MaxValue, uic.eventReceiverMask);
+			if (hits.Length == 0)
+			{
+				continue;
+			}
+			RaycastHit front = hits[0];
+			foreach (RaycastHit hit in hits)
+			{
+				int depth = PanelDepth(hit.collider.gameObject), frontDepth = PanelDepth(front.collider.gameObject);
+				if (depth > frontDepth || (depth == frontDepth && hit.distance < front.distance))
+				{
+					front = hit;
+				}
+			}
+			hoveredObject = front.collider.gameObject;
+			currentCamera = cam;
+			lastHit = front;
+			return true;
 		}
 		return false;
+	}
+
+	/// <summary>The depth of the nearest UIPanel at or above go; int.MinValue under none.</summary>
+	static int PanelDepth(GameObject go)
+	{
+		UIPanel panel = NGUITools.FindInParents<UIPanel>(go);
+		return panel != null ? panel.depth : int.MinValue;
 	}
 
 	void Update()
