@@ -20,9 +20,9 @@ namespace Game.Tests
 		// The quest log, opened from the HUD's quests button, and the dialog of its quest's cell.
 		static SVQuestDialog OpenQuest(string questId)
 		{
-			Click(SVUIManager.Instance.CurrentHud, "btn-quests");
+			Press(SVUIManager.Instance.CurrentHud, "btn-quests");
 			QuestLogCell cell = Open<QuestLog>().GetComponentsInChildren<QuestLogCell>().Single(c => c.Quest.id == questId);
-			Click(cell);
+			Press(cell);
 			return Open<SVQuestDialog>();
 		}
 
@@ -44,9 +44,9 @@ namespace Game.Tests
 			// Its task is not done: the quest shows its progress and stays active.
 			SVQuestDialog dialog = OpenQuest(quest.id);
 			Assert.Equal(SVQuestDialogType.ACTIVE, dialog.DialogType);
-			Click(dialog.CloseButton);
+			Press(dialog.CloseButton);
 			Assert.Equal(ProtoQuestState.Active, quest.runtimeState);
-			SVUIManager.Instance.CloseAllDialogs();
+			CloseDialogs();
 
 			// The seed dropped on the plot, grown, and harvested with the harvest tool.
 			HarvestWheat(plot.gameObject);
@@ -57,7 +57,7 @@ namespace Game.Tests
 
 			dialog = OpenQuest(quest.id);
 			Assert.Equal(SVQuestDialogType.COMPLETE, dialog.DialogType);
-			Click(dialog.CloseButton);
+			Press(dialog.CloseButton);
 			Assert.Equal(ProtoQuestState.Complete, quest.runtimeState);
 			Assert.Equal(25, Currency.GetCount("coins"));
 			Assert.Equal(2, SVLevelManager.Instance.Level);
@@ -84,17 +84,16 @@ namespace Game.Tests
 			Assert.Equal("bread", crafting.SelectedItemId);
 
 			// One wheat is short of bread's two: nothing is made, and the missing wheat is offered.
-			Click(crafting.CraftButton);
-			Assert.NotNull(Open<OutOfResourceDialog>());
+			Press(crafting.CraftButton);
 			Assert.Equal(WorkshopCollectState.None, workshop.QueryCurrentState);
 			Assert.Equal(1, Currency.GetCount("wheat"));
-			SVUIManager.Instance.CloseDialog(Open<OutOfResourceDialog>().gameObject);
+			Press(Open<OutOfResourceDialog>(), "Close");
 
 			Currency.Add("wheat", 1);
-			Click(crafting.CraftButton);
+			Press(crafting.CraftButton);
 			Assert.Equal(0, Currency.GetCount("wheat"));
 			Assert.Equal(WorkshopCollectState.Working, workshop.QueryCurrentState);
-			SVUIManager.Instance.CloseDialog(crafting.gameObject);
+			CloseDialogs();
 
 			Assert.True(GameWorld.RunFor(5, () => workshop.QueryCurrentState == WorkshopCollectState.AllDone));
 			Tap(bakery.transform.Find("Touch").gameObject);
@@ -123,14 +122,19 @@ namespace Game.Tests
 			LandExpansionDialog panel = Open<GenericLockedPanel>().LandExpansionScript;
 			Assert.Equal("30", panel.CostLabel.text);
 
-			// 20 coins are short of 30: the player is asked for more and the land stays locked.
-			Click(panel.BuyButton);
+			// 20 coins are short of 30: the player is asked for more (the store) and the land stays
+			// locked; the player leaves the store and the panel.
+			Press(panel.BuyButton);
 			Assert.Equal(1, askedForCoins);
 			Assert.False(land.IsPurchased("expansion_1_0"));
 			Assert.Equal(20, Currency.GetCount("coins"));
+			Assert.NotNull(Open<IAPv2Dialog>());
+			CloseDialogs();
+			Assert.Same(PlayState.Instance, SVGameStateManager.Instance.CurrentState());
 
 			Currency.Add("coins", 15);
-			Click(panel.BuyButton);
+			Tap(next.position);
+			Press(Open<GenericLockedPanel>().LandExpansionScript.BuyButton);
 			Assert.True(land.IsPurchased("expansion_1_0"));
 			Assert.Equal(5, Currency.GetCount("coins"));
 			Assert.Null(Open<GenericLockedPanel>());
@@ -157,13 +161,12 @@ namespace Game.Tests
 			Assert.Equal("1/2", dialog.Guide.UpgradeRequirements[0].CountLabel.text);
 
 			// One nail of two: the silo stays as it is and the missing nail is offered.
-			Click(dialog.UpgradeButton);
+			Press(dialog.UpgradeButton);
 			Assert.Equal(1, SiloManager.Instance.Level);
-			Assert.NotNull(Open<OutOfResourceDialog>());
-			SVUIManager.Instance.CloseDialog(Open<OutOfResourceDialog>().gameObject);
+			Press(Open<OutOfResourceDialog>(), "Close");
 
 			Currency.Add("nails", 1);
-			Click(dialog.UpgradeButton);
+			Press(dialog.UpgradeButton);
 			Assert.Equal(2, SiloManager.Instance.Level);
 			Assert.Equal(100, FarmStorageManager.Instance.CurrentItemLimit(FarmStorageType.Silo));
 			Assert.Equal(0, Currency.GetCount("nails"));
@@ -184,15 +187,16 @@ namespace Game.Tests
 			CastleKeepAchievementCard baker = Open<CastleKeepDialog>().GetComponentsInChildren<CastleKeepAchievementCard>(true).First(c => c.Achievement.id == "ach_baker");
 
 			// Not yet complete: nothing to collect.
-			Assert.False(Click(baker.CollectButton));
+			Assert.False(baker.CollectButton.gameObject.activeInHierarchy);
 			Assert.False(SVAchievementManager.Instance.IsCollected("ach_baker"));
 
 			Currency.Add("bread", 1);
 			GameWorld.RunFor(4, () => SVAchievementManager.Instance.IsComplete("ach_baker"));
-			SVUIManager.Instance.CloseAllDialogs();
+			CloseDialogs();
 			Press(button);
 			baker = Open<CastleKeepDialog>().GetComponentsInChildren<CastleKeepAchievementCard>(true).First(c => c.Achievement.id == "ach_baker");
-			Assert.True(Click(baker.CollectButton));
+			Press(baker.CollectButton);
+			Assert.False(baker.CollectButton.gameObject.activeInHierarchy);
 			Assert.True(SVAchievementManager.Instance.IsCollected("ach_baker"));
 			Assert.Equal(5, Currency.GetCount("cash"));
 			Assert.Equal(2, Currency.GetCount("nails"));
@@ -218,13 +222,12 @@ namespace Game.Tests
 			GameObject deliver = detail.transform.Find("btn-deliver").gameObject;
 
 			// Without the wheat the order stays open and the wheat is offered.
-			Click(deliver.transform);
-			Assert.NotNull(Open<OutOfResourceDialog>());
+			Press(deliver);
 			Assert.True(OrderboardManager.Instance.GetSpecificOrder("Default_Orderboard_01", 0).IsActive);
-			SVUIManager.Instance.CloseDialog(Open<OutOfResourceDialog>().gameObject);
+			Press(Open<OutOfResourceDialog>(), "Close");
 
 			Currency.Add("wheat", 3);
-			Click(deliver.transform);
+			Press(deliver);
 			Assert.Equal(1, Currency.GetCount("wheat"));
 			Assert.Null(Open<OrderboardViewModel>());
 			Assert.Equal(1, InventoryHelper.Flags.GetCount("ob_OrdersFilled"));

@@ -126,7 +126,7 @@ namespace Game.Tests
 			Collider collider = widget.GetComponent<Collider>();
 			Assert.True(collider != null, widget.name + " has no collider to touch");
 			Vector3 p = UICamera.mainCamera.WorldToScreenPoint(collider.bounds.center);
-			Assert.True(UICamera.Raycast(p) && UICamera.hoveredObject == widget, widget.name + " is not what the finger touches there");
+			Assert.True(UICamera.Raycast(p) && UICamera.hoveredObject == widget, widget.name + " is not what the finger touches there: " + UICamera.hoveredObject?.name);
 			List<SVDialog> open = SVUIManager.Instance.GetOpenDialogsAsList();
 			Transform on = widget.transform;
 			while (on != null && !open.Contains(on.GetComponent<SVDialog>()))
@@ -139,6 +139,11 @@ namespace Game.Tests
 			Assert.True(front == null || front.transform == on, widget.name + " lies behind " + (front == null ? "" : front.name));
 			Input.Tap(p.x, p.y);
 			GameWorld.Frames(frames);
+		}
+
+		public static void Press(Component widget)
+		{
+			Press(widget.gameObject);
 		}
 
 		// The shown widget of that name.
