@@ -235,7 +235,7 @@ public class SVGenericMultifunctionDialog : MonoBehaviour, IHardwareBackButtonHa
 		}
 	}
 
-	/// <summary>The callbacks of the buttons, in button order; a missing or null one does nothing.</summary>
+	/// <summary>The callbacks of the buttons, in button order; a button without one (a plain OK) closes the dialog.</summary>
 	public void SetButtonCallbacks(params Action[] callbacks)
 	{
 		_callbacks = callbacks ?? new Action[0];
@@ -243,14 +243,20 @@ public class SVGenericMultifunctionDialog : MonoBehaviour, IHardwareBackButtonHa
 
 	private void PressButton(int index)
 	{
+		bool dismisses = Dismisses(index);
 		if (index < _callbacks.Length && _callbacks[index] != null)
 		{
 			_callbacks[index]();
 		}
-		if (DismissOnAnyButton)
+		if (dismisses)
 		{
 			Close();
 		}
+	}
+
+	private bool Dismisses(int index)
+	{
+		return DismissOnAnyButton || index >= _callbacks.Length || _callbacks[index] == null;
 	}
 
 	#endregion
@@ -322,9 +328,10 @@ public class SVGenericMultifunctionDialog : MonoBehaviour, IHardwareBackButtonHa
 			HardwareBackButtonMessage();
 			return;
 		}
-		bool dismissed = DismissOnAnyButton;
+		bool dismissed = false;
 		if (HardwareBackButtonIndex >= 0 && HardwareBackButtonIndex < _buttons.Length)
 		{
+			dismissed = Dismisses(HardwareBackButtonIndex);
 			PressButton(HardwareBackButtonIndex);
 		}
 		if (!dismissed)

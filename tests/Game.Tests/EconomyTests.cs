@@ -82,10 +82,11 @@ namespace Game.Tests
 			Assert.Equal(1, Currency.GetCount("cash"));
 			Assert.Null(BoostManager.GetActiveBoostById("boost_farm_grow"));
 			Assert.Equal(3, crop.GetWaitTime());
+			Assert.Equal(new[] { "OutOfCurrencyDialog" }, OpenDialogs());
+			CloseDialogs();
 
 			// Bought: the wheat already growing and the wheat still to plant grow in half the time.
 			Currency.Add("cash", 2, "test: enough cash");
-			SVUIManager.Instance.CloseAllDialogs();
 			BuyFarmBoost();
 			Assert.Equal(1, Currency.GetCount("cash"));
 			Assert.Empty(OpenDialogs());
@@ -146,20 +147,19 @@ namespace Game.Tests
 			int coins = Currency.GetCount("coins"), xp = Currency.GetCount("xp");
 
 			// No corn: its offer can't be sold.
-			Assert.False(shop.SellButtons[corn].isEnabled);
-			UICamera.Click(shop.SellButtons[corn].gameObject);
+			TapOn(shop.SellButtons[corn]);
 			LetRewardsLand();
 			Assert.Equal(coins, Currency.GetCount("coins"));
 			Assert.NotEqual(MerchantOffer.STATE_COMPLETE, shop.Offers[corn].state);
 
 			// Wheat: one is taken; its price (4) and half again in coins, its xp (1) and as much again.
-			Assert.True(shop.SellButtons[wheat].isEnabled);
-			Assert.True(UICamera.Click(shop.SellButtons[wheat].gameObject));
+			Press(shop.SellButtons[wheat]);
 			LetRewardsLand();
 			Assert.Equal(1, Currency.GetCount("wheat"));
 			Assert.Equal(coins + 6, Currency.GetCount("coins"));
 			Assert.Equal(xp + 2, Currency.GetCount("xp"));
 			Assert.Equal(MerchantOffer.STATE_COMPLETE, shop.Offers.First(o => o.itemId == "wheat").state);
+			CloseDialogs();
 		}
 
 		[Fact]
@@ -246,8 +246,8 @@ namespace Game.Tests
 			// No video to watch: the projector says so.
 			Tap(projector);
 			Assert.Equal(new[] { "SVGenericMultifunctionDialog" }, OpenDialogs());
-			SVUIManager.Instance.CloseAllDialogs();
-			GameWorld.Frames(2);
+			Press(Open<SVGenericMultifunctionDialog>().Buttons[0]);
+			Assert.Empty(OpenDialogs());
 
 			// The test's own call: a video of the game board's slot is ready and will be watched.
 			Wellezo.Ads.UnityAdsWrapper.UnityAdsService.ReadyWatchedAd(AdsPlatformManager.GAMEBOARD_SLOT_ID);
@@ -261,11 +261,8 @@ namespace Game.Tests
 			Assert.Equal(RewardWheelModel.GameState.SPIN, wheel.CurrentState);
 
 			// A swipe spins the wheel; it slows down and stops on the slot it won.
-			GameObject wheelObject = GameObject.Find("Wheel");
-			UICamera.Notify(wheelObject, "OnPress", true);
-			GameWorld.Frames(2);
-			UICamera.Notify(wheelObject, "OnDrag", new Vector2(0f, -300f));
-			UICamera.Notify(wheelObject, "OnPress", false);
+			Vector3 wheelAt = OnScreen(GameObject.Find("Wheel").transform);
+			Drag(wheelAt, wheelAt + new Vector3(0f, -300f, 0f));
 			Assert.Equal(RewardWheelModel.GameState.SPINNING, wheel.CurrentState);
 			KeyValuePair<string, int> prize = wheel.GetSlotLootRewards(wheel.LastSlotWon).Single();
 			Assert.True(GameWorld.RunFor(20, () => wheel.CurrentState == RewardWheelModel.GameState.COLLECT));
@@ -276,6 +273,7 @@ namespace Game.Tests
 			Assert.True(Currency.GetCount(prize.Key) >= (prize.Key == "coins" ? coins : cash) + prize.Value);
 			Assert.Equal(prize.Key == "coins" ? cash : coins, Currency.GetCount(prize.Key == "coins" ? "cash" : "coins"));
 			Assert.Equal(1, wheel.NumViews);
+			CloseDialogs();
 		}
 
 		[Fact]
@@ -323,11 +321,11 @@ namespace Game.Tests
 			TradeSellPopup sale = UnityEngine.Object.FindObjectOfType<TradeSellPopup>();
 			Assert.Equal(1, Currency.GetCount("Apple_01"));
 			// Nothing picked yet: nothing to sell.
-			Assert.False(UICamera.Click(sale.PreSaleButton.gameObject));
+			TapOn(sale.PreSaleButton);
 			Assert.Empty(OffersOf(me));
 
 			// The apple picked, it goes up for its value, 5 coins.
-			Assert.True(UICamera.Click(sale.GetComponentsInChildren<StorageCard>().Single(c => c.Item.id == "Apple_01").gameObject));
+			Press(sale.GetComponentsInChildren<StorageCard>().Single(c => c.Item.id == "Apple_01"));
 			Press(sale, "Sale/btn-sell");
 			Assert.Equal(0, Currency.GetCount("Apple_01"));
 			Dictionary<string, object> mine = OffersOf(me).Single();

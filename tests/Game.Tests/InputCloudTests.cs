@@ -275,7 +275,7 @@ namespace Game.Tests
 			Assert.Equal("500", dialog.RemoteCoinsLabel.text);
 			Assert.False(dialog.CancelButton.activeSelf);
 
-			Assert.True(UICamera.Click(dialog.transform.Find("KeepRemote").gameObject));
+			Press(dialog, "KeepRemote");
 			FinishStart();
 			Assert.Empty(SVUIManager.Instance.GetOpenDialogs());
 			Assert.Equal(500, Coins());
@@ -290,7 +290,7 @@ namespace Game.Tests
 		{
 			Farm2CloudSyncResolveDialog dialog = StartUntilAsked();
 			string coinsHere = dialog.LocalCoinsLabel.text;
-			Assert.True(UICamera.Click(dialog.transform.Find("KeepLocal").gameObject));
+			Press(dialog, "KeepLocal");
 			FinishStart();
 			Assert.Equal(coinsHere, Coins().ToString());
 
@@ -314,7 +314,7 @@ namespace Game.Tests
 			Farm2CloudSyncResolveDialog dialog = Asked();
 			Assert.Equal("500", dialog.RemoteCoinsLabel.text);
 
-			Assert.True(UICamera.Click(dialog.transform.Find("KeepRemote").gameObject));
+			Press(dialog, "KeepRemote");
 			GameWorld.Frames(2);
 			FinishStart();
 			Assert.Equal(500, Coins());

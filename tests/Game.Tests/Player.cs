@@ -146,6 +146,15 @@ namespace Game.Tests
 			Press(widget.gameObject);
 		}
 
+		// A finger's tap where the UI camera shows the widget, whatever takes it there (a switched-off
+		// button lets it pass).
+		public static void TapOn(Component widget)
+		{
+			Vector3 p = OnScreen(widget);
+			Input.Tap(p.x, p.y);
+			GameWorld.Frames(3);
+		}
+
 		// The shown widget of that name.
 		public static void Press(string name)
 		{

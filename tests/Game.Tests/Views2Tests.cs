@@ -50,8 +50,7 @@ namespace Game.Tests
 			SVGenericMultifunctionDialog refused = Open<SVGenericMultifunctionDialog>();
 			Assert.Equal("MECO_ErrorTitle", refused.TitleLabel.text);
 			Assert.Equal(cash, Currency.GetCount("cash"));
-			refused.Close();
-			GameWorld.Frames(10);
+			Press(refused.Buttons[0]);
 			Assert.False(SVUIManager.Instance.AnyOpenDialogs());
 			Assert.Equal(cash, Currency.GetCount("cash"));
 		}

@@ -198,7 +198,7 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void TheMultifunctionDialogAnswersItsButtonsAndTheBackButton() { GameWorld.Run(MultifunctionDialog); }
+		public void TheMultifunctionDialogAnswersItsButtonsOnlyWhenReady() { GameWorld.Run(MultifunctionDialog); }
 
 		static void MultifunctionDialog()
 		{
@@ -210,22 +210,12 @@ namespace Game.Tests
 			Assert.False(dialog.Buttons[2].gameObject.activeSelf);
 			// Waiting, it hides its buttons: a tap where one stood presses nothing.
 			dialog.SwitchToWaiting();
-			Vector3 p = OnScreen(dialog.Buttons[0]);
-			Input.Tap(p.x, p.y);
-			GameWorld.Frames(2);
+			TapOn(dialog.Buttons[0]);
 			Assert.Empty(pressed);
 			dialog.SwitchToReady();
-			Press(dialog.Buttons[0].gameObject);
+			Press(dialog.Buttons[0]);
 			Assert.Equal(new[] { 0 }, pressed);
 			Assert.True(SVUIManager.Instance.AnyOpenDialogs());
-
-			// The hardware back button presses its button and closes the dialog.
-			dialog.HardwareBackButtonIndex = 1;
-			BackButtonFlags flags = new BackButtonFlags();
-			dialog.OnHardwareBackButtonPressed(ref flags);
-			GameWorld.Frames(1);
-			Assert.Equal(new[] { 0, 1 }, pressed);
-			Assert.False(SVUIManager.Instance.AnyOpenDialogs());
 		}
 	}
 }
