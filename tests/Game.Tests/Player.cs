@@ -68,10 +68,12 @@ namespace Game.Tests
 			GameWorld.Frames(3);
 		}
 
-		// A tool of the UI dragged onto an object of the farm.
+		// A tool of the UI dragged onto an object of the farm by a finger put down on the tool.
 		public static void DropOn(Component tool, GameObject farmObject)
 		{
-			Drag(OnScreen(tool), OnScreen(farmObject.transform.position));
+			Vector3 from = OnScreen(tool);
+			Assert.True(UICamera.Raycast(from) && UICamera.hoveredObject == tool.gameObject, tool.name + " is not what the finger touches there: " + UICamera.hoveredObject?.name);
+			Drag(from, OnScreen(farmObject.transform.position));
 		}
 
 		// The HUD's market button, the item's buy button, the bought object dragged to the cell at and put down.

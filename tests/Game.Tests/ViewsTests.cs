@@ -76,11 +76,11 @@ namespace Game.Tests
 			Assert.Equal("Hud(Clone)", SVUIManager.Instance.CurrentHud.name);
 			Assert.Equal(coins, Shown("coins"));
 
-			// A full-screen panel's mini HUD; the market, a state without a HUD of its own, keeps the farm's.
-			states.PushGameState(MiniHudState.Instance);
+			// A full-screen panel's mini HUD (the panel of land not the player's yet); the market, a state
+			// without a HUD of its own, keeps the farm's.
+			Tap(LandExpansionManager.Instance.GetLandExpansion("expansion_1_0").position);
 			Assert.Equal("MiniHud(Clone)", SVUIManager.Instance.CurrentHud.name);
-			states.PopGameState(MiniHudState.Instance);
-			GameWorld.Frames(1);
+			CloseDialogs();
 			SVHud back = SVUIManager.Instance.CurrentHud;
 			Assert.Equal("Hud(Clone)", back.name);
 			Press(HUD.getHUDElementByName("btn-market"));
