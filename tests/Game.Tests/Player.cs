@@ -31,11 +31,17 @@ namespace Game.Tests
 			return UICamera.mainCamera.WorldToScreenPoint(widget.transform.position);
 		}
 
+		static bool OnTheScreen(Vector3 p)
+		{
+			return p.x >= 0f && p.x <= Screen.width && p.y >= 0f && p.y <= Screen.height;
+		}
+
 		// A finger's tap on the farm, where its camera shows the point and no widget lies over it; then
 		// frames run.
 		public static void Tap(Vector3 position, int frames = 3)
 		{
 			Vector3 p = OnScreen(position);
+			Assert.True(OnTheScreen(p), position + " lies off the screen at " + p);
 			Assert.False(UICamera.Raycast(p), position + " lies under " + UICamera.hoveredObject?.name);
 			Input.Tap(p.x, p.y);
 			GameWorld.Frames(frames);
@@ -128,6 +134,7 @@ namespace Game.Tests
 			Collider collider = widget.GetComponent<Collider>();
 			Assert.True(collider != null, widget.name + " has no collider to touch");
 			Vector3 p = UICamera.mainCamera.WorldToScreenPoint(collider.bounds.center);
+			Assert.True(OnTheScreen(p), widget.name + " lies off the screen at " + p);
 			Assert.True(UICamera.Raycast(p) && UICamera.hoveredObject == widget, widget.name + " is not what the finger touches there: " + UICamera.hoveredObject?.name);
 			List<SVDialog> open = SVUIManager.Instance.GetOpenDialogsAsList();
 			Transform on = widget.transform;
