@@ -32,8 +32,9 @@ namespace Game.Tests
 			Tap(forager, "Touch");
 			HirableForagerDialog dialog = Shown<HirableForagerDialog>();
 			Assert.Equal(HirableForagerHireOptionState.TrialHire, dialog.HireOptions.Single().State);
-			Click(dialog, "Hire0/Button");
+			Press(dialog, "Hire0/Button");
 			Assert.Equal(HirableForagerState.ReadyToSearch, forager.State);
+			Press(dialog, "btn-close");
 
 			// A search needs goods picked: twine is never searched for, berries are.
 			Tap(forager, "Touch");
@@ -41,10 +42,10 @@ namespace Game.Tests
 			string[] searched = dialog.SearchOptions.Select(o => o.ItemName).ToArray();
 			Assert.Contains("berries", searched);
 			Assert.DoesNotContain("twine", searched);
-			Click(dialog, "SearchButton");
+			Press(dialog, "SearchButton");
 			Assert.Equal(HirableForagerState.ReadyToSearch, forager.State);
-			Click(dialog, "Search" + Array.IndexOf(searched, "berries") + "/Button");
-			Click(dialog, "SearchButton");
+			Press(dialog, "Search" + Array.IndexOf(searched, "berries") + "/Button");
+			Press(dialog, "SearchButton");
 			Assert.Equal(HirableForagerState.Searching, forager.State);
 
 			// What it found is gathered for coins (half the berries' sea price), then collected.
@@ -52,7 +53,7 @@ namespace Game.Tests
 			Tap(forager, "Touch");
 			HirableForagerGatherOption gather = Shown<HirableForagerDialog>().GatherOptions[0];
 			int coins = Coins();
-			Click(Shown<HirableForagerDialog>(), "Gather0/Button");
+			Press(Shown<HirableForagerDialog>(), "Gather0/Button");
 			Assert.Equal(HirableForagerState.Gathering, forager.State);
 			Assert.Equal(coins - gather.Cost, Coins());
 			Assert.True(GameWorld.RunFor(15, () => forager.State == HirableForagerState.GatherComplete, backToBack: true));
