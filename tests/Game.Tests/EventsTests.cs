@@ -71,7 +71,7 @@ namespace Game.Tests
 		{
 			Tap(building, "Touch");
 			Assert.True(GameWorld.RunFor(3, () => Shown<WeeklyChallengeEventV2_RatingsRewardViewModel>() != null, backToBack: true));
-			Click(Shown<WeeklyChallengeEventV2_RatingsRewardViewModel>(), WeeklyChallengeEventV2Manager.GetCurrentContext().getTierAttained() >= 0 ? "CollectButton" : "Scrim");
+			Press(Shown<WeeklyChallengeEventV2_RatingsRewardViewModel>(), WeeklyChallengeEventV2Manager.GetCurrentContext().getTierAttained() >= 0 ? "CollectButton" : "Scrim");
 		}
 
 		[Fact]
@@ -86,7 +86,7 @@ namespace Game.Tests
 			// The challenge's sign opens its intro card, whose button starts it.
 			WeeklyChallengeEventV2BuildingViewModel building = Shown<WeeklyChallengeEventV2BuildingViewModel>();
 			Tap(building, "IntroSign");
-			Click(Shown<WeeklyChallengeEventV2_IntroMOTDViewModel>(), "StartButton");
+			Press(Shown<WeeklyChallengeEventV2_IntroMOTDViewModel>(), "StartButton");
 			Assert.True(EventV2Manager.Instance.IsEventActiveForMe(Weekly));
 
 			// A round with time left for a harvest (one that ends first is collected, empty).
@@ -123,6 +123,7 @@ namespace Game.Tests
 			HeroHouseDialog house = Shown<HeroHouseDialog>();
 			Assert.Equal(SVProtoDatabase.GetDataByType<ProtoHero>(true).Values.Count(h => h.heroType == HeroType.Hero), house.heroGrid.transform.childCount);
 			Assert.Equal(SVProtoDatabase.GetDataByTypeAndId<ProtoHero>("hero_gardener").GetItemName(), house.heroGrid.transform.GetChild(0).GetComponent<CastleKeepCard>().NameLabel.text);
+			CloseDialogs();
 		}
 
 		[Fact]
@@ -135,14 +136,16 @@ namespace Game.Tests
 			Assert.True(GameWorld.RunFor(15, () => EventState(id) == "Connect4EventV2ActiveForAllState", backToBack: true));
 			Connect4EventV2_OrderBoardBuildingViewModel building = Shown<Connect4EventV2_OrderBoardBuildingViewModel>();
 			Tap(building, "IntroSign");
-			Click(Shown<Connect4EventV2_IntroMOTDViewModel>(), "StartButton");
+			Connect4EventV2_IntroMOTDViewModel card = Shown<Connect4EventV2_IntroMOTDViewModel>();
+			Press(card, "StartButton");
 			Assert.True(EventV2Manager.Instance.IsEventActiveForMe(id));
+			Press(card, "btn-close");
 
 			// The board: berries, twine, wheat and corn; an offer without its goods stays open.
 			Tap(building, "Touch");
 			Connect4EventV2_OrderBoardOfferViewModel[] offers = Shown<Connect4EventV2_OrderBoardViewModel>().GetComponentsInChildren<Connect4EventV2_OrderBoardOfferViewModel>();
 			Assert.Equal(4, offers.Length);
-			Click(offers[0], "SellButton");
+			Press(offers[0], "SellButton");
 			Assert.True(offers[0].isOfferIncomplete);
 
 			// With the goods (the test gives what the forager brings) the first row is filled: each
@@ -151,12 +154,13 @@ namespace Game.Tests
 			Currency.Add("berries", 1, "test");
 			Currency.Add("twine", 1, "test");
 			int coins = Coins();
-			Click(offers[0], "SellButton");
-			Click(offers[1], "SellButton");
+			Press(offers[0], "SellButton");
+			Press(offers[1], "SellButton");
 			Assert.Equal(0, Currency.GetCount("berries") + Currency.GetCount("twine"));
 			Assert.True(GameWorld.RunFor(10, () => Currency.GetCount("c4_points") == 25 && Currency.GetCount("c4_chest") == 1, backToBack: true));
 			Assert.Equal(coins + 4, Coins());
 			Assert.False(offers[2].isOfferComplete);
+			CloseDialogs();
 		}
 	
 
@@ -206,7 +210,7 @@ namespace Game.Tests
 			// is not offered again.
 			LeaderboardEventV2_BuildingViewModel building = Shown<LeaderboardEventV2_BuildingViewModel>();
 			Tap(building, "IntroSign");
-			Click(Shown<LeaderboardEventV2_IntroMOTDViewModel>(), "StartButton");
+			Press(Shown<LeaderboardEventV2_IntroMOTDViewModel>(), "StartButton");
 			Assert.True(GameWorld.RunFor(5, () => EventState(id) == "LeaderboardEventV2ActiveState", backToBack: true));
 			Tap(building, "IntroSign");
 			Assert.Null(Shown<LeaderboardEventV2_IntroMOTDViewModel>());
@@ -219,7 +223,7 @@ namespace Game.Tests
 			// The stage over, its reward dialog pays the top tier's 40 coins.
 			Assert.True(GameWorld.RunFor(15, () => Shown<LeaderboardEventV2_RewardDialogViewModel>() != null, backToBack: true));
 			int coins = Coins();
-			Click(Shown<LeaderboardEventV2_RewardDialogViewModel>(), "CollectButton");
+			Press(Shown<LeaderboardEventV2_RewardDialogViewModel>(), "CollectButton");
 			Assert.True(GameWorld.RunFor(10, () => Coins() == coins + 40, backToBack: true));
 			Assert.True(stage.StageData(0).isRewarded);
 		}
