@@ -173,19 +173,18 @@ namespace Game.Tests
 			GameObject plot = Buy("farm_plot", new Vector3(10f, 0f, 4f));
 
 			// The HUD's event board button takes the camera to the board and opens the pool's goal
-			// event, once: pressed again (a tap on the button itself, as the dialog lies in front of
-			// the HUD), no second dialog opens.
+			// event, once: pressed again while the camera moves, no second dialog opens.
 			GameObject button = HUD.getHUDElementByName("btn-eventboard/Button");
 			Assert.True(GameWorld.RunFor(5, () => button.activeInHierarchy, backToBack: true));
 			Press(button);
+			Press(button);
 			Assert.True(GameWorld.RunFor(5, () => Shown<EventBoardEventViewModel>() != null, backToBack: true));
-			Assert.True(Click(button));
 			GameWorld.Frames(90);
 			EventBoardEventViewModel board = Shown<EventBoardEventViewModel>();
 			Assert.Single(UnityEngine.Object.FindObjectsOfType<EventBoardEventViewModel>());
 			Assert.Equal("eb_pool_1", board.EventBoardEventPool.Data.id);
 			Assert.Equal("0/2", Child(board, "Progress").GetComponent<UILabel>().text);
-			Click(board, "CloseButton");
+			Press(board, "btn-close");
 
 			// The harvest's 2 wheat reach the first milestone: its toaster, then its 2 berries.
 			HarvestWheat(plot);
@@ -230,7 +229,7 @@ namespace Game.Tests
 	
 
 		// The player joins a club that another player opened (on the clubs' server) through the club
-		// manager (as the club chat's button opens it): searched, viewed and joined.
+		// manager (as the beach club's sign opens it): searched, viewed and joined.
 		static void JoinClub()
 		{
 			GuildsV2.Create("2002", new Dictionary<string, object>
@@ -238,18 +237,14 @@ namespace Game.Tests
 				{ "name", "Cruisers" }, { "description", "at sea" }, { "inviteStatus", "OPEN" },
 				{ "meta", new Dictionary<string, object> { { "banner", "alliancesFlag_02_maxi" }, { "levelRequirement", 1L } } }
 			});
-			AllianceManager.OpenManagerOrLockedDialog(false, null, BeachClubDialog.ViewState.Join);
-			GameWorld.Frames(3);
-			Click(Shown<AlliancesIntroDialog>(), "btn-close");
-			GameWorld.Frames(30);
-			BeachClubJoinContents join = Shown<BeachClubDialog>().GetComponentInChildren<BeachClubJoinContents>();
+			BeachClubJoinContents join = SocialTests.OpenClubManager().GetComponentInChildren<BeachClubJoinContents>();
 			Child(join, "SearchInput").GetComponent<UIInput>().value = "Cruisers";
-			Click(join, "btn-search");
-			Click(join.GetComponentsInChildren<BeachClubInfoCell>().Single(), "btn-view");
-			Click(Shown<BeachClubInfoContents>(), "btn-join");
-			Assert.True(GameWorld.RunFor(5, () => AllianceManager.CurrentAlliance != null, backToBack: true));
-			SVUIManager.Instance.CloseAllDialogs();
-			GameWorld.Frames(10);
+			Press(join, "btn-search");
+			Press(join.GetComponentsInChildren<BeachClubInfoCell>().Single(), "btn-view");
+			Press(Shown<BeachClubInfoContents>(), "btn-join");
+			// The join's waiting message goes once the club is the player's.
+			Assert.True(GameWorld.RunFor(5, () => AllianceManager.CurrentAlliance != null && Shown<SVGenericMultifunctionDialog>() == null, backToBack: true));
+			CloseDialogs();
 		}
 
 		[Fact]
@@ -264,7 +259,7 @@ namespace Game.Tests
 			// Outside a club the ship is locked: a tap shows why.
 			Tap(dock, "Ship");
 			Assert.NotNull(Shown<GenericLockedPanel>());
-			SVUIManager.Instance.CloseAllDialogs();
+			CloseDialogs();
 
 			// In a club, the club's cruise is there; a tap on the ship brings it in.
 			JoinClub();
@@ -279,8 +274,8 @@ namespace Game.Tests
 			Tap(dock, "OrderBoard");
 			CruiseShipOrderboardDialogViewModel board = Shown<CruiseShipOrderboardDialogViewModel>();
 			Assert.Equal(CruiseShips.OrdersPerExcursion, board.GetOrders.Count);
-			Click(board.GetComponentsInChildren<CruiseShipOrderCellViewModel>()[0], "Select");
-			Click(board.GetComponentInChildren<CruiseShipUpdateableOrderViewModel>(), "ClaimButton");
+			Press(board.GetComponentsInChildren<CruiseShipOrderCellViewModel>()[0], "Select");
+			Press(board.GetComponentInChildren<CruiseShipUpdateableOrderViewModel>(), "ClaimButton");
 			Assert.True(GameWorld.RunFor(5, () => Shown<VisitorGameboardViewModel>() != null, backToBack: true));
 			VisitorSlotModel slot = cruise.MyContext.Slots.Single(s => s.State == VisitorSlotModel.VisitorSlotState.ACTIVE);
 
@@ -288,7 +283,7 @@ namespace Game.Tests
 			// farm grows) handed in, the goods leave, the club's score grows and the visitor goes.
 			Tap(Shown<VisitorGameboardViewModel>(), "Touch");
 			VisitorRequestViewModel request = Shown<VisitorRequestViewModel>();
-			Click(request, "FulfillButton");
+			Press(request, "FulfillButton");
 			Assert.Equal(0, cruise.MyContext.OrdersFulfilledThisExcursion);
 			OrderTask[] goods = slot.Order.Tasks.ToArray();
 			foreach (OrderTask task in goods)
@@ -296,11 +291,12 @@ namespace Game.Tests
 				Currency.Add(task.ItemId, task.Quantity, "test");
 			}
 			long score = cruise.MyContext.CurrentCruise.GuildScore;
-			Click(request, "FulfillButton");
+			Press(request, "FulfillButton");
 			Assert.True(GameWorld.RunFor(5, () => cruise.MyContext.OrdersFulfilledThisExcursion == 1, backToBack: true));
 			Assert.All(goods, task => Assert.Equal(0, Currency.GetCount(task.ItemId)));
 			Assert.True(cruise.MyContext.CurrentCruise.GuildScore > score);
 			Assert.Null(Shown<VisitorGameboardViewModel>());
+			CloseDialogs();
 		}
 	
 

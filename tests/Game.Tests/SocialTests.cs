@@ -111,7 +111,7 @@ namespace Game.Tests
 		// The club manager, as a tap on the beach club's sign on the farm opens it, or on the card over
 		// the sign while one shows there (the first time its intro; once, in front of it, the prompt to
 		// connect to Facebook, which the player closes).
-		static BeachClubDialog OpenClubManager()
+		internal static BeachClubDialog OpenClubManager()
 		{
 			if (Shown<FriendGiftingHUDCard>() != null)
 			{
