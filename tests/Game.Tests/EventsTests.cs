@@ -311,25 +311,25 @@ namespace Game.Tests
 
 			// The HUD's back forty button: its intro, closed, leads to the send dialog.
 			Press(HUD.getHUDElementByName("btn-backforty"));
-			Click(Shown<BackFortyIntroDialog>(), "btn-close");
+			Press(Shown<BackFortyIntroDialog>(), "btn-close");
 			BackFortyDialog dialog = Shown<BackFortyDialog>();
 			Assert.Equal(3, dialog.SendGrid.transform.childCount);
 
-			// A slot, the berries from the storage, packed and sent to the web farm.
-			Assert.True(Click(dialog.SendGrid.transform.GetChild(0)));
-			Assert.True(Click(dialog.VaultPanel.Grid.transform.GetChild(0)));
-			Assert.True(Click(dialog.PreSendButton));
-			Assert.True(Click(dialog.SendButton));
-			GameWorld.Frames(2);
+			// A slot, the berries from the storage, packed and sent to the web farm (the panels slide
+			// in and out as each is pressed).
+			Press(dialog.SendGrid.transform.GetChild(0).gameObject, 30);
+			Press(dialog.VaultPanel.Grid.transform.GetChild(0).gameObject);
+			Press(dialog.PreSendButton.gameObject, 30);
+			Press(dialog.SendButton.gameObject);
 			Assert.Equal(4, Currency.GetCount("berries"));
 			Assert.Equal(new[] { new System.Collections.Generic.KeyValuePair<string, int>("berries", 1) }, BackForty.Take(BackForty.WebFarm, me));
-			SVUIManager.Instance.CloseAllDialogs();
+			Assert.Null(Shown<BackFortyDialog>());
 
 			// Goods the web farm sends arrive, and the player is told.
 			BackForty.Post(BackForty.MobileFarm, me, "berries", 3);
 			Assert.True(GameWorld.RunFor(10, () => Shown<BackFortyGoodsWaitingDialog>() != null, backToBack: true));
 			Assert.Equal(7, Currency.GetCount("berries"));
-			SVUIManager.Instance.CloseAllDialogs();
+			Press(Shown<BackFortyGoodsWaitingDialog>().gameObject);
 
 			// More than the barn holds waits (its dialog says so), and is sold from there.
 			BackForty.Post(BackForty.MobileFarm, me, "berries", 100);
@@ -337,7 +337,7 @@ namespace Game.Tests
 			Assert.Equal(7, Currency.GetCount("berries"));
 			Assert.True(BackFortyManager.Instance.HasWaitingGoods());
 			int coins = Coins();
-			Click(Shown<BackFortyInventoryFullDialog>(), "SellButton");
+			Press(Shown<BackFortyInventoryFullDialog>(), "SellButton");
 			Assert.True(GameWorld.RunFor(5, () => Coins() == coins + 300, backToBack: true));
 			Assert.False(BackFortyManager.Instance.HasWaitingGoods());
 		}
