@@ -10,7 +10,7 @@ namespace Game.Tests
 {
 	// The events part's jobs, played from the start with the shipped content: the forager, the back
 	// forty, the timed events (weekly challenge, Connect 4, leaderboard), the event board, heroes
-	// and the cruise ship. A finger taps the farm and the HUD; a dialog's buttons are clicked. The
+	// and the cruise ship. A finger taps the farm, the HUD and the dialogs' buttons. The
 	// events count the wheat a plot (bought, seeded and harvested as the farm's jobs do) gives.
 	public class EventsTests
 	{
@@ -416,10 +416,11 @@ namespace Game.Tests
 
 			// Sold: a berry goes for its price (4) and half again in coins, its xp (1) and as much
 			// again; the shipment's orders all done count toward the lighthouse's level.
-			Assert.True(Click(shop.SellButtons[0]));
+			Press(shop.SellButtons[0].gameObject);
 			Assert.True(GameWorld.RunFor(5, () => Currency.GetCount("coins") == coins + 6 && Currency.GetCount("xp") == xp + 2, backToBack: true));
 			Assert.Equal(1, Currency.GetCount("berries"));
 			Assert.Equal(1, InventoryHelper.GetFlag(LighthouseMerchantBehavior.OrdersCompletedFlag));
+			CloseDialogs();
 		}
 
 		[Fact]
@@ -431,11 +432,11 @@ namespace Game.Tests
 
 			// The HUD's speed seed button opens the intro; closed, it grants its five seeds.
 			Press(HUD.getHUDElementByName("btn-speedseed"));
-			Click(Shown<SpeedSeedIntroDialog>(), "btn-close");
+			Press(Shown<SpeedSeedIntroDialog>(), "btn-close");
 			Assert.True(GameWorld.RunFor(5, () => Currency.GetCount("speedseed") == 5, backToBack: true));
 
 			// Pressed again, the intro is not offered again and grants nothing more.
-			SVUIManager.Instance.CloseAllDialogs();
+			CloseDialogs();
 			Press(HUD.getHUDElementByName("btn-speedseed"));
 			Assert.Null(Shown<SpeedSeedIntroDialog>());
 			GameWorld.Frames(150);

@@ -48,18 +48,17 @@ namespace Game.Tests
 
 			// The first tap on the wholesaler shows its intro; closing it opens its orders.
 			Tap(GameObject.Find("Wholesaler"), 10);
-			Click(Shown<WholesalerInfoDialog>(), "btn-close");
+			Press(Shown<WholesalerInfoDialog>(), "btn-close");
 			Assert.True(GameWorld.RunFor(3, () => Shown<WholesalerActiveViewModel>() != null));
 			SingleTaskCellViewModel[] cells = Shown<WholesalerActiveViewModel>().GetComponentsInChildren<SingleTaskCellViewModel>();
 			Assert.Equal(2, cells.Length);
 			List<Order> orders = OrderboardManager.Instance.GetOrders(Board);
 
 			// Without the goods the order is not filled: the missing ones are offered for cash.
-			Click(cells[0], "btn-sell");
+			Press(cells[0], "btn-sell");
 			Assert.NotNull(Shown<OutOfResourceDialog>());
 			Assert.True(orders[0].IsActive);
-			Shown<OutOfResourceDialog>().GetComponent<SVDialog>().DismissByTap();
-			GameWorld.Frames(3);
+			Press(Shown<OutOfResourceDialog>(), "Close");
 
 			// With them (as harvested: the test puts them in the silo) it is filled and pays at once.
 			Currency.Add("wheat", 5, "test");
@@ -67,7 +66,7 @@ namespace Game.Tests
 			GameWorld.Frames(3);
 			OrderTask task = orders[0].Tasks[0];
 			int coins = Currency.GetCount("coins"), xp = Currency.GetCount("xp"), goods = Currency.GetCount(task.ItemId);
-			Click(cells[0], "btn-sell");
+			Press(cells[0], "btn-sell");
 			Assert.False(orders[0].IsActive);
 			Assert.Equal(goods - task.Quantity, Currency.GetCount(task.ItemId));
 			Assert.Equal(coins + orders[0].CoinAmt, Currency.GetCount("coins"));
@@ -75,9 +74,9 @@ namespace Game.Tests
 
 			// Help is asked on the other: the request goes up to the trading server and both friends
 			// hear of it; asking again on it sends nothing more.
-			Click(cells[1], "btn-ask");
+			Press(cells[1], "btn-ask");
 			Assert.Equal(SocialHelpButtonState.Requested, cells[1].RequestButtonState);
-			Click(cells[1], "btn-ask");
+			Press(cells[1], "btn-ask");
 			Assert.Equal(1, SocialHelpManager.Instance.GetTotalRequestsSent());
 			Assert.Equal(new[] { "2002", "2003" }, SVZoomClient.Instance.Sent.Where(kv => kv.Value == "updatesocialhelp").Select(kv => kv.Key).OrderBy(k => k));
 			Dictionary<string, object> request = OffersOf(me).Single();
@@ -110,7 +109,7 @@ namespace Game.Tests
 			int xp = Currency.GetCount("xp");
 			Assert.Equal(0, Currency.GetCount(special));
 
-			Click(Shown<DragonMerchantCompleteDialog>(), "btn-collect");
+			Press(Shown<DragonMerchantCompleteDialog>(), "btn-collect");
 			Assert.True(GameWorld.RunFor(5, () => Currency.GetCount("xp") == xp + bonusXp && Currency.GetCount(special) == 1));
 			Assert.Empty(OrderboardManager.Instance.GetPendingRewards(Board));
 		}

@@ -141,7 +141,8 @@ namespace Game.Tests
 		static void RunAClub()
 		{
 			GameWorld.Start();
-			Befriend("2002", "Ann", "3", "2003", "Bob", "7");
+			// Three friends: the social center's fourth buddy cell lies where a confirmation's yes is.
+			Befriend("2002", "Ann", "3", "2003", "Bob", "7", "2004", "Cy", "9");
 			BeachClubDialog manager = OpenClubManager();
 			Press(manager, "Tabs/tab-create");
 			BeachClubCreateContents create = Shown<BeachClubCreateContents>();
