@@ -10,7 +10,7 @@ namespace Game.Tests
 {
 	// The events part's jobs, played from the start with the shipped content: the forager, the back
 	// forty, the timed events (weekly challenge, Connect 4, leaderboard), the event board, heroes
-	// and the cruise ship. A finger taps the farm and the HUD; a dialog's buttons are clicked. The
+	// and the cruise ship. A finger taps the farm, the HUD and the dialogs' buttons. The
 	// events count the wheat a plot (bought, seeded and harvested as the farm's jobs do) gives.
 	public class EventsTests
 	{
@@ -32,8 +32,9 @@ namespace Game.Tests
 			Tap(forager, "Touch");
 			HirableForagerDialog dialog = Shown<HirableForagerDialog>();
 			Assert.Equal(HirableForagerHireOptionState.TrialHire, dialog.HireOptions.Single().State);
-			Click(dialog, "Hire0/Button");
+			Press(dialog, "Hire0/Button");
 			Assert.Equal(HirableForagerState.ReadyToSearch, forager.State);
+			Press(dialog, "btn-close");
 
 			// A search needs goods picked: twine is never searched for, berries are.
 			Tap(forager, "Touch");
@@ -41,10 +42,10 @@ namespace Game.Tests
 			string[] searched = dialog.SearchOptions.Select(o => o.ItemName).ToArray();
 			Assert.Contains("berries", searched);
 			Assert.DoesNotContain("twine", searched);
-			Click(dialog, "SearchButton");
+			Press(dialog, "SearchButton");
 			Assert.Equal(HirableForagerState.ReadyToSearch, forager.State);
-			Click(dialog, "Search" + Array.IndexOf(searched, "berries") + "/Button");
-			Click(dialog, "SearchButton");
+			Press(dialog, "Search" + Array.IndexOf(searched, "berries") + "/Button");
+			Press(dialog, "SearchButton");
 			Assert.Equal(HirableForagerState.Searching, forager.State);
 
 			// What it found is gathered for coins (half the berries' sea price), then collected.
@@ -52,7 +53,7 @@ namespace Game.Tests
 			Tap(forager, "Touch");
 			HirableForagerGatherOption gather = Shown<HirableForagerDialog>().GatherOptions[0];
 			int coins = Coins();
-			Click(Shown<HirableForagerDialog>(), "Gather0/Button");
+			Press(Shown<HirableForagerDialog>(), "Gather0/Button");
 			Assert.Equal(HirableForagerState.Gathering, forager.State);
 			Assert.Equal(coins - gather.Cost, Coins());
 			Assert.True(GameWorld.RunFor(15, () => forager.State == HirableForagerState.GatherComplete, backToBack: true));
@@ -70,7 +71,7 @@ namespace Game.Tests
 		{
 			Tap(building, "Touch");
 			Assert.True(GameWorld.RunFor(3, () => Shown<WeeklyChallengeEventV2_RatingsRewardViewModel>() != null, backToBack: true));
-			Click(Shown<WeeklyChallengeEventV2_RatingsRewardViewModel>(), WeeklyChallengeEventV2Manager.GetCurrentContext().getTierAttained() >= 0 ? "CollectButton" : "Scrim");
+			Press(Shown<WeeklyChallengeEventV2_RatingsRewardViewModel>(), WeeklyChallengeEventV2Manager.GetCurrentContext().getTierAttained() >= 0 ? "CollectButton" : "Scrim");
 		}
 
 		[Fact]
@@ -85,7 +86,7 @@ namespace Game.Tests
 			// The challenge's sign opens its intro card, whose button starts it.
 			WeeklyChallengeEventV2BuildingViewModel building = Shown<WeeklyChallengeEventV2BuildingViewModel>();
 			Tap(building, "IntroSign");
-			Click(Shown<WeeklyChallengeEventV2_IntroMOTDViewModel>(), "StartButton");
+			Press(Shown<WeeklyChallengeEventV2_IntroMOTDViewModel>(), "StartButton");
 			Assert.True(EventV2Manager.Instance.IsEventActiveForMe(Weekly));
 
 			// A round with time left for a harvest (one that ends first is collected, empty).
@@ -122,6 +123,7 @@ namespace Game.Tests
 			HeroHouseDialog house = Shown<HeroHouseDialog>();
 			Assert.Equal(SVProtoDatabase.GetDataByType<ProtoHero>(true).Values.Count(h => h.heroType == HeroType.Hero), house.heroGrid.transform.childCount);
 			Assert.Equal(SVProtoDatabase.GetDataByTypeAndId<ProtoHero>("hero_gardener").GetItemName(), house.heroGrid.transform.GetChild(0).GetComponent<CastleKeepCard>().NameLabel.text);
+			CloseDialogs();
 		}
 
 		[Fact]
@@ -134,14 +136,16 @@ namespace Game.Tests
 			Assert.True(GameWorld.RunFor(15, () => EventState(id) == "Connect4EventV2ActiveForAllState", backToBack: true));
 			Connect4EventV2_OrderBoardBuildingViewModel building = Shown<Connect4EventV2_OrderBoardBuildingViewModel>();
 			Tap(building, "IntroSign");
-			Click(Shown<Connect4EventV2_IntroMOTDViewModel>(), "StartButton");
+			Connect4EventV2_IntroMOTDViewModel card = Shown<Connect4EventV2_IntroMOTDViewModel>();
+			Press(card, "StartButton");
 			Assert.True(EventV2Manager.Instance.IsEventActiveForMe(id));
+			Press(card, "btn-close");
 
 			// The board: berries, twine, wheat and corn; an offer without its goods stays open.
 			Tap(building, "Touch");
 			Connect4EventV2_OrderBoardOfferViewModel[] offers = Shown<Connect4EventV2_OrderBoardViewModel>().GetComponentsInChildren<Connect4EventV2_OrderBoardOfferViewModel>();
 			Assert.Equal(4, offers.Length);
-			Click(offers[0], "SellButton");
+			Press(offers[0], "SellButton");
 			Assert.True(offers[0].isOfferIncomplete);
 
 			// With the goods (the test gives what the forager brings) the first row is filled: each
@@ -150,12 +154,13 @@ namespace Game.Tests
 			Currency.Add("berries", 1, "test");
 			Currency.Add("twine", 1, "test");
 			int coins = Coins();
-			Click(offers[0], "SellButton");
-			Click(offers[1], "SellButton");
+			Press(offers[0], "SellButton");
+			Press(offers[1], "SellButton");
 			Assert.Equal(0, Currency.GetCount("berries") + Currency.GetCount("twine"));
 			Assert.True(GameWorld.RunFor(10, () => Currency.GetCount("c4_points") == 25 && Currency.GetCount("c4_chest") == 1, backToBack: true));
 			Assert.Equal(coins + 4, Coins());
 			Assert.False(offers[2].isOfferComplete);
+			CloseDialogs();
 		}
 	
 
@@ -168,19 +173,18 @@ namespace Game.Tests
 			GameObject plot = Buy("farm_plot", new Vector3(10f, 0f, 4f));
 
 			// The HUD's event board button takes the camera to the board and opens the pool's goal
-			// event, once: pressed again (a tap on the button itself, as the dialog lies in front of
-			// the HUD), no second dialog opens.
+			// event, once: pressed again while the camera moves, no second dialog opens.
 			GameObject button = HUD.getHUDElementByName("btn-eventboard/Button");
 			Assert.True(GameWorld.RunFor(5, () => button.activeInHierarchy, backToBack: true));
 			Press(button);
+			Press(button);
 			Assert.True(GameWorld.RunFor(5, () => Shown<EventBoardEventViewModel>() != null, backToBack: true));
-			Assert.True(Click(button));
 			GameWorld.Frames(90);
 			EventBoardEventViewModel board = Shown<EventBoardEventViewModel>();
 			Assert.Single(UnityEngine.Object.FindObjectsOfType<EventBoardEventViewModel>());
 			Assert.Equal("eb_pool_1", board.EventBoardEventPool.Data.id);
 			Assert.Equal("0/2", Child(board, "Progress").GetComponent<UILabel>().text);
-			Click(board, "CloseButton");
+			Press(board, "btn-close");
 
 			// The harvest's 2 wheat reach the first milestone: its toaster, then its 2 berries.
 			HarvestWheat(plot);
@@ -205,7 +209,7 @@ namespace Game.Tests
 			// is not offered again.
 			LeaderboardEventV2_BuildingViewModel building = Shown<LeaderboardEventV2_BuildingViewModel>();
 			Tap(building, "IntroSign");
-			Click(Shown<LeaderboardEventV2_IntroMOTDViewModel>(), "StartButton");
+			Press(Shown<LeaderboardEventV2_IntroMOTDViewModel>(), "StartButton");
 			Assert.True(GameWorld.RunFor(5, () => EventState(id) == "LeaderboardEventV2ActiveState", backToBack: true));
 			Tap(building, "IntroSign");
 			Assert.Null(Shown<LeaderboardEventV2_IntroMOTDViewModel>());
@@ -218,14 +222,14 @@ namespace Game.Tests
 			// The stage over, its reward dialog pays the top tier's 40 coins.
 			Assert.True(GameWorld.RunFor(15, () => Shown<LeaderboardEventV2_RewardDialogViewModel>() != null, backToBack: true));
 			int coins = Coins();
-			Click(Shown<LeaderboardEventV2_RewardDialogViewModel>(), "CollectButton");
+			Press(Shown<LeaderboardEventV2_RewardDialogViewModel>(), "CollectButton");
 			Assert.True(GameWorld.RunFor(10, () => Coins() == coins + 40, backToBack: true));
 			Assert.True(stage.StageData(0).isRewarded);
 		}
 	
 
 		// The player joins a club that another player opened (on the clubs' server) through the club
-		// manager (as the club chat's button opens it): searched, viewed and joined.
+		// manager (as the beach club's sign opens it): searched, viewed and joined.
 		static void JoinClub()
 		{
 			GuildsV2.Create("2002", new Dictionary<string, object>
@@ -233,18 +237,14 @@ namespace Game.Tests
 				{ "name", "Cruisers" }, { "description", "at sea" }, { "inviteStatus", "OPEN" },
 				{ "meta", new Dictionary<string, object> { { "banner", "alliancesFlag_02_maxi" }, { "levelRequirement", 1L } } }
 			});
-			AllianceManager.OpenManagerOrLockedDialog(false, null, BeachClubDialog.ViewState.Join);
-			GameWorld.Frames(3);
-			Click(Shown<AlliancesIntroDialog>(), "btn-close");
-			GameWorld.Frames(30);
-			BeachClubJoinContents join = Shown<BeachClubDialog>().GetComponentInChildren<BeachClubJoinContents>();
+			BeachClubJoinContents join = SocialTests.OpenClubManager().GetComponentInChildren<BeachClubJoinContents>();
 			Child(join, "SearchInput").GetComponent<UIInput>().value = "Cruisers";
-			Click(join, "btn-search");
-			Click(join.GetComponentsInChildren<BeachClubInfoCell>().Single(), "btn-view");
-			Click(Shown<BeachClubInfoContents>(), "btn-join");
-			Assert.True(GameWorld.RunFor(5, () => AllianceManager.CurrentAlliance != null, backToBack: true));
-			SVUIManager.Instance.CloseAllDialogs();
-			GameWorld.Frames(10);
+			Press(join, "btn-search");
+			Press(join.GetComponentsInChildren<BeachClubInfoCell>().Single(), "btn-view");
+			Press(Shown<BeachClubInfoContents>(), "btn-join");
+			// The join's waiting message goes once the club is the player's.
+			Assert.True(GameWorld.RunFor(5, () => AllianceManager.CurrentAlliance != null && Shown<SVGenericMultifunctionDialog>() == null, backToBack: true));
+			CloseDialogs();
 		}
 
 		[Fact]
@@ -259,7 +259,7 @@ namespace Game.Tests
 			// Outside a club the ship is locked: a tap shows why.
 			Tap(dock, "Ship");
 			Assert.NotNull(Shown<GenericLockedPanel>());
-			SVUIManager.Instance.CloseAllDialogs();
+			CloseDialogs();
 
 			// In a club, the club's cruise is there; a tap on the ship brings it in.
 			JoinClub();
@@ -274,8 +274,8 @@ namespace Game.Tests
 			Tap(dock, "OrderBoard");
 			CruiseShipOrderboardDialogViewModel board = Shown<CruiseShipOrderboardDialogViewModel>();
 			Assert.Equal(CruiseShips.OrdersPerExcursion, board.GetOrders.Count);
-			Click(board.GetComponentsInChildren<CruiseShipOrderCellViewModel>()[0], "Select");
-			Click(board.GetComponentInChildren<CruiseShipUpdateableOrderViewModel>(), "ClaimButton");
+			Press(board.GetComponentsInChildren<CruiseShipOrderCellViewModel>()[0], "Select");
+			Press(board.GetComponentInChildren<CruiseShipUpdateableOrderViewModel>(), "ClaimButton");
 			Assert.True(GameWorld.RunFor(5, () => Shown<VisitorGameboardViewModel>() != null, backToBack: true));
 			VisitorSlotModel slot = cruise.MyContext.Slots.Single(s => s.State == VisitorSlotModel.VisitorSlotState.ACTIVE);
 
@@ -283,7 +283,7 @@ namespace Game.Tests
 			// farm grows) handed in, the goods leave, the club's score grows and the visitor goes.
 			Tap(Shown<VisitorGameboardViewModel>(), "Touch");
 			VisitorRequestViewModel request = Shown<VisitorRequestViewModel>();
-			Click(request, "FulfillButton");
+			Press(request, "FulfillButton");
 			Assert.Equal(0, cruise.MyContext.OrdersFulfilledThisExcursion);
 			OrderTask[] goods = slot.Order.Tasks.ToArray();
 			foreach (OrderTask task in goods)
@@ -291,11 +291,12 @@ namespace Game.Tests
 				Currency.Add(task.ItemId, task.Quantity, "test");
 			}
 			long score = cruise.MyContext.CurrentCruise.GuildScore;
-			Click(request, "FulfillButton");
+			Press(request, "FulfillButton");
 			Assert.True(GameWorld.RunFor(5, () => cruise.MyContext.OrdersFulfilledThisExcursion == 1, backToBack: true));
 			Assert.All(goods, task => Assert.Equal(0, Currency.GetCount(task.ItemId)));
 			Assert.True(cruise.MyContext.CurrentCruise.GuildScore > score);
 			Assert.Null(Shown<VisitorGameboardViewModel>());
+			CloseDialogs();
 		}
 	
 
@@ -310,25 +311,25 @@ namespace Game.Tests
 
 			// The HUD's back forty button: its intro, closed, leads to the send dialog.
 			Press(HUD.getHUDElementByName("btn-backforty"));
-			Click(Shown<BackFortyIntroDialog>(), "btn-close");
+			Press(Shown<BackFortyIntroDialog>(), "btn-close");
 			BackFortyDialog dialog = Shown<BackFortyDialog>();
 			Assert.Equal(3, dialog.SendGrid.transform.childCount);
 
-			// A slot, the berries from the storage, packed and sent to the web farm.
-			Assert.True(Click(dialog.SendGrid.transform.GetChild(0)));
-			Assert.True(Click(dialog.VaultPanel.Grid.transform.GetChild(0)));
-			Assert.True(Click(dialog.PreSendButton));
-			Assert.True(Click(dialog.SendButton));
-			GameWorld.Frames(2);
+			// A slot, the berries from the storage, packed and sent to the web farm (the panels slide
+			// in and out as each is pressed).
+			Press(dialog.SendGrid.transform.GetChild(0).gameObject, 30);
+			Press(dialog.VaultPanel.Grid.transform.GetChild(0).gameObject);
+			Press(dialog.PreSendButton.gameObject, 30);
+			Press(dialog.SendButton.gameObject);
 			Assert.Equal(4, Currency.GetCount("berries"));
 			Assert.Equal(new[] { new System.Collections.Generic.KeyValuePair<string, int>("berries", 1) }, BackForty.Take(BackForty.WebFarm, me));
-			SVUIManager.Instance.CloseAllDialogs();
+			Assert.Null(Shown<BackFortyDialog>());
 
 			// Goods the web farm sends arrive, and the player is told.
 			BackForty.Post(BackForty.MobileFarm, me, "berries", 3);
 			Assert.True(GameWorld.RunFor(10, () => Shown<BackFortyGoodsWaitingDialog>() != null, backToBack: true));
 			Assert.Equal(7, Currency.GetCount("berries"));
-			SVUIManager.Instance.CloseAllDialogs();
+			Press(Shown<BackFortyGoodsWaitingDialog>().gameObject);
 
 			// More than the barn holds waits (its dialog says so), and is sold from there.
 			BackForty.Post(BackForty.MobileFarm, me, "berries", 100);
@@ -336,7 +337,7 @@ namespace Game.Tests
 			Assert.Equal(7, Currency.GetCount("berries"));
 			Assert.True(BackFortyManager.Instance.HasWaitingGoods());
 			int coins = Coins();
-			Click(Shown<BackFortyInventoryFullDialog>(), "SellButton");
+			Press(Shown<BackFortyInventoryFullDialog>(), "SellButton");
 			Assert.True(GameWorld.RunFor(5, () => Coins() == coins + 300, backToBack: true));
 			Assert.False(BackFortyManager.Instance.HasWaitingGoods());
 		}
@@ -415,10 +416,11 @@ namespace Game.Tests
 
 			// Sold: a berry goes for its price (4) and half again in coins, its xp (1) and as much
 			// again; the shipment's orders all done count toward the lighthouse's level.
-			Assert.True(Click(shop.SellButtons[0]));
+			Press(shop.SellButtons[0].gameObject);
 			Assert.True(GameWorld.RunFor(5, () => Currency.GetCount("coins") == coins + 6 && Currency.GetCount("xp") == xp + 2, backToBack: true));
 			Assert.Equal(1, Currency.GetCount("berries"));
 			Assert.Equal(1, InventoryHelper.GetFlag(LighthouseMerchantBehavior.OrdersCompletedFlag));
+			CloseDialogs();
 		}
 
 		[Fact]
@@ -430,11 +432,11 @@ namespace Game.Tests
 
 			// The HUD's speed seed button opens the intro; closed, it grants its five seeds.
 			Press(HUD.getHUDElementByName("btn-speedseed"));
-			Click(Shown<SpeedSeedIntroDialog>(), "btn-close");
+			Press(Shown<SpeedSeedIntroDialog>(), "btn-close");
 			Assert.True(GameWorld.RunFor(5, () => Currency.GetCount("speedseed") == 5, backToBack: true));
 
 			// Pressed again, the intro is not offered again and grants nothing more.
-			SVUIManager.Instance.CloseAllDialogs();
+			CloseDialogs();
 			Press(HUD.getHUDElementByName("btn-speedseed"));
 			Assert.Null(Shown<SpeedSeedIntroDialog>());
 			GameWorld.Frames(150);

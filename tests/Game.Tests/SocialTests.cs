@@ -111,7 +111,7 @@ namespace Game.Tests
 		// The club manager, as a tap on the beach club's sign on the farm opens it, or on the card over
 		// the sign while one shows there (the first time its intro; once, in front of it, the prompt to
 		// connect to Facebook, which the player closes).
-		static BeachClubDialog OpenClubManager()
+		internal static BeachClubDialog OpenClubManager()
 		{
 			if (Shown<FriendGiftingHUDCard>() != null)
 			{
@@ -141,7 +141,8 @@ namespace Game.Tests
 		static void RunAClub()
 		{
 			GameWorld.Start();
-			Befriend("2002", "Ann", "3", "2003", "Bob", "7");
+			// Three friends: the social center's fourth buddy cell lies where a confirmation's yes is.
+			Befriend("2002", "Ann", "3", "2003", "Bob", "7", "2004", "Cy", "9");
 			BeachClubDialog manager = OpenClubManager();
 			Press(manager, "Tabs/tab-create");
 			BeachClubCreateContents create = Shown<BeachClubCreateContents>();
