@@ -565,7 +565,7 @@ public class MillStage : ViewModelBase, IToolInteractDelegate, ICustomUpdate, IU
 			fastFinishComponent.YOffset = 32f;
 		}
 		fastFinishComponent.HideGuitarPick = hideGuitarPick;
-		fastFinishComponent.SetupPick (transform, pickName, null, false, false, FastFinish.FastFinishType.DEFAULT);
+		fastFinishComponent.SetupPick (transform, pickName, OnTap);
 		fastFinishComponent.IsIdle = (out bool isIdle) => isIdle = Interact;
 		fastFinishComponent.SetupReadyPick (pickName);
 		fastFinishComponent.SetUniqueID (uniqueId, _dataScript.ProtoInstanceName);

@@ -258,7 +258,7 @@ public class WorkshopCollect : ViewModelBase, IUserBlobCallbacks2, IArtScheduleC
 		
         if (_fastFinish != null)
         {
-			_fastFinish.SetupPick(transform, "KettleBellCraftable_02_Icon");
+			_fastFinish.SetupPick(transform, "KettleBellCraftable_02_Icon", HandleTap);
             _fastFinish.SetUniqueID(_workshopId, string.Empty);
             _fastFinish.OnFastFinish = OnPayToRush;
             _fastFinish.IsIdle = IsIdle;
