@@ -1,6 +1,12 @@
 """The views part's content records (see make_protodb.py for how to write them): the currencies that
 the HUD counts and that doobers carry, and the sprites that the views name in code."""
 
+STRINGS = {
+    # Gem spends may be confirmed by a second press, for the players who turn that on (the player
+    # preference that InventoryHelper reads).
+    "GemSpendConfirmationEnabled": "1",
+}
+
 RECORDS = [
     record("coins", "ProtoInventoryItem", icon="coins_icon", hardCashPrice=1),
     record("cash", "ProtoInventoryItem", icon="cash_icon"),
