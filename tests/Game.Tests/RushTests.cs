@@ -1,0 +1,173 @@
+using System.Linq;
+using UnityEngine;
+using Xunit;
+using static Game.Tests.Player;
+
+namespace Game.Tests
+{
+	// Rushing a growing crop from the prompt that a tap on it opens (gems, a speed seed, a boost's free
+	// seed, the gem spend confirmation), and a workshop's queue collected from its pick, each played from
+	// the start with the shipped content.
+	public class RushTests
+	{
+		// A plot bought at the spot, sown with corn (6 s to grow) from the seed window.
+		static GenericCropStage SowCorn(Vector3 at)
+		{
+			Currency.ForceSet("coins", 100);
+			Currency.ForceSet("corn", 3);
+			GameObject plot = Buy("farm_plot", at);
+			Tap(plot);
+			DropOn(SeedDragController.Instance.SeedWindow.GetComponentsInChildren<CropSeedCell>().First(c => c._protoCrop.id == "crop_corn")._cellModel, plot);
+			GenericCropStage crop = plot.GetComponent<GenericCropStage>();
+			Assert.Equal(GenericCropState.Seeded, crop.CurrentState);
+			return crop;
+		}
+
+		// The prompt that a tap on the growing crop opens.
+		static GameObject TapGrowing(GenericCropStage crop)
+		{
+			Tap(crop.gameObject);
+			PickWindow window = Shown<PickWindow>();
+			Assert.NotNull(window);
+			return window.ContentAnchor.transform.GetChild(0).gameObject;
+		}
+
+		static bool Shows(GameObject prompt, string label)
+		{
+			return UIHelper.FindInChildren(prompt, label).activeInHierarchy;
+		}
+
+		[Fact]
+		public void AGrowingCropIsRushedWithGemsAndWithoutThemTheStoreIsOffered() { GameWorld.Run(GemRush); }
+
+		static void GemRush()
+		{
+			GameWorld.Start();
+			GenericCropStage crop = SowCorn(new Vector3(10f, 0f, 4f));
+			Currency.ForceSet("cash", 0);
+
+			// No cash: nothing is finished, and the store is offered.
+			GameObject prompt = TapGrowing(crop);
+			Assert.StartsWith("PickWindowSpeedSeed", prompt.name);
+			Press(prompt, "btn-action");
+			Press(Open<OutOfCurrencyDialog>().StoreButton.gameObject);
+			Assert.NotNull(Open<IAPv2Dialog>());
+			CloseDialogs();
+			Assert.Equal(GenericCropState.Seeded, crop.CurrentState);
+
+			// With cash: one is paid and the corn is grown at once.
+			Currency.ForceSet("cash", 3);
+			Press(TapGrowing(crop), "btn-action");
+			Assert.Equal(GenericCropState.Grown, crop.CurrentState);
+			Assert.Equal(2, Currency.GetCount("cash"));
+			Assert.Null(Shown<PickWindow>());
+		}
+
+		[Fact]
+		public void WithTheSpendConfirmationOnARushIsPaidOnTheSecondPressOnly() { GameWorld.Run(ConfirmedRush); }
+
+		static void ConfirmedRush()
+		{
+			GameWorld.Start();
+			PlayerPrefs.SetInt(InventoryHelper.GEM_SPEND_CONFIRM_PREF_KEY, 1);
+			GenericCropStage first = SowCorn(new Vector3(10f, 0f, 4f));
+			GenericCropStage second = SowCorn(new Vector3(14f, 0f, 4f));
+			Currency.ForceSet("cash", 3);
+
+			// One press, then the player turns to another crop: nothing is paid.
+			Press(TapGrowing(first), "btn-action");
+			Assert.Equal(3, Currency.GetCount("cash"));
+			GameObject prompt = TapGrowing(second);
+			Assert.Equal(3, Currency.GetCount("cash"));
+			Assert.Equal(GenericCropState.Seeded, first.CurrentState);
+
+			// Pressed again: confirmed and paid.
+			Press(prompt, "btn-action");
+			Assert.Equal(GenericCropState.Seeded, second.CurrentState);
+			Press(prompt, "btn-action");
+			Assert.Equal(GenericCropState.Grown, second.CurrentState);
+			Assert.Equal(2, Currency.GetCount("cash"));
+			Assert.Equal(GenericCropState.Seeded, first.CurrentState);
+		}
+
+		[Fact]
+		public void ASpeedSeedFinishesAGrowingCropAfterTheSeedsIntro() { GameWorld.Run(SpeedSeed); }
+
+		static void SpeedSeed()
+		{
+			GameWorld.Start();
+			GenericCropStage crop = SowCorn(new Vector3(10f, 0f, 4f));
+			Currency.ForceSet("speedseed", 0);
+			int cash = Currency.GetCount("cash");
+
+			// The first press shows the seeds' intro, which grants the starting seeds; the crop grows on.
+			GameObject prompt = TapGrowing(crop);
+			Press(prompt, "btn-seed");
+			Press(Open<SpeedSeedIntroDialog>(), "btn-close");
+			Assert.True(GameWorld.RunFor(5, () => Currency.GetCount("speedseed") == 5, backToBack: true));
+			Assert.Equal(GenericCropState.Seeded, crop.CurrentState);
+
+			Press(prompt, "btn-seed");
+			Assert.Equal(GenericCropState.Grown, crop.CurrentState);
+			Assert.Equal(4, Currency.GetCount("speedseed"));
+			Assert.Equal(cash, Currency.GetCount("cash"));
+		}
+
+		[Fact]
+		public void DuringTheFarmBoostASpeedSeedIsFree() { GameWorld.Run(BoostedSeed); }
+
+		static void BoostedSeed()
+		{
+			GameWorld.Start();
+			InventoryHelper.SetFlag("speedSeedFTUE", 1);
+			Currency.ForceSet("speedseed", 2);
+			Currency.ForceSet("cash", 2);
+			GenericCropStage crop = SowCorn(new Vector3(10f, 0f, 4f));
+			GameObject prompt = TapGrowing(crop);
+			Assert.True(Shows(prompt, "lbl-FinishForZ"));
+			Assert.False(Shows(prompt, "lbl-Free"));
+
+			// The farm boost, bought from its card among the messages of the day.
+			Press(SVUIManager.Instance.CurrentHud, "btn-motd/Button");
+			Press(Shown<BoostMOTDViewModel>(), "btn-open");
+			Press(Open<BoostViewModel>(), "Slot0/btn-buy");
+			Assert.NotNull(BoostManager.GetActiveBoostById("boost_farm_grow"));
+
+			prompt = TapGrowing(crop);
+			Assert.False(Shows(prompt, "lbl-FinishForZ"));
+			Assert.True(Shows(prompt, "lbl-Free"));
+			Press(prompt, "btn-seed");
+			Assert.Equal(GenericCropState.Grown, crop.CurrentState);
+			Assert.Equal(2, Currency.GetCount("speedseed"));
+		}
+
+		[Fact]
+		public void BothGoodsOfAWorkshopQueueAreCollected() { GameWorld.Run(WorkshopQueue); }
+
+		static void WorkshopQueue()
+		{
+			GameWorld.Start();
+			Currency.ForceSet("coins", 20);
+			Currency.ForceSet("wheat", 4);
+			Currency.ForceSet("bread", 0);
+			GameObject bakery = Buy("workshop_bakery", new Vector3(10f, 0f, 4f));
+			WorkshopCollect workshop = bakery.GetComponent<WorkshopCollect>();
+			Tap(bakery.transform, "Touch");
+			CraftingDialog crafting = Open<CraftingDialog>();
+			Press(crafting.CraftButton.gameObject);
+			Press(crafting.CraftButton.gameObject);
+			Assert.Equal(2, workshop.GetCurrentJobs().Count);
+			CloseDialogs();
+
+			// The first good is collected by a tap on the bakery; the second from its pick over it.
+			Assert.True(GameWorld.RunFor(10, () => workshop.QueryCurrentState == WorkshopCollectState.AllDone));
+			Tap(bakery.transform, "Touch");
+			Assert.True(GameWorld.RunFor(10, () => Currency.GetCount("bread") == 1, backToBack: true));
+			Assert.Equal(WorkshopCollectState.AllDone, workshop.QueryCurrentState);
+			Assert.True(GameWorld.RunFor(2, () => Shown<SVGuitarPick>() != null));
+			Press(Shown<SVGuitarPick>().gameObject);
+			Assert.True(GameWorld.RunFor(10, () => Currency.GetCount("bread") == 2, backToBack: true));
+			Assert.Equal(WorkshopCollectState.None, workshop.QueryCurrentState);
+		}
+	}
+}
