@@ -4,8 +4,8 @@ using UnityEngine;
 /// The house that the farm's heroes live in (an entity of a ProtoHeroHouse record). A tap opens the
 /// house's dialog with the heroes it can hold. When the houses are told to update, the house brings
 /// onto the farm the heroes of its own that the player owns and that are not there yet, as it does
-/// when it is placed and when the player gets one of its heroes. The camera
-/// frames it from CameraOffset (x and y, in world units from the house) at CameraDistance.
+/// when it is placed, once the saved game has loaded and when the player gets one of its heroes.
+/// The camera frames it from CameraOffset (x and y, in world units from the house) at CameraDistance.
 /// </summary>
 public class HeroHouse : SVTouchBehavior
 {
@@ -25,6 +25,7 @@ public class HeroHouse : SVTouchBehavior
 	{
 		SVEngineNotifications.NeedToUpdateHeroHouses += UpdateHeroes;
 		SVEngineNotifications.ResourceChanged += OnResourceChanged;
+		SVEngineNotifications.GameDidLoad += UpdateHeroes;
 	}
 
 	/// <summary>A hero of the house that the player gets (a reward) comes to live there.</summary>
@@ -46,6 +47,7 @@ public class HeroHouse : SVTouchBehavior
 	{
 		SVEngineNotifications.NeedToUpdateHeroHouses -= UpdateHeroes;
 		SVEngineNotifications.ResourceChanged -= OnResourceChanged;
+		SVEngineNotifications.GameDidLoad -= UpdateHeroes;
 	}
 
 	public override bool OnTouch(SVGestureEvent gesture)
