@@ -435,13 +435,14 @@ public class SVUIManager : MonoBehaviour
 		}
 	}
 
-	/// <summary>amount of resourceType shared among count doobers at position on the UI (doober panel);
-	/// with disableGrant they only show a reward that the caller grants.</summary>
-	public void SprayUIDoobersForResource(string resourceType, int amount, int count, Vector3 position, float delay = 0f, bool grantImmediately = false, int index = 0, Color textColor = default(Color), bool showFlyoffText = true, bool destinationIsHud = true, float customSize = 0f, float pauseTime = 0f, bool disableGrant = false)
+	/// <summary>amount of resourceType shared among count doobers at position on the UI (doober panel),
+	/// flying to the HUD; they grant it as they land, or with disableGrant only show a reward that the
+	/// caller has granted (the reward wheel's prize, a purchase).</summary>
+	public void SprayUIDoobersForResource(string resourceType, int amount, int count, Vector3 position, float delay = 0f, bool grantImmediately = false, int index = 0, Color textColor = default(Color), bool showFlyoffText = true, bool disableGrant = false, float customSize = 0f, float pauseTime = 0f)
 	{
 		foreach (int share in Shares(amount, count))
 		{
-			GameObject go = SpawnDoober(resourceType, share, position, delay + pauseTime, grantImmediately, index++, false, 0, customSize, false, null, true, textColor, showFlyoffText, destinationIsHud);
+			GameObject go = SpawnDoober(resourceType, share, position, delay + pauseTime, grantImmediately, index++, false, 0, customSize, false, null, true, textColor, showFlyoffText, true);
 			if (go != null)
 			{
 				go.GetComponent<SVDoober>().DisperseOnMap = false;

@@ -217,6 +217,6 @@ public static class UIHelper
 	/// caller grants (ItemReward.DooberWithoutGrant), and grants nothing itself.</summary>
 	public static void SimpleDooberReward(string itemId, int amount, Vector3 position, int index, float delay, bool grantImmediately, bool showFlyoffText, float pauseTime)
 	{
-		SVUIManager.Instance.SprayUIDoobersForResource(itemId, amount, 1, position, delay, grantImmediately, index, default(Color), showFlyoffText, true, 0f, pauseTime, true);
+		SVUIManager.Instance.SprayUIDoobersForResource(itemId, amount, 1, position, delay, grantImmediately, index, default(Color), showFlyoffText, true, 0f, pauseTime);
 	}
 }
