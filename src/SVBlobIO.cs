@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Text;
 using Ionic.Zlib;
+using Legacy.Wellezo.Zdk.ZMiniJSON;
 using UnityEngine;
 
 /// <summary>
@@ -34,7 +35,8 @@ public class SVBlobIO : ISVLocalBlobStorageImmediate
 		return !File.Exists(path) && !(keepBackup && File.Exists(backupPath));
 	}
 
-	/// <summary>True when the file exists and reads back as a blob.</summary>
+	/// <summary>True when the file exists and reads back as a blob: it decompresses whole into JSON
+	/// (a write cut short leaves a file that does not).</summary>
 	public bool IsValid()
 	{
 		return Decode(path) != null;
@@ -130,7 +132,8 @@ public class SVBlobIO : ISVLocalBlobStorageImmediate
 		}
 		try
 		{
-			return Encoding.UTF8.GetString(ZlibStream.UncompressBuffer(File.ReadAllBytes(filePath)));
+			string contents = Encoding.UTF8.GetString(ZlibStream.UncompressBuffer(File.ReadAllBytes(filePath)));
+			return Json.Deserialize(contents) != null ? contents : null;
 		}
 		catch (Exception)
 		{
