@@ -5,7 +5,8 @@ using UnityEngine;
 
 /// <summary>
 /// A merchant on the farm: keeps its board of offers (up to the merchant's maxOffers), builds new
-/// offers from the merchant's sources, and closes offers as the player sells to it. Subclasses
+/// offers from the merchant's sources, and closes offers as the player sells to it; a sold offer
+/// stays on the board for the merchant's waitSeconds, then gives its slot to a new offer. Subclasses
 /// (event and bundle merchants) change how offers are built, checked and sorted. The board is kept
 /// in the player's blob through MerchantManager, under the merchant's id.
 /// </summary>
@@ -93,6 +94,16 @@ public class MerchantManagerComponent : MonoBehaviour
 	public List<MerchantOffer> GetOffers()
 	{
 		return _merchantOffers;
+	}
+
+	/// <summary>Sold offers whose wait is over leave the board, which fills up again.</summary>
+	private void Update()
+	{
+		long now = SVTime.CurrentUnix();
+		if (_merchantOffers.RemoveAll(o => o.state == MerchantOffer.STATE_COMPLETE && o.dismissTime <= now) > 0)
+		{
+			RefreshOffers();
+		}
 	}
 
 	/// <summary>Fills the board up to the merchant's maxOffers with valid new offers.</summary>
@@ -216,12 +227,14 @@ public class MerchantManagerComponent : MonoBehaviour
 
 	/// <summary>
 	/// Takes the goods (not when paid to complete), pays the offer's coins and bonus and its
-	/// experience, closes the offer, reports the sale and saves; returns the closed offer.
+	/// experience, closes the offer (its slot waits the merchant's waitSeconds), reports the sale
+	/// and saves; returns the closed offer.
 	/// </summary>
 	public virtual MerchantOffer Sell(MerchantOffer offer, Vector3 dooberStartPosition, bool isPayToComplete)
 	{
 		PayForOffer(offer, dooberStartPosition, isPayToComplete);
 		offer.state = MerchantOffer.STATE_COMPLETE;
+		offer.dismissTime = SVTime.CurrentUnix() + GetWaitSeconds();
 		SVGameNotifications.RaiseMarketSell(offer.itemId, offer.amount, offer.merchantId);
 		UpdateOfferData();
 		return offer;
