@@ -4,8 +4,9 @@ using UnityEngine;
 /// <summary>
 /// The game board camera: it looks at a focus point from a distance along its own facing, moves
 /// to a new focus and distance over a time (then runs the caller's callback), and can be moved by
-/// hand. Distances given normalized (0..1) map onto MinDistance..MaxDistance. The focus stays in
-/// FocusBounds (when it has a size) unless a move disables the bounds.
+/// hand: a finger's drag on the board pans it (Pan). Distances given normalized (0..1) map onto
+/// MinDistance..MaxDistance. The focus stays in FocusBounds (when it has a size) unless a move
+/// disables the bounds.
 /// </summary>
 public class SVRtsCameraController : MonoBehaviour
 {
@@ -71,6 +72,19 @@ public class SVRtsCameraController : MonoBehaviour
 		if (c != null)
 		{
 			c.FocusAtLocation(c.GetCameraFocus() + delta, 0f, time, false, null, false, false);
+		}
+	}
+
+	/// <summary>
+	/// Pans by a finger's drag on the board from one screen point to the next: the ground that was
+	/// under the finger stays under it. A move under way is not disturbed.
+	/// </summary>
+	public static void Pan(Vector2 fromScreen, Vector2 toScreen)
+	{
+		SVRtsCameraController c = Instance;
+		if (c != null && !c._moving)
+		{
+			ManualMove(SVTouchManager.GroundPositionFromScreen(fromScreen) - SVTouchManager.GroundPositionFromScreen(toScreen), 0f);
 		}
 	}
 

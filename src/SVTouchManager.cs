@@ -6,7 +6,9 @@ using UnityEngine;
 /// The game board's touch input: it follows the first finger that touches the board (not the UI)
 /// and makes gestures of it while ProcessInput is on. A finger lifted where it went down is a tap; a
 /// finger held still on an object for HoldSeconds is a hold; a moving finger enters and leaves
-/// objects; every lift is a finger up; two fingers moving apart or together pinch. Each gesture is
+/// objects; every lift is a finger up; two fingers moving apart or together pinch. A finger that
+/// moves on the board (not on an object held for placing, nor held still first) pans the board
+/// camera with it (SVRtsCameraController.Pan). Each gesture is
 /// raised on Gesture, then handed to the touch behaviours of the objects whose colliders the main
 /// camera's ray hits, nearest first (each collider's object, then its parents), until one uses it;
 /// the nearest is the gesture's Target. It also turns screen points
@@ -32,6 +34,8 @@ public class SVTouchManager : MonoBehaviour
 	private GameObject _hoverObject;
 	private bool _moved;
 	private bool _held;
+	private bool _pans;
+	private Vector2 _panFrom;
 	private float _pinchDistance = -1f;
 
 	private void Awake()
@@ -95,6 +99,10 @@ public class SVTouchManager : MonoBehaviour
 		_hoverObject = Nearest(_downObjects);
 		_moved = false;
 		_held = false;
+		// A finger on the object held for placing drags that object, not the camera.
+		GameObject heldObject = EntityPlacementController.Instance != null ? EntityPlacementController.Instance.SelectedEntity : null;
+		_pans = !_onUI && (heldObject == null || !Array.Exists(heldObject.GetComponentsInChildren<Collider>(), c => Array.IndexOf(_downObjects, c.gameObject) >= 0));
+		_panFrom = touch.position;
 	}
 
 	private void FingerMoved(Touch touch)
@@ -106,6 +114,11 @@ public class SVTouchManager : MonoBehaviour
 		if ((touch.position - _downPosition).sqrMagnitude > TapMoveTolerance * TapMoveTolerance || Input.touchCount > 1)
 		{
 			_moved = true;
+		}
+		if (_moved && !_held && _pans && Input.touchCount == 1)
+		{
+			SVRtsCameraController.Pan(_panFrom, touch.position);
+			_panFrom = touch.position;
 		}
 		GameObject[] under = ObjectsAt(touch.position);
 		if (Nearest(under) != _hoverObject)
