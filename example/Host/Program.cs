@@ -71,6 +71,8 @@ static class Program
     static int Main(string[] args)
     {
         int frameLimit = args.Length > 0 ? int.Parse(args[0]) : 5000;
+        // The folder whose files the content server serves (none: it has no content).
+        HTTP.ContentServer.Folder = Environment.GetEnvironmentVariable("CONTENT_SERVER_PATH");
         HostLoop.RegisterScene("Assets/Scenes/Bootstrap.unity", LoadFirstScene);
         HostLoop.RegisterScene("Assets/Scenes/Globals.unity", LoadGlobals);
         // The startup milestones, and what the loading screen would show.

@@ -1,8 +1,9 @@
 // Stands in for the HTTP client library the maker's SDK uses (namespace HTTP): a request with
 // method, address, headers and body, sent with a callback. A sent request goes to the in-memory
-// service host (Wellezo.Zdk.Services.Common.ServiceHost) and completes at once with its reply; where
-// the host serves no such path (no other host is reachable from here) the response stays null, as
-// for a failed connection.
+// service host (Wellezo.Zdk.Services.Common.ServiceHost), or to the content server (ContentServer)
+// when it is addressed to its host, and completes at once with its reply; where the host serves no
+// such path (no other host is reachable from here) the response stays null, as for a failed
+// connection.
 using System;
 using System.Collections.Generic;
 using System.Text;
@@ -67,15 +68,26 @@ namespace HTTP
 		public void Send(Action<Request> callback = null)
 		{
 			response = null;
-			ServiceHost.Reply reply = ServiceHost.Answer(method, uri.AbsoluteUri, bytes == null ? null : Encoding.UTF8.GetString(bytes), headers.Get);
-			if (reply != null)
+			if (ContentServer.Serves(uri))
 			{
+				int status;
+				byte[] content = ContentServer.Get(uri, out status);
 				response = new Response();
-				response.status = reply.Status;
-				response.Text = reply.Text;
-				foreach (KeyValuePair<string, string> header in reply.Headers)
+				response.status = status;
+				response.Text = content == null ? string.Empty : Encoding.UTF8.GetString(content);
+			}
+			else
+			{
+				ServiceHost.Reply reply = ServiceHost.Answer(method, uri.AbsoluteUri, bytes == null ? null : Encoding.UTF8.GetString(bytes), headers.Get);
+				if (reply != null)
 				{
-					response.headers.Add(header.Key, header.Value);
+					response = new Response();
+					response.status = reply.Status;
+					response.Text = reply.Text;
+					foreach (KeyValuePair<string, string> header in reply.Headers)
+					{
+						response.headers.Add(header.Key, header.Value);
+					}
 				}
 			}
 			isDone = true;

@@ -1,5 +1,6 @@
-// Stands in for UnityEngine.WWW: fetches a URL (file:// and plain paths from disk at once, http(s) in
-// the background with HttpClient); isDone turns true when the answer is in, with text, bytes or an error.
+// Stands in for UnityEngine.WWW: fetches a URL (file:// and plain paths from disk at once, the
+// content server's files from its stand-in, HTTP.ContentServer, other http(s) in the background with
+// HttpClient); isDone turns true when the answer is in, with text, bytes or an error.
 using System;
 using System.IO;
 using System.Net.Http;
@@ -28,6 +29,13 @@ namespace UnityEngine
             {
                 Uri uri;
                 if (!Uri.TryCreate(address, UriKind.Absolute, out uri) || uri.IsFile) return File.ReadAllBytes(uri != null && uri.IsFile ? uri.LocalPath : address);
+                if (HTTP.ContentServer.Serves(uri))
+                {
+                    int status;
+                    byte[] content = HTTP.ContentServer.Get(uri, out status);
+                    if (content == null) failure = status + " Not Found";
+                    return content;
+                }
                 using (HttpResponseMessage response = await client.GetAsync(uri))
                 {
                     byte[] body = await response.Content.ReadAsByteArrayAsync();
