@@ -2,28 +2,19 @@ using System.Collections.Generic;
 using System.Security.Cryptography;
 using System.Text;
 using Legacy.Wellezo.Zdk;
+using Wellezo.Zdk.Services.Common;
 
 /// <summary>
 /// The client of the cloud blob storage. A blob is saved only when the client's CAS (the tag of
 /// the version it last saw) matches the stored one, so two devices cannot overwrite each other
-/// unseen. The storage service is an in-memory stand-in that keeps what was saved for this run, per
-/// player and blob type; StoreBlob puts a blob there as another device of the player (or a friend's
-/// device) uploads it, so a caller or a test can set up a save made elsewhere. Responses have the
+/// unseen. The storage service (Storage) keeps the blobs per player and blob type. Responses have the
 /// service's form:
 /// { blobType: { playerId: { "value": { "data": { "blob": text } }, "status_code": code } } }.
 /// </summary>
 public class MobileStorageManager
 {
-	private class StoredBlob
-	{
-		public string Content;
-		public string Cas;
-	}
-
 	private static MobileStorageManager instance;
 
-	private readonly Dictionary<string, StoredBlob> service = new Dictionary<string, StoredBlob>();
-	private readonly Dictionary<string, StringBuilder> appendBlobs = new Dictionary<string, StringBuilder>();
 	private readonly Dictionary<string, string> clientCas = new Dictionary<string, string>();
 
 	public static MobileStorageManager Instance
@@ -76,14 +67,15 @@ public class MobileStorageManager
 			onError(WellezoConstants.StorageStatusCodeFailureAuth, "no player signed in");
 			return;
 		}
-		StoredBlob stored;
-		if (!service.TryGetValue(Key(playerId, blobType), out stored))
+		string cas;
+		string content = Storage.Get(blobType, playerId, out cas);
+		if (content == null)
 		{
 			onSuccess(new List<string> { playerId }, Response(blobType, playerId, null, WellezoConstants.StorageStatusCodeFailure));
 			return;
 		}
-		RecordCAS(playerId, blobType, stored.Cas);
-		onSuccess(new List<string> { playerId }, Response(blobType, playerId, stored.Content, WellezoConstants.StorageStatusCodeSuccess));
+		RecordCAS(playerId, blobType, cas);
+		onSuccess(new List<string> { playerId }, Response(blobType, playerId, content, WellezoConstants.StorageStatusCodeSuccess));
 	}
 
 	public void SaveBlob(string blobType, string content, string playerId, MobileStorageOpSuccessHandler onSuccess, MobileStorageOpErrorHandler onError,
@@ -94,28 +86,14 @@ public class MobileStorageManager
 			onError(WellezoConstants.StorageStatusCodeFailureAuth, "no player signed in");
 			return;
 		}
-		string key = Key(playerId, blobType);
-		StoredBlob stored;
-		string storedCas = service.TryGetValue(key, out stored) ? stored.Cas : string.Empty;
-		if (storedCas != GetCAS(playerId, blobType))
+		string cas = GetCAS(playerId, blobType);
+		if (!Storage.Save(blobType, content, playerId, ref cas))
 		{
 			onSuccess(new List<string> { playerId }, Response(blobType, playerId, null, WellezoConstants.StorageStatusCodeFailure));
 			return;
 		}
-		stored = new StoredBlob { Content = content, Cas = Md5Sum(content + storedCas) };
-		service[key] = stored;
-		RecordCAS(playerId, blobType, stored.Cas);
+		RecordCAS(playerId, blobType, cas);
 		onSuccess(new List<string> { playerId }, Response(blobType, playerId, null, WellezoConstants.StorageStatusCodeSuccess));
-	}
-
-	/// <summary>
-	/// Keeps content (a blob as this client uploads it: the saved game compressed, in base64) as the
-	/// player's stored blob, uploaded from another device: it gets a new CAS, and this client's is
-	/// left as it was.
-	/// </summary>
-	public void StoreBlob(string blobType, string content, string playerId)
-	{
-		service[Key(playerId, blobType)] = new StoredBlob { Content = content, Cas = System.Guid.NewGuid().ToString("N") };
 	}
 
 	/// <summary>Adds the lines to the end of the player's append blob.</summary>
@@ -126,14 +104,7 @@ public class MobileStorageManager
 			onError(WellezoConstants.StorageStatusCodeFailureAuth, "no player signed in");
 			return;
 		}
-		string key = Key(playerId, blobName);
-		StringBuilder blob;
-		if (!appendBlobs.TryGetValue(key, out blob))
-		{
-			blob = new StringBuilder();
-			appendBlobs.Add(key, blob);
-		}
-		blob.Append(lines);
+		Storage.Append(blobName, lines, playerId);
 		onSuccess(new List<string> { playerId }, Response(blobName, playerId, null, WellezoConstants.StorageStatusCodeSuccess));
 	}
 

@@ -244,7 +244,7 @@ namespace Game.Tests
 			((Dictionary<string, object>)meta["CloudSyncInfo"])["UniqueID"] = "another device";
 			((Dictionary<string, object>)meta["Details"])["coins"] = "500";
 			byte[] compressed = ZlibStream.CompressBuffer(System.Text.Encoding.UTF8.GetBytes(Json.Serialize(blob)));
-			MobileStorageManager.Instance.StoreBlob("userblob", Convert.ToBase64String(compressed), SVGameManager.PlayerIDString);
+			Storage.Store("userblob", Convert.ToBase64String(compressed), SVGameManager.PlayerIDString);
 		}
 
 		// The start runs until the player is asked which farm to keep: the dialog that asks.

@@ -363,7 +363,7 @@ namespace Game.Tests
 				} } } }
 			};
 			string blob = Convert.ToBase64String(Ionic.Zlib.ZlibStream.CompressBuffer(System.Text.Encoding.UTF8.GetBytes(Legacy.Wellezo.Zdk.ZMiniJSON.Json.Serialize(annsGame))));
-			MobileStorageManager.Instance.StoreBlob("userblob", blob, "2002");
+			Storage.Store("userblob", blob, "2002");
 
 			// Bob has no saved game: his farm can't be visited and the player stays home.
 			OpenSocialCenter("buddies");
