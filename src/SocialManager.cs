@@ -66,7 +66,7 @@ public class SocialManager : MonoBehaviour, IUserBlobCallbacks2
 
 	public bool ReceivedInvitableFriends { get; private set; }
 
-	public int NumFriendsWhoLikeMe { get; private set; }
+	public int NumFriendsWhoLikeMe { get { return FriendAppendBlobManager.Instance.PlayersThatLikeMe; } }
 
 	public string PlayerName
 	{
@@ -88,7 +88,7 @@ public class SocialManager : MonoBehaviour, IUserBlobCallbacks2
 		get { return WellezoMiSocial.PictureURL; }
 	}
 
-	/// <summary>The player as the friend lists show them: id, names and level.</summary>
+	/// <summary>The player as the friend lists show them: id, names, level and likes.</summary>
 	public Friend PlayerAsFriend
 	{
 		get
@@ -102,6 +102,7 @@ public class SocialManager : MonoBehaviour, IUserBlobCallbacks2
 			_playerAsFriend.HasName = !string.IsNullOrEmpty(PlayerName);
 			_playerAsFriend.FarmName = FarmName;
 			_playerAsFriend.Level = SVLevelManager.Instance != null ? SVLevelManager.Instance.Level : 0;
+			_playerAsFriend.NumLikes = NumFriendsWhoLikeMe;
 			_playerAsFriend.isAppUser = true;
 			return _playerAsFriend;
 		}
