@@ -192,7 +192,8 @@ public class NeighborVisitManager : MonoBehaviour
 
 	/// <summary>
 	/// Uses one of the player's speed seeds on an object of the visited farm; each object takes one
-	/// seed per visit. False when the player has none or the object already had one.
+	/// seed per visit, and the friend's game is told of it. False when the player has none or the
+	/// object already had one.
 	/// </summary>
 	public bool UseSpeedSeed(string uniqueId, string protoId, Vector3 position)
 	{
@@ -206,6 +207,10 @@ public class NeighborVisitManager : MonoBehaviour
 			return false;
 		}
 		_speedSeededObjects.Add(uniqueId);
+		// The friend's game finds the seed in its append blob when it next loads.
+		FriendAppendBlobManager.Instance.SendMessage(NeighborPlayerID.ToString(), new Dictionary<string, string> { { FriendAppendBlobManager.kSpeedSeed, uniqueId } },
+			(targetIds, response) => { },
+			(statusCode, statusDetail) => SVDebugLog.SplunkLogError("NeighborVisitManager.UseSpeedSeed", statusCode, statusDetail));
 		SVGameManager.RequestSaveUserBlob();
 		return true;
 	}
