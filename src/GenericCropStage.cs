@@ -764,7 +764,7 @@ public class GenericCropStage : ViewModelBase, IToolInteractDelegate, IUserBlobC
 
             ProtoInventoryItem item = null;
             string size = null;
-            if (itemMan != null)
+            if (itemMan != null && _protoHarvestable != null)
             {
                 item = itemMan.GetItem(_protoHarvestable.lootItem);
                 if (item != null)
