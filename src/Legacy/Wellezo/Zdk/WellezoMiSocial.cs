@@ -1,13 +1,16 @@
 using System;
 using System.Collections.Generic;
+using Wellezo.Zdk.Services.Common;
+using Wellezo.Zdk.Services.Graph;
 
 namespace Legacy.Wellezo.Zdk
 {
 	/// <summary>
 	/// The SDK's social channels (Facebook and the other networks): the player's profile, friends,
 	/// requests and stories. No social network sign-in happens in this build, so there is no channel:
-	/// no profile, no friends, no requests received, and posts fail; a request sent to friends by
-	/// their network ids reaches them.
+	/// no profile, no friends, and posts fail; a request sent to friends by their network user ids is
+	/// kept for them (AppRequests), and the player receives those sent to the user id that the social
+	/// graph holds of the player.
 	/// </summary>
 	public static class WellezoMiSocial
 	{
@@ -33,6 +36,17 @@ namespace Legacy.Wellezo.Zdk
 		public static string Gender { get { return null; } }
 		public static string PictureURL { get { return null; } }
 
+		/// <summary>The player's user id on the networks as the social graph holds it; null where none.</summary>
+		private static string PlayerUserId
+		{
+			get
+			{
+				Dictionary<string, object> record = GraphService.GetPlayer(SVGameManager.PlayerIDString);
+				object userId;
+				return record != null && record.TryGetValue("userId", out userId) ? userId as string : null;
+			}
+		}
+
 		/// <summary>Whether the player is signed in on any social network.</summary>
 		public static bool AnyChannels()
 		{
@@ -46,9 +60,9 @@ namespace Legacy.Wellezo.Zdk
 		}
 
 		/// <summary>
-		/// Sends a request to the friends of snid named by their network ids; success gets the ids it
-		/// reached, which are the ids it was sent. Without any id (null asks for every friend of the
-		/// channel, and no channel gives friends) the error callback runs.
+		/// Sends a request to the friends of snid named by their network ids, who receive it; success
+		/// gets the ids it reached, which are the ids it was sent. Without any id (null asks for every
+		/// friend of the channel, and no channel gives friends) the error callback runs.
 		/// </summary>
 		public static void SendRequestToFriendsWithSnuids(List<string> snuids, ZDKSNID snid, string title, string message,
 			Dictionary<string, string> data, Action<List<string>> success, Action error)
@@ -61,6 +75,7 @@ namespace Legacy.Wellezo.Zdk
 				}
 				return;
 			}
+			AppRequests.Send(PlayerUserId, snuids, message, data);
 			if (success != null)
 			{
 				success(new List<string>(snuids));
@@ -68,12 +83,13 @@ namespace Legacy.Wellezo.Zdk
 		}
 
 		/// <summary>
-		/// The requests friends sent the player, with the call that consumes one by id. With no
-		/// channel there are none.
+		/// The requests friends sent the player, with the call that consumes one by id (it is then
+		/// received no more). None where the player has no user id on the networks.
 		/// </summary>
 		public static void GetRequests(Action<List<object>, Action<string>> callback)
 		{
-			callback(new List<object>(), id => { });
+			string userId = PlayerUserId;
+			callback(userId == null ? new List<object>() : AppRequests.Received(userId), id => AppRequests.Consume(userId, id));
 		}
 
 		/// <summary>Posts a story (action on an object at url); with no channel it fails.</summary>
