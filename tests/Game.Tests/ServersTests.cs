@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using System.IO.Compression;
 using System.Linq;
 using System.Text;
 using UnityEngine;
@@ -31,27 +30,23 @@ namespace Game.Tests
 			return shipped.Concat(records.SelectMany(record => record)).ToArray();
 		}
 
-		// An asset bundle holding the default locale's strings of the dialogs, zlib-compressed.
+		// The default locale's strings of the dialogs (a string package, zlib-compressed).
 		static byte[] Strings(string key, string text)
 		{
 			string package = "<package locale=\"en_US\"><bundle name=\"Dialogs\"><string key=\"" + key + "\">" + text + "</string></bundle></package>";
-			MemoryStream zip = new MemoryStream();
-			using (ZipArchive archive = new ZipArchive(zip, ZipArchiveMode.Create, true))
-			using (Stream entry = archive.CreateEntry("Assets/Resources/Localization/en_US.bytes").Open())
-			{
-				byte[] bytes = Ionic.Zlib.ZlibStream.CompressBuffer(Encoding.UTF8.GetBytes(package));
-				entry.Write(bytes, 0, bytes.Length);
-			}
-			return Ionic.Zlib.ZlibStream.CompressBuffer(zip.ToArray());
+			return Ionic.Zlib.ZlibStream.CompressBuffer(Encoding.UTF8.GetBytes(package));
 		}
 
-		static void Publish(int build, long appVersion, string database, byte[] databaseBytes, string bundle, byte[] bundleBytes)
+		static void Publish(int build, long appVersion, string database, byte[] databaseBytes, string locale = null, byte[] localeBytes = null)
 		{
 			Directory.CreateDirectory(Folder);
 			File.WriteAllBytes(Path.Combine(Folder, database), databaseBytes);
-			File.WriteAllBytes(Path.Combine(Folder, bundle), bundleBytes);
+			if (locale != null)
+			{
+				File.WriteAllBytes(Path.Combine(Folder, locale), localeBytes);
+			}
 			File.WriteAllText(Path.Combine(Folder, "manifest"), "{\"BuildTime\":" + build + ",\"AppVersionRequiredByDLC\":" + appVersion
-				+ ",\"MustDownloadImmediately\":true,\"ProtoDBs\":[\"" + database + "\"],\"AssetBundles\":{\"" + bundle + "\":[\"" + bundle + "\"]}}");
+				+ ",\"MustDownloadImmediately\":true,\"ProtoDBs\":[\"" + database + "\"],\"Locales\":[" + (locale == null ? "" : "\"" + locale + "\"") + "]}");
 		}
 
 		static SVGenericMultifunctionDialog NewContentDialog()
@@ -67,7 +62,7 @@ namespace Game.Tests
 		{
 			// Before the start: the game's strings, and a content database whose check for new content
 			// comes every 3 s.
-			Publish(1, 1, "db_1", Database(TestContent.Setting("DLCCheckPeriodInSeconds", "3")), "strings_1", Strings("DLC_Available", "New content is here"));
+			Publish(1, 1, "db_1", Database(TestContent.Setting("DLCCheckPeriodInSeconds", "3")), "en_US_1", Strings("DLC_Available", "New content is here"));
 			Environment.SetEnvironmentVariable("CONTENT_SERVER_PATH", Folder);
 			try
 			{
@@ -82,13 +77,13 @@ namespace Game.Tests
 			Assert.Equal(4, SVLevelManager.Instance.Level);
 
 			// Content that needs a newer game is not taken: the player is told to update, and plays on.
-			Publish(2, 999, "db_2", Database(TestContent.Setting("ServersNote", "2")), "more_2", Strings("DLC_Title", "Newer"));
+			Publish(2, 999, "db_2", Database(TestContent.Setting("ServersNote", "2")));
 			Assert.True(GameWorld.RunFor(8, () => Shown<SVGenericDialog>() != null));
 			Assert.Equal("DLC_NeedAppUpdate", Shown<SVGenericDialog>().BodyLabel.text);
 			Press(Shown<SVGenericDialog>().Button.gameObject);
 
 			// Changed content: the dialog (in the strings that came at the start) asks to load it; No plays on.
-			Publish(3, 1, "db_3", Database(TestContent.Setting("DLCCheckPeriodInSeconds", "3"), TestContent.Setting("ServersNote", "3")), "more_3", Strings("DLC_Title", "Newer"));
+			Publish(3, 1, "db_3", Database(TestContent.Setting("DLCCheckPeriodInSeconds", "3"), TestContent.Setting("ServersNote", "3")));
 			SVGameManager game = SVGameManager.Instance;
 			SVGenericMultifunctionDialog dialog = NewContentDialog();
 			Assert.Equal("New content is here", dialog.BodyLabel.text);
