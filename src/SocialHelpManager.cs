@@ -125,7 +125,7 @@ public class SocialHelpManager : MonoBehaviour, IUserBlobCallbacks2
         {
             // Loads this player's own requests once a session exists and the game has loaded: a
             // help collected fills an order of the saved game. What was appended for the player
-            // (helps fulfilled, likes) is read then too.
+            // (helps fulfilled, likes, speed seeds used on a visit) is read then too.
             string playerId = DapiClientV2.Singleton.CurrentSessionObject.PlayerId.ToString();
             SVStartupManager.CallWhenComplete(() => FetchSocialRequestsByZids(playerId));
             SVStartupManager.CallWhenComplete(FriendAppendBlobManager.Instance.ReadAppendBlob);
