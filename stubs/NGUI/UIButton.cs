@@ -1,6 +1,6 @@
 // A small replacement of the NGUI widget library's UIButton, written from its callers: a button that
 // can be switched off. As in NGUI, switching it off switches off its collider, so taps stop reaching
-// it (UICamera.Click); without a collider the button keeps the switch itself.
+// it; without a collider the button keeps the switch itself.
 using UnityEngine;
 
 public class UIButton : MonoBehaviour

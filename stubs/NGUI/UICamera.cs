@@ -1,11 +1,11 @@
 // A small replacement of the NGUI widget library's UICamera, written from its callers: the event
 // system of the UI. Each UICamera sits on a camera; the static side holds what the views read (the
 // main UI camera, the camera and hit of the current event, the one click and drag handler).
-// Nothing is rendered. A test may report a tap on an object with Click; the touches set on the
-// engine's Input reach the UI as NGUI's do: the first UI camera casts each new touch through its
-// camera onto the colliders of its eventReceiverMask layers, and the object hit (in the panel drawn
-// in front) gets OnPress(true), OnDrag(delta) while the finger moves past the drag threshold, then
-// OnPress(false) and, when it did not drag, OnClick. A touch that hits no UI object is left to the game board (SVTouchManager).
+// Nothing is rendered. The touches set on the engine's Input reach the UI as NGUI's do: the first
+// UI camera casts each new touch through its camera onto the colliders of its eventReceiverMask
+// layers, and the object hit (in the panel drawn in front) gets OnPress(true), OnDrag(delta) while
+// the finger moves past the drag threshold, then OnPress(false) and, when it did not drag, OnClick.
+// A touch that hits no UI object is left to the game board (SVTouchManager).
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -167,34 +167,5 @@ public class UICamera : MonoBehaviour
 	public static void Notify(GameObject go, string funcName, object obj)
 	{
 		if (go != null && go.activeInHierarchy) go.SendMessage(funcName, obj, SendMessageOptions.DontRequireReceiver);
-	}
-
-	/// <summary>
-	/// A tap on go: pressed, released and clicked. Returns false when go cannot be hit (inactive,
-	/// its collider off, or a switched-off UIButton), as a ray would then pass it by.
-	/// </summary>
-	public static bool Click(GameObject go)
-	{
-		if (!BeginEvent(go)) return false;
-		Notify(go, "OnPress", true);
-		Notify(go, "OnPress", false);
-		if (onClick != null) onClick(go);
-		Notify(go, "OnClick", null);
-		return true;
-	}
-
-	static bool BeginEvent(GameObject go)
-	{
-		if (go == null || !go.activeInHierarchy) return false;
-		Collider col = go.GetComponent<Collider>();
-		if (col != null && !col.enabled) return false;
-		UIButton button = go.GetComponent<UIButton>();
-		if (button != null && !button.isEnabled) return false;
-		UICamera uic = FindCameraForLayer(go.layer);
-		currentCamera = uic != null ? uic.cachedCamera : mainCamera;
-		RaycastHit hit = new RaycastHit();
-		hit.point = go.transform.position;
-		lastHit = hit;
-		return true;
 	}
 }

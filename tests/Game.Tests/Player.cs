@@ -181,26 +181,6 @@ namespace Game.Tests
 			Press(Child(root, path));
 		}
 
-		// A tap that the UI reports on the widget itself (UICamera.Click); false where it cannot be hit
-		// (hidden, its collider or button switched off).
-		public static bool Click(GameObject widget)
-		{
-			bool hit = UICamera.Click(widget);
-			GameWorld.Frames(3);
-			return hit;
-		}
-
-		public static bool Click(Component widget)
-		{
-			return Click(widget.gameObject);
-		}
-
-		// A view's button at the path, which takes the tap.
-		public static void Click(Component root, string path)
-		{
-			Assert.True(Click(Child(root, path)), path + " cannot be tapped");
-		}
-
 		// The open dialogs closed by their close buttons, the one in front first.
 		public static void CloseDialogs()
 		{
