@@ -269,8 +269,8 @@ namespace Game.Tests
 
 			Press(SVUIManager.Instance.GetOpenDialogsAsList()[0], "btn-action");
 			LetRewardsLand();
-			// The prize is granted, and its rewards fly to the HUD as well (the wheel's own code does both).
-			Assert.True(Currency.GetCount(prize.Key) >= (prize.Key == "coins" ? coins : cash) + prize.Value);
+			// The prize is paid once: its doobers fly to the HUD without paying again.
+			Assert.Equal((prize.Key == "coins" ? coins : cash) + prize.Value, Currency.GetCount(prize.Key));
 			Assert.Equal(prize.Key == "coins" ? cash : coins, Currency.GetCount(prize.Key == "coins" ? "cash" : "coins"));
 			Assert.Equal(1, wheel.NumViews);
 			CloseDialogs();

@@ -70,32 +70,6 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void TheRewardWheelPaysWhatItsSlotShowsOnce() { GameWorld.Run(Wheel); }
-
-		static void Wheel()
-		{
-			GameWorld.Start();
-			GameWorld.Frames(10);
-			// The test's own call: a video of the game board's slot is ready and will be watched.
-			Wellezo.Ads.UnityAdsWrapper.UnityAdsService.ReadyWatchedAd(AdsPlatformManager.GAMEBOARD_SLOT_ID);
-			Tap(GameObject.Find("Movie_Projector_01"));
-			RewardWheelModel wheel = RewardWheelManager.Instance.CurrentGameWheel;
-			Press(Open<RewardWheelDialogViewModel>(), "btn-action");
-
-			// A swipe down the wheel spins it; it stops on a slot, which shows the prize's amount.
-			Vector3 centre = OnScreen(GameObject.Find("Wheel").transform);
-			Drag(centre + new Vector3(0f, 100f, 0f), centre - new Vector3(0f, 200f, 0f));
-			Assert.True(GameWorld.RunFor(20, () => wheel.CurrentState == RewardWheelModel.GameState.COLLECT));
-			string prize = wheel.GetSlotLootRewards(wheel.LastSlotWon).Single().Key;
-			int shown = int.Parse(GameObject.Find("Wheel").transform.Find("Anchor" + wheel.PlacementLastSlotWon).GetComponentInChildren<UILabel>().text);
-			int before = Currency.GetCount(prize);
-
-			Press(Open<RewardWheelDialogViewModel>(), "btn-action");
-			GameWorld.Frames(200);
-			Assert.Equal(before + shown, Currency.GetCount(prize));
-		}
-
-		[Fact]
 		public void ASaveCutShortIsRestoredFromItsBackup()
 		{
 			string folder = Path.Combine(Path.GetTempPath(), "Mends-" + Guid.NewGuid().ToString("N"));
