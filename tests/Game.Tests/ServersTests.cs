@@ -199,39 +199,116 @@ namespace Game.Tests
 			Assert.Equal(1, FriendAppendBlobManager.Instance.PlayersThatLikeMe);
 		}
 
+		// ---- a visit: the player speeds a friend's crop, and the friend's next load ----
+
+		// What one player's session leaves for another's: beside the players' own folders.
+		static string Shared(string name)
+		{
+			return Path.Combine(Path.GetDirectoryName(Environment.GetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH")), "visit-" + name + ".txt");
+		}
+
+		static GenericCropStage Plot(string note)
+		{
+			string id = File.ReadAllText(Shared(note));
+			return UnityEngine.Object.FindObjectsOfType<GenericCropStage>().Single(crop => crop.GetId() == id);
+		}
+
 		[Fact]
-		public void APlotThatFriendsSpeedOnAVisitShowsTheirHelpOnTheNextLoad()
+		public void ACropThatThePlayerSpeedsOnAFriendsFarmShowsTheHelpOnTheFriendsNextLoad()
 		{
 			string folder = Path.Combine(Path.GetTempPath(), "GameWorld-" + Guid.NewGuid().ToString("N"));
-			GameWorld.Run(SowWheat, folder);
-			GameWorld.Run(ComeBackToTheHelpedPlot, folder);
+			GameWorld.Run(AnnSowsCorn, Path.Combine(folder, "ann"));
+			GameWorld.Run(VisitAnn, Path.Combine(folder, "me"));
+			GameWorld.Run(AnnComesBack, Path.Combine(folder, "ann"));
 		}
 
-		static void SowWheat()
+		// Ann's game: two plots, corn (6 s to grow) sown in one, and her device's save in the cloud.
+		static void AnnSowsCorn()
 		{
 			GameWorld.Start();
-			Currency.Add("coins", 100, "test");
+			Currency.ForceSet("coins", 100);
+			Currency.ForceSet("corn", 1);
+			GameObject empty = Buy("farm_plot", new Vector3(14f, 0f, 4f));
 			GameObject plot = Buy("farm_plot", new Vector3(10f, 0f, 4f));
 			Tap(plot);
-			DropOn(SeedDragController.Instance.SeedWindow.GetComponentsInChildren<CropSeedCell>().First(c => c._protoCrop.id == "crop_wheat")._cellModel, plot);
-			Assert.Equal(GenericCropState.Seeded, plot.GetComponent<GenericCropStage>().CurrentState);
-			SVGameManager.Instance.InterruptAndSaveUserBlob();
-			File.WriteAllText(Note("me"), SVGameManager.PlayerIDString);
-			File.WriteAllText(Note("plot"), plot.GetComponent<GenericCropStage>().GetId());
+			DropOn(SeedDragController.Instance.SeedWindow.GetComponentsInChildren<CropSeedCell>().First(c => c._protoCrop.id == "crop_corn")._cellModel, plot);
+			bool synced = false;
+			SVGameManager.CloudSyncNow((result, extra) => synced = true);
+			Assert.True(GameWorld.RunFor(5, () => synced, backToBack: true));
+			string cas;
+			File.WriteAllText(Shared("blob"), Storage.Get("userblob", SVGameManager.PlayerIDString, out cas));
+			File.WriteAllText(Shared("ann"), SVGameManager.PlayerIDString);
+			File.WriteAllText(Shared("plot"), plot.GetComponent<GenericCropStage>().GetId());
+			File.WriteAllText(Shared("empty"), empty.GetComponent<GenericCropStage>().GetId());
 		}
 
-		static void ComeBackToTheHelpedPlot()
+		static void VisitAnn()
 		{
-			// Ann's visit sped the plot, then Bob's: the first helper is the one kept.
-			string me = File.ReadAllText(Note("me"));
-			string plotId = File.ReadAllText(Note("plot"));
-			AppendedBy("2002", me, "\"type\":\"message\",\"speedSeed\":\"" + plotId + "\"");
-			AppendedBy("2003", me, "\"type\":\"message\",\"speedSeed\":\"" + plotId + "\"");
+			string ann = File.ReadAllText(Shared("ann"));
 			GameWorld.Start();
-			GenericCropStage plot = UnityEngine.Object.FindObjectsOfType<GenericCropStage>().Single(crop => crop.GetId() == plotId);
-			Assert.Equal("2002", plot.GetBlobDataToSave().InternalDictionary["neighbor"]);
+			Storage.Store("userblob", File.ReadAllText(Shared("blob")), ann);
+			string me = SVGameManager.PlayerIDString;
+			GraphService.SetPlayer(me, new Dictionary<string, object> { { "name", "Me" }, { "level", 1L } });
+			GraphService.SetPlayer(ann, new Dictionary<string, object> { { "name", "Ann" }, { "farmName", "Ann's farm" }, { "level", 3L }, { "snId", "1" }, { "userId", "fb" + ann } });
+			GraphService.Invite(ann, me);
+			GraphService.Invite(me, ann);
+			Assert.True(GameWorld.RunFor(10, () => SocialManager.Instance.AppUserFriends.Count == 1, backToBack: true));
+
+			// The speed seeds' intro grants five; Ann's farm is visited from the social center's buddies.
+			Press(HUD.getHUDElementByName("btn-speedseed"));
+			Press(Shown<SpeedSeedIntroDialog>(), "btn-close");
+			Assert.True(GameWorld.RunFor(5, () => Currency.GetCount("speedseed") == 5, backToBack: true));
+			Press(HUD.getHUDElementByName("btn-speedseed"), 10);
+			Press(Shown<SocialCenterDialog>(), "Tabs/tab-buddies");
+			Press(UnityEngine.Object.FindObjectsOfType<SocialCenterBuddyCell>().Single(cell => cell.Friend.PlayerID == ann), "btn-visit");
+			GameWorld.Frames(5);
+			Assert.True(SVGameManager.VisitMode);
+
+			// A tap on her empty plot opens the visit's prompt and takes nothing.
+			Tap(Plot("empty").gameObject);
+			Assert.StartsWith("PickWindowVisitSpeedSeed", Shown<PickWindow>().ContentAnchor.transform.GetChild(0).name);
+			Assert.Equal(5, Currency.GetCount("speedseed"));
+
+			// Her growing corn: one seed is used on it, and her append blob is told.
+			GenericCropStage corn = Plot("plot");
+			Assert.NotEqual(GenericCropState.Grown, corn.CurrentState);
+			Tap(corn.gameObject);
+			GameObject prompt = Shown<PickWindow>().ContentAnchor.transform.GetChild(0).gameObject;
+			Assert.StartsWith("PickWindowVisitSpeedSeed", prompt.name);
+			Press(prompt, "btn-seed");
+			Assert.Equal(4, Currency.GetCount("speedseed"));
+			Assert.Null(Shown<PickWindow>());
+
+			// A plot takes one seed a visit: a second tap opens no prompt.
+			Tap(corn.gameObject);
+			Assert.Null(Shown<PickWindow>());
+			Assert.Equal(4, Currency.GetCount("speedseed"));
+			string cas;
+			File.WriteAllText(Shared("append"), Storage.Get("friendAppend", ann, out cas));
+			File.WriteAllText(Shared("me"), me);
+		}
+
+		// Ann's next load: her servers hold the visitor's line, then Bob's on the same corn; the first
+		// helper is the one kept, and the plot shows the help.
+		static void AnnComesBack()
+		{
+			string ann = File.ReadAllText(Shared("ann"));
+			Storage.Append("friendAppend", File.ReadAllText(Shared("append")), ann);
+			AppendedBy("2003", ann, "\"type\":\"message\",\"speedSeed\":\"" + File.ReadAllText(Shared("plot")) + "\"");
+			GameWorld.Start();
+			GenericCropStage corn = Plot("plot");
+			Assert.Equal(File.ReadAllText(Shared("me")), corn.GetBlobDataToSave().InternalDictionary["neighbor"]);
+			Assert.Equal(string.Empty, Plot("empty").GetBlobDataToSave().InternalDictionary["neighbor"]);
 			Assert.True(GameWorld.RunFor(3, () => Shown<FriendGiftingHUDCard>() != null, backToBack: true));
-			Assert.Same(plot.transform, Shown<FriendGiftingHUDCard>().GetComponent<SVUIFollowTarget>().Target);
+			Assert.Same(corn.transform, Shown<FriendGiftingHUDCard>().GetComponent<SVUIFollowTarget>().Target);
+
+			// Grown, the helped corn gives two more at its harvest, and the help is spent.
+			Assert.True(GameWorld.RunFor(10, () => corn.CurrentState == GenericCropState.Grown));
+			Tap(corn.gameObject);
+			DropOn(SeedDragController.Instance.HarvestWindow.GetComponentInChildren<CropHarvestTool>(), corn.gameObject);
+			Assert.True(GameWorld.RunFor(10, () => FarmStorageManager.Instance.GetItemCount(FarmStorageType.Silo, "corn") == 4, backToBack: true));
+			Assert.Equal(string.Empty, corn.GetBlobDataToSave().InternalDictionary["neighbor"]);
+			Assert.Null(Shown<FriendGiftingHUDCard>());
 		}
 	}
 }
