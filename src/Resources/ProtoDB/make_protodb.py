@@ -12,7 +12,7 @@ type, which field number sets which member and how it is read. Content is writte
 names, never with field numbers.
 
 Content files: content/<part>.py, one per part (settings, core, farm, farm2, economy, social, events,
-views). Each is plain Python, run with record() and message() defined; it sets
+views, content). Each is plain Python, run with record() and message() defined; it sets
 
     RECORDS = [
         record("crop_wheat", "ProtoCrop", prefab="Crops/Wheat", icon="icon_wheat", waitTime=60,
@@ -61,7 +61,7 @@ import sys
 
 HERE = os.path.dirname(os.path.abspath(__file__))
 SRC = os.path.normpath(os.path.join(HERE, "..", ".."))
-PARTS = ["settings", "core", "farm", "farm2", "economy", "social", "events", "views"]
+PARTS = ["settings", "core", "farm", "farm2", "economy", "social", "events", "views", "content"]
 ATLAS = os.path.join(SRC, "Resources", "Atlases", "IconAtlas.prefab.txt")
 
 

@@ -1,0 +1,14 @@
+"""The content part's records (see make_protodb.py for how to write them): the avatars a player picks
+in the profile."""
+
+RECORDS = [
+    # Avatars (AvatarManager): the default is free; the others are bought once, with coins or gems,
+    # and stay the player's (the farmer costs more coins than a new game holds). The avatar picker
+    # is on for every player unless the experiment service says otherwise.
+    record("tt_avatarpic_onoff", "ProtoEosExperiment", defaultValue="1"),
+    record("Avatar_default", "ProtoAvatar", icon="avatar_default", unlockExpression="true"),
+    record("Avatar_farmer", "ProtoAvatar", icon="avatar_farmer", currency="coins", amount=150,
+           unlockExpression="true"),
+    record("Avatar_captain", "ProtoAvatar", icon="avatar_captain", currency="cash", amount=5,
+           unlockExpression="true"),
+]
