@@ -1,5 +1,11 @@
 """The content part's records (see make_protodb.py for how to write them): the avatars a player picks
-in the profile."""
+in the profile and the card that leads to the gem spend confirmation."""
+
+STRINGS = {
+    # A gem spend may be confirmed by a second press, for the players who turn that on in the game
+    # settings (InventoryHelper.GemSpend_ShouldUseConfirmation).
+    "GemSpendConfirmationEnabled": "1",
+}
 
 RECORDS = [
     # Avatars (AvatarManager): the default is free; the others are bought once, with coins or gems,
@@ -11,4 +17,7 @@ RECORDS = [
            unlockExpression="true"),
     record("Avatar_captain", "ProtoAvatar", icon="avatar_captain", currency="cash", amount=5,
            unlockExpression="true"),
+    # The card among the messages of the day that opens the game settings, where the player turns
+    # on the confirmation of gem spends.
+    record("MOTD_GemSpendConfirm", "ProtoMotd", prefab="MOTD/GemSpendConfirmCard", levelRequirement=1),
 ]
