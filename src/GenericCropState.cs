@@ -1,7 +1,8 @@
 public enum GenericCropState
 {
 	Idle,
-	InGround,
+	// An empty plot, as the tutorial's steps (CropGameActions) name it.
+	InGround = Idle,
 	Seeded,
 	Growing_01,
 	Growing_02,

@@ -262,7 +262,7 @@ namespace Game.Tests
 		static void LoadTurned()
 		{
 			GameWorld.Start();
-			GameObject plot = SVEntitiesManager.GetWorldEntitiesByGroupName("crops").Single();
+			GameObject plot = SVEntitiesManager.GetWorldEntitiesByGroupName("crops").Single(p => p.name != "FirstPlot");
 			Assert.Equal(new Vector3(10f, 0f, 4f), plot.transform.position);
 			Assert.Equal(90f, plot.transform.eulerAngles.y, 3);
 			// Its cells are taken: another plot is not put down on them.

@@ -54,8 +54,16 @@ namespace Game.Tests
 		}
 
 		// Inside a world: the start, as example/Host runs it, until the startup sequence has finished.
+		// The jobs play past the first-run tutorial (the game's own switch, SVQuestManager.IsFTUEDisabled)
+		// unless tutorial is true.
 		public static void Start()
 		{
+			Start(false);
+		}
+
+		public static void Start(bool tutorial)
+		{
+			SVQuestManager.IsFTUEDisabled = !tutorial;
 			Type host = Assembly.Load("Host").GetType("Program");
 			int rc = (int)host.GetMethod("Main", BindingFlags.Static | BindingFlags.NonPublic | BindingFlags.Public).Invoke(null, new object[] { new[] { "5000" } });
 			if (rc != 0) throw new InvalidOperationException("the startup sequence did not finish");

@@ -387,7 +387,7 @@ namespace Game.Tests
 			Assert.False(SVGameManager.VisitMode);
 			Assert.IsType<PlayState>(SVGameStateManager.Instance.CurrentState());
 			Assert.Empty(SVEntitiesManager.GetWorldEntitiesByProtoId("feed_mill"));
-			Assert.Equal("MyPlot", SVEntitiesManager.GetWorldEntitiesByProtoId("farm_plot").Single().name);
+			Assert.Equal("MyPlot", SVEntitiesManager.GetWorldEntitiesByProtoId("farm_plot").Single(p => p.name != "FirstPlot").name);
 		}
 
 		[Fact]

@@ -1,5 +1,6 @@
 """The content part's records (see make_protodb.py for how to write them): the avatars a player picks
-in the profile and the card that leads to the gem spend confirmation."""
+in the profile, the card that leads to the gem spend confirmation and the first-run tutorial on the
+new game's plot."""
 
 STRINGS = {
     # A gem spend may be confirmed by a second press, for the players who turn that on in the game
@@ -20,4 +21,13 @@ RECORDS = [
     # The card among the messages of the day that opens the game settings, where the player turns
     # on the confirmation of gem spends.
     record("MOTD_GemSpendConfirm", "ProtoMotd", prefab="MOTD/GemSpendConfirmCard", levelRequirement=1),
+]
+
+RECORDS += [
+    # The first-run tutorial on the new game's plot (NewGameUserBlob: FirstPlot): the player is led
+    # to plant wheat in it, then to harvest it; each step takes only the tap on the plot.
+    record("ftue_plant", "ProtoQuest", isFTUE=True, autoStart=True, autoSpawn=True,
+           onStartActions=[{"actionType": "ForcePlantAllPlots", "param1": "crop_wheat", "param2": "0,0"}]),
+    record("ftue_harvest", "ProtoQuest", isFTUE=True, autoStart=True, autoSpawn=True, spawnsFrom="ftue_plant",
+           onStartActions=[{"actionType": "ForceHarvestAllPlots", "param1": "crop_wheat", "param2": "0,0"}]),
 ]
