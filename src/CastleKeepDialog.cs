@@ -2,8 +2,9 @@ using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>
-/// The castle keep dialog, with its tabs; Setup selects the default tab and lists a card for each
-/// achievement the player has unlocked (in group and sequence order) under the achievements tab.
+/// The castle keep dialog, with its tabs; Setup selects the default tab, lists a card for each ruin
+/// (CastleKeepAnimalCard: the player's ruin, or the market's) and a card for each achievement the
+/// player has unlocked (in group and sequence order) under the achievements tab.
 /// </summary>
 public class CastleKeepDialog : MonoBehaviour
 {
@@ -16,6 +17,8 @@ public class CastleKeepDialog : MonoBehaviour
 	public GameSettingsTab defaultTab;
 	public UIGrid AchievementGrid;
 	public CastleKeepAchievementCard AchievementCardPrefab;
+	public UIGrid RuinGrid;
+	public CastleKeepAnimalCard RuinCardPrefab;
 
 	private readonly List<CastleKeepAchievementCard> _cards = new List<CastleKeepAchievementCard>();
 
@@ -29,7 +32,24 @@ public class CastleKeepDialog : MonoBehaviour
 		{
 			defaultTab.Select();
 		}
+		ListRuins();
 		ListAchievements();
+	}
+
+	private void ListRuins()
+	{
+		if (RuinGrid == null || RuinCardPrefab == null)
+		{
+			return;
+		}
+		NGUITools.DestroyChildren(RuinGrid.transform);
+		foreach (ProtoRuin ruin in SVProtoDatabase.GetDataByType<ProtoRuin>().Values)
+		{
+			CastleKeepAnimalCard card = NGUITools.AddChild(RuinGrid.gameObject, RuinCardPrefab.gameObject).GetComponent<CastleKeepAnimalCard>();
+			card.name = "Ruin_" + ruin.id;
+			card.Setup(ruin, this);
+		}
+		RuinGrid.Reposition();
 	}
 
 	private void ListAchievements()

@@ -1,6 +1,6 @@
 """The content part's records (see make_protodb.py for how to write them): the avatars a player picks
-in the profile, the card that leads to the gem spend confirmation and the first-run tutorial on the
-new game's plot."""
+in the profile, the card that leads to the gem spend confirmation, the first-run tutorial on the new
+game's plot and a ruin the market sells."""
 
 STRINGS = {
     # A gem spend may be confirmed by a second press, for the players who turn that on in the game
@@ -31,3 +31,21 @@ RECORDS += [
     record("ftue_harvest", "ProtoQuest", isFTUE=True, autoStart=True, autoSpawn=True, spawnsFrom="ftue_plant",
            onStartActions=[{"actionType": "ForceHarvestAllPlots", "param1": "crop_wheat", "param2": "0,0"}]),
 ]
+
+RECORDS += [
+    # A ruin (an adventure) that the market sells and places; the castle keep lists a card for it,
+    # with its mastery stars.
+    record("ruin_old_tower", "ProtoRuin", prefab="Entities/Ruin", icon="icon_ruin_old_tower",
+           marketIcon="icon_ruin_old_tower", showInMarket=True, marketPriority=5, levelUnlock=1,
+           purchaseCosts={"coins": 15}, maxInstances=1, ruinType="Adventure",
+           masteryLevels=[{"masteryLevel": 1, "masteryPointsRequirement": 10},
+                          {"masteryLevel": 2, "masteryPointsRequirement": 30},
+                          {"masteryLevel": 3, "masteryPointsRequirement": 60}]),
+]
+
+# The weekly challenge's tournament (events.py: WeeklyChallenge_1's tournamentConfigs): its boards
+# run in the challenge's rounds (8 seconds every 9 from the challenge's start), so that a round's
+# points rank the player on the real board among the other players the leaderboard server holds,
+# and the round over, the league pays the player's place. The faux board (made-up rivals) runs
+# alongside.
+WC_START = 1700000000
