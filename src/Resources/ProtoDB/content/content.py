@@ -1,6 +1,7 @@
 """The content part's records (see make_protodb.py for how to write them): the avatars a player picks
 in the profile, the card that leads to the gem spend confirmation, the first-run tutorial on the new
-game's plot and a ruin the market sells."""
+game's plot, a ruin the market sells, and the boards of the weekly challenge's tournament, whose
+league brings a second hero."""
 
 STRINGS = {
     # A gem spend may be confirmed by a second press, for the players who turn that on in the game
@@ -49,3 +50,36 @@ RECORDS += [
 # and the round over, the league pays the player's place. The faux board (made-up rivals) runs
 # alongside.
 WC_START = 1700000000
+
+RECORDS += [
+    record("league_wc", "ProtoRealLeague", numParticipants=30, tierPrefix="wc",
+           tiers=[{"tierPrefix": "wc", "tierId": "1", "requirements": "true"}], promoteRank=3, demoteRank=25,
+           leagueLevel=1,
+           rewards=[{"id": "league_wc_1", "rank": 1, "lootTableId": "loot_league_wc_1"},
+                    {"id": "league_wc_2", "rank": 2, "lootTableId": "loot_league_wc_2"},
+                    {"id": "league_wc_3", "rank": 3, "lootTableId": "loot_league_wc_3"}]),
+    # The first two places also bring the head gardener (events.py), who overrides the gardener.
+    record("loot_league_wc_1", "ProtoLootTable",
+           fixedDrops=[{"item": "coins", "amount": 60}, {"item": "hero_head_gardener", "amount": 1}]),
+    record("loot_league_wc_2", "ProtoLootTable",
+           fixedDrops=[{"item": "coins", "amount": 40}, {"item": "hero_head_gardener", "amount": 1}]),
+    record("loot_league_wc_3", "ProtoLootTable", fixedDrops=[{"item": "coins", "amount": 20}]),
+    # The tournament's buff reel (events.py), spun with gems for a coin prize.
+    record("loot_wc_reel", "ProtoLootTable", fixedDrops=[{"item": "coins", "amount": 5}]),
+    record("wc_tournament_real", "ProtoRealLeaderboard", startDateTimestamp=WC_START, periodSeconds=9,
+           durationSeconds=8, updateFrequencySeconds=1, leaderboardServerKey="wc_tournament",
+           leagueProtoIds=["league_wc"], noLeaguesId="league_wc"),
+    # The faux board: two made-up rivals whose scores climb along the curve of Leaderboards/
+    # WCTournamentCurves towards their targets (the league's thresholds).
+    record("league_wc_faux", "ProtoFauxLeague", numParticipants=3, rankRewardLootIds=["loot_league_wc_3"],
+           weeklychallengeTuningThreshholds=[
+               {"tierBaseValue": 5, "tierMultipliers": [1], "madMultipliers": [1]},
+               {"tierBaseValue": 10, "tierMultipliers": [1], "madMultipliers": [1]}]),
+    record("wc_rival_1", "ProtoFauxLeaderboardMember", nameLocKey="WC_Rival_1", scoreUpdateIntervalSeconds=1,
+           scoreUpdateCurveId="steady"),
+    record("wc_rival_2", "ProtoFauxLeaderboardMember", nameLocKey="WC_Rival_2", scoreUpdateIntervalSeconds=1,
+           scoreUpdateCurveId="steady"),
+    record("wc_tournament_faux", "ProtoFauxPeriodicLeaderboard", startDateTimestamp=WC_START, periodSeconds=9,
+           durationSeconds=8, updateFrequencySeconds=1, potentialParticipantProtoIds=["wc_rival_1", "wc_rival_2"],
+           curvesPrefabName="Leaderboards/WCTournamentCurves", leagueProtoIds=["league_wc_faux"]),
+]
