@@ -39,8 +39,8 @@ public class WeeklyChallengeEventV2ActiveState : WeeklyChallengeEventV2RoundStat
     }
 
     /// <summary>
-    /// True once the clock (never taken as earlier than the last time seen) has reached the end
-    /// of the current round.
+    /// True once the clock (never taken as earlier than the last time seen, and kept as the last
+    /// time seen, which the tournament's payout reads) has reached the end of the current round.
     /// </summary>
     public bool IsTimeForRewarding()
     {
@@ -54,6 +54,7 @@ public class WeeklyChallengeEventV2ActiveState : WeeklyChallengeEventV2RoundStat
             return false;
         }
         long now = Math.Max(SVTime.CurrentUnix(), _context.ChallengeLastTimestamp);
+        _context.ChallengeLastTimestamp = now;
         return now >= end;
     }
 

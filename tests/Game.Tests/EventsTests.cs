@@ -65,12 +65,15 @@ namespace Game.Tests
 		const string Weekly = "WeeklyChallenge_1";
 
 		// The finished round collected at the challenge's building: its reward dialog's collect
-		// button, or its scrim when no tier was reached.
+		// button, or its scrim when no tier was reached; then the tournament's reward for the
+		// player's place on the round's board.
 		static void CollectRound(WeeklyChallengeEventV2BuildingViewModel building)
 		{
 			Tap(building, "Touch");
 			Assert.True(GameWorld.RunFor(3, () => Shown<WeeklyChallengeEventV2_RatingsRewardViewModel>() != null, backToBack: true));
 			Click(Shown<WeeklyChallengeEventV2_RatingsRewardViewModel>(), WeeklyChallengeEventV2Manager.GetCurrentContext().getTierAttained() >= 0 ? "CollectButton" : "Scrim");
+			Assert.True(GameWorld.RunFor(3, () => Open<FarmSceneCollectDialog>() != null, backToBack: true));
+			Press(Open<FarmSceneCollectDialog>(), "btn-collect");
 		}
 
 		[Fact]

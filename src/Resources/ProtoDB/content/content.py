@@ -45,9 +45,10 @@ RECORDS += [
 ]
 
 # The weekly challenge's tournament (events.py: WeeklyChallenge_1's tournamentConfigs): its boards
-# run in the challenge's rounds (8 seconds every 9 from the challenge's start), so that a round's
-# points rank the player on the real board among the other players the leaderboard server holds,
-# and the round over, the league pays the player's place. The faux board (made-up rivals) runs
+# run in the challenge's rounds (8 seconds every 9 from the challenge's start; a board closes a
+# second before its round, so that the round's end finds it over), so that a round's points rank
+# the player on the real board among the other players the leaderboard server holds, and the round
+# over, the league pays the player's place. The faux board (made-up rivals) runs
 # alongside.
 WC_START = 1700000000
 
@@ -58,16 +59,15 @@ RECORDS += [
            rewards=[{"id": "league_wc_1", "rank": 1, "lootTableId": "loot_league_wc_1"},
                     {"id": "league_wc_2", "rank": 2, "lootTableId": "loot_league_wc_2"},
                     {"id": "league_wc_3", "rank": 3, "lootTableId": "loot_league_wc_3"}]),
-    # The first two places also bring the head gardener (events.py), who overrides the gardener.
-    record("loot_league_wc_1", "ProtoLootTable",
-           fixedDrops=[{"item": "coins", "amount": 60}, {"item": "hero_head_gardener", "amount": 1}]),
+    record("loot_league_wc_1", "ProtoLootTable", fixedDrops=[{"item": "coins", "amount": 60}]),
+    # The runner-up is consoled with the head gardener (events.py), who overrides the gardener.
     record("loot_league_wc_2", "ProtoLootTable",
            fixedDrops=[{"item": "coins", "amount": 40}, {"item": "hero_head_gardener", "amount": 1}]),
     record("loot_league_wc_3", "ProtoLootTable", fixedDrops=[{"item": "coins", "amount": 20}]),
     # The tournament's buff reel (events.py), spun with gems for a coin prize.
     record("loot_wc_reel", "ProtoLootTable", fixedDrops=[{"item": "coins", "amount": 5}]),
     record("wc_tournament_real", "ProtoRealLeaderboard", startDateTimestamp=WC_START, periodSeconds=9,
-           durationSeconds=8, updateFrequencySeconds=1, leaderboardServerKey="wc_tournament",
+           durationSeconds=7, updateFrequencySeconds=1, leaderboardServerKey="wc_tournament",
            leagueProtoIds=["league_wc"], noLeaguesId="league_wc"),
     # The faux board: two made-up rivals whose scores climb along the curve of Leaderboards/
     # WCTournamentCurves towards their targets (the league's thresholds).
@@ -80,6 +80,6 @@ RECORDS += [
     record("wc_rival_2", "ProtoFauxLeaderboardMember", nameLocKey="WC_Rival_2", scoreUpdateIntervalSeconds=1,
            scoreUpdateCurveId="steady"),
     record("wc_tournament_faux", "ProtoFauxPeriodicLeaderboard", startDateTimestamp=WC_START, periodSeconds=9,
-           durationSeconds=8, updateFrequencySeconds=1, potentialParticipantProtoIds=["wc_rival_1", "wc_rival_2"],
+           durationSeconds=7, updateFrequencySeconds=1, potentialParticipantProtoIds=["wc_rival_1", "wc_rival_2"],
            curvesPrefabName="Leaderboards/WCTournamentCurves", leagueProtoIds=["league_wc_faux"]),
 ]
