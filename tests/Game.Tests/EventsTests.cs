@@ -66,14 +66,17 @@ namespace Game.Tests
 
 		// The finished round collected at the challenge's building: its reward dialog's collect
 		// button, or its scrim when no tier was reached; then the tournament's reward for the
-		// player's place on the round's board.
+		// player's place on the round's board (none for a round whose board the player joined late).
 		static void CollectRound(WeeklyChallengeEventV2BuildingViewModel building)
 		{
 			Tap(building, "Touch");
 			Assert.True(GameWorld.RunFor(3, () => Shown<WeeklyChallengeEventV2_RatingsRewardViewModel>() != null, backToBack: true));
 			Click(Shown<WeeklyChallengeEventV2_RatingsRewardViewModel>(), WeeklyChallengeEventV2Manager.GetCurrentContext().getTierAttained() >= 0 ? "CollectButton" : "Scrim");
-			Assert.True(GameWorld.RunFor(3, () => Open<FarmSceneCollectDialog>() != null, backToBack: true));
-			Press(Open<FarmSceneCollectDialog>(), "btn-collect");
+			GameWorld.RunFor(3, () => Open<FarmSceneCollectDialog>() != null || !EventState(Weekly).Contains("Reward"), backToBack: true);
+			if (Open<FarmSceneCollectDialog>() != null)
+			{
+				Press(Open<FarmSceneCollectDialog>(), "btn-collect");
+			}
 		}
 
 		[Fact]
