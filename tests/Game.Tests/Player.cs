@@ -31,11 +31,17 @@ namespace Game.Tests
 			return UICamera.mainCamera.WorldToScreenPoint(widget.transform.position);
 		}
 
+		static bool OnTheScreen(Vector3 p)
+		{
+			return p.x >= 0f && p.x <= Screen.width && p.y >= 0f && p.y <= Screen.height;
+		}
+
 		// A finger's tap on the farm, where its camera shows the point and no widget lies over it; then
 		// frames run.
 		public static void Tap(Vector3 position, int frames = 3)
 		{
 			Vector3 p = OnScreen(position);
+			Assert.True(OnTheScreen(p), position + " lies off the screen at " + p);
 			Assert.False(UICamera.Raycast(p), position + " lies under " + UICamera.hoveredObject?.name);
 			Input.Tap(p.x, p.y);
 			GameWorld.Frames(frames);
@@ -68,10 +74,12 @@ namespace Game.Tests
 			GameWorld.Frames(3);
 		}
 
-		// A tool of the UI dragged onto an object of the farm.
+		// A tool of the UI dragged onto an object of the farm by a finger put down on the tool.
 		public static void DropOn(Component tool, GameObject farmObject)
 		{
-			Drag(OnScreen(tool), OnScreen(farmObject.transform.position));
+			Vector3 from = OnScreen(tool);
+			Assert.True(UICamera.Raycast(from) && UICamera.hoveredObject == tool.gameObject, tool.name + " is not what the finger touches there: " + UICamera.hoveredObject?.name);
+			Drag(from, OnScreen(farmObject.transform.position));
 		}
 
 		// The HUD's market button, the item's buy button, the bought object dragged to the cell at and put down.
@@ -126,7 +134,8 @@ namespace Game.Tests
 			Collider collider = widget.GetComponent<Collider>();
 			Assert.True(collider != null, widget.name + " has no collider to touch");
 			Vector3 p = UICamera.mainCamera.WorldToScreenPoint(collider.bounds.center);
-			Assert.True(UICamera.Raycast(p) && UICamera.hoveredObject == widget, widget.name + " is not what the finger touches there");
+			Assert.True(OnTheScreen(p), widget.name + " lies off the screen at " + p);
+			Assert.True(UICamera.Raycast(p) && UICamera.hoveredObject == widget, widget.name + " is not what the finger touches there: " + UICamera.hoveredObject?.name);
 			List<SVDialog> open = SVUIManager.Instance.GetOpenDialogsAsList();
 			Transform on = widget.transform;
 			while (on != null && !open.Contains(on.GetComponent<SVDialog>()))
@@ -139,6 +148,20 @@ namespace Game.Tests
 			Assert.True(front == null || front.transform == on, widget.name + " lies behind " + (front == null ? "" : front.name));
 			Input.Tap(p.x, p.y);
 			GameWorld.Frames(frames);
+		}
+
+		public static void Press(Component widget)
+		{
+			Press(widget.gameObject);
+		}
+
+		// A finger's tap where the UI camera shows the widget, whatever takes it there (a switched-off
+		// button lets it pass).
+		public static void TapOn(Component widget)
+		{
+			Vector3 p = OnScreen(widget);
+			Input.Tap(p.x, p.y);
+			GameWorld.Frames(3);
 		}
 
 		// The shown widget of that name.

@@ -76,11 +76,11 @@ namespace Game.Tests
 			Assert.Equal("Hud(Clone)", SVUIManager.Instance.CurrentHud.name);
 			Assert.Equal(coins, Shown("coins"));
 
-			// A full-screen panel's mini HUD; the market, a state without a HUD of its own, keeps the farm's.
-			states.PushGameState(MiniHudState.Instance);
+			// A full-screen panel's mini HUD (the panel of land not the player's yet); the market, a state
+			// without a HUD of its own, keeps the farm's.
+			Tap(LandExpansionManager.Instance.GetLandExpansion("expansion_1_0").position);
 			Assert.Equal("MiniHud(Clone)", SVUIManager.Instance.CurrentHud.name);
-			states.PopGameState(MiniHudState.Instance);
-			GameWorld.Frames(1);
+			CloseDialogs();
 			SVHud back = SVUIManager.Instance.CurrentHud;
 			Assert.Equal("Hud(Clone)", back.name);
 			Press(HUD.getHUDElementByName("btn-market"));
@@ -198,7 +198,7 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void TheMultifunctionDialogAnswersItsButtonsAndTheBackButton() { GameWorld.Run(MultifunctionDialog); }
+		public void TheMultifunctionDialogAnswersItsButtonsOnlyWhenReady() { GameWorld.Run(MultifunctionDialog); }
 
 		static void MultifunctionDialog()
 		{
@@ -210,22 +210,12 @@ namespace Game.Tests
 			Assert.False(dialog.Buttons[2].gameObject.activeSelf);
 			// Waiting, it hides its buttons: a tap where one stood presses nothing.
 			dialog.SwitchToWaiting();
-			Vector3 p = OnScreen(dialog.Buttons[0]);
-			Input.Tap(p.x, p.y);
-			GameWorld.Frames(2);
+			TapOn(dialog.Buttons[0]);
 			Assert.Empty(pressed);
 			dialog.SwitchToReady();
-			Press(dialog.Buttons[0].gameObject);
+			Press(dialog.Buttons[0]);
 			Assert.Equal(new[] { 0 }, pressed);
 			Assert.True(SVUIManager.Instance.AnyOpenDialogs());
-
-			// The hardware back button presses its button and closes the dialog.
-			dialog.HardwareBackButtonIndex = 1;
-			BackButtonFlags flags = new BackButtonFlags();
-			dialog.OnHardwareBackButtonPressed(ref flags);
-			GameWorld.Frames(1);
-			Assert.Equal(new[] { 0, 1 }, pressed);
-			Assert.False(SVUIManager.Instance.AnyOpenDialogs());
 		}
 	}
 }

@@ -3,12 +3,6 @@ in the profile, the card that leads to the gem spend confirmation, the first-run
 game's plot, a ruin the market sells, and the boards of the weekly challenge's tournament, whose
 league brings a second hero."""
 
-STRINGS = {
-    # A gem spend may be confirmed by a second press, for the players who turn that on in the game
-    # settings (InventoryHelper.GemSpend_ShouldUseConfirmation).
-    "GemSpendConfirmationEnabled": "1",
-}
-
 RECORDS = [
     # Avatars (AvatarManager): the default is free; the others are bought once, with coins or gems,
     # and stay the player's (the farmer costs more coins than a new game holds). The avatar picker
