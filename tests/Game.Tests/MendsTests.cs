@@ -45,6 +45,12 @@ namespace Game.Tests
 				{
 					Tap(building, "Touch");
 					Press(Shown<WeeklyChallengeEventV2_RatingsRewardViewModel>(), "Scrim");
+					// and the tournament's reward for the player's place on the round's board, if due
+					GameWorld.RunFor(3, () => Open<FarmSceneCollectDialog>() != null || !EventState().Contains("Reward"), backToBack: true);
+					if (Open<FarmSceneCollectDialog>() != null)
+					{
+						Press(Open<FarmSceneCollectDialog>(), "btn-collect");
+					}
 				}
 				return EventState() == "WeeklyChallengeEventV2ActiveState" && challenge.ChallengeEndTimestamp - SVTime.CurrentUnix() >= 7;
 			}, backToBack: true));
