@@ -67,8 +67,10 @@ RECORDS += [
     # WCTournamentCurves towards their targets (the league's thresholds).
     record("league_wc_faux", "ProtoFauxLeague", numParticipants=3, rankRewardLootIds=["loot_league_wc_3"],
            weeklychallengeTuningThreshholds=[
-               {"tierBaseValue": 5, "tierMultipliers": [1], "madMultipliers": [1]},
-               {"tierBaseValue": 10, "tierMultipliers": [1], "madMultipliers": [1]}]),
+               {"tierBaseValue": 5, "tierMultipliers": [1], "LvlPctAdd_MinLvl": 1, "LvlPctAdd_MaxLvl": 100,
+                "madMultipliers": [1, 1, 1]},
+               {"tierBaseValue": 10, "tierMultipliers": [1], "LvlPctAdd_MinLvl": 1, "LvlPctAdd_MaxLvl": 100,
+                "madMultipliers": [1, 1, 1]}]),
     record("wc_rival_1", "ProtoFauxLeaderboardMember", nameLocKey="WC_Rival_1", scoreUpdateIntervalSeconds=1,
            scoreUpdateCurveId="steady"),
     record("wc_rival_2", "ProtoFauxLeaderboardMember", nameLocKey="WC_Rival_2", scoreUpdateIntervalSeconds=1,
