@@ -1,10 +1,14 @@
 // A small replacement of the NGUI widget library's UIButton, written from its callers: a button that
 // can be switched off. As in NGUI, switching it off switches off its collider, so taps stop reaching
-// it; without a collider the button keeps the switch itself.
+// it; without a collider the button keeps the switch itself. A click (the OnClick message that UICamera
+// sends) runs the calls of its onClick list while it is on.
+using System.Collections.Generic;
 using UnityEngine;
 
 public class UIButton : MonoBehaviour
 {
+	public List<EventDelegate> onClick = new List<EventDelegate>();
+
 	bool mEnabled = true;
 
 	public bool isEnabled
@@ -21,5 +25,10 @@ public class UIButton : MonoBehaviour
 			Collider col = GetComponent<Collider>();
 			if (col != null) col.enabled = value;
 		}
+	}
+
+	void OnClick()
+	{
+		if (isEnabled) EventDelegate.Execute(onClick);
 	}
 }
