@@ -23,11 +23,6 @@ public class WCTournament_LeaderboardMemberViewModel : ViewModelBase
 		NotifyPropertyChanged("getScore");
 	}
 
-	public BaseLeaderboardMember Member
-	{
-		get { return _member; }
-	}
-
 	/// <summary>The member's place, counted from 1.</summary>
 	public int getRank
 	{
@@ -50,17 +45,5 @@ public class WCTournament_LeaderboardMemberViewModel : ViewModelBase
 	public int getScore
 	{
 		get { return _member == null ? 0 : _member.Score; }
-	}
-
-	public PlayerType getPlayerType
-	{
-		get
-		{
-			if (_member is PlayerLeaderboardMember)
-			{
-				return PlayerType.Self;
-			}
-			return (_member != null && SocialManager.Instance != null && SocialManager.Instance.GetFriendByPID(_member.PlayerId) != null) ? PlayerType.Friend : PlayerType.Other;
-		}
 	}
 }

@@ -2,7 +2,7 @@ using System.Collections.Generic;
 
 /// <summary>
 /// View model of the tournament leaderboard, initialized with the weekly challenge's event context:
-/// the members of its tournament's board in rank order, and the player's place on it. Its bindable
+/// the members of its tournament's board in rank order. Its bindable
 /// members are resolved by name through ViewModelCacheManager.
 /// </summary>
 public class WCTournament_LeaderboardViewModel : ViewModelBase
@@ -14,7 +14,6 @@ public class WCTournament_LeaderboardViewModel : ViewModelBase
 		base.Initialize(parent, models);
 		_context = (models != null && models.Length > 0) ? models[0] as WeeklyChallengeEventV2Manager.EventContext : null;
 		NotifyPropertyChanged("getMembers");
-		NotifyPropertyChanged("getPlayerRank");
 	}
 
 	public PeriodicLeaderboard getLeaderboard
@@ -28,16 +27,6 @@ public class WCTournament_LeaderboardViewModel : ViewModelBase
 		{
 			PeriodicLeaderboard board = getLeaderboard;
 			return board == null ? new BaseLeaderboardMember[0] : board.GetMembers(true).ToArray();
-		}
-	}
-
-	/// <summary>The player's place, counted from 1; 0 while the board has none.</summary>
-	public int getPlayerRank
-	{
-		get
-		{
-			PeriodicLeaderboard board = getLeaderboard;
-			return board == null ? 0 : board.GetCurrentRank(true) + 1;
 		}
 	}
 }

@@ -17,17 +17,11 @@ public class WeeklyChallengeEventV2_RatingsRewardViewModel : ViewModelBase
 		get { return _rewards; }
 	}
 
-	public int NumRewards
-	{
-		get { return _rewards.Count; }
-	}
-
 	public void Setup(List<KeyValuePair<string, int>> rewards, int numRewards, Action onCollect)
 	{
 		_rewards = rewards.Take(numRewards).ToList();
 		_onCollect = onCollect;
 		NotifyPropertyChanged("Rewards");
-		NotifyPropertyChanged("NumRewards");
 	}
 
 	/// <summary>The collect button: runs the collect action once.</summary>
