@@ -4,7 +4,8 @@ using UnityEngine;
 /// A number picker with increase and decrease buttons, used for amounts and prices. Each new value
 /// passes CheckValue (which may change it, e.g. clamp it to a range), then CommitValue is told the
 /// asked-for and the kept value. The label shows the value times Scale (a per-unit price shown for
-/// the whole amount).
+/// the whole amount). IncreaseButton and DecreaseButton (their onClick) call Increase and Decrease,
+/// which change the value by one.
 /// </summary>
 public class SeafarerScrollCell : MonoBehaviour
 {
@@ -48,6 +49,16 @@ public class SeafarerScrollCell : MonoBehaviour
 			_scale = value;
 			UpdateLabel();
 		}
+	}
+
+	public void Increase()
+	{
+		Value = _value + 1;
+	}
+
+	public void Decrease()
+	{
+		Value = _value - 1;
 	}
 
 	public void EnableUIButtons(bool enable)

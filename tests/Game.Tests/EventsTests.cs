@@ -321,26 +321,30 @@ namespace Game.Tests
 			BackFortyDialog dialog = Shown<BackFortyDialog>();
 			Assert.Equal(3, dialog.SendGrid.transform.childCount);
 
-			// A slot, the berries from the storage, packed and sent to the web farm (the panels slide
-			// in and out as each is pressed).
+			// A slot, the berries from the storage, their amount picked on the dial (never below 1),
+			// packed and sent to the web farm (the panels slide in and out as each is pressed).
 			Press(dialog.SendGrid.transform.GetChild(0).gameObject, 30);
 			Press(dialog.VaultPanel.Grid.transform.GetChild(0).gameObject);
+			Press(dialog.PreSendAmount.DecreaseButton);
+			Press(dialog.PreSendAmount.IncreaseButton);
+			Press(dialog.PreSendAmount.IncreaseButton);
+			Assert.Equal("3", dialog.PreSendAmount.ValueLabel.text);
 			Press(dialog.PreSendButton.gameObject, 30);
 			Press(dialog.SendButton.gameObject);
-			Assert.Equal(4, Currency.GetCount("berries"));
-			Assert.Equal(new[] { new System.Collections.Generic.KeyValuePair<string, int>("berries", 1) }, BackForty.Take(BackForty.WebFarm, me));
+			Assert.Equal(2, Currency.GetCount("berries"));
+			Assert.Equal(new[] { new System.Collections.Generic.KeyValuePair<string, int>("berries", 3) }, BackForty.Take(BackForty.WebFarm, me));
 			Assert.Null(Shown<BackFortyDialog>());
 
 			// Goods the web farm sends arrive, and the player is told.
 			BackForty.Post(BackForty.MobileFarm, me, "berries", 3);
 			Assert.True(GameWorld.RunFor(10, () => Shown<BackFortyGoodsWaitingDialog>() != null, backToBack: true));
-			Assert.Equal(7, Currency.GetCount("berries"));
+			Assert.Equal(5, Currency.GetCount("berries"));
 			Press(Shown<BackFortyGoodsWaitingDialog>().gameObject);
 
 			// More than the barn holds waits (its dialog says so), and is sold from there.
 			BackForty.Post(BackForty.MobileFarm, me, "berries", 100);
 			Assert.True(GameWorld.RunFor(10, () => Shown<BackFortyInventoryFullDialog>() != null, backToBack: true));
-			Assert.Equal(7, Currency.GetCount("berries"));
+			Assert.Equal(5, Currency.GetCount("berries"));
 			Assert.True(BackFortyManager.Instance.HasWaitingGoods());
 			int coins = Coins();
 			Press(Shown<BackFortyInventoryFullDialog>(), "SellButton");
