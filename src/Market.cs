@@ -50,7 +50,8 @@ public class Market : MonoBehaviour
 
 	/// <summary>
 	/// One cell a record shown in the market, by market priority; the buy button of an item above
-	/// the player's level is off.
+	/// the player's level is off, and so is that of an item the player owns maxInstances of
+	/// (placed plus stored; none set is no cap).
 	/// </summary>
 	private void BuildCells()
 	{
@@ -80,7 +81,8 @@ public class Market : MonoBehaviour
 			UIButton button = cell.GetComponent<UIButton>();
 			if (button != null)
 			{
-				button.isEnabled = item.levelUnlock <= level;
+				int owned = SVEntitiesManager.GetWorldEntitiesByProtoId(item.id).Count + BackPorchManager.Instance.GetStoredCount(item.id);
+				button.isEnabled = item.levelUnlock <= level && (item.maxInstances <= 0 || owned < item.maxInstances);
 			}
 		}
 		Grid.Reposition();

@@ -182,6 +182,12 @@ namespace Game.Tests
 			Press("Confirm");
 			Assert.Same(ruin.GetComponent<RuinBehavior>(), HeroManager.Instance.GetRuin("ruin_old_tower"));
 
+			// Owned up to its cap (one), it is not sold again: a tap on its cell buys nothing.
+			Press(HUD.getHUDElementByName("btn-market"));
+			TapOn(GameObject.Find("ruin_old_tower").transform);
+			Assert.Null(EntityPlacementController.Instance.SelectedEntity);
+			CloseDialogs();
+
 			// Now its card shows it with its mastery, and the button takes the camera to it.
 			card = OpenRuinCard();
 			Assert.True(card.AvailableGroup.activeSelf);
