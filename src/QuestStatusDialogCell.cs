@@ -5,8 +5,8 @@ using UnityEngine;
 /// One task of a quest's status dialog: its description and progress, with a button that buys the
 /// task out for premium currency:
 /// its hardCash less the share already done. The buy-out is confirmed, paid, the task
-/// fast-finished, and OnTaskBuyout raised with the currency and amount paid; without enough
-/// currency the player is offered more.
+/// fast-finished, shown done, and OnTaskBuyout raised with the currency and amount paid; without
+/// enough currency the player is offered more.
 /// </summary>
 public class QuestStatusDialogCell : MonoBehaviour
 {
@@ -18,9 +18,12 @@ public class QuestStatusDialogCell : MonoBehaviour
 	public UILabel DescriptionLabel;
 	public UILabel ProgressLabel;
 
+	private int _taskIndex;
+
 	public void Setup(ProtoQuestTask task, int taskIndex)
 	{
 		Task = task;
+		_taskIndex = taskIndex;
 		if (DescriptionLabel != null)
 		{
 			DescriptionLabel.text = task.GetQuestTaskDescription(taskIndex);
@@ -75,6 +78,7 @@ public class QuestStatusDialogCell : MonoBehaviour
 		{
 			inventory.Remove(currency, cost, "QuestTaskBuyout", task.quest + ":" + task.id);
 			SVQuestManager.Instance.FastFinish(task);
+			Setup(task, _taskIndex);
 			if (OnTaskBuyout != null)
 			{
 				OnTaskBuyout(currency, cost, task);

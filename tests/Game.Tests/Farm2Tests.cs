@@ -63,7 +63,15 @@ namespace Game.Tests
 			Assert.Equal(2, SVLevelManager.Instance.Level);
 			Assert.Equal(new[] { 2 }, levels);
 			Assert.Equal(ProtoQuestState.Active, SVQuestManager.Instance.GetState("quest_bake_bread"));
-			Assert.Contains(Open<QuestLog>().GetComponentsInChildren<QuestLogCell>(), c => c.Quest.id == "quest_bake_bread");
+
+			// The next quest's task bought out with cash shows done at once, with no buy-out left.
+			Hold("cash", 5);
+			Press(Open<QuestLog>().GetComponentsInChildren<QuestLogCell>().Single(c => c.Quest.id == "quest_bake_bread"));
+			QuestStatusDialogCell task = Open<SVQuestDialog>().GetComponentInChildren<QuestStatusDialogCell>();
+			Press(task.BuyoutButton);
+			Assert.Equal(3, Currency.GetCount("cash"));
+			Assert.Equal("1/1", task.ProgressLabel.text);
+			Assert.False(task.BuyoutButton.gameObject.activeSelf);
 		}
 
 		[Fact]
