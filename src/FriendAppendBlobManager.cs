@@ -22,12 +22,6 @@ public class FriendAppendBlobManager
 
 	private static FriendAppendBlobManager _instance;
 
-	/// <summary>
-	/// Players liked or unliked in this session, on top of the likes that SocialManager restored.
-	/// </summary>
-	private readonly HashSet<string> _liked = new HashSet<string>();
-	private readonly HashSet<string> _unliked = new HashSet<string>();
-
 	/// <summary>The players whose last like or unlike in the player's append blob is a like.</summary>
 	public int PlayersThatLikeMe { get; private set; }
 
@@ -43,17 +37,18 @@ public class FriendAppendBlobManager
 		}
 	}
 
-	private bool IsLiked(string playerId)
+	private static bool IsLiked(string playerId)
 	{
-		if (_liked.Contains(playerId))
-		{
-			return true;
-		}
-		if (_unliked.Contains(playerId))
-		{
-			return false;
-		}
 		return SocialManager.Instance != null && SocialManager.Instance.IsLiked(playerId);
+	}
+
+	/// <summary>The like is kept by SocialManager, which saves it and which the profile reads.</summary>
+	private static void SetLiked(string playerId, bool liked)
+	{
+		if (SocialManager.Instance != null)
+		{
+			SocialManager.Instance.SetLiked(playerId, liked);
+		}
 	}
 
 	/// <summary>
@@ -65,8 +60,7 @@ public class FriendAppendBlobManager
 		{
 			return false;
 		}
-		_liked.Add(playerId);
-		_unliked.Remove(playerId);
+		SetLiked(playerId, true);
 		Append(playerId, kTypeLike, callback);
 		return true;
 	}
@@ -85,8 +79,7 @@ public class FriendAppendBlobManager
 		{
 			return false;
 		}
-		_unliked.Add(playerId);
-		_liked.Remove(playerId);
+		SetLiked(playerId, false);
 		Append(playerId, kTypeUnlike, callback);
 		return true;
 	}

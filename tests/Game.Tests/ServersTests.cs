@@ -151,9 +151,13 @@ namespace Game.Tests
 			GameWorld.Start();
 			BefriendAnn();
 			string me = SVGameManager.PlayerIDString;
-			Press(OpenProfile(cell => cell.Friend.PlayerID == "2002"), "btn-like");
+			RichProfileDialog ann = OpenProfile(cell => cell.Friend.PlayerID == "2002");
+			Press(ann, "btn-like");
+			// The like shows at once: the profile offers the unlike, and no second like.
+			Assert.False(Child(ann, "btn-like").activeSelf);
+			Assert.True(Child(ann, "btn-unlike").activeSelf);
 			string cas;
-			Assert.Contains("{\"from\":\"" + me + "\",\"type\":\"like\"", Storage.Get("friendAppend", "2002", out cas));
+			Assert.Single(Storage.Get("friendAppend", "2002", out cas).Split('\n'), line => line.StartsWith("{\"from\":\"" + me + "\",\"type\":\"like\""));
 			Currency.Add("wheat", 2, "test");
 			SVGameManager.Instance.InterruptAndSaveUserBlob();
 			File.WriteAllText(Note("me"), me);
@@ -186,6 +190,9 @@ namespace Game.Tests
 			BefriendAnn();
 			RichProfileDialog profile = OpenProfile(cell => cell.IsSelf);
 			Assert.Equal("1", Child(profile, "lbl-likes").GetComponent<UILabel>().text);
+			// The player's like of Ann is still there.
+			CloseDialogs();
+			Assert.True(Child(OpenProfile(cell => cell.Friend.PlayerID == "2002"), "btn-unlike").activeSelf);
 			GameWorld.Frames(5);
 		}
 
