@@ -88,7 +88,7 @@ public class SocialManager : MonoBehaviour, IUserBlobCallbacks2
 		get { return WellezoMiSocial.PictureURL; }
 	}
 
-	/// <summary>The player as the friend lists show them: id, names, level and likes.</summary>
+	/// <summary>The player as the friend lists show them: id, names, picture (the avatar picked), level and likes.</summary>
 	public Friend PlayerAsFriend
 	{
 		get
@@ -101,6 +101,7 @@ public class SocialManager : MonoBehaviour, IUserBlobCallbacks2
 			_playerAsFriend.Name = PlayerName;
 			_playerAsFriend.HasName = !string.IsNullOrEmpty(PlayerName);
 			_playerAsFriend.FarmName = FarmName;
+			_playerAsFriend.Picture = AvatarManager.Instance != null ? AvatarManager.Instance.CurrentAvatar : null;
 			_playerAsFriend.Level = SVLevelManager.Instance != null ? SVLevelManager.Instance.Level : 0;
 			_playerAsFriend.NumLikes = NumFriendsWhoLikeMe;
 			_playerAsFriend.isAppUser = true;

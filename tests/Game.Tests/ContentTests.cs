@@ -1,6 +1,9 @@
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Text;
+using Ionic.Zlib;
+using Legacy.Wellezo.Zdk.ZMiniJSON;
 using UnityEngine;
 using Wellezo.Zdk.Services.Common;
 using Wellezo.Zdk.Services.Graph;
@@ -14,9 +17,9 @@ namespace Game.Tests
 	// castle keep's ruins and the gem spend confirmation. Other players are set up on the stand-ins.
 	public class ContentTests
 	{
-		// The avatar picker, as the player's own profile opens it (the social center's buddies, which
-		// list the player once the social graph knows a friend, Ann).
-		static AvatarCustomizationViewModel OpenAvatarPicker()
+		// A profile from the social center's buddies, which list the player once the social graph knows
+		// a friend, Ann.
+		static RichProfileDialog OpenProfile(string playerId)
 		{
 			string me = SVGameManager.PlayerIDString;
 			GraphService.SetPlayer(me, new Dictionary<string, object> { { "name", "Me" }, { "level", 1L } });
@@ -25,13 +28,38 @@ namespace Game.Tests
 			GraphService.Invite(me, "2002");
 			Assert.True(GameWorld.RunFor(10, () => SocialManager.Instance.AppUserFriends.Count == 1, backToBack: true));
 			Press(HUD.getHUDElementByName("btn-speedseed"), 10);
-			Press(Shown<SpeedSeedIntroDialog>(), "btn-close");
-			Assert.True(GameWorld.RunFor(5, () => Currency.GetCount("speedseed") > 0, backToBack: true));
-			Press(HUD.getHUDElementByName("btn-speedseed"), 10);
+			if (Shown<SpeedSeedIntroDialog>() != null)
+			{
+				Press(Shown<SpeedSeedIntroDialog>(), "btn-close");
+				Assert.True(GameWorld.RunFor(5, () => Currency.GetCount("speedseed") > 0, backToBack: true));
+				Press(HUD.getHUDElementByName("btn-speedseed"), 10);
+			}
 			Press(Shown<SocialCenterDialog>(), "Tabs/tab-buddies");
-			Press(Object.FindObjectsOfType<SocialCenterBuddyCell>().Single(cell => cell.Friend.PlayerID == me), "btn-profile");
-			Press(Shown<RichProfileDialog>(), "btn-avatar");
+			Press(Object.FindObjectsOfType<SocialCenterBuddyCell>().Single(cell => cell.Friend.PlayerID == playerId), "btn-profile");
+			return Shown<RichProfileDialog>();
+		}
+
+		// The avatar picker, as the player's own profile opens it.
+		static AvatarCustomizationViewModel OpenAvatarPicker()
+		{
+			Press(OpenProfile(SVGameManager.PlayerIDString), "btn-avatar");
 			return Open<AvatarCustomizationViewModel>();
+		}
+
+		// The farm saved, at level 5 (the avatars' level): its save holds the xp of a game played on to there.
+		static void SaveAtLevelFive()
+		{
+			Assert.True(SVGameManager.Instance.InterruptAndSaveUserBlob());
+			string path = Path.Combine(Application.persistentDataPath, "userblob");
+			Dictionary<string, object> blob = (Dictionary<string, object>)Json.Deserialize(Encoding.UTF8.GetString(ZlibStream.UncompressBuffer(File.ReadAllBytes(path))));
+			((Dictionary<string, object>)((Dictionary<string, object>)blob["SVPlayer"])["currency"])["xp"] = 100;
+			File.WriteAllBytes(path, ZlibStream.CompressBuffer(Encoding.UTF8.GetBytes(Json.Serialize(blob))));
+		}
+
+		static void NewFarm()
+		{
+			GameWorld.Start();
+			SaveAtLevelFive();
 		}
 
 		static AvatarCardViewModel Avatar(string id)
@@ -43,14 +71,22 @@ namespace Game.Tests
 		public void ABoughtAvatarIsPickedAndKeptAfterARestart()
 		{
 			string folder = Path.Combine(Path.GetTempPath(), "ContentTests-" + System.Guid.NewGuid().ToString("N"));
+			GameWorld.Run(NoAvatarBelowLevelFive, folder);
 			GameWorld.Run(PickAvatar, folder);
 			GameWorld.Run(AvatarKept, folder);
+		}
+
+		static void NoAvatarBelowLevelFive()
+		{
+			GameWorld.Start();
+			Assert.False(Child(OpenProfile(SVGameManager.PlayerIDString), "btn-avatar").activeSelf);
+			SaveAtLevelFive();
 		}
 
 		static void PickAvatar()
 		{
 			GameWorld.Start();
-			OpenAvatarPicker();
+			AvatarCustomizationViewModel picker = OpenAvatarPicker();
 			Assert.Equal(CustomAvatar.AVATARSTATE.SELECTED, Avatar("Avatar_default").GetState);
 
 			// The farmer costs more coins than a new game holds: refused, the store offered instead.
@@ -59,11 +95,20 @@ namespace Game.Tests
 			Assert.Equal(100, Coins());
 			Assert.Equal("Avatar_default", AvatarManager.Instance.CurrentAvatar);
 
-			// The captain is bought with 5 gems and is the player's avatar.
+			// The captain is bought with 5 gems and is the player's avatar, on the profile that the
+			// picker gives back as it closes.
 			Press(Avatar("Avatar_captain"), "btn");
 			Assert.Equal(5, Currency.GetCount("cash"));
 			Assert.Equal(CustomAvatar.AVATARSTATE.SELECTED, Avatar("Avatar_captain").GetState);
 			Assert.Equal(CustomAvatar.AVATARSTATE.UNLOCKED, Avatar("Avatar_default").GetState);
+			Press(picker, "btn-close");
+			RichProfileDialog profile = Open<RichProfileDialog>();
+			Assert.Equal("Avatar_captain", Child(profile, "Picture").GetComponent<UISprite>().spriteName);
+			Assert.True(profile.Friend.IsUsingCustomAvatar());
+
+			// A friend's profile has no avatar button.
+			CloseDialogs();
+			Assert.False(Child(OpenProfile("2002"), "btn-avatar").activeSelf);
 			GameWorld.Frames(5);
 		}
 
@@ -76,7 +121,12 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void TheSpendConfirmationTurnedOnFromItsCardAsksBeforeTheNextGemSpend() { GameWorld.Run(GemSpendConfirmation); }
+		public void TheSpendConfirmationTurnedOnFromItsCardAsksBeforeTheNextGemSpend()
+		{
+			string folder = Path.Combine(Path.GetTempPath(), "ContentTests-" + System.Guid.NewGuid().ToString("N"));
+			GameWorld.Run(NewFarm, folder);
+			GameWorld.Run(GemSpendConfirmation, folder);
+		}
 
 		static void GemSpendConfirmation()
 		{

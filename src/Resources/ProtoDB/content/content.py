@@ -18,6 +18,9 @@ RECORDS = [
     record("MOTD_GemSpendConfirm", "ProtoMotd", prefab="MOTD/GemSpendConfirmCard", levelRequirement=1),
 ]
 
+# A player's picture (Friend.Picture, the profile's ProfileIcon) names its sprite by the avatar's id.
+EXTRA_SPRITES = ["Avatar_farmer", "Avatar_captain"]
+
 RECORDS += [
     # The first-run tutorial on the new game's plot (NewGameUserBlob: FirstPlot): the player is led
     # to plant wheat in it, then to harvest it; each step takes only the tap on the plot.
