@@ -5,7 +5,9 @@
 // UI camera casts each new touch through its camera onto the colliders of its eventReceiverMask
 // layers, and the object hit (in the panel drawn in front) gets OnPress(true), OnDrag(delta) while
 // the finger moves past the drag threshold, then OnPress(false) and, when it did not drag, OnClick.
-// A touch that hits no UI object is left to the game board (SVTouchManager).
+// A touch that hits no UI object is left to the game board (SVTouchManager). A new touch also
+// selects what it hits (none when it hits nothing): the object deselected gets OnSelect(false), the
+// one selected OnSelect(true), as NGUI's selectedObject does.
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -39,10 +41,25 @@ public class UICamera : MonoBehaviour
 
 	static int touchId = -1;
 	static GameObject pressed;
+	static GameObject selected;
 	static Vector2 pressPosition;
 	static bool dragging;
 
 	public Camera cachedCamera { get { return GetComponent<Camera>(); } }
+
+	/// <summary>The UI object that the last touch selected, or null.</summary>
+	public static GameObject selectedObject
+	{
+		get { return selected; }
+		set
+		{
+			if (selected == value) return;
+			GameObject deselected = selected;
+			selected = value;
+			Notify(deselected, "OnSelect", false);
+			Notify(selected, "OnSelect", true);
+		}
+	}
 
 	/// <summary>The camera of the first UI camera that is switched on.</summary>
 	public static Camera mainCamera
@@ -121,7 +138,9 @@ public class UICamera : MonoBehaviour
 			Touch touch = Input.GetTouch(i);
 			if (touch.phase == TouchPhase.Began && touchId < 0)
 			{
-				if (Raycast(touch.position))
+				bool hit = Raycast(touch.position);
+				selectedObject = hit ? hoveredObject : null;
+				if (hit)
 				{
 					touchId = touch.fingerId;
 					pressed = hoveredObject;

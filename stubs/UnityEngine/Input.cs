@@ -4,7 +4,8 @@
 // lifts it a frame later. As Unity reads the device once a frame, what is set shows from the next
 // frame on: a finger's first frame has phase Began, then Moved (or Stationary), and the frame after
 // its lift Ended. mousePosition follows finger 0, as Unity's simulated mouse does, and stays where
-// the finger was lifted.
+// the finger was lifted. Input.Type(text) types keys on the keyboard ('\b' a backspace): the next
+// frame's inputString holds them.
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -40,6 +41,7 @@ namespace UnityEngine
         static readonly SortedDictionary<int, Finger> fingers = new SortedDictionary<int, Finger>();
         static readonly List<Touch> touches = new List<Touch>();
         static Vector3 pointer;
+        static string typed = "", frameTyped = "";
 
         public static void Press(int fingerId, float x, float y)
         {
@@ -60,6 +62,14 @@ namespace UnityEngine
             fingers[0].liftAfter = 1;
         }
 
+        public static void Type(string text)
+        {
+            typed += text;
+        }
+
+        /// <summary>The keys typed since the last frame, as Unity's.</summary>
+        public static string inputString { get { return frameTyped; } }
+
         public static int touchCount { get { return touches.Count; } }
 
         public static Touch GetTouch(int index) { return touches[index]; }
@@ -70,6 +80,8 @@ namespace UnityEngine
         internal static void NextFrame()
         {
             touches.Clear();
+            frameTyped = typed;
+            typed = "";
             foreach (KeyValuePair<int, Finger> kv in new List<KeyValuePair<int, Finger>>(fingers))
             {
                 Finger f = kv.Value;

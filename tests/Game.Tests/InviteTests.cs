@@ -16,11 +16,19 @@ namespace Game.Tests
 			return UnityEngine.Object.FindObjectsOfType<TwoIconToasterViewModel>().Select(t => t.Message).ToList();
 		}
 
-		// A code typed in the enter-code dialog (as a keyboard sets the input), then sent.
-		static void SendCode(string code)
+		// Keys typed into the enter-code dialog's input, which a press selects ('\b' a backspace); then
+		// the code sent. What is typed before the press goes nowhere.
+		static void SendCode(string keys)
 		{
 			EnterFriendCodeViewModel enter = Open<EnterFriendCodeViewModel>();
-			Child(enter, "Input").GetComponent<UIInput>().value = code;
+			UIInput input = Child(enter, "Input").GetComponent<UIInput>();
+			string before = input.value;
+			UnityEngine.Input.Type("x");
+			GameWorld.Frames(2);
+			Assert.Equal(before, input.value);
+			Press(input.gameObject);
+			UnityEngine.Input.Type(keys);
+			GameWorld.Frames(2);
 			Press(enter, "btn-send");
 		}
 
@@ -51,13 +59,13 @@ namespace Game.Tests
 			// The code shown is the player's own.
 			Assert.Equal(me, GraphManager.Instance.FriendCodes.GetPlayerIdFromCode(Child(invite, "FriendCode").GetComponent<UILabel>().text));
 
-			// A code no player has is refused and the dialog stays; Ann's and Bob's codes (their ids in
-			// base 36, typed in any case) invite them, each closing the dialog.
+			// A code no player has is refused and the dialog stays (the player erases it); Ann's and Bob's
+			// codes (their ids in base 36, typed in any case) invite them, each closing the dialog.
 			Press(invite, "btn-enter-code");
 			SendCode("zzzz-zzzz");
 			Assert.Contains("InviteFriendsDialog_Nonexistant", Toasts());
 			Assert.NotNull(Open<EnterFriendCodeViewModel>());
-			SendCode("1jm");
+			SendCode(new string('\b', 9) + "1jm");
 			Assert.Contains("InviteFriendsDialog_Success", Toasts());
 			Assert.Null(Open<EnterFriendCodeViewModel>());
 			Press(invite, "btn-enter-code");
