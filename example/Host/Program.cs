@@ -153,7 +153,8 @@ static class Program
         ((SVUIManager)scene[typeof(SVUIManager)]).DialogPrefabs.Add(Resources.Load<SVDialog>("Dialogs/CloudSyncResolve"));
 
         // The views' fields: the HUD of each state that has one, the doober and its panel, the icon
-        // atlas, the timer pick and the pick window, prefabs from Resources as the scene references them.
+        // atlas, the timer pick, the pick window and the floating text, prefabs from Resources as the
+        // scene references them.
         SVUIManager ui = (SVUIManager)scene[typeof(SVUIManager)];
         ui.DooberPrefab = Resources.Load<GameObject>("UIPrefabFolder/Doober");
         ui.DooberPanel = new GameObject("DooberPanel");
@@ -164,6 +165,7 @@ static class Program
         ((VisitState)scene[typeof(VisitState)]).HudPrefab = Resources.Load<GameObject>("HUD/VisitHud");
         ((MiniHudState)scene[typeof(MiniHudState)]).HudPrefab = Resources.Load<GameObject>("HUD/MiniHud");
         ((SVGuitarPickManager)scene[typeof(SVGuitarPickManager)]).PickPrefab = Resources.Load<GameObject>("UIPrefabFolder/GuitarPick");
+        ((SVFlyOffTextManager)scene[typeof(SVFlyOffTextManager)]).FlyOffTextPrefab = Resources.Load<GameObject>("UIPrefabs/FlyOffText");
         ((PickWindowManager)scene[typeof(PickWindowManager)]).PickWindowPrefab = Resources.Load<PickWindow>("UIPrefabFolder/PickWindow");
 
         // The farm's tool windows under the UI, shut until a farm object opens one, and the buttons

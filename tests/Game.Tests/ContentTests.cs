@@ -88,10 +88,11 @@ namespace Game.Tests
 			Assert.True(settings.GemSpendConfirmToggle.value);
 			Press(settings, "btn-close");
 
-			// The captain's first press only asks; the second buys him.
+			// The captain's first press only asks (the floating text); the second buys him.
 			OpenAvatarPicker();
 			Press(Avatar("Avatar_captain"), "btn");
 			Assert.Equal(10, Currency.GetCount("cash"));
+			Assert.Contains(SVUIManager.Instance.DooberPanel.GetComponentsInChildren<UILabel>(), label => label.text == "ButtonConfirmFlyOffText");
 			Assert.Equal(CustomAvatar.AVATARSTATE.LOCKED, Avatar("Avatar_captain").GetState);
 			Press(Avatar("Avatar_captain"), "btn");
 			Assert.Equal(5, Currency.GetCount("cash"));
