@@ -1420,6 +1420,17 @@ public class CritterHabitat
         }
     }
 
+    // A tap on the help card: the card goes (ShowFriendHelp shows it again once no pick window is
+    // open) and the habitat's prompt opens as a tap on the habitat opens it.
+    private void PopHelpCard()
+    {
+        if (_helpCard != null)
+        {
+            _helpCard.SetActive(false);
+        }
+        GetComponentInChildren<SVTouchBehavior>().OnTouch(new SVTapEvent(new TapGesture()));
+    }
+
     private void ClearHelpCard()
     {
         if (_helpCard != null)

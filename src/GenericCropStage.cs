@@ -1179,6 +1179,16 @@ public class GenericCropStage : ViewModelBase, IToolInteractDelegate, IUserBlobC
         _getFriendHelpDataInFlight = false;
     }
 
+    // A tap on the help card: the card goes (ShowFriendHelp shows it again once no pick window is
+    // open) and the plot's prompt opens as a tap on the plot opens it.
+    private void PopHelpCard()
+    {
+        if (this._helpCard != null)
+            this._helpCard.SetActive(false);
+
+        GetComponent<GenericCrop>().OnTouch(new SVTapEvent(new TapGesture()));
+    }
+
     private void ClearHelpCard()
     {
         if (this._helpCard != null)

@@ -310,5 +310,39 @@ namespace Game.Tests
 			Assert.Equal(string.Empty, corn.GetBlobDataToSave().InternalDictionary["neighbor"]);
 			Assert.Null(Shown<FriendGiftingHUDCard>());
 		}
+
+		// A tap on the help card over a helped plot: the card goes and the plot's prompt opens, the
+		// neighbour's help; the card is back once the prompt has closed.
+		[Fact]
+		public void ATapOnAHelpCardOpensTheHelpedPlotsPrompt()
+		{
+			string folder = Path.Combine(Path.GetTempPath(), "GameWorld-" + Guid.NewGuid().ToString("N"));
+			GameWorld.Run(SowCorn, folder);
+			GameWorld.Run(TapTheHelpCard, folder);
+		}
+
+		static void SowCorn()
+		{
+			GameWorld.Start();
+			Currency.ForceSet("corn", 1);
+			GameObject plot = Buy("farm_plot", new Vector3(10f, 0f, 4f));
+			Tap(plot);
+			DropOn(SeedDragController.Instance.SeedWindow.GetComponentsInChildren<CropSeedCell>().First(c => c._protoCrop.id == "crop_corn")._cellModel, plot);
+			SVGameManager.Instance.InterruptAndSaveUserBlob();
+			File.WriteAllText(Note("me"), SVGameManager.PlayerIDString);
+			File.WriteAllText(Note("plot"), plot.GetComponent<GenericCropStage>().GetId());
+		}
+
+		static void TapTheHelpCard()
+		{
+			AppendedBy("2002", File.ReadAllText(Note("me")), "\"type\":\"message\",\"speedSeed\":\"" + File.ReadAllText(Note("plot")) + "\"");
+			GameWorld.Start();
+			Assert.True(GameWorld.RunFor(3, () => Shown<FriendGiftingHUDCard>() != null, backToBack: true));
+			FriendGiftingHUDCard card = Shown<FriendGiftingHUDCard>();
+			Press(card.gameObject);
+			Assert.False(card.gameObject.activeSelf);
+			Assert.StartsWith("PickWindowNeighborHelp", Shown<PickWindow>().ContentAnchor.transform.GetChild(0).name);
+			Assert.True(GameWorld.RunFor(10, () => Shown<PickWindow>() == null && card.gameObject.activeSelf));
+		}
 	}
 }
