@@ -4,7 +4,8 @@ using UnityEngine;
 /// The house that the farm's heroes live in (an entity of a ProtoHeroHouse record). A tap opens the
 /// house's dialog with the heroes it can hold. When the houses are told to update, the house brings
 /// onto the farm the heroes of its own that the player owns and that are not there yet, as it does
-/// when it is placed, once the saved game has loaded and when the player gets one of its heroes.
+/// when the player gets one of its heroes (who is introduced); the owned heroes come back without an
+/// introduction when it is placed and once the saved game has loaded.
 /// The camera frames it from CameraOffset (x and y, in world units from the house) at CameraDistance.
 /// </summary>
 public class HeroHouse : SVTouchBehavior
@@ -25,7 +26,7 @@ public class HeroHouse : SVTouchBehavior
 	{
 		SVEngineNotifications.NeedToUpdateHeroHouses += UpdateHeroes;
 		SVEngineNotifications.ResourceChanged += OnResourceChanged;
-		SVEngineNotifications.GameDidLoad += UpdateHeroes;
+		SVEngineNotifications.GameDidLoad += PlaceHeroes;
 	}
 
 	/// <summary>A hero of the house that the player gets (a reward) comes to live there.</summary>
@@ -40,14 +41,19 @@ public class HeroHouse : SVTouchBehavior
 
 	private void Start()
 	{
-		UpdateHeroes();
+		PlaceHeroes();
+	}
+
+	private void PlaceHeroes()
+	{
+		UpdateHeroes(false);
 	}
 
 	private void OnDestroy()
 	{
 		SVEngineNotifications.NeedToUpdateHeroHouses -= UpdateHeroes;
 		SVEngineNotifications.ResourceChanged -= OnResourceChanged;
-		SVEngineNotifications.GameDidLoad -= UpdateHeroes;
+		SVEngineNotifications.GameDidLoad -= PlaceHeroes;
 	}
 
 	public override bool OnTouch(SVGestureEvent gesture)
@@ -66,6 +72,11 @@ public class HeroHouse : SVTouchBehavior
 
 	public void UpdateHeroes()
 	{
+		UpdateHeroes(true);
+	}
+
+	private void UpdateHeroes(bool introduce)
+	{
 		ProtoHeroHouse house = ProtoData;
 		if (house == null || HeroManager.Instance == null || InventoryHelper.Currency == null)
 		{
@@ -75,7 +86,7 @@ public class HeroHouse : SVTouchBehavior
 		{
 			if (hero.heroHouse == house.id && InventoryHelper.Currency.GetCount(hero.id) > 0 && HeroManager.Instance.GetHero(hero.id) == null)
 			{
-				HeroManager.Instance.SpawnAndIntroduceLocalHero(hero.id, -1L);
+				HeroManager.Instance.SpawnAndIntroduceLocalHero(hero.id, -1L, introduce);
 			}
 		}
 	}

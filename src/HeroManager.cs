@@ -210,16 +210,20 @@ public class HeroManager : MonoBehaviour
 
 	/// <summary>
 	/// Puts the hero on the farm (or returns the one already there) with the given expiration;
-	/// -1 or 0 means it does not expire. A hero new on the farm is introduced: next to the player's
-	/// hero that it overrides, or else with its house where that is not on the farm.
+	/// -1 or 0 means it does not expire. A hero new on the farm is introduced (unless introduce is
+	/// false: an owned hero restored with the saved game): next to the player's hero that it
+	/// overrides, or else with its house where that is not on the farm.
 	/// </summary>
-	public HeroBehavior SpawnAndIntroduceLocalHero(string heroId, long expiration)
+	public HeroBehavior SpawnAndIntroduceLocalHero(string heroId, long expiration, bool introduce = true)
 	{
 		HeroBehavior hero = GetHero(heroId);
 		if (hero == null)
 		{
 			hero = Spawn(heroId);
-			Introduce(hero != null ? hero.ProtoData : null);
+			if (introduce)
+			{
+				Introduce(hero != null ? hero.ProtoData : null);
+			}
 		}
 		if (hero != null)
 		{

@@ -1,14 +1,21 @@
+using System.IO;
 using UnityEngine;
 using Xunit;
 using static Game.Tests.Player;
 
 namespace Game.Tests
 {
-	// Heroes met as they arrive on the farm: a hero that overrides one the player has is shown next to it.
+	// Heroes met as they arrive on the farm: a hero that overrides one the player has is shown next to it;
+	// after a restart the player's heroes are back on the farm with no introduction.
 	public class HeroTests
 	{
 		[Fact]
-		public void AHeroThatOverridesTheGardenerIsShownNextToHim() { GameWorld.Run(Override); }
+		public void AHeroThatOverridesTheGardenerIsShownNextToHimOnceNotAfterARestart()
+		{
+			string folder = Path.Combine(Path.GetTempPath(), "HeroTests-" + System.Guid.NewGuid().ToString("N"));
+			GameWorld.Run(Override, folder);
+			GameWorld.Run(Restored, folder);
+		}
 
 		static void Override()
 		{
@@ -32,6 +39,16 @@ namespace Game.Tests
 			Press(dialog, "btn-close");
 			GameWorld.Frames(30);
 			Assert.Null(Shown<HeroOverrideDialog>());
+			Assert.True(SVGameManager.Instance.InterruptAndSaveUserBlob());
+		}
+
+		static void Restored()
+		{
+			GameWorld.Start();
+			GameWorld.Frames(30);
+			Assert.NotNull(HeroManager.Instance.GetHero("hero_gardener"));
+			Assert.NotNull(HeroManager.Instance.GetHero("hero_head_gardener"));
+			Assert.Empty(SVUIManager.Instance.GetOpenDialogsAsList());
 		}
 	}
 }
