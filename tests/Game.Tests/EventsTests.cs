@@ -285,12 +285,14 @@ namespace Game.Tests
 			Assert.True(GameWorld.RunFor(5, () => Shown<VisitorGameboardViewModel>() != null, backToBack: true));
 			VisitorSlotModel slot = cruise.MyContext.Slots.Single(s => s.State == VisitorSlotModel.VisitorSlotState.ACTIVE);
 
-			// The visitor's request: refused without the goods; with them (the test gives what the
-			// farm grows) handed in, the goods leave, the club's score grows and the visitor goes.
+			// The visitor's request: refused without the goods (no collect yet); with them (the test
+			// gives what the farm grows) handed in, the goods leave, the club's score grows and the
+			// visitor goes.
 			Tap(Shown<VisitorGameboardViewModel>(), "Touch");
 			VisitorRequestViewModel request = Shown<VisitorRequestViewModel>();
 			Press(request, "FulfillButton");
 			Assert.Equal(0, cruise.MyContext.OrdersFulfilledThisExcursion);
+			Assert.False(Child(request, "CollectButton").activeInHierarchy);
 			OrderTask[] goods = slot.Order.Tasks.ToArray();
 			foreach (OrderTask task in goods)
 			{
@@ -302,6 +304,11 @@ namespace Game.Tests
 			Assert.All(goods, task => Assert.Equal(0, Currency.GetCount(task.ItemId)));
 			Assert.True(cruise.MyContext.CurrentCruise.GuildScore > score);
 			Assert.Null(Shown<VisitorGameboardViewModel>());
+
+			// Its rewards' collect: their doobers land, the request closes and the cruise's dialog opens.
+			Assert.Equal(2, request.GetComponentsInChildren<ItemRewardCellViewModel>().Length);
+			Press(request, "CollectButton");
+			Assert.True(GameWorld.RunFor(10, () => Open<VisitorRequestViewModel>() == null && Open<CruiseShipMainViewModel>() != null, backToBack: true));
 			CloseDialogs();
 		}
 	
