@@ -51,7 +51,7 @@ public class Market : MonoBehaviour
 	/// <summary>
 	/// One cell a record shown in the market, by market priority; the buy button of an item above
 	/// the player's level is off, and so is that of an item the player owns maxInstances of
-	/// (placed plus stored; none set is no cap).
+	/// (placed plus stored).
 	/// </summary>
 	private void BuildCells()
 	{
@@ -82,7 +82,7 @@ public class Market : MonoBehaviour
 			if (button != null)
 			{
 				int owned = SVEntitiesManager.GetWorldEntitiesByProtoId(item.id).Count + BackPorchManager.Instance.GetStoredCount(item.id);
-				button.isEnabled = item.levelUnlock <= level && (item.maxInstances <= 0 || owned < item.maxInstances);
+				button.isEnabled = item.levelUnlock <= level && owned < item.maxInstances;
 			}
 		}
 		Grid.Reposition();

@@ -8,7 +8,7 @@ RECORDS = [
     # shovel that clears a boulder.
     record("farm_plot", "ProtoDecoration", prefab="Entities/FarmPlot", icon="icon_farm_plot",
            marketIcon="icon_farm_plot", groupName="crops", showInMarket=True, marketPriority=1,
-           levelUnlock=1, purchaseCosts={"coins": 10}, sellPrice=5),
+           levelUnlock=1, purchaseCosts={"coins": 10}, sellPrice=5, maxInstances=50),
     record("crop_wheat", "ProtoCrop", prefab="Crops/Wheat", icon="icon_wheat", levelUnlock=1,
            waitTime=3, lootTableId="loot_crop_wheat", lootItem="wheat"),
     record("crop_corn", "ProtoCrop", prefab="Crops/Corn", icon="icon_corn", levelUnlock=1,
@@ -26,7 +26,7 @@ RECORDS = [
     # The feed mill: one wheat makes chicken feed, one corn cow feed (the habitat's feeds).
     record("feed_mill", "ProtoMill", prefab="Entities/FeedMill", icon="icon_feed_mill",
            marketIcon="icon_feed_mill", showInMarket=True, marketPriority=2, levelUnlock=1,
-           purchaseCosts={"coins": 20}, sellPrice=10,
+           purchaseCosts={"coins": 20}, sellPrice=10, maxInstances=3,
            recipeList=[
                {"costs": {"wheat": 1}, "waitTime": 3, "lootTableId": "loot_mill_chicken_feed",
                 "lootItem": "chicken_feed"},
@@ -44,7 +44,7 @@ RECORDS = [
     # critter; each rescue gives the habitat's xp, and enough of it raises the habitat's level.
     record("critter_habitat_meadow", "ProtoDecoration", prefab="Entities/CritterHabitat",
            icon="icon_critter_habitat_meadow", marketIcon="icon_critter_habitat_meadow",
-           showInMarket=True, marketPriority=3, levelUnlock=1, purchaseCosts={"coins": 30}, sellPrice=15),
+           showInMarket=True, marketPriority=3, levelUnlock=1, purchaseCosts={"coins": 30}, sellPrice=15, maxInstances=3),
     record("CritterHabitat_Meadow", "ProtoCritterHabitat", icon="icon_critter_habitat_meadow",
            xpItem="habitat_meadow_xp", uiBackground="BEACH", levelUnlock=1,
            feeds={
@@ -67,7 +67,7 @@ RECORDS = [
 
     # A boulder, cleared with one shovel dragged onto it: it gives stone, then coins and xp as it goes.
     record("boulder", "ProtoObstacles", prefab="Entities/Boulder", marketIcon="icon_boulder",
-           showInMarket=True, marketPriority=4, levelUnlock=1, purchaseCosts={"coins": 5},
+           showInMarket=True, marketPriority=4, levelUnlock=1, purchaseCosts={"coins": 5}, maxInstances=20,
            useClearingPart=True, maxUse=1, destroyingItems="everything",
            clearingParts=[{"costItem": "Shovel", "costAmount": 1,
                            "multiRollLoottables": {"loot_boulder_part": 1}}],
