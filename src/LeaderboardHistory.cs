@@ -40,9 +40,10 @@ public class LeaderboardHistory
 			return null;
 		}
 
+		/// <summary>Takes in the given members that the period lacks, and ranks them all by score.</summary>
 		public void SetScores(List<BaseLeaderboardMember> members)
 		{
-			Members = new List<BaseLeaderboardMember>(members);
+			Members.AddRange(members.FindAll(member => !Members.Contains(member)));
 			SortMembers();
 		}
 
@@ -120,14 +121,16 @@ public class LeaderboardHistory
 		}
 	}
 
-	/// <summary>Closes the current period with the given standings.</summary>
+	/// <summary>
+	/// Closes the current period with the given standings; it is final once the server's standings
+	/// of the period are in (RealLeaderboard.GetFinalScores).
+	/// </summary>
 	public void EndPeriod(List<BaseLeaderboardMember> members)
 	{
 		PeriodData period = Current;
 		if (period != null)
 		{
 			period.SetScores(members);
-			period.Final = true;
 		}
 	}
 

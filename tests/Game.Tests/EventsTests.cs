@@ -107,7 +107,11 @@ namespace Game.Tests
 			}, backToBack: true));
 			Assert.Equal(new[] { 5, 10, 15 }, challenge.GetRewardThresholdFromSaveData);
 
-			// While the round runs its building pays nothing; a wheat harvest brings 5 points.
+			// While the round runs its building pays nothing; a wheat harvest brings 5 points. Ann and
+			// Bob score more on the tournament's board, which the player never opens.
+			RealLeaderboard board = (RealLeaderboard)LeaderboardManager.Instance.GetLeaderboardById("wc_tournament_real");
+			Leaderboards.SetScore("2002", "wc_tournament", 8, board.GetCurrentTier(), "{\"name\":\"Ann\"}");
+			Leaderboards.SetScore("2003", "wc_tournament", 6, board.GetCurrentTier(), "{\"name\":\"Bob\"}");
 			Tap(building, "Touch");
 			Assert.Null(Shown<WeeklyChallengeEventV2_RatingsRewardViewModel>());
 			HarvestWheat(plot);
@@ -115,10 +119,12 @@ namespace Game.Tests
 			Assert.Equal(0, challenge.getTierAttained());
 
 			// The round over, its first tier's reward, a hero, is collected; the points are spent,
-			// and the hero comes to live in the hero house.
+			// and the hero comes to live in the hero house. The tournament pays the third place: 20 coins.
 			Assert.Null(HeroManager.Instance.GetHero("hero_gardener"));
 			Assert.True(GameWorld.RunFor(10, () => EventState(Weekly) == "WeeklyChallengeEventV2RewardState", backToBack: true));
+			int coins = Coins();
 			CollectRound(building);
+			Assert.True(GameWorld.RunFor(5, () => Coins() == coins + 20, backToBack: true));
 			Assert.Equal(0, Currency.GetCount("wc_points"));
 			Assert.NotEqual("WeeklyChallengeEventV2RewardState", EventState(Weekly));
 			HeroBehavior hero = HeroManager.Instance.GetHero("hero_gardener");
