@@ -7,10 +7,11 @@ using static Game.Tests.Player;
 
 namespace Game.Tests
 {
-	// Jobs played by a finger from the start with the shipped content: the weekly challenge's reward
-	// dialog lists the tiers it pays and the hero won is on the farm after a restart, the reward wheel
-	// pays what its slot shows once, a save cut short is restored from its backup, a merchant's sold
-	// slot offers again after its wait, and a drag on the board moves its camera.
+	// Jobs played by a finger from the start with the shipped content: the weekly challenge's window
+	// shows its progress, its reward dialog lists the tiers it pays and the hero won is on the farm
+	// after a restart, the reward wheel pays what its slot shows once, a save cut short is restored
+	// from its backup, a merchant's sold slot offers again after its wait, and a drag on the board
+	// moves its camera.
 	public class MendsTests
 	{
 		const string Weekly = "WeeklyChallenge_1";
@@ -55,6 +56,18 @@ namespace Game.Tests
 				return EventState() == "WeeklyChallengeEventV2ActiveState" && challenge.ChallengeEndTimestamp - SVTime.CurrentUnix() >= 7;
 			}, backToBack: true));
 			HarvestWheat(plot);
+
+			// The challenge window's ratings tab shows the points, the tiers' points and the tier
+			// reached (the first), the round's time left, and the tournament's rank and score.
+			Assert.True(GameWorld.RunFor(5, () => challenge.Tournament.CurrentScore == 5, backToBack: true));
+			Tap(building, "Board");
+			WeeklyChallengeEventV2_GEM_MainViewModel window = Open<WeeklyChallengeEventV2_GEM_MainViewModel>();
+			Press(window, "Tabs/tab-WRR");
+			string[] ratings = Child(window, "Ratings/Progress").GetComponentsInChildren<UILabel>().Select(label => label.text).ToArray();
+			Assert.Equal(new[] { "5", "5 10 15", "1" }, ratings.Take(3));
+			Assert.InRange(int.Parse(ratings[3]), 1, 8);
+			Assert.Equal(new[] { "1", "5" }, ratings.Skip(4));
+			Press(window, "btn-close");
 
 			// The first of the three tiers reached: the dialog lists its reward alone, and pays it.
 			Assert.True(GameWorld.RunFor(10, () => EventState() == "WeeklyChallengeEventV2RewardState", backToBack: true));
