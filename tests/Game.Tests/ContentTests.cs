@@ -226,12 +226,9 @@ namespace Game.Tests
 			Tap(building, "IntroSign");
 			Press(Shown<WeeklyChallengeEventV2_IntroMOTDViewModel>(), "StartButton");
 
-			// Ann and Bob play on the tournament's board (the leaderboard server's).
+			// In a round with time for a harvest, Ann and Bob play on the tournament's board (the
+			// leaderboard server's), and the harvest's 5 points put the player between them.
 			RealLeaderboard board = (RealLeaderboard)LeaderboardManager.Instance.GetLeaderboardById("wc_tournament_real");
-			Leaderboards.SetScore("2002", "wc_tournament", 8, board.GetCurrentTier(), "{\"name\":\"Ann\"}");
-			Leaderboards.SetScore("2003", "wc_tournament", 3, board.GetCurrentTier(), "{\"name\":\"Bob\"}");
-
-			// In a round with time for a harvest, its 5 points put the player between them.
 			WeeklyChallengeEventV2Manager.EventContext challenge = WeeklyChallengeEventV2Manager.GetCurrentContext();
 			Assert.True(GameWorld.RunFor(20, () =>
 			{
@@ -241,6 +238,8 @@ namespace Game.Tests
 				}
 				return EventState() == "WeeklyChallengeEventV2ActiveState" && challenge.ChallengeEndTimestamp - SVTime.CurrentUnix() >= 7;
 			}, backToBack: true));
+			Leaderboards.SetScore("2002", "wc_tournament", 8, board.GetCurrentTier(), "{\"name\":\"Ann\"}");
+			Leaderboards.SetScore("2003", "wc_tournament", 3, board.GetCurrentTier(), "{\"name\":\"Bob\"}");
 			HarvestWheat(plot);
 			Assert.True(GameWorld.RunFor(5, () => board.GetPlayerScore() == 5, backToBack: true));
 			Tap(building, "Board");

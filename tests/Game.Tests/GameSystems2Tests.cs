@@ -20,7 +20,8 @@ namespace Game.Tests
 			members.Add(new RealLeaderboardMember(new LeaderboardPlayerData { PlayerId = "p3", Score = 10 }));
 			history.EndPeriod(members);
 
-			Assert.True(period.Final);
+			// Final only once the server's standings of the period are in (RealLeaderboard.GetFinalScores).
+			Assert.False(period.Final);
 			Assert.Equal(1, period.GetPlayerMember().Rank);
 			Assert.Equal("p2", period.Members[0].PlayerId);
 			Assert.Equal(2, period.Members.Find(m => m.PlayerId == "p3").Rank);
