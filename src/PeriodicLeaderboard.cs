@@ -91,8 +91,19 @@ public abstract class PeriodicLeaderboard : AbstractLeaderboard
 	public abstract string GetRewardsForLeagueAndPlacement(ProtoLeague league, int rank);
 
 	/// <summary>
+	/// Whether Update sets each period up as it starts. A real board keeps its ended period, whose
+	/// final standings, payout and league change come after its end, until its player comes back to
+	/// it in a new round (Initialize).
+	/// </summary>
+	protected virtual bool SetsUpEachPeriod
+	{
+		get { return true; }
+	}
+
+	/// <summary>
 	/// Turns the board over once the period it holds is over and sets the next one up when it is
-	/// active; returns when it next needs to look (the end of the active period or the next start).
+	/// active (where SetsUpEachPeriod); returns when it next needs to look (the end of the active
+	/// period or the next start).
 	/// </summary>
 	public override long Update()
 	{
@@ -103,7 +114,7 @@ public abstract class PeriodicLeaderboard : AbstractLeaderboard
 			_activeStartTimestamp = 0;
 			TurnoverLeaderboardData(lastActiveStart);
 		}
-		if (IsActive && IsUnlocked && _activeStartTimestamp != StartTimestamp)
+		if (SetsUpEachPeriod && IsActive && IsUnlocked && _activeStartTimestamp != StartTimestamp)
 		{
 			SetupLeaderboard();
 		}

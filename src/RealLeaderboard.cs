@@ -49,6 +49,11 @@ public class RealLeaderboard : PeriodicLeaderboard, IDisposable, IRecommendedFri
 		}
 	}
 
+	protected override bool SetsUpEachPeriod
+	{
+		get { return false; }
+	}
+
 	public void CheckForCheaters()
 	{
 		if (IsActive && IsInitialized && IsCheater() )

@@ -71,6 +71,11 @@ public class WeeklyChallengeEventV2ActiveState : WeeklyChallengeEventV2RoundStat
         {
             if (hasLeaderboard)
             {
+                // The round's period of the board, set up once the last one is paid out.
+                if (!tournament.Leaderboard.IsInitialized)
+                {
+                    tournament.Leaderboard.Initialize(_context.ChallengeLastTimestamp);
+                }
                 tournament.CheckInitialize();
                 tournament.TryScheduleNotifications();
             }

@@ -119,9 +119,11 @@ namespace Game.Tests
 			Assert.Equal(0, challenge.getTierAttained());
 
 			// The round over, its first tier's reward, a hero, is collected; the points are spent,
-			// and the hero comes to live in the hero house. The tournament pays the third place: 20 coins.
+			// and the hero comes to live in the hero house. The tournament pays the third place: 20 coins,
+			// though its board's next period has begun (the game's clocks at a player's pace).
 			Assert.Null(HeroManager.Instance.GetHero("hero_gardener"));
-			Assert.True(GameWorld.RunFor(10, () => EventState(Weekly) == "WeeklyChallengeEventV2RewardState", backToBack: true));
+			Assert.True(GameWorld.RunFor(10, () => EventState(Weekly) == "WeeklyChallengeEventV2RewardState"));
+			Assert.True(GameWorld.RunFor(3, () => board.IsActive));
 			int coins = Coins();
 			CollectRound(building);
 			Assert.True(GameWorld.RunFor(5, () => Coins() == coins + 20, backToBack: true));
