@@ -324,12 +324,22 @@ namespace Game.Tests
 			TapOn(sale.PreSaleButton);
 			Assert.Empty(OffersOf(me));
 
-			// The apple picked, it goes up for its value, 5 coins.
+			// With 4 apples, the apple picked: half of them at their value, 5 coins each. By the dial's
+			// buttons, one less twice stays at the least, 1; one more thrice makes all 4, and 7 coins each.
+			Currency.Add("Apple_01", 3, "test: three apples more");
 			Press(sale.GetComponentsInChildren<StorageCard>().Single(c => c.Item.id == "Apple_01"));
+			Assert.Equal(new[] { 2, 5 }, new[] { sale.PreSaleAmount.Value, sale.PreSalePrice.Value });
+			Press(sale, "Sale/Amount/btn-decrease");
+			Press(sale, "Sale/Amount/btn-decrease");
+			Assert.Equal(1, sale.PreSaleAmount.Value);
+			foreach (string button in new[] { "Amount/btn-increase", "Amount/btn-increase", "Amount/btn-increase", "Price/btn-increase", "Price/btn-increase" })
+			{
+				Press(sale, "Sale/" + button);
+			}
 			Press(sale, "Sale/btn-sell");
 			Assert.Equal(0, Currency.GetCount("Apple_01"));
 			Dictionary<string, object> mine = OffersOf(me).Single();
-			Assert.Equal(new object[] { "Apple_01", 1L, 5L, 0L }, new[] { mine["itemId"], mine["amount"], mine["price"], mine["state"] });
+			Assert.Equal(new object[] { "Apple_01", 4L, 7L, 0L }, new[] { mine["itemId"], mine["amount"], mine["price"], mine["state"] });
 
 			// The tutorial over, the dock's buy button leads to the trading board: the other player's
 			// corn is there, the player's own apple is not.
@@ -356,11 +366,11 @@ namespace Game.Tests
 			Assert.Equal(new object[] { 2L, me }, new[] { OffersOf("777").Single()["state"], OffersOf("777").Single()["buyerId"] });
 			Press(UnityEngine.Object.FindObjectOfType<CommunityDialog>(), "btn-close");
 
-			// A third player buys the player's apple; at the dock the player collects its 5 coins, once.
+			// A third player buys the player's apples; at the dock the player collects their 28 coins, once.
 			Trading("PUT", "player/888/market/" + mine["marketId"] + "/buy", "{\"buyCount\":\"1\"}");
 			Tap(dock);
 			Press(UnityEngine.Object.FindObjectOfType<TradeSellDialog>().GetComponentsInChildren<TradeSellOfferCell>()[0], "btn-cell");
-			Assert.Equal(coins - 1, Currency.GetCount("coins"));
+			Assert.Equal(coins - 6 + 28, Currency.GetCount("coins"));
 			Assert.Equal(5L, OffersOf(me).Single()["state"]);
 		}
 
