@@ -252,7 +252,7 @@ namespace Game.Tests
 				{ "meta", new Dictionary<string, object> { { "banner", "alliancesFlag_02_maxi" }, { "levelRequirement", 1L } } }
 			});
 			BeachClubJoinContents join = SocialTests.OpenClubManager().GetComponentInChildren<BeachClubJoinContents>();
-			Child(join, "SearchInput").GetComponent<UIInput>().value = "Cruisers";
+			Type(join, "SearchInput", "Cruisers");
 			Press(join, "btn-search");
 			Press(join.GetComponentsInChildren<BeachClubInfoCell>().Single(), "btn-view");
 			Press(Shown<BeachClubInfoContents>(), "btn-join");

@@ -26,9 +26,7 @@ namespace Game.Tests
 			UnityEngine.Input.Type("x");
 			GameWorld.Frames(2);
 			Assert.Equal(before, input.value);
-			Press(input.gameObject);
-			UnityEngine.Input.Type(keys);
-			GameWorld.Frames(2);
+			Type(enter, "Input", keys);
 			Press(enter, "btn-send");
 		}
 

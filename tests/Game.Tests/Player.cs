@@ -181,6 +181,14 @@ namespace Game.Tests
 			Press(Child(root, path));
 		}
 
+		// A finger's press on a view's text input at the path, then the keys typed into it.
+		public static void Type(Component root, string path, string keys)
+		{
+			Press(root, path);
+			Input.Type(keys);
+			GameWorld.Frames(2);
+		}
+
 		// The open dialogs closed by their close buttons, the one in front first.
 		public static void CloseDialogs()
 		{

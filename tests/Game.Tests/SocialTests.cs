@@ -151,7 +151,8 @@ namespace Game.Tests
 			Assert.Equal("AllianceCreateTab_NoName", Refusal());
 
 			// A club costs the new game's coins: a coin short (the test takes one away), it is refused.
-			Child(create, "NameInput").GetComponent<UIInput>().value = "Sunny Club";
+			Type(create, "NameInput", "Sunny Club");
+			Type(create, "DescriptionInput", "Sun and sand");
 			int cost = AllianceManager.AllianceCreationCost;
 			int coins = Coins();
 			Assert.True(coins >= cost);
@@ -166,6 +167,7 @@ namespace Game.Tests
 			Press(create, "btn-create");
 			GameWorld.Frames(30);
 			Assert.Equal("Sunny Club", AllianceManager.CurrentAlliance.Name);
+			Assert.Equal("Sun and sand", AllianceManager.CurrentAlliance.Description);
 			Assert.True(AllianceManager.CurrentAlliance.LocalPlayerIsLeader);
 			Assert.Equal(0, Coins());
 			Press(Shown<AllianceCreationIntroDialog>(), "btn-close");
@@ -246,7 +248,7 @@ namespace Game.Tests
 			ClubOf("2003", "Other Club", true);
 
 			BeachClubJoinContents join = OpenClubManager().GetComponentInChildren<BeachClubJoinContents>();
-			Child(join, "SearchInput").GetComponent<UIInput>().value = "Beach";
+			Type(join, "SearchInput", "Beach");
 			Press(join, "btn-search");
 			BeachClubInfoCell found = join.GetComponentsInChildren<BeachClubInfoCell>().Single();
 			Assert.Equal("Beach Bums", found.AllianceInfo.Name);
@@ -259,7 +261,7 @@ namespace Game.Tests
 			// The club chat, from the HUD: a message, and a request for a knight that Ann answers.
 			Press(HUD.getHUDElementByName("btn-coop"), 10);
 			BeachClubChatContents chat = Shown<BeachClubChatContents>();
-			Child(chat, "Input").GetComponent<UIInput>().value = "Hello club";
+			Type(chat, "Input", "Hello club");
 			Press(chat, "btn-send");
 			Press(chat, "btn-request-knight");
 			List<SVConversationMessage> said = AllianceChatManager.ChatConversation.ReceivedMessages;
