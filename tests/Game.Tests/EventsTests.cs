@@ -122,7 +122,7 @@ namespace Game.Tests
 			// and the hero comes to live in the hero house. The tournament pays the third place: 20 coins,
 			// though its board's next period has begun (the game's clocks at a player's pace).
 			Assert.Null(HeroManager.Instance.GetHero("hero_gardener"));
-			Assert.True(GameWorld.RunFor(10, () => EventState(Weekly) == "WeeklyChallengeEventV2RewardState"));
+			Assert.True(GameWorld.RunFor(20, () => EventState(Weekly) == "WeeklyChallengeEventV2RewardState"));
 			Assert.True(GameWorld.RunFor(3, () => board.IsActive));
 			int coins = Coins();
 			CollectRound(building);

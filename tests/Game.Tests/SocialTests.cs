@@ -177,6 +177,14 @@ namespace Game.Tests
 			string club = AllianceManager.CurrentAlliance.Id;
 			CloseDialogs();
 
+			// The leader's message of the day, typed in the club chat, is kept by the club's server.
+			Press(HUD.getHUDElementByName("btn-coop"), 10);
+			Type(Shown<BeachClubChatContents>(), "MotdInput", "Plant wheat");
+			Press(Shown<BeachClubChatContents>(), "btn-motd-save");
+			Assert.Equal("AllianceAR_Success", Answer(0));
+			Assert.Equal("Plant wheat", AllianceManager.CurrentAlliance.MotdMessage);
+			CloseDialogs();
+
 			// Ann asks to join the private club; the player accepts in the social center's inbox.
 			Assert.Equal("REQUEST_JOIN_CLOSED_GUILD_SUCCEEDED", GuildsV2.PostRequestOrInvite("2002", club, null).Code);
 			OpenSocialCenter("inbox");

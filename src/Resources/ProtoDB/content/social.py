@@ -8,6 +8,8 @@ seed intro grants."""
 STRINGS = {
     "GuildExperimentModValue": "10",
     "GiftingInitialSpeedSeedGrant": "5",
+    # Where a club's message of the day is put: the app, the club and the language fill it in.
+    "GuildsUpdateMotdUrl": "apps/{0}/guilds/{1}/meta?lang={2}",
 }
 
 RECORDS = [
