@@ -1,9 +1,6 @@
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Text;
-using Ionic.Zlib;
-using Legacy.Wellezo.Zdk.ZMiniJSON;
 using UnityEngine;
 using Wellezo.Zdk.Services.Common;
 using Wellezo.Zdk.Services.Graph;
@@ -50,10 +47,7 @@ namespace Game.Tests
 		static void SaveAtLevelFive()
 		{
 			Assert.True(SVGameManager.Instance.InterruptAndSaveUserBlob());
-			string path = Path.Combine(Application.persistentDataPath, "userblob");
-			Dictionary<string, object> blob = (Dictionary<string, object>)Json.Deserialize(Encoding.UTF8.GetString(ZlibStream.UncompressBuffer(File.ReadAllBytes(path))));
-			((Dictionary<string, object>)((Dictionary<string, object>)blob["SVPlayer"])["currency"])["xp"] = 100;
-			File.WriteAllBytes(path, ZlibStream.CompressBuffer(Encoding.UTF8.GetBytes(Json.Serialize(blob))));
+			GameWorld.ChangeSavedGame(blob => ((Dictionary<string, object>)((Dictionary<string, object>)blob["SVPlayer"])["currency"])["xp"] = 100);
 		}
 
 		static void NewFarm()

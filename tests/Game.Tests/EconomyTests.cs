@@ -27,21 +27,6 @@ namespace Game.Tests
 			GameWorld.Frames(200);
 		}
 
-		// The saved game of the world that ran last, one value of one component's part changed
-		// (as a game saved at another time would hold it).
-		static void ChangeSavedGame(string component, string key, object value)
-		{
-			string path = Path.Combine(Application.persistentDataPath, "userblob");
-			Dictionary<string, object> blob = (Dictionary<string, object>)Json.Deserialize(Encoding.UTF8.GetString(ZlibStream.UncompressBuffer(File.ReadAllBytes(path))));
-			object part;
-			if (!blob.TryGetValue(component, out part))
-			{
-				blob[component] = part = new Dictionary<string, object>();
-			}
-			((Dictionary<string, object>)part)[key] = value;
-			File.WriteAllBytes(path, ZlibStream.CompressBuffer(Encoding.UTF8.GetBytes(Json.Serialize(blob))));
-		}
-
 		// A HUD button that shows while its view model says so (its Button child).
 		static void TouchHudButton(string name)
 		{
@@ -178,7 +163,7 @@ namespace Game.Tests
 			Assert.Null(UnityEngine.Object.FindObjectOfType<TreasureChestController>());
 			Assert.True(SVGameManager.Instance.InterruptAndSaveUserBlob());
 			// The last chest was opened a day and a second ago.
-			ChangeSavedGame("DailyTreasureChest", "timestamp", SVTime.CurrentUnix() - SVTime.DAY_SECONDS - 1);
+			GameWorld.ChangeSavedGame(blob => ((Dictionary<string, object>)blob["DailyTreasureChest"])["timestamp"] = SVTime.CurrentUnix() - SVTime.DAY_SECONDS - 1);
 		}
 
 		static void ChestJob()

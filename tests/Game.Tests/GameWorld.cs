@@ -1,8 +1,12 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Reflection;
 using System.Runtime.ExceptionServices;
 using System.Runtime.Loader;
+using System.Text;
+using Ionic.Zlib;
+using Legacy.Wellezo.Zdk.ZMiniJSON;
 using UnityEngine;
 
 namespace Game.Tests
@@ -26,6 +30,16 @@ namespace Game.Tests
 				bool shared = name.Name.StartsWith("System") || name.Name.StartsWith("Microsoft") || name.Name.StartsWith("xunit") || name.Name == "netstandard";
 				return shared || !File.Exists(file) ? null : LoadFromAssemblyPath(file);
 			}
+		}
+
+		// The saved game of the world that ran last, changed by change (as a game saved at another time
+		// would hold it).
+		public static void ChangeSavedGame(Action<Dictionary<string, object>> change)
+		{
+			string path = Path.Combine(Application.persistentDataPath, "userblob");
+			Dictionary<string, object> blob = (Dictionary<string, object>)Json.Deserialize(Encoding.UTF8.GetString(ZlibStream.UncompressBuffer(File.ReadAllBytes(path))));
+			change(blob);
+			File.WriteAllBytes(path, ZlibStream.CompressBuffer(Encoding.UTF8.GetBytes(Json.Serialize(blob))));
 		}
 
 		// Runs the job in a new world; saveFolder (the persistent data folder) keeps a saved game between runs.
