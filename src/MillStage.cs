@@ -1010,14 +1010,20 @@ public class MillStage : ViewModelBase, IToolInteractDelegate, ICustomUpdate, IU
 		ToolInteractController.Instance.EndInteractionMode();
 	}
 
-	/// <summary>A tap on the mill: an idle one opens its recipes to drag from, a done one is harvested.</summary>
+	/// <summary>A tap on the mill: an idle one opens its recipes to drag from, a working one its fast-finish
+	/// prompt (on a visit the speed seed's), a done one is harvested.</summary>
 	public void OnTap()
 	{
-		if (Visit)
+		if (Wait)
+		{
+			fastFinishComponent.Setup(GetFastFinishParams);
+			fastFinishComponent.ShowFastFinishPrompt(GetFastFinishPrefabPath ?? "UIPrefabFolder/PickWindowFastFinish");
+		}
+		else if (Visit)
 		{
 			return;
 		}
-		if (Interact && !IsDoobering)
+		else if (Interact && !IsDoobering)
 		{
 			MillRecipeDragController.Instance.EnterInteractionMode(gameObject);
 		}
