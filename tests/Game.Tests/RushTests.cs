@@ -1,13 +1,17 @@
+using System;
+using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
+using Wellezo.Zdk.Services.Common;
+using Wellezo.Zdk.Services.Graph;
 using Xunit;
 using static Game.Tests.Player;
 
 namespace Game.Tests
 {
 	// Rushing a growing crop from the prompt that a tap on it opens (gems, a speed seed, a boost's free
-	// seed, the gem spend confirmation), and a workshop's queue collected from its pick, each played from
-	// the start with the shipped content.
+	// seed, the gem spend confirmation), a working mill rushed at home and sped on a friend's farm, and a
+	// workshop's queue collected from its pick, each played from the start with the shipped content.
 	public class RushTests
 	{
 		// A plot bought at the spot, sown with corn (6 s to grow) from the seed window.
@@ -139,6 +143,69 @@ namespace Game.Tests
 			Press(prompt, "btn-seed");
 			Assert.Equal(GenericCropState.Grown, crop.CurrentState);
 			Assert.Equal(2, Currency.GetCount("speedseed"));
+		}
+
+		[Fact]
+		public void AWorkingMillIsRushedWithGems() { GameWorld.Run(MillRush); }
+
+		static void MillRush()
+		{
+			GameWorld.Start();
+			Currency.ForceSet("corn", 1);
+			Currency.ForceSet("cash", 3);
+			GameObject mill = Buy("feed_mill", new Vector3(10f, 0f, 4f));
+			MillStage stage = mill.GetComponent<MillStage>();
+			Tap(mill);
+			DropOn(MillRecipeDragController.Instance.SeedWindow.GetComponentsInChildren<MillRecipeCell>().First(c => c.LootItem == "cow_feed").GetComponentInChildren<CritterHabitatFeedTool>(), mill);
+			Assert.Equal(MillStageState.Active, stage.CurrentState);
+
+			Tap(mill);
+			Press(Shown<PickWindow>().ContentAnchor.transform.GetChild(0).gameObject, "btn-action");
+			Assert.Equal(MillStageState.Done, stage.CurrentState);
+			Assert.Equal(2, Currency.GetCount("cash"));
+		}
+
+		[Fact]
+		public void ASpeedSeedIsUsedOnAFriendsWorkingMill() { GameWorld.Run(FriendsMill); }
+
+		static void FriendsMill()
+		{
+			GameWorld.Start();
+			string me = SVGameManager.PlayerIDString;
+			GraphService.SetPlayer(me, new Dictionary<string, object> { { "name", "Me" }, { "level", 1L } });
+			GraphService.SetPlayer("2002", new Dictionary<string, object> { { "name", "Ann" }, { "farmName", "Ann's farm" }, { "level", 3L }, { "snId", "1" }, { "userId", "fb2002" } });
+			GraphService.Invite("2002", me);
+			GraphService.Invite(me, "2002");
+			Assert.True(GameWorld.RunFor(10, () => SocialManager.Instance.AppUserFriends.Count == 1, backToBack: true));
+			// Ann's saved game (as her device uploaded it): her mill began its cow feed (5 s) just now.
+			Dictionary<string, object> annsGame = new Dictionary<string, object>
+			{
+				{ "SVEntityChunkManager", new Dictionary<string, object> { { "entities", new List<object>
+				{
+					new Dictionary<string, object> { { "p", "feed_mill" }, { "n", "AnnsMill" }, { "x", 10.0 }, { "y", 0.0 }, { "z", 4.0 }, { "s", 1.0 } }
+				} } } },
+				{ "MillStage@AnnsMill", new Dictionary<string, object> { { "uniqueId", "multistage#7" }, { "activeRecipe", 1L }, { "startTime", SVTime.CurrentUnix() } } }
+			};
+			Storage.Store("userblob", Convert.ToBase64String(Ionic.Zlib.ZlibStream.CompressBuffer(System.Text.Encoding.UTF8.GetBytes(Legacy.Wellezo.Zdk.ZMiniJSON.Json.Serialize(annsGame)))), "2002");
+
+			// The speed seeds' intro grants five; Ann's farm is visited from the social center's buddies.
+			Press(HUD.getHUDElementByName("btn-speedseed"));
+			Press(Shown<SpeedSeedIntroDialog>(), "btn-close");
+			Assert.True(GameWorld.RunFor(5, () => Currency.GetCount("speedseed") == 5, backToBack: true));
+			Press(HUD.getHUDElementByName("btn-speedseed"), 10);
+			Press(Shown<SocialCenterDialog>(), "Tabs/tab-buddies");
+			Press(UnityEngine.Object.FindObjectsOfType<SocialCenterBuddyCell>().Single(cell => cell.Friend.PlayerID == "2002"), "btn-visit");
+			GameWorld.Frames(5);
+			MillStage mill = UnityEngine.Object.FindObjectsOfType<MillStage>().Single();
+			Assert.Equal(MillStageState.Active, mill.CurrentState);
+
+			Tap(mill.gameObject);
+			GameObject prompt = Shown<PickWindow>().ContentAnchor.transform.GetChild(0).gameObject;
+			Assert.StartsWith("PickWindowVisitSpeedSeed", prompt.name);
+			Press(prompt, "btn-seed");
+			Assert.Equal(4, Currency.GetCount("speedseed"));
+			string cas;
+			Assert.Contains("\"speedSeed\":\"multistage#7\"", Storage.Get("friendAppend", "2002", out cas));
 		}
 
 		[Fact]
