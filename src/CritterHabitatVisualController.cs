@@ -2,7 +2,8 @@ using UnityEngine;
 
 /// <summary>
 /// View model of a critter habitat's look, which follows the habitat's state. A tap on the
-/// habitat (OnTap) opens the feed window while it is idle and collects its run once done.
+/// habitat (OnTap) opens the feed window while it is idle, its prompt (rush, or on a visit the
+/// speed seed) while it works and collects its run once done.
 /// </summary>
 public class CritterHabitatVisualController : ViewModelBase
 {
@@ -50,11 +51,21 @@ public class CritterHabitatVisualController : ViewModelBase
 
 	public void OnTap()
 	{
-		if (Habitat == null || SVGameManager.VisitMode)
+		if (Habitat == null)
 		{
 			return;
 		}
-		if (Habitat.CurrentState == CritterHabitatState.Idle)
+		if (Habitat.CurrentState == CritterHabitatState.Active)
+		{
+			FastFinish fastFinish = GetComponent<FastFinish>();
+			fastFinish.Setup(new FastFinishParams());
+			fastFinish.ShowFastFinishPrompt();
+		}
+		else if (SVGameManager.VisitMode)
+		{
+			return;
+		}
+		else if (Habitat.CurrentState == CritterHabitatState.Idle)
 		{
 			CritterHabitatDragController.Instance.EnterInteractionMode(Habitat.gameObject);
 		}
