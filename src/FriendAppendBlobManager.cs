@@ -175,7 +175,7 @@ public class FriendAppendBlobManager
 			{
 				GenericCropStage crop = entity.GetComponent<GenericCropStage>();
 				MillStage mill = entity.GetComponent<MillStage>();
-				CritterHabitat habitat = entity.GetComponent<CritterHabitat>();
+				CritterHabitat habitat = entity.GetComponentInChildren<CritterHabitat>();
 				if (crop != null && crop.GetId() == speedSeeded)
 				{
 					crop.FastFinishFromVisit(visitor);
