@@ -169,5 +169,35 @@ namespace Game.Tests
 			Assert.True(GameWorld.RunFor(10, () => Currency.GetCount("bread") == 2, backToBack: true));
 			Assert.Equal(WorkshopCollectState.None, workshop.QueryCurrentState);
 		}
+
+		[Fact]
+		public void AWorkingHabitatIsRushedWithGemsFromThePromptItsTapOpens() { GameWorld.Run(HabitatRush); }
+
+		static void HabitatRush()
+		{
+			GameWorld.Start();
+			Currency.Add("cow_feed", 1, "test");
+			GameObject bought = Buy("critter_habitat_meadow", new Vector3(10f, 0f, 4f));
+			CritterHabitat habitat = bought.GetComponentInChildren<CritterHabitat>();
+			Tap(bought);
+			DropOn(CritterHabitatDragController.Instance.SeedWindow.GetComponentsInChildren<CritterHabitatFeedTool>()[1], habitat.gameObject);
+			Assert.True(GameWorld.RunFor(3, () => Open<CritterNewCard>() != null));
+			Press(Open<CritterNewCard>(), "Close");
+			Currency.ForceSet("cash", 0);
+
+			// No cash: nothing is finished, and the store is offered.
+			Tap(bought);
+			Press(Shown<PickWindow>().ContentAnchor.transform.GetChild(0).gameObject, "btn-action");
+			Assert.NotNull(Open<OutOfCurrencyDialog>());
+			CloseDialogs();
+			Assert.Equal(CritterHabitatState.Active, habitat.CurrentState);
+
+			// With cash: one is paid and the habitat is done at once.
+			Currency.ForceSet("cash", 3);
+			Tap(bought);
+			Press(Shown<PickWindow>().ContentAnchor.transform.GetChild(0).gameObject, "btn-action");
+			Assert.Equal(CritterHabitatState.Done, habitat.CurrentState);
+			Assert.Equal(2, Currency.GetCount("cash"));
+		}
 	}
 }
