@@ -351,5 +351,85 @@ namespace Game.Tests
 			Assert.StartsWith("PickWindowNeighborHelp", Shown<PickWindow>().ContentAnchor.transform.GetChild(0).name);
 			Assert.True(GameWorld.RunFor(10, () => Shown<PickWindow>() == null && card.gameObject.activeSelf));
 		}
+
+		// ---- a visit: the player speeds a friend's working habitat; its help card on her next load ----
+
+		static CritterHabitat Habitat()
+		{
+			string id = File.ReadAllText(Shared("habitat"));
+			return UnityEngine.Object.FindObjectsOfType<CritterHabitat>().Single(habitat => habitat.GetId() == id);
+		}
+
+		[Fact]
+		public void AHabitatThatThePlayerSpeedsOnAFriendsFarmShowsAHelpCardWhoseTapOpensItsPrompt()
+		{
+			string folder = Path.Combine(Path.GetTempPath(), "GameWorld-" + Guid.NewGuid().ToString("N"));
+			GameWorld.Run(AnnFeedsHerHabitat, Path.Combine(folder, "ann"));
+			GameWorld.Run(VisitAnnsHabitat, Path.Combine(folder, "me"));
+			GameWorld.Run(AnnComesBackToHerHabitat, Path.Combine(folder, "ann"));
+		}
+
+		// Ann's game: her habitat fed with cow feed, saved as it is an hour before its end; her device's
+		// save as it uploads it (the saved game, in base64).
+		static void AnnFeedsHerHabitat()
+		{
+			GameWorld.Start();
+			Currency.Add("cow_feed", 1, "test");
+			GameObject bought = Buy("critter_habitat_meadow", new Vector3(10f, 0f, 4f));
+			CritterHabitat habitat = bought.GetComponentInChildren<CritterHabitat>();
+			Tap(bought);
+			DropOn(CritterHabitatDragController.Instance.SeedWindow.GetComponentsInChildren<CritterHabitatFeedTool>()[1], habitat.gameObject);
+			Assert.True(GameWorld.RunFor(3, () => Open<CritterNewCard>() != null));
+			Press(Open<CritterNewCard>(), "Close");
+			Assert.True(SVGameManager.Instance.InterruptAndSaveUserBlob());
+			GameWorld.ChangeSavedGame(blob => ((Dictionary<string, object>)blob["CritterHabitat@Habitat"])["startTime"] = SVTime.CurrentUnix() + SVTime.HOUR_SECONDS);
+			File.WriteAllText(Shared("blob"), Convert.ToBase64String(File.ReadAllBytes(Path.Combine(Application.persistentDataPath, "userblob"))));
+			File.WriteAllText(Shared("ann"), SVGameManager.PlayerIDString);
+			File.WriteAllText(Shared("habitat"), habitat.GetId());
+		}
+
+		static void VisitAnnsHabitat()
+		{
+			string ann = File.ReadAllText(Shared("ann"));
+			GameWorld.Start();
+			Storage.Store("userblob", File.ReadAllText(Shared("blob")), ann);
+			string me = SVGameManager.PlayerIDString;
+			GraphService.SetPlayer(me, new Dictionary<string, object> { { "name", "Me" }, { "level", 1L } });
+			GraphService.SetPlayer(ann, new Dictionary<string, object> { { "name", "Ann" }, { "farmName", "Ann's farm" }, { "level", 3L }, { "snId", "1" }, { "userId", "fb" + ann } });
+			GraphService.Invite(ann, me);
+			GraphService.Invite(me, ann);
+			Assert.True(GameWorld.RunFor(10, () => SocialManager.Instance.AppUserFriends.Count == 1, backToBack: true));
+			Press(HUD.getHUDElementByName("btn-speedseed"));
+			Press(Shown<SpeedSeedIntroDialog>(), "btn-close");
+			Assert.True(GameWorld.RunFor(5, () => Currency.GetCount("speedseed") == 5, backToBack: true));
+			Press(HUD.getHUDElementByName("btn-speedseed"), 10);
+			Press(Shown<SocialCenterDialog>(), "Tabs/tab-buddies");
+			Press(UnityEngine.Object.FindObjectsOfType<SocialCenterBuddyCell>().Single(cell => cell.Friend.PlayerID == ann), "btn-visit");
+			GameWorld.Frames(5);
+			Assert.True(SVGameManager.VisitMode);
+
+			// Her working habitat: its tap opens the visit's prompt, and one seed is used on it.
+			Assert.Equal(CritterHabitatState.Active, Habitat().CurrentState);
+			Tap(Habitat().transform.parent.gameObject);
+			Press(Shown<PickWindow>().ContentAnchor.transform.GetChild(0).gameObject, "btn-seed");
+			Assert.Equal(4, Currency.GetCount("speedseed"));
+			string cas;
+			File.WriteAllText(Shared("append"), Storage.Get("friendAppend", ann, out cas));
+			File.WriteAllText(Shared("me"), me);
+		}
+
+		// Ann's next load: the visitor's help is kept on the habitat, whose help card's tap opens its prompt.
+		static void AnnComesBackToHerHabitat()
+		{
+			Storage.Append("friendAppend", File.ReadAllText(Shared("append")), File.ReadAllText(Shared("ann")));
+			GameWorld.Start();
+			Assert.Equal(File.ReadAllText(Shared("me")), Habitat().GetBlobDataToSave().InternalDictionary["neighbor"]);
+			Assert.True(GameWorld.RunFor(3, () => Shown<FriendGiftingHUDCard>() != null, backToBack: true));
+			FriendGiftingHUDCard card = Shown<FriendGiftingHUDCard>();
+			Assert.Same(Habitat().transform, card.GetComponent<SVUIFollowTarget>().Target);
+			Press(card.gameObject);
+			Assert.False(card.gameObject.activeSelf);
+			Assert.StartsWith("PickWindowFastFinish", Shown<PickWindow>().ContentAnchor.transform.GetChild(0).name);
+		}
 	}
 }
