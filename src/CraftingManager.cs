@@ -230,12 +230,13 @@ public class CraftingManager : MonoBehaviour, IUserBlobCallbacksSimple
 	}
 
 	/// <summary>
-	/// Pays to finish the working job now; false when there is none or the player cannot pay.
+	/// Finishes the working job now, its cost already paid through the workshop's FastFinish; false
+	/// when there is none.
 	/// </summary>
 	public bool PerformFastFinish(string workshopName, Vector3 screenPosition, int cost, string currency)
 	{
 		CraftingJob job = GetWorkingJob(workshopName);
-		if (job == null || !InventoryHelper.Currency.Remove(currency, cost, "CraftingFastFinish"))
+		if (job == null)
 		{
 			return false;
 		}
