@@ -23,6 +23,8 @@ public class CraftingDialog : ViewModelBase
 	public UILabel TimeLabel;
 	public UISprite ItemIcon;
 	public SVButtonCallDelegate CraftButton;
+	/// <summary>Opens the workshop's prompt to rush the good being made; shown while one is.</summary>
+	public MVFastFinishBinder RushButton;
 
 	private WorkshopCollect _workshop;
 	private string _workshopId;
@@ -70,6 +72,12 @@ public class CraftingDialog : ViewModelBase
 		if (workshop != null && workshop.ProtoData != null)
 		{
 			_workshop = workshop;
+			if (RushButton != null)
+			{
+				RushButton.hostViewModel = workshop;
+				RushButton._fastFinish = workshop.GetComponent<FastFinish>();
+				RushButton.gameObject.SetActive(workshop.QueryCurrentState == WorkshopCollectState.Working);
+			}
 			ShowWorkshop(workshop.ProtoData.id);
 		}
 	}

@@ -6,8 +6,8 @@ using static Game.Tests.Player;
 namespace Game.Tests
 {
 	// Rushing a growing crop from the prompt that a tap on it opens (gems, a speed seed, a boost's free
-	// seed, the gem spend confirmation), and a workshop's queue collected from its pick, each played from
-	// the start with the shipped content.
+	// seed, the gem spend confirmation), a workshop's queue collected from its pick and its working good
+	// rushed from its crafting dialog, each played from the start with the shipped content.
 	public class RushTests
 	{
 		// A plot bought at the spot, sown with corn (6 s to grow) from the seed window.
@@ -168,6 +168,52 @@ namespace Game.Tests
 			Press(Shown<SVGuitarPick>().gameObject);
 			Assert.True(GameWorld.RunFor(10, () => Currency.GetCount("bread") == 2, backToBack: true));
 			Assert.Equal(WorkshopCollectState.None, workshop.QueryCurrentState);
+		}
+
+		// The prompt that the rush button of the working bakery's crafting dialog opens.
+		static GameObject RushPrompt(GameObject bakery)
+		{
+			Tap(bakery.transform, "Touch");
+			Press(Open<CraftingDialog>().RushButton.gameObject);
+			PickWindow window = Shown<PickWindow>();
+			Assert.NotNull(window);
+			return window.ContentAnchor.transform.GetChild(0).gameObject;
+		}
+
+		[Fact]
+		public void AWorkingBakerysGoodIsRushedFromItsCraftingDialog() { GameWorld.Run(WorkshopRush); }
+
+		static void WorkshopRush()
+		{
+			GameWorld.Start();
+			Currency.ForceSet("coins", 20);
+			Currency.ForceSet("wheat", 2);
+			Currency.ForceSet("bread", 2);
+			Currency.ForceSet("pie", 0);
+			Currency.ForceSet("cash", 0);
+			GameObject bakery = Buy("workshop_bakery", new Vector3(10f, 0f, 4f));
+			WorkshopCollect workshop = bakery.GetComponent<WorkshopCollect>();
+			Tap(bakery.transform, "Touch");
+			CraftingDialog crafting = Open<CraftingDialog>();
+			Assert.False(crafting.RushButton.gameObject.activeSelf);
+			Press(crafting, "Recipes/Recipe_pie");
+			Press(crafting.CraftButton.gameObject);
+			Press(crafting.CraftButton.gameObject);
+			CloseDialogs();
+
+			// No cash: nothing is finished, and the store is offered.
+			Press(RushPrompt(bakery), "btn-action");
+			Assert.NotNull(Open<OutOfCurrencyDialog>());
+			CloseDialogs();
+			Assert.Equal(new[] { CraftingJobState.Working, CraftingJobState.Idle }, workshop.GetCurrentJobs().Select(j => j.State));
+
+			// With cash: the working pie is done for its cost (one) and collected; the second is made next.
+			Currency.ForceSet("cash", 3);
+			Press(RushPrompt(bakery), "btn-action");
+			Assert.Equal(2, Currency.GetCount("cash"));
+			Assert.Equal(new[] { CraftingJobState.Done, CraftingJobState.Working }, workshop.GetCurrentJobs().Select(j => j.State));
+			Tap(bakery.transform, "Touch");
+			Assert.True(GameWorld.RunFor(10, () => Currency.GetCount("pie") == 1, backToBack: true));
 		}
 	}
 }
