@@ -357,6 +357,34 @@ namespace Game.Tests
 			Press(UnityEngine.Object.FindObjectOfType<TradeSellDialog>().GetComponentsInChildren<TradeSellOfferCell>()[0], "btn-cell");
 			Assert.Equal(coins - 6 + 28, Currency.GetCount("coins"));
 			Assert.Equal(5L, OffersOf(me).Single()["state"]);
+
+			// Other goods go up within their own ranges. Of 6 nails (from the boathouse) half are picked,
+			// at their least price, 1 coin; one more thrice stops at their most, 5, and two more coins
+			// make 3 each. Of 10 wheat (from the silo) 5 at their value, 4; five more coins stop at 8.
+			Currency.Add("nails", 6, "test: six nails");
+			Currency.Add("wheat", 10, "test: ten wheat");
+			TradeSellOfferCell[] cells = UnityEngine.Object.FindObjectOfType<TradeSellDialog>().GetComponentsInChildren<TradeSellOfferCell>();
+			Press(cells[0], "btn-cell");
+			sale = UnityEngine.Object.FindObjectOfType<TradeSellPopup>();
+			Press(sale.GetComponentsInChildren<StorageCard>().Single(c => c.Item.id == "nails"));
+			Assert.Equal(new[] { 3, 1 }, new[] { sale.PreSaleAmount.Value, sale.PreSalePrice.Value });
+			foreach (string button in new[] { "Amount/btn-increase", "Amount/btn-increase", "Amount/btn-increase", "Price/btn-increase", "Price/btn-increase" })
+			{
+				Press(sale, "Sale/" + button);
+			}
+			Press(sale, "Sale/btn-sell");
+			Press(cells[1], "btn-cell");
+			sale = UnityEngine.Object.FindObjectOfType<TradeSellPopup>();
+			Press(sale, "Tabs/tab-silo");
+			Press(sale.GetComponentsInChildren<StorageCard>().Single(c => c.Item.id == "wheat"));
+			Assert.Equal(new[] { 5, 4 }, new[] { sale.PreSaleAmount.Value, sale.PreSalePrice.Value });
+			for (int i = 0; i < 5; i++)
+			{
+				Press(sale, "Sale/Price/btn-increase");
+			}
+			Press(sale, "Sale/btn-sell");
+			Assert.Equal(new[] { 1, 5 }, new[] { Currency.GetCount("nails"), Currency.GetCount("wheat") });
+			Assert.Equal(new[] { "nails 5 3", "wheat 5 8" }, OffersOf(me).Where(o => (long)o["state"] == 0).Select(o => o["itemId"] + " " + o["amount"] + " " + o["price"]).OrderBy(o => o));
 		}
 
 		// The rules the jobs rest on.

@@ -36,7 +36,7 @@ namespace Game.Tests
 			Assert.Equal(HirableForagerState.ReadyToSearch, forager.State);
 			Press(dialog, "btn-close");
 
-			// A search needs goods picked: twine is never searched for, berries are.
+			// A search needs goods picked: twine is never searched for, berries are; the first shown is picked.
 			Tap(forager, "Touch");
 			dialog = Shown<HirableForagerDialog>();
 			string[] searched = dialog.SearchOptions.Select(o => o.ItemName).ToArray();
@@ -44,11 +44,11 @@ namespace Game.Tests
 			Assert.DoesNotContain("twine", searched);
 			Press(dialog, "SearchButton");
 			Assert.Equal(HirableForagerState.ReadyToSearch, forager.State);
-			Press(dialog, "Search" + Array.IndexOf(searched, "berries") + "/Button");
+			Press(dialog, "Search0/Button");
 			Press(dialog, "SearchButton");
 			Assert.Equal(HirableForagerState.Searching, forager.State);
 
-			// What it found is gathered for coins (half the berries' sea price), then collected.
+			// What it found is gathered for coins (half its sea price), then collected.
 			Assert.True(GameWorld.RunFor(15, () => forager.State == HirableForagerState.SearchComplete, backToBack: true));
 			Tap(forager, "Touch");
 			HirableForagerGatherOption gather = Shown<HirableForagerDialog>().GatherOptions[0];
@@ -59,7 +59,7 @@ namespace Game.Tests
 			Assert.True(GameWorld.RunFor(15, () => forager.State == HirableForagerState.GatherComplete, backToBack: true));
 			Tap(forager, "Touch");
 			Assert.Equal(HirableForagerState.Cooldown, forager.State);
-			Assert.True(GameWorld.RunFor(10, () => Currency.GetCount("berries") == gather.Quantity, backToBack: true));
+			Assert.True(GameWorld.RunFor(10, () => Currency.GetCount(searched[0]) == gather.Quantity, backToBack: true));
 		}
 	
 

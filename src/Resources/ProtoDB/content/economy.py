@@ -53,7 +53,8 @@ RECORDS = [
            minSeafaringAmount=1, maxSeafaringAmount=5, minSeafaringPrice=1, maxSeafaringPrice=10),
     # The pineapples that the trading board's tutorial offers (TradeBuyPanel.PerformFetch), two at
     # its value each.
-    record("Pineapple", "ProtoInventoryItem", icon="icon_pineapple", showInBarn=True, offerPrice=4),
+    record("Pineapple", "ProtoInventoryItem", icon="icon_pineapple", showInBarn=True, offerPrice=4,
+           minSeafaringAmount=1, maxSeafaringAmount=5, minSeafaringPrice=1, maxSeafaringPrice=8),
 
     # The merchant's stand on the farm (a scene object): it asks for wheat and corn, one an offer,
     # and pays their offer price and xp with half as much again in coins and as much again in xp.

@@ -16,9 +16,10 @@ RECORDS = [
     # Goods that the forager finds and the back forty carries: berries sell at sea for 4 coins,
     # and to a merchant for 4 coins and 1 xp.
     record("berries", "ProtoInventoryItem", icon="icon_berries", levelUnlock=1, showInBarn=True,
-           sellPrice=3, maxSeafaringPrice=4, offerPrice=4, offerXp=1, canSendToBackForty=True),
+           sellPrice=3, maxSeafaringPrice=4, offerPrice=4, offerXp=1, canSendToBackForty=True,
+           minSeafaringAmount=1, maxSeafaringAmount=5, minSeafaringPrice=1),
     record("twine", "ProtoInventoryItem", icon="icon_twine", levelUnlock=1, showInBarn=True,
-           sellPrice=2, maxSeafaringPrice=3),
+           sellPrice=2, maxSeafaringPrice=3, minSeafaringAmount=1, maxSeafaringAmount=5, minSeafaringPrice=1),
 
     # The hirable forager: hired (a free trial first), it searches for the goods picked, then
     # gathers one of the amounts found (lootOptions) at half their sea price; twine is never searched.

@@ -17,10 +17,12 @@ RECORDS = [
            showInMarket=True, maxInstances=1, marketCategory=1, freeSlots=2, startingLevel=0),
     record("bread", "ProtoInventoryItem", icon="bread_icon", source1="workshop_bakery", showInBarn=True,
            purchaseCosts={"wheat": 2}, creationTimeSeconds=2, creationAccelerationCashCost=1, sellPrice=8,
-           offerPrice=8, hardCashPrice=2),
+           offerPrice=8, hardCashPrice=2,
+           minSeafaringAmount=1, maxSeafaringAmount=5, minSeafaringPrice=1, maxSeafaringPrice=16),
     record("pie", "ProtoInventoryItem", icon="pie_icon", source1="workshop_bakery", showInBarn=True,
            purchaseCosts={"wheat": 1, "bread": 1}, creationTimeSeconds=60, creationAccelerationCashCost=2,
-           sellPrice=20, offerPrice=20, hardCashPrice=4),
+           sellPrice=20, offerPrice=20, hardCashPrice=4,
+           minSeafaringAmount=1, maxSeafaringAmount=5, minSeafaringPrice=1, maxSeafaringPrice=40),
 
     # Storage: the barn (goods) and the silo (crops) hold totalItems at each level; the next level's
     # upgradeCosts are what an upgrade takes.
@@ -31,7 +33,8 @@ RECORDS = [
     record("storage_silo_2", "ProtoStorageLevel", type="Silo", level=2, totalItems=100, upgradeCosts={"nails": 2}),
     record("Silo_01", "ProtoDecoration", prefab="Entities/Silo", icon="silo_icon", levelUnlock=1,
            purchaseCosts={"coins": 10}, showInMarket=True, maxInstances=1, marketCategory=1),
-    record("nails", "ProtoInventoryItem", icon="nails_icon", showInBarn=True, hardCashPrice=2, sellPrice=5),
+    record("nails", "ProtoInventoryItem", icon="nails_icon", showInBarn=True, hardCashPrice=2, sellPrice=5,
+           minSeafaringAmount=1, maxSeafaringAmount=5, minSeafaringPrice=1, maxSeafaringPrice=10),
 
     # Land: the first plot is the player's from the start; the next ones, each beside the one before,
     # are bought with coins.
