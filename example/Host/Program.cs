@@ -149,8 +149,10 @@ static class Program
         // The fields that the scene sets on its objects.
         ((SVGameStateManager)scene[typeof(SVGameStateManager)]).defaultGameState = (PlayState)scene[typeof(PlayState)];
         ((SVUIManager)scene[typeof(SVUIManager)]).HudCamera = uiCameraComponent;
-        // The scene's dialog list holds the cloud save dialog, which cloud sync finds by its class and opens by name.
+        // The scene's dialog list holds the cloud save dialog, which cloud sync finds by its class and opens by name,
+        // and the cruise ship's main dialog, opened by its class after a visitor and by name in the cooldown.
         ((SVUIManager)scene[typeof(SVUIManager)]).DialogPrefabs.Add(Resources.Load<SVDialog>("Dialogs/CloudSyncResolve"));
+        ((SVUIManager)scene[typeof(SVUIManager)]).DialogPrefabs.Add(Resources.Load<SVDialog>("Dialogs/CruiseShipMain"));
 
         // The views' fields: the HUD of each state that has one, the doober and its panel, the icon
         // atlas, the timer pick, the pick window and the floating text, prefabs from Resources as the

@@ -319,6 +319,25 @@ namespace Game.Tests
 			Assert.True(GameWorld.RunFor(10, () => Open<VisitorRequestViewModel>() == null && Open<CruiseShipMainViewModel>() != null, backToBack: true));
 			CloseDialogs();
 		}
+
+		[Fact]
+		public void InItsCooldownTheCruiseShipsTapOpensItsMainDialog() { GameWorld.Run(CruiseShipCooldown); }
+
+		static void CruiseShipCooldown()
+		{
+			GameWorld.Start();
+			// The club's cruise ended an hour ago and the next starts in an hour: none runs.
+			long now = DateTimeOffset.UtcNow.ToUnixTimeSeconds();
+			CruiseShips.Schedule(new CruiseShips.Cruise { Id = "cruise_1", ThemeId = "cruise_theme_1", StartTimestamp = now - 7200, DurationSeconds = 3600 });
+			CruiseShips.Schedule(new CruiseShips.Cruise { Id = "cruise_2", ThemeId = "cruise_theme_1", StartTimestamp = now + 3600, DurationSeconds = 3600 });
+			JoinClub();
+			Assert.True(GameWorld.RunFor(15, () => CruiseShipManager.Instance.GetState() is CruiseShipCooldownState, backToBack: true));
+
+			// In the cooldown a tap on the dock opens the cruise's main dialog, which closes by its button.
+			Tap(Shown<CruiseShipGameboardViewModel>(), "OrderBoard");
+			Assert.NotNull(Open<CruiseShipMainViewModel>());
+			CloseDialogs();
+		}
 	
 
 		[Fact]
