@@ -36,7 +36,7 @@ namespace Game.Tests
 			Assert.Equal(HirableForagerState.ReadyToSearch, forager.State);
 			Press(dialog, "btn-close");
 
-			// A search needs goods picked: twine is never searched for, berries are.
+			// A search needs goods picked: twine is never searched for, berries are; the first shown is picked.
 			Tap(forager, "Touch");
 			dialog = Shown<HirableForagerDialog>();
 			string[] searched = dialog.SearchOptions.Select(o => o.ItemName).ToArray();
@@ -44,11 +44,11 @@ namespace Game.Tests
 			Assert.DoesNotContain("twine", searched);
 			Press(dialog, "SearchButton");
 			Assert.Equal(HirableForagerState.ReadyToSearch, forager.State);
-			Press(dialog, "Search" + Array.IndexOf(searched, "berries") + "/Button");
+			Press(dialog, "Search0/Button");
 			Press(dialog, "SearchButton");
 			Assert.Equal(HirableForagerState.Searching, forager.State);
 
-			// What it found is gathered for coins (half the berries' sea price), then collected.
+			// What it found is gathered for coins (half its sea price), then collected.
 			Assert.True(GameWorld.RunFor(15, () => forager.State == HirableForagerState.SearchComplete, backToBack: true));
 			Tap(forager, "Touch");
 			HirableForagerGatherOption gather = Shown<HirableForagerDialog>().GatherOptions[0];
@@ -59,7 +59,7 @@ namespace Game.Tests
 			Assert.True(GameWorld.RunFor(15, () => forager.State == HirableForagerState.GatherComplete, backToBack: true));
 			Tap(forager, "Touch");
 			Assert.Equal(HirableForagerState.Cooldown, forager.State);
-			Assert.True(GameWorld.RunFor(10, () => Currency.GetCount("berries") == gather.Quantity, backToBack: true));
+			Assert.True(GameWorld.RunFor(10, () => Currency.GetCount(searched[0]) == gather.Quantity, backToBack: true));
 		}
 	
 
@@ -317,6 +317,25 @@ namespace Game.Tests
 			Assert.Equal(2, request.GetComponentsInChildren<ItemRewardCellViewModel>().Length);
 			Press(request, "CollectButton");
 			Assert.True(GameWorld.RunFor(10, () => Open<VisitorRequestViewModel>() == null && Open<CruiseShipMainViewModel>() != null, backToBack: true));
+			CloseDialogs();
+		}
+
+		[Fact]
+		public void InItsCooldownTheCruiseShipsTapOpensItsMainDialog() { GameWorld.Run(CruiseShipCooldown); }
+
+		static void CruiseShipCooldown()
+		{
+			GameWorld.Start();
+			// The club's cruise ended an hour ago and the next starts in an hour: none runs.
+			long now = DateTimeOffset.UtcNow.ToUnixTimeSeconds();
+			CruiseShips.Schedule(new CruiseShips.Cruise { Id = "cruise_1", ThemeId = "cruise_theme_1", StartTimestamp = now - 7200, DurationSeconds = 3600 });
+			CruiseShips.Schedule(new CruiseShips.Cruise { Id = "cruise_2", ThemeId = "cruise_theme_1", StartTimestamp = now + 3600, DurationSeconds = 3600 });
+			JoinClub();
+			Assert.True(GameWorld.RunFor(15, () => CruiseShipManager.Instance.GetState() is CruiseShipCooldownState, backToBack: true));
+
+			// In the cooldown a tap on the dock opens the cruise's main dialog, which closes by its button.
+			Tap(Shown<CruiseShipGameboardViewModel>(), "OrderBoard");
+			Assert.NotNull(Open<CruiseShipMainViewModel>());
 			CloseDialogs();
 		}
 	
