@@ -19,6 +19,26 @@ namespace Game.Tests
 			return Currency.GetCount("coins");
 		}
 
+		// Ann (a player the social graph's stand-in holds) and the player befriend each other; the speed
+		// seeds' intro grants five, and Ann's farm is visited from the social center's buddies.
+		public static void VisitAnnWithSpeedSeeds(string ann)
+		{
+			string me = SVGameManager.PlayerIDString;
+			Wellezo.Zdk.Services.Graph.GraphService.SetPlayer(me, new Dictionary<string, object> { { "name", "Me" }, { "level", 1L } });
+			Wellezo.Zdk.Services.Graph.GraphService.SetPlayer(ann, new Dictionary<string, object> { { "name", "Ann" }, { "farmName", "Ann's farm" }, { "level", 3L }, { "snId", "1" }, { "userId", "fb" + ann } });
+			Wellezo.Zdk.Services.Graph.GraphService.Invite(ann, me);
+			Wellezo.Zdk.Services.Graph.GraphService.Invite(me, ann);
+			Assert.True(GameWorld.RunFor(10, () => SocialManager.Instance.AppUserFriends.Count == 1, backToBack: true));
+			Press(HUD.getHUDElementByName("btn-speedseed"));
+			Press(Shown<SpeedSeedIntroDialog>(), "btn-close");
+			Assert.True(GameWorld.RunFor(5, () => Currency.GetCount("speedseed") == 5, backToBack: true));
+			Press(HUD.getHUDElementByName("btn-speedseed"), 10);
+			Press(Shown<SocialCenterDialog>(), "Tabs/tab-buddies");
+			Press(Object.FindObjectsOfType<SocialCenterBuddyCell>().Single(cell => cell.Friend.PlayerID == ann), "btn-visit");
+			GameWorld.Frames(5);
+			Assert.True(SVGameManager.VisitMode);
+		}
+
 		// Where the farm's camera shows a point of the farm, on the screen.
 		public static Vector3 OnScreen(Vector3 world)
 		{

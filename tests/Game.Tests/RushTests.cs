@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using Wellezo.Zdk.Services.Common;
-using Wellezo.Zdk.Services.Graph;
 using Xunit;
 using static Game.Tests.Player;
 
@@ -172,12 +171,6 @@ namespace Game.Tests
 		static void FriendsMill()
 		{
 			GameWorld.Start();
-			string me = SVGameManager.PlayerIDString;
-			GraphService.SetPlayer(me, new Dictionary<string, object> { { "name", "Me" }, { "level", 1L } });
-			GraphService.SetPlayer("2002", new Dictionary<string, object> { { "name", "Ann" }, { "farmName", "Ann's farm" }, { "level", 3L }, { "snId", "1" }, { "userId", "fb2002" } });
-			GraphService.Invite("2002", me);
-			GraphService.Invite(me, "2002");
-			Assert.True(GameWorld.RunFor(10, () => SocialManager.Instance.AppUserFriends.Count == 1, backToBack: true));
 			// Ann's saved game (as her device uploaded it): her mill began its cow feed (5 s) just now.
 			Dictionary<string, object> annsGame = new Dictionary<string, object>
 			{
@@ -188,15 +181,7 @@ namespace Game.Tests
 				{ "MillStage@AnnsMill", new Dictionary<string, object> { { "uniqueId", "multistage#7" }, { "activeRecipe", 1L }, { "startTime", SVTime.CurrentUnix() } } }
 			};
 			Storage.Store("userblob", Convert.ToBase64String(Ionic.Zlib.ZlibStream.CompressBuffer(System.Text.Encoding.UTF8.GetBytes(Legacy.Wellezo.Zdk.ZMiniJSON.Json.Serialize(annsGame)))), "2002");
-
-			// The speed seeds' intro grants five; Ann's farm is visited from the social center's buddies.
-			Press(HUD.getHUDElementByName("btn-speedseed"));
-			Press(Shown<SpeedSeedIntroDialog>(), "btn-close");
-			Assert.True(GameWorld.RunFor(5, () => Currency.GetCount("speedseed") == 5, backToBack: true));
-			Press(HUD.getHUDElementByName("btn-speedseed"), 10);
-			Press(Shown<SocialCenterDialog>(), "Tabs/tab-buddies");
-			Press(UnityEngine.Object.FindObjectsOfType<SocialCenterBuddyCell>().Single(cell => cell.Friend.PlayerID == "2002"), "btn-visit");
-			GameWorld.Frames(5);
+			VisitAnnWithSpeedSeeds("2002");
 			MillStage mill = UnityEngine.Object.FindObjectsOfType<MillStage>().Single();
 			Assert.Equal(MillStageState.Active, mill.CurrentState);
 

@@ -255,21 +255,7 @@ namespace Game.Tests
 			GameWorld.Start();
 			Storage.Store("userblob", File.ReadAllText(Shared("blob")), ann);
 			string me = SVGameManager.PlayerIDString;
-			GraphService.SetPlayer(me, new Dictionary<string, object> { { "name", "Me" }, { "level", 1L } });
-			GraphService.SetPlayer(ann, new Dictionary<string, object> { { "name", "Ann" }, { "farmName", "Ann's farm" }, { "level", 3L }, { "snId", "1" }, { "userId", "fb" + ann } });
-			GraphService.Invite(ann, me);
-			GraphService.Invite(me, ann);
-			Assert.True(GameWorld.RunFor(10, () => SocialManager.Instance.AppUserFriends.Count == 1, backToBack: true));
-
-			// The speed seeds' intro grants five; Ann's farm is visited from the social center's buddies.
-			Press(HUD.getHUDElementByName("btn-speedseed"));
-			Press(Shown<SpeedSeedIntroDialog>(), "btn-close");
-			Assert.True(GameWorld.RunFor(5, () => Currency.GetCount("speedseed") == 5, backToBack: true));
-			Press(HUD.getHUDElementByName("btn-speedseed"), 10);
-			Press(Shown<SocialCenterDialog>(), "Tabs/tab-buddies");
-			Press(UnityEngine.Object.FindObjectsOfType<SocialCenterBuddyCell>().Single(cell => cell.Friend.PlayerID == ann), "btn-visit");
-			GameWorld.Frames(5);
-			Assert.True(SVGameManager.VisitMode);
+			VisitAnnWithSpeedSeeds(ann);
 
 			// A tap on her empty plot opens the visit's prompt and takes nothing.
 			Tap(Plot("empty").gameObject);
@@ -394,19 +380,7 @@ namespace Game.Tests
 			GameWorld.Start();
 			Storage.Store("userblob", File.ReadAllText(Shared("blob")), ann);
 			string me = SVGameManager.PlayerIDString;
-			GraphService.SetPlayer(me, new Dictionary<string, object> { { "name", "Me" }, { "level", 1L } });
-			GraphService.SetPlayer(ann, new Dictionary<string, object> { { "name", "Ann" }, { "farmName", "Ann's farm" }, { "level", 3L }, { "snId", "1" }, { "userId", "fb" + ann } });
-			GraphService.Invite(ann, me);
-			GraphService.Invite(me, ann);
-			Assert.True(GameWorld.RunFor(10, () => SocialManager.Instance.AppUserFriends.Count == 1, backToBack: true));
-			Press(HUD.getHUDElementByName("btn-speedseed"));
-			Press(Shown<SpeedSeedIntroDialog>(), "btn-close");
-			Assert.True(GameWorld.RunFor(5, () => Currency.GetCount("speedseed") == 5, backToBack: true));
-			Press(HUD.getHUDElementByName("btn-speedseed"), 10);
-			Press(Shown<SocialCenterDialog>(), "Tabs/tab-buddies");
-			Press(UnityEngine.Object.FindObjectsOfType<SocialCenterBuddyCell>().Single(cell => cell.Friend.PlayerID == ann), "btn-visit");
-			GameWorld.Frames(5);
-			Assert.True(SVGameManager.VisitMode);
+			VisitAnnWithSpeedSeeds(ann);
 
 			// Her working habitat: its tap opens the visit's prompt, and one seed is used on it.
 			Assert.Equal(CritterHabitatState.Active, Habitat().CurrentState);
