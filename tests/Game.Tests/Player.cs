@@ -19,6 +19,18 @@ namespace Game.Tests
 			return Currency.GetCount("coins");
 		}
 
+		// A critter habitat bought and fed with cow feed by a drag from its feed window; it works.
+		public static GameObject FeedNewHabitat()
+		{
+			Currency.Add("cow_feed", 1, "test");
+			GameObject bought = Buy("critter_habitat_meadow", new Vector3(10f, 0f, 4f));
+			Tap(bought);
+			DropOn(CritterHabitatDragController.Instance.SeedWindow.GetComponentsInChildren<CritterHabitatFeedTool>()[1], bought.GetComponentInChildren<CritterHabitat>().gameObject);
+			Assert.True(GameWorld.RunFor(3, () => Open<CritterNewCard>() != null));
+			Press(Open<CritterNewCard>(), "Close");
+			return bought;
+		}
+
 		// Ann (a player the social graph's stand-in holds) and the player befriend each other; the speed
 		// seeds' intro grants five, and Ann's farm is visited from the social center's buddies.
 		public static void VisitAnnWithSpeedSeeds(string ann)

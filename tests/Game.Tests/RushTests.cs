@@ -229,13 +229,8 @@ namespace Game.Tests
 		static void HabitatRush()
 		{
 			GameWorld.Start();
-			Currency.Add("cow_feed", 1, "test");
-			GameObject bought = Buy("critter_habitat_meadow", new Vector3(10f, 0f, 4f));
+			GameObject bought = FeedNewHabitat();
 			CritterHabitat habitat = bought.GetComponentInChildren<CritterHabitat>();
-			Tap(bought);
-			DropOn(CritterHabitatDragController.Instance.SeedWindow.GetComponentsInChildren<CritterHabitatFeedTool>()[1], habitat.gameObject);
-			Assert.True(GameWorld.RunFor(3, () => Open<CritterNewCard>() != null));
-			Press(Open<CritterNewCard>(), "Close");
 			Currency.ForceSet("cash", 0);
 
 			// No cash: nothing is finished, and the store is offered.

@@ -360,13 +360,7 @@ namespace Game.Tests
 		static void AnnFeedsHerHabitat()
 		{
 			GameWorld.Start();
-			Currency.Add("cow_feed", 1, "test");
-			GameObject bought = Buy("critter_habitat_meadow", new Vector3(10f, 0f, 4f));
-			CritterHabitat habitat = bought.GetComponentInChildren<CritterHabitat>();
-			Tap(bought);
-			DropOn(CritterHabitatDragController.Instance.SeedWindow.GetComponentsInChildren<CritterHabitatFeedTool>()[1], habitat.gameObject);
-			Assert.True(GameWorld.RunFor(3, () => Open<CritterNewCard>() != null));
-			Press(Open<CritterNewCard>(), "Close");
+			CritterHabitat habitat = FeedNewHabitat().GetComponentInChildren<CritterHabitat>();
 			Assert.True(SVGameManager.Instance.InterruptAndSaveUserBlob());
 			GameWorld.ChangeSavedGame(blob => ((Dictionary<string, object>)blob["CritterHabitat@Habitat"])["startTime"] = SVTime.CurrentUnix() + SVTime.HOUR_SECONDS);
 			File.WriteAllText(Shared("blob"), Convert.ToBase64String(File.ReadAllBytes(Path.Combine(Application.persistentDataPath, "userblob"))));
