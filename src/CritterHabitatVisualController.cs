@@ -59,7 +59,7 @@ public class CritterHabitatVisualController : ViewModelBase
 		{
 			FastFinish fastFinish = GetComponent<FastFinish>();
 			fastFinish.Setup(new FastFinishParams());
-			fastFinish.ShowFastFinishPrompt();
+			fastFinish.ShowFastFinishPrompt(SVGameManager.VisitMode ? "UI-Prefabs-F2M/SpeedSeed/PickWindowVisitSpeedSeed" : "UIPrefabFolder/PickWindowFastFinish");
 		}
 		else if (SVGameManager.VisitMode)
 		{

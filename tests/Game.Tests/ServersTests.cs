@@ -379,6 +379,7 @@ namespace Game.Tests
 			// Her working habitat: its tap opens the visit's prompt, and one seed is used on it.
 			Assert.Equal(CritterHabitatState.Active, Habitat().CurrentState);
 			Tap(Habitat().transform.parent.gameObject);
+			Assert.StartsWith("PickWindowVisitSpeedSeed", Shown<PickWindow>().ContentAnchor.transform.GetChild(0).name);
 			Press(Shown<PickWindow>().ContentAnchor.transform.GetChild(0).gameObject, "btn-seed");
 			Assert.Equal(4, Currency.GetCount("speedseed"));
 			string cas;
