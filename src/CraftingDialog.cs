@@ -153,6 +153,10 @@ public class CraftingDialog : ViewModelBase
 			return false;
 		}
 		WorkshopManager.Instance._lastCraftCount[_workshop.GetId()] = 1;
+		if (RushButton != null)
+		{
+			RushButton.gameObject.SetActive(true);
+		}
 		GotoItem(item.id);
 		return true;
 	}

@@ -277,10 +277,10 @@ namespace Game.Tests
 			Press(crafting, "Recipes/Recipe_pie");
 			Press(crafting.CraftButton.gameObject);
 			Press(crafting.CraftButton.gameObject);
-			CloseDialogs();
 
-			// No cash: nothing is finished, and the store is offered.
-			Press(RushPrompt(bakery), "btn-action");
+			// No cash: nothing is finished, and the store is offered. The rush shows once a good is made.
+			Press(crafting.RushButton.gameObject);
+			Press(Shown<PickWindow>().ContentAnchor.transform.GetChild(0).gameObject, "btn-action");
 			Assert.NotNull(Open<OutOfCurrencyDialog>());
 			CloseDialogs();
 			Assert.Equal(new[] { CraftingJobState.Working, CraftingJobState.Idle }, workshop.GetCurrentJobs().Select(j => j.State));
