@@ -932,7 +932,7 @@ public class CritterHabitat
         fastFinishComponent.IsIdle = GetFastFinishIsIdle;
         fastFinishComponent.SetupReadyPick(pickIcon, null);
 
-        fastFinishComponent.SetUniqueID(uniqueId, _dataScript.ProtoInstanceName);
+        fastFinishComponent.SetUniqueID(uniqueId, Data.id);
         fastFinishComponent.OnFastFinish = OnPayToRush;
         fastFinishComponent.GetTime = GetFastFinishTime;
         fastFinishComponent.CustomUpdate();

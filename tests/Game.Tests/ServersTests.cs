@@ -361,8 +361,17 @@ namespace Game.Tests
 		{
 			GameWorld.Start();
 			CritterHabitat habitat = FeedNewHabitat().GetComponentInChildren<CritterHabitat>();
+			// Her mill, bought after the habitat, makes cow feed.
+			Currency.ForceSet("corn", 1);
+			GameObject mill = Buy("feed_mill", new Vector3(5f, 0f, 8f));
+			Tap(mill);
+			DropOn(MillRecipeDragController.Instance.SeedWindow.GetComponentsInChildren<MillRecipeCell>().First(c => c.LootItem == "cow_feed").GetComponentInChildren<CritterHabitatFeedTool>(), mill);
 			Assert.True(SVGameManager.Instance.InterruptAndSaveUserBlob());
-			GameWorld.ChangeSavedGame(blob => ((Dictionary<string, object>)blob["CritterHabitat@Habitat"])["startTime"] = SVTime.CurrentUnix() + SVTime.HOUR_SECONDS);
+			GameWorld.ChangeSavedGame(blob =>
+			{
+				((Dictionary<string, object>)blob["CritterHabitat@Habitat"])["startTime"] = SVTime.CurrentUnix() + SVTime.HOUR_SECONDS;
+				((Dictionary<string, object>)blob["MillStage@" + mill.name])["startTime"] = SVTime.CurrentUnix() + SVTime.HOUR_SECONDS;
+			});
 			File.WriteAllText(Shared("blob"), Convert.ToBase64String(File.ReadAllBytes(Path.Combine(Application.persistentDataPath, "userblob"))));
 			File.WriteAllText(Shared("ann"), SVGameManager.PlayerIDString);
 			File.WriteAllText(Shared("habitat"), habitat.GetId());
@@ -378,6 +387,7 @@ namespace Game.Tests
 
 			// Her working habitat: its tap opens the visit's prompt, and one seed is used on it.
 			Assert.Equal(CritterHabitatState.Active, Habitat().CurrentState);
+			Assert.Equal(MillStageState.Active, UnityEngine.Object.FindObjectsOfType<MillStage>().Single().CurrentState);
 			Tap(Habitat().transform.parent.gameObject);
 			Assert.StartsWith("PickWindowVisitSpeedSeed", Shown<PickWindow>().ContentAnchor.transform.GetChild(0).name);
 			Press(Shown<PickWindow>().ContentAnchor.transform.GetChild(0).gameObject, "btn-seed");
