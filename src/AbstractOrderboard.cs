@@ -597,15 +597,17 @@ public abstract class AbstractOrderboard
 		Order order = null;
 		var schema = _schemas[_orderboardData.backupSchemaId];
 		schema.rewardCalculator.extraMultiplier = _orderboardData.rewardMultiplier;
-		// Appends the failed id to the shared backup schema each call, so the id keeps growing,
-		// e.g. "b: x" then "b: x: y".
-		schema.id = schema.id + ": " + failedSchemaId;
+		// Tags the shared backup schema with the failed id while this order is built, e.g. "b: x";
+		// the original id is put back afterwards.
+		string originalSchemaId = schema.id;
+		schema.id = originalSchemaId + ": " + failedSchemaId;
 		var orderBuilder = AbstractOrderBuilder.InitializeOrderBuilderFromSchema(schema);
 		if(orderBuilder != null)
 		{
 			OrderItemSourcePool itemPool = orderBuilder.CreateOrderItemDictionary(_orderboardData.defaultItemSources);
 			order = orderBuilder.BuildOrder(itemPool);
 		}
+		schema.id = originalSchemaId;
 		return order;
 	}
 
