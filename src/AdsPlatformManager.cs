@@ -350,10 +350,9 @@ public sealed class AdsPlatformManager : MonoBehaviour, IUserBlobCallbacks2
 
 		if (!_lastAdShown)
 		{
-			// TimeSpan.Seconds is only the seconds part of the interval (0-59), not the total: a
-			// gap of 2 minutes 5 seconds reads as 5, so with a threshold of 30 that case goes to
-			// the else branch and no reward is shown.
-			if ( delta.Seconds >= timerGrantSeconds )
+			// TimeSpan.TotalSeconds covers the whole interval: a gap of 2 minutes 5 seconds reads
+			// as 125, so with a threshold of 30 that case is granted.
+			if ( delta.TotalSeconds >= timerGrantSeconds )
 			{
 				// Ok, you waited enough, have your points.
 				string rewardName = Instance.GetW2EReward(CURRENT_PLATFORM);
