@@ -820,7 +820,7 @@ public class AllianceInfo
             {
                 callback();
             }
-        }, null, true);
+        }, callback, true);
     }
 
     public static void Create(
