@@ -226,6 +226,10 @@ public class AllianceInviteManager : MonoBehaviour
             if (result == null)
             {
                 // network call failed
+                if (callback != null)
+                {
+                    callback();
+                }
                 return;
             }
 
