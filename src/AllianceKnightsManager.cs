@@ -349,7 +349,7 @@ public sealed class AllianceKnightsManager : MonoBehaviour, IUserBlobCallbacks2
         }
 
 
-        return true;
+        return success;
     }
 
     private void InitWithCurrentConversation()
