@@ -1242,10 +1242,14 @@ public class AllianceManager : MonoBehaviour, IUserBlobCallbacks2, IRecommendedF
             guildId,
             null,
             delegate(CallbackArgs<GuildMembersDataModel> result) {
-                // On a network failure the waiting dialog stays open and the callback is never
-                // invoked.
+                // On a network failure the waiting dialog is closed and the callback gets the
+                // failed result.
                 if (result.Result == GuildsV2.Result.NetworkFail) {
                     SVDebugLog.SplunkLog("GuildsV2.Result.NetworkFail - " + result.ResponseMessage, string.Empty, string.Empty, false);
+                    if (dialog != null)
+                        dialog.Close();
+                    if (callback != null)
+                        callback(result);
                     return;
                 }
 
@@ -2228,7 +2232,7 @@ public class AllianceManager : MonoBehaviour, IUserBlobCallbacks2, IRecommendedF
         SVGenericMultifunctionDialog confirmationDialog = SVGenericMultifunctionDialog.OpenLocalizedWithRedButton( "Alliance_NewLeader", "Account_NewLeader_Confirm", true, "Cancel", "OK" );
         confirmationDialog.SetLocReplacements(replacements);
         confirmationDialog.DismissOnFocusOutside = true;
-        confirmationDialog.HardwareBackButtonIndex = 1;
+        confirmationDialog.HardwareBackButtonIndex = 0;
         confirmationDialog.SetButtonCallbacks(
             //Cancel
             delegate() 
@@ -3227,6 +3231,13 @@ public class AllianceManager : MonoBehaviour, IUserBlobCallbacks2, IRecommendedF
 
             GetTopAlliances( random, TOP_FEATURED_SIZE, delegate( CallbackArgs result, List< AllianceInfo > alliances )
             {
+                if ( alliances == null )
+                {
+                    FeaturedGuilds = null;
+                    callback( false, alliancesToReturn );
+                    return;
+                }
+
                 Shuffle.InPlaceShuffle<AllianceInfo>( alliances );
 
                 // We only need this list to be top featured size so remove all extra indices
