@@ -219,13 +219,24 @@ public class AllianceMarketV2Manager : MonoBehaviour {
 		}
 
 		IsRefreshing = true;
+		var requestedAllianceId = AllianceManager.CurrentAlliance.Id;
 		MarketV2.Fetch.PlayerMarketItems(
-			new List<string> { AllianceManager.CurrentAlliance.Id },
+			new List<string> { requestedAllianceId },
 			results =>
 			{
 				// Cleared before the null checks so a failed or empty response does not leave the
 				// manager stuck refusing refreshes.
 				IsRefreshing = false;
+
+				if (!AllianceManager.InAlliance || AllianceManager.CurrentAlliance.Id != requestedAllianceId)
+				{
+					if (callback != null)
+					{
+						callback(false);
+					}
+					Refresh();
+					return;
+				}
 
 				if (results == null || results.ResponseContainer == null || results.ResponseContainer.Data == null || results.ResponseContainer.Data.AllItems == null)
 				{
