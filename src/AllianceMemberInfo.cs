@@ -3,7 +3,7 @@ using Legacy.Wellezo.Zdk.GuildsModelV2;
 using System.Collections.Generic;
 
 /// <summary>
-/// One co-op member's roles and stats; Roles comes straight from the server model and stays null
+/// One co-op member's roles and stats; Roles comes straight from the server model and is empty
 /// when built without a member.
 /// </summary>
 public class AllianceMemberInfo
@@ -118,6 +118,7 @@ public class AllianceMemberInfo
 			this.Roles = member.Roles;
 		}
 
+		this.Roles = this.Roles ?? new List<string>();
 		this.ChallengeScores = new Dictionary<string, int>(0);
 	}
 }
