@@ -50,6 +50,7 @@ public class AllianceV2ManagerDialog : MonoBehaviour
 	public AllianceV2TopAlliancesPanel TopAlliancesByStarsPanel;
 	public AllianceV2TopAlliancesPanel TopAlliancesByKnightsPanel;
 	private AllianceV2BasePanel _moreInfoPanelRedirector;
+	private string _moreInfoAllianceId;
 
 	private ToggleTab[] allTabs;
 	private AllianceV2BasePanel[] allPanels;
@@ -545,6 +546,7 @@ public class AllianceV2ManagerDialog : MonoBehaviour
 					_moreInfoPanelRedirector = BrowsePanel;
 					SwitchActivePanel(MoreInfoPanel);
 					MoreInfoPanel.Populate(InitiallyDisplayedAlliance);
+					_moreInfoAllianceId = (string)InitiallyDisplayedAlliance.Id;
                 }
                 else
                 {
@@ -628,6 +630,7 @@ public class AllianceV2ManagerDialog : MonoBehaviour
 
 	private void BrowsePanel_MoreInfoClicked(AllianceInfo alliance)
 	{
+		_moreInfoAllianceId = (string)alliance.Id;
 		_moreInfoPanelRedirector = BrowsePanel;
 		SwitchActivePanel(MoreInfoPanel);
 		MoreInfoPanel.Populate(alliance);
@@ -635,6 +638,7 @@ public class AllianceV2ManagerDialog : MonoBehaviour
 	
 	private void TopAlliancesByStarsPanel_MoreInfoClicked(AllianceInfo alliance)
 	{
+		_moreInfoAllianceId = (string)alliance.Id;
 		_moreInfoPanelRedirector = TopAlliancesByStarsPanel;
 		SwitchActivePanel(MoreInfoPanel);
 		MoreInfoPanel.Populate(alliance);
@@ -642,6 +646,7 @@ public class AllianceV2ManagerDialog : MonoBehaviour
 
 	private void TopAlliancesByKnightsPanel_MoreInfoClicked(AllianceInfo alliance)
 	{
+		_moreInfoAllianceId = (string)alliance.Id;
 		_moreInfoPanelRedirector = TopAlliancesByKnightsPanel;
 		SwitchActivePanel(MoreInfoPanel);
 		MoreInfoPanel.Populate(alliance);
@@ -649,6 +654,7 @@ public class AllianceV2ManagerDialog : MonoBehaviour
 	
 	private void RequestsPanel_MoreInfoClicked(string guildId)
 	{
+		_moreInfoAllianceId = guildId;
 		_moreInfoPanelRedirector = RequestsPanel;
 		SwitchActivePanel(MoreInfoPanel);
 		MoreInfoPanel.FetchInfoAndPopulate(guildId);
@@ -656,6 +662,7 @@ public class AllianceV2ManagerDialog : MonoBehaviour
 
 	private void SearchResultsPanel_MoreInfoClicked(AllianceInfo alliance)
 	{
+		_moreInfoAllianceId = (string)alliance.Id;
 		_moreInfoPanelRedirector = SearchResultsPanel;
 		SwitchActivePanel(MoreInfoPanel);
 		MoreInfoPanel.Populate(alliance);
@@ -690,6 +697,10 @@ public class AllianceV2ManagerDialog : MonoBehaviour
 			{
 				return;
 			}
+			if (this == null)
+			{
+				return;
+			}
 			Refresh(true);
 		});
 	}
@@ -708,6 +719,10 @@ public class AllianceV2ManagerDialog : MonoBehaviour
 		AllianceManager.Refresh((CallbackArgs result) =>
 		{
 			if (HandleFatalError(result))
+			{
+				return;
+			}
+			if (this == null)
 			{
 				return;
 			}
@@ -739,7 +754,7 @@ public class AllianceV2ManagerDialog : MonoBehaviour
 
 		// Moderation options appear only when viewing the player's own alliance, not another
 		// alliance's info page.
-		if (Alliance == AllianceManager.CurrentAlliance && Alliance != null)
+		if (Alliance != null && _moreInfoAllianceId == (string)Alliance.Id)
 		{
 			// Add the "unblock this player's chat messages" button, if applicable
 			var conversation = SVConversationInfo.Get(Alliance.ChatConversationId);
