@@ -83,8 +83,11 @@ public class AllianceV2SearchResultsPanel : AllianceV2BasePanel, ISVStreamingScr
         // Join is only offered while the player belongs to no club.
         card.ShowJoinButton = (Manager.Alliance == null);
         card.name = alliance.Name;
-        // Handlers are added every time a cell is populated; a reused cell object keeps any
-        // earlier subscriptions as well.
+        // Handlers are removed before being added, so a reused cell object holds only one
+        // subscription of each.
+        card.MoreInfoClicked -= new Action<AllianceV2AllianceCard>(OnMoreInfoClicked);
+        card.JoinClicked -= new Action<AllianceV2AllianceCard>(OnJoinClicked);
+        card.MoreOptionsClicked -= new AllianceV2ReportAllianceHandler(OnMoreOptionsClicked);
         card.MoreInfoClicked += new Action<AllianceV2AllianceCard>(OnMoreInfoClicked);
         card.JoinClicked += new Action<AllianceV2AllianceCard>(OnJoinClicked);
         card.MoreOptionsClicked += new AllianceV2ReportAllianceHandler(OnMoreOptionsClicked);
