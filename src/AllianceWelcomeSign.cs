@@ -74,6 +74,7 @@ public class AllianceWelcomeSign : MonoBehaviour
 		if (_friendPick != null)
 		{
 			Destroy(_friendPick);
+			_friendPick = null;
 		}
 
 		var friends = new List<Friend>();
@@ -123,6 +124,11 @@ public class AllianceWelcomeSign : MonoBehaviour
 			{
 				Destroy(_noClubPick);
 			}
+			_friendPick.SetActive(!SVGameManager.VisitMode);
+		}
+		else if (AllianceManager.IsUnlocked)
+		{
+			SetupNoClubPick();
 		}
 	}
 
