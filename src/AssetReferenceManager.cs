@@ -73,7 +73,7 @@ public class AssetReferenceManager : MonoBehaviour
 	public void AddObject<T>(T newObject) where T : Object
 	{
 		// Make sure the lookup dictionary has been loaded first
-		if (_objectLookupDict == null)
+		if ((_objectLookupDict == null || _objectLookupDict.Count == 0) && lookupKeys != null && lookupObjects != null)
 		{
 			ConvertListsToDictionary();
 		}
