@@ -59,7 +59,10 @@ public class BeachClubChatJoin : ViewModelBase
 					AllianceManager.OpenManagerOrLockedDialog(false, null, BeachClubDialog.ViewState.FeaturedClubs);	
 				},
 				false, false);
-			StatManager.Instance.TrackCount("hud_clicks", "social", "beach_club", "see_more", _recommendedAlliance.Id, 1);
+			if (_recommendedAlliance != null)
+			{
+				StatManager.Instance.TrackCount("hud_clicks", "social", "beach_club", "see_more", _recommendedAlliance.Id, 1);
+			}
 		}
 		else
 		{
@@ -75,7 +78,7 @@ public class BeachClubChatJoin : ViewModelBase
 			CommunityDialog.Instance.Close();
 			// The community dialog closes even when the player is already in this club, and then
 			// nothing further happens.
-			if (!IsPlayerAlliance)
+			if (!IsPlayerAlliance && this._recommendedAlliance != null)
 			{
 				StatManager.Instance.TrackCount("hud_clicks", "social", "beach_club", "join", _recommendedAlliance.Id, 1);
 				AllianceManager.JoinAlliance(this._recommendedAlliance, delegate(CallbackArgs<GuildMembersDataModel> result)
