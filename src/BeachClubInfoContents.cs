@@ -831,9 +831,9 @@ public class BeachClubInfoContents : BeachClubBaseContents, ISVStreamingScrollPa
 			CommonAsyncProcess_ShowPleaseWait(mfd, locTitle, locBodyPleaseWait, locBodySuccess, 
 				locBodyFailure, yesAction);
 		}
-		// Index 1 is the Yes button, so the hardware back button acts as Yes on the confirmation
+		// Index 0 is the No button, so the hardware back button acts as No on the confirmation
 		// dialog.
-		mfd.HardwareBackButtonIndex = 1;
+		mfd.HardwareBackButtonIndex = 0;
 	}
 
 	private void CommonAsyncProcess_ShowPleaseWait(SVGenericMultifunctionDialog mfd, string locTitle, string locBodyPleaseWait, string locBodySuccess,
