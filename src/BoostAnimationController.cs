@@ -9,8 +9,8 @@ public class BoostAnimationController : MonoBehaviour
     public GameObject OutroParticleFX;
 
     /// <summary>
-    /// While set, Update waits for the outro clip to reach its length and then destroys this
-    /// object.
+    /// While set, Update waits for the outro clip to stop or reach its length and then destroys
+    /// this object.
     /// </summary>
     private bool _isPlayingOutro = false;
 
@@ -68,7 +68,7 @@ public class BoostAnimationController : MonoBehaviour
                 OutroParticleFX.SetActive(true);
             }
             
-            if (animState.time >= OutroAnim.length)
+            if (!Target.IsPlaying(OutroAnim.name) || animState.time >= OutroAnim.length)
             {
                 Cleanup();
             }

@@ -70,6 +70,12 @@ namespace UnityEngine
 
         public bool isPlaying { get { return States.Exists(s => s.playing); } }
 
+        public bool IsPlaying(string name)
+        {
+            AnimationState s = this[name];
+            return s != null && s.playing;
+        }
+
         public IEnumerator GetEnumerator() { return States.ToArray().GetEnumerator(); }
 
         public AnimationClip GetClip(string name)
