@@ -234,6 +234,10 @@ public class BoostConfig
         // The template is looked up again here. When config.template is null, this lookup is still
         // attempted.
         ProtoBoostTemplate protoBoostTemplate = SVProtoDatabase.GetDataByTypeAndId<ProtoBoostTemplate>(Data.template);
+        if (protoBoostTemplate == null)
+        {
+            return;
+        }
         ProtoBoostModifier boostModifier = ProtoBoostModifier.CreateBoostModWithConfig(protoBoostTemplate.type, constructorVals);
 
         if (boostModifier == null)
