@@ -158,19 +158,19 @@ public class BoostModLTBonusHeroDropRate : ProtoBoostModifier
 					}
 
 					//null or empty string matches any hero
-					if (string.IsNullOrEmpty(possibleSourceId))
+					if (string.IsNullOrEmpty(heroId))
 					{
 						return true;
 					}
 
 					//otherwise if we matche on the ID, that's a perfect match!
-					if(hero.ProtoData.id == possibleSourceId)
+					if(hero.ProtoData.id == heroId)
 					{
 						return true;
 					}
 
 					//if we match the HeroType, that's good too, good for any hero of that type!
-					if (hero.ProtoData.heroType.ToString() == possibleSourceId)
+					if (hero.ProtoData.heroType.ToString() == heroId)
 					{
 						return true;
 					}
@@ -220,19 +220,19 @@ public class BoostModLTBonusHeroDropRate : ProtoBoostModifier
 					}
 
 					//null or empty string matches any hero
-					if (string.IsNullOrEmpty(possibleSourceId) || possibleSourceId == HeroType.All.ToString())
+					if (string.IsNullOrEmpty(heroId) || heroId == HeroType.All.ToString())
 					{
 						return true;
 					}
 
 					//otherwise if we matche on the ID, that's a perfect match!
-					if (hero.ProtoData.id == possibleSourceId)
+					if (hero.ProtoData.id == heroId)
 					{
 						return true;
 					}
 
 					//if we match the HeroType, that's good too, good for any hero of that type!
-					if (hero.ProtoData.heroType.ToString() == possibleSourceId)
+					if (hero.ProtoData.heroType.ToString() == heroId)
 					{
 						return true;
 					}
