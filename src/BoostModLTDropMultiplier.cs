@@ -67,8 +67,12 @@ public class BoostModLTDropMultiplier : ProtoBoostModifier
 			itemList = itemIds.Split(',');
 		}
 
-		// itemList is only filled when itemIds is set, so an empty itemIds reaches this loop with
-		// null.
+		// itemList is only filled when itemIds is set; with no itemIds every item of a matching
+		// table applies.
+		if(itemList == null)
+		{
+			return true;
+		}
 		foreach(string id in itemList)
 		{
 			if(itemId == id)
