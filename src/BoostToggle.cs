@@ -416,6 +416,10 @@ public class BoostToggle : MonoBehaviour, IReparentedChildListener
                     break;
             }
         }
+        else if (mode != BoostingMode.OFF)
+        {
+            ToggleTimeVfx(NumTimeBoosts > 0);
+        }
     }
 
     protected void UpdateVFXValues()
@@ -425,18 +429,12 @@ public class BoostToggle : MonoBehaviour, IReparentedChildListener
             case BoostingMode.BOOSTED:
                 SetControllerValues(ACTIVE_BOOST_STATE);
 
-                if (NumTimeBoosts > 0)
-                {
-                    ToggleTimeVfx(true);
-                }
+                ToggleTimeVfx(NumTimeBoosts > 0);
                 break;
             case BoostingMode.EXPIRING:
                 SetControllerValues(EXPIRING_BOOST_STATE);
 
-                if (NumTimeBoosts > 0)
-                {
-                    ToggleTimeVfx(true);
-                }
+                ToggleTimeVfx(NumTimeBoosts > 0);
                 break;
             case BoostingMode.OFF:
                 SetControllerValues(INACTIVE_BOOST_STATE);
