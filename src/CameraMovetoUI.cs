@@ -32,7 +32,7 @@ public class CameraMovetoUI : MonoBehaviour
 		position.z = 0f;
 		// Keeps the original depth while the x and y are replaced.
 		float z = _transform.position.z;
-		_transform.localPosition = _transform.InverseTransformPoint(position);
+		_transform.localPosition = _transform.parent.InverseTransformPoint(position);
 		_transform.position = new Vector3(_transform.position.x, _transform.position.y, z);
 		Vector3 screenPos = _UICamera.WorldToScreenPoint(base.transform.position);
 		Vector3 vector = SVTouchManager.GroundPositionFromScreen(screenPos);
