@@ -15,7 +15,7 @@ public class Connect4EventV2_HUDViewModel : EventV2_HUDViewModel<Connect4EventV2
 	}
 
 	private void HandleQuestEvent(string questId, SVQuestEventType eventType) {
-		if (_eventContext == null || _eventContext.CurrentPhase.phaseQuestId != questId) {
+		if (_eventContext == null || _eventContext.CurrentPhase == null || _eventContext.CurrentPhase.phaseQuestId != questId) {
 			return;
 		}
 
