@@ -76,11 +76,11 @@ public class CritterHabitatFeedTool : CropToolBase
         // still empty do nothing.
         if (_parentCell.Count <= 0)
         {
-            if (shouldShowBuyout)
+            if (shouldShowBuyout && itm != null)
             {
                 StatManager.Instance.TrackCount("hud_clicks", "dialog", "critters_feed_OOR", "OOR", _feedId, 1);
 
-                // Assumes the feed item exists here; with a null item this line throws.
+                // The feed item is known to exist here.
                 string title = OutOfResourceDialog.GetTitleText(itm.GetItemNameToken());
                 string text = Legacy.Wellezo.Zdk.ZLocalization.ZLoc.T2("Dialogs", "NeedMoreItems", new object[] { "itemName", itm.GetItemNameToken() });
                 int cost = ItemManager.Instance.GetItemCost(itm.id, 1);
@@ -145,6 +145,9 @@ public class CritterHabitatFeedTool : CropToolBase
 
                 System.Action yesAction = () =>
                 {
+                    if (interactDelegate == null)
+                        return;
+
                     // Too little premium currency raises the need-more notification and spends
                     // nothing.
                     if (inventoryToUse.GetCount(hardCurrency) < buythroughAmount)
