@@ -119,6 +119,9 @@ public class CropSeedTool : CropToolBase
                 // moment, not when the dialog opened.
                 System.Action yesAction = () =>
                 {
+                    if (interactDelegate == null)
+                        return;
+
                     if (inventoryToUse.GetCount(hardCurrency) < amountToken)
                         SVEngineNotifications.RaiseNeedMorePremiumCurrency(statsClass, statsFamily, amountToken);
 
