@@ -239,22 +239,22 @@ public class CruiseShip : ILoadJson, ISaveJson, IDisposable
 
     /// <summary>
     /// The handler is static-event driven, so it receives updates from every accessor and matches
-    /// on leaderboard name. It assumes all three boards exist whenever a non-guild name arrives.
+    /// on leaderboard name. Boards that were not created are skipped.
     /// </summary>
     private void SimpleLeaderboardAccessor_OnScoresUpdated(string name, List<LeaderboardPlayerData> players)
     {
-		if (GuildLeaderboard.LeaderboardName == name)
+		if (GuildLeaderboard != null && GuildLeaderboard.LeaderboardName == name)
 		{
             RaiseHappinessUpdated();
 		}
-		else if (ExcursionLeaderboard.LeaderboardName == name)
+		else if (ExcursionLeaderboard != null && ExcursionLeaderboard.LeaderboardName == name)
 		{
             // Drops competitors below the unlock level before listeners are told the stats
             // changed.
             ExcursionLeaderboard.RemoveCompetitorsUnderLevel( CruiseShipManager.UnlockLevel );
 			RaiseExcursionStatsUpdated();
 		}
-		else if (TopContributorLeaderboard.LeaderboardName == name)
+		else if (TopContributorLeaderboard != null && TopContributorLeaderboard.LeaderboardName == name)
 		{
             TopContributorLeaderboard.RemoveCompetitorsUnderLevel( CruiseShipManager.UnlockLevel );
 			RaiseTopContributorsUpdated();
@@ -364,7 +364,7 @@ public class CruiseShip : ILoadJson, ISaveJson, IDisposable
             long trueUnix = NetStatus.ServerTime;
             // An excursion runs from its period start until the cooldown before the next period
             // begins.
-            bool excursionIsActive = trueUnix < EndTimestamp && trueUnix < CurrentExcursionEndTimestamp;
+            bool excursionIsActive = trueUnix >= StartTimestamp && trueUnix < EndTimestamp && trueUnix < CurrentExcursionEndTimestamp;
             return excursionIsActive;
         }
     }
@@ -457,8 +457,8 @@ public class CruiseShip : ILoadJson, ISaveJson, IDisposable
         LeaderboardEndTimestamp = StartTimestamp + DurationSeconds;
         ThemeData = SVProtoDatabase.GetDataByTypeAndId<ProtoCruiseShipTheme>(ThemeId);
 
-        // Entries whose value is not a dictionary are skipped. Add throws on an order key that is
-        // already tracked, which can happen when merging into an instance with existing orders.
+        // Entries whose value is not a dictionary are skipped. An order key that is already
+        // tracked is replaced, which can happen when merging into an instance with existing orders.
         if (json.ContainsKey("currentClaimedOffers"))
         {
             var offers = WellezoUtil.GetDictionary(json, "currentClaimedOffers") as Dictionary<string, object>;
@@ -475,7 +475,7 @@ public class CruiseShip : ILoadJson, ISaveJson, IDisposable
                             offerText.Add(instance.Key, Convert.ToInt32(instance.Value));
                         }
 
-                        this.CurrentClaimedOrders.Add(order, offerText);
+                        this.CurrentClaimedOrders[order] = offerText;
                     }
                 }
             }
@@ -549,8 +549,8 @@ public class CruiseShip : ILoadJson, ISaveJson, IDisposable
         {
             Dictionary<string, object> dict = obj as Dictionary<string, object>;
 
-            // This lookup uses the key "Id" while saved data uses "id".
-            return ((WellezoUtil.GetOrDefault(dict, "Id", (string)null)) == Id) && ((WellezoUtil.GetOrDefault(dict, "startTimestamp", (long)0)) == StartTimestamp);
+            // This lookup uses the key "id", as saved data does.
+            return ((WellezoUtil.GetOrDefault(dict, "id", (string)null)) == Id) && ((WellezoUtil.GetOrDefault(dict, "startTimestamp", (long)0)) == StartTimestamp);
         }
 
         return base.Equals(obj);
