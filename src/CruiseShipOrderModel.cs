@@ -188,7 +188,11 @@ public class CruiseShipOrderModel : IUserBlobCallbacksSimple
         bool lockStatus = true;
         int currentPlayerLevel = SVLevelManager.Instance.Level;
         List<OrderTask> tasks = Tasks;
-        // Throws when Tasks is null, meaning there is no order or implicit order.
+        // Tasks is null when there is no order or implicit order.
+        if (tasks == null)
+        {
+            return lockStatus;
+        }
         foreach (OrderTask task in tasks)
         {
             ProtoInventoryItem inventoryItem = SVProtoDatabase.GetDataByTypeAndId<ProtoInventoryItem>(task.ItemId);
@@ -211,6 +215,10 @@ public class CruiseShipOrderModel : IUserBlobCallbacksSimple
         {
             int unlockLevel = 0;
             List<OrderTask> tasks = Tasks;
+            if (tasks == null)
+            {
+                return unlockLevel;
+            }
             foreach (OrderTask task in tasks)
             {
                 ProtoInventoryItem inventoryItem = SVProtoDatabase.GetDataByTypeAndId<ProtoInventoryItem>(task.ItemId);
