@@ -94,7 +94,7 @@ public class CruiseShipRewardsViewModel : CruiseShipViewModelBase
 
     private int FirstMilestone
     {
-        get { return (int)Mathf.FloorToInt(_context.CurrentCruise.Goal * CruiseShipManager.Instance.MilestoneGoalPercents[0]); }
+        get { return _cruiseToShow == null ? 0 : (int)Mathf.FloorToInt(_cruiseToShow.Goal * CruiseShipManager.Instance.MilestoneGoalPercents[0]); }
     }
 
     public bool FirstMilestoneReached
@@ -113,7 +113,7 @@ public class CruiseShipRewardsViewModel : CruiseShipViewModelBase
     {
         get
         {
-            int amountMissed = FirstMilestone - (int)_context.CurrentCruise.GuildScore;
+            int amountMissed = FirstMilestone - (_cruiseToShow == null ? 0 : (int)_cruiseToShow.GuildScore);
             return (amountMissed > 0) ? amountMissed : 0;
         }
     }
