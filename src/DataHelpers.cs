@@ -141,7 +141,7 @@ public static class DataHelpers
 	/// </summary>
 	public static string GetReplacementForStringAndIDs(string value, params string[] origIds)
 	{
-		if (origIds.Length == 0)
+		if (origIds == null || origIds.Length == 0)
 			return null;
 
 		string[] protoIds = ExpandIds(origIds);
@@ -169,7 +169,7 @@ public static class DataHelpers
 		else if (value.StartsWith("_SOURCE"))
 		{
 			// Strips the seven characters of "_SOURCE" and recurses on the rest, so "_SOURCE_LOOT"
-			// lists the loot of the sources. When no item has sources, the recursion gets an empty
+			// lists the loot of the sources. When no item has sources, the recursion gets a null
 			// list and returns null.
 			return GetReplacementForStringAndIDs(value.Remove(0,7), GetSourcesForProtoIds(protoIds));
 		}
@@ -312,7 +312,7 @@ public static class DataHelpers
 	}
 
 	/// <summary>
-	/// Returns null rather than an empty array, so that the caller's length check turns "no
+	/// Returns null rather than an empty array, so that the caller's null check turns "no
 	/// sources" into a failed replacement.
 	/// </summary>
 	public static string[] GetSourcesForProtoIds(params string[] ids)
