@@ -39,7 +39,7 @@ public class DayNightCycle : MonoBehaviour
 		if (normTime < 0.05f)
 		{
 			NightTimeWindowGlow.SetColor("_TintColor", new Color(1, 1, 1, 0.0f));
-			anim.GetComponent<Animation>()["Cycle_01"].speed = cycleLength;
+			anim.GetComponent<Animation>()["Cycle_01"].speed = anim.GetComponent<Animation>()["Cycle_01"].length / cycleLength;
 		}
 		if (normTime >= startLights && normTime <= endLights && startFadeDone == false)
 		{
