@@ -726,7 +726,7 @@ public class CardDeck
 
 		int k = 0;
 		int j = 0;
-		int numRolls = endDist - startDist + 1;
+		int numRolls = Math.Max(0, endDist - startDist + 1);
 		ProtoRandomCard[] cards = null;
 		rolls = new float[numRolls];
 		float[] rolls2 = new float[numRolls];
