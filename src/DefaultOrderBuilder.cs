@@ -132,10 +132,10 @@ public class DefaultOrderBuilder : AbstractOrderBuilder
             Range<int> numTasksRange = new Range<int>(_schema.numTasksRange);
 
             //  Clamp the task range to the max number of allowable tasks for rushed orders.
-            if (_schema.maxTaskOverride > 0 && _schema.rushedTimeSeconds <= 0)
+            if (_schema.maxTaskOverride > 0 && _schema.rushedTimeSeconds > 0)
             {
-                // In the range branch the override is only applied when rushedTimeSeconds is zero
-                // or less.
+                // In the range branch the override is only applied when rushedTimeSeconds is
+                // greater than zero.
                 numTasksRange.ClampDownMax(_schema.maxTaskOverride);
             }
 
