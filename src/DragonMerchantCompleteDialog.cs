@@ -62,11 +62,11 @@ public class DragonMerchantCompleteDialog : MonoBehaviour, IHardwareBackButtonHa
 					UIEventListener.Get(_icons[i].gameObject).onClick += RewardClickCallback;
 				}
 				
-				if (i < _labels.Length && _labels[i] != null)
+				if (i < _labels.Length && _labels[i] != null && item != null)
 				{
 					int amt = rewards[i].Value;
-					// A reward item unknown to ItemManager leaves item null, and this call then
-					// throws.
+					// A reward item unknown to ItemManager leaves item null, so its label is
+					// not set.
 					_labels[i].text = Legacy.Wellezo.Zdk.ZLocalization.ZLoc.T2("Dialogs", "Wholesaler_Reward", 
 						"amount", amt,
 						"itemName", item.GetItemNameToken (amt)
@@ -111,7 +111,7 @@ public class DragonMerchantCompleteDialog : MonoBehaviour, IHardwareBackButtonHa
 				
 				// Rewards with a matching icon slot are delivered as doobers from that icon's
 				// position; only those without a slot are added straight to currency.
-				if (_icons != null && i < _icons.Length)
+				if (_icons != null && i < _icons.Length && _icons[i] != null)
 				{
 					GameObject element = SVUIManager.Instance.CreateDooberForResource(_rewards[i].Key, _rewards[i].Value, _icons[i].transform.position, 0.0f);
 					if (element != null)
