@@ -79,9 +79,9 @@ public class EngagementTracker : MonoBehaviour, IUserBlobCallbacks2, IUserBlobCa
                 // ended, so a rollover right on time gives 1 and one a day late on a daily average
                 // gives 2.
                 double num = (SVDateTime.Now - dateTime + Period).TotalSeconds / Period.TotalSeconds;
-                // The previous average's factor grows toward 1 as more periods are missed. At
+                // The previous average's factor shrinks toward 0 as more periods are missed. At
                 // exactly one period it is 1 - Weight, the complement of the new sample's weight.
-                double num2 = 1.0 - Math.Pow(Weight, num);
+                double num2 = Math.Pow(1.0 - Weight, num);
                 // Blends the finished period into the average. Accumulation is not cleared here;
                 // Increment clears it and Set overwrites it.
                 PreviousAverage = Weight * Accumulation + num2 * PreviousAverage;
