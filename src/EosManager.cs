@@ -551,9 +551,9 @@ public class EosManager : SVExperimentManagerBase, IUserBlobCallbacks2, IUserBlo
 	
 	void RefreshAllianceExperiments()
 	{
-		// A 60-second poll timer after alliance changes. Update also reads
+		// A 1-second poll timer after alliance changes. Update also reads
 		// allianceInitializedCallback to tell whether this ran before initialization was seen.
-		pollTimer = 60;
+		pollTimer = 1;
         allianceInitializedCallback = true;
 	}
 	
