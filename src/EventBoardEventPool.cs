@@ -205,8 +205,9 @@ public class EventBoardEventPool
       foreach(ProtoEventBoardEventPoolItem poolItem in inData.poolItems) 
       {
         // Fills a zero duration in the shared proto data itself, using the item timestamps held at
-        // this point.
+        // this point, or the pool's active seconds when those give no duration.
         if(poolItem.duration == 0) poolItem.duration = (int) (_poolItemStopTimestamp - _poolItemStartTimestamp);
+        if(poolItem.duration == 0) poolItem.duration = this.Data.secondsActive;
         this.PoolItems.Add(new EventBoardEventPoolItem(poolItem));
       }
     }
