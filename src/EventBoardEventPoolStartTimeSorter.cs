@@ -12,8 +12,7 @@ public class EventBoardEventPoolStartTimeSorter : System.Collections.Generic.Com
     if(a == null) { if(b == null) return 0; else return 1;}
     if(b == null) { return -1; }
     
-    // Each timestamp is cast to int before subtracting, so large values may overflow and invert
-    // the order.
-    return (int)a.PoolItemStartTimestamp-(int)b.PoolItemStartTimestamp;
+    // Timestamps are compared directly, so large values keep their order.
+    return a.PoolItemStartTimestamp.CompareTo(b.PoolItemStartTimestamp);
   }
 }
