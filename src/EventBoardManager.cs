@@ -676,7 +676,7 @@ public class EventBoardManager: MonoBehaviour, IUserBlobCallbacks2
 	public void RefreshNotifs()
 	{
 		EventBoardEvent nextEvent = new EventBoardEvent();
-		if (QueuedPool != null && QueuedPoolItem == null)
+		if (QueuedPool != null)
 		{
 			nextEvent = QueuedPoolItem == null ? null : new EventBoardEvent(GetEventDataById(QueuedPoolItem.Template));
 			if (nextEvent != null)
@@ -703,7 +703,7 @@ public class EventBoardManager: MonoBehaviour, IUserBlobCallbacks2
 	/// </summary>
 	public void UpdateEligibility()
 	{
-		if (CurrentEvent != null)
+		if (CurrentEvent != null && CurrentEvent.Unqualified)
 		{
 			bool isQualified = CurrentEvent.AssignQuest();
 			if (isQualified)
