@@ -60,9 +60,10 @@ public abstract class EventV2ActiveForAllState<TriggerType, ContextType> : Event
     {
         Log("DoExiting()");
 
-        // The flag is not reset here, so if this state object is entered again, RegisterHandlers
-        // is skipped.
+        // The flag is reset here, so if this state object is entered again, RegisterHandlers
+        // runs again.
         UnregisterHandlers();
+        registeredHandlers = false;
     }
 
     protected virtual void RegisterHandlers()
