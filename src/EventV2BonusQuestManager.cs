@@ -33,7 +33,7 @@ public class EventV2BonusQuestManager : IDisposable
 				{
 					for (int i = 0; i < _bonusProtoQuests.Length; i++)
 					{
-						if (_bonusProtoQuests[i].runtimeState == ProtoQuestState.Active)
+						if (_bonusProtoQuests[i] != null && _bonusProtoQuests[i].runtimeState == ProtoQuestState.Active)
 						{
 							activeQuest = _bonusProtoQuests[i];
 							break;
@@ -211,7 +211,7 @@ public class EventV2BonusQuestManager : IDisposable
 
 		foreach(var bonusQuest in _bonusProtoQuests)
 		{
-			if(bonusQuest.id == quest.id)
+			if(bonusQuest != null && bonusQuest.id == quest.id)
 			{
 				questMgr.ResetQuest(quest, false);
 			}
