@@ -157,7 +157,7 @@ public class EventV2BuildingViewModel : ViewModelBase, IArtScheduleCallbacks {
 	/// </summary>
 	public string getEventStateName{
 		get{
-			// Unlike the properties above, this one and isTutorialComplete do not check for a
+			// Unlike the properties above and below, this one does not check for a
 			// missing manager.
 			return EventV2Manager.Instance.GetEventStateName(_eventID);
 		}
@@ -182,6 +182,9 @@ public class EventV2BuildingViewModel : ViewModelBase, IArtScheduleCallbacks {
 	[Observe(ObserveFrequency.Second)]
 	public bool isTutorialComplete{
 		get{
+			if(EventV2Manager.Instance == null){
+				return false;
+			}
 			return EventV2Manager.Instance.IsEventTutorialComplete(_eventID);
 		}
 	}
