@@ -521,8 +521,8 @@ public class EventV2Manager : MonoBehaviour
         ProtoExpression.CheckArgCount("getEventIsRewarding", args, "eventId");
         string eventID = args[0] as string;
 
-        // Dereferences Instance without a null check, unlike the other wrappers.
-        EventTypeV2Manager manager = Instance.GetEventManager(eventID);
+        // Goes through the static lookup, which returns null when no Instance exists.
+        EventTypeV2Manager manager = GetEventManagerStatic(eventID);
         if (null != manager)
         {
             WeeklyChallengeEventV2Manager weeklyChallengeEventManager = manager as WeeklyChallengeEventV2Manager;
