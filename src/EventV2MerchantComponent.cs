@@ -221,8 +221,9 @@ public class EventV2MerchantComponent : MerchantManagerComponent
 		{
 			return;
 		}
-		foreach (MerchantOffer offer in _merchantOffers)
+		for (int i = 0; i < _merchantOffers.Count; i++)
 		{
+			MerchantOffer offer = _merchantOffers[i];
 			// refresh the timer if it has expired
 			if (offer.dismissTime - SVTime.CurrentUnix() <= 0)
 			{
@@ -340,7 +341,9 @@ public class EventV2MerchantComponent : MerchantManagerComponent
 		}
 
 		MerchantOffer offer = GetNewOffer(oldOfferIndex);
-		// Assumes GetNewOffer found an offer; a null one throws here.
+		// When GetNewOffer finds no offer the slot is left as it is.
+		if (offer == null)
+			return null;
 		offer.index = oldOfferIndex;
 
 		offer.state = isActiveImmediately ? string.Empty : WAIT_STATE;
