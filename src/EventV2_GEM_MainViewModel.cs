@@ -69,6 +69,9 @@ public class EventV2_GEM_MainViewModel : ViewModelBase, ITabController {
 			return;
 		}
 		_eventContext = models[0] as IEventTypeV2Context;
+		if(uiTabs == null){
+			return;
+		}
 
 		//Disable all of the selected tabs
 		for(int i=0;i<uiTabs.Length;i++){
