@@ -42,8 +42,8 @@ public abstract class EventV2_MOTDViewModel<ContextType> : ViewModelBase, IMotdD
 				ContextType newContext = EventV2Manager.GetEventContextStatic(_MotdData.cardDataProtoId) as ContextType;
 
                 //We want to make sure to not reinitialize the viewModel since that can reset the event's animation in the ArtSchedule
-				if(!_isMotdInitialized){
-					// This throws if no context of ContextType exists for the card's proto ID.
+				if(!_isMotdInitialized && newContext != null){
+					// Skipped if no context of ContextType exists for the card's proto ID.
 					Initialize(null, new object[]{newContext.ID});
 					MotdInitialize();
 					_isMotdInitialized = true;
