@@ -70,9 +70,9 @@ public class EventV2_OfferSlotViewModel : ViewModelBase
     //virtual to be overriden in child class, instead of having huge switch statements
     protected virtual void OnResourceChanged(string inventory, string item, int amount, int delta, bool updateHud = true)
 	{
-        // Only changes to the offer's own item in the "currency" inventory matter here; _offer is
-        // dereferenced without a null check, so this handler assumes Initialize succeeded.
-        if (inventory != "currency" || _offer.itemId == null || item != _offer.itemId)
+        // Only changes to the offer's own item in the "currency" inventory matter here; with no
+        // offer there is nothing to refresh.
+        if (inventory != "currency" || _offer == null || _offer.itemId == null || item != _offer.itemId)
         {
             return;
         }
