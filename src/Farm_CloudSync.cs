@@ -448,7 +448,7 @@ public class Farm2CloudSyncPlayerIdConflictV2 : Farm2CloudSyncPlayerIdConflict
                 }
 
                 // The chosen blob is applied only after the connect action reports success; if it
-                // fails or is missing, the callback is never completed here.
+                // fails or is missing, the sync completes with NoActionTaken.
                 if (_connectAction != null)
                 {
                     System.Action<bool> actionResponse = (bool success) => {
@@ -470,8 +470,16 @@ public class Farm2CloudSyncPlayerIdConflictV2 : Farm2CloudSyncPlayerIdConflict
                                 OperationComplete(callback, SyncResult.Downloaded);
                             }
                         }
+                        else
+                        {
+                            OperationComplete(callback, SyncResult.NoActionTaken);
+                        }
                     };
                     _connectAction(actionResponse);
+                }
+                else
+                {
+                    OperationComplete(callback, SyncResult.NoActionTaken);
                 }
             },
             _snid
