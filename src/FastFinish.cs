@@ -130,7 +130,8 @@ public class FastFinish : SVFastFinish, ICustomUpdate, IUpdateable
         _pollutedLayer = LayerMask.NameToLayer("Polluted");
         // Start runs after any SetupPick call made in the same frame, so a PickTargetOverride set
         // in the editor replaces the anchor that SetupPick chose.
-        _anchor = PickTargetOverride;        
+        if (PickTargetOverride != null)
+            _anchor = PickTargetOverride;
         RegisterForUpdate();
     }
 
@@ -232,12 +233,12 @@ public class FastFinish : SVFastFinish, ICustomUpdate, IUpdateable
         }
 
         // Values separated by ';' become the coefficients; for example "1;0.5;2;3" gives {1, 0.5,
-        // 2, 3}. float.Parse here uses the current culture and throws on a value that does not
+        // 2, 3}. float.Parse here uses the invariant culture and throws on a value that does not
         // parse.
         if (speedupCurve != null)
         {
             string[] coefficientsStr = speedupCurve.stringValue.Split(separators);
-            _speedupCostCurveCoefficients = Array.ConvertAll(coefficientsStr, float.Parse);
+            _speedupCostCurveCoefficients = Array.ConvertAll(coefficientsStr, s => float.Parse(s, System.Globalization.CultureInfo.InvariantCulture));
         }
     }
 
