@@ -157,8 +157,8 @@ public class FauxLeaderboard : PeriodicLeaderboard
 		}
 		
 		// playerIndex stays 0 both when the player is first and when the player is absent, so the
-		// first-place reward only fires when the player is found below first place.
-		if (playerIndex > 0)
+		// first-place reward also requires that the player was found in the list.
+		if (playerAlreadyInList && playerIndex == 0)
 		{
 			IncrementFirstPlaceLoot(CurrentLeague);
 		}
@@ -398,8 +398,8 @@ public class FauxLeaderboard : PeriodicLeaderboard
 		}
 		
 		int inmateToCatchRank = playerRank;
-		// Finds the last rival ranked at or below the player in current order who is still ahead
-		// of the player in final-estimate order.
+		// Finds the rival just ahead of the player in final-estimate order, searching that list
+		// from the player's current rank down.
 		for (int i = playerRank; i < membersByFinalEstimate.Count; i++)
 		{
 			if (membersByFinalEstimate[i] != null && membersByFinalEstimate[i] is PlayerLeaderboardMember)
@@ -409,8 +409,8 @@ public class FauxLeaderboard : PeriodicLeaderboard
 			inmateToCatchRank = i;
 		}
 		
-		// Looks the index up in _members (current order), not in the final-estimate list.
-		FauxLeaderboardMember inmateToCatch = _members[inmateToCatchRank] as FauxLeaderboardMember;
+		// Looks the index up in the final-estimate list, where it was found.
+		FauxLeaderboardMember inmateToCatch = membersByFinalEstimate[inmateToCatchRank] as FauxLeaderboardMember;
 		
 		int playerScore = GetPlayerScore(false);
 		if (inmateToCatch != null)
