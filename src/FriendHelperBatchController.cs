@@ -81,11 +81,12 @@ public class FriendHelperBatchController: MonoBehaviour
 		
 		try
 		{
+			_queuedIds.Clear();
 			SocialManager.Instance.GetGameDataForFriends(ids, () => HandleGetFriends(ids, true), () => HandleGetFriends(ids, false), true);
 			if (_busy) // will be false if legacy parsing finished syncronously
 			{
-				// When the callback already ran synchronously the queue is kept, and those ids are
-				// sent again once the cooldown ends.
+				// When the callback already ran synchronously, only ids from a failed request are
+				// back in the queue, and they are sent again once the cooldown ends.
 				_queuedIds.Clear();
 			}
 		}
@@ -93,6 +94,7 @@ public class FriendHelperBatchController: MonoBehaviour
 		{
 			// On a throw the queue is kept, so the same ids go out again after the next frame's
 			// checks.
+			_queuedIds.UnionWith(ids);
 			_busy = false;
 		}
 	}
