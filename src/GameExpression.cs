@@ -650,12 +650,14 @@ public class GameExpression : MonoBehaviour
 		return args[index];
 	}
 
+	private static readonly System.Random sharedRandom = new System.Random();
+
 	static object rand(ProtoExpressionEvalContext evalContext, object[] args)
 	{
 		ProtoExpression.CheckArgCount("rand", args, new string[] { "min", "max" });
-		// A new System.Random per call is seeded from the clock, so calls in quick succession can
-		// return the same number. Next(min, max) excludes max and throws when min > max.
-		System.Random rand = new System.Random();
+		// One shared System.Random serves every call, so quick successive calls give independent
+		// numbers. Next(min, max) excludes max and throws when min > max.
+		System.Random rand = sharedRandom;
 		int iMin = (int)args[0];
 		int iMax = (int)args[1];
 		return rand.Next(iMin, iMax);
