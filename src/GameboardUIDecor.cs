@@ -90,11 +90,14 @@ public class GameboardUIDecor : MonoBehaviour
       return; // expression is empty.
     }
 
-    // In visit mode an existing decor is only hidden, not destroyed. Leaving visit mode does not
-    // reactivate it here, because a non-null decor is never set active again below.
-    if (SVGameManager.VisitMode && (_UIDecor != null))
+    // In visit mode an existing decor is only hidden, not destroyed. Leaving visit mode
+    // reactivates it below while the setting is still enabled.
+    if (SVGameManager.VisitMode)
     {
-      _UIDecor.SetActive(false);
+      if (_UIDecor != null)
+      {
+        _UIDecor.SetActive(false);
+      }
       return;
     }
 
@@ -119,6 +122,10 @@ public class GameboardUIDecor : MonoBehaviour
         {
           _UIDecor = (GameObject)GameObject.Instantiate(this.UIPrefab);
           this.UpdateDecorTarget();
+        }
+        else
+        {
+          _UIDecor.SetActive(true);
         }
       }
       else if (_UIDecor != null)
