@@ -19,6 +19,7 @@ public class GenericCollectDialog : MonoBehaviour
   GameObject _dialogToClose;
   System.Action _onComplete;
   bool _isSetup = false;
+  bool _isClosed = false;
 
   List<GenericCollectReward> _rewardControllers;
 
@@ -75,13 +76,14 @@ public class GenericCollectDialog : MonoBehaviour
 
   // Passing the null object for dialogToClose will result in THIS object being closed
   // Passing a gameobject for dialogToClose will close the specified object instead
-  // The rewards are always created without being granted here
+  // The rewards are created with the given grantReward setting
   public void Setup(System.Action onComplete, GameObject dialogToClose = null, bool grantReward = true)
   {
     _onComplete = onComplete;
     // A null dialogToClose means this dialog's own object is closed when collection finishes.
     _dialogToClose = (dialogToClose == null) ? this.MyDialog.gameObject : dialogToClose;
     _isCollecting = false;
+    _isClosed = false;
     if (CollectLabel != null) CollectLabel.gameObject.SetActive(false);
     if (OpenLabel != null) OpenLabel.gameObject.SetActive(false);
 
@@ -137,7 +139,7 @@ public class GenericCollectDialog : MonoBehaviour
             pair.Value, // Amount of the item granted
             targetLocations[counter], // Destination
             counter * 0.2f,           // Delay
-            grantReward:false);
+            grantReward:grantReward);
 
           // Stops once maxRewards rewards are placed, keeping the index inside targetLocations.
           if (++counter >= maxRewards)
@@ -179,10 +181,11 @@ public class GenericCollectDialog : MonoBehaviour
       }
       // With an empty reward list, both checks pass at once, so the dialog moves straight to
       // collecting and then closes.
-      if (isDone)
+      if (isDone && !_isClosed)
       {
+        _isClosed = true;
         if (CollectLabel != null) CollectLabel.gameObject.SetActive(false);
-        // This is not guarded, so it repeats every frame while the object stays alive.
+        // This runs once per Setup, even while the object stays alive.
         SVUIManager.Instance.CloseDialog(_dialogToClose, addingBack: false);
 
         if (_onComplete != null)
