@@ -385,6 +385,9 @@ public class GenericCropStage : ViewModelBase, IToolInteractDelegate, IUserBlobC
     {
         SVGameManager.VisitModeChanging -= OnVisitModeChanging;
 
+        _cropBakes.Remove(this.gameObject.GetComponent<EventComponent>());
+        _cropBakes.RemoveAll(e => e == null);
+
         // OnBoostTendAll is never subscribed in the shown code; removing a handler that was not
         // added is harmless.
         BoostManager.BoostTendAll -= OnBoostTendAll;
