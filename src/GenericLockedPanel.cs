@@ -64,6 +64,7 @@ public class GenericLockedPanel : ViewModelBase
 	private bool _isFacebookOnly;
 	private int _unlockLevel;
 	private long _expireTime;
+	private bool _pushedMiniHud;
 	
 	public static event Action DialogClose;
 
@@ -110,6 +111,7 @@ public class GenericLockedPanel : ViewModelBase
 			else
 			{
 				SVGameStateManager.Instance.PushGameState(miniHudState);
+				_pushedMiniHud = true;
 			}
 		}
 
@@ -120,7 +122,7 @@ public class GenericLockedPanel : ViewModelBase
 	{
 		SVGameStateManager svGameStateManager = SVGameStateManager.Instance;
 		MiniHudState miniHudState = MiniHudState.Instance;
-		if (svGameStateManager != null && miniHudState != null)
+		if (_pushedMiniHud && svGameStateManager != null && miniHudState != null)
 		{
 			svGameStateManager.PopGameState(miniHudState);
 		}
