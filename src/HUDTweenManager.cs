@@ -30,10 +30,12 @@ public sealed class HUDTweenManager : MonoBehaviour
 	}
 
 	List<TweenAction> _actions = new List<TweenAction>(0);
+	IEnumerator _cycleTween;
 
 	/// <summary>
 	/// Instance is set in the constructor, before Awake; the type check keeps derived types from
-	/// claiming it.
+	/// claiming it. Awake sets it again for the live instance, and OnDestroy clears it only if it
+	/// still points to the destroyed instance.
 	/// </summary>
 	public HUDTweenManager()
 	{
@@ -43,9 +45,17 @@ public sealed class HUDTweenManager : MonoBehaviour
 		}
 	}
 
+	void Awake()
+	{
+		Instance = this;
+	}
+
 	void OnDestroy()
 	{
-		Instance = null;
+		if (ReferenceEquals(Instance, this))
+		{
+			Instance = null;
+		}
 	}
 
 	public void RaiseTween(HUDTweenType t, float duration, Vector2? vector = null)
@@ -65,15 +75,19 @@ public sealed class HUDTweenManager : MonoBehaviour
 		// up by the running loop.
 		if (_actions.Count == 1)
 		{
-			StartCoroutine(CycleTween());
+			StartCoroutine(_cycleTween = CycleTween());
 		}
 	}
 
 	public void ClearActions()
 	{
-		// Clearing ends the running loop once its current wait finishes; it removes a finished
-		// action that is no longer in the list.
+		// Clearing ends the running loop at once; the action it was waiting on is dropped with
+		// the rest. Only that loop stops: HUDTween's callbacks run on this object too.
 		_actions.Clear();
+		if (_cycleTween != null)
+		{
+			StopCoroutine(_cycleTween);
+		}
 	}
 
 	IEnumerator CycleTween()
