@@ -520,7 +520,7 @@ IUserBlobCallbacks2 {
 	protected void UpdateCooldownDoneLocalNotification() {
 		// long.MaxValue means no cooldown is pending, so any scheduled notification is cancelled.
 		if (_cooldownEndTimestampTimer.GetTimestamp() == long.MaxValue) {
-			LocalNotificationManager.Instance.RemoveLocalNotification(ProtoData.cooldownDoneLocalNotifKey);
+			LocalNotificationManager.Instance.RemoveLocalNotification(COOLDOWN_DONE_NOTIF_PREFIX + ProtoData.id);
 		} else {
 			string message =  ZLoc.T("App", ProtoData.cooldownDoneLocalNotifKey, null);
 			LocalNotif local = new LocalNotif(
