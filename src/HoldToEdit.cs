@@ -51,11 +51,11 @@ public class HoldToEdit : SVTouchBehavior, ICustomUpdate
 			return false;
 		}
 		
-		// A finger up counts as a started edit only if the hold was still active, so a lift before
-		// completion raises no cancel.
+		// A finger up before completion cancels the hold; after completion the hold is already
+		// cleared, so no cancel is raised.
 		if(gesture is SVFingerUpEvent)
 		{
-			Reset(_holdActive);
+			Reset(false);
 			return true;
 		}
 		
