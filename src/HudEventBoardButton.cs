@@ -48,6 +48,11 @@ public class HudEventBoardButton : ViewModelBase
 
     public void OnNewCurrentPool(EventBoardEventPool currentPool, EventBoardEventPool lastPool)
     {
+        if (EventBoardManager.Instance != null)
+        {
+            _event = EventBoardManager.Instance.CurrentEvent;
+            _pool = currentPool;
+        }
         NotifyPropertyChanged("isActive");
     }
 
