@@ -26,7 +26,8 @@ public class IAPManager : MonoBehaviour, IUserBlobCallbacks2, IUserBlobCallbacks
 
 	/// <summary>
 	/// The singleton is set in the constructor, so static helpers can reach Instance before Awake
-	/// runs. OnDestroy clears it.
+	/// runs. Awake sets it again for the live instance, and OnDestroy clears it only if it still
+	/// points to the destroyed instance.
 	/// </summary>
 	public IAPManager()
 	{
@@ -912,6 +913,7 @@ public class IAPManager : MonoBehaviour, IUserBlobCallbacks2, IUserBlobCallbacks
 
 	public void Awake()
 	{
+		Instance = this;
 		SVGameManager.Instance.RegisterComponentForUserBlob(this);
 	}
 	
@@ -934,7 +936,10 @@ public class IAPManager : MonoBehaviour, IUserBlobCallbacks2, IUserBlobCallbacks
 		}
 		SVExperimentManagerBase.OnNewExperimentOverrides -= OnExperimentsChanged;
 
-		Instance = null;
+		if (ReferenceEquals(Instance, this))
+		{
+			Instance = null;
+		}
 	}
 
 	private void OnExperimentsChanged()
