@@ -263,8 +263,8 @@ public class IAPv2Dialog : MonoBehaviour
 		_genericPages.Remove(page);
 		_specialPages.Remove(page);
 
-		// Only the IAPPage component is destroyed; its GameObject stays.
-		Destroy(page);
+		// The page's whole GameObject is destroyed, so its card leaves the grid.
+		Destroy(page.gameObject);
 	}
 	
 	private void OnPageChange(GameObject panel, GameObject page)
