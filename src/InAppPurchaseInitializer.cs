@@ -67,6 +67,7 @@ public class InAppPurchaseInitializer : MonoBehaviour
 	{
 		serviceSession = session;
 		GameMECOManager.Singleton.Initialize();
+		StartCoroutine(InitializeWithDelay(0));
 		Initialized = true;
 		/* Epic Hack: Coroutines is created in ZDKPackageManager.Awake but ZDKPackageManager.Instance needs to
 		 * be accessed before it can done so, and it only gets instantiated close to application load.
