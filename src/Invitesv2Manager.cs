@@ -372,7 +372,7 @@ public class Invitesv2Manager : MonoBehaviour, IUserBlobCallbacks2, IUserBlobCal
 		}
 		// The flag keeps a single friend-data request in flight; both the success and the failure
 		// callback clear it.
-		if (!_updatingInviterData)
+		if (!_updatingInviterData && SocialManager.Instance != null)
 		{
 			_updatingInviterData = true;
 			SocialManager.Instance.GetGameDataForFriends(new List<string>
