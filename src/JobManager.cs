@@ -110,8 +110,15 @@ public class JobManager : MonoBehaviour
                     // Run active jobs.
                     for (int i = 0; i < activeJobs.Count; ++i)
                     {
-                        activeJobs[i].RunOnSeparateThread();
-                        finishedJobs.Add(activeJobs[i]);
+                        try
+                        {
+                            activeJobs[i].RunOnSeparateThread();
+                            finishedJobs.Add(activeJobs[i]);
+                        }
+                        catch (Exception e)
+                        {
+                            Debug.LogException(e);
+                        }
                     }
                     activeJobs.Clear();
                 }
