@@ -123,8 +123,8 @@ public static class LambdaService
     {
         protected CallbackArgs(ServiceClientResult<string> result)
         {
-            this.HttpResponse = result.Response;
-            this.HttpStatus = (result.Request != null && this.HttpResponse != null) ? this.HttpResponse.Status : 0;
+            this.HttpResponse = (result != null) ? result.Response : null;
+            this.HttpStatus = (result != null && result.Request != null && this.HttpResponse != null) ? this.HttpResponse.Status : 0;
         }
 
         /// <summary>
@@ -174,7 +174,7 @@ public static class LambdaService
             // An HTTP response with an empty body still gets a container with status "1" from
             // ParseResponseContainer, so it reports MethodFail, not NetworkFail. NetworkFail needs
             // a null response or a null container.
-            this.Result = (result.Response == null || rc == null) ? Result.NetworkFail :
+            this.Result = (this.HttpResponse == null || rc == null) ? Result.NetworkFail :
                           (rc.StatusCode != "0") ? Result.MethodFail : Result.Success;
 
             this.HttpStatus = (this.HttpResponse != null) ? this.HttpResponse.Status : 0;
@@ -326,7 +326,7 @@ public static class LambdaService
         headers.Add("player-id", userSession != null ? userSession.PlayerId : LocalPlayerId);
         headers.Add("Client-Id", ((int)WellezoConstants.ClientId).ToString());
         headers.Add("Eos-Environment", WellezoConstants.EosEnvironment);
-        headers.Add("Eos-Attributes", EosManager.Instance.GetAttributesAsHeaderPayload());
+        headers.Add("Eos-Attributes", EosManager.Instance != null ? EosManager.Instance.GetAttributesAsHeaderPayload() : null);
 
         try 
         {
