@@ -373,8 +373,8 @@ public class LeaderboardEventV2Manager : EventTypeV2Manager
             // Iterate over the stages that have not ended yet and find the earliest startTime
             foreach (ProtoLeaderboard stage in MyData.leaderboards)
             {
-                // Unlike the other loops, this one assumes no leaderboard entry is null.
-                if (endTime <= stage.endTime.EvaluateOrDefault(0L))
+                // Like the other loops, this one skips null leaderboard entries.
+                if (stage != null && endTime <= stage.endTime.EvaluateOrDefault(0L))
                 {
                     nextStageStartTime = stage.startTime.EvaluateOrDefault(-1);
 
