@@ -33,8 +33,8 @@ public class LeaderboardEventV2StatsManager : EventV2StatsManager
                 break;
 
             case "notrophy":
-                // "notrophy" returns the attempted-events count, not GetNoTrophyMedalsEarned.
-                medalsEarned = GetOfferEventsAttempted();
+                // "notrophy" returns the no-trophy medal count from GetNoTrophyMedalsEarned.
+                medalsEarned = GetNoTrophyMedalsEarned();
                 break;
 
             default:
