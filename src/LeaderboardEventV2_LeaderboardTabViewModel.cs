@@ -33,7 +33,8 @@ public class LeaderboardEventV2_LeaderboardTabViewModel : ViewModelBase
         this.stage = this._eventContext.CurrentStageData;
         // Cached leaderboard data is expired on open so the stage refetches instead of showing
         // standings from an earlier visit.
-        this.stage.ExpireCachedData();
+        if (this.stage != null)
+          this.stage.ExpireCachedData();
       }
       this.UpdateCachedMembers(true);
     }
