@@ -165,9 +165,10 @@ public class LeaderboardEventV2_RewardDialogViewModel : ViewModelBase, IHardware
   {
     get
     {
-      // Skips the null checks of potentialRewards and throws if the loot table or LootTableManager
-      // is missing.
-      Dictionary<string, int> potentialRewards = LootTableManager.Instance.GetPotentialRewards(new LootArgs(this.getRewardLootTable.id), (Battle) null);
+      // Uses potentialRewards, which is null if the loot table or LootTableManager is missing.
+      Dictionary<string, int> potentialRewards = this.potentialRewards;
+      if (potentialRewards == null)
+        return new string[0];
       string[] strArray = new string[potentialRewards.Count];
       int num = 0;
       foreach (KeyValuePair<string, int> keyValuePair in potentialRewards)
@@ -176,16 +177,15 @@ public class LeaderboardEventV2_RewardDialogViewModel : ViewModelBase, IHardware
         if (dataByTypeAndId1 != null)
         {
           strArray[num++] = dataByTypeAndId1.visualUI;
-          // break ends the loop after the first resolved entry, so only one slot gets filled; any
-          // later slots stay null. An entry with neither proto gets an empty string and the loop
-          // goes on.
-          break;
+          // continue moves on after a resolved entry, so each entry fills its own slot. An entry
+          // with neither proto gets an empty string and the loop goes on.
+          continue;
         }
         IProtoItem dataByTypeAndId2 = SVProtoDatabase.GetDataByTypeAndId<IProtoItem>(keyValuePair.Key);
         if (dataByTypeAndId2 != null)
         {
           strArray[num++] = dataByTypeAndId2.icon;
-          break;
+          continue;
         }
         strArray[num++] = string.Empty;
       }
@@ -238,8 +238,11 @@ public class LeaderboardEventV2_RewardDialogViewModel : ViewModelBase, IHardware
   {
     get
     {
-      // Throws when there is no reward loot table, unlike rewardName.
-      return this.getRewardLootTable.GetItemDescription(new Dictionary<string, object>() { { "heroName", (object) this.getRewardName() } });
+      // Empty when there is no reward loot table, like rewardName.
+      ProtoLootTable rewardLootTable = this.getRewardLootTable;
+      if (rewardLootTable == null)
+        return string.Empty;
+      return rewardLootTable.GetItemDescription(new Dictionary<string, object>() { { "heroName", (object) this.getRewardName() } });
     }
   }
 
