@@ -72,7 +72,7 @@ namespace Legacy.Wellezo.Zdk.GuildsModelV2
 		var dict = new Dictionary<string, object>();
 
 		if (AppId != null)
-		  dict["appid"] = AppId;
+		  dict["appId"] = AppId;
 		if (RequireUniqueGuildNames != null)
 		  dict["requireUniqueGuildNames"] = RequireUniqueGuildNames.Value;
 		if (UserGuildRules != null)
