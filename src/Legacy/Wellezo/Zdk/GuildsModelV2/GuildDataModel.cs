@@ -68,16 +68,17 @@ namespace Legacy.Wellezo.Zdk.GuildsModelV2
 	   {
 	   	 BlobSaveDictionary blobSaveDictionary = new BlobSaveDictionary();
 
-		 // Currencies and Meta are not null-checked here, unlike Attributes, so both must be
-		 // loaded before saving.
-		 blobSaveDictionary.Add("currencies", new BlobSaveDictionary(Currencies.GetEnumerator(), true));
+		 // Currencies and Meta are null-checked here, like Attributes, and skipped when absent.
+		 if(Currencies != null)
+		 	blobSaveDictionary.Add("currencies", new BlobSaveDictionary(Currencies.GetEnumerator(), true));
 
 		 // Null numbers are written as 0 and null strings as empty, so a saved and reloaded club
 		 // cannot tell absent from zero.
 		 blobSaveDictionary.Add("lastFeatured", LastFeatured != null ? LastFeatured.Value : 0L);
 		 blobSaveDictionary.Add("lastUpdated", LastUpdated != null ? LastUpdated.Value : 0L);
 		 blobSaveDictionary.Add("guildId", GuildId != null ? GuildId : string.Empty);
-		 blobSaveDictionary.Add("meta", new BlobSaveDictionary(Meta.GetEnumerator(), true));
+		 if(Meta != null)
+		 	blobSaveDictionary.Add("meta", new BlobSaveDictionary(Meta.GetEnumerator(), true));
 
 		 blobSaveDictionary.Add("memberCount", MemberCount != null ? MemberCount.Value : 0 );
 		 blobSaveDictionary.Add("level", Level != null ? Level.Value : 0 );
