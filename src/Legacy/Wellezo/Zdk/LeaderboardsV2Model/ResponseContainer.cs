@@ -331,7 +331,7 @@ namespace Legacy.Wellezo.Zdk.LeaderboardsV2Model
                         var nested = pair.Value as Dictionary<string, object>;
                         if (nested != null)
                         {
-                            Cardinality = nested.GetOrDefault("card", 0);
+                            Cardinality = nested.GetOrDefault("card", 0L);
                             Bucket = nested.GetOrDefault<string>("bucket", null);
                         }
                     }
