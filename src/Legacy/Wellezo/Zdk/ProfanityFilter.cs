@@ -52,9 +52,9 @@ namespace Legacy.Wellezo.Zdk {
     #region isProfaneID
     public static void IsProfaneID(string id, Action<IsProfaneIDResponse> callback, string languageCodes = null) {
       // languageCodes is added only when non-null. An empty string still adds an empty parameter.
-      string pathAndQuery = "isProfaneID?id=" + id;
+      string pathAndQuery = "isProfaneID?id=" + Uri.EscapeDataString(id);
       if (null != languageCodes)
-        pathAndQuery += "&languageCodes=" + languageCodes;
+        pathAndQuery += "&languageCodes=" + Uri.EscapeDataString(languageCodes);
       // The callback is always invoked with a parsed response, including the no-session case.
       ServiceCall("get", pathAndQuery, null, request => {
         IsProfaneIDResponse response = new IsProfaneIDResponse();
