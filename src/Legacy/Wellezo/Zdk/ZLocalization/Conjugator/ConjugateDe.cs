@@ -39,7 +39,7 @@ namespace Legacy.Wellezo.Zdk.ZLocalization.Conjugator
                 {"von", "vom"},
                 {"bei", "beim"}
             }},
-            {"den", new Dictionary<string, object> {
+            {"dem", new Dictionary<string, object> {
                 {"an", "am"},
                 {"bei", "beim"},
                 {"in", "im"},
