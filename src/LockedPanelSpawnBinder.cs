@@ -29,7 +29,7 @@ public class LockedPanelSpawnBinder : ViewModelBinder
             // The first bound property may resolve to a V2 event context, whose id prefixes the
             // localization keys, for example "abc_Event_Title".
             _context = Invoke(hostViewModel, bindProperties[0].property) as IEventTypeV2Context;
-            if (_context != null)
+            if (_context != null && _context.ProtoEventV2 != null)
             {
                 propertyPrefix = _context.ProtoEventV2.id + "_";
             }
