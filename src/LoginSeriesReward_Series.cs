@@ -289,9 +289,8 @@ public class LoginSeriesReward_Series : IDisposable
         // its date window.
         foreach(var dateData in data.Dates)
         {
-            // Reads reward.iapId before the null check on the next lines, so every date needs a
-            // non-null reward here.
-            var hasIAP = !string.IsNullOrEmpty(dateData.reward.iapId);
+            // A date without a reward record counts as having no IAP id.
+            var hasIAP = dateData.reward != null && !string.IsNullOrEmpty(dateData.reward.iapId);
             if (hasIAP
                 && dateIdsRewarded.ContainsKey(dateData.id))
             {
@@ -388,8 +387,9 @@ public class LoginSeriesReward_Series : IDisposable
             foreach(var dateData in data.Dates)
             {
                 dateData.UpdateState();
-                var hasIAP = !string.IsNullOrEmpty(dateData.reward.iapId);
+                var hasIAP = dateData.reward != null && !string.IsNullOrEmpty(dateData.reward.iapId);
                 if (dateData.state == ProtoLoginSeriesReward_Date.State.Active 
+                    && dateData.reward != null
                     && dateData.reward.type == ProtoLoginSeriesReward_Reward.Type.ITEM
                     && !hasIAP)
                 {
