@@ -217,7 +217,7 @@ public class MFSDialog : MonoBehaviour, ISVStreamingScrollPanel
 			this.SendButton.isEnabled = false;
 			this.SelectButton.isEnabled = false;
 		}
-		else if (WellezoMiSocial.isLoadingFriends.ContainsKey(ZDKSNID.Facebook) && !WellezoMiSocial.isLoadingFriends[ZDKSNID.Facebook] && !SocialManager.IsRetrievingFriendBlobs && SocialManager.Instance != null && SocialManager.Instance.ReceivedInvitableFriends)
+		else if ((!WellezoMiSocial.isLoadingFriends.ContainsKey(ZDKSNID.Facebook) || !WellezoMiSocial.isLoadingFriends[ZDKSNID.Facebook]) && !SocialManager.IsRetrievingFriendBlobs && SocialManager.Instance != null && SocialManager.Instance.ReceivedInvitableFriends)
 		{
 			SVEngineNotifications.FriendsDataUpdated -= new SVEngineNotifications.FriendsDataUpdatedHandler(this.OnFriendsDataUpdated);
 			SVEngineNotifications.InvitableFriendsDataUpdated -= new Action(this.OnFriendsDataUpdated);
@@ -382,6 +382,8 @@ public class MFSDialog : MonoBehaviour, ISVStreamingScrollPanel
 			if (this._firstFetch)
 			{
 				this.SetAllCellsSelected(true);
+				this.AllSelected = true;
+				this.AnySelected = true;
 				this._firstFetch = false;
 			}
 			List<Friend> rangeSafe = this._friendsToShow.GetRangeSafe(fetchOffset, fetchLimit);
@@ -473,7 +475,7 @@ public class MFSDialog : MonoBehaviour, ISVStreamingScrollPanel
 			{
 				flag = this._defaultState;
 			}
-			if (!(!flag))
+			if (!(!flag) && SocialManager.Instance.IsFriendRequestOutdated(friend.ZID, this._requestType))
 			{
 				if (!(friend.PlayerID == SVGameManager.PlayerID.ToStringInvariant()))
 				{
