@@ -234,12 +234,21 @@ public sealed class MarketController : MonoBehaviour {
 				}
 				
 				// This re-enables switching, which OnMarketBuy turned off. It runs on both success
-				// and cancel, but not if an earlier step threw.
+				// and cancel; if an earlier step threw, the catch below does it.
 				_placementController.SwitchEntityEnabled = true;
 			}
 		}
-		catch (Exception)
+		catch (Exception e)
 		{
+			Debug.LogException(e);
+			if (_placementController != null)
+			{
+				_placementController.SwitchEntityEnabled = true;
+			}
+			if (_pendingItem != null)
+			{
+				CancelPendingItem();
+			}
 		}
 	}
 
