@@ -162,7 +162,7 @@ public class MarketItemProrates
 				//too early, lets not bother
 				break;
 			}
-			else if (nowTime > prorate.timeStart)
+			else if (nowTime >= prorate.timeStart)
 			{
 				if (prorate.timeEnd >= 0)
 				{
@@ -278,6 +278,14 @@ public class MarketProrateManager : MonoBehaviour, IUserBlobCallbacks2
 
 		try
 		{
+			if (_prorates != null)
+			{
+				foreach (MarketItemProrates oldProrates in _prorates.Values)
+				{
+					oldProrates.prorates.Clear();
+					oldProrates.refresh();
+				}
+			}
 			_prorates = new Dictionary<string, MarketItemProrates>();
 
 			lastSettingsValue = newSettingsValue;
