@@ -113,6 +113,9 @@ public class MerchantBehavior : SVTouchBehavior, IPollutableCallbacks
 		if (gesture is SVTapEvent) {
 			// Tapping before the unlock level opens the locked panel instead of the shop; any tap
 			// is consumed, while other gestures pass through.
+			if (_data == null) {
+				return true;
+			}
 			if (SVLevelManager.Instance.Level >= _data.levelUnlock) {
 				PopMerchantDialog();	
 			} else {
