@@ -63,7 +63,7 @@ public class MeshAtlas: MonoBehaviour
             // Atlas pixels count from the top while UVs count from the bottom, hence height minus
             // sprite bottom edge.
             int offsetY = (atlas.texture.height - (spriteData.y + spriteData.height));
-            int offsetX = (atlas.texture.width - spriteData.x);
+            int offsetX = spriteData.x;
         
             int pixelWidth = spriteData.width;
             int pixelHeight = spriteData.height;
