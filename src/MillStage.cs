@@ -899,7 +899,7 @@ public class MillStage : ViewModelBase, IToolInteractDelegate, ICustomUpdate, IU
 
 	public bool IsLevelUnlock()
 	{
-		return ((SVLevelManager.Instance != null) && (SVLevelManager.Instance.Level > UnlockLevel));
+		return ((SVLevelManager.Instance != null) && (SVLevelManager.Instance.Level >= UnlockLevel));
 	}
 	
 	// StateMachine Harvestable
