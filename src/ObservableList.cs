@@ -37,7 +37,7 @@ public class ObservableList<T> : List<T>, INotifyPropertyChanged
 	}
 	
 	/// <summary>
-	/// Every mutation raises PropertyChanged with null args, so binders that check e.PropertyName
+	/// Every mutation raises PropertyChanged with a null property name, so binders that check e.PropertyName
 	/// will ignore it.
 	/// </summary>
 	new public void RemoveRange(int index, int count)
@@ -97,7 +97,7 @@ public class ObservableList<T> : List<T>, INotifyPropertyChanged
 		// Copied to a local so a handler removed between the check and the call cannot cause a
 		// null call.
 		if (handler != null)
-			handler(this, null);
+			handler(this, new PropertyChangedEventArgs(null));
 	}
 	
 	#endregion
