@@ -9,6 +9,8 @@ public class OpenQuestLog : SVProtoActionController
     string            questId;
     bool              showArrow;
     GameObject        questLogDialog;
+    bool              opening;
+    bool              pendingOpen;
 
     public OpenQuestLog(SVProtoAction data) : base(data)
     {
@@ -29,7 +31,15 @@ public class OpenQuestLog : SVProtoActionController
         // during OpenDialogByName.
         QuestLog.OnQuestLogOpen += QuestLogOpenHandler;
 
+        pendingOpen = false;
+        opening = true;
         questLogDialog = SVUIManager.Instance.OpenDialogByName("QuestLog");
+        opening = false;
+        if (pendingOpen)
+        {
+            pendingOpen = false;
+            QuestLogOpenHandler(questId);
+        }
         
         // Completes at once. The arrow, if any, is placed later from the open event.
         _isComplete = true;
@@ -41,6 +51,12 @@ public class OpenQuestLog : SVProtoActionController
     /// </summary>
     private void QuestLogOpenHandler(string defaultQuestId)
     {
+        if (opening)
+        {
+            pendingOpen = true;
+            return;
+        }
+
         if (showArrow && questLogDialog != null)
         {
             QuestLogCell[] cells = questLogDialog.GetComponentsInChildren<QuestLogCell>();
