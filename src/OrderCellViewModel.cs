@@ -50,7 +50,9 @@ public class OrderCellViewModel : ViewModelBase
 		_model.SelectionChangedHandler += HandleSelectionChanged;
 
 		// These static events fire for all boards; the handlers filter by board id and index.
+		AbstractOrderboard.OrderSkipped -= HandleOrderSkipped;
 		AbstractOrderboard.OrderSkipped += HandleOrderSkipped;
+		Orderboard.OrdersAdjusted -= HandleOrdersAdjusted;
 		Orderboard.OrdersAdjusted += HandleOrdersAdjusted;
 
 		base.Initialize(parent, models);
