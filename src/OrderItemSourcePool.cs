@@ -28,9 +28,14 @@ public class OrderItemSourcePool
 
     public void AddItemSource(ProtoOrderItemSource source)
     {
-        // Weight is re-evaluated on every add, so the expression is evaluated again each time a
-        // pool is cloned or bucketed.
+        // Weight is re-evaluated on every add, so a clone starts again from the expression's
+        // weight. Bucketing keeps the current weight.
         source.runtimeChooseWeight = source.chooseWeight.EvaluateOrDefault(0);
+        AddWithCurrentWeight(source);
+    }
+
+    private void AddWithCurrentWeight(ProtoOrderItemSource source)
+    {
         if (_itemPool.ContainsKey(source.itemId))
         {
             // Re-adding the same id replaces the entry. Its old weight is removed from the cached
@@ -130,7 +135,7 @@ public class OrderItemSourcePool
                 bucketedResults.Add(bucketName, new OrderItemSourcePool());
             }
 
-            bucketedResults[bucketName].AddItemSource(source);
+            bucketedResults[bucketName].AddWithCurrentWeight(source);
         }
 
         return bucketedResults;
