@@ -464,7 +464,7 @@ public class Orderboard : AbstractOrderboard
 	public void ApplyRandomOrderRecipient(Order order)
 	{
 		// Apply orderRecipientId by determining if any of the possibleRecipients are unlocked. Choose one from list if so
-		if (order != null)
+		if (order != null && _orderboardData.possibleRecipients != null)
 		{
 			ProtoOrderRecipient[] eligibleRecipients = _orderboardData.possibleRecipients.Where(x => x.unlockExpression.EvaluateOrDefault(true)).ToArray();				
 			if (eligibleRecipients.Length > 0)
