@@ -212,7 +212,7 @@ public class OrderboardViewModel : ViewModelBase
 	{
 		if (orderboardId == OrderboardId && index >= 0)
 		{
-			if (index < _currentOrderModels.Count)
+			if (_currentOrderModels != null && index < _currentOrderModels.Count)
 			{
 				OrderModel model = _currentOrderModels[index];
 				if (model != null)
