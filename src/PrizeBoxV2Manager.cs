@@ -12,6 +12,7 @@ public class PrizeBoxV2Manager : MonoBehaviour, IUserBlobCallbacks2
 
 	private List<PrizeBoxV2Info> _queuedPrizeBoxes;
 	private Dictionary<string, int> _queuedPrizeInventory;
+	private HashSet<PrizeBoxV2Info> _dialogQueuedBoxes = new HashSet<PrizeBoxV2Info>();
 	/// <summary>
 	/// Incremented for every call, so ids are unique only for this instance's lifetime.
 	/// </summary>
@@ -43,7 +44,7 @@ public class PrizeBoxV2Manager : MonoBehaviour, IUserBlobCallbacks2
 			// unpausing, so queue any queued dialogs
 			if (originalValue && !_pauseDialogs)
 			{
-				foreach (PrizeBoxV2Info queuedPB in _queuedPrizeBoxes)
+				foreach (PrizeBoxV2Info queuedPB in new List<PrizeBoxV2Info>(_queuedPrizeBoxes))
 				{
 					if (queuedPB == null || queuedPB.PrizeBox == null)
 					{
@@ -308,13 +309,14 @@ public class PrizeBoxV2Manager : MonoBehaviour, IUserBlobCallbacks2
 
 	private void QueueDialog(PrizeBoxV2Info prizeBox)
 	{
-		if (prizeBox == null || prizeBox.PrizeBox == null)
+		if (prizeBox == null || prizeBox.PrizeBox == null || !_dialogQueuedBoxes.Add(prizeBox))
 		{
 			return;
 		}
 		
 		// Prizes are granted only when the dialog closes, or at once when no dialog can be shown.
 		QueueOrOpenDialog(prizeBox, () => {
+			_dialogQueuedBoxes.Remove(prizeBox);
 			GrantPrizes(prizeBox);
 		});
 	}
@@ -463,5 +465,6 @@ public class PrizeBoxV2Manager : MonoBehaviour, IUserBlobCallbacks2
 			_queuedPrizeBoxes.Add(info);
 			QueueDialog(info);
 		}
+		ClearAndUpdatePrizeInventory();
 	}
 }
