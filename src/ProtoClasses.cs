@@ -122,7 +122,7 @@ public class ProtoCritterHabitat : ProtoData, IProtoItem, IProtoMultiStageBuildi
 			foreach (var critterId in feed.CritterWeights.Keys)
 			{
 				var critter = SVProtoDatabase.GetDataByTypeAndId<ProtoCritter>(critterId);
-				if (critter.habitatLevelRequired == level)
+				if (critter != null && critter.habitatLevelRequired == level)
 				{
 					return critter;
 				}
@@ -256,8 +256,10 @@ public class ProtoCritter : ProtoData
 		foreach (KeyValuePair<string, ProtoCritterHabitatFeed> current in habitat.feeds)
 		{
 			// Share of this critter in each feed's total, e.g. weight 3 out of a total of 12 gives
-			// 0.25. A feed without this critter throws KeyNotFoundException, and a zero total
+			// 0.25. A feed without this critter is skipped, and a zero total
 			// gives NaN or infinity.
+			if (!current.Value.CritterWeights.ContainsKey(this.id))
+				continue;
 			float num2 = current.Value.CritterWeights[this.id] / current.Value.getTotalWeights();
 			// Strictly greater, so on a tie the first feed enumerated wins, and null is returned
 			// when every share is zero.
