@@ -79,7 +79,7 @@ public class ProtoLandExpansion : ProtoData
     {
         // Critter habitat plots take their costs from the habitat whose id is hero, and the
         // aSymPart amounts are not used.
-        if (dc_plotContains.Contains("CritterHabitat"))
+        if (dc_plotContains != null && dc_plotContains.Contains("CritterHabitat"))
         {
             var critterHabitat = SVProtoDatabase.GetDataByTypeAndId<ProtoCritterHabitat>(hero);
             return critterHabitat.expansionCosts.ToArray();
