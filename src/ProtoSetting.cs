@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using ProtoBuf;
 using UnityEngine;
 
@@ -81,9 +82,9 @@ public class ProtoSetting
         float result = 0;
         if (d != null)
         {
-            // float.TryParse follows the current culture, so "1.5" may fail to parse where the
-            // decimal separator is a comma.
-            if (!float.TryParse(d.stringValue, out result))
+            // float.TryParse uses the invariant culture, so "1.5" parses the same on every
+            // device locale.
+            if (!float.TryParse(d.stringValue, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out result))
             {
                 // check override to see if proper value is defined there
                 if (d.isOverridden)
@@ -96,7 +97,7 @@ public class ProtoSetting
                             d.id,
                             d.stringValue));
 
-                    if (!float.TryParse(d.originalStringValue, out result))
+                    if (!float.TryParse(d.originalStringValue, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out result))
                     {
                         SVDebugLog.SplunkLogSampled(
                             "ProtoSetting: float parse failure! ProtoDB has an invalid setting and override.",
