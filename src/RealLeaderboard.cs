@@ -137,6 +137,7 @@ public class RealLeaderboard : PeriodicLeaderboard, IDisposable, IRecommendedFri
 			{
 				leaderboardObject.ExpireCachedData();
 			}
+			OnRefreshScoresCompleted(callback, IsActive && IsInitialized && leaderboardObjectNotNull());
 			return;
 		}
 
