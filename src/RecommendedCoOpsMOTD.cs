@@ -169,6 +169,7 @@ public class RecommendedCoOpsMOTD : GenericMOTDViewModel
 					}
 					break;
 					default:
+						AllianceManager.ShowErrorResultDialog(result.ResponseCodeAsEnum);
 					break;
 				}
 			});
