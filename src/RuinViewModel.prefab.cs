@@ -43,9 +43,9 @@ public class RuinViewModel : ViewModelBase
 	
 	public bool isLevelLocked
 	{
-		// Reads _ruin directly, so it fails if Initialize rejected the models or was given a null
-		// ruin.
-		get { return SVLevelManager.Instance.Level < _ruin.levelUnlock; }
+		// Reads _ruin directly; a null ruin (rejected models or an explicit null) is treated as
+		// not locked.
+		get { return _ruin != null && SVLevelManager.Instance.Level < _ruin.levelUnlock; }
 	}
 
 	/// <summary>
