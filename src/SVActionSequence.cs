@@ -123,7 +123,8 @@ public class SVActionSequence
 	
 	protected void UpdateInternal()
 	{
-		// _index is one past the last blocking action started; actions beyond it have not begun.
+		// _index is one past the last blocking action started, or the action count when none of the
+		// remaining actions blocks; actions beyond it have not begun.
 		for (int i = 0; i < _index; ++i)
 		{
 			if (i >= _actions.Count)
@@ -164,14 +165,16 @@ public class SVActionSequence
 				action.HasStarted = true;
 			}
 
-			// If no action is blocking, _index is left unchanged and every action starts in one
-			// pass.
+			// If no remaining action is blocking, every action starts in one pass and _index
+			// covers them all.
 			if (action.Blocking)
 			{
 				_index = i + 1;
 				break;				
 			}
 		}
+		if (i >= _actions.Count)
+			_index = _actions.Count;
 		return;
 	}
 
