@@ -422,7 +422,7 @@ public class SVAssetManager : MonoBehaviour
 	{
 		foreach (LoadedBundle bundle in mLoadedBundles)
 		{ 
-			if (bundle.Filename == filename)
+			if ((bundle.Filename == filename || bundle.BundleName == filename) && (string.IsNullOrEmpty(variant) || bundle.Filename.Contains(variant)))
 			{
 				return bundle;
 			}
@@ -694,7 +694,7 @@ public class SVAssetManager : MonoBehaviour
 		string activeVariantFileName = String.Empty;
 
 		// always default to the first, which will either be the only one or the default one
-		if (variantNames.Count == 1)
+		if (variantNames.Count > 0)
 		{
 			activeVariantFileName = variantNames[0];
 		}
@@ -1253,6 +1253,7 @@ public class SVAssetManager : MonoBehaviour
 					//Strictly we should double check if failure was due to anything other than
 					//Writability, presumably no need to give people what is likely to be an error
 					//Report that they already have latest content in that case.
+					callback(DownloadResult.AlreadyHaveLatestContent);
 					return;
 				}
 				
@@ -1355,7 +1356,7 @@ public class SVAssetManager : MonoBehaviour
 		string localPath = Path.Combine(cachePath, fileName);
 
 		// dont download it if its already there, and we don't force a re-download on the bundle
-		if (File.Exists(localPath))
+		if (File.Exists(localPath) && decompress)
 		{
 			return;
 		}
@@ -1369,7 +1370,7 @@ public class SVAssetManager : MonoBehaviour
 
 			// local files, used for symlinking & invariant builds
 			CopyFileFromStreamingAssetsIfNecessary(fileName, (localSuccess) => {
-				if (localSuccess)
+				if (localSuccess && decompress)
 				{
 					SVDebugLog.SplunkLog("downloaded " + remoteUri + " source: streamingAssets", "new_dlc_tracking", string.Empty, false);
 
