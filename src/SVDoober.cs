@@ -213,7 +213,7 @@ public class SVDoober : MonoBehaviour
 			this._anchor = this._sprite.cachedTransform;
 		}
 		// Scales the longer side to size and keeps the aspect ratio; e.g. 40x20 with size 30 gives
-		// 30x15. Only a copy is changed.
+		// 30x15. The result is applied to the sprite.
 		if (this.EnableDooberSize || this.customSize != 0f)
 		{
 			float size = (this.customSize != 0f) ? this.customSize : SVUIManager.Instance.DooberSize;
@@ -228,6 +228,7 @@ public class SVDoober : MonoBehaviour
 				localScale.x *= size / localScale.y;
 				localScale.y = size;
 			}
+			this._sprite.cachedTransform.localScale = localScale;
 		}
 		// Registered only after the checks above, so removed pickups never join ProximityCollect.
 		SVDoober._activeDoobers.Add(this);
