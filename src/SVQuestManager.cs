@@ -464,6 +464,7 @@ public sealed class SVQuestManager : MonoBehaviour, IUserBlobCallbacks2
 		}
 
 		quest.isDynamic = true;
+		ClearQueuedDialogs(quest);
 		_dynamicQuests.Add(quest);
 		_questData.Add(quest.id, quest);
 		// New dynamic quests are queued for the polling list and also marked dirty, so they are
@@ -709,6 +710,7 @@ public sealed class SVQuestManager : MonoBehaviour, IUserBlobCallbacks2
 		{
 			task.runtimeProgress = 0;
 		}
+		ClearQueuedDialogs(quest);
 		_questsToStartProcessing.Add(quest);
 		SVGameManager.RequestSaveUserBlob();
 	}
@@ -929,9 +931,11 @@ public sealed class SVQuestManager : MonoBehaviour, IUserBlobCallbacks2
 			{
 				ProtoQuest childQuest = Instance.GetQuest(childQuestId);
 				// Child quests are completed with rewards. Ones that are not Active are skipped by
-				// the guard at the top; a child id that does not resolve to a quest would be
-				// passed as null.
-				CompleteQuest(childQuest, true);
+				// the guard at the top; a child id that does not resolve to a quest is skipped.
+				if (childQuest != null)
+				{
+					CompleteQuest(childQuest, true);
+				}
 			}
 		}
 		if( quest.isTimedQuest() )
@@ -1331,7 +1335,7 @@ public sealed class SVQuestManager : MonoBehaviour, IUserBlobCallbacks2
 						AddAlert(quest, NEW_QUEST_ALERT_CATEGORY);
 						SVEngineNotifications.RaiseQuestVisible(quest.id, true);
 					}
-					else if (quest.visibleTime == 0 && quest.runtimeState != ProtoQuestState.Idle)
+					else if (quest.visibleTime == 0)
 					{
 						SetState(quest, ProtoQuestState.Idle);
 						AddAlert(quest, NEW_QUEST_ALERT_CATEGORY);
@@ -1739,10 +1743,19 @@ public sealed class SVQuestManager : MonoBehaviour, IUserBlobCallbacks2
 		}		
 	}
 
+	private void ClearQueuedDialogs(ProtoQuest quest)
+	{
+		foreach (SVQuestDialogType dialogType in Enum.GetValues(typeof(SVQuestDialogType)))
+		{
+			_queued.Remove(quest.id + WellezoConvert.ToStringInvariant(dialogType));
+		}
+	}
+
 	private void QueueDialog(ProtoQuest quest, SVSpecialEventPriority priority, SVQuestDialogType questDialogType)
 	{
 		// The key joins the quest id and the dialog type, so each dialog type is queued once per
-		// quest. Keys are never cleared from this set, so a repeat of the same pair is ignored.
+		// quest. Keys are cleared when the quest is reset or re-added; until then a repeat of the
+		// same pair is ignored.
 		string id = quest.id + WellezoConvert.ToStringInvariant(questDialogType);
 		if(_queued.Contains(id))
 		{
