@@ -244,6 +244,7 @@ public sealed class SVSpecialEventManager : MonoBehaviour, IGestureListener
 
     private void UIFrozenCallback(bool frozen)
     {
+        this._frozen = frozen;
         if (!frozen)
         {
             // Unfreezing triggers one extra pump on the next frame, without waiting for the
