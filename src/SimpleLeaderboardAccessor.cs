@@ -177,6 +177,7 @@ public class SimpleLeaderboardAccessor : IDisposable
 		{
 			_expectedCompetitors.Clear();
 		}
+		_scores = null;
 
 		AddExpectedCompetitor(playerId);
 		
