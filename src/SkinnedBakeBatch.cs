@@ -204,6 +204,7 @@ public class SkinnedBakeBatch : MonoBehaviour
             // Based on the logic in Disable(), if there is no record for this renderer,
             // it means it never needed to be uncombined in the first place, but now we need to treat it like
             // it does so that Reenable() can work.
+            _disabledRenderers.Remove(renderer);
             Add(renderer);
             return;
         }
