@@ -32,6 +32,10 @@ public class SnappedPanelDragController : MonoBehaviour
 		if (_transforms.Count > maxObjects)
 		{
 			int num = _transforms.IndexOf(gameObject.transform);
+			if (num < 0)
+			{
+				return;
+			}
 			// Keeps two cells on each side of the selection; with 8 cells, index 0 becomes 2 and 7
 			// becomes 5.
 			num = Mathf.Clamp(num, 2, _transforms.Count - 3);
