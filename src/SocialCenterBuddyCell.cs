@@ -50,8 +50,9 @@ public class SocialCenterBuddyCell : ViewModelBase
 			NewBadge.Key = _graphFriend.PlayerId;
 		}
 
-		// Subscribed on every Initialize; OnDestroy removes only one subscription, so repeated
-		// initialisation of one cell leaves extra handlers attached.
+		// Subscribed on every Initialize; any earlier subscription is removed first so a reused
+		// cell holds only one handler.
+		SVEngineNotifications.UICloseDialog -= UpdateProfilePicture;
 		SVEngineNotifications.UICloseDialog +=UpdateProfilePicture;
 
 		FindBannerIcon();
