@@ -208,9 +208,8 @@ public class SocialCenterCacheManager : MonoBehaviour
 		}
 
 		// A null FriendsToDisplay is rebuilt first, but the rebuild can return early before
-		// assigning it, so this count check still reads the property and the rebuild is not
-		// guaranteed to have set it.
-		if (FriendsToDisplay.Count != GraphManager.Instance.Friends.GetNumFriends())
+		// assigning it, so this count check is skipped while the property is still null.
+		if (FriendsToDisplay != null && FriendsToDisplay.Count != GraphManager.Instance.Friends.GetNumFriends())
 		{
 			UpdateAppFriendsList();
 		}
