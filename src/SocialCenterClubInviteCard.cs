@@ -94,9 +94,8 @@ public class SocialCenterClubInviteCard : SocialCenterBaseCard
 
 	private void RejectInvite()
 	{
-		// Declining an invite is skipped when the player has no current alliance, so the deny
-		// button only works for players already in a club.
-		if (AllianceManager.CurrentAlliance == null)
+		// Declining an invite is skipped when the card holds no invite.
+		if (_invite == null)
 		{
 			return;
 		}

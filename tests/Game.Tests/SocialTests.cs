@@ -226,6 +226,18 @@ namespace Game.Tests
 			GameWorld.Frames(30);
 			Assert.False(AllianceManager.InAlliance);
 			CloseDialogs();
+
+			// Out of any club, the player declines Dan's invite to his club in the inbox.
+			string dansClub = ClubOf("2004", "Dan's Club", false);
+			FriendGiftingHUDCard first = Shown<FriendGiftingHUDCard>();
+			InviteFrom("2004", "Dan", dansClub, "Dan's Club");
+			Assert.True(GameWorld.RunFor(6, () => Shown<FriendGiftingHUDCard>() != null && Shown<FriendGiftingHUDCard>() != first));
+			OpenSocialCenter("inbox");
+			Press(Shown<SocialCenterClubInviteCard>(), "btn-deny");
+			Answer(1);
+			Assert.Empty(AllianceInviteManager.ReceivedInvites);
+			CloseDialogs();
+
 			string annsClub = ClubOf("2002", "Beach Bums", false);
 			FriendGiftingHUDCard before = Shown<FriendGiftingHUDCard>();
 			InviteFrom("2002", "Ann", annsClub, "Beach Bums");
