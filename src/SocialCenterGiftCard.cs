@@ -138,7 +138,7 @@ public class SocialCenterGiftCard : SocialCenterBaseCard
 	{
 		get
 		{
-			return this._reward.Quantity;
+			return (this._reward == null) ? 0 : this._reward.Quantity;
 		}
 	}
 
@@ -146,7 +146,7 @@ public class SocialCenterGiftCard : SocialCenterBaseCard
 	{
 		get
 		{
-			return this._reward.ProtoItem.icon;
+			return (this._reward == null) ? string.Empty : this._reward.ProtoItem.icon;
 		}
 	}
 
@@ -155,7 +155,7 @@ public class SocialCenterGiftCard : SocialCenterBaseCard
 		get
 		{
 			// Shows the accepting state once the message has turned inactive after AcceptGift.
-			return !this._message.IsActive;
+			return (this._message == null) ? false : !this._message.IsActive;
 		}
 	}
 
