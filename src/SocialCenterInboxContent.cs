@@ -247,6 +247,7 @@ public class SocialCenterInboxContent : ViewModelBase
 		// Alert cards come first in the grid, then news cards, so an index below the alert count
 		// means an alert; SendViewStat relies on this order.
 		this._newsCount = this._currentYellowBox.Count + this._currentNews.Count;
+		this._currentIndex = 0;
 		this.SendViewStat();
 	}
 
