@@ -26,6 +26,10 @@ public class SocialCenterNewsMOTDCard : SocialCenterNewsBaseCard
 
 	public override void OnButtonClick()
 	{
+		if (this._motdNews == null)
+		{
+			return;
+		}
 		StatManager.Instance.TrackCount("hud_clicks", "inbox", "yellow_box", "click", global::WellezoConvert.ToStringInvariant(base.GameNewsData.type), string.Empty, 1);
 		// All dialogs are closed before the MOTD dialog opens, centred on this banner's MOTD card.
 		SVUIManager.Instance.CloseAllDialogs();
