@@ -393,10 +393,14 @@ public class SocialCenterNewsManager : MonoBehaviour
             {
                 newsList.Add(_allMOTDBannerData[motd.id]);
             }
-            else
+            else if (_allMOTDBannerData.ContainsKey(DEFAULT_MOTD_NAME))
             {
                 // add the default banner image
                 newsList.Add(_allMOTDBannerData[DEFAULT_MOTD_NAME]);
+            }
+            else
+            {
+                return count;
             }
 
             count = 1;
