@@ -167,7 +167,11 @@ public class SocialGiftDialog : MonoBehaviour
 	{
 		// Order of priority: pending requests first, then received gifts, then the send tab, which
 		// can always be opened.
-		if (_requestsCache.Count > 0)
+		if (OverrideTab != null)
+		{
+			OpenTab(OverrideTab);
+		}
+		else if (_requestsCache.Count > 0)
 		{
 			OpenTab(GiftingRequestTab);
 		}
@@ -236,7 +240,7 @@ public class SocialGiftDialog : MonoBehaviour
 		}
 		
 		// Fades from whichever child tab is active now; if none is active, tabFrom is null and the
-		// transition reads its target.
+		// transition skips the fade out.
 		StartCoroutine( GiftingTabTransition(GetSelectedTab(), tab));
 	}
 			private ToggleTab GetSelectedTab()
@@ -260,7 +264,7 @@ public class SocialGiftDialog : MonoBehaviour
 	{
 		// Fade out tab 1
 		var fadeDuration = 0.4f;
-		UIHelper.TweenAlphaRecursive(tabFrom.target, fadeDuration, 0, -1);
+		if (tabFrom != null) UIHelper.TweenAlphaRecursive(tabFrom.target, fadeDuration, 0, -1);
 		yield return new WaitForSeconds(fadeDuration);
 		// Unity objects compare equal to null once destroyed, so this ends the transition after
 		// the dialog closes during the wait.
@@ -275,9 +279,12 @@ public class SocialGiftDialog : MonoBehaviour
 		if (this == null) yield break; // Dialog may have been closed and destroyed
 
 		// End
-		UIHelper.TweenAlphaRecursive(tabFrom.target, 0f, 1, 1); // Return to fully opaque so that it is the proper alpha next time it is enabled
-		// Alpha is reset before hiding so the old tab shows fully opaque the next time it opens.
-		tabFrom.target.SetActive(false);
+		if (tabFrom != null)
+		{
+			UIHelper.TweenAlphaRecursive(tabFrom.target, 0f, 1, 1); // Return to fully opaque so that it is the proper alpha next time it is enabled
+			// Alpha is reset before hiding so the old tab shows fully opaque the next time it opens.
+			tabFrom.target.SetActive(false);
+		}
 
 		// Open tab
 		OpenTab(tabTo);
