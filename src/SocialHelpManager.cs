@@ -297,6 +297,11 @@ public class SocialHelpManager : MonoBehaviour, IUserBlobCallbacks2
     {
         Log(string.Format("AskForHelp : {0} - {1}", orderboardId, orderIndex));
         SocialHelpRequestType type = GetNextRequestType(orderboardId);
+        if (type == SocialHelpRequestType.None)
+        {
+            Log("No help request slot available.");
+            return;
+        }
         // A Club request outside an alliance opens the club info dialog and sends nothing.
         if (type == SocialHelpRequestType.Club && !AllianceManager.InAlliance)
         {
@@ -534,9 +539,10 @@ public class SocialHelpManager : MonoBehaviour, IUserBlobCallbacks2
                     {
                         // The local entry is removed in the callback, whatever the value of
                         // success. Only the first matching request is cancelled.
-                        requests[i].Cancel(delegate(bool success)
+                        var request = requests[i];
+                        request.Cancel(delegate(bool success)
                                 {
-                                    m_data[playerId].Remove(requests[i]);
+                                    m_data[playerId].Remove(request);
                                     RaiseHelpRequestsChanged(null);
                                 });
 
@@ -558,9 +564,10 @@ public class SocialHelpManager : MonoBehaviour, IUserBlobCallbacks2
                 if (requests[i] != null && requests[i]._type == SocialHelpRequestType.Club)
                 {
                     // Only the first Club request found is cancelled.
-                    requests[i].Cancel(delegate(bool success)
+                    var request = requests[i];
+                    request.Cancel(delegate(bool success)
                     {
-                        m_data[playerId].Remove(requests[i]);
+                        m_data[playerId].Remove(request);
                         RaiseHelpRequestsChanged(null);
                     });
 
