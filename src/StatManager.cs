@@ -45,6 +45,8 @@ public sealed class StatManager : MonoBehaviour, IUserBlobCallbacks2
 
 	private bool _initialized;
 
+	private bool _handlersRegistered;
+
 	private static bool sbHasTrackedLoadTime;
 
 	private bool fpsEnabled;
@@ -497,9 +499,13 @@ public sealed class StatManager : MonoBehaviour, IUserBlobCallbacks2
 		}
 
 		// Most handlers are attached only after the game has loaded, so gameplay events fired
-		// during loading are not tracked. Each call attaches them again, so repeated loads add
-		// duplicate subscriptions.
-		RegisterHandlers();
+		// during loading are not tracked. They are attached on the first load only, so repeated
+		// loads do not add duplicate subscriptions.
+		if (!_handlersRegistered)
+		{
+			_handlersRegistered = true;
+			RegisterHandlers();
+		}
 
 		TrackAssociateWithDeviceId("device_launch");
 	}
