@@ -76,11 +76,11 @@ public class ThemedContentSocial_ProgressViewModel : ViewModelBase {
 	}
 
 	private void OnResourceChanged(string inventoryName, string itemName, int amount, int delta, bool updateHud = true) {
-		if ( itemName.Equals( _theme.socialGiftItemId ) )  {
+		if ( _theme != null && itemName.Equals( _theme.socialGiftItemId ) )  {
 			NotifyPropertyChanged("getCurrentEventPoints");
 			NotifyPropertyChanged("getPointsToNextMilestone");
-			NotifyPropertyChanged("getPointsSlider");
 			updateProgressSlider();
+			NotifyPropertyChanged("getPointsSlider");
 		}
 	}
 
