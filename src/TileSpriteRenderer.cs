@@ -54,6 +54,7 @@ public class TileSpriteRenderer : MonoBehaviour
             if (_atlas != value)
             {
                 _atlas = value;
+                _sprite = null;
 
                 // With no sprite chosen, the atlas's first sprite is used.
                 if (string.IsNullOrEmpty(_spriteName) && atlas != null && atlas.spriteList.Count > 0)
@@ -95,6 +96,7 @@ public class TileSpriteRenderer : MonoBehaviour
             else if (_spriteName != value)
             {
                 _spriteName = value;
+                _sprite = null;
                 UpdateUV();
             }
         }
@@ -131,7 +133,7 @@ public class TileSpriteRenderer : MonoBehaviour
 
     public UISpriteData GetAtlasSprite()
     {
-        // The sprite is looked up once and cached; changing the name alone does not clear this
+        // The sprite is looked up once and cached; changing the name or atlas clears this
         // cache.
         if ((_sprite == null) && (_atlas != null))
         {
