@@ -216,6 +216,7 @@ public class TradeBuyPanel : MonoBehaviour, ISVSimpleStreamingScrollPanel
 			if(CheckAuthenticationCondition())
 			{
 				_isSocialLocked = false;
+				_refreshInProgress = false;
 				RefreshOffers();
 			}
 		}
@@ -306,7 +307,7 @@ public class TradeBuyPanel : MonoBehaviour, ISVSimpleStreamingScrollPanel
 		{
 			return;
 		}
-		// Set here and cleared only in OnFinishFetch; if this returns early because the panel is
+		// Set here and cleared in OnFinishFetch, or by Update once the panel unlocks; if this returns early because the panel is
 		// locked, no fetch runs, which also keeps Update from starting another refresh.
 		_refreshInProgress = true;
 		
@@ -948,7 +949,7 @@ public class TradeBuyPanel : MonoBehaviour, ISVSimpleStreamingScrollPanel
 						bool skip = false;
 						for(int j = 0; j < index; j++)
 						{
-							if(items[j].Key.Equals(protoItem.id))
+							if(string.Equals(items[j].Key, protoItem.id))
 							{
 								skip = true;
 								break;
@@ -1016,7 +1017,7 @@ public class TradeBuyPanel : MonoBehaviour, ISVSimpleStreamingScrollPanel
 			// the same offer order as before.
 			if(_seafarer.soldNPCOffers != null)
 			{
-				for(int i=0; i<_seafarer.soldNPCOffers.Length; i++)
+				for(int i=0; i<_seafarer.soldNPCOffers.Length && i<offers.Count; i++)
 				{
 					if(_seafarer.soldNPCOffers[i])
 					{
