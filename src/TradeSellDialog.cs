@@ -21,6 +21,7 @@ public class TradeSellDialog : MonoBehaviour
     public GameObject DashedOutline;
     public SeafarerManager _seafarer;
     private bool _closedByBuyGoodsButton = false;
+    private bool _pushedMiniHudState = false;
     public GameObject EmptySellItemSlotGameObject;
     public GameObject ErrorMessageContainer;
     private const float PanelTweenDurationIn = 0.5f;
@@ -95,12 +96,13 @@ public class TradeSellDialog : MonoBehaviour
         if(SVGameStateManager.Instance != null)
         {
             // The mini HUD is moved right in every case, but the state is pushed only if it isn't
-            // already current. OnDialogClosing pops it every time.
+            // already current. OnDialogClosing pops it only if it was pushed here.
             MiniHudState.Instance.SetPosition(MiniHudState.MiniHudPosition.Right, false);
             if(SVGameStateManager.Instance.CurrentState() != MiniHudState.Instance)
             {
                 HUDTween.RaiseTween(HUDTweenType.disperse, null, 0.5f);
                 SVGameStateManager.Instance.PushGameState(MiniHudState.Instance);
+                _pushedMiniHudState = true;
             }
         }
     }
@@ -119,10 +121,10 @@ public class TradeSellDialog : MonoBehaviour
             BouncyArrow.RemoveArrow();
         }
 
-        if(SVGameStateManager.Instance != null)
+        if(SVGameStateManager.Instance != null && _pushedMiniHudState)
         {
-            // This pops the state pushed in Start even when Start found it already current and
-            // didn't push it.
+            // This pops the state only when Start pushed it.
+            _pushedMiniHudState = false;
             SVGameStateManager.Instance.PopGameState(MiniHudState.Instance);
         }
 
