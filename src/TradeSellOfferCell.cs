@@ -274,6 +274,10 @@ public class TradeSellOfferCell : MonoBehaviour
             if (ForSaleGroup != null) { ForSaleGroup.SetActive(false); }
             SetupCoopOnlyOffer(true);
         }
+        else
+        {
+            SetupCoopOnlyOffer(false);
+        }
     }
 
     void Update()
