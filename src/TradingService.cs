@@ -1169,9 +1169,9 @@ public class TradingService
 
     private void RePostPendingCreateOffers()
     {
-        // Requests go out while the loop runs; their callbacks remove entries, which must not
-        // happen during this enumeration.
-        foreach(var entry in _cacheData.pendingCreateOffers)
+        // Requests go out while the loop runs; their callbacks remove entries, so the loop walks
+        // over a copy of the pending offers.
+        foreach(var entry in _cacheData.pendingCreateOffers.ToList())
         {
             TradingOffer offer = entry.Value;
 
@@ -1453,9 +1453,12 @@ public class TradingService
             Dictionary<string, object> response = Json.Deserialize(responseText) as Dictionary<string, object>;
             if (response != null)
             {
-                // Reads "error_data"; if the key is missing the indexer throws inside the failure
-                // path.
-                data = response["error_data"] as Dictionary<string, object>;
+                // Reads "error_data"; if the key is missing the data stays null.
+                object errorData;
+                if (response.TryGetValue("error_data", out errorData))
+                {
+                    data = errorData as Dictionary<string, object>;
+                }
             }
         }
 
