@@ -50,11 +50,10 @@ public class UIBinderBase : SVTouchBehavior, IHardwareBackButtonHandler
 			return defaultValue;
 		}
 
-		// Variables are written to the expression's own context, while the evaluation below uses
-		// the supplied context.
+		// Variables are written to the supplied context, which the evaluation below also uses.
 		foreach (BindableVariable variable in bindableExp.variables)
 		{
-			bindableExp.evalContext.Variables[variable.varString] = GetPropertyValue<object>(variable.property);
+			context.Variables[variable.varString] = GetPropertyValue<object>(variable.property);
 		}
 		return bindableExp.protoExp.IsNullOrEmpty() ? defaultValue : bindableExp.protoExp.RPNEvaluate(context);
 	}
