@@ -30,6 +30,7 @@ public abstract class ViewModelBase : MonoBehaviour, INotifyPropertyChanged, ISu
     bool _hasFrameObservers = false;
     bool _hasSecondObservers = false;
     bool _hasMinuteObservers = false;
+    int _observerGeneration = 0;
 
     bool _observingEnabled = true;
     protected bool observingEnabled
@@ -137,6 +138,7 @@ public abstract class ViewModelBase : MonoBehaviour, INotifyPropertyChanged, ISu
         {
             // At most one coroutine runs per frequency that has any observed property.
             observersActive = true;
+            _observerGeneration++;
 
             if (_hasFrameObservers)
                 StartCoroutine(Observer(0.1f, ObserveFrequency.Frame));
@@ -198,9 +200,11 @@ public abstract class ViewModelBase : MonoBehaviour, INotifyPropertyChanged, ISu
 
     System.Collections.IEnumerator Observer(float frequencyInSeconds, ObserveFrequency propFreq)
     {
-        // The loop ends only when observersActive turns false, and it checks only after the wait,
-        // so a coroutine can run one more pass after being stopped.
-        while (observersActive)
+        // The loop ends when observersActive turns false or a newer set of observers has started,
+        // and it checks only after the wait, so a coroutine can run one more pass after being
+        // stopped.
+        int generation = _observerGeneration;
+        while (observersActive && generation == _observerGeneration)
         {
             // Wait
             yield return new WaitForSeconds(frequencyInSeconds);
