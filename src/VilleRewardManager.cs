@@ -232,7 +232,7 @@ public class VilleRewardManager : MonoBehaviour, IUserBlobCallbacks2
 		return string.Format("snid: {0}, zid: {1}, token: {2}"
 			, session.SnId.ToString()
 			, session.Zid.ToString()
-			, session.SessionToken);
+			, string.IsNullOrEmpty(session.SessionToken) ? "none" : "present");
 	}
 
 	void OnAuthenticate(WellezoUsersession session, bool isAuto)
@@ -492,11 +492,17 @@ public class VilleRewardManager : MonoBehaviour, IUserBlobCallbacks2
                 {
                     RecipInstallRewardForApp = responseModel.recipInstallRewardForApp;
                     RecipInstallReward = responseModel.recipInstallReward;
-                    // These lines assume both incentives are present. FromJson may return null,
-                    // which would throw here inside the callback.
-                    RecipInstallReward.isInstallIncentive = true;
+                    // Either incentive may be absent, as FromJson may return null, so each is
+                    // marked only when present.
+                    if (RecipInstallReward != null)
+                    {
+                        RecipInstallReward.isInstallIncentive = true;
+                    }
                     DonorInstallReward = responseModel.donorInstallReward;
-                    DonorInstallReward.isInstallIncentive = true;
+                    if (DonorInstallReward != null)
+                    {
+                        DonorInstallReward.isInstallIncentive = true;
+                    }
                     InstallStatusForApp = responseModel.installStatusForApp;
                     EarnedInstallRewards = responseModel.installRewardsEarned;
                     foreach (var reward in EarnedInstallRewards)
