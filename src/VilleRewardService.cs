@@ -178,23 +178,25 @@ public class InstallDataModel : ILoadJson
                 recipInstallRewardForApp = new Dictionary<string, VilleReward>();
                 installStatusForApp = new Dictionary<string, bool>();
                 var other = responseModel.GetDictionary("other");
-                // "other" is iterated without a null check. A missing key throws, and the catch
-                // turns that into a failed load.
-                foreach(var kvp in other)
+                // "other" is optional. When it is missing, no per-app status or incentive is recorded.
+                if(other != null)
                 {
-                    var key = kvp.Key;
-                    var storeStatus = kvp.Value as Dictionary<string, object>;
-                    if(!String.IsNullOrEmpty(key) && storeStatus != null)
+                    foreach(var kvp in other)
                     {
-                        var installed = storeStatus.GetOrDefault<bool>("installed", false);
-                        // Status is recorded for every valid app key, even when that app has no
-                        // usable recipient incentive.
-                        installStatusForApp[key] = installed;
-
-                        var recipRwd = VilleReward.FromJson(storeStatus.GetDictionary("recipientIncentive"), 0);
-                        if(recipRwd != null)
+                        var key = kvp.Key;
+                        var storeStatus = kvp.Value as Dictionary<string, object>;
+                        if(!String.IsNullOrEmpty(key) && storeStatus != null)
                         {
-                            recipInstallRewardForApp[key] = recipRwd;
+                            var installed = storeStatus.GetOrDefault<bool>("installed", false);
+                            // Status is recorded for every valid app key, even when that app has no
+                            // usable recipient incentive.
+                            installStatusForApp[key] = installed;
+
+                            var recipRwd = VilleReward.FromJson(storeStatus.GetDictionary("recipientIncentive"), 0);
+                            if(recipRwd != null)
+                            {
+                                recipInstallRewardForApp[key] = recipRwd;
+                            }
                         }
                     }
                 }
