@@ -202,6 +202,7 @@ public class VisitorSpawnController : MonoBehaviour, IUserBlobCallbacks2
 	{
 		// Saved placements are applied first so restored visitors take their old nodes before free
 		// ones are handed out.
+		HashSet<int> restoredSlots = new HashSet<int>();
 		foreach (KeyValuePair<int, int> kvp in _unspawnedFinalVisitors)
 		{
 			CruiseShipManager.Log("Restoring " + kvp.Key + " with " + kvp.Value);
@@ -210,6 +211,9 @@ public class VisitorSpawnController : MonoBehaviour, IUserBlobCallbacks2
 			{
 				// Assumes each saved slot index is still within the slots list.
 				node.CreateVisitor(slots[kvp.Value]);
+				// The slot counts as placed even while an attach animation is pending, as SetNode
+				// runs only once it attaches.
+				restoredSlots.Add(kvp.Value);
 				if (node.Visitor != null)
 				{
 					CruiseShipManager.Log("Restored " + node.NodeId + " with " + node.Visitor.SlotIndex);
@@ -225,7 +229,7 @@ public class VisitorSpawnController : MonoBehaviour, IUserBlobCallbacks2
 
 		for (int i = 0; i < slots.Count; i++)
 		{
-			if (slots[i].State == VisitorSlotModel.VisitorSlotState.ACTIVE && slots[i].SpawnNode == null)
+			if (slots[i].State == VisitorSlotModel.VisitorSlotState.ACTIVE && slots[i].SpawnNode == null && !restoredSlots.Contains(i))
 			{
 				CruiseShipManager.Log("Assigning unassigned location for slot " + i);
 				VisitorSpawnNode node = GetAvailableFinalSpawnLocation(true);
