@@ -22,6 +22,7 @@ public class VisitorSpawnNode : MonoBehaviour
 	[SerializeField] private int _nodeId;
 	[SerializeField] private AttachAndAnimate _attachAnimate;
 	private bool _isOccupied;
+	private int _attachRequestId;
 	/// <summary>
 	/// Set directly on spawn, or only once the attach animation reports the object in the other
 	/// path.
@@ -91,9 +92,14 @@ public class VisitorSpawnNode : MonoBehaviour
 				return;
 			}
 
-			// A handler is added on every call and never removed here.
+			// A handler is added on every call; only the one from the latest call acts.
+			int requestId = ++_attachRequestId;
 			_attachAnimate.OnAttach += (GameObject obj) =>
 			{
+				if (requestId != _attachRequestId)
+				{
+					return;
+				}
 				model.SetNode(this);
 				VisitorGameboardViewModel visitorModel = obj.GetComponent<VisitorGameboardViewModel>();
 				if (visitorModel != null)
