@@ -72,8 +72,9 @@ public class W2EBrandedHudProp : SVTouchBehavior {
                 widget.material = new UnityEngine.Material(UnityEngine.Shader.Find("Unlit/Transparent Masked"));
                 widget.MakePixelPerfect();
 
-                int width =  widget.material.mainTexture.width;
-                int height = widget.material.mainTexture.height;
+                UnityEngine.Texture offerTexture = widget.material.mainTexture;
+                int width =  offerTexture != null ? offerTexture.width : OFFER_IMG_XSCALE;
+                int height = offerTexture != null ? offerTexture.height : OFFER_IMG_YSCALE;
                 float aspectRatio = (float) width / (float) height;
 
                 int imgXScale = OFFER_IMG_XSCALE;
