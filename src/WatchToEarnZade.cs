@@ -463,7 +463,9 @@ public class WatchToEarnZade : IAdsPlatform
             // time.
             AdsPlatformManager.Instance.StopCoroutine(_coroutine);
 
+            _rewardedAd.AdFailedToDisplay -= onRewardedAdFailedToDisplay;
             _rewardedAd.AdFailedToDisplay += onRewardedAdFailedToDisplay;
+            _rewardedAd.AdFailedToLoad -= onRewardedAdFailedToLoad;
             _rewardedAd.AdFailedToLoad += onRewardedAdFailedToLoad;
         }
     }
