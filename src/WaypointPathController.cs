@@ -307,6 +307,7 @@ public class WaypointPathController : MonoBehaviour
 		// Halts the running path, including any pending callback, then snaps to the last waypoint
 		// and applies the end state directly.
 		StopAllCoroutines();
+		isPathing = false;
 		RaiseWaypointPassed(_waypoints.Length - 1);
 		
 		if (_gameobject != null)
@@ -399,14 +400,16 @@ public class WaypointPathController : MonoBehaviour
 			
 		UpdateObjectsOnEnd();
 		
+		isPathing = false;
+		
 		if (_callback != null)
 		{		
-			// Cleared after the call so one StartObjectPathing runs its callback at most once.
-			_callback();
+			// Cleared before the call so one StartObjectPathing runs its callback at most once,
+			// and a path that the callback starts keeps its own callback.
+			Action callback = _callback;
 			_callback = null;
+			callback();
 		}
-		
-		isPathing = false;
 	}
 
 	private IEnumerator SmoothGameObjectThroughPoints()
@@ -430,11 +433,11 @@ public class WaypointPathController : MonoBehaviour
 			RaiseWaypointPassed(curveIndex);
 			RaiseCheckForWaypointTriggers(curveIndex);
 
-			// Marks the last _independentlyRotateLastN segments, counted from the end of travel,
-			// for plain slerp-style rotation between node rotations.
+			// Marks the path's last _independentlyRotateLastN segments, which come first when it
+			// plays in reverse, for plain slerp-style rotation between node rotations.
 			bool shouldStartIndependentRotation = _playInReverse ? curveIndex < _independentlyRotateLastN : curveIndex >= (_curves.Length - _independentlyRotateLastN);
 
-			int indexToUse = _playInReverse ? _curves.Length - 1 - curveIndex : curveIndex;
+			int indexToUse = curveIndex;
 			
 			// Each segment gets a share of the total time by length, e.g. 100 of 400 units over 8
 			// s gives 2 s.
