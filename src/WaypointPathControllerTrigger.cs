@@ -96,7 +96,7 @@ public class WaypointPathControllerTrigger : MonoBehaviour
 		_currentControllerIndex++;
 
 		// Past the end of the list: reset to idle, raise completion unless called from a skip,
-		// then loop if still active.
+		// then loop if still active and not called from a skip.
 		if (_currentControllerIndex >= _pathControllers.Length)
 		{
 			_currentControllerIndex = -1;
@@ -106,7 +106,7 @@ public class WaypointPathControllerTrigger : MonoBehaviour
 				EndPathing();
 			}
 			
-			if (_loop && gameObject.activeSelf && gameObject.activeInHierarchy)
+			if (!isEnd && _loop && gameObject.activeSelf && gameObject.activeInHierarchy)
 			{
 				BeginPathing();
 			}
