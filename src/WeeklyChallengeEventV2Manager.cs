@@ -626,11 +626,10 @@ public class WeeklyChallengeEventV2Manager : EventTypeV2Manager {
                     return null;
                 }
 
-                // getThreshold can return null if no entry matches. The next line uses its result
-                // without a check.
+                // getThreshold can return null if no entry matches, and then no thresholds exist.
                 ProtoWeeklyChallengeEventV2Threshold threshold = getThreshold();
 
-                if (EngagementLvl >= threshold.madMultipliers.Length) {
+                if (threshold == null || EngagementLvl >= threshold.madMultipliers.Length) {
                     return null;
                 }
 
@@ -767,7 +766,9 @@ public class WeeklyChallengeEventV2Manager : EventTypeV2Manager {
             int numTiers = rewardTiers.Length;
             for (int i = 0; i < numTiers; ++i) {
                 Reward reward = GetRewardCardTier(i);
-                listRewards.Add(reward);
+                if (reward != null) {
+                    listRewards.Add(reward);
+                }
             }
 
             return listRewards;
@@ -793,6 +794,9 @@ public class WeeklyChallengeEventV2Manager : EventTypeV2Manager {
             if (tierAttained >= 0 && tierAttained < numTiers) {
                 for (int i = 0; i <= tierAttained; ++i) {
                     Reward reward = GetRewardCardTier(i);
+                    if (reward == null) {
+                        continue;
+                    }
                     ItemReward rewardItem = new ItemReward(reward.ItemName, reward.Amount, 0);
                     rewardItem.GrantSilently(true, true, false);
                     StatManager.Instance.TrackCount("hud_clicks", "dialog", "wrr_rewards", ((tierAttained + 1).ToStringInvariant()), reward.ItemName, reward.Amount);
@@ -829,13 +833,16 @@ public class WeeklyChallengeEventV2Manager : EventTypeV2Manager {
 
         /// <summary>
         /// Generates rewards on first use if none exist or restore left them empty. A tier whose
-        /// experiment did not match has an empty list, and indexing it will fail.
+        /// experiment did not match has an empty list, and null is returned for it.
         /// </summary>
         public Reward GetRewardCardTier(int tierIdx, int cardIdx=0) {
             if (_rewardLists == null || _rewardLists.Count == 0) {
                 GenerateRewards();
             }
             
+            if (_rewardLists[tierIdx].Count <= cardIdx) {
+                return null;
+            }
             return _rewardLists[tierIdx][cardIdx];
         }
 
@@ -979,9 +986,10 @@ public class WeeklyChallengeEventV2Manager : EventTypeV2Manager {
             saveData.Add("wcp_engagement", EngagementLvl);
             saveData.Add("wcp_numrewards", NumRewardsExp);
             saveData.Add("wcp_completions", TotalCompletions);
-            // This assumes a tournament exists. With no tournament config, Tournament is null
-            // here.
-            saveData.Add("wrr_to", Tournament.GetBlobDataToSave());
+            // With no tournament config, Tournament is null here and nothing is saved for it.
+            if (Tournament != null) {
+                saveData.Add("wrr_to", Tournament.GetBlobDataToSave());
+            }
 
             if (_cachedRewardThresholds != null) {
 				saveData.Add("wcp_reward_treshes", new BlobSaveList(_cachedRewardThresholds.GetEnumerator()));
@@ -1538,7 +1546,7 @@ public class WeeklyChallengeEventV2Manager : EventTypeV2Manager {
                 // time has passed or the tournament is not active, it moves to the next round's
                 // end.
                 long notifCollectTimeStart = Leaderboard.EndTimestamp - (kHoursUntilOver * 3600);
-                if (!IsActive || _parentContext.ChallengeLastTimestamp < notifCollectTimeStart)
+                if (!IsActive || _parentContext.ChallengeLastTimestamp >= notifCollectTimeStart)
                     notifCollectTimeStart = Leaderboard.NextEndTimestamp - (kHoursUntilOver * 3600);
 
                 localized = ZLoc.T2("App", kNotifAlmostEnd, new object[] { "hours", kHoursUntilOver });
