@@ -28,6 +28,8 @@ public class WeeklyChallengeEventV2_GEM_MainViewModel : EventV2_GEM_MainViewMode
 
 	private bool _checkingLeaderboardConnection = true;
 
+	private bool _leaderboardConnected = false;
+
 	/// <summary>
 	/// Stored as an inventory flag, so it survives closing the window and restarting the game. 1
 	/// means a new challenge has not yet been seen on the ratings tab.
@@ -162,10 +164,11 @@ public class WeeklyChallengeEventV2_GEM_MainViewModel : EventV2_GEM_MainViewMode
 	private void OnLeaderboardUpdated(bool success)
 	{
 		_checkingLeaderboardConnection = false;
+		_leaderboardConnected = success;
 
-		// Listeners always receive true, whatever the success argument is.
+		// Listeners receive the success argument.
 		if (OnLeaderboardConnectionChanged != null)
-			OnLeaderboardConnectionChanged(true);
+			OnLeaderboardConnectionChanged(success);
 	}
 
 	private void OnConnectionChanged(bool online)
@@ -181,7 +184,7 @@ public class WeeklyChallengeEventV2_GEM_MainViewModel : EventV2_GEM_MainViewMode
 	}
 
 	public bool isCheckingLeaderboardConnection { get { return _checkingLeaderboardConnection; } }
-	public bool isLeaderboardConnected { get { return !_checkingLeaderboardConnection; } }
+	public bool isLeaderboardConnected { get { return !_checkingLeaderboardConnection && _leaderboardConnected; } }
 
 	/// <summary>
 	/// Leaving the window while on the ratings tab counts as having seen the new challenge.
