@@ -33,7 +33,7 @@ namespace Wellezo.Payments.IAP.Impl
                 try
                 {
                     //https://msdn.microsoft.com/en-us/library/az4se3k1(v=vs.110).aspx#Round
-                    result = System.DateTime.Now.ToString(ISO8601_DATE_FORMAT); //Des not include time offset
+                    result = System.DateTime.UtcNow.ToString(ISO8601_DATE_FORMAT); //Des not include time offset
                 }
                 catch(Exception e)
                 {
