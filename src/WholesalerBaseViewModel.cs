@@ -87,7 +87,7 @@ public class WholesalerBaseViewModel : ViewModelBase
         // rebuilt.
         if (orderboardId == OrderboardId && index >= 0)
         {
-            if (index < _currentOrdersAsModels.Count)
+            if (_currentOrdersAsModels != null && index < _currentOrdersAsModels.Count)
             {
                 var model = _currentOrdersAsModels[index];
                 if (model != null)
@@ -223,7 +223,7 @@ public class WholesalerBaseViewModel : ViewModelBase
             if (_useRealOrderModels)
             {
                 // Reads whichever list matches the mode; the other one is never filled.
-                return _currentOrdersAsModels.ToArray();
+                return _currentOrdersAsModels != null ? _currentOrdersAsModels.ToArray() : new OrderModel[0];
             }
             else
             {
