@@ -117,6 +117,9 @@ public class WholesalerPickSpawner : MonoBehaviour {
 
 	void CheckSpawnReadyPick()
 	{
+		if (_orderboard == null && null != _wholesalerModel) {
+			_orderboard = OrderboardManager.Instance.GetOrderboard(_wholesalerModel._autoOrderboardId) as TimedOrderboard;
+		}
 		// The ready marker is for the owner's own farm, so visit mode always removes it.
 		if (_orderboard != null && _orderboard.IsActive && _orderboard.HasCompletableOrder() && !SVGameManager.VisitMode) {
 			SpawnReadyPick(_readyPickPrefab);
