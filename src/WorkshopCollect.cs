@@ -1074,7 +1074,7 @@ public class WorkshopCollect : ViewModelBase, IUserBlobCallbacks2, IArtScheduleC
 				{
 					CraftingJob job = jobs[i];
 					ProtoInventoryItem rewardItem = SVProtoDatabase.GetDataByTypeAndId<ProtoInventoryItem>(job.RewardName);
-					// Jobs with a missing reward proto are also counted, keyed by null.
+					// Jobs with a missing reward proto are also cancelled, but not counted.
 					if (rewardItem == null || rewardItem.eventCleanupExpression.EvaluateOrDefault(false))
 					{
 						if (shouldCancel)
@@ -1085,6 +1085,10 @@ public class WorkshopCollect : ViewModelBase, IUserBlobCallbacks2, IArtScheduleC
 							}
 							toCancel.Add(job);
 						}						
+						if (rewardItem == null)
+						{
+							continue;
+						}
 						if (protoItemsAndCounts.ContainsKey(rewardItem))
 						{
 							protoItemsAndCounts[rewardItem] += job.RewardCount;
