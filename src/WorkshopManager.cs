@@ -30,8 +30,8 @@ public sealed class WorkshopManager : MonoBehaviour, IUserBlobCallbacks2
 
 
 	/// <summary>
-	/// Saved under "lastcraftamount" and refilled by RestoreFromBlobData, which adds without
-	/// clearing, so a second restore with the same keys throws on the duplicate key.
+	/// Saved under "lastcraftamount" and refilled by RestoreFromBlobData, which overwrites
+	/// matching keys without clearing.
 	/// </summary>
 	public Dictionary<string, int> _lastCraftCount = new Dictionary<string, int>();	// store last craft count for each workshop
 
@@ -49,6 +49,7 @@ public sealed class WorkshopManager : MonoBehaviour, IUserBlobCallbacks2
 
 	public void Awake()
 	{
+		Instance = this;
 		SVGameManager.Instance.RegisterComponentForUserBlob(this);
 	}
 	
@@ -61,7 +62,10 @@ public sealed class WorkshopManager : MonoBehaviour, IUserBlobCallbacks2
 	private void OnDestroy()
 	{
 		_workshopData = null;
-		Instance = null;
+		if (ReferenceEquals(Instance, this))
+		{
+			Instance = null;
+		}
 	}
 	#endregion
 	#region public interface
@@ -198,7 +202,7 @@ public sealed class WorkshopManager : MonoBehaviour, IUserBlobCallbacks2
 		{
 			foreach (KeyValuePair<string, object> kvPair in tempData)
 			{
-				_lastCraftCount.Add(kvPair.Key, Convert.ToInt32(kvPair.Value));
+				_lastCraftCount[kvPair.Key] = Convert.ToInt32(kvPair.Value);
 			}
 		}
 		tempData = membersAndValues.GetDictionary("upgradeLevel");
