@@ -96,7 +96,7 @@ public static class ZSR
 		{
 			WellezoUtil.DiagnoseRequestResponse(request, false, false, null);
 
-			// With an empty or missing response the success callback is never called.
+			// With an empty or missing response the success callback reports failure.
 			if (r.response != null && !string.IsNullOrEmpty(r.response.Text))
 			{
 				var response = Legacy.Wellezo.Zdk.ZMiniJSON.Json.Deserialize(r.response.Text) as Dictionary<string, object>;
@@ -108,6 +108,10 @@ public static class ZSR
 					// Success only when the entry keyed by this viralId has resultCode "SUCCESS".
 					successCallback(resultCode == "SUCCESS");
 				}
+			}
+			else if (successCallback != null)
+			{
+				successCallback(false);
 			}
 		})));
 	}
