@@ -74,7 +74,7 @@ public class BeachClubFeaturedContents : BeachClubBaseContents
 	{
 		// The club-of-the-moment cell is rebuilt only when its guild id changes; older cells are
 		// not removed here.
-		if (clubIdFeaturedAtTheMoment != AllianceManager.GuildOfTheMoment.GuildId && clubOfTheMomentAnchor != null) 
+		if (AllianceManager.GuildOfTheMoment != null && clubIdFeaturedAtTheMoment != AllianceManager.GuildOfTheMoment.GuildId && clubOfTheMomentAnchor != null) 
 		{
 			clubIdFeaturedAtTheMoment = AllianceManager.GuildOfTheMoment.GuildId;
 			
