@@ -538,9 +538,9 @@ public class BeachClubDialog : ViewModelBase
 		SetState(BeachClubDialog.ViewState.Loading);
 			
 		AllianceManager.JoinAlliance (allianceInfo, delegate(CallbackArgs<GuildMembersDataModel> result) {
-			// Network failures return before the switch without calling HandleFatalError or the
-			// callback, so the dialog stays in Loading.
-			if ((this == null) || result.Result == Result.NetworkFail) { return; }
+			// Network failures return before the switch through HandleFatalError, which moves the
+			// dialog from Loading to Error.
+			if ((this == null) || HandleFatalError(result)) { return; }
 			
 			switch (result.ResponseCodeAsEnum)
 			{
