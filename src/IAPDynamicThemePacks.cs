@@ -217,6 +217,8 @@ public sealed class IAPDynamicThemePacks : MonoBehaviour, IUserBlobCallbacks2
     
 	/// <summary>
 	/// Instance is set at construction so statics and RotationState can reach it before Awake.
+	/// Awake sets it again for the live instance, and OnDestroy clears it only if it still points
+	/// to the destroyed instance.
 	/// </summary>
 	public IAPDynamicThemePacks()
 	{
@@ -225,6 +227,7 @@ public sealed class IAPDynamicThemePacks : MonoBehaviour, IUserBlobCallbacks2
 
 	public void Awake()
 	{
+		Instance = this;
 		SVGameManager.Instance.RegisterComponentForUserBlob(this, null, false);
 		InitRotationStates();
 	}
@@ -248,7 +251,10 @@ public sealed class IAPDynamicThemePacks : MonoBehaviour, IUserBlobCallbacks2
 		SVEngineNotifications.ResourceChanged -= OnResourceChanged;
 		SVLevelManager.LevelUp -= OnLevelUp;
 
-		Instance = null;
+		if (ReferenceEquals(Instance, this))
+		{
+			Instance = null;
+		}
 	}
 
 	[System.Diagnostics.Conditional("UNITY_EDITOR")]
