@@ -38,6 +38,7 @@ public class CommunityDialog : MonoBehaviour
     public bool enableGrayscale = false;
 
     bool noResetHud = false;
+    bool pushedMiniHud = false;
 
     private enum TabName
     {
@@ -160,6 +161,7 @@ public class CommunityDialog : MonoBehaviour
             else
             {
                 SVGameStateManager.Instance.PushGameState(miniHudState);
+                pushedMiniHud = true;
             }
         }
 
@@ -258,7 +260,7 @@ public class CommunityDialog : MonoBehaviour
         {
             SVGameStateManager gameStateManager = SVGameStateManager.Instance;
             MiniHudState miniHudState = MiniHudState.Instance;
-            if (gameStateManager != null && miniHudState != null)
+            if (pushedMiniHud && gameStateManager != null && miniHudState != null)
             {
                 gameStateManager.PopGameState(miniHudState);
             }
