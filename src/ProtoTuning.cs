@@ -28,8 +28,8 @@ public class ProtoTuning : ProtoData
     }
 
     /// <summary>
-    /// float.Parse uses the current culture, so a value such as "1.5" can parse differently on
-    /// devices where the decimal separator is a comma.
+    /// float.Parse uses the invariant culture, so a value such as "1.5" parses the same on every
+    /// device locale.
     /// </summary>
     public static implicit operator float(ProtoTuning d)
     {
@@ -38,7 +38,7 @@ public class ProtoTuning : ProtoData
             return 0.0f;
         }
 
-        return float.Parse(d.stringValue);
+        return float.Parse(d.stringValue, System.Globalization.CultureInfo.InvariantCulture);
     }
 
     /// <summary>
