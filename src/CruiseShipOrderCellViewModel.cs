@@ -40,7 +40,9 @@ public class CruiseShipOrderCellViewModel : ViewModelBase
 		
 		_mgr = CruiseShipManager.Instance;
 		
+		CruiseShipOrderModel.OnSelected -= CruiseShipOrderModel_OnSelected;
 		CruiseShipOrderModel.OnSelected += CruiseShipOrderModel_OnSelected;
+		CruiseShipUpdateableOrderViewModel.OnClaimingOrder -= CruiseShipUpdateableOrderViewModel_OnClaimingOrder;
 		CruiseShipUpdateableOrderViewModel.OnClaimingOrder += CruiseShipUpdateableOrderViewModel_OnClaimingOrder;
 	}
 
