@@ -66,9 +66,12 @@ public class SingleTaskCellViewModel : OrderTaskCellViewModel
 			NotifyPropertyChanged(COMPLETABLE_PROPERTY);
 			// Resource updates are subscribed only when the order has a task, since the handler
 			// reads _task.
+			SVEngineNotifications.ResourceChanged -= OnResourceChanged;
 			SVEngineNotifications.ResourceChanged += OnResourceChanged;
 		}
+		SocialHelpManager.HelpRequestsChanged -= SocialHelpManager_HelpRequestsChanged;
 		SocialHelpManager.HelpRequestsChanged += SocialHelpManager_HelpRequestsChanged;
+		ToggleButtonsChanged -= Handle_ToggleButtonsChanged;
 		ToggleButtonsChanged += Handle_ToggleButtonsChanged;
 	}
 
