@@ -26,6 +26,10 @@ public class SocialCenterNewsUpdateCard : SocialCenterNewsBaseCard
 
 	public override void OnButtonClick()
 	{
+		if (this._updateNews == null)
+		{
+			return;
+		}
 		// The click stat uses the proto's type, so it matches the view stat for the same banner.
 		StatManager.Instance.TrackCount("hud_clicks", "inbox", "yellow_box", "click", global::WellezoConvert.ToStringInvariant(base.GameNewsData.type), string.Empty, 1);
 		Application.OpenURL(this._updateNews.externalURL);
