@@ -13,7 +13,6 @@ using LambdaModel = Legacy.Wellezo.Zdk.LambdaModel;
 
 using HttpHeaders = System.Collections.Generic.Dictionary<string, string>;
 using HttpQuery = System.Collections.Generic.Dictionary<string, string>;
-using Text = System.Text.StringBuilder;
 using URL = System.Collections.Generic.Dictionary<string, string>;
 
 /// <summary>
@@ -423,7 +422,7 @@ public static class LambdaService
     /// The first argument gets '?' and later ones '&amp;', so sb must hold only the query string
     /// and not the path. Null values add nothing.
     /// </summary>
-    private static void AppendQueryArg(Text sb, string key, object value)
+    private static void AppendQueryArg(StringBuilder sb, string key, object value)
     {
         if (value == null) return;
 
@@ -440,7 +439,7 @@ public static class LambdaService
     /// <summary>
     /// The arg's GetQuery text is appended whole, with no key added here.
     /// </summary>
-    private static void AppendQueryArg(Text sb, LambdaModel.IQueryArg arg)
+    private static void AppendQueryArg(StringBuilder sb, LambdaModel.IQueryArg arg)
     {
         if (arg == null) return;
 
@@ -456,7 +455,7 @@ public static class LambdaService
         }
     }
 
-    private static void AppendQueryArg(Text sb, List<LambdaModel.IQueryArg> queryArgs)
+    private static void AppendQueryArg(StringBuilder sb, List<LambdaModel.IQueryArg> queryArgs)
     {
         if (queryArgs == null || queryArgs.Count <= 0) return;
 
