@@ -7,7 +7,6 @@ using Legacy.Wellezo.Zdk.ZLocalization;
 
 using UnityEngine;
 
-using Date = System.DateTime;
 using Math = System.Math;
 using Random = System.Random;
 using Convert = System.Convert;
