@@ -12,7 +12,7 @@ namespace Game.Tests
 	// after a restart, the reward wheel pays what its slot shows once, a save cut short is restored
 	// from its backup, a merchant's sold slot offers again after its wait, and a drag on the board
 	// moves its camera.
-	public class MendsTests
+	public class RestartAndRestoreTests
 	{
 		const string Weekly = "WeeklyChallenge_1";
 
@@ -24,7 +24,7 @@ namespace Game.Tests
 		[Fact]
 		public void AHeroWonInTheWeeklyChallengeIsListedPaidAndOnTheFarmAfterARestart()
 		{
-			string folder = Path.Combine(Path.GetTempPath(), "Mends-" + Guid.NewGuid().ToString("N"));
+			string folder = Path.Combine(Path.GetTempPath(), "RestartAndRestore-" + Guid.NewGuid().ToString("N"));
 			GameWorld.Run(WinTheGardener, folder);
 			GameWorld.Run(TheGardenerIsOnTheFarm, folder);
 		}
@@ -91,7 +91,7 @@ namespace Game.Tests
 		[Fact]
 		public void ASaveCutShortIsRestoredFromItsBackup()
 		{
-			string folder = Path.Combine(Path.GetTempPath(), "Mends-" + Guid.NewGuid().ToString("N"));
+			string folder = Path.Combine(Path.GetTempPath(), "RestartAndRestore-" + Guid.NewGuid().ToString("N"));
 			GameWorld.Run(BuyAPlot, folder);
 			// The game stops in the middle of writing its save: half of the file is there.
 			string save = Path.Combine(folder, "userblob");
