@@ -5,7 +5,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-	public class GameSystems2Tests
+	public class RankingTradingAndSaleTests
 	{
 		[Fact]
 		public void EndingALeaderboardPeriodRanksItsMembersByScore()

@@ -7,7 +7,7 @@ namespace Game.Tests
 {
 	// The store (in-app purchases, which stay unpaid): opened from the HUD's cash counter and from a
 	// rush the player has too little cash for, each played from the start as a player reaches it.
-	public class Views2Tests
+	public class StoreTests
 	{
 		// The page that the store shows, once its panel has come to rest, and the codes of its cards.
 		static string ShownPage(IAPv2Dialog store, out string[] cards)

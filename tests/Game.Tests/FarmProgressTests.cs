@@ -9,7 +9,7 @@ namespace Game.Tests
 {
 	// The farm's jobs beyond crops: quests, the workshop, land, storage, achievements, orders, mastery
 	// and levels, each played from the start with the shipped content.
-	public class Farm2Tests
+	public class FarmProgressTests
 	{
 		// What the player holds of the item, whatever the new game started with.
 		static void Hold(string item, int amount)
