@@ -14,12 +14,12 @@ public partial class SVProtoSerializer2 : ProtoBuf.Meta.TypeModel {
 		if(retval == null) {
 			retval = new ProtoBoost();
 		}
-		int num;
+		int fieldNumber;
 		// ReadFieldHeader also moves the reader onto the field's value, so every case must consume
 		// exactly that value or call SkipField, or the next header is read from the wrong
 		// position.
-		while((num = reader.ReadFieldHeader()) > 0) {
-			switch(num) {
+		while((fieldNumber = reader.ReadFieldHeader()) > 0) {
+			switch(fieldNumber) {
 				// Field 242 holds a nested boost message whose fields are merged into this same
 				// instance by recursion. Values read there overwrite ones read earlier, and later
 				// fields overwrite them in turn.
@@ -268,9 +268,9 @@ public partial class SVProtoSerializer2 : ProtoBuf.Meta.TypeModel {
 		if(retval == null) {
 			retval = new ProtoBoostModifier();
 		}
-		int num;
-		while((num = reader.ReadFieldHeader()) > 0) {
-			switch(num) {
+		int fieldNumber;
+		while((fieldNumber = reader.ReadFieldHeader()) > 0) {
+			switch(fieldNumber) {
 				case 777: {
 					SubItemToken token = ProtoReader.StartSubItem(reader);
 					// Passing null means the subtype reader builds its own instance rather than
@@ -402,9 +402,9 @@ public partial class SVProtoSerializer2 : ProtoBuf.Meta.TypeModel {
 		if(retval == null) {
 			retval = new ProtoCrop();
 		}
-		int num;
-		while((num = reader.ReadFieldHeader()) > 0) {
-			switch(num) {
+		int fieldNumber;
+		while((fieldNumber = reader.ReadFieldHeader()) > 0) {
+			switch(fieldNumber) {
 				case 133: {
 					SubItemToken token = ProtoReader.StartSubItem(reader);
 					retval = ReadProtoCrop(reader, retval);
@@ -461,9 +461,9 @@ public partial class SVProtoSerializer2 : ProtoBuf.Meta.TypeModel {
 	private static KeyValuePair<string, int> ReadKeyValuePair_System_String_System_Int32_(ProtoReader reader) {
 		string key = null;
 		int value = 0;
-		int num;
-		while((num = reader.ReadFieldHeader()) > 0) {
-			switch(num) {
+		int fieldNumber;
+		while((fieldNumber = reader.ReadFieldHeader()) > 0) {
+			switch(fieldNumber) {
 				case 1:
 					key = reader.ReadString();
 					break;
@@ -574,9 +574,9 @@ public partial class SVProtoSerializer2 : ProtoBuf.Meta.TypeModel {
 	private static Range<int> ReadRange_System_Int32_(ProtoReader reader) {
 		int min = 0;
 		int max = 0;
-		int num;
-		while((num = reader.ReadFieldHeader()) > 0) {
-			switch(num) {
+		int fieldNumber;
+		while((fieldNumber = reader.ReadFieldHeader()) > 0) {
+			switch(fieldNumber) {
 				case 1:
 					min = reader.ReadInt32();
 					break;
@@ -596,9 +596,9 @@ public partial class SVProtoSerializer2 : ProtoBuf.Meta.TypeModel {
 	private static Range<float> ReadRange_System_Single_(ProtoReader reader) {
 		float min = 0f;
 		float max = 0f;
-		int num;
-		while((num = reader.ReadFieldHeader()) > 0) {
-			switch(num) {
+		int fieldNumber;
+		while((fieldNumber = reader.ReadFieldHeader()) > 0) {
+			switch(fieldNumber) {
 				case 1:
 					min = ReadFloat(reader);
 					break;
@@ -619,9 +619,9 @@ public partial class SVProtoSerializer2 : ProtoBuf.Meta.TypeModel {
 	private static KeyValuePair<string, string> ReadKeyValuePair_System_String_System_String_(ProtoReader reader) {
 		string key = null;
 		string value = null;
-		int num;
-		while((num = reader.ReadFieldHeader()) > 0) {
-			switch(num) {
+		int fieldNumber;
+		while((fieldNumber = reader.ReadFieldHeader()) > 0) {
+			switch(fieldNumber) {
 				case 1:
 					key = reader.ReadString();
 					break;
@@ -763,9 +763,9 @@ public partial class SVProtoSerializer2 : ProtoBuf.Meta.TypeModel {
 	private static KeyValuePair<string, ProtoData> ReadKeyValuePair_System_String_ProtoData_(ProtoReader reader) {
 		string key = null;
 		ProtoData value = null;
-		int num;
-		while((num = reader.ReadFieldHeader()) > 0) {
-			switch(num) {
+		int fieldNumber;
+		while((fieldNumber = reader.ReadFieldHeader()) > 0) {
+			switch(fieldNumber) {
 				case 1:
 					key = reader.ReadString();
 					break;
@@ -789,9 +789,9 @@ public partial class SVProtoSerializer2 : ProtoBuf.Meta.TypeModel {
 	private static KeyValuePair<string, byte[]> ReadKeyValuePair_System_String_System_Byte___(ProtoReader reader) {
 		string key = null;
 		byte[] value = null;
-		int num;
-		while((num = reader.ReadFieldHeader()) > 0) {
-			switch(num) {
+		int fieldNumber;
+		while((fieldNumber = reader.ReadFieldHeader()) > 0) {
+			switch(fieldNumber) {
 				case 1:
 					key = reader.ReadString();
 					break;

@@ -17,11 +17,11 @@ private static ProtoWorkshopLevel ReadProtoWorkshopLevel(ProtoBuf.ProtoReader re
     {
         retval = new ProtoWorkshopLevel();
     }
-    int num;
+    int field;
     // A header of 0 marks the end of the current message or sub-item and ends the loop.
-    while ((num = reader.ReadFieldHeader()) > 0)
+    while ((field = reader.ReadFieldHeader()) > 0)
     {
-        switch (num)
+        switch (field)
         {
             // Field 226 wraps a nested message whose fields are read into this same instance by
             // the recursive call, so inner and outer values combine. For a scalar seen in both,
@@ -87,10 +87,10 @@ private static ProtoStorageLevel ReadProtoStorageLevel(ProtoBuf.ProtoReader read
     {
         retval = new ProtoStorageLevel();
     }
-    int num;
-    while ((num = reader.ReadFieldHeader()) > 0)
+    int field;
+    while ((field = reader.ReadFieldHeader()) > 0)
     {
-        switch (num)
+        switch (field)
         {
             case 211:
             {
@@ -141,10 +141,10 @@ private static ProtoInAppPurchase ReadProtoInAppPurchase(ProtoBuf.ProtoReader re
     {
         retval = new ProtoInAppPurchase();
     }
-    int num;
-    while ((num = reader.ReadFieldHeader()) > 0)
+    int field;
+    while ((field = reader.ReadFieldHeader()) > 0)
     {
-        switch (num)
+        switch (field)
         {
             // Field 214 is the nested block merged into this same instance, as in the workshop
             // reader.
@@ -264,10 +264,10 @@ private static ProtoMotd ReadProtoMotd(ProtoBuf.ProtoReader reader, ProtoMotd re
     {
         retval = new ProtoMotd();
     }
-    int num;
-    while ((num = reader.ReadFieldHeader()) > 0)
+    int field;
+    while ((field = reader.ReadFieldHeader()) > 0)
     {
-        switch (num)
+        switch (field)
         {
             case 216:
             {
@@ -372,10 +372,10 @@ private static ProtoBuilding ReadProtoBuilding(ProtoBuf.ProtoReader reader, Prot
     {
         retval = new ProtoBuilding();
     }
-    int num;
-    while ((num = reader.ReadFieldHeader()) > 0)
+    int field;
+    while ((field = reader.ReadFieldHeader()) > 0)
     {
-        switch (num)
+        switch (field)
         {
             case 218:
             {
@@ -422,10 +422,10 @@ private static ProtoTreasureChest ReadProtoTreasureChest(ProtoBuf.ProtoReader re
     {
         retval = new ProtoTreasureChest();
     }
-    int num;
-    while ((num = reader.ReadFieldHeader()) > 0)
+    int field;
+    while ((field = reader.ReadFieldHeader()) > 0)
     {
-        switch (num)
+        switch (field)
         {
             case 219:
             {
@@ -457,10 +457,10 @@ private static ProtoSocialDailyBonusReward ReadProtoSocialDailyBonusReward(Proto
     {
         retval = new ProtoSocialDailyBonusReward();
     }
-    int num;
-    while ((num = reader.ReadFieldHeader()) > 0)
+    int field;
+    while ((field = reader.ReadFieldHeader()) > 0)
     {
-        switch (num)
+        switch (field)
         {
             case 221:
             {
@@ -529,10 +529,10 @@ private static ProtoFacebookObject ReadProtoFacebookObject(ProtoBuf.ProtoReader 
     {
         retval = new ProtoFacebookObject();
     }
-    int num;
-    while ((num = reader.ReadFieldHeader()) > 0)
+    int field;
+    while ((field = reader.ReadFieldHeader()) > 0)
     {
-        switch (num)
+        switch (field)
         {
             case 223:
             {
@@ -567,12 +567,12 @@ private static ProtoTargetedIAPInfo ReadProtoTargetedIAPInfo(ProtoBuf.ProtoReade
     {
         retval = new ProtoTargetedIAPInfo();
     }
-    int num;
-    while ((num = reader.ReadFieldHeader()) > 0)
+    int field;
+    while ((field = reader.ReadFieldHeader()) > 0)
     {
         // A single field is handled, so an if replaces the switch. The continue keeps SkipField
         // from running on a field whose value was just read.
-        if (num == 1)
+        if (field == 1)
         {
             retval.IAPPackageName = reader.ReadString();
             continue;
@@ -591,10 +591,10 @@ private static ProtoTargetedIAP ReadProtoTargetedIAP(ProtoBuf.ProtoReader reader
     {
         retval = new ProtoTargetedIAP();
     }
-    int num;
-    while ((num = reader.ReadFieldHeader()) > 0)
+    int field;
+    while ((field = reader.ReadFieldHeader()) > 0)
     {
-        switch (num)
+        switch (field)
         {
             case 224:
             {
@@ -652,10 +652,10 @@ private static ProtoTuning ReadProtoTuning(ProtoBuf.ProtoReader reader, ProtoTun
     {
         retval = new ProtoTuning();
     }
-    int num;
-    while ((num = reader.ReadFieldHeader()) > 0)
+    int field;
+    while ((field = reader.ReadFieldHeader()) > 0)
     {
-        switch (num)
+        switch (field)
         {
             case 227:
             {
@@ -692,10 +692,10 @@ private static ProtoCustomLevelUpDialog ReadProtoCustomLevelUpDialog(ProtoBuf.Pr
     {
         retval = new ProtoCustomLevelUpDialog();
     }
-    int num;
-    while ((num = reader.ReadFieldHeader()) > 0)
+    int field;
+    while ((field = reader.ReadFieldHeader()) > 0)
     {
-        switch (num)
+        switch (field)
         {
             // Field 228 merges a nested block into this dialog. Because each list is replaced per
             // run, a list in the nested block overwrites one read before it.
@@ -789,10 +789,10 @@ private static ProtoDataOverride ReadProtoDataOverride(ProtoBuf.ProtoReader read
     {
         retval = new ProtoDataOverride();
     }
-    int num;
-    while ((num = reader.ReadFieldHeader()) > 0)
+    int field;
+    while ((field = reader.ReadFieldHeader()) > 0)
     {
-        switch (num)
+        switch (field)
         {
             case 1:
                 retval.experimentName = reader.ReadString();
@@ -839,10 +839,10 @@ private static ProtoDataOverrideTable ReadProtoDataOverrideTable(ProtoBuf.ProtoR
     {
         retval = new ProtoDataOverrideTable();
     }
-    int num;
-    while ((num = reader.ReadFieldHeader()) > 0)
+    int field;
+    while ((field = reader.ReadFieldHeader()) > 0)
     {
-        switch (num)
+        switch (field)
         {
             case 229:
             {
@@ -884,10 +884,10 @@ private static ProtoRandomCard ReadProtoRandomCard(ProtoBuf.ProtoReader reader, 
     {
         retval = new ProtoRandomCard();
     }
-    int num;
-    while ((num = reader.ReadFieldHeader()) > 0)
+    int field;
+    while ((field = reader.ReadFieldHeader()) > 0)
     {
-        switch (num)
+        switch (field)
         {
             case 1:
                 retval.item = reader.ReadString();
@@ -924,10 +924,10 @@ private static ProtoDeckOfCards ReadProtoDeckOfCards(ProtoBuf.ProtoReader reader
     {
         retval = new ProtoDeckOfCards();
     }
-    int num;
-    while ((num = reader.ReadFieldHeader()) > 0)
+    int field;
+    while ((field = reader.ReadFieldHeader()) > 0)
     {
-        switch (num)
+        switch (field)
         {
             case 230:
             {
@@ -991,10 +991,10 @@ private static ProtoOrderboardBonus ReadProtoOrderboardBonus(ProtoBuf.ProtoReade
     {
         retval = new ProtoOrderboardBonus();
     }
-    int num;
-    while ((num = reader.ReadFieldHeader()) > 0)
+    int field;
+    while ((field = reader.ReadFieldHeader()) > 0)
     {
-        switch (num)
+        switch (field)
         {
             case 232:
             {
@@ -1046,10 +1046,10 @@ private static ProtoOrderboardBonusReward ReadProtoOrderboardBonusReward(ProtoBu
     {
         retval = new ProtoOrderboardBonusReward();
     }
-    int num;
-    while ((num = reader.ReadFieldHeader()) > 0)
+    int field;
+    while ((field = reader.ReadFieldHeader()) > 0)
     {
-        switch (num)
+        switch (field)
         {
             case 1:
                 retval.rewardId = reader.ReadString();
@@ -1077,10 +1077,10 @@ private static ProtoCustomMidLevelDialog ReadProtoCustomMidLevelDialog(ProtoBuf.
     {
         retval = new ProtoCustomMidLevelDialog();
     }
-    int num;
-    while ((num = reader.ReadFieldHeader()) > 0)
+    int field;
+    while ((field = reader.ReadFieldHeader()) > 0)
     {
-        switch (num)
+        switch (field)
         {
             case 233:
             {
@@ -1121,10 +1121,10 @@ private static ProtoMastery ReadProtoMastery(ProtoBuf.ProtoReader reader, ProtoM
     {
         retval = new ProtoMastery();
     }
-    int num;
-    while ((num = reader.ReadFieldHeader()) > 0)
+    int field;
+    while ((field = reader.ReadFieldHeader()) > 0)
     {
-        switch (num)
+        switch (field)
         {
             case 234:
             {
@@ -1187,10 +1187,10 @@ private static ProtoMasteryTier ReadProtoMasteryTier(ProtoBuf.ProtoReader reader
     {
         retval = new ProtoMasteryTier();
     }
-    int num;
-    while ((num = reader.ReadFieldHeader()) > 0)
+    int field;
+    while ((field = reader.ReadFieldHeader()) > 0)
     {
-        switch (num)
+        switch (field)
         {
             case 1:
                 retval.boostType = ReadBoostModifierType(reader);
@@ -1236,10 +1236,10 @@ private static ProtoMasteryTask ReadProtoMasteryTask(ProtoBuf.ProtoReader reader
     {
         retval = new ProtoMasteryTask();
     }
-    int num;
-    while ((num = reader.ReadFieldHeader()) > 0)
+    int field;
+    while ((field = reader.ReadFieldHeader()) > 0)
     {
-        switch (num)
+        switch (field)
         {
             case 1:
                 retval.itemId = reader.ReadString();

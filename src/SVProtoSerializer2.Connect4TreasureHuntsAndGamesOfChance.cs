@@ -18,12 +18,12 @@ public partial class SVProtoSerializer2 : TypeModel
 		{
 			retval = new ProtoConnect4EventV2();
 		}
-		int num;
+		int field;
 		// ReadFieldHeader returns 0 at the end of the enclosing sub-item. The loop therefore stops
 		// at the message boundary instead of running into the parent's fields.
-		while ((num = reader.ReadFieldHeader()) > 0)
+		while ((field = reader.ReadFieldHeader()) > 0)
 		{
-			switch (num)
+			switch (field)
 			{
 			// Field 0xf6 holds another copy of this same message. It is read into retval, so its
 			// fields merge with the ones outside it, and for a field set in both places the one
@@ -234,10 +234,10 @@ public partial class SVProtoSerializer2 : TypeModel
 		{
 			retval = new ProtoConnect4SubReward();
 		}
-		int num;
-		while ((num = reader.ReadFieldHeader()) > 0)
+		int field;
+		while ((field = reader.ReadFieldHeader()) > 0)
 		{
-			switch (num)
+			switch (field)
 			{
 			case 2:
 				retval.pointsId = reader.ReadString();
@@ -262,10 +262,10 @@ public partial class SVProtoSerializer2 : TypeModel
 		{
 			retval = new ProtoConnect4EventV2Phase();
 		}
-		int num;
-		while ((num = reader.ReadFieldHeader()) > 0)
+		int field;
+		while ((field = reader.ReadFieldHeader()) > 0)
 		{
-			switch (num)
+			switch (field)
 			{
 			case 2:
 				retval.phaseId = reader.ReadString();
@@ -294,10 +294,10 @@ public partial class SVProtoSerializer2 : TypeModel
 		{
 			retval = new ProtoConnect4OfferSet();
 		}
-		int num;
-		while ((num = reader.ReadFieldHeader()) > 0)
+		int field;
+		while ((field = reader.ReadFieldHeader()) > 0)
 		{
-			switch (num)
+			switch (field)
 			{
 			case 0xf7:
 			{
@@ -362,10 +362,10 @@ public partial class SVProtoSerializer2 : TypeModel
 		{
 			retval = new ProtoConnect4Offer();
 		}
-		int num;
-		while ((num = reader.ReadFieldHeader()) > 0)
+		int field;
+		while ((field = reader.ReadFieldHeader()) > 0)
 		{
-			switch (num)
+			switch (field)
 			{
 			case 1:
 				retval.id = reader.ReadString();
@@ -410,10 +410,10 @@ public partial class SVProtoSerializer2 : TypeModel
 		{
 			retval = new ProtoLeaderboardEventV2();
 		}
-		int num;
-		while ((num = reader.ReadFieldHeader()) > 0)
+		int field;
+		while ((field = reader.ReadFieldHeader()) > 0)
 		{
-			switch (num)
+			switch (field)
 			{
 			case 240:
 			{
@@ -553,10 +553,10 @@ public partial class SVProtoSerializer2 : TypeModel
 		{
 			retval = new ProtoLeaderboardStage();
 		}
-		int num;
-		while ((num = reader.ReadFieldHeader()) > 0)
+		int field;
+		while ((field = reader.ReadFieldHeader()) > 0)
 		{
-			switch (num)
+			switch (field)
 			{
 			case 2:
 				retval.leaderboardId = reader.ReadString();
@@ -582,10 +582,10 @@ public partial class SVProtoSerializer2 : TypeModel
 		{
 			retval = new ProtoLeaderboard();
 		}
-		int num;
-		while ((num = reader.ReadFieldHeader()) > 0)
+		int field;
+		while ((field = reader.ReadFieldHeader()) > 0)
 		{
-			switch (num)
+			switch (field)
 			{
 			case 241:
 			{
@@ -658,10 +658,10 @@ public partial class SVProtoSerializer2 : TypeModel
 		{
 			retval = new ProtoLeaderboardRewardTier();
 		}
-		int num;
-		while ((num = reader.ReadFieldHeader()) > 0)
+		int field;
+		while ((field = reader.ReadFieldHeader()) > 0)
 		{
-			switch (num)
+			switch (field)
 			{
 			case 2:
 				retval.tierId = reader.ReadString();
@@ -695,10 +695,10 @@ public partial class SVProtoSerializer2 : TypeModel
 		{
 			retval = new ProtoBoostGroup();
 		}
-		int num;
-		while ((num = reader.ReadFieldHeader()) > 0)
+		int field;
+		while ((field = reader.ReadFieldHeader()) > 0)
 		{
-			switch (num)
+			switch (field)
 			{
 			case 0xf3:
 			{
@@ -724,10 +724,10 @@ public partial class SVProtoSerializer2 : TypeModel
 		{
 			retval = new ProtoSeaSector();
 		}
-		int num;
-		while ((num = reader.ReadFieldHeader()) > 0)
+		int field;
+		while ((field = reader.ReadFieldHeader()) > 0)
 		{
-			switch (num)
+			switch (field)
 			{
 			case 0xf4:
 			{
@@ -757,10 +757,10 @@ public partial class SVProtoSerializer2 : TypeModel
 		{
 			retval = new ProtoTreasureHuntTool();
 		}
-		int num;
-		while ((num = reader.ReadFieldHeader()) > 0)
+		int field;
+		while ((field = reader.ReadFieldHeader()) > 0)
 		{
-			switch (num)
+			switch (field)
 			{
 			case 1:
 				retval.tool = reader.ReadString();
@@ -792,10 +792,10 @@ public partial class SVProtoSerializer2 : TypeModel
 		{
 			retval = new ProtoTreasureHuntAnim();
 		}
-		int num;
-		while ((num = reader.ReadFieldHeader()) > 0)
+		int field;
+		while ((field = reader.ReadFieldHeader()) > 0)
 		{
-			switch (num)
+			switch (field)
 			{
 			case 1:
 				retval.id = reader.ReadString();
@@ -829,10 +829,10 @@ public partial class SVProtoSerializer2 : TypeModel
 		{
 			retval = new ProtoTreasureHunt();
 		}
-		int num;
-		while ((num = reader.ReadFieldHeader()) > 0)
+		int field;
+		while ((field = reader.ReadFieldHeader()) > 0)
 		{
-			switch (num)
+			switch (field)
 			{
 			case 0xf5:
 			{
@@ -911,10 +911,10 @@ public partial class SVProtoSerializer2 : TypeModel
 		{
 			retval = new ProtoPrizeBox();
 		}
-		int num;
-		while ((num = reader.ReadFieldHeader()) > 0)
+		int field;
+		while ((field = reader.ReadFieldHeader()) > 0)
 		{
-			switch (num)
+			switch (field)
 			{
 			case 0xf8:
 			{
@@ -993,10 +993,10 @@ public partial class SVProtoSerializer2 : TypeModel
 		{
 			retval = new ProtoGameOfChance();
 		}
-		int num;
-		while ((num = reader.ReadFieldHeader()) > 0)
+		int field;
+		while ((field = reader.ReadFieldHeader()) > 0)
 		{
-			switch (num)
+			switch (field)
 			{
 			case 0xf9:
 			{
@@ -1091,10 +1091,10 @@ public partial class SVProtoSerializer2 : TypeModel
 		{
 			retval = new ProtoGameOfChance.PurchaseCost();
 		}
-		int num;
-		while ((num = reader.ReadFieldHeader()) > 0)
+		int field;
+		while ((field = reader.ReadFieldHeader()) > 0)
 		{
-			switch (num)
+			switch (field)
 			{
 			case 1:
 				retval.itemName = reader.ReadString();
@@ -1116,10 +1116,10 @@ public partial class SVProtoSerializer2 : TypeModel
 		{
 			retval = new ProtoGameOfChance.PickCost();
 		}
-		int num;
-		while ((num = reader.ReadFieldHeader()) > 0)
+		int field;
+		while ((field = reader.ReadFieldHeader()) > 0)
 		{
-			switch (num)
+			switch (field)
 			{
 			case 1:
 				retval.itemName = reader.ReadString();
@@ -1141,10 +1141,10 @@ public partial class SVProtoSerializer2 : TypeModel
 		{
 			retval = new ProtoWeightedListOfProtoIds();
 		}
-		int num;
-		while ((num = reader.ReadFieldHeader()) > 0)
+		int field;
+		while ((field = reader.ReadFieldHeader()) > 0)
 		{
-			switch (num)
+			switch (field)
 			{
 			case 0xfa:
 			{

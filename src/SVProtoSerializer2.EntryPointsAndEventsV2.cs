@@ -38,10 +38,10 @@ public partial class SVProtoSerializer2 : TypeModel
     private static ProtoDatabase ReadProtoDatabase(ProtoReader reader, ProtoDatabase retval = null)
     {
         if (retval == null) retval = new ProtoDatabase();
-        int num;
-        while ((num = reader.ReadFieldHeader()) > 0)
+        int fieldNumber;
+        while ((fieldNumber = reader.ReadFieldHeader()) > 0)
         {
-            switch (num)
+            switch (fieldNumber)
             {
                 case 1:
                     retval.datas = ReadDictionary_System_String_ProtoData_(reader);
@@ -69,10 +69,10 @@ public partial class SVProtoSerializer2 : TypeModel
     private static ProtoMarketItem ReadProtoMarketItem(ProtoReader reader, ProtoMarketItem retval = null)
     {
         if (retval == null) retval = new ProtoMarketItem();
-        int num;
-        while ((num = reader.ReadFieldHeader()) > 0)
+        int fieldNumber;
+        while ((fieldNumber = reader.ReadFieldHeader()) > 0)
         {
-            switch (num)
+            switch (fieldNumber)
             {
                 case 1001:
                     {
@@ -284,10 +284,10 @@ public partial class SVProtoSerializer2 : TypeModel
     private static ProtoDecoration ReadProtoDecoration(ProtoReader reader, ProtoDecoration retval = null)
     {
         if (retval == null) retval = new ProtoDecoration();
-        int num;
-        while ((num = reader.ReadFieldHeader()) > 0)
+        int fieldNumber;
+        while ((fieldNumber = reader.ReadFieldHeader()) > 0)
         {
-            switch (num)
+            switch (fieldNumber)
             {
                 case 202:
                     {
@@ -456,10 +456,10 @@ public partial class SVProtoSerializer2 : TypeModel
     private static ProtoMill ReadProtoMill(ProtoReader reader, ProtoMill retval = null)
     {
         if (retval == null) retval = new ProtoMill();
-        int num;
-        while ((num = reader.ReadFieldHeader()) > 0)
+        int fieldNumber;
+        while ((fieldNumber = reader.ReadFieldHeader()) > 0)
         {
-            switch (num)
+            switch (fieldNumber)
             {
                 case 204:
                     {
@@ -704,10 +704,10 @@ public partial class SVProtoSerializer2 : TypeModel
     private static ProtoHero ReadProtoHero(ProtoReader reader, ProtoHero retval = null)
     {
         if (retval == null) retval = new ProtoHero();
-        int num;
-        while ((num = reader.ReadFieldHeader()) > 0)
+        int fieldNumber;
+        while ((fieldNumber = reader.ReadFieldHeader()) > 0)
         {
-            switch (num)
+            switch (fieldNumber)
             {
                 case 205:
                     {
@@ -966,10 +966,10 @@ public partial class SVProtoSerializer2 : TypeModel
     private static ProtoHeroHouse ReadProtoHeroHouse(ProtoReader reader, ProtoHeroHouse retval = null)
     {
         if (retval == null) retval = new ProtoHeroHouse();
-        int num;
-        while ((num = reader.ReadFieldHeader()) > 0)
+        int fieldNumber;
+        while ((fieldNumber = reader.ReadFieldHeader()) > 0)
         {
-            switch (num)
+            switch (fieldNumber)
             {
                 case 231:
                     {
@@ -1156,10 +1156,10 @@ public partial class SVProtoSerializer2 : TypeModel
     private static ProtoHeroHouse.TypeOfHero ReadProtoHeroHouse_TypeOfHero(ProtoReader reader, ProtoHeroHouse.TypeOfHero retval = null)
     {
         if (retval == null) retval = new ProtoHeroHouse.TypeOfHero();
-        int num;
-        while ((num = reader.ReadFieldHeader()) > 0)
+        int fieldNumber;
+        while ((fieldNumber = reader.ReadFieldHeader()) > 0)
         {
-            switch (num)
+            switch (fieldNumber)
             {
                 case 1:
                     retval.heroType = ReadHeroType(reader);
@@ -1175,10 +1175,10 @@ public partial class SVProtoSerializer2 : TypeModel
     private static ProtoLootTableChanges ReadProtoLootTableChanges(ProtoReader reader, ProtoLootTableChanges retval = null)
     {
         if (retval == null) retval = new ProtoLootTableChanges();
-        int num;
-        while ((num = reader.ReadFieldHeader()) > 0)
+        int fieldNumber;
+        while ((fieldNumber = reader.ReadFieldHeader()) > 0)
         {
-            switch (num)
+            switch (fieldNumber)
             {
                 case 236:
                     {
@@ -1243,10 +1243,10 @@ public partial class SVProtoSerializer2 : TypeModel
     private static ProtoTwitterPackage ReadProtoTwitterPackage(ProtoReader reader, ProtoTwitterPackage retval = null)
     {
         if (retval == null) retval = new ProtoTwitterPackage();
-        int num;
-        while ((num = reader.ReadFieldHeader()) > 0)
+        int fieldNumber;
+        while ((fieldNumber = reader.ReadFieldHeader()) > 0)
         {
-            switch (num)
+            switch (fieldNumber)
             {
                 case 235:
                     {
@@ -1293,10 +1293,10 @@ public partial class SVProtoSerializer2 : TypeModel
     private static ProtoTwitterTweet ReadProtoTwitterTweet(ProtoReader reader, ProtoTwitterTweet retval = null)
     {
         if (retval == null) retval = new ProtoTwitterTweet();
-        int num;
-        while ((num = reader.ReadFieldHeader()) > 0)
+        int fieldNumber;
+        while ((fieldNumber = reader.ReadFieldHeader()) > 0)
         {
-            switch (num)
+            switch (fieldNumber)
             {
                 case 1:
                     retval.message = reader.ReadString();
@@ -1318,10 +1318,10 @@ public partial class SVProtoSerializer2 : TypeModel
     private static ProtoEventV2 ReadProtoEventV2(ProtoReader reader, ProtoEventV2 retval = null)
     {
         if (retval == null) retval = new ProtoEventV2();
-        int num;
-        while ((num = reader.ReadFieldHeader()) > 0)
+        int fieldNumber;
+        while ((fieldNumber = reader.ReadFieldHeader()) > 0)
         {
-            switch (num)
+            switch (fieldNumber)
             {
                 case 237:
                     {
@@ -1469,10 +1469,10 @@ public partial class SVProtoSerializer2 : TypeModel
     private static ProtoCoopEventV2 ReadProtoCoopEventV2(ProtoReader reader, ProtoCoopEventV2 retval = null)
     {
         if (retval == null) retval = new ProtoCoopEventV2();
-        int num;
-        while ((num = reader.ReadFieldHeader()) > 0)
+        int fieldNumber;
+        while ((fieldNumber = reader.ReadFieldHeader()) > 0)
         {
-            switch (num)
+            switch (fieldNumber)
             {
                 case 238:
                     {
@@ -1648,10 +1648,10 @@ public partial class SVProtoSerializer2 : TypeModel
     private static ProtoCraftingEventV2 ReadProtoCraftingEventV2(ProtoReader reader, ProtoCraftingEventV2 retval = null)
     {
         if (retval == null) retval = new ProtoCraftingEventV2();
-        int num;
-        while ((num = reader.ReadFieldHeader()) > 0)
+        int fieldNumber;
+        while ((fieldNumber = reader.ReadFieldHeader()) > 0)
         {
-            switch (num)
+            switch (fieldNumber)
             {
                 case 239:
                     {
@@ -1794,10 +1794,10 @@ public partial class SVProtoSerializer2 : TypeModel
     private static ProtoEventV2BonusQuest ReadProtoEventV2BonusQuest(ProtoReader reader, ProtoEventV2BonusQuest retval = null)
     {
         if (retval == null) retval = new ProtoEventV2BonusQuest();
-        int num;
-        while ((num = reader.ReadFieldHeader()) > 0)
+        int fieldNumber;
+        while ((fieldNumber = reader.ReadFieldHeader()) > 0)
         {
-            switch (num)
+            switch (fieldNumber)
             {
                 case 1:
                     retval.questId = reader.ReadString();
@@ -1822,10 +1822,10 @@ public partial class SVProtoSerializer2 : TypeModel
     private static ProtoEventV2GemTab ReadProtoEventV2GemTab(ProtoReader reader, ProtoEventV2GemTab retval = null)
     {
         if (retval == null) retval = new ProtoEventV2GemTab();
-        int num;
-        while ((num = reader.ReadFieldHeader()) > 0)
+        int fieldNumber;
+        while ((fieldNumber = reader.ReadFieldHeader()) > 0)
         {
-            switch (num)
+            switch (fieldNumber)
             {
                 case 1:
                     retval.name = reader.ReadString();
@@ -1854,10 +1854,10 @@ public partial class SVProtoSerializer2 : TypeModel
     private static ProtoEventV2TempBuilding ReadProtoEventV2TempBuilding(ProtoReader reader, ProtoEventV2TempBuilding retval = null)
     {
         if (retval == null) retval = new ProtoEventV2TempBuilding();
-        int num;
-        while ((num = reader.ReadFieldHeader()) > 0)
+        int fieldNumber;
+        while ((fieldNumber = reader.ReadFieldHeader()) > 0)
         {
-            switch (num)
+            switch (fieldNumber)
             {
                 case 1:
                     retval.name = reader.ReadString();
@@ -1873,10 +1873,10 @@ public partial class SVProtoSerializer2 : TypeModel
     private static SVProtoAction ReadSVProtoAction(ProtoReader reader, SVProtoAction retval = null)
     {
         if (retval == null) retval = new SVProtoAction();
-        int num;
-        while ((num = reader.ReadFieldHeader()) > 0)
+        int fieldNumber;
+        while ((fieldNumber = reader.ReadFieldHeader()) > 0)
         {
-            switch (num)
+            switch (fieldNumber)
             {
                 case 1:
                     retval.actionType = reader.ReadString();
@@ -1923,10 +1923,10 @@ public partial class SVProtoSerializer2 : TypeModel
     private static ProtoCoopChallenge ReadProtoCoopChallenge(ProtoReader reader, ProtoCoopChallenge retval = null)
     {
         if (retval == null) retval = new ProtoCoopChallenge();
-        int num;
-        while ((num = reader.ReadFieldHeader()) > 0)
+        int fieldNumber;
+        while ((fieldNumber = reader.ReadFieldHeader()) > 0)
         {
-            switch (num)
+            switch (fieldNumber)
             {
                 case 2:
                     retval.challengeId = reader.ReadString();
@@ -1978,10 +1978,10 @@ public partial class SVProtoSerializer2 : TypeModel
     private static ProtoCoopChallengeTheme ReadProtoCoopChallengeTheme(ProtoReader reader, ProtoCoopChallengeTheme retval = null)
     {
         if (retval == null) retval = new ProtoCoopChallengeTheme();
-        int num;
-        while ((num = reader.ReadFieldHeader()) > 0)
+        int fieldNumber;
+        while ((fieldNumber = reader.ReadFieldHeader()) > 0)
         {
-            switch (num)
+            switch (fieldNumber)
             {
                 case 2:
                     retval.themeId = reader.ReadString();
@@ -2003,10 +2003,10 @@ public partial class SVProtoSerializer2 : TypeModel
     private static ProtoCraftingEventV2Phase ReadProtoCraftingEventV2Phase(ProtoReader reader, ProtoCraftingEventV2Phase retval = null)
     {
         if (retval == null) retval = new ProtoCraftingEventV2Phase();
-        int num;
-        while ((num = reader.ReadFieldHeader()) > 0)
+        int fieldNumber;
+        while ((fieldNumber = reader.ReadFieldHeader()) > 0)
         {
-            switch (num)
+            switch (fieldNumber)
             {
                 case 2:
                     retval.phaseId = reader.ReadString();
@@ -2063,10 +2063,10 @@ public partial class SVProtoSerializer2 : TypeModel
     private static ProtoCraftingEventV2AdaptiveTuning ReadProtoCraftingEventV2AdaptiveTuning(ProtoReader reader, ProtoCraftingEventV2AdaptiveTuning retval = null)
     {
         if (retval == null) retval = new ProtoCraftingEventV2AdaptiveTuning();
-        int num;
-        while ((num = reader.ReadFieldHeader()) > 0)
+        int fieldNumber;
+        while ((fieldNumber = reader.ReadFieldHeader()) > 0)
         {
-            switch (num)
+            switch (fieldNumber)
             {
                 case 8:
                     retval.phaseId = reader.ReadString();

@@ -17,10 +17,10 @@ public partial class SVProtoSerializer2 : TypeModel
         {
             retval = new ProtoEvent();
         }
-        int num;
-        while ((num = reader.ReadFieldHeader()) > 0)
+        int fieldNumber;
+        while ((fieldNumber = reader.ReadFieldHeader()) > 0)
         {
-            switch (num)
+            switch (fieldNumber)
             {
                 // The do/while collects one run of adjacent entries that share this field number.
                 // TryReadFieldHeader takes the next header only when it matches. Otherwise it
@@ -168,10 +168,10 @@ public partial class SVProtoSerializer2 : TypeModel
         {
             retval = new ProtoPhase();
         }
-        int num;
-        while ((num = reader.ReadFieldHeader()) > 0)
+        int fieldNumber;
+        while ((fieldNumber = reader.ReadFieldHeader()) > 0)
         {
-            switch (num)
+            switch (fieldNumber)
             {
                 case 2:
                     retval.name = reader.ReadString();
@@ -239,10 +239,10 @@ public partial class SVProtoSerializer2 : TypeModel
         {
             retval = new ProtoEventIntermediateReward();
         }
-        int num;
-        while ((num = reader.ReadFieldHeader()) > 0)
+        int fieldNumber;
+        while ((fieldNumber = reader.ReadFieldHeader()) > 0)
         {
-            switch (num)
+            switch (fieldNumber)
             {
                 case 1:
                     retval.phaseName = reader.ReadString();
@@ -271,10 +271,10 @@ public partial class SVProtoSerializer2 : TypeModel
         {
             retval = new ProtoArtScheduleRespawnGroup();
         }
-        int num;
-        while ((num = reader.ReadFieldHeader()) > 0)
+        int fieldNumber;
+        while ((fieldNumber = reader.ReadFieldHeader()) > 0)
         {
-            switch (num)
+            switch (fieldNumber)
             {
                 case 2:
                     SubItemToken subItemToken = ProtoReader.StartSubItem(reader);
@@ -314,10 +314,10 @@ public partial class SVProtoSerializer2 : TypeModel
         {
             retval = new ProtoArtSchedule();
         }
-        int num;
-        while ((num = reader.ReadFieldHeader()) > 0)
+        int fieldNumber;
+        while ((fieldNumber = reader.ReadFieldHeader()) > 0)
         {
-            switch (num)
+            switch (fieldNumber)
             {
                 case 2:
                     SubItemToken subItemToken = ProtoReader.StartSubItem(reader);
@@ -403,10 +403,10 @@ public partial class SVProtoSerializer2 : TypeModel
         {
             retval = new ProtoArtScheduleHud();
         }
-        int num;
-        while ((num = reader.ReadFieldHeader()) > 0)
+        int fieldNumber;
+        while ((fieldNumber = reader.ReadFieldHeader()) > 0)
         {
-            switch (num)
+            switch (fieldNumber)
             {
                 case 1:
                     retval.id = reader.ReadString();
@@ -439,10 +439,10 @@ public partial class SVProtoSerializer2 : TypeModel
         {
             retval = new ProtoArtScheduleGameBoard();
         }
-        int num;
-        while ((num = reader.ReadFieldHeader()) > 0)
+        int fieldNumber;
+        while ((fieldNumber = reader.ReadFieldHeader()) > 0)
         {
-            switch (num)
+            switch (fieldNumber)
             {
                 case 1:
                     retval.id = reader.ReadString();
@@ -475,10 +475,10 @@ public partial class SVProtoSerializer2 : TypeModel
         {
             retval = new ProtoArtScheduleProtoData();
         }
-        int num;
-        while ((num = reader.ReadFieldHeader()) > 0)
+        int fieldNumber;
+        while ((fieldNumber = reader.ReadFieldHeader()) > 0)
         {
-            switch (num)
+            switch (fieldNumber)
             {
                 case 1:
                     retval.id = reader.ReadString();
@@ -511,10 +511,10 @@ public partial class SVProtoSerializer2 : TypeModel
         {
             retval = new ProtoEventGemTab();
         }
-        int num;
-        while ((num = reader.ReadFieldHeader()) > 0)
+        int fieldNumber;
+        while ((fieldNumber = reader.ReadFieldHeader()) > 0)
         {
-            switch (num)
+            switch (fieldNumber)
             {
                 case 1:
                     retval.name = reader.ReadString();
@@ -545,10 +545,10 @@ public partial class SVProtoSerializer2 : TypeModel
         {
             retval = new ProtoMillRecipe();
         }
-        int num;
-        while ((num = reader.ReadFieldHeader()) > 0)
+        int fieldNumber;
+        while ((fieldNumber = reader.ReadFieldHeader()) > 0)
         {
-            switch (num)
+            switch (fieldNumber)
             {
                 case 1:
                     // Each pair is its own length-prefixed sub-item, read by the helper between
@@ -597,10 +597,10 @@ public partial class SVProtoSerializer2 : TypeModel
         {
             retval = new ProtoFixedLootInfo();
         }
-        int num;
-        while ((num = reader.ReadFieldHeader()) > 0)
+        int fieldNumber;
+        while ((fieldNumber = reader.ReadFieldHeader()) > 0)
         {
-            switch (num)
+            switch (fieldNumber)
             {
                 case 1:
                     retval.item = reader.ReadString();
@@ -673,10 +673,10 @@ public partial class SVProtoSerializer2 : TypeModel
         {
             retval = new ProtoBaseRandomLootInfo();
         }
-        int num;
-        while ((num = reader.ReadFieldHeader()) > 0)
+        int fieldNumber;
+        while ((fieldNumber = reader.ReadFieldHeader()) > 0)
         {
-            switch (num)
+            switch (fieldNumber)
             {
                 case 1:
                     retval.item = reader.ReadString();
@@ -760,10 +760,10 @@ public partial class SVProtoSerializer2 : TypeModel
         {
             retval = new ProtoRandomLootInfo();
         }
-        int num;
-        while ((num = reader.ReadFieldHeader()) > 0)
+        int fieldNumber;
+        while ((fieldNumber = reader.ReadFieldHeader()) > 0)
         {
-            switch (num)
+            switch (fieldNumber)
             {
                 case 1:
                     retval.item = reader.ReadString();
@@ -844,10 +844,10 @@ public partial class SVProtoSerializer2 : TypeModel
         {
             retval = new ProtoHeroLootInfo();
         }
-        int num;
-        while ((num = reader.ReadFieldHeader()) > 0)
+        int fieldNumber;
+        while ((fieldNumber = reader.ReadFieldHeader()) > 0)
         {
-            switch (num)
+            switch (fieldNumber)
             {
                 case 1:
                     retval.item = reader.ReadString();
@@ -935,10 +935,10 @@ public partial class SVProtoSerializer2 : TypeModel
         {
             retval = new ProtoLootTable();
         }
-        int num;
-        while ((num = reader.ReadFieldHeader()) > 0)
+        int fieldNumber;
+        while ((fieldNumber = reader.ReadFieldHeader()) > 0)
         {
-            switch (num)
+            switch (fieldNumber)
             {
                 // Entries may come back as ProtoBaseRandomLootInfo, ProtoRandomLootInfo or
                 // ProtoHeroLootInfo instances. That happens when their message carries field 401,

@@ -13,11 +13,11 @@ public partial class SVProtoSerializer2 : global::ProtoBuf.Meta.TypeModel
         // Passing an existing object merges the fields read into it instead of building a new one.
         // Only the fields present in the data are overwritten.
         if (retval == null) retval = new ProtoInventoryItem();
-        int num;
-        while ((num = reader.ReadFieldHeader()) > 0)
+        int fieldNumber;
+        while ((fieldNumber = reader.ReadFieldHeader()) > 0)
         {
             global::ProtoBuf.SubItemToken token;
-            switch (num)
+            switch (fieldNumber)
             {
                 // Repeated field. Each element is its own length-prefixed key/value sub-item, so
                 // every pass through the loop opens and closes a token.
@@ -295,10 +295,10 @@ public partial class SVProtoSerializer2 : global::ProtoBuf.Meta.TypeModel
     private static ProtoInventoryBundle ReadProtoInventoryBundle(global::ProtoBuf.ProtoReader reader, ProtoInventoryBundle retval = null)
     {
         if (retval == null) retval = new ProtoInventoryBundle();
-        int num;
-        while ((num = reader.ReadFieldHeader()) > 0)
+        int fieldNumber;
+        while ((fieldNumber = reader.ReadFieldHeader()) > 0)
         {
-            switch (num)
+            switch (fieldNumber)
             {
                 case 2:
                     retval.items = ReadDictionary_System_String_System_Int32_(reader);
@@ -318,10 +318,10 @@ public partial class SVProtoSerializer2 : global::ProtoBuf.Meta.TypeModel
     private static ProtoMapObstruction ReadProtoMapObstruction(global::ProtoBuf.ProtoReader reader, ProtoMapObstruction retval = null)
     {
         if (retval == null) retval = new ProtoMapObstruction();
-        int num;
-        while ((num = reader.ReadFieldHeader()) > 0)
+        int fieldNumber;
+        while ((fieldNumber = reader.ReadFieldHeader()) > 0)
         {
-            switch (num)
+            switch (fieldNumber)
             {
                 case 2:
                     retval.coordinateKeys = ReadList_System_Int32_(reader);
@@ -345,10 +345,10 @@ public partial class SVProtoSerializer2 : global::ProtoBuf.Meta.TypeModel
     private static ProtoMapDebris ReadProtoMapDebris(global::ProtoBuf.ProtoReader reader, ProtoMapDebris retval = null)
     {
         if (retval == null) retval = new ProtoMapDebris();
-        int num;
-        while ((num = reader.ReadFieldHeader()) > 0)
+        int fieldNumber;
+        while ((fieldNumber = reader.ReadFieldHeader()) > 0)
         {
-            switch (num)
+            switch (fieldNumber)
             {
                 // The coordinates are read as plain repeated varints, one header per value. A
                 // packed encoding of this field would not be read by this loop.
@@ -387,10 +387,10 @@ public partial class SVProtoSerializer2 : global::ProtoBuf.Meta.TypeModel
     private static ProtoLevel ReadProtoLevel(global::ProtoBuf.ProtoReader reader, ProtoLevel retval = null)
     {
         if (retval == null) retval = new ProtoLevel();
-        int num;
-        while ((num = reader.ReadFieldHeader()) > 0)
+        int fieldNumber;
+        while ((fieldNumber = reader.ReadFieldHeader()) > 0)
         {
-            switch (num)
+            switch (fieldNumber)
             {
                 case 2:
                     retval.level = reader.ReadInt32();
@@ -427,11 +427,11 @@ public partial class SVProtoSerializer2 : global::ProtoBuf.Meta.TypeModel
     private static ProtoSetting ReadProtoSetting(global::ProtoBuf.ProtoReader reader, ProtoSetting retval = null)
     {
         if (retval == null) retval = new ProtoSetting();
-        int num;
-        while ((num = reader.ReadFieldHeader()) > 0)
+        int fieldNumber;
+        while ((fieldNumber = reader.ReadFieldHeader()) > 0)
         {
             global::ProtoBuf.SubItemToken token;
-            switch (num)
+            switch (fieldNumber)
             {
                 case 2:
                     retval.stringValue = reader.ReadString();
@@ -455,10 +455,10 @@ public partial class SVProtoSerializer2 : global::ProtoBuf.Meta.TypeModel
     private static ProtoExperiment ReadProtoExperiment(global::ProtoBuf.ProtoReader reader, ProtoExperiment retval = null)
     {
         if (retval == null) retval = new ProtoExperiment();
-        int num;
-        while ((num = reader.ReadFieldHeader()) > 0)
+        int fieldNumber;
+        while ((fieldNumber = reader.ReadFieldHeader()) > 0)
         {
-            switch (num)
+            switch (fieldNumber)
             {
                 case 2:
                     retval.defaultValue = reader.ReadInt32();
@@ -480,11 +480,11 @@ public partial class SVProtoSerializer2 : global::ProtoBuf.Meta.TypeModel
     private static ProtoMarketingPopup ReadProtoMarketingPopup(global::ProtoBuf.ProtoReader reader, ProtoMarketingPopup retval = null)
     {
         if (retval == null) retval = new ProtoMarketingPopup();
-        int num;
-        while ((num = reader.ReadFieldHeader()) > 0)
+        int fieldNumber;
+        while ((fieldNumber = reader.ReadFieldHeader()) > 0)
         {
             global::ProtoBuf.SubItemToken token;
-            switch (num)
+            switch (fieldNumber)
             {
                 case 2:
                     token = global::ProtoBuf.ProtoReader.StartSubItem(reader);
@@ -514,10 +514,10 @@ public partial class SVProtoSerializer2 : global::ProtoBuf.Meta.TypeModel
     private static ProtoQuestReward ReadProtoQuestReward(global::ProtoBuf.ProtoReader reader, ProtoQuestReward retval = null)
     {
         if (retval == null) retval = new ProtoQuestReward();
-        int num;
-        while ((num = reader.ReadFieldHeader()) > 0)
+        int fieldNumber;
+        while ((fieldNumber = reader.ReadFieldHeader()) > 0)
         {
-            switch (num)
+            switch (fieldNumber)
             {
                 case 1:
                     retval.item = reader.ReadString();
@@ -549,11 +549,11 @@ public partial class SVProtoSerializer2 : global::ProtoBuf.Meta.TypeModel
     private static ProtoQuestGroup ReadProtoQuestGroup(global::ProtoBuf.ProtoReader reader, ProtoQuestGroup retval = null)
     {
         if (retval == null) retval = new ProtoQuestGroup();
-        int num;
-        while ((num = reader.ReadFieldHeader()) > 0)
+        int fieldNumber;
+        while ((fieldNumber = reader.ReadFieldHeader()) > 0)
         {
             global::ProtoBuf.SubItemToken token;
-            switch (num)
+            switch (fieldNumber)
             {
                 case 1:
                     retval.id = reader.ReadString();
@@ -592,11 +592,11 @@ public partial class SVProtoSerializer2 : global::ProtoBuf.Meta.TypeModel
     private static ProtoQuest ReadProtoQuest(global::ProtoBuf.ProtoReader reader, ProtoQuest retval = null)
     {
         if (retval == null) retval = new ProtoQuest();
-        int num;
-        while ((num = reader.ReadFieldHeader()) > 0)
+        int fieldNumber;
+        while ((fieldNumber = reader.ReadFieldHeader()) > 0)
         {
             global::ProtoBuf.SubItemToken token;
-            switch (num)
+            switch (fieldNumber)
             {
                 case 2:
                     retval.visible = reader.ReadBoolean();
@@ -820,10 +820,10 @@ public partial class SVProtoSerializer2 : global::ProtoBuf.Meta.TypeModel
     private static ProtoQuestTask ReadProtoQuestTask(global::ProtoBuf.ProtoReader reader, ProtoQuestTask retval = null)
     {
         if (retval == null) retval = new ProtoQuestTask(null, null);
-        int num;
-        while ((num = reader.ReadFieldHeader()) > 0)
+        int fieldNumber;
+        while ((fieldNumber = reader.ReadFieldHeader()) > 0)
         {
-            switch (num)
+            switch (fieldNumber)
             {
                 case 1:
                     retval.id = reader.ReadString();
@@ -875,10 +875,10 @@ public partial class SVProtoSerializer2 : global::ProtoBuf.Meta.TypeModel
     private static ProtoMapZone ReadProtoMapZone(global::ProtoBuf.ProtoReader reader, ProtoMapZone retval = null)
     {
         if (retval == null) retval = new ProtoMapZone();
-        int num;
-        while ((num = reader.ReadFieldHeader()) > 0)
+        int fieldNumber;
+        while ((fieldNumber = reader.ReadFieldHeader()) > 0)
         {
-            switch (num)
+            switch (fieldNumber)
             {
                 case 2:
                     retval.sceneFileName = reader.ReadString();
@@ -922,10 +922,10 @@ public partial class SVProtoSerializer2 : global::ProtoBuf.Meta.TypeModel
     private static ProtoUIManagerData ReadProtoUIManagerData(global::ProtoBuf.ProtoReader reader, ProtoUIManagerData retval = null)
     {
         if (retval == null) retval = new ProtoUIManagerData();
-        int num;
-        while ((num = reader.ReadFieldHeader()) > 0)
+        int fieldNumber;
+        while ((fieldNumber = reader.ReadFieldHeader()) > 0)
         {
-            switch (num)
+            switch (fieldNumber)
             {
                 case 2:
                     global::System.Collections.Generic.List<string> atlasPrefabs = new global::System.Collections.Generic.List<string>(0);
@@ -971,10 +971,10 @@ public partial class SVProtoSerializer2 : global::ProtoBuf.Meta.TypeModel
     private static ProtoLanguage ReadProtoLanguage(global::ProtoBuf.ProtoReader reader, ProtoLanguage retval = null)
     {
         if (retval == null) retval = new ProtoLanguage();
-        int num;
-        while ((num = reader.ReadFieldHeader()) > 0)
+        int fieldNumber;
+        while ((fieldNumber = reader.ReadFieldHeader()) > 0)
         {
-            switch (num)
+            switch (fieldNumber)
             {
                 case 2:
                     // Passing null to AppendBytes starts a new buffer. Any bytes already in data
@@ -996,10 +996,10 @@ public partial class SVProtoSerializer2 : global::ProtoBuf.Meta.TypeModel
     private static ProtoExpression ReadProtoExpression(global::ProtoBuf.ProtoReader reader, ProtoExpression retval = null)
     {
         if (retval == null) retval = new ProtoExpression();
-        int num;
-        while ((num = reader.ReadFieldHeader()) > 0)
+        int fieldNumber;
+        while ((fieldNumber = reader.ReadFieldHeader()) > 0)
         {
-            switch (num)
+            switch (fieldNumber)
             {
                 case 1:
                     // Tokens keep the order in which they were written. That order carries the
@@ -1029,11 +1029,11 @@ public partial class SVProtoSerializer2 : global::ProtoBuf.Meta.TypeModel
     private static ProtoAchievement ReadProtoAchievement(global::ProtoBuf.ProtoReader reader, ProtoAchievement retval = null)
     {
         if (retval == null) retval = new ProtoAchievement();
-        int num;
-        while ((num = reader.ReadFieldHeader()) > 0)
+        int fieldNumber;
+        while ((fieldNumber = reader.ReadFieldHeader()) > 0)
         {
             global::ProtoBuf.SubItemToken token;
-            switch (num)
+            switch (fieldNumber)
             {
                 case 2:
                     token = global::ProtoBuf.ProtoReader.StartSubItem(reader);

@@ -13,12 +13,12 @@ public partial class SVProtoSerializer2 : global::ProtoBuf.Meta.TypeModel {
         // A caller-supplied instance is reused so that inherited and nested layers accumulate on
         // one object.
         if(retval == null) retval = new global::ProtoRealLeague();
-        int num;
+        int fieldNumber;
         // ReadFieldHeader returns 0 at the end of the current message or sub-message, which ends
         // the loop. Fields may come in any order, and each scalar that repeats is last-wins.
-        while((num = reader.ReadFieldHeader()) > 0)
+        while((fieldNumber = reader.ReadFieldHeader()) > 0)
         {
-            switch(num)
+            switch(fieldNumber)
             {
                 case 271: {
                     global::ProtoBuf.SubItemToken token = global::ProtoBuf.ProtoReader.StartSubItem(reader);
@@ -101,10 +101,10 @@ public partial class SVProtoSerializer2 : global::ProtoBuf.Meta.TypeModel {
     private static global::ProtoRealLeagueTier ReadProtoRealLeagueTier(global::ProtoBuf.ProtoReader reader, global::ProtoRealLeagueTier retval = null)
     {
         if(retval == null) retval = new global::ProtoRealLeagueTier();
-        int num;
-        while((num = reader.ReadFieldHeader()) > 0)
+        int fieldNumber;
+        while((fieldNumber = reader.ReadFieldHeader()) > 0)
         {
-            switch(num)
+            switch(fieldNumber)
             {
                 case 2: retval.tierPrefix = reader.ReadString(); break;
                 case 3: retval.tierId = reader.ReadString(); break;
@@ -132,10 +132,10 @@ public partial class SVProtoSerializer2 : global::ProtoBuf.Meta.TypeModel {
     private static global::ProtoRealLeagueReward ReadProtoRealLeagueReward(global::ProtoBuf.ProtoReader reader, global::ProtoRealLeagueReward retval = null)
     {
         if(retval == null) retval = new global::ProtoRealLeagueReward();
-        int num;
-        while((num = reader.ReadFieldHeader()) > 0)
+        int fieldNumber;
+        while((fieldNumber = reader.ReadFieldHeader()) > 0)
         {
-            switch(num)
+            switch(fieldNumber)
             {
                 case 2: retval.id = reader.ReadString(); break;
                 case 3: retval.rank = reader.ReadInt32(); break;
@@ -155,10 +155,10 @@ public partial class SVProtoSerializer2 : global::ProtoBuf.Meta.TypeModel {
     private static global::ProtoBlobExpansionsUpgrade ReadProtoBlobExpansionsUpgrade(global::ProtoBuf.ProtoReader reader, global::ProtoBlobExpansionsUpgrade retval = null)
     {
         if(retval == null) retval = new global::ProtoBlobExpansionsUpgrade();
-        int num;
-        while((num = reader.ReadFieldHeader()) > 0)
+        int fieldNumber;
+        while((fieldNumber = reader.ReadFieldHeader()) > 0)
         {
-            switch(num)
+            switch(fieldNumber)
             {
                 // The map is built by a shared dictionary reader. A repeated field 1 replaces the
                 // whole map rather than merging entries.
@@ -174,10 +174,10 @@ public partial class SVProtoSerializer2 : global::ProtoBuf.Meta.TypeModel {
     private static global::ProtoBlobEntitiesUpgrade ReadProtoBlobEntitiesUpgrade(global::ProtoBuf.ProtoReader reader, global::ProtoBlobEntitiesUpgrade retval = null)
     {
         if(retval == null) retval = new global::ProtoBlobEntitiesUpgrade();
-        int num;
-        while((num = reader.ReadFieldHeader()) > 0)
+        int fieldNumber;
+        while((fieldNumber = reader.ReadFieldHeader()) > 0)
         {
-            switch(num)
+            switch(fieldNumber)
             {
                 case 1: retval.mappings = ReadDictionary_System_String_System_String_(reader); break;
                 default:
@@ -191,10 +191,10 @@ public partial class SVProtoSerializer2 : global::ProtoBuf.Meta.TypeModel {
     private static global::ProtoBlobEntityTransformsUpgrade ReadProtoBlobEntityTransformsUpgrade(global::ProtoBuf.ProtoReader reader, global::ProtoBlobEntityTransformsUpgrade retval = null)
     {
         if(retval == null) retval = new global::ProtoBlobEntityTransformsUpgrade();
-        int num;
-        while((num = reader.ReadFieldHeader()) > 0)
+        int fieldNumber;
+        while((fieldNumber = reader.ReadFieldHeader()) > 0)
         {
-            switch(num)
+            switch(fieldNumber)
             {
                 // Unlike the mapping upgrades, transforms are read as an ordered list of
                 // entity/property/value entries, so order and duplicate entities are kept.
@@ -214,10 +214,10 @@ public partial class SVProtoSerializer2 : global::ProtoBuf.Meta.TypeModel {
     private static global::ProtoBlobEntityTransformsUpgrade.ProtoBlobEntityTransformsUpgradeEntry ReadProtoBlobEntityTransformsUpgrade_ProtoBlobEntityTransformsUpgradeEntry(global::ProtoBuf.ProtoReader reader, global::ProtoBlobEntityTransformsUpgrade.ProtoBlobEntityTransformsUpgradeEntry retval = null)
     {
         if(retval == null) retval = new global::ProtoBlobEntityTransformsUpgrade.ProtoBlobEntityTransformsUpgradeEntry();
-        int num;
-        while((num = reader.ReadFieldHeader()) > 0)
+        int fieldNumber;
+        while((fieldNumber = reader.ReadFieldHeader()) > 0)
         {
-            switch(num)
+            switch(fieldNumber)
             {
                 case 1: retval.entityName = reader.ReadString(); break;
                 case 2: retval.propertyName = reader.ReadString(); break;
@@ -233,10 +233,10 @@ public partial class SVProtoSerializer2 : global::ProtoBuf.Meta.TypeModel {
     private static global::ProtoBlobHeroesUpgrade ReadProtoBlobHeroesUpgrade(global::ProtoBuf.ProtoReader reader, global::ProtoBlobHeroesUpgrade retval = null)
     {
         if(retval == null) retval = new global::ProtoBlobHeroesUpgrade();
-        int num;
-        while((num = reader.ReadFieldHeader()) > 0)
+        int fieldNumber;
+        while((fieldNumber = reader.ReadFieldHeader()) > 0)
         {
-            switch(num)
+            switch(fieldNumber)
             {
                 case 1: retval.mappings = ReadDictionary_System_String_System_String_(reader); break;
                 default:
@@ -254,10 +254,10 @@ public partial class SVProtoSerializer2 : global::ProtoBuf.Meta.TypeModel {
     private static global::ProtoCritterHabitat ReadProtoCritterHabitat(global::ProtoBuf.ProtoReader reader, global::ProtoCritterHabitat retval = null)
     {
         if(retval == null) retval = new global::ProtoCritterHabitat();
-        int num;
-        while((num = reader.ReadFieldHeader()) > 0)
+        int fieldNumber;
+        while((fieldNumber = reader.ReadFieldHeader()) > 0)
         {
-            switch(num)
+            switch(fieldNumber)
             {
                 case 268: {
                     global::ProtoBuf.SubItemToken token = global::ProtoBuf.ProtoReader.StartSubItem(reader);
@@ -308,10 +308,10 @@ public partial class SVProtoSerializer2 : global::ProtoBuf.Meta.TypeModel {
     private static global::ProtoCritterHabitatLevel ReadProtoCritterHabitatLevel(global::ProtoBuf.ProtoReader reader, global::ProtoCritterHabitatLevel retval = null)
     {
         if(retval == null) retval = new global::ProtoCritterHabitatLevel();
-        int num;
-        while((num = reader.ReadFieldHeader()) > 0)
+        int fieldNumber;
+        while((fieldNumber = reader.ReadFieldHeader()) > 0)
         {
-            switch(num)
+            switch(fieldNumber)
             {
                 case 1: retval.xp = reader.ReadInt32(); break;
                 case 2: retval.rewardLocKey = reader.ReadString(); break;
@@ -331,10 +331,10 @@ public partial class SVProtoSerializer2 : global::ProtoBuf.Meta.TypeModel {
     private static global::ProtoCritter ReadProtoCritter(global::ProtoBuf.ProtoReader reader, global::ProtoCritter retval = null)
     {
         if(retval == null) retval = new global::ProtoCritter();
-        int num;
-        while((num = reader.ReadFieldHeader()) > 0)
+        int fieldNumber;
+        while((fieldNumber = reader.ReadFieldHeader()) > 0)
         {
-            switch(num)
+            switch(fieldNumber)
             {
                 case 269: {
                     global::ProtoBuf.SubItemToken token = global::ProtoBuf.ProtoReader.StartSubItem(reader);
@@ -383,10 +383,10 @@ public partial class SVProtoSerializer2 : global::ProtoBuf.Meta.TypeModel {
     private static global::ProtoCritterHabitatFeed ReadProtoCritterHabitatFeed(global::ProtoBuf.ProtoReader reader, global::ProtoCritterHabitatFeed retval = null)
     {
         if(retval == null) retval = new global::ProtoCritterHabitatFeed();
-        int num;
-        while((num = reader.ReadFieldHeader()) > 0)
+        int fieldNumber;
+        while((fieldNumber = reader.ReadFieldHeader()) > 0)
         {
-            switch(num)
+            switch(fieldNumber)
             {
                 case 1: retval.waitTime = reader.ReadInt32(); break;
                 // Weight and filter expressions are separate maps keyed by string. Each repeat of
@@ -417,10 +417,10 @@ public partial class SVProtoSerializer2 : global::ProtoBuf.Meta.TypeModel {
     private static global::ProtoThemedContent ReadProtoThemedContent(global::ProtoBuf.ProtoReader reader, global::ProtoThemedContent retval = null)
     {
         if(retval == null) retval = new global::ProtoThemedContent();
-        int num;
-        while((num = reader.ReadFieldHeader()) > 0)
+        int fieldNumber;
+        while((fieldNumber = reader.ReadFieldHeader()) > 0)
         {
-            switch(num)
+            switch(fieldNumber)
             {
                 case 272: {
                     global::ProtoBuf.SubItemToken token = global::ProtoBuf.ProtoReader.StartSubItem(reader);
@@ -488,10 +488,10 @@ public partial class SVProtoSerializer2 : global::ProtoBuf.Meta.TypeModel {
     private static global::ProtoThemedContentPhase ReadProtoThemedContentPhase(global::ProtoBuf.ProtoReader reader, global::ProtoThemedContentPhase retval = null)
     {
         if(retval == null) retval = new global::ProtoThemedContentPhase();
-        int num;
-        while((num = reader.ReadFieldHeader()) > 0)
+        int fieldNumber;
+        while((fieldNumber = reader.ReadFieldHeader()) > 0)
         {
-            switch(num)
+            switch(fieldNumber)
             {
                 case 1: retval.questId = reader.ReadString(); break;
                 case 2: retval.iconName = reader.ReadString(); break;
@@ -509,10 +509,10 @@ public partial class SVProtoSerializer2 : global::ProtoBuf.Meta.TypeModel {
     private static global::ProtoThemedContentSocialGiftLoots ReadProtoThemedContentSocialGiftLoots(global::ProtoBuf.ProtoReader reader, global::ProtoThemedContentSocialGiftLoots retval = null)
     {
         if(retval == null) retval = new global::ProtoThemedContentSocialGiftLoots();
-        int num;
-        while((num = reader.ReadFieldHeader()) > 0)
+        int fieldNumber;
+        while((fieldNumber = reader.ReadFieldHeader()) > 0)
         {
-            switch(num)
+            switch(fieldNumber)
             {
                 case 1: retval.lootTableId = reader.ReadString(); break;
                 case 2: retval.socialGiftsNeeded = reader.ReadInt32(); break;
@@ -531,10 +531,10 @@ public partial class SVProtoSerializer2 : global::ProtoBuf.Meta.TypeModel {
     private static global::ProtoBoostTemplate ReadProtoBoostTemplate(global::ProtoBuf.ProtoReader reader, global::ProtoBoostTemplate retval = null)
     {
         if(retval == null) retval = new global::ProtoBoostTemplate();
-        int num;
-        while((num = reader.ReadFieldHeader()) > 0)
+        int fieldNumber;
+        while((fieldNumber = reader.ReadFieldHeader()) > 0)
         {
-            switch(num)
+            switch(fieldNumber)
             {
                 case 274: {
                     global::ProtoBuf.SubItemToken token = global::ProtoBuf.ProtoReader.StartSubItem(reader);
@@ -561,10 +561,10 @@ public partial class SVProtoSerializer2 : global::ProtoBuf.Meta.TypeModel {
     private static global::ProtoBoostConfig ReadProtoBoostConfig(global::ProtoBuf.ProtoReader reader, global::ProtoBoostConfig retval = null)
     {
         if(retval == null) retval = new global::ProtoBoostConfig();
-        int num;
-        while((num = reader.ReadFieldHeader()) > 0)
+        int fieldNumber;
+        while((fieldNumber = reader.ReadFieldHeader()) > 0)
         {
-            switch(num)
+            switch(fieldNumber)
             {
                 case 275: {
                     global::ProtoBuf.SubItemToken token = global::ProtoBuf.ProtoReader.StartSubItem(reader);
@@ -615,10 +615,10 @@ public partial class SVProtoSerializer2 : global::ProtoBuf.Meta.TypeModel {
     private static global::ProtoBoostTypeConfig ReadProtoBoostTypeConfig(global::ProtoBuf.ProtoReader reader, global::ProtoBoostTypeConfig retval = null)
     {
         if(retval == null) retval = new global::ProtoBoostTypeConfig();
-        int num;
-        while((num = reader.ReadFieldHeader()) > 0)
+        int fieldNumber;
+        while((fieldNumber = reader.ReadFieldHeader()) > 0)
         {
-            switch(num)
+            switch(fieldNumber)
             {
                 case 287: {
                     global::ProtoBuf.SubItemToken token = global::ProtoBuf.ProtoReader.StartSubItem(reader);
@@ -645,10 +645,10 @@ public partial class SVProtoSerializer2 : global::ProtoBuf.Meta.TypeModel {
     private static global::SocialBoostBuyOffer ReadSocialBoostBuyOffer(global::ProtoBuf.ProtoReader reader, global::SocialBoostBuyOffer retval = null)
     {
         if(retval == null) retval = new global::SocialBoostBuyOffer();
-        int num;
-        while((num = reader.ReadFieldHeader()) > 0)
+        int fieldNumber;
+        while((fieldNumber = reader.ReadFieldHeader()) > 0)
         {
-            switch(num)
+            switch(fieldNumber)
             {
                 case 2: retval.item = reader.ReadString(); break;
                 case 3: retval.costCurrency = reader.ReadString(); break;
@@ -676,10 +676,10 @@ public partial class SVProtoSerializer2 : global::ProtoBuf.Meta.TypeModel {
     private static global::ProtoSocialBoostManager ReadProtoSocialBoostManager(global::ProtoBuf.ProtoReader reader, global::ProtoSocialBoostManager retval = null)
     {
         if(retval == null) retval = new global::ProtoSocialBoostManager();
-        int num;
-        while((num = reader.ReadFieldHeader()) > 0)
+        int fieldNumber;
+        while((fieldNumber = reader.ReadFieldHeader()) > 0)
         {
-            switch(num)
+            switch(fieldNumber)
             {
                 case 277: {
                     global::ProtoBuf.SubItemToken token = global::ProtoBuf.ProtoReader.StartSubItem(reader);
@@ -717,10 +717,10 @@ public partial class SVProtoSerializer2 : global::ProtoBuf.Meta.TypeModel {
     private static global::ProtoGameNews ReadProtoGameNews(global::ProtoBuf.ProtoReader reader, global::ProtoGameNews retval = null)
     {
         if(retval == null) retval = new global::ProtoGameNews();
-        int num;
-        while((num = reader.ReadFieldHeader()) > 0)
+        int fieldNumber;
+        while((fieldNumber = reader.ReadFieldHeader()) > 0)
         {
-            switch(num)
+            switch(fieldNumber)
             {
                 case 278: {
                     global::ProtoBuf.SubItemToken token = global::ProtoBuf.ProtoReader.StartSubItem(reader);
@@ -753,10 +753,10 @@ public partial class SVProtoSerializer2 : global::ProtoBuf.Meta.TypeModel {
     private static global::ProtoAvatar ReadProtoAvatar(global::ProtoBuf.ProtoReader reader, global::ProtoAvatar retval = null)
     {
         if(retval == null) retval = new global::ProtoAvatar();
-        int num;
-        while((num = reader.ReadFieldHeader()) > 0)
+        int fieldNumber;
+        while((fieldNumber = reader.ReadFieldHeader()) > 0)
         {
-            switch(num)
+            switch(fieldNumber)
             {
                 case 279: {
                     global::ProtoBuf.SubItemToken token = global::ProtoBuf.ProtoReader.StartSubItem(reader);
@@ -789,10 +789,10 @@ public partial class SVProtoSerializer2 : global::ProtoBuf.Meta.TypeModel {
     private static global::ProtoMatchmaking ReadProtoMatchmaking(global::ProtoBuf.ProtoReader reader, global::ProtoMatchmaking retval = null)
     {
         if(retval == null) retval = new global::ProtoMatchmaking();
-        int num;
-        while((num = reader.ReadFieldHeader()) > 0)
+        int fieldNumber;
+        while((fieldNumber = reader.ReadFieldHeader()) > 0)
         {
-            switch(num)
+            switch(fieldNumber)
             {
                 case 280: {
                     global::ProtoBuf.SubItemToken token = global::ProtoBuf.ProtoReader.StartSubItem(reader);
@@ -845,10 +845,10 @@ public partial class SVProtoSerializer2 : global::ProtoBuf.Meta.TypeModel {
     private static global::ProtoLoginSeriesReward_Reward ReadProtoLoginSeriesReward_Reward(global::ProtoBuf.ProtoReader reader, global::ProtoLoginSeriesReward_Reward retval = null)
     {
         if(retval == null) retval = new global::ProtoLoginSeriesReward_Reward();
-        int num;
-        while((num = reader.ReadFieldHeader()) > 0)
+        int fieldNumber;
+        while((fieldNumber = reader.ReadFieldHeader()) > 0)
         {
-            switch(num)
+            switch(fieldNumber)
             {
                 case 281: {
                     global::ProtoBuf.SubItemToken token = global::ProtoBuf.ProtoReader.StartSubItem(reader);
@@ -882,10 +882,10 @@ public partial class SVProtoSerializer2 : global::ProtoBuf.Meta.TypeModel {
     private static global::ProtoLoginSeriesReward_Date ReadProtoLoginSeriesReward_Date(global::ProtoBuf.ProtoReader reader, global::ProtoLoginSeriesReward_Date retval = null)
     {
         if(retval == null) retval = new global::ProtoLoginSeriesReward_Date();
-        int num;
-        while((num = reader.ReadFieldHeader()) > 0)
+        int fieldNumber;
+        while((fieldNumber = reader.ReadFieldHeader()) > 0)
         {
-            switch(num)
+            switch(fieldNumber)
             {
                 case 282: {
                     global::ProtoBuf.SubItemToken token = global::ProtoBuf.ProtoReader.StartSubItem(reader);

@@ -14,12 +14,12 @@ public partial class SVProtoSerializer2 : TypeModel
 	{
 		string text = null;
 		ProtoGameOfChanceGlobalSettings.SpecialItem specialItem = null;
-		int num;
+		int fieldNumber;
 		// ReadFieldHeader returns 0 at the end of the current sub-item, which ends the loop. If a
 		// field repeats, the last occurrence wins.
-		while ((num = reader.ReadFieldHeader()) > 0)
+		while ((fieldNumber = reader.ReadFieldHeader()) > 0)
 		{
-			switch (num)
+			switch (fieldNumber)
 			{
 			case 1:
 				text = reader.ReadString();
@@ -55,10 +55,10 @@ public partial class SVProtoSerializer2 : TypeModel
 	{
 		string text = null;
 		ProtoCritterHabitatFeed protoCritterHabitatFeed = null;
-		int num;
-		while ((num = reader.ReadFieldHeader()) > 0)
+		int fieldNumber;
+		while ((fieldNumber = reader.ReadFieldHeader()) > 0)
 		{
-			switch (num)
+			switch (fieldNumber)
 			{
 			case 1:
 				text = reader.ReadString();
@@ -89,10 +89,10 @@ public partial class SVProtoSerializer2 : TypeModel
 	{
 		string text = null;
 		ProtoExpression protoExpression = null;
-		int num;
-		while ((num = reader.ReadFieldHeader()) > 0)
+		int fieldNumber;
+		while ((fieldNumber = reader.ReadFieldHeader()) > 0)
 		{
-			switch (num)
+			switch (fieldNumber)
 			{
 			case 1:
 				text = reader.ReadString();

@@ -16,12 +16,12 @@ public partial class SVProtoSerializer2 : TypeModel
 		{
 			retval = new ProtoMerchant();
 		}
-		int num;
+		int fieldNumber;
 		// ReadFieldHeader returns 0 at the end of the current message or sub-item, which ends the
 		// loop. Fields may arrive in any order, and a scalar seen twice keeps the last value read.
-		while((num = reader.ReadFieldHeader()) > 0)
+		while((fieldNumber = reader.ReadFieldHeader()) > 0)
 		{
-			switch(num)
+			switch(fieldNumber)
 			{
 				case /* key: 206 type: baseType */ 206:
 					{
@@ -349,10 +349,10 @@ public partial class SVProtoSerializer2 : TypeModel
 		{
 			retval = new ProtoOrderboard();
 		}
-		int num;
-		while((num = reader.ReadFieldHeader()) > 0)
+		int fieldNumber;
+		while((fieldNumber = reader.ReadFieldHeader()) > 0)
 		{
-			switch(num)
+			switch(fieldNumber)
 			{
 				case /* key: 253 type: baseType */ 253:
 					{
@@ -615,10 +615,10 @@ public partial class SVProtoSerializer2 : TypeModel
 		{
 			retval = new ProtoOrderItemSource();
 		}
-		int num;
-		while((num = reader.ReadFieldHeader()) > 0)
+		int fieldNumber;
+		while((fieldNumber = reader.ReadFieldHeader()) > 0)
 		{
-			switch(num)
+			switch(fieldNumber)
 			{
 				case /* key: 1 type: String */ 1:
 					retval.itemId = reader.ReadString();
@@ -698,10 +698,10 @@ public partial class SVProtoSerializer2 : TypeModel
 		{
 			retval = new ProtoOrderSchemaSource();
 		}
-		int num;
-		while((num = reader.ReadFieldHeader()) > 0)
+		int fieldNumber;
+		while((fieldNumber = reader.ReadFieldHeader()) > 0)
 		{
-			switch(num)
+			switch(fieldNumber)
 			{
 				case /* key: 1 type: String */ 1:
 					retval.schemaId = reader.ReadString();
@@ -733,10 +733,10 @@ public partial class SVProtoSerializer2 : TypeModel
 		{
 			retval = new ProtoOrderRecipient();
 		}
-		int num;
-		while((num = reader.ReadFieldHeader()) > 0)
+		int fieldNumber;
+		while((fieldNumber = reader.ReadFieldHeader()) > 0)
 		{
-			switch(num)
+			switch(fieldNumber)
 			{
 				case /* key: 1 type: String */ 1:
 					retval.orderRecipientId = reader.ReadString();
@@ -776,10 +776,10 @@ public partial class SVProtoSerializer2 : TypeModel
 		{
 			retval = new ProtoScriptedOrder();
 		}
-		int num;
-		while((num = reader.ReadFieldHeader()) > 0)
+		int fieldNumber;
+		while((fieldNumber = reader.ReadFieldHeader()) > 0)
 		{
-			switch(num)
+			switch(fieldNumber)
 			{
 				case /* key: 1 type: String */ 1:
 					retval.sequenceId = reader.ReadString();
@@ -819,10 +819,10 @@ public partial class SVProtoSerializer2 : TypeModel
 		{
 			retval = new ProtoOrderSchema();
 		}
-		int num;
-		while((num = reader.ReadFieldHeader()) > 0)
+		int fieldNumber;
+		while((fieldNumber = reader.ReadFieldHeader()) > 0)
 		{
-			switch(num)
+			switch(fieldNumber)
 			{
 				case /* key: 254 type: baseType */ 254:
 					{
@@ -1004,10 +1004,10 @@ public partial class SVProtoSerializer2 : TypeModel
 		{
 			retval = new ProtoOrderTaskBuilder();
 		}
-		int num;
-		while((num = reader.ReadFieldHeader()) > 0)
+		int fieldNumber;
+		while((fieldNumber = reader.ReadFieldHeader()) > 0)
 		{
-			switch(num)
+			switch(fieldNumber)
 			{
 				case /* key: 1 type: String */ 1:
 					retval.optionalId = reader.ReadString();
@@ -1205,10 +1205,10 @@ public partial class SVProtoSerializer2 : TypeModel
 		{
 			retval = new ProtoOrderRewardCalculator();
 		}
-		int num;
-		while((num = reader.ReadFieldHeader()) > 0)
+		int fieldNumber;
+		while((fieldNumber = reader.ReadFieldHeader()) > 0)
 		{
-			switch(num)
+			switch(fieldNumber)
 			{
 				case /* key: 1 type: enum */ 1:
 					retval.type = ReadRewardCalculatorType(reader);
@@ -1288,10 +1288,10 @@ public partial class SVProtoSerializer2 : TypeModel
 		{
 			retval = new ProtoMerchantLevel();
 		}
-		int num;
-		while((num = reader.ReadFieldHeader()) > 0)
+		int fieldNumber;
+		while((fieldNumber = reader.ReadFieldHeader()) > 0)
 		{
-			switch(num)
+			switch(fieldNumber)
 			{
 				case /* key: 1 type: String */ 1:
 					retval.merchantId = reader.ReadString();

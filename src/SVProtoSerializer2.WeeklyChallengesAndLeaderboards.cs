@@ -13,12 +13,12 @@ public partial class SVProtoSerializer2 : TypeModel
     private static ProtoEosExperiment.ValueValidator ReadProtoEosExperiment_ValueValidator(ProtoReader reader, ProtoEosExperiment.ValueValidator retval = null)
     {
         if (retval == null) retval = new ProtoEosExperiment.ValueValidator();
-        int num;
+        int field;
         // ReadFieldHeader returns 0 at the end of the enclosing sub-item or stream, and that ends
         // the loop. Every reader in this class has this shape.
-        while ((num = reader.ReadFieldHeader()) > 0)
+        while ((field = reader.ReadFieldHeader()) > 0)
         {
-            switch (num)
+            switch (field)
             {
                 case 1:
                     retval.variants = reader.ReadString();
@@ -51,10 +51,10 @@ public partial class SVProtoSerializer2 : TypeModel
     private static ProtoRewardReel ReadProtoRewardReel(ProtoReader reader, ProtoRewardReel retval = null)
     {
         if (retval == null) retval = new ProtoRewardReel();
-        int num;
-        while ((num = reader.ReadFieldHeader()) > 0)
+        int field;
+        while ((field = reader.ReadFieldHeader()) > 0)
         {
-            switch (num)
+            switch (field)
             {
                 case 1:
                     retval.lootTableId = reader.ReadString();
@@ -98,10 +98,10 @@ public partial class SVProtoSerializer2 : TypeModel
     private static ProtoWeeklyChallengeEventV2 ReadProtoWeeklyChallengeEventV2(ProtoReader reader, ProtoWeeklyChallengeEventV2 retval = null)
     {
         if (retval == null) retval = new ProtoWeeklyChallengeEventV2();
-        int num;
-        while ((num = reader.ReadFieldHeader()) > 0)
+        int field;
+        while ((field = reader.ReadFieldHeader()) > 0)
         {
-            switch (num)
+            switch (field)
             {
                 // Passing retval merges the nested fields into this object instead of creating a
                 // new one. Values inside and outside the sub-item end up on one instance, and for
@@ -303,10 +303,10 @@ public partial class SVProtoSerializer2 : TypeModel
     private static ProtoWeeklyChallengeEventV2Threshold ReadProtoWeeklyChallengeEventV2Threshold(ProtoReader reader, ProtoWeeklyChallengeEventV2Threshold retval = null)
     {
         if (retval == null) retval = new ProtoWeeklyChallengeEventV2Threshold();
-        int num;
-        while ((num = reader.ReadFieldHeader()) > 0)
+        int field;
+        while ((field = reader.ReadFieldHeader()) > 0)
         {
-            switch (num)
+            switch (field)
             {
                 case 3:
                 {
@@ -392,10 +392,10 @@ public partial class SVProtoSerializer2 : TypeModel
     private static ProtoWeeklyChallengeTournament ReadProtoWeeklyChallengeTournament(ProtoReader reader, ProtoWeeklyChallengeTournament retval = null)
     {
         if (retval == null) retval = new ProtoWeeklyChallengeTournament();
-        int num;
-        while ((num = reader.ReadFieldHeader()) > 0)
+        int field;
+        while ((field = reader.ReadFieldHeader()) > 0)
         {
-            switch (num)
+            switch (field)
             {
                 case 1:
                     retval.id = reader.ReadString();
@@ -436,10 +436,10 @@ public partial class SVProtoSerializer2 : TypeModel
     private static ProtoWeeklyChallengeRewardTier ReadProtoWeeklyChallengeRewardTier(ProtoReader reader, ProtoWeeklyChallengeRewardTier retval = null)
     {
         if (retval == null) retval = new ProtoWeeklyChallengeRewardTier();
-        int num;
-        while ((num = reader.ReadFieldHeader()) > 0)
+        int field;
+        while ((field = reader.ReadFieldHeader()) > 0)
         {
-            switch (num)
+            switch (field)
             {
                 case 2:
                     retval.tierIdx = reader.ReadInt32();
@@ -478,10 +478,10 @@ public partial class SVProtoSerializer2 : TypeModel
     private static ProtoBlobUpgrade ReadProtoBlobUpgrade(ProtoReader reader, ProtoBlobUpgrade retval = null)
     {
         if (retval == null) retval = new ProtoBlobUpgrade();
-        int num;
-        while ((num = reader.ReadFieldHeader()) > 0)
+        int field;
+        while ((field = reader.ReadFieldHeader()) > 0)
         {
-            switch (num)
+            switch (field)
             {
                 case 259:
                 {
@@ -547,10 +547,10 @@ public partial class SVProtoSerializer2 : TypeModel
     private static ProtoGenericMotdData ReadProtoGenericMotdData(ProtoReader reader, ProtoGenericMotdData retval = null)
     {
         if (retval == null) retval = new ProtoGenericMotdData();
-        int num;
-        while ((num = reader.ReadFieldHeader()) > 0)
+        int field;
+        while ((field = reader.ReadFieldHeader()) > 0)
         {
-            switch (num)
+            switch (field)
             {
                 case 260:
                 {
@@ -634,10 +634,10 @@ public partial class SVProtoSerializer2 : TypeModel
     private static ProtoCommunityLink ReadProtoCommunityLink(ProtoReader reader, ProtoCommunityLink retval = null)
     {
         if (retval == null) retval = new ProtoCommunityLink();
-        int num;
-        while ((num = reader.ReadFieldHeader()) > 0)
+        int field;
+        while ((field = reader.ReadFieldHeader()) > 0)
         {
-            switch (num)
+            switch (field)
             {
                 case 261:
                 {
@@ -670,10 +670,10 @@ public partial class SVProtoSerializer2 : TypeModel
     private static ProtoAbstractLeaderboard ReadProtoAbstractLeaderboard(ProtoReader reader, ProtoAbstractLeaderboard retval = null)
     {
         if (retval == null) retval = new ProtoAbstractLeaderboard();
-        int num;
-        while ((num = reader.ReadFieldHeader()) > 0)
+        int field;
+        while ((field = reader.ReadFieldHeader()) > 0)
         {
-            switch (num)
+            switch (field)
             {
                 // Cases 263, 264 and 270 each build a fresh derived instance without passing
                 // retval. Any of fields 2–4 read before such a tag are lost with the old object.
@@ -735,10 +735,10 @@ public partial class SVProtoSerializer2 : TypeModel
     private static ProtoPeriodicLeaderboard ReadProtoPeriodicLeaderboard(ProtoReader reader, ProtoPeriodicLeaderboard retval = null)
     {
         if (retval == null) retval = new ProtoPeriodicLeaderboard();
-        int num;
-        while ((num = reader.ReadFieldHeader()) > 0)
+        int field;
+        while ((field = reader.ReadFieldHeader()) > 0)
         {
-            switch (num)
+            switch (field)
             {
                 case 264:
                 {
@@ -802,10 +802,10 @@ public partial class SVProtoSerializer2 : TypeModel
     private static ProtoFauxPeriodicLeaderboard ReadProtoFauxPeriodicLeaderboard(ProtoReader reader, ProtoFauxPeriodicLeaderboard retval = null)
     {
         if (retval == null) retval = new ProtoFauxPeriodicLeaderboard();
-        int num;
-        while ((num = reader.ReadFieldHeader()) > 0)
+        int field;
+        while ((field = reader.ReadFieldHeader()) > 0)
         {
-            switch (num)
+            switch (field)
             {
                 case 264:
                 {
@@ -890,10 +890,10 @@ public partial class SVProtoSerializer2 : TypeModel
     private static ProtoLeague ReadProtoLeague(ProtoReader reader, ProtoLeague retval = null)
     {
         if (retval == null) retval = new ProtoLeague();
-        int num;
-        while ((num = reader.ReadFieldHeader()) > 0)
+        int field;
+        while ((field = reader.ReadFieldHeader()) > 0)
         {
-            switch (num)
+            switch (field)
             {
                 case 266:
                 {
@@ -941,10 +941,10 @@ public partial class SVProtoSerializer2 : TypeModel
     private static ProtoFauxLeague ReadProtoFauxLeague(ProtoReader reader, ProtoFauxLeague retval = null)
     {
         if (retval == null) retval = new ProtoFauxLeague();
-        int num;
-        while ((num = reader.ReadFieldHeader()) > 0)
+        int field;
+        while ((field = reader.ReadFieldHeader()) > 0)
         {
-            switch (num)
+            switch (field)
             {
                 case 266:
                 {
@@ -1019,10 +1019,10 @@ public partial class SVProtoSerializer2 : TypeModel
     private static ProtoFauxLeaderboardMember ReadProtoFauxLeaderboardMember(ProtoReader reader, ProtoFauxLeaderboardMember retval = null)
     {
         if (retval == null) retval = new ProtoFauxLeaderboardMember();
-        int num;
-        while ((num = reader.ReadFieldHeader()) > 0)
+        int field;
+        while ((field = reader.ReadFieldHeader()) > 0)
         {
-            switch (num)
+            switch (field)
             {
                 case 267:
                 {
@@ -1059,10 +1059,10 @@ public partial class SVProtoSerializer2 : TypeModel
     private static ProtoRealLeaderboard ReadProtoRealLeaderboard(ProtoReader reader, ProtoRealLeaderboard retval = null)
     {
         if (retval == null) retval = new ProtoRealLeaderboard();
-        int num;
-        while ((num = reader.ReadFieldHeader()) > 0)
+        int field;
+        while ((field = reader.ReadFieldHeader()) > 0)
         {
-            switch (num)
+            switch (field)
             {
                 case 270:
                 {
