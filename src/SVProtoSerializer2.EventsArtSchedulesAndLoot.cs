@@ -31,7 +31,7 @@ public partial class SVProtoSerializer2 : TypeModel
                     List<ProtoPhase> protoPhaseList = new List<ProtoPhase>(0);
                     // The number is captured before reading because TryReadFieldHeader compares
                     // each following header against it.
-                    int num1 = reader.FieldNumber;
+                    int phasesFieldNumber = reader.FieldNumber;
                     do
                     {
                         // Each entry is a length-prefixed message. StartSubItem and EndSubItem
@@ -42,7 +42,7 @@ public partial class SVProtoSerializer2 : TypeModel
                         protoPhaseList.Add(ReadProtoPhase(reader, null));
                         ProtoReader.EndSubItem(subItemToken, reader);
                     }
-                    while (reader.TryReadFieldHeader(num1));
+                    while (reader.TryReadFieldHeader(phasesFieldNumber));
                     // If field 2 never appears, phases is left as the constructor set it. It is
                     // not forced to an empty array.
                     retval.phases = protoPhaseList.ToArray();
@@ -85,14 +85,14 @@ public partial class SVProtoSerializer2 : TypeModel
                     break;
                 case 18:
                     List<ProtoEventGemTab> protoEventGemTabList = new List<ProtoEventGemTab>(0);
-                    int num2 = reader.FieldNumber;
+                    int gemTabsFieldNumber = reader.FieldNumber;
                     do
                     {
                         SubItemToken subItemToken3 = ProtoReader.StartSubItem(reader);
                         protoEventGemTabList.Add(ReadProtoEventGemTab(reader, null));
                         ProtoReader.EndSubItem(subItemToken3, reader);
                     }
-                    while (reader.TryReadFieldHeader(num2));
+                    while (reader.TryReadFieldHeader(gemTabsFieldNumber));
                     retval.gemTabs = protoEventGemTabList.ToArray();
                     break;
                 case 19:
@@ -110,12 +110,12 @@ public partial class SVProtoSerializer2 : TypeModel
                     // Strings are read straight off the field with no StartSubItem. The string
                     // payload carries its own length, unlike the message lists above.
                     List<string> strs = new List<string>(0);
-                    int num3 = reader.FieldNumber;
+                    int bonusQuestIdsFieldNumber = reader.FieldNumber;
                     do
                     {
                         strs.Add(reader.ReadString());
                     }
-                    while (reader.TryReadFieldHeader(num3));
+                    while (reader.TryReadFieldHeader(bonusQuestIdsFieldNumber));
                     retval.bonusQuestIds = strs.ToArray();
                     break;
                 case 24:
@@ -181,14 +181,14 @@ public partial class SVProtoSerializer2 : TypeModel
                     continue;
                 case 3:
                     List<ProtoEventIntermediateReward> protoEventIntermediateRewardList = new List<ProtoEventIntermediateReward>(0);
-                    int num1 = reader.FieldNumber;
+                    int intermediateRewardsFieldNumber = reader.FieldNumber;
                     do
                     {
                         SubItemToken subItemToken = ProtoReader.StartSubItem(reader);
                         protoEventIntermediateRewardList.Add(ReadProtoEventIntermediateReward(reader, null));
                         ProtoReader.EndSubItem(subItemToken, reader);
                     }
-                    while (reader.TryReadFieldHeader(num1));
+                    while (reader.TryReadFieldHeader(intermediateRewardsFieldNumber));
                     retval.intermediateRewards = protoEventIntermediateRewardList.ToArray();
                     continue;
                 case 4:
@@ -331,26 +331,26 @@ public partial class SVProtoSerializer2 : TypeModel
                     continue;
                 case 4:
                     List<ProtoArtScheduleHud> protoArtScheduleHudList = new List<ProtoArtScheduleHud>(0);
-                    int num1 = reader.FieldNumber;
+                    int hudArtFieldNumber = reader.FieldNumber;
                     do
                     {
                         SubItemToken subItemToken2 = ProtoReader.StartSubItem(reader);
                         protoArtScheduleHudList.Add(ReadProtoArtScheduleHud(reader, null));
                         ProtoReader.EndSubItem(subItemToken2, reader);
                     }
-                    while (reader.TryReadFieldHeader(num1));
+                    while (reader.TryReadFieldHeader(hudArtFieldNumber));
                     retval.hudArt = protoArtScheduleHudList.ToArray();
                     continue;
                 case 6:
                     List<ProtoArtScheduleGameBoard> protoArtScheduleGameBoardList = new List<ProtoArtScheduleGameBoard>(0);
-                    int num2 = reader.FieldNumber;
+                    int gameBoardArtFieldNumber = reader.FieldNumber;
                     do
                     {
                         SubItemToken subItemToken3 = ProtoReader.StartSubItem(reader);
                         protoArtScheduleGameBoardList.Add(ReadProtoArtScheduleGameBoard(reader, null));
                         ProtoReader.EndSubItem(subItemToken3, reader);
                     }
-                    while (reader.TryReadFieldHeader(num2));
+                    while (reader.TryReadFieldHeader(gameBoardArtFieldNumber));
                     retval.gameBoardArt = protoArtScheduleGameBoardList.ToArray();
                     continue;
                 case 7:
@@ -360,14 +360,14 @@ public partial class SVProtoSerializer2 : TypeModel
                     continue;
                 case 9:
                     List<ProtoArtScheduleProtoData> protoArtScheduleProtoDataList = new List<ProtoArtScheduleProtoData>(0);
-                    int num3 = reader.FieldNumber;
+                    int protoDataArtFieldNumber = reader.FieldNumber;
                     do
                     {
                         SubItemToken subItemToken5 = ProtoReader.StartSubItem(reader);
                         protoArtScheduleProtoDataList.Add(ReadProtoArtScheduleProtoData(reader, null));
                         ProtoReader.EndSubItem(subItemToken5, reader);
                     }
-                    while (reader.TryReadFieldHeader(num3));
+                    while (reader.TryReadFieldHeader(protoDataArtFieldNumber));
                     retval.protoDataArt = protoArtScheduleProtoDataList.ToArray();
                     continue;
                 case 10:
@@ -377,12 +377,12 @@ public partial class SVProtoSerializer2 : TypeModel
                     // These entries are read directly, without StartSubItem, unlike the message
                     // lists in this method.
                     List<ArtScheduleUpdateEventTypes> artScheduleUpdateEventTypesList = new List<ArtScheduleUpdateEventTypes>(0);
-                    int num4 = reader.FieldNumber;
+                    int updateTypesFieldNumber = reader.FieldNumber;
                     do
                     {
                         artScheduleUpdateEventTypesList.Add(ReadArtScheduleUpdateEventTypes(reader));
                     }
-                    while (reader.TryReadFieldHeader(num4));
+                    while (reader.TryReadFieldHeader(updateTypesFieldNumber));
                     retval.updateTypes = artScheduleUpdateEventTypesList.ToArray();
                     continue;
                 case 12:
@@ -554,14 +554,14 @@ public partial class SVProtoSerializer2 : TypeModel
                     // Each pair is its own length-prefixed sub-item, read by the helper between
                     // StartSubItem and EndSubItem.
                     List<KeyValuePair<string, int>> keyValuePairs = new List<KeyValuePair<string, int>>(0);
-                    int num1 = reader.FieldNumber;
+                    int costsFieldNumber = reader.FieldNumber;
                     do
                     {
                         SubItemToken subItemToken = ProtoReader.StartSubItem(reader);
                         keyValuePairs.Add(ReadKeyValuePair_System_String_System_Int32_(reader));
                         ProtoReader.EndSubItem(subItemToken, reader);
                     }
-                    while (reader.TryReadFieldHeader(num1));
+                    while (reader.TryReadFieldHeader(costsFieldNumber));
                     retval.costs = keyValuePairs.ToArray();
                     continue;
                 case 2:
@@ -945,19 +945,19 @@ public partial class SVProtoSerializer2 : TypeModel
                 // 411 or 412, because ReadProtoFixedLootInfo can replace its object.
                 case 2:
                     List<ProtoFixedLootInfo> protoFixedLootInfos = new List<ProtoFixedLootInfo>(0);
-                    int num1 = reader.FieldNumber;
+                    int fixedDropsFieldNumber = reader.FieldNumber;
                     do
                     {
                         SubItemToken subItemToken = ProtoReader.StartSubItem(reader);
                         protoFixedLootInfos.Add(ReadProtoFixedLootInfo(reader, null));
                         ProtoReader.EndSubItem(subItemToken, reader);
                     }
-                    while (reader.TryReadFieldHeader(num1));
+                    while (reader.TryReadFieldHeader(fixedDropsFieldNumber));
                     retval.fixedDrops = protoFixedLootInfos.ToArray();
                     continue;
                 case 3:
                     List<ProtoRandomLootInfo> protoRandomLootInfos = new List<ProtoRandomLootInfo>(0);
-                    int num2 = reader.FieldNumber;
+                    int randomDropsFieldNumber = reader.FieldNumber;
                     do
                     {
                         SubItemToken subItemToken1 = ProtoReader.StartSubItem(reader);
@@ -966,19 +966,19 @@ public partial class SVProtoSerializer2 : TypeModel
                         protoRandomLootInfos.Add(ReadProtoRandomLootInfo(reader, null));
                         ProtoReader.EndSubItem(subItemToken1, reader);
                     }
-                    while (reader.TryReadFieldHeader(num2));
+                    while (reader.TryReadFieldHeader(randomDropsFieldNumber));
                     retval.randomDrops = protoRandomLootInfos.ToArray();
                     continue;
                 case 4:
                     List<ProtoHeroLootInfo> protoHeroLootInfos = new List<ProtoHeroLootInfo>(0);
-                    int num3 = reader.FieldNumber;
+                    int heroDropsFieldNumber = reader.FieldNumber;
                     do
                     {
                         SubItemToken subItemToken2 = ProtoReader.StartSubItem(reader);
                         protoHeroLootInfos.Add(ReadProtoHeroLootInfo(reader, null));
                         ProtoReader.EndSubItem(subItemToken2, reader);
                     }
-                    while (reader.TryReadFieldHeader(num3));
+                    while (reader.TryReadFieldHeader(heroDropsFieldNumber));
                     retval.heroDrops = protoHeroLootInfos.ToArray();
                     continue;
                 case 5:
@@ -991,14 +991,14 @@ public partial class SVProtoSerializer2 : TypeModel
                     // As with mill costs, pairs keep stream order and duplicate keys stay as
                     // separate entries.
                     List<KeyValuePair<string, int>> keyValuePairs = new List<KeyValuePair<string, int>>(0);
-                    int num4 = reader.FieldNumber;
+                    int purchaseCostsFieldNumber = reader.FieldNumber;
                     do
                     {
                         SubItemToken subItemToken3 = ProtoReader.StartSubItem(reader);
                         keyValuePairs.Add(ReadKeyValuePair_System_String_System_Int32_(reader));
                         ProtoReader.EndSubItem(subItemToken3, reader);
                     }
-                    while (reader.TryReadFieldHeader(num4));
+                    while (reader.TryReadFieldHeader(purchaseCostsFieldNumber));
                     retval.purchaseCosts = keyValuePairs.ToArray();
                     continue;
                 case 8:
