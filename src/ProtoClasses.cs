@@ -326,18 +326,18 @@ public class ProtoCritterHabitatFeed
 
 	public float getTotalWeights()
 	{
-		float num = 0f;
-		foreach (float num2 in this.CritterWeights.Values)
+		float total = 0f;
+		foreach (float weight in this.CritterWeights.Values)
 		{
-			num += num2;
+			total += weight;
 		}
-		return num;
+		return total;
 	}
 
 	public string RollForCritter(FullCycle fullCycle, CritterHabitat habitat)
 	{
 		List<string> list = new List<string>();
-		float num = 0f;
+		float totalWeight = 0f;
 		foreach (KeyValuePair<string, float> current in this.CritterWeights)
 		{
 			ProtoCritter dataByTypeAndId = SVProtoDatabase.GetDataByTypeAndId<ProtoCritter>(current.Key);
@@ -360,7 +360,7 @@ public class ProtoCritterHabitatFeed
 					// to true.
 					if (this.critterFilterExpressions == null || !this.critterFilterExpressions.TryGetValue(current.Key, out protoExpression) || protoExpression.EvaluateOrDefault(true))
 					{
-						num += current.Value;
+						totalWeight += current.Value;
 						list.Add(current.Key);
 					}
 				}
@@ -368,20 +368,20 @@ public class ProtoCritterHabitatFeed
 		}
 		// The roll is NextInt(1) divided by fullCycle.num, scaled by the eligible total; any
 		// overshoot above the total is clamped below so the walk can still reach the last entry.
-		int num2 = fullCycle.NextInt(1);
-		float num3 = (float)num2 / (float)fullCycle.num;
-		float num4 = num * num3;
-		if (num4 > num)
+		int roll = fullCycle.NextInt(1);
+		float rollFraction = (float)roll / fullCycle.num;
+		float rolledWeight = totalWeight * rollFraction;
+		if (rolledWeight > totalWeight)
 		{
 			SVDebugLog.SplunkLog(string.Concat(new object[]
 			{
 				"ProtoCritterHabitatFeed.RollForCritter rolledWeight=",
-				num4,
+				rolledWeight,
 				" > totalWeight=",
-				num,
+				totalWeight,
 				" Setting rolledWeight=totalWeight"
 			}), string.Empty, string.Empty, false);
-			num4 = num;
+			rolledWeight = totalWeight;
 		}
 		// Candidates are sorted by id so the same roll always selects the same critter regardless
 		// of dictionary enumeration order. Adding or renaming ids shifts which critter owns a
@@ -390,14 +390,14 @@ public class ProtoCritterHabitatFeed
 		// Cumulative walk: with eligible weights a=2, b=3 and a rolled weight of 2.5, a brings the
 		// sum to 2 (below), then b brings it to 5 (reached), so b is returned. Zero or negative
 		// weights are skipped and can never be selected.
-		float num5 = 0f;
+		float iterativeWeight = 0f;
 		foreach (string current2 in list)
 		{
-			float num7 = this.CritterWeights[current2];
-			if (num7 > 0f)
+			float weight = this.CritterWeights[current2];
+			if (weight > 0f)
 			{
-				num5 += num7;
-				if (num5 >= num4)
+				iterativeWeight += weight;
+				if (iterativeWeight >= rolledWeight)
 				{
 					return current2;
 				}
@@ -408,11 +408,11 @@ public class ProtoCritterHabitatFeed
 		SVDebugLog.SplunkLog(string.Concat(new object[]
 		{
 			"ProtoCritterHabitatFeed.RollForCritter no critter found  rolledWeight=",
-			num4,
+			rolledWeight,
 			" iterativeWeight=",
-			num5,
+			iterativeWeight,
 			" totalWeight=",
-			num,
+			totalWeight,
 			"  Returning last sorted critterId"
 		}), string.Empty, string.Empty, false);
 		return list.Last<string>();
