@@ -254,13 +254,13 @@ public class MFSDialog : MonoBehaviour, ISVStreamingScrollPanel
 		bool allSelected = true;
 		foreach (Friend friend2 in this._friendsToShow)
 		{
-			bool flag;
-			if (!this._state.TryGetValue(friend2.UserId, out flag))
+			bool isSelected;
+			if (!this._state.TryGetValue(friend2.UserId, out isSelected))
 			{
-				flag = this._defaultState;
+				isSelected = this._defaultState;
 			}
-			anySelected |= flag;
-			allSelected &= flag;
+			anySelected |= isSelected;
+			allSelected &= isSelected;
 		}
 		this.AnySelected = anySelected;
 		this.AllSelected = allSelected;
@@ -399,14 +399,14 @@ public class MFSDialog : MonoBehaviour, ISVStreamingScrollPanel
 	public static void Shuffle(List<Friend> list)
 	{
 		System.Random random = new System.Random();
-		int num = list.Count;
-		while (num > 1)
+		int last = list.Count;
+		while (last > 1)
 		{
-			num--;
-			int index = random.Next(num + 1);
+			last--;
+			int index = random.Next(last + 1);
 			Friend value = list[index];
-			list[index] = list[num];
-			list[num] = value;
+			list[index] = list[last];
+			list[last] = value;
 		}
 	}
 
@@ -436,11 +436,11 @@ public class MFSDialog : MonoBehaviour, ISVStreamingScrollPanel
 				int playsAppToShow = friend.GetPlaysAppToShow();
 				if (playsAppToShow != -1 && this._showFriendPlaysGame)
 				{
-					string text = ZLoc.T("Dialogs", "Game_" + (WellezoApps.AppCode)playsAppToShow, null);
+					string gameName = ZLoc.T("Dialogs", "Game_" + (WellezoApps.AppCode)playsAppToShow, null);
 					component.MFSStatusLabel.text = ZLoc.T2("Dialogs", "Game_FriendPlays", new object[]
 					{
 						"game",
-						text
+						gameName
 					});
 				}
 				if (MFSDialog.showDebugInfo)
@@ -521,12 +521,12 @@ public class MFSDialog : MonoBehaviour, ISVStreamingScrollPanel
 		// types match the returned ids against the pending friends.
 		if (this._requestType == SocialManager.RequestType.SendGift)
 		{
-			foreach (string text in snuids)
+			foreach (string snuid in snuids)
 			{
-				long num;
-				if (long.TryParse(text, out num))
+				long numericId;
+				if (long.TryParse(snuid, out numericId))
 				{
-					MFSDialog.TrackRequestSent(text, this._source, this._sourceArgName, this._sourceArgValue);
+					MFSDialog.TrackRequestSent(snuid, this._source, this._sourceArgName, this._sourceArgValue);
 				}
 			}
 			foreach (Friend friend in this._pendingFbInvites.Values)
@@ -537,21 +537,21 @@ public class MFSDialog : MonoBehaviour, ISVStreamingScrollPanel
 		}
 		else
 		{
-			foreach (string text2 in snuids)
+			foreach (string snuid in snuids)
 			{
-				Friend friend2;
-				if (this._pendingFbInvites.TryGetValue(text2, out friend2))
+				Friend friend;
+				if (this._pendingFbInvites.TryGetValue(snuid, out friend))
 				{
-					string destinationId = text2;
+					string destinationId = snuid;
 					// For app users the cooldown and tracking key is the ZID rather than the
 					// social-network id.
 					if (this.friendType != MFSDialog.FriendType.NonAppUser)
 					{
-						destinationId = friend2.ZID;
+						destinationId = friend.ZID;
 					}
 					if (this._requestType == SocialManager.RequestType.SendSpeedSeed)
 					{
-						if (FacebookGiftingManager.Instance.Is3xAvailable(text2))
+						if (FacebookGiftingManager.Instance.Is3xAvailable(snuid))
 						{
 							this._sourceArgValue = "3x_sunshine";
 						}
@@ -562,7 +562,7 @@ public class MFSDialog : MonoBehaviour, ISVStreamingScrollPanel
 					}
 					MFSDialog.TrackRequestSent(destinationId, this._source, this._sourceArgName, this._sourceArgValue);
 					SocialManager.Instance.SetFriendRequestTime(destinationId, this._requestType);
-					list.Add(friend2);
+					list.Add(friend);
 				}
 			}
 		}
@@ -594,31 +594,31 @@ public class MFSDialog : MonoBehaviour, ISVStreamingScrollPanel
 	{
 		try
 		{
-			long num = SVTime.CurrentUnix();
+			long now = SVTime.CurrentUnix();
 			List<long> to = new List<long>(0)
 			{
 				Convert.ToInt64(destinationId)
 			};
-			StatManager.Instance.TrackMessage(to, "request", "ok", source, sourceArgName, sourceArgValue, num.ToStringInvariant());
+			StatManager.Instance.TrackMessage(to, "request", "ok", source, sourceArgName, sourceArgValue, now.ToStringInvariant());
 		}
 		catch (FormatException)
 		{
-			string text = string.Empty;
-			string text2 = "0123456789";
+			string digitsOnly = string.Empty;
+			string digits = "0123456789";
 			foreach (char c in destinationId)
 			{
-				if (text2.Contains(c))
+				if (digits.Contains(c))
 				{
-					text += c;
+					digitsOnly += c;
 				}
-				if (text.Length > 18)
+				if (digitsOnly.Length > 18)
 				{
 					break;
 				}
 			}
-			if (text != destinationId)
+			if (digitsOnly != destinationId)
 			{
-				MFSDialog.TrackRequestSent(text, source, sourceArgName, sourceArgValue);
+				MFSDialog.TrackRequestSent(digitsOnly, source, sourceArgName, sourceArgValue);
 			}
 		}
 		catch (Exception)
