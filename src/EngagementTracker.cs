@@ -37,16 +37,16 @@ public class EngagementTracker : MonoBehaviour, IUserBlobCallbacks2, IUserBlobCa
                     DateTime dateTime = ((!NextRollover.HasValue) ? SVDateTime.Now : NextRollover.Value);
                     // Fraction of the current period already elapsed, clamped to 0..1; with no
                     // rollover set the remaining time is zero, so the fraction is 1.
-                    double num = Math.Min(1.0, Math.Max(0.0, 1.0 - (dateTime - SVDateTime.Now).TotalSeconds / Period.TotalSeconds));
+                    double elapsedFraction = Math.Min(1.0, Math.Max(0.0, 1.0 - (dateTime - SVDateTime.Now).TotalSeconds / Period.TotalSeconds));
                     // Below 1% of the period elapsed, scaling the partial sum up would wildly
                     // overstate it, so the previous average is returned instead.
-                    if (num > 0.01)
+                    if (elapsedFraction > 0.01)
                     {
                         // Projects the partial accumulation to a full period before blending.
                         // Example: 3 actions with a quarter of a day gone counts as 12 for the
                         // day; accWeight is 1/14 for a one-day period over 14 days, giving 12/14 +
                         // 13/14 of the previous average.
-                        return accWeight * (Accumulation / num) + (1.0 - accWeight) * PreviousAverage;
+                        return accWeight * (Accumulation / elapsedFraction) + (1.0 - accWeight) * PreviousAverage;
                     }
                     return PreviousAverage;
                 }
@@ -256,14 +256,14 @@ public class EngagementTracker : MonoBehaviour, IUserBlobCallbacks2, IUserBlobCa
             {
                 // Whole periods passed since the deadline, rounded up. Example: a daily average
                 // checked 1.5 days late advances 2 periods.
-                int num = (int)Math.Ceiling(now.Subtract(NextRollover.Value).TotalSeconds / Period.TotalSeconds);
+                int periodsPassed = (int)Math.Ceiling(now.Subtract(NextRollover.Value).TotalSeconds / Period.TotalSeconds);
                 // The deadline advances in whole periods, so the schedule keeps its original time
                 // of day.
-                NextRollover = NextRollover.Value + TimeSpan.FromTicks(Period.Ticks * num);
+                NextRollover = NextRollover.Value + TimeSpan.FromTicks(Period.Ticks * periodsPassed);
                 // When the gap is longer than the window, every remembered period is stale, so
                 // history is replaced with RollingAveragePeriods zeros and the current total is
                 // dropped.
-                if (num > RollingAveragePeriods)
+                if (periodsPassed > RollingAveragePeriods)
                 {
                     currentTotal = 0;
                     previousTotal = 0L;
@@ -276,9 +276,9 @@ public class EngagementTracker : MonoBehaviour, IUserBlobCallbacks2, IUserBlobCa
                     // period that passed with no activity.
                     totalsHistory.Add(currentTotal);
                     currentTotal = 0;
-                    if (num > 1)
+                    if (periodsPassed > 1)
                     {
-                        totalsHistory.AddRange(new int[num - 1]);
+                        totalsHistory.AddRange(new int[periodsPassed - 1]);
                     }
                     // Oldest entries are trimmed from the front so the list never exceeds the
                     // window.
@@ -849,28 +849,28 @@ public class EngagementTracker : MonoBehaviour, IUserBlobCallbacks2, IUserBlobCa
     /// </summary>
     public static int GetEngagementLevel(object minThreshold, object maxThreshold)
     {
-        float num = ((!(SVLevelManager.Instance == null)) ? SVLevelManager.Instance.Level : 0f);
+        float level = ((!(SVLevelManager.Instance == null)) ? SVLevelManager.Instance.Level : 0f);
         // With no level manager, or level zero or less, the rating is 1 and no division by zero
         // happens.
-        if (num <= 0f)
+        if (level <= 0f)
         {
             return 1;
         }
-        float num2 = ((Instance == null) ? 0f : ((float)Instance.CraftActionsRollingAverage.PreviousAverage / num));
-        if (num2 <= 0f)
+        float craftsPerLevel = ((Instance == null) ? 0f : ((float)Instance.CraftActionsRollingAverage.PreviousAverage / level));
+        if (craftsPerLevel <= 0f)
         {
             return 1;
         }
         // Thresholds are parsed with invariant culture so decimal points read the same on every
         // device locale.
-        float num3 = Convert.ToSingle(minThreshold, NumberFormatInfo.InvariantInfo);
-        float num4 = Convert.ToSingle(maxThreshold, NumberFormatInfo.InvariantInfo);
+        float min = Convert.ToSingle(minThreshold, NumberFormatInfo.InvariantInfo);
+        float max = Convert.ToSingle(maxThreshold, NumberFormatInfo.InvariantInfo);
         int result = 1;
-        if (num2 > num4)
+        if (craftsPerLevel > max)
         {
             result = 3;
         }
-        else if (num2 > num3)
+        else if (craftsPerLevel > min)
         {
             result = 2;
         }
