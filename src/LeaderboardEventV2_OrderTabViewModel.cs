@@ -202,13 +202,13 @@ public class LeaderboardEventV2_OrderTabViewModel : OrderboardViewModel
       List<Boost> activeBoostsByType = BoostManager.GetActiveBoostsByType(this.getEventId);
       // Starts at now, so with no active boosts the result is 0 seconds; otherwise it is the
       // latest end time among the active boosts.
-      long num = SVTime.CurrentUnix();
+      long latestEndTime = SVTime.CurrentUnix();
       foreach (Boost boost in activeBoostsByType)
       {
-        if (num < boost.endTime)
-          num = boost.endTime;
+        if (latestEndTime < boost.endTime)
+          latestEndTime = boost.endTime;
       }
-      return (int) SVTime.SecondsUntil(num);
+      return (int) SVTime.SecondsUntil(latestEndTime);
     }
   }
 
@@ -307,11 +307,11 @@ public class LeaderboardEventV2_OrderTabViewModel : OrderboardViewModel
     {
       if (this._currentStage == null)
         return 0;
-      int num = this._currentStage.pointsToNextTier;
+      int pointsToNextTier = this._currentStage.pointsToNextTier;
       // A zero from pointsToNextTier falls back to pointsToFirst.
-      if (num == 0)
+      if (pointsToNextTier == 0)
         return this._currentStage.pointsToFirst;
-      return num;
+      return pointsToNextTier;
     }
   }
 
@@ -321,12 +321,12 @@ public class LeaderboardEventV2_OrderTabViewModel : OrderboardViewModel
     {
       if (this._currentStage == null)
         return 0;
-      int num = this._currentStage.rankDifferenceToNextTier;
+      int rankDifference = this._currentStage.rankDifferenceToNextTier;
       // -1 from rankDifferenceToNextTier falls back to the zero-based rank, the number of places
       // up to first.
-      if (num == -1)
+      if (rankDifference == -1)
         return this._currentStage.rank;
-      return num;
+      return rankDifference;
     }
   }
 
