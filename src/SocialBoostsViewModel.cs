@@ -47,13 +47,13 @@ public class SocialBoostsViewModel : ViewModelBase
         {
             // The part of socialboostType before the first "_" must name a typeSortOrderOfSorting
             // value, or Enum.Parse throws; equal types fall back to the higher rarity first.
-            int val1 = (int)Enum.Parse(typeof(typeSortOrderOfSorting), x.Data.socialboostType.Substring(0, x.Data.socialboostType.IndexOf("_")));
-            int val2 = (int)Enum.Parse(typeof(typeSortOrderOfSorting), y.Data.socialboostType.Substring(0, y.Data.socialboostType.IndexOf("_")));
-            if (val1 > val2)
+            int xOrder = (int)Enum.Parse(typeof(typeSortOrderOfSorting), x.Data.socialboostType.Substring(0, x.Data.socialboostType.IndexOf("_")));
+            int yOrder = (int)Enum.Parse(typeof(typeSortOrderOfSorting), y.Data.socialboostType.Substring(0, y.Data.socialboostType.IndexOf("_")));
+            if (xOrder > yOrder)
             {
                 return 1;
             }
-            else if (val1 == val2)
+            else if (xOrder == yOrder)
             {
                 return y.Data.rarity.CompareTo(x.Data.rarity);
             } else {
@@ -68,13 +68,13 @@ public class SocialBoostsViewModel : ViewModelBase
 		{
             // The part after the first "_" must name an itemSortOrderOfSorting value, e.g.
             // "XP_crop" gives crop; with equal items, the higher rarity comes first.
-            int val1 = (int)Enum.Parse(typeof(itemSortOrderOfSorting), x.Data.socialboostType.Substring(x.Data.socialboostType.IndexOf("_") + 1, x.Data.socialboostType.Length - x.Data.socialboostType.IndexOf("_")-1 ));
-			int val2 = (int)Enum.Parse(typeof(itemSortOrderOfSorting), y.Data.socialboostType.Substring(y.Data.socialboostType.IndexOf("_") + 1, y.Data.socialboostType.Length - y.Data.socialboostType.IndexOf("_") - 1));
-			if (val1 > val2)
+            int xOrder = (int)Enum.Parse(typeof(itemSortOrderOfSorting), x.Data.socialboostType.Substring(x.Data.socialboostType.IndexOf("_") + 1, x.Data.socialboostType.Length - x.Data.socialboostType.IndexOf("_")-1 ));
+			int yOrder = (int)Enum.Parse(typeof(itemSortOrderOfSorting), y.Data.socialboostType.Substring(y.Data.socialboostType.IndexOf("_") + 1, y.Data.socialboostType.Length - y.Data.socialboostType.IndexOf("_") - 1));
+			if (xOrder > yOrder)
 			{
 				return 1;
 			} 
-			else if (val1 == val2)
+			else if (xOrder == yOrder)
 			{
 				return y.Data.rarity.CompareTo(x.Data.rarity);
 			} 
