@@ -84,14 +84,14 @@ public class Invitesv2Manager : MonoBehaviour, IUserBlobCallbacks2, IUserBlobCal
 			// variant 0 maps to "Invites_InviteMessageVersion1" and variant 2 to "...Version3".
 			int b = EosManager.Instance.GetExperimentVariantAsInt("tt_invites_copy");
 			b++;
-			string text = "Invites_InviteMessageVersion" + b;
+			string key = "Invites_InviteMessageVersion" + b;
 			// A variant with no matching string falls back to version 1 rather than showing a
 			// missing key.
-			if (!ZLoc.Exists("Dialogs", text))
+			if (!ZLoc.Exists("Dialogs", key))
 			{
-				text = "Invites_InviteMessageVersion1";
+				key = "Invites_InviteMessageVersion1";
 			}
-			return ZLoc.T2("Dialogs", text);
+			return ZLoc.T2("Dialogs", key);
 		}
 	}
 
@@ -277,14 +277,9 @@ public class Invitesv2Manager : MonoBehaviour, IUserBlobCallbacks2, IUserBlobCal
 				cameraFocus = rewardDialog.transform.position;
 			}
 			string itemSource = "Invite_" + InviterPID;
-			ProtoFixedLootInfo[] array = rewardFixedLoot;
-			foreach (ProtoFixedLootInfo protoFixedLootInfo in array)
+			foreach (ProtoFixedLootInfo protoFixedLootInfo in rewardFixedLoot)
 			{
-				string item = protoFixedLootInfo.item;
-				int amount = protoFixedLootInfo.amount;
-				Vector3 initialPosition = cameraFocus;
-				string source = itemSource;
-				UIHelper.DooberReward(item, amount, initialPosition, 0, true, false, false, false, false, false, 0.5f, source);
+				UIHelper.DooberReward(protoFixedLootInfo.item, protoFixedLootInfo.amount, cameraFocus, 0, true, false, false, false, false, false, 0.5f, itemSource);
 			}
 		}
 		StatManager.Instance.TrackCount("game_stats", "dialog", "invite_reward", "close", 1);
@@ -462,8 +457,8 @@ public class Invitesv2Manager : MonoBehaviour, IUserBlobCallbacks2, IUserBlobCal
 			rewardLog[pid] = questID;
 			return;
 		}
-		int num = rewardLog[pid];
-		if (num < questID)
+		int loggedQuestId = rewardLog[pid];
+		if (loggedQuestId < questID)
 		{
 			rewardLog[pid] = questID;
 		}
@@ -490,8 +485,8 @@ public class Invitesv2Manager : MonoBehaviour, IUserBlobCallbacks2, IUserBlobCal
 			{
 				return true;
 			}
-			int num = rewardLog[pid];
-			if (num < questID)
+			int loggedQuestId = rewardLog[pid];
+			if (loggedQuestId < questID)
 			{
 				return true;
 			}
@@ -551,9 +546,9 @@ public class Invitesv2Manager : MonoBehaviour, IUserBlobCallbacks2, IUserBlobCal
 			return;
 		}
 		// Walking backwards keeps indices valid if a callback removes an entry during the loop.
-		for (int num = _giftQ.Count - 1; num >= 0; num--)
+		for (int i = _giftQ.Count - 1; i >= 0; i--)
 		{
-			GiftQRecord gift = _giftQ[num];
+			GiftQRecord gift = _giftQ[i];
 			// An entry already in flight is skipped so the periodic tick never sends it twice.
 			if (gift.sending)
 			{
@@ -590,9 +585,9 @@ public class Invitesv2Manager : MonoBehaviour, IUserBlobCallbacks2, IUserBlobCal
 				}
 			}, gift.isEvergreen, tags);
 		}
-		for (int num2 = _inviteQ.Count - 1; num2 >= 0; num2--)
+		for (int i = _inviteQ.Count - 1; i >= 0; i--)
 		{
-			InviteQRecord invite = _inviteQ[num2];
+			InviteQRecord invite = _inviteQ[i];
 			if (invite.sending)
 			{
 				continue;
