@@ -54,12 +54,12 @@ public class SocialCenterInboxContent : ViewModelBase
 	{
 		get
 		{
-			string text = (string)SVProtoDatabase.GetSetting("YellowBoxAlerts");
-			if (SVExtensions.IsNotNullOrEmpty(text))
+			string setting = (string)SVProtoDatabase.GetSetting("YellowBoxAlerts");
+			if (SVExtensions.IsNotNullOrEmpty(setting))
 			{
 				// Spaces are stripped before splitting, so "a, b" gives {"a","b"}; an unset or
 				// empty setting gives null, not an empty array.
-				return text.Replace(" ", string.Empty).Split(new char[]
+				return setting.Replace(" ", string.Empty).Split(new char[]
 				{
 					','
 				});
@@ -72,10 +72,10 @@ public class SocialCenterInboxContent : ViewModelBase
 	{
 		get
 		{
-			string text = (string)SVProtoDatabase.GetSetting("YellowBoxAlertOverrides");
-			if (SVExtensions.IsNotNullOrEmpty(text))
+			string setting = (string)SVProtoDatabase.GetSetting("YellowBoxAlertOverrides");
+			if (SVExtensions.IsNotNullOrEmpty(setting))
 			{
-				return text.Replace(" ", string.Empty).Split(new char[]
+				return setting.Replace(" ", string.Empty).Split(new char[]
 				{
 					','
 				});
@@ -215,17 +215,17 @@ public class SocialCenterInboxContent : ViewModelBase
 		// Budget of banners: downloaded alerts use slots first, then each source may use only what
 		// remains, e.g. 5 slots with 2 alerts leaves 3 for the rest, in order alert, update, MOTD,
 		// hint.
-		int num = this.MaxBannersToShow;
+		int slotsLeft = this.MaxBannersToShow;
 		this._currentYellowBox = SocialCenterNewsManager.Instance.GetDownloadedYellowboxData();
 		for (int i = 0; i < this._currentYellowBox.Count; i++)
 		{
 			this.CreateNewsCard(this.NewsAlertPrefab, this._currentYellowBox[i]);
 		}
-		num -= this._currentYellowBox.Count;
-		num -= SocialCenterNewsManager.Instance.GetCurrentYellowboxData(ref this._currentNews, num);
-		num -= SocialCenterNewsManager.Instance.GetCurrentUpdateBannerData(ref this._currentNews, num);
-		num -= SocialCenterNewsManager.Instance.GetCurrentMOTDBannerData(ref this._currentNews, num);
-		num -= SocialCenterNewsManager.Instance.GetCurrentHintBannerData(ref this._currentNews, num);
+		slotsLeft -= this._currentYellowBox.Count;
+		slotsLeft -= SocialCenterNewsManager.Instance.GetCurrentYellowboxData(ref this._currentNews, slotsLeft);
+		slotsLeft -= SocialCenterNewsManager.Instance.GetCurrentUpdateBannerData(ref this._currentNews, slotsLeft);
+		slotsLeft -= SocialCenterNewsManager.Instance.GetCurrentMOTDBannerData(ref this._currentNews, slotsLeft);
+		slotsLeft -= SocialCenterNewsManager.Instance.GetCurrentHintBannerData(ref this._currentNews, slotsLeft);
 		for (int i = 0; i < this._currentNews.Count; i++)
 		{
 			switch (this._currentNews[i].type)
