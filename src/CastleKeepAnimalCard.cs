@@ -63,13 +63,13 @@ public class CastleKeepAnimalCard : MonoBehaviour
 			}
 		}
 		// A level lock wins over the purchase state and hides the Go button.
-		bool flag = SVLevelManager.Instance.Level < _protoRuin.levelUnlock;
-		LockGroup.SetActive(flag);
-		LockIcon.SetActive(flag);
-		NotPurchasedGroup.SetActive(!flag && _ruinBehavior == null);
-		AvailableGroup.SetActive(!flag && _ruinBehavior != null);
+		bool levelLocked = SVLevelManager.Instance.Level < _protoRuin.levelUnlock;
+		LockGroup.SetActive(levelLocked);
+		LockIcon.SetActive(levelLocked);
+		NotPurchasedGroup.SetActive(!levelLocked && _ruinBehavior == null);
+		AvailableGroup.SetActive(!levelLocked && _ruinBehavior != null);
 		LockLevelLabel.text = ZLoc.T2("Dialogs", "CastleKeepCard_LevelUnlock", "level", _protoRuin.levelUnlock);
-		GoButton.gameObject.SetActive(!flag);
+		GoButton.gameObject.SetActive(!levelLocked);
 	}
 
 	private void OnGoClick()
