@@ -42,13 +42,13 @@ public class CameraMovetoUI : MonoBehaviour
 		Vector2 vMax = new Vector2(bounds.max.x, bounds.max.y);
 		// Half the screen size in UI units; e.g. 768 active height on a 1536 px screen gives a
 		// ratio of 0.5.
-		float num = (float)Screen.width * screenRatio / 2f;
-		float num2 = (float)Screen.height * screenRatio / 2f;
-		int num3 = 50;
+		float halfWidth = (float)Screen.width * screenRatio / 2f;
+		float halfHeight = (float)Screen.height * screenRatio / 2f;
+		int margin = 50;
 		// During the FTUE a further 150 units are kept free at the bottom edge.
-		int num4 = FTUEManager.IsFTUEActive() ? 150 : 0;
-		Vector2 minRect = new Vector2((0f - num) + (float)num3, (0f - num2) + (float)num3 + (float)num4);
-		Vector2 maxRect = new Vector2(num - (float)num3, num2 - (float)num3);
+		int bottomMargin = FTUEManager.IsFTUEActive() ? 150 : 0;
+		Vector2 minRect = new Vector2((0f - halfWidth) + margin, (0f - halfHeight) + margin + bottomMargin);
+		Vector2 maxRect = new Vector2(halfWidth - margin, halfHeight - margin);
 		Vector3 vector2 = NGUIMath.ConstrainRect(vMin, vMax, minRect, maxRect);
 		vector2.z = 0f;
 		_transform.localPosition += vector2;
