@@ -27,12 +27,12 @@ public class AllianceV2PlayerListControl : UnityEngine.MonoBehaviour, ISVStreami
 			// have friend info.
 			players.Sort(delegate(AllianceMemberInfo a, AllianceMemberInfo b)
 			{
-				int num = b.Stars.CompareTo(a.Stars);
-				if (num == 0 && a.FriendInfo != null && b.FriendInfo != null)
+				int order = b.Stars.CompareTo(a.Stars);
+				if (order == 0 && a.FriendInfo != null && b.FriendInfo != null)
 				{
-					num = a.FriendInfo.FarmName.CompareTo(b.FriendInfo.FarmName);
+					order = a.FriendInfo.FarmName.CompareTo(b.FriendInfo.FarmName);
 				}
-				return num;
+				return order;
 			});
 			// Stored as objects because the streaming panel fetches untyped pages; Reset makes it
 			// fetch again from the start.
