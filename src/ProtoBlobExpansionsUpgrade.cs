@@ -12,17 +12,16 @@ public class ProtoBlobExpansionsUpgrade
 	/// </summary>
 	public void perform()
 	{
-		int num = 0;
+		int expansionsGranted = 0;
 		foreach (KeyValuePair<string, string> current in this.mappings)
 		{
 			if (LandExpansionManager.Instance.IsPurchased(current.Key))
 			{
 				SVDebugLog.SplunkLog("ProtoBlobExpansionsUpgrade.perform mapping.Key=" + current.Key + " mapping.Value=" + current.Value, string.Empty, string.Empty, false);
-				int num2 = LandExpansionManager.Instance.UnlockExpansionsForPOI(current.Value);
-				num += num2;
+				expansionsGranted += LandExpansionManager.Instance.UnlockExpansionsForPOI(current.Value);
 			}
 		}
 		// The total granted is reported even when it is 0.
-		StatManager.Instance.TrackCount("performance", "gameboard_change", "expansions_granted", num);
+		StatManager.Instance.TrackCount("performance", "gameboard_change", "expansions_granted", expansionsGranted);
 	}
 }
