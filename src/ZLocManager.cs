@@ -124,17 +124,17 @@ public sealed class ZLocManager : MonoBehaviour
             {
                 // Throws if the plugin returns null, since DeviceLocale is then null.
                 _defaultLocale = DeviceLocale.ToLower();
-                bool flag = false;
+                bool matched = false;
                 foreach (var kvp in _languageToLocale)
                 {
                     if (_defaultLocale.StartsWith(kvp.Key))
                     {
-                        flag = true;
+                        matched = true;
                         _defaultLocale = kvp.Value;
                         break;
                     }
                 }
-                if (!flag)
+                if (!matched)
                 {
                     _defaultLocale = kDefaultLanguageLocale;
                 }
