@@ -1106,8 +1106,8 @@ public class TradeBuyPanel : MonoBehaviour, ISVSimpleStreamingScrollPanel
 		
 		for (int i = 0; i < _sellers.Count; ++i)
 		{
-			object obj = _sellers[i];
-			SellerOffers offers = obj as SellerOffers;
+			object seller = _sellers[i];
+			SellerOffers offers = seller as SellerOffers;
 			
 			if (offers == null || offers.offers == null) continue;
 			
@@ -1140,7 +1140,7 @@ public class TradeBuyPanel : MonoBehaviour, ISVSimpleStreamingScrollPanel
 			
 			if (addToAvailSellers)
 			{
-				_availableSellers.Add(obj);
+				_availableSellers.Add(seller);
 			}
 		}
 		
@@ -1292,13 +1292,13 @@ public class TradeBuyPanel : MonoBehaviour, ISVSimpleStreamingScrollPanel
 		
 		// Pads the grid with empty cells up to 4 slots, or up to MAX_SELLER_OFFERS_TO_SHOW (8)
 		// once there are more than 4 offers, so the layout matches the row count from CellDim.
-		int num = 4;
+		int slotsToShow = 4;
 		if(sellerOffers.offers.Count > 4)
 		{
-			num = MAX_SELLER_OFFERS_TO_SHOW;
+			slotsToShow = MAX_SELLER_OFFERS_TO_SHOW;
 		}
 		// fill remaining boxes with the number of offers to match what gets SHOWN on the ui
-		for(int i=0; i<(num - sellerOffers.offers.Count); i++)
+		for(int i=0; i<(slotsToShow - sellerOffers.offers.Count); i++)
 		{
 			TradeBuyOfferCell newOfferCell = NGUITools.AddChild(grid.gameObject, BuyCellPrefab).GetComponent<TradeBuyOfferCell>();
 			newOfferCell.Setup(this, null);
