@@ -55,16 +55,16 @@ public class LeaderboardEventV2_OfferSlotViewModel : OrderDetailViewModel
   {
     if (!(inventory == "currency"))
       return;
-    bool flag = false;
+    bool orderNeedsItem = false;
     if (this._selectedModel.CurrentOrder.Tasks != null && this._selectedModel.CurrentOrder.Tasks.Count > 0)
     {
       for (int index = 0; index < this._selectedModel.CurrentOrder.Tasks.Count; ++index)
       {
         if (this._selectedModel.CurrentOrder.Tasks[index].ItemId == item)
-          flag = true;
+          orderNeedsItem = true;
       }
     }
-    if (!flag)
+    if (!orderNeedsItem)
       return;
   }
 
