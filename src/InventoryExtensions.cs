@@ -24,11 +24,11 @@ public static class InventoryExtensions
 
 	public static int value(this ProtoInventoryItem i)
 	{
-		float num = (float)SVProtoDatabase.GetSetting("GlobalItemValueMultiplier");
+		float multiplier = (float)SVProtoDatabase.GetSetting("GlobalItemValueMultiplier");
 		// A missing, zero or negative multiplier falls back to 1 so items never become worthless;
 		// e.g. offerPrice 25 with multiplier 1.5 gives RoundToInt(37.5) = 38.
-		num = ((!(num <= 0f)) ? num : 1f);
-		return Mathf.RoundToInt((float)i.offerPrice * num);
+		multiplier = ((!(multiplier <= 0f)) ? multiplier : 1f);
+		return Mathf.RoundToInt(i.offerPrice * multiplier);
 	}
 
 	public static bool expressionLocked(this ProtoInventoryItem i)
