@@ -1054,9 +1054,9 @@ public class AllianceManager : MonoBehaviour, IUserBlobCallbacks2, IRecommendedF
 		CurrentAlliance.RefreshMembers(delegate(CallbackArgs result){
 			// The list must be read inside the callback, after RefreshMembers, so the roles and
 			// activity are current.
-			int num = CurrentAlliance.Members.Count;
+			int memberCount = CurrentAlliance.Members.Count;
 
-			List<AllianceMemberInfo> orderedMembers = new List<AllianceMemberInfo>(num);
+			List<AllianceMemberInfo> orderedMembers = new List<AllianceMemberInfo>(memberCount);
 			orderedMembers.AddRange(CurrentAlliance.Members);
 
             // A leader counts as lapsed after 1,209,600 seconds (14 days) without activity.
