@@ -86,27 +86,27 @@ public class AllianceV2RequestsPanel : AllianceV2BasePanel
 	{
 		Clear();
 		List<AllianceInviteManager.Invite> receivedInvites = AllianceInviteManager.ReceivedInvites;
-		List<AllianceMemberInfo> list = (Manager.Alliance == null) ? null : Manager.Alliance.Requesters;
+		List<AllianceMemberInfo> requesters = (Manager.Alliance == null) ? null : Manager.Alliance.Requesters;
 		// Opening this list marks every received invite as viewed, even if none are shown.
 		AllianceInviteManager.MarkAllInvitesAsViewed();
 		// The empty label shows only when there are neither invites nor requesters.
-		bool flag = (receivedInvites != null && receivedInvites.Count > 0) || (list != null && list.Count > 0);
-		NoRequestsLabel.gameObject.SetActive(!flag);
+		bool hasRequests = (receivedInvites != null && receivedInvites.Count > 0) || (requesters != null && requesters.Count > 0);
+		NoRequestsLabel.gameObject.SetActive(!hasRequests);
 		if (receivedInvites != null)
 		{
-			foreach (AllianceInviteManager.Invite item in receivedInvites)
+			foreach (AllianceInviteManager.Invite invite in receivedInvites)
 			{
-				CreateTileForInvite(ItemGrid, item);
+				CreateTileForInvite(ItemGrid, invite);
 			}
 		}
-		if (list != null)
+		if (requesters != null)
 		{
-			foreach (AllianceMemberInfo item2 in list)
+			foreach (AllianceMemberInfo requester in requesters)
 			{
 				// Requesters who are not asking to join are skipped.
-				if (item2.IsRequestingMembership)
+				if (requester.IsRequestingMembership)
 				{
-					CreateTileForRequester(ItemGrid, item2);
+					CreateTileForRequester(ItemGrid, requester);
 				}
 			}
 		}
