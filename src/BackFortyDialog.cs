@@ -313,8 +313,7 @@ public class BackFortyDialog : MonoBehaviour
 					}
 				}	
 				
-				string text2 = ZLoc.T2("Dialogs", "backforty_sell_item", new object[]{"itemName", item.GetItemNameToken(newValue)});
-				SendItemLabel.text = text2;
+				SendItemLabel.text = ZLoc.T2("Dialogs", "backforty_sell_item", new object[]{"itemName", item.GetItemNameToken(newValue)});
 			};
 			
 			// Set last so the check and commit handlers above already run for the first value.
