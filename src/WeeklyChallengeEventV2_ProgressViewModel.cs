@@ -238,7 +238,7 @@ public class WeeklyChallengeEventV2_ProgressViewModel : ViewModelBase
 		}
 	}
 
-	private void OnLeaderboardConnectionChanged(bool flag)
+	private void OnLeaderboardConnectionChanged(bool connected)
 	{
 		NotifyPropertyChanged("isCheckingLeaderboardConnection");
 		NotifyPropertyChanged("isLeaderboardConnected");
@@ -270,7 +270,7 @@ public class WeeklyChallengeEventV2_ProgressViewModel : ViewModelBase
 		}
 	}
 
-	private void OnStartNewChallengeChanged(bool flag)
+	private void OnStartNewChallengeChanged(bool startNew)
 	{
 		NotifyPropertyChanged("startNewChallenge");
 		// Stops without a sound when the new-challenge flag clears mid-spin.
