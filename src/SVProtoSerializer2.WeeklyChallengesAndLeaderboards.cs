@@ -156,20 +156,20 @@ public partial class SVProtoSerializer2 : TypeModel
                     // Collects a run of consecutive field-7 entries. TryReadFieldHeader consumes
                     // the next header only when it carries the same number; otherwise it leaves it
                     // for the outer loop.
-                    var array = new List<ProtoEventV2GemTab>();
+                    var items = new List<ProtoEventV2GemTab>();
                     int fieldNumber = reader.FieldNumber;
                     // This is a do-while because the outer loop has already consumed the header of
                     // the first element.
                     do
                     {
                         var _token = ProtoReader.StartSubItem(reader);
-                        array.Add(ReadProtoEventV2GemTab(reader));
+                        items.Add(ReadProtoEventV2GemTab(reader));
                         ProtoReader.EndSubItem(_token, reader);
                     } while (reader.TryReadFieldHeader(fieldNumber));
                     // A run always yields at least one element, and an absent field leaves gemTabs
                     // as constructed. If field 7 appears again after other fields, that later run
                     // builds a new array that replaces this one rather than extending it.
-                    retval.gemTabs = array.ToArray();
+                    retval.gemTabs = items.ToArray();
                     break;
                 }
                 case 8:
@@ -182,15 +182,15 @@ public partial class SVProtoSerializer2 : TypeModel
                 {
                     // Same run-based collection as gemTabs: a second, non-adjacent run of field 10
                     // replaces the array.
-                    var array = new List<ProtoEventV2BonusQuest>();
+                    var items = new List<ProtoEventV2BonusQuest>();
                     int fieldNumber = reader.FieldNumber;
                     do
                     {
                         var _token = ProtoReader.StartSubItem(reader);
-                        array.Add(ReadProtoEventV2BonusQuest(reader));
+                        items.Add(ReadProtoEventV2BonusQuest(reader));
                         ProtoReader.EndSubItem(_token, reader);
                     } while (reader.TryReadFieldHeader(fieldNumber));
-                    retval.bonusQuests = array.ToArray();
+                    retval.bonusQuests = items.ToArray();
                     break;
                 }
                 case 11:
@@ -200,15 +200,15 @@ public partial class SVProtoSerializer2 : TypeModel
                 {
                     // Same run-based collection; a non-adjacent repeat of field 12 replaces the
                     // array.
-                    var array = new List<ProtoEventV2TempBuilding>();
+                    var items = new List<ProtoEventV2TempBuilding>();
                     int fieldNumber = reader.FieldNumber;
                     do
                     {
                         var _token = ProtoReader.StartSubItem(reader);
-                        array.Add(ReadProtoEventV2TempBuilding(reader));
+                        items.Add(ReadProtoEventV2TempBuilding(reader));
                         ProtoReader.EndSubItem(_token, reader);
                     } while (reader.TryReadFieldHeader(fieldNumber));
-                    retval.tempBuildings = array.ToArray();
+                    retval.tempBuildings = items.ToArray();
                     break;
                 }
                 case 100:
@@ -244,30 +244,30 @@ public partial class SVProtoSerializer2 : TypeModel
                 {
                     // Each element is a full threshold message in its own sub-item.
                     // ProtoFauxLeague field 102 uses the same reader.
-                    var array = new List<ProtoWeeklyChallengeEventV2Threshold>();
+                    var items = new List<ProtoWeeklyChallengeEventV2Threshold>();
                     int fieldNumber = reader.FieldNumber;
                     do
                     {
                         var _token = ProtoReader.StartSubItem(reader);
-                        array.Add(ReadProtoWeeklyChallengeEventV2Threshold(reader));
+                        items.Add(ReadProtoWeeklyChallengeEventV2Threshold(reader));
                         ProtoReader.EndSubItem(_token, reader);
                     } while (reader.TryReadFieldHeader(fieldNumber));
-                    retval.thresholds = array.ToArray();
+                    retval.thresholds = items.ToArray();
                     break;
                 }
                 case 1005:
                 {
                     // Same run-based collection; a non-adjacent repeat of field 1005 replaces
                     // rewardTiers.
-                    var array = new List<ProtoWeeklyChallengeRewardTier>();
+                    var items = new List<ProtoWeeklyChallengeRewardTier>();
                     int fieldNumber = reader.FieldNumber;
                     do
                     {
                         var _token = ProtoReader.StartSubItem(reader);
-                        array.Add(ReadProtoWeeklyChallengeRewardTier(reader));
+                        items.Add(ReadProtoWeeklyChallengeRewardTier(reader));
                         ProtoReader.EndSubItem(_token, reader);
                     } while (reader.TryReadFieldHeader(fieldNumber));
-                    retval.rewardTiers = array.ToArray();
+                    retval.rewardTiers = items.ToArray();
                     break;
                 }
                 case 1006:
@@ -277,15 +277,15 @@ public partial class SVProtoSerializer2 : TypeModel
                 {
                     // Same run-based collection; a non-adjacent repeat of field 1007 replaces
                     // tournamentConfigs.
-                    var array = new List<ProtoWeeklyChallengeTournament>();
+                    var items = new List<ProtoWeeklyChallengeTournament>();
                     int fieldNumber = reader.FieldNumber;
                     do
                     {
                         var _token = ProtoReader.StartSubItem(reader);
-                        array.Add(ReadProtoWeeklyChallengeTournament(reader));
+                        items.Add(ReadProtoWeeklyChallengeTournament(reader));
                         ProtoReader.EndSubItem(_token, reader);
                     } while (reader.TryReadFieldHeader(fieldNumber));
-                    retval.tournamentConfigs = array.ToArray();
+                    retval.tournamentConfigs = items.ToArray();
                     break;
                 }
                 default:
@@ -319,13 +319,13 @@ public partial class SVProtoSerializer2 : TypeModel
                 {
                     // Each pass reads one float and then looks for another field-4 header.
                     // Multipliers are stored in stream order.
-                    var array = new List<float>();
+                    var items = new List<float>();
                     int fieldNumber = reader.FieldNumber;
                     do
                     {
-                        array.Add(ReadFloat(reader));
+                        items.Add(ReadFloat(reader));
                     } while (reader.TryReadFieldHeader(fieldNumber));
-                    retval.tierMultipliers = array.ToArray();
+                    retval.tierMultipliers = items.ToArray();
                     break;
                 }
                 case 5:
@@ -352,13 +352,13 @@ public partial class SVProtoSerializer2 : TypeModel
                     break;
                 case 11:
                 {
-                    var array = new List<float>();
+                    var items = new List<float>();
                     int fieldNumber = reader.FieldNumber;
                     do
                     {
-                        array.Add(ReadFloat(reader));
+                        items.Add(ReadFloat(reader));
                     } while (reader.TryReadFieldHeader(fieldNumber));
-                    retval.madMultipliers = array.ToArray();
+                    retval.madMultipliers = items.ToArray();
                     break;
                 }
                 case 12:
@@ -368,13 +368,13 @@ public partial class SVProtoSerializer2 : TypeModel
                 {
                     // Variant numbers are kept in stream order, duplicates included. A
                     // non-adjacent second run of field 13 replaces the array.
-                    var array = new List<int>();
+                    var items = new List<int>();
                     int fieldNumber = reader.FieldNumber;
                     do
                     {
-                        array.Add(reader.ReadInt32());
+                        items.Add(reader.ReadInt32());
                     } while (reader.TryReadFieldHeader(fieldNumber));
-                    retval.variants = array.ToArray();
+                    retval.variants = items.ToArray();
                     break;
                 }
                 default:
@@ -404,15 +404,15 @@ public partial class SVProtoSerializer2 : TypeModel
                 {
                     // Each reel is a full ProtoRewardReel message in its own sub-item, read with a
                     // fresh instance per element.
-                    var array = new List<ProtoRewardReel>();
+                    var items = new List<ProtoRewardReel>();
                     int fieldNumber = reader.FieldNumber;
                     do
                     {
                         var _token = ProtoReader.StartSubItem(reader);
-                        array.Add(ReadProtoRewardReel(reader));
+                        items.Add(ReadProtoRewardReel(reader));
                         ProtoReader.EndSubItem(_token, reader);
                     } while (reader.TryReadFieldHeader(fieldNumber));
-                    retval.tournamentBuffReels = array.ToArray();
+                    retval.tournamentBuffReels = items.ToArray();
                     break;
                 }
                 case 3:
@@ -454,13 +454,13 @@ public partial class SVProtoSerializer2 : TypeModel
                 {
                     // Same run-based int collection as the threshold variants; a later separate
                     // run of field 5 replaces the array.
-                    var array = new List<int>();
+                    var items = new List<int>();
                     int fieldNumber = reader.FieldNumber;
                     do
                     {
-                        array.Add(reader.ReadInt32());
+                        items.Add(reader.ReadInt32());
                     } while (reader.TryReadFieldHeader(fieldNumber));
-                    retval.variants = array.ToArray();
+                    retval.variants = items.ToArray();
                     break;
                 }
                 default:
@@ -850,13 +850,13 @@ public partial class SVProtoSerializer2 : TypeModel
                 {
                     // Ids are kept in stream order, duplicates included. A later separate run of
                     // field 200 replaces the array.
-                    var array = new List<string>();
+                    var items = new List<string>();
                     int fieldNumber = reader.FieldNumber;
                     do
                     {
-                        array.Add(reader.ReadString());
+                        items.Add(reader.ReadString());
                     } while (reader.TryReadFieldHeader(fieldNumber));
-                    retval.potentialParticipantProtoIds = array.ToArray();
+                    retval.potentialParticipantProtoIds = items.ToArray();
                     break;
                 }
                 case 201:
@@ -864,15 +864,15 @@ public partial class SVProtoSerializer2 : TypeModel
                     break;
                 case 202:
                 {
-                    var array = new List<string>();
+                    var items = new List<string>();
                     int fieldNumber = reader.FieldNumber;
                     do
                     {
-                        array.Add(reader.ReadString());
+                        items.Add(reader.ReadString());
                     } while (reader.TryReadFieldHeader(fieldNumber));
                     // Same run-based string collection; a separate later run of field 202 replaces
                     // leagueProtoIds.
-                    retval.leagueProtoIds = array.ToArray();
+                    retval.leagueProtoIds = items.ToArray();
                     break;
                 }
                 default:
@@ -979,30 +979,30 @@ public partial class SVProtoSerializer2 : TypeModel
                 }
                 case 101:
                 {
-                    var array = new List<string>();
+                    var items = new List<string>();
                     int fieldNumber = reader.FieldNumber;
                     do
                     {
-                        array.Add(reader.ReadString());
+                        items.Add(reader.ReadString());
                     } while (reader.TryReadFieldHeader(fieldNumber));
                     // Loot ids are kept in stream order. A later separate run of field 101
                     // replaces the array.
-                    retval.rankRewardLootIds = array.ToArray();
+                    retval.rankRewardLootIds = items.ToArray();
                     break;
                 }
                 case 102:
                 {
-                    var array = new List<ProtoWeeklyChallengeEventV2Threshold>();
+                    var items = new List<ProtoWeeklyChallengeEventV2Threshold>();
                     int fieldNumber = reader.FieldNumber;
                     do
                     {
                         var _token = ProtoReader.StartSubItem(reader);
-                        array.Add(ReadProtoWeeklyChallengeEventV2Threshold(reader));
+                        items.Add(ReadProtoWeeklyChallengeEventV2Threshold(reader));
                         ProtoReader.EndSubItem(_token, reader);
                     } while (reader.TryReadFieldHeader(fieldNumber));
                     // Uses the same threshold reader as the weekly challenge event's field 1004. A
                     // non-adjacent repeat of field 102 replaces the array.
-                    retval.weeklychallengeTuningThreshholds = array.ToArray();
+                    retval.weeklychallengeTuningThreshholds = items.ToArray();
                     break;
                 }
                 default:
@@ -1107,15 +1107,15 @@ public partial class SVProtoSerializer2 : TypeModel
                     break;
                 case 201:
                 {
-                    var array = new List<string>();
+                    var items = new List<string>();
                     int fieldNumber = reader.FieldNumber;
                     do
                     {
-                        array.Add(reader.ReadString());
+                        items.Add(reader.ReadString());
                     } while (reader.TryReadFieldHeader(fieldNumber));
                     // League ids are kept in stream order. A later separate run of field 201
                     // replaces leagueProtoIds.
-                    retval.leagueProtoIds = array.ToArray();
+                    retval.leagueProtoIds = items.ToArray();
                     break;
                 }
                 case 202:
