@@ -12,7 +12,7 @@ public partial class SVProtoSerializer2 : TypeModel
 	/// </summary>
 	private static KeyValuePair<string, ProtoGameOfChanceGlobalSettings.SpecialItem> ReadKeyValuePair_System_String_ProtoGameOfChanceGlobalSettings_SpecialItem_(ProtoReader reader)
 	{
-		string text = null;
+		string key = null;
 		ProtoGameOfChanceGlobalSettings.SpecialItem specialItem = null;
 		int fieldNumber;
 		// ReadFieldHeader returns 0 at the end of the current sub-item, which ends the loop. If a
@@ -22,7 +22,7 @@ public partial class SVProtoSerializer2 : TypeModel
 			switch (fieldNumber)
 			{
 			case 1:
-				text = reader.ReadString();
+				key = reader.ReadString();
 				break;
 			case 2:
 			{
@@ -43,7 +43,7 @@ public partial class SVProtoSerializer2 : TypeModel
 				break;
 			}
 		}
-		KeyValuePair<string, ProtoGameOfChanceGlobalSettings.SpecialItem> result = new KeyValuePair<string, ProtoGameOfChanceGlobalSettings.SpecialItem>(text, specialItem);
+		KeyValuePair<string, ProtoGameOfChanceGlobalSettings.SpecialItem> result = new KeyValuePair<string, ProtoGameOfChanceGlobalSettings.SpecialItem>(key, specialItem);
 		return result;
 	}
 
@@ -53,7 +53,7 @@ public partial class SVProtoSerializer2 : TypeModel
 	/// </summary>
 	private static KeyValuePair<string, ProtoCritterHabitatFeed> ReadKeyValuePair_System_String_ProtoCritterHabitatFeed_(ProtoReader reader)
 	{
-		string text = null;
+		string key = null;
 		ProtoCritterHabitatFeed protoCritterHabitatFeed = null;
 		int fieldNumber;
 		while ((fieldNumber = reader.ReadFieldHeader()) > 0)
@@ -61,7 +61,7 @@ public partial class SVProtoSerializer2 : TypeModel
 			switch (fieldNumber)
 			{
 			case 1:
-				text = reader.ReadString();
+				key = reader.ReadString();
 				break;
 			case 2:
 			{
@@ -77,7 +77,7 @@ public partial class SVProtoSerializer2 : TypeModel
 				break;
 			}
 		}
-		KeyValuePair<string, ProtoCritterHabitatFeed> result = new KeyValuePair<string, ProtoCritterHabitatFeed>(text, protoCritterHabitatFeed);
+		KeyValuePair<string, ProtoCritterHabitatFeed> result = new KeyValuePair<string, ProtoCritterHabitatFeed>(key, protoCritterHabitatFeed);
 		return result;
 	}
 
@@ -87,7 +87,7 @@ public partial class SVProtoSerializer2 : TypeModel
 	/// </summary>
 	private static KeyValuePair<string, ProtoExpression> ReadKeyValuePair_System_String_ProtoExpression_(ProtoReader reader)
 	{
-		string text = null;
+		string key = null;
 		ProtoExpression protoExpression = null;
 		int fieldNumber;
 		while ((fieldNumber = reader.ReadFieldHeader()) > 0)
@@ -95,7 +95,7 @@ public partial class SVProtoSerializer2 : TypeModel
 			switch (fieldNumber)
 			{
 			case 1:
-				text = reader.ReadString();
+				key = reader.ReadString();
 				break;
 			case 2:
 			{
@@ -109,7 +109,7 @@ public partial class SVProtoSerializer2 : TypeModel
 				break;
 			}
 		}
-		KeyValuePair<string, ProtoExpression> result = new KeyValuePair<string, ProtoExpression>(text, protoExpression);
+		KeyValuePair<string, ProtoExpression> result = new KeyValuePair<string, ProtoExpression>(key, protoExpression);
 		return result;
 	}
 
