@@ -484,7 +484,7 @@ public partial class SVProtoSerializer2 : ProtoBuf.Meta.TypeModel {
 	/// null key, so one bad entry fails the whole read.
 	/// </summary>
 	private static Dictionary<string, ProtoData> ReadDictionary_System_String_ProtoData_(ProtoReader reader) {
-		Dictionary<string, ProtoData> obj = new Dictionary<string, ProtoData>();
+		Dictionary<string, ProtoData> map = new Dictionary<string, ProtoData>();
 		int field = reader.FieldNumber;
 		do {
 			SubItemToken token = ProtoReader.StartSubItem(reader);
@@ -492,79 +492,79 @@ public partial class SVProtoSerializer2 : ProtoBuf.Meta.TypeModel {
 			ProtoReader.EndSubItem(token, reader);
 			// Add is used rather than the indexer, so a repeated key throws instead of silently
 			// keeping the last value.
-			obj.Add(kvp.Key, kvp.Value);
+			map.Add(kvp.Key, kvp.Value);
 		} while(reader.TryReadFieldHeader(field));
-		return obj;
+		return map;
 	}
 	private static Dictionary<string, int> ReadDictionary_System_String_System_Int32_(ProtoReader reader) {
-		Dictionary<string, int> obj = new Dictionary<string, int>();
+		Dictionary<string, int> map = new Dictionary<string, int>();
 		int field = reader.FieldNumber;
 		do {
 			SubItemToken token = ProtoReader.StartSubItem(reader);
 			KeyValuePair<string, int> kvp = ReadKeyValuePair_System_String_System_Int32_(reader);
 			ProtoReader.EndSubItem(token, reader);
-			obj.Add(kvp.Key, kvp.Value);
+			map.Add(kvp.Key, kvp.Value);
 		} while(reader.TryReadFieldHeader(field));
-		return obj;
+		return map;
 	}
 	/// <summary>
 	/// Precondition, as for the maps: the first header has already been read, and the do/while
 	/// takes at least one value.
 	/// </summary>
 	private static List<int> ReadList_System_Int32_(ProtoReader reader) {
-		List<int> obj = new List<int>(0);
+		List<int> list = new List<int>(0);
 		int field = reader.FieldNumber;
 		do {
 			int tmpEntity = reader.ReadInt32();
-			obj.Add(tmpEntity);
+			list.Add(tmpEntity);
 		} while(reader.TryReadFieldHeader(field));
-		return obj;
+		return list;
 	}
 	/// <summary>
 	/// Terrain types are read inline without a sub-item token. Hero types below are wrapped in one,
 	/// so the two list readers cannot share an entry format.
 	/// </summary>
 	private static List<SVObstructionManager.TerrainType> ReadList_SVObstructionManager_TerrainType_(ProtoReader reader) {
-		List<SVObstructionManager.TerrainType> obj = new List<SVObstructionManager.TerrainType>(0);
+		List<SVObstructionManager.TerrainType> list = new List<SVObstructionManager.TerrainType>(0);
 		int field = reader.FieldNumber;
 		do {
 			SVObstructionManager.TerrainType tmpEntity = ReadSVObstructionManager_TerrainType(reader);
-			obj.Add(tmpEntity);
+			list.Add(tmpEntity);
 		} while(reader.TryReadFieldHeader(field));
-		return obj;
+		return list;
 	}
 	private static Dictionary<string, byte[]> ReadDictionary_System_String_System_Byte___(ProtoReader reader) {
-		Dictionary<string, byte[]> obj = new Dictionary<string, byte[]>();
+		Dictionary<string, byte[]> map = new Dictionary<string, byte[]>();
 		int field = reader.FieldNumber;
 		do {
 			SubItemToken token = ProtoReader.StartSubItem(reader);
 			KeyValuePair<string, byte[]> kvp = ReadKeyValuePair_System_String_System_Byte___(reader);
 			ProtoReader.EndSubItem(token, reader);
-			obj.Add(kvp.Key, kvp.Value);
+			map.Add(kvp.Key, kvp.Value);
 		} while(reader.TryReadFieldHeader(field));
-		return obj;
+		return map;
 	}
 	private static Dictionary<string, string> ReadDictionary_System_String_System_String_(ProtoReader reader) {
-		Dictionary<string, string> obj = new Dictionary<string, string>();
+		Dictionary<string, string> map = new Dictionary<string, string>();
 		int field = reader.FieldNumber;
 		do {
 			SubItemToken token = ProtoReader.StartSubItem(reader);
 			KeyValuePair<string, string> kvp = ReadKeyValuePair_System_String_System_String_(reader);
 			ProtoReader.EndSubItem(token, reader);
-			obj.Add(kvp.Key, kvp.Value);
+			map.Add(kvp.Key, kvp.Value);
 		} while(reader.TryReadFieldHeader(field));
-		return obj;
+		return map;
 	}
 	private static List<ProtoHeroHouse.TypeOfHero> ReadList_ProtoHeroHouse_TypeOfHero_(ProtoReader reader) {
-		List<ProtoHeroHouse.TypeOfHero> obj = new List<ProtoHeroHouse.TypeOfHero>(0);
+		List<ProtoHeroHouse.TypeOfHero> list = new List<ProtoHeroHouse.TypeOfHero>(0);
 		int field = reader.FieldNumber;
 		do {
 			SubItemToken token = ProtoReader.StartSubItem(reader);
 			ProtoHeroHouse.TypeOfHero tmpEntity = ReadProtoHeroHouse_TypeOfHero(reader, null);
 			ProtoReader.EndSubItem(token, reader);
-			obj.Add(tmpEntity);
+			list.Add(tmpEntity);
 		} while(reader.TryReadFieldHeader(field));
-		return obj;
+		return list;
 	}
 	/// <summary>
 	/// Missing bounds default to 0, so an empty message gives a range of 0 to 0. No check is made
@@ -636,125 +636,125 @@ public partial class SVProtoSerializer2 : ProtoBuf.Meta.TypeModel {
 		return new KeyValuePair<string, string>(key, value);
 	}
 	private static List<ProtoGameOfChance.PurchaseCost> ReadList_ProtoGameOfChance_PurchaseCost_(ProtoReader reader) {
-		List<ProtoGameOfChance.PurchaseCost> obj = new List<ProtoGameOfChance.PurchaseCost>(0);
+		List<ProtoGameOfChance.PurchaseCost> list = new List<ProtoGameOfChance.PurchaseCost>(0);
 		int field = reader.FieldNumber;
 		do {
 			SubItemToken token = ProtoReader.StartSubItem(reader);
 			ProtoGameOfChance.PurchaseCost tmpEntity = ReadProtoGameOfChance_PurchaseCost(reader, null);
 			ProtoReader.EndSubItem(token, reader);
-			obj.Add(tmpEntity);
+			list.Add(tmpEntity);
 		} while(reader.TryReadFieldHeader(field));
-		return obj;
+		return list;
 	}
 	private static List<ProtoWeightedListOfProtoIds.Entry> ReadList_ProtoWeightedListOfProtoIds_Entry_(ProtoReader reader) {
-		List<ProtoWeightedListOfProtoIds.Entry> obj = new List<ProtoWeightedListOfProtoIds.Entry>(0);
+		List<ProtoWeightedListOfProtoIds.Entry> list = new List<ProtoWeightedListOfProtoIds.Entry>(0);
 		int field = reader.FieldNumber;
 		do {
 			SubItemToken token = ProtoReader.StartSubItem(reader);
 			ProtoWeightedListOfProtoIds.Entry tmpEntity = ReadProtoWeightedListOfProtoIds_Entry(reader, null);
 			ProtoReader.EndSubItem(token, reader);
-			obj.Add(tmpEntity);
+			list.Add(tmpEntity);
 		} while(reader.TryReadFieldHeader(field));
-		return obj;
+		return list;
 	}
 	private static List<ProtoGameOfChanceGlobalSettings.Range> ReadList_ProtoGameOfChanceGlobalSettings_Range_(ProtoReader reader) {
-		List<ProtoGameOfChanceGlobalSettings.Range> obj = new List<ProtoGameOfChanceGlobalSettings.Range>(0);
+		List<ProtoGameOfChanceGlobalSettings.Range> list = new List<ProtoGameOfChanceGlobalSettings.Range>(0);
 		int field = reader.FieldNumber;
 		do {
 			SubItemToken token = ProtoReader.StartSubItem(reader);
 			ProtoGameOfChanceGlobalSettings.Range tmpEntity = ReadProtoGameOfChanceGlobalSettings_Range(reader, null);
 			ProtoReader.EndSubItem(token, reader);
-			obj.Add(tmpEntity);
+			list.Add(tmpEntity);
 		} while(reader.TryReadFieldHeader(field));
-		return obj;
+		return list;
 	}
 	private static Dictionary<string, ProtoGameOfChanceGlobalSettings.SpecialItem> ReadDictionary_System_String_ProtoGameOfChanceGlobalSettings_SpecialItem_(ProtoReader reader) {
-		Dictionary<string, ProtoGameOfChanceGlobalSettings.SpecialItem> obj = new Dictionary<string, ProtoGameOfChanceGlobalSettings.SpecialItem>();
+		Dictionary<string, ProtoGameOfChanceGlobalSettings.SpecialItem> map = new Dictionary<string, ProtoGameOfChanceGlobalSettings.SpecialItem>();
 		int field = reader.FieldNumber;
 		do {
 			SubItemToken token = ProtoReader.StartSubItem(reader);
 			KeyValuePair<string, ProtoGameOfChanceGlobalSettings.SpecialItem> kvp = ReadKeyValuePair_System_String_ProtoGameOfChanceGlobalSettings_SpecialItem_(reader);
 			ProtoReader.EndSubItem(token, reader);
-			obj.Add(kvp.Key, kvp.Value);
+			map.Add(kvp.Key, kvp.Value);
 		} while(reader.TryReadFieldHeader(field));
-		return obj;
+		return map;
 	}
 	private static List<ProtoGameOfChanceGlobalSettings.CreditPackage> ReadList_ProtoGameOfChanceGlobalSettings_CreditPackage_(ProtoReader reader) {
-		List<ProtoGameOfChanceGlobalSettings.CreditPackage> obj = new List<ProtoGameOfChanceGlobalSettings.CreditPackage>(0);
+		List<ProtoGameOfChanceGlobalSettings.CreditPackage> list = new List<ProtoGameOfChanceGlobalSettings.CreditPackage>(0);
 		int field = reader.FieldNumber;
 		do {
 			SubItemToken token = ProtoReader.StartSubItem(reader);
 			ProtoGameOfChanceGlobalSettings.CreditPackage tmpEntity = ReadProtoGameOfChanceGlobalSettings_CreditPackage(reader, null);
 			ProtoReader.EndSubItem(token, reader);
-			obj.Add(tmpEntity);
+			list.Add(tmpEntity);
 		} while(reader.TryReadFieldHeader(field));
-		return obj;
+		return list;
 	}
 	private static List<ProtoBlobEntityTransformsUpgrade.ProtoBlobEntityTransformsUpgradeEntry> ReadList_ProtoBlobEntityTransformsUpgrade_ProtoBlobEntityTransformsUpgradeEntry_(ProtoReader reader) {
-		List<ProtoBlobEntityTransformsUpgrade.ProtoBlobEntityTransformsUpgradeEntry> obj = new List<ProtoBlobEntityTransformsUpgrade.ProtoBlobEntityTransformsUpgradeEntry>(0);
+		List<ProtoBlobEntityTransformsUpgrade.ProtoBlobEntityTransformsUpgradeEntry> list = new List<ProtoBlobEntityTransformsUpgrade.ProtoBlobEntityTransformsUpgradeEntry>(0);
 		int field = reader.FieldNumber;
 		do {
 			SubItemToken token = ProtoReader.StartSubItem(reader);
 			ProtoBlobEntityTransformsUpgrade.ProtoBlobEntityTransformsUpgradeEntry tmpEntity = ReadProtoBlobEntityTransformsUpgrade_ProtoBlobEntityTransformsUpgradeEntry(reader, null);
 			ProtoReader.EndSubItem(token, reader);
-			obj.Add(tmpEntity);
+			list.Add(tmpEntity);
 		} while(reader.TryReadFieldHeader(field));
-		return obj;
+		return list;
 	}
 	private static Dictionary<string, ProtoCritterHabitatFeed> ReadDictionary_System_String_ProtoCritterHabitatFeed_(ProtoReader reader) {
-		Dictionary<string, ProtoCritterHabitatFeed> obj = new Dictionary<string, ProtoCritterHabitatFeed>();
+		Dictionary<string, ProtoCritterHabitatFeed> map = new Dictionary<string, ProtoCritterHabitatFeed>();
 		int field = reader.FieldNumber;
 		do {
 			SubItemToken token = ProtoReader.StartSubItem(reader);
 			KeyValuePair<string, ProtoCritterHabitatFeed> kvp = ReadKeyValuePair_System_String_ProtoCritterHabitatFeed_(reader);
 			ProtoReader.EndSubItem(token, reader);
-			obj.Add(kvp.Key, kvp.Value);
+			map.Add(kvp.Key, kvp.Value);
 		} while(reader.TryReadFieldHeader(field));
-		return obj;
+		return map;
 	}
 	private static Dictionary<string, ProtoExpression> ReadDictionary_System_String_ProtoExpression_(ProtoReader reader) {
-		Dictionary<string, ProtoExpression> obj = new Dictionary<string, ProtoExpression>();
+		Dictionary<string, ProtoExpression> map = new Dictionary<string, ProtoExpression>();
 		int field = reader.FieldNumber;
 		do {
 			SubItemToken token = ProtoReader.StartSubItem(reader);
 			KeyValuePair<string, ProtoExpression> kvp = ReadKeyValuePair_System_String_ProtoExpression_(reader);
 			ProtoReader.EndSubItem(token, reader);
-			obj.Add(kvp.Key, kvp.Value);
+			map.Add(kvp.Key, kvp.Value);
 		} while(reader.TryReadFieldHeader(field));
-		return obj;
+		return map;
 	}
 	private static List<ProtoThemedContentPhase> ReadList_ProtoThemedContentPhase_(ProtoReader reader) {
-		List<ProtoThemedContentPhase> obj = new List<ProtoThemedContentPhase>(0);
+		List<ProtoThemedContentPhase> list = new List<ProtoThemedContentPhase>(0);
 		int field = reader.FieldNumber;
 		do {
 			SubItemToken token = ProtoReader.StartSubItem(reader);
 			ProtoThemedContentPhase tmpEntity = ReadProtoThemedContentPhase(reader, null);
 			ProtoReader.EndSubItem(token, reader);
-			obj.Add(tmpEntity);
+			list.Add(tmpEntity);
 		} while(reader.TryReadFieldHeader(field));
-		return obj;
+		return list;
 	}
 	private static List<ProtoThemedContentSocialGiftLoots> ReadList_ProtoThemedContentSocialGiftLoots_(ProtoReader reader) {
-		List<ProtoThemedContentSocialGiftLoots> obj = new List<ProtoThemedContentSocialGiftLoots>(0);
+		List<ProtoThemedContentSocialGiftLoots> list = new List<ProtoThemedContentSocialGiftLoots>(0);
 		int field = reader.FieldNumber;
 		do {
 			SubItemToken token = ProtoReader.StartSubItem(reader);
 			ProtoThemedContentSocialGiftLoots tmpEntity = ReadProtoThemedContentSocialGiftLoots(reader, null);
 			ProtoReader.EndSubItem(token, reader);
-			obj.Add(tmpEntity);
+			list.Add(tmpEntity);
 		} while(reader.TryReadFieldHeader(field));
-		return obj;
+		return list;
 	}
 	private static List<ProtoCruiseShipVisitor> ReadList_ProtoCruiseShipVisitor_(ProtoReader reader) {
-		List<ProtoCruiseShipVisitor> obj = new List<ProtoCruiseShipVisitor>(0);
+		List<ProtoCruiseShipVisitor> list = new List<ProtoCruiseShipVisitor>(0);
 		int field = reader.FieldNumber;
 		do {
 			SubItemToken token = ProtoReader.StartSubItem(reader);
 			ProtoCruiseShipVisitor tmpEntity = ReadProtoCruiseShipVisitor(reader, null);
 			ProtoReader.EndSubItem(token, reader);
-			obj.Add(tmpEntity);
+			list.Add(tmpEntity);
 		} while(reader.TryReadFieldHeader(field));
-		return obj;
+		return list;
 	}
 	/// <summary>
 	/// The value is a nested message and is read inside its own sub-item. A missing field 2 leaves
