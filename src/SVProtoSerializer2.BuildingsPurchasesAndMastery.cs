@@ -732,14 +732,14 @@ private static ProtoCustomLevelUpDialog ReadProtoCustomLevelUpDialog(ProtoBuf.Pr
             }
             case 7:
             {
-                List<string> list2 = new List<string>();
-                int fieldNumber2 = reader.FieldNumber;
+                List<string> list = new List<string>();
+                int fieldNumber = reader.FieldNumber;
                 do
                 {
-                    list2.Add(reader.ReadString());
+                    list.Add(reader.ReadString());
                 }
-                while (reader.TryReadFieldHeader(fieldNumber2));
-                retval.featureLocTexts = list2.ToArray();
+                while (reader.TryReadFieldHeader(fieldNumber));
+                retval.featureLocTexts = list.ToArray();
                 break;
             }
             case 8:
@@ -757,16 +757,16 @@ private static ProtoCustomLevelUpDialog ReadProtoCustomLevelUpDialog(ProtoBuf.Pr
             }
             case 11:
             {
-                List<ProtoExpression> list3 = new List<ProtoExpression>();
-                int fieldNumber3 = reader.FieldNumber;
+                List<ProtoExpression> list = new List<ProtoExpression>();
+                int fieldNumber = reader.FieldNumber;
                 do
                 {
                     ProtoBuf.SubItemToken token3 = ProtoBuf.ProtoReader.StartSubItem(reader);
-                    list3.Add(ReadProtoExpression(reader));
+                    list.Add(ReadProtoExpression(reader));
                     ProtoBuf.ProtoReader.EndSubItem(token3, reader);
                 }
-                while (reader.TryReadFieldHeader(fieldNumber3));
-                retval.featureEnabledExpressions = list3.ToArray();
+                while (reader.TryReadFieldHeader(fieldNumber));
+                retval.featureEnabledExpressions = list.ToArray();
                 break;
             }
             case 12:

@@ -102,16 +102,16 @@ public partial class SVProtoSerializer2 : TypeModel
 				break;
 			case 10:
 				{
-					List<ProtoEventV2BonusQuest> list2 = new List<ProtoEventV2BonusQuest>(0);
-					int fieldNumber2 = reader.FieldNumber;
+					List<ProtoEventV2BonusQuest> list = new List<ProtoEventV2BonusQuest>(0);
+					int fieldNumber = reader.FieldNumber;
 					do
 					{
 						SubItemToken item = ProtoReader.StartSubItem(reader);
-						list2.Add(ReadProtoEventV2BonusQuest(reader));
+						list.Add(ReadProtoEventV2BonusQuest(reader));
 						ProtoReader.EndSubItem(item, reader);
 					}
-					while (reader.TryReadFieldHeader(fieldNumber2));
-					retval.bonusQuests = list2.ToArray();
+					while (reader.TryReadFieldHeader(fieldNumber));
+					retval.bonusQuests = list.ToArray();
 					break;
 				}
 			case 11:
@@ -119,16 +119,16 @@ public partial class SVProtoSerializer2 : TypeModel
 				break;
 			case 12:
 				{
-					List<ProtoEventV2TempBuilding> list3 = new List<ProtoEventV2TempBuilding>(0);
-					int fieldNumber3 = reader.FieldNumber;
+					List<ProtoEventV2TempBuilding> list = new List<ProtoEventV2TempBuilding>(0);
+					int fieldNumber = reader.FieldNumber;
 					do
 					{
 						SubItemToken item = ProtoReader.StartSubItem(reader);
-						list3.Add(ReadProtoEventV2TempBuilding(reader));
+						list.Add(ReadProtoEventV2TempBuilding(reader));
 						ProtoReader.EndSubItem(item, reader);
 					}
-					while (reader.TryReadFieldHeader(fieldNumber3));
-					retval.tempBuildings = list3.ToArray();
+					while (reader.TryReadFieldHeader(fieldNumber));
+					retval.tempBuildings = list.ToArray();
 					break;
 				}
 			case 100:
@@ -148,30 +148,30 @@ public partial class SVProtoSerializer2 : TypeModel
 				break;
 			case 1000:
 				{
-					List<ProtoConnect4EventV2Phase> list4 = new List<ProtoConnect4EventV2Phase>(0);
-					int fieldNumber4 = reader.FieldNumber;
+					List<ProtoConnect4EventV2Phase> list = new List<ProtoConnect4EventV2Phase>(0);
+					int fieldNumber = reader.FieldNumber;
 					do
 					{
 						SubItemToken item = ProtoReader.StartSubItem(reader);
-						list4.Add(ReadProtoConnect4EventV2Phase(reader));
+						list.Add(ReadProtoConnect4EventV2Phase(reader));
 						ProtoReader.EndSubItem(item, reader);
 					}
-					while (reader.TryReadFieldHeader(fieldNumber4));
-					retval.phases = list4.ToArray();
+					while (reader.TryReadFieldHeader(fieldNumber));
+					retval.phases = list.ToArray();
 					break;
 				}
 			case 1001:
 				{
 					// Elements are plain strings, so no sub-item is opened per element as it is
 					// for message lists.
-					List<string> list5 = new List<string>(0);
-					int fieldNumber5 = reader.FieldNumber;
+					List<string> list = new List<string>(0);
+					int fieldNumber = reader.FieldNumber;
 					do
 					{
-						list5.Add(reader.ReadString());
+						list.Add(reader.ReadString());
 					}
-					while (reader.TryReadFieldHeader(fieldNumber5));
-					retval.offerSets = list5.ToArray();
+					while (reader.TryReadFieldHeader(fieldNumber));
+					retval.offerSets = list.ToArray();
 					break;
 				}
 			case 1002:
@@ -200,16 +200,16 @@ public partial class SVProtoSerializer2 : TypeModel
 				break;
 			case 1010:
 				{
-					List<ProtoConnect4SubReward> list6 = new List<ProtoConnect4SubReward>(0);
-					int fieldNumber6 = reader.FieldNumber;
+					List<ProtoConnect4SubReward> list = new List<ProtoConnect4SubReward>(0);
+					int fieldNumber = reader.FieldNumber;
 					do
 					{
 						SubItemToken item = ProtoReader.StartSubItem(reader);
-						list6.Add(ReadProtoConnect4SubReward(reader));
+						list.Add(ReadProtoConnect4SubReward(reader));
 						ProtoReader.EndSubItem(item, reader);
 					}
-					while (reader.TryReadFieldHeader(fieldNumber6));
-					retval.subRewards = list6.ToArray();
+					while (reader.TryReadFieldHeader(fieldNumber));
+					retval.subRewards = list.ToArray();
 					break;
 				}
 			case 1011:
@@ -478,16 +478,16 @@ public partial class SVProtoSerializer2 : TypeModel
 				break;
 			case 10:
 				{
-					List<ProtoEventV2BonusQuest> list2 = new List<ProtoEventV2BonusQuest>(0);
-					int fieldNumber2 = reader.FieldNumber;
+					List<ProtoEventV2BonusQuest> list = new List<ProtoEventV2BonusQuest>(0);
+					int fieldNumber = reader.FieldNumber;
 					do
 					{
 						SubItemToken item = ProtoReader.StartSubItem(reader);
-						list2.Add(ReadProtoEventV2BonusQuest(reader));
+						list.Add(ReadProtoEventV2BonusQuest(reader));
 						ProtoReader.EndSubItem(item, reader);
 					}
-					while (reader.TryReadFieldHeader(fieldNumber2));
-					retval.bonusQuests = list2.ToArray();
+					while (reader.TryReadFieldHeader(fieldNumber));
+					retval.bonusQuests = list.ToArray();
 					break;
 				}
 			case 11:
@@ -495,16 +495,16 @@ public partial class SVProtoSerializer2 : TypeModel
 				break;
 			case 12:
 				{
-					List<ProtoEventV2TempBuilding> list3 = new List<ProtoEventV2TempBuilding>(0);
-					int fieldNumber3 = reader.FieldNumber;
+					List<ProtoEventV2TempBuilding> list = new List<ProtoEventV2TempBuilding>(0);
+					int fieldNumber = reader.FieldNumber;
 					do
 					{
 						SubItemToken item = ProtoReader.StartSubItem(reader);
-						list3.Add(ReadProtoEventV2TempBuilding(reader));
+						list.Add(ReadProtoEventV2TempBuilding(reader));
 						ProtoReader.EndSubItem(item, reader);
 					}
-					while (reader.TryReadFieldHeader(fieldNumber3));
-					retval.tempBuildings = list3.ToArray();
+					while (reader.TryReadFieldHeader(fieldNumber));
+					retval.tempBuildings = list.ToArray();
 					break;
 				}
 			case 100:
@@ -524,16 +524,16 @@ public partial class SVProtoSerializer2 : TypeModel
 				break;
 			case 1000:
 				{
-					List<ProtoLeaderboardStage> list4 = new List<ProtoLeaderboardStage>(0);
-					int fieldNumber4 = reader.FieldNumber;
+					List<ProtoLeaderboardStage> list = new List<ProtoLeaderboardStage>(0);
+					int fieldNumber = reader.FieldNumber;
 					do
 					{
 						SubItemToken item = ProtoReader.StartSubItem(reader);
-						list4.Add(ReadProtoLeaderboardStage(reader));
+						list.Add(ReadProtoLeaderboardStage(reader));
 						ProtoReader.EndSubItem(item, reader);
 					}
-					while (reader.TryReadFieldHeader(fieldNumber4));
-					retval.leaderboardStages = list4.ToArray();
+					while (reader.TryReadFieldHeader(fieldNumber));
+					retval.leaderboardStages = list.ToArray();
 					break;
 				}
 			case 1002:
@@ -881,16 +881,16 @@ public partial class SVProtoSerializer2 : TypeModel
 				}
 			case 7:
 				{
-					List<ProtoTreasureHuntAnim> list2 = new List<ProtoTreasureHuntAnim>(0);
-					int fieldNumber2 = reader.FieldNumber;
+					List<ProtoTreasureHuntAnim> list = new List<ProtoTreasureHuntAnim>(0);
+					int fieldNumber = reader.FieldNumber;
 					do
 					{
 						SubItemToken item = ProtoReader.StartSubItem(reader);
-						list2.Add(ReadProtoTreasureHuntAnim(reader));
+						list.Add(ReadProtoTreasureHuntAnim(reader));
 						ProtoReader.EndSubItem(item, reader);
 					}
-					while (reader.TryReadFieldHeader(fieldNumber2));
-					retval.searchAnims = list2.ToArray();
+					while (reader.TryReadFieldHeader(fieldNumber));
+					retval.searchAnims = list.ToArray();
 					break;
 				}
 			default:
@@ -948,14 +948,14 @@ public partial class SVProtoSerializer2 : TypeModel
 				{
 					// Each int is read under its own header, one per element, in the same way as
 					// the string list above.
-					List<int> list2 = new List<int>(0);
-					int fieldNumber2 = reader.FieldNumber;
+					List<int> list = new List<int>(0);
+					int fieldNumber = reader.FieldNumber;
 					do
 					{
-						list2.Add(reader.ReadInt32());
+						list.Add(reader.ReadInt32());
 					}
-					while (reader.TryReadFieldHeader(fieldNumber2));
-					retval.lootOrDeckAmounts = list2.ToArray();
+					while (reader.TryReadFieldHeader(fieldNumber));
+					retval.lootOrDeckAmounts = list.ToArray();
 					break;
 				}
 			case 7:
