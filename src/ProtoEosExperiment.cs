@@ -41,12 +41,12 @@ public class ProtoEosExperiment : ProtoData
 		{
 			return true;
 		}
-		string[] array = this.variants.Split(new char[]
+		string[] listed = this.variants.Split(new char[]
 		{
 			','
 		});
 		// The holdout variant is valid even when it is not listed.
-		return Array.IndexOf<string>(array, variant) >= 0 || variant == "holdout";
+		return Array.IndexOf<string>(listed, variant) >= 0 || variant == "holdout";
 	}
 
 	/// <summary>
@@ -58,11 +58,11 @@ public class ProtoEosExperiment : ProtoData
 		{
 			return true;
 		}
-		string[] array = this.variables.Split(new char[]
+		string[] listed = this.variables.Split(new char[]
 		{
 			','
 		});
-		return Array.IndexOf<string>(array, variable) >= 0;
+		return Array.IndexOf<string>(listed, variable) >= 0;
 	}
 
 	/// <summary>
@@ -87,11 +87,11 @@ public class ProtoEosExperiment : ProtoData
 			{
 				return true;
 			}
-			string[] array = this.variants.Split(new char[]
+			string[] listed = this.variants.Split(new char[]
 			{
 				','
 			});
-			return Array.IndexOf<string>(array, variant) >= 0;
+			return Array.IndexOf<string>(listed, variant) >= 0;
 		}
 
 		public bool matchesVariable(string variable)
@@ -100,11 +100,11 @@ public class ProtoEosExperiment : ProtoData
 			{
 				return true;
 			}
-			string[] array = this.variables.Split(new char[]
+			string[] listed = this.variables.Split(new char[]
 			{
 				','
 			});
-			return Array.IndexOf<string>(array, variable) >= 0;
+			return Array.IndexOf<string>(listed, variable) >= 0;
 		}
 
 		public bool matches(string variant, string variable)
