@@ -68,15 +68,15 @@ public static class SVDebugLog
 
 	private static string Format(string message, string category, string details, bool includeStackTrace)
 	{
-		string text = string.IsNullOrEmpty(category) ? message : "[" + category + "] " + message;
+		string formatted = string.IsNullOrEmpty(category) ? message : "[" + category + "] " + message;
 		if (!string.IsNullOrEmpty(details))
 		{
-			text += " (" + details + ")";
+			formatted += " (" + details + ")";
 		}
 		if (includeStackTrace)
 		{
-			text += "\n" + Environment.StackTrace;
+			formatted += "\n" + Environment.StackTrace;
 		}
-		return text;
+		return formatted;
 	}
 }
