@@ -270,8 +270,7 @@ public class CruiseShipOrderCellViewModel : ViewModelBase
 
 	private ProtoCruiseShipVisitor GetVisitorProtoData(string id)
 	{
-		ProtoCruiseShipVisitor dataByTypeAndId = SVProtoDatabase.GetDataByTypeAndId<ProtoCruiseShipVisitor>(id);
-		return dataByTypeAndId;
+		return SVProtoDatabase.GetDataByTypeAndId<ProtoCruiseShipVisitor>(id);
 	}
 
 	public void OnSelectOrder () {
