@@ -21,15 +21,15 @@ public class EnterFriendCodeViewModel : ViewModelBase
 	public override void Initialize(ViewModelBase parent, params object[] models)
 	{
 		base.Initialize(parent, models);
-		SVDialog component = GetComponent<SVDialog>();
-		if (component != null)
+		SVDialog dialog = GetComponent<SVDialog>();
+		if (dialog != null)
 		{
-			UIPanel component2 = component.dialogScrim.GetComponent<UIPanel>();
-			if (component2 != null)
+			UIPanel scrimPanel = dialog.dialogScrim.GetComponent<UIPanel>();
+			if (scrimPanel != null)
 			{
 				// Raises the scrim panel depth to 50 so this dialog's backdrop covers what is
 				// beneath it.
-				component2.depth = 50;
+				scrimPanel.depth = 50;
 			}
 		}
 	}
@@ -86,10 +86,10 @@ public class EnterFriendCodeViewModel : ViewModelBase
 		if (GraphManager.VerifyAbleToSendInvites(null, "insert_code") && !IsBusy && !(input == null))
 		{
 			// Codes are upper-cased before sending, so entry is case-insensitive.
-			string text = input.value.ToUpper();
+			string code = input.value.ToUpper();
 			IsBusy = true;
 			NotifyPropertyChanged("IsBusy");
-			GraphManager.Instance.InviteFriendWithCode(text, OnInviteComplete);
+			GraphManager.Instance.InviteFriendWithCode(code, OnInviteComplete);
 		}
 	}
 }
