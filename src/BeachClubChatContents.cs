@@ -666,8 +666,8 @@ public class BeachClubChatContents : ViewModelBase
 		ProtoInventoryItem powerupProto = SVProtoDatabase.GetDataByTypeAndId<ProtoInventoryItem>(message.Payload);
 		if (powerupProto != null)
 		{
-			GameObject obj = NGUITools.AddChild(table.gameObject, SystemMessagePrefab);
-			BeachClubSystemChatTile boostTile = obj.GetComponent<BeachClubSystemChatTile>();
+			GameObject go = NGUITools.AddChild(table.gameObject, SystemMessagePrefab);
+			BeachClubSystemChatTile boostTile = go.GetComponent<BeachClubSystemChatTile>();
 			boostTile.Initialize(this, message);
 			if (playSoundsOnInboundMessages && !message.FromMyself)
 			{
@@ -681,8 +681,8 @@ public class BeachClubChatContents : ViewModelBase
 
 	private BeachClubHelpChatTile CreateHeroRequestTile(AllianceChatMessage message)
 	{
-		GameObject obj = NGUITools.AddChild(table.gameObject, NeedHeroPrefab);
-		BeachClubHelpChatTile needHeroTile = obj.GetComponent<BeachClubHelpChatTile>();
+		GameObject go = NGUITools.AddChild(table.gameObject, NeedHeroPrefab);
+		BeachClubHelpChatTile needHeroTile = go.GetComponent<BeachClubHelpChatTile>();
 		needHeroTile.Initialize(this, message);
 		if (playSoundsOnInboundMessages && !message.FromMyself)
 		{
