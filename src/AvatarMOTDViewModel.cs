@@ -143,12 +143,12 @@ public class AvatarMOTDViewModel : ViewModelBase, IMotdData
 	{
 		get
 		{
-			string text = _friend.AnonymousName;
-			if (string.IsNullOrEmpty(text))
+			string name = _friend.AnonymousName;
+			if (string.IsNullOrEmpty(name))
 			{
-				text = ZLoc.T("Dialogs", "Me");
+				name = ZLoc.T("Dialogs", "Me");
 			}
-			return text;
+			return name;
 		}
 	}
 
