@@ -91,10 +91,10 @@ public static class InventoryExtensions
 				{
 					return true;
 				}
-				ProtoInventoryItem dataByTypeAndId = SVProtoDatabase.GetDataByTypeAndId<ProtoInventoryItem>(purchaseCost.Key);
+				ProtoInventoryItem ingredient = SVProtoDatabase.GetDataByTypeAndId<ProtoInventoryItem>(purchaseCost.Key);
 				// Skipping an entry equal to otherItem stops a self-referencing cost from
 				// recursing forever; longer cycles are not guarded here.
-				if (dataByTypeAndId != null && dataByTypeAndId.id != otherItem.id && item.IsIngredientFor(dataByTypeAndId))
+				if (ingredient != null && ingredient.id != otherItem.id && item.IsIngredientFor(ingredient))
 				{
 					return true;
 				}
@@ -197,8 +197,8 @@ public static class InventoryExtensions
 				// itself.
 				if (item.id != purchaseCost.Key)
 				{
-					ProtoInventoryItem dataByTypeAndId = SVProtoDatabase.GetDataByTypeAndId<ProtoInventoryItem>(purchaseCost.Key);
-					if (dataByTypeAndId != null && !dataByTypeAndId.CanCreateRecursive())
+					ProtoInventoryItem ingredient = SVProtoDatabase.GetDataByTypeAndId<ProtoInventoryItem>(purchaseCost.Key);
+					if (ingredient != null && !ingredient.CanCreateRecursive())
 					{
 						return false;
 					}
