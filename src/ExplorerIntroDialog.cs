@@ -22,8 +22,8 @@ public class ExplorerIntroDialog : ViewModelBase, IDataInitializer
     /// </summary>
     public void initializeWithData(string dialogData)
     {
-        ProtoHero dataByTypeAndId = SVProtoDatabase.GetDataByTypeAndId<ProtoHero>(dialogData);
-        this.Initialize(null, dataByTypeAndId);
+        ProtoHero hero = SVProtoDatabase.GetDataByTypeAndId<ProtoHero>(dialogData);
+        this.Initialize(null, hero);
     }
 
     public void Start()

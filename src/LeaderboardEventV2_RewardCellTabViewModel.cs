@@ -93,9 +93,9 @@ public class LeaderboardEventV2_RewardCellTabViewModel : ViewModelBase
       {
         foreach (KeyValuePair<string, int> keyValuePair in potentialRewards)
         {
-          IProtoVisual dataByTypeAndId = SVProtoDatabase.GetDataByTypeAndId<IProtoVisual>(keyValuePair.Key);
-          if (dataByTypeAndId != null)
-            return dataByTypeAndId.visualUI;
+          IProtoVisual visual = SVProtoDatabase.GetDataByTypeAndId<IProtoVisual>(keyValuePair.Key);
+          if (visual != null)
+            return visual.visualUI;
         }
       }
       return string.Empty;
@@ -169,9 +169,9 @@ public class LeaderboardEventV2_RewardCellTabViewModel : ViewModelBase
       {
         foreach (KeyValuePair<string, int> keyValuePair in potentialRewards)
         {
-          ProtoData dataByTypeAndId = SVProtoDatabase.GetDataByTypeAndId<ProtoData>(keyValuePair.Key);
-          if (dataByTypeAndId != null)
-            return dataByTypeAndId.GetItemName();
+          ProtoData data = SVProtoDatabase.GetDataByTypeAndId<ProtoData>(keyValuePair.Key);
+          if (data != null)
+            return data.GetItemName();
         }
       }
       // Falls back to the loot table's own name when no potential reward resolves to proto data.

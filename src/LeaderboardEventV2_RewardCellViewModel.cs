@@ -21,15 +21,15 @@ public class LeaderboardEventV2_RewardCellViewModel : ViewModelBase
   {
     get
     {
-      IProtoItem dataByTypeAndId = SVProtoDatabase.GetDataByTypeAndId<IProtoItem>(this.reward.Key);
-      if (dataByTypeAndId == null)
+      IProtoItem rewardItem = SVProtoDatabase.GetDataByTypeAndId<IProtoItem>(this.reward.Key);
+      if (rewardItem == null)
       {
         string message = "LeaderboardEventV2_RewardCellViewModel.icon rewardKey=" + this.reward.Key + " NOT IProtoItem";
         SVDebugLog.SplunkLog(message, string.Empty, string.Empty, false);
         // Logs and returns null, not empty, when the key is not an IProtoItem.
-        return (string) null;
+        return null;
       }
-      return dataByTypeAndId.icon;
+      return rewardItem.icon;
     }
   }
 

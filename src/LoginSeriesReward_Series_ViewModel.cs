@@ -182,8 +182,8 @@ public class LoginSeriesReward_Series_ViewModel : ViewModelBase
 	{
 		get
 		{
-			IProtoItem dataByTypeAndId = SVProtoDatabase.GetDataByTypeAndId<IProtoItem>(this.series.data.rewardId);
-			return dataByTypeAndId.icon;
+			IProtoItem rewardItem = SVProtoDatabase.GetDataByTypeAndId<IProtoItem>(this.series.data.rewardId);
+			return rewardItem.icon;
 		}
 	}
 
