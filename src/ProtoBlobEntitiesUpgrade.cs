@@ -14,26 +14,26 @@ public class ProtoBlobEntitiesUpgrade
 	/// </summary>
 	public void perform()
 	{
-		foreach (KeyValuePair<string, string> current in this.mappings)
+		foreach (KeyValuePair<string, string> mapping in this.mappings)
 		{
-			GameObject gameObject = SVGameManager.Instance.FindExName(current.Key);
-			GameObject gameObject2 = SVGameManager.Instance.FindExName(current.Value);
-			if (gameObject == null)
+			GameObject keyObject = SVGameManager.Instance.FindExName(mapping.Key);
+			GameObject valueObject = SVGameManager.Instance.FindExName(mapping.Value);
+			if (keyObject == null)
 			{
-				SVDebugLog.SplunkLog("ProtoBlobEntitiesUpgrade.perform mapping.Key=" + current.Key + "=NOT_FOUND mapping.Value=" + current.Value, string.Empty, string.Empty, false);
+				SVDebugLog.SplunkLog("ProtoBlobEntitiesUpgrade.perform mapping.Key=" + mapping.Key + "=NOT_FOUND mapping.Value=" + mapping.Value, string.Empty, string.Empty, false);
 			}
-			if (gameObject2 == null)
+			if (valueObject == null)
 			{
-				SVDebugLog.SplunkLog("ProtoBlobEntitiesUpgrade.perform mapping.Key=" + current.Key + " mapping.Value=" + current.Value + "=NOT_FOUND", string.Empty, string.Empty, false);
+				SVDebugLog.SplunkLog("ProtoBlobEntitiesUpgrade.perform mapping.Key=" + mapping.Key + " mapping.Value=" + mapping.Value + "=NOT_FOUND", string.Empty, string.Empty, false);
 			}
 			// If either object is missing, the pair is logged and skipped.
-			if (gameObject != null && gameObject2 != null)
+			if (keyObject != null && valueObject != null)
 			{
-				gameObject.name = gameObject2.name;
-				gameObject.transform.position = gameObject2.transform.position;
+				keyObject.name = valueObject.name;
+				keyObject.transform.position = valueObject.transform.position;
 				// Destroy is deferred until the end of the frame, so a later lookup in the same
 				// loop may still find this object.
-				UnityEngine.Object.Destroy(gameObject2);
+				UnityEngine.Object.Destroy(valueObject);
 			}
 		}
 	}

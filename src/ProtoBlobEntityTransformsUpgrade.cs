@@ -29,22 +29,22 @@ public class ProtoBlobEntityTransformsUpgrade
 	{
 		if (this.transforms != null)
 		{
-			foreach (ProtoBlobEntityTransformsUpgrade.ProtoBlobEntityTransformsUpgradeEntry current in this.transforms)
+			foreach (ProtoBlobEntityTransformsUpgrade.ProtoBlobEntityTransformsUpgradeEntry entry in this.transforms)
 			{
-				List<GameObject> list = SVGameManager.Instance.FindExNames(current.entityName);
+				List<GameObject> entities = SVGameManager.Instance.FindExNames(entry.entityName);
 				// Entries that match no entity are skipped.
-				if (list.Count<GameObject>() > 0)
+				if (entities.Count<GameObject>() > 0)
 				{
-					string propertyName = current.propertyName;
+					string propertyName = entry.propertyName;
 					if (propertyName != null)
 					{
 						if (!(propertyName == "rotation"))
 						{
 							if (propertyName == "destroy")
 							{
-								foreach (GameObject current2 in list)
+								foreach (GameObject entity in entities)
 								{
-									UnityEngine.Object.Destroy(current2);
+									UnityEngine.Object.Destroy(entity);
 								}
 							}
 						}
@@ -52,7 +52,7 @@ public class ProtoBlobEntityTransformsUpgrade
 						{
 							// Rotation values are "x,y,z" Euler angles in degrees, applied as a
 							// local rotation, e.g. "0,90,0".
-							string[] array = current.propertyValue.Split(new char[]
+							string[] angles = entry.propertyValue.Split(new char[]
 							{
 								','
 							});
@@ -60,13 +60,13 @@ public class ProtoBlobEntityTransformsUpgrade
 							float y;
 							float z;
 							// Anything but three parseable floats leaves the rotation unchanged.
-							if (array != null && array.Length == 3 && float.TryParse(array[0], out x) && float.TryParse(array[1], out y) && float.TryParse(array[2], out z))
+							if (angles != null && angles.Length == 3 && float.TryParse(angles[0], out x) && float.TryParse(angles[1], out y) && float.TryParse(angles[2], out z))
 							{
-								foreach (GameObject current3 in list)
+								foreach (GameObject entity in entities)
 								{
 									Quaternion quaternion = default(Quaternion);
 									quaternion.eulerAngles = new Vector3(x, y, z);
-									current3.transform.localRotation = quaternion;
+									entity.transform.localRotation = quaternion;
 								}
 							}
 						}

@@ -12,18 +12,18 @@ public class ProtoBlobHeroesUpgrade
 	/// </summary>
 	public void perform()
 	{
-		foreach (KeyValuePair<string, string> current in this.mappings)
+		foreach (KeyValuePair<string, string> mapping in this.mappings)
 		{
-			SVPlayer instance = SVPlayer.Instance;
+			SVPlayer player = SVPlayer.Instance;
 			// Without a player, every mapping is skipped.
-			if (!(instance == null))
+			if (!(player == null))
 			{
-				SVInventory inventory = instance.GetInventory("items");
-				int count = inventory.GetCount(current.Key);
+				SVInventory inventory = player.GetInventory("items");
+				int count = inventory.GetCount(mapping.Key);
 				if (count > 0)
 				{
-					HeroManager.Instance.SpawnAndIntroduceLocalHero(current.Value, -1L);
-					SVDebugLog.SplunkLog("ProtoBlobHeroesUpgrade.perform old hero mapping.Key=" + current.Key + " found in inventory, introducing new hero mapping.Value=" + current.Value, string.Empty, string.Empty, false);
+					HeroManager.Instance.SpawnAndIntroduceLocalHero(mapping.Value, -1L);
+					SVDebugLog.SplunkLog("ProtoBlobHeroesUpgrade.perform old hero mapping.Key=" + mapping.Key + " found in inventory, introducing new hero mapping.Value=" + mapping.Value, string.Empty, string.Empty, false);
 				}
 			}
 		}
