@@ -53,11 +53,11 @@ public class SVDooberTarget : MonoBehaviour
 	public static GameObject GetDooberTargetForTargetId(string targetName)
 	{
 		GameObject result = null;
-		foreach (SVDooberTarget current in SVDooberTarget.targetsList)
+		foreach (SVDooberTarget target in SVDooberTarget.targetsList)
 		{
-			if (current.id.Equals(targetName))
+			if (target.id.Equals(targetName))
 			{
-				result = current.gameObject;
+				result = target.gameObject;
 			}
 		}
 		return result;
@@ -65,11 +65,11 @@ public class SVDooberTarget : MonoBehaviour
 
 	public static GameObject GetDooberTargetForItem(string itemName)
 	{
-		foreach (SVDooberTarget current in SVDooberTarget.targetsList)
+		foreach (SVDooberTarget target in SVDooberTarget.targetsList)
 		{
-			if (current.IsTargetForItem(itemName))
+			if (target.IsTargetForItem(itemName))
 			{
-				return current.gameObject;
+				return target.gameObject;
 			}
 		}
 		return null;
