@@ -225,13 +225,13 @@ public class ProtoCritter : ProtoData
 	public ProtoCritterHabitat GetHabitat()
 	{
 		Dictionary<string, ProtoCritterHabitat> dataByType = SVProtoDatabase.GetDataByType<ProtoCritterHabitat>(true);
-		foreach (ProtoCritterHabitat current in dataByType.Values)
+		foreach (ProtoCritterHabitat habitat in dataByType.Values)
 		{
-			foreach (ProtoCritterHabitatFeed current2 in current.feeds.Values)
+			foreach (ProtoCritterHabitatFeed feed in habitat.feeds.Values)
 			{
-				if (current2.CritterWeights.ContainsKey(this.id))
+				if (feed.CritterWeights.ContainsKey(this.id))
 				{
-					return current;
+					return habitat;
 				}
 			}
 		}
@@ -340,8 +340,8 @@ public class ProtoCritterHabitatFeed
 		float totalWeight = 0f;
 		foreach (KeyValuePair<string, float> current in this.CritterWeights)
 		{
-			ProtoCritter dataByTypeAndId = SVProtoDatabase.GetDataByTypeAndId<ProtoCritter>(current.Key);
-			if (dataByTypeAndId == null)
+			ProtoCritter critter = SVProtoDatabase.GetDataByTypeAndId<ProtoCritter>(current.Key);
+			if (critter == null)
 			{
 				// Ids with no critter definition are logged and left out of both the candidate
 				// list and the total weight.
@@ -352,7 +352,7 @@ public class ProtoCritterHabitatFeed
 				// Only critters whose required habitat level is at or below the placed habitat's
 				// current level take part in the roll, and only their weights count toward the
 				// total.
-				if (dataByTypeAndId.habitatLevelRequired <= habitat.Level)
+				if (critter.habitatLevelRequired <= habitat.Level)
 				{
 					ProtoExpression protoExpression;
 					// A missing filter table, or no filter for this critter, admits it; a filter
@@ -391,15 +391,15 @@ public class ProtoCritterHabitatFeed
 		// sum to 2 (below), then b brings it to 5 (reached), so b is returned. Zero or negative
 		// weights are skipped and can never be selected.
 		float iterativeWeight = 0f;
-		foreach (string current2 in list)
+		foreach (string critterId in list)
 		{
-			float weight = this.CritterWeights[current2];
+			float weight = this.CritterWeights[critterId];
 			if (weight > 0f)
 			{
 				iterativeWeight += weight;
 				if (iterativeWeight >= rolledWeight)
 				{
-					return current2;
+					return critterId;
 				}
 			}
 		}
@@ -424,15 +424,15 @@ public class ProtoCritterHabitatFeed
 	/// </summary>
 	public ProtoCritter[] GetUICritters()
 	{
-		ProtoCritter[] array = new ProtoCritter[uiCritters.Length];
-		for (int i = 0; i < array.Length; i++)
+		ProtoCritter[] critters = new ProtoCritter[uiCritters.Length];
+		for (int i = 0; i < critters.Length; i++)
 		{
 			if (!(this.uiCritters[i] == "random"))
 			{
-				array[i] = SVProtoDatabase.GetDataByTypeAndId<ProtoCritter>(this.uiCritters[i]);
+				critters[i] = SVProtoDatabase.GetDataByTypeAndId<ProtoCritter>(this.uiCritters[i]);
 			}
 		}
-		return array;
+		return critters;
 	}
 
 	/// <summary>
@@ -441,27 +441,27 @@ public class ProtoCritterHabitatFeed
 	/// </summary>
 	public ProtoCritter[] GetCrittersByWeight()
 	{
-		List<string> list = new List<string>(this.CritterWeights.Keys);
+		List<string> critterIds = new List<string>(this.CritterWeights.Keys);
 
-		List<string> list2 = new List<string>();
+		List<string> zeroWeightIds = new List<string>();
 
-		foreach (var critterId in list)
+		foreach (var critterId in critterIds)
 		{
 			if (CritterWeights[critterId] == 0)
-				list2.Add(critterId);
+				zeroWeightIds.Add(critterId);
 		}
 
-		foreach (var critterId in list2)
+		foreach (var critterId in zeroWeightIds)
 		{
-			list.Remove(critterId);
+			critterIds.Remove(critterId);
 		}
 
-		list.Sort(CompareCritterWeights);
+		critterIds.Sort(CompareCritterWeights);
 
-		ProtoCritter[] critters = new ProtoCritter[list.Count];
+		ProtoCritter[] critters = new ProtoCritter[critterIds.Count];
 
 		int i = 0;
-		foreach (var critterId in list)
+		foreach (var critterId in critterIds)
 		{
 			critters[i] = SVProtoDatabase.GetDataByTypeAndId<ProtoCritter>(critterId);
 			++i;
