@@ -70,9 +70,9 @@ public class DecksOfCardsManager : MonoBehaviour, IUserBlobCallbacks2
         SVEngineNotifications.GameDidLoad -= OnGameDidLoad;
 
 		// Generate decks
-		foreach (KeyValuePair<string, object> obj in decks)
+		foreach (KeyValuePair<string, object> entry in decks)
 		{
-			CardDeck deck = obj.Value as CardDeck;
+			CardDeck deck = entry.Value as CardDeck;
 			deck.GenerateDeck();
 		}
 	}
@@ -147,11 +147,11 @@ public class DecksOfCardsManager : MonoBehaviour, IUserBlobCallbacks2
 	{
 		BlobSaveDictionary saveDictionary = new BlobSaveDictionary();
 		
-		foreach (KeyValuePair<string, object> obj in decks)
+		foreach (KeyValuePair<string, object> entry in decks)
 		{
 			BlobSaveDictionary deckData = new BlobSaveDictionary();
-			saveDictionary.Add(obj.Key, deckData);
-			CardDeck cardDeck = obj.Value as CardDeck;
+			saveDictionary.Add(entry.Key, deckData);
+			CardDeck cardDeck = entry.Value as CardDeck;
 			// These short keys must match the ones read in RestoreFromBlobData.
 			deckData.Add("rs", cardDeck.RandomSeed);
 			deckData.Add("ds", cardDeck.DeckSize);
@@ -164,10 +164,10 @@ public class DecksOfCardsManager : MonoBehaviour, IUserBlobCallbacks2
 	
 	public void RestoreFromBlobData(Dictionary<string, object> ht)
 	{
-		foreach (KeyValuePair<string, object> obj in ht)
+		foreach (KeyValuePair<string, object> entry in ht)
 		{
-			string cardDeckId = obj.Key as string;
-			Dictionary<string, object> cardDeckData = obj.Value as Dictionary<string, object>;
+			string cardDeckId = entry.Key;
+			Dictionary<string, object> cardDeckData = entry.Value as Dictionary<string, object>;
 			CardDeck deck = null;
 			decks.TryGetValue(cardDeckId, out deck);
 			// Saved decks that no longer exist in proto data are skipped.
