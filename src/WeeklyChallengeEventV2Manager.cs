@@ -560,8 +560,8 @@ public class WeeklyChallengeEventV2Manager : EventTypeV2Manager {
                 return -1;
             }
             
-            long current =  deltaStart / challengeLength;
-            long start = current * challengeLength + StartTimestamp;
+            long challengeIndex =  deltaStart / challengeLength;
+            long start = challengeIndex * challengeLength + StartTimestamp;
             return start;
         }
 
