@@ -570,14 +570,14 @@ public class Invitesv2Manager : MonoBehaviour, IUserBlobCallbacks2, IUserBlobCal
 					if (success)
 					{
 						_giftQ.Remove(gift);
-						long result = -1L;
+						long playerId = -1L;
 						// Only numeric player ids are tracked; others are still removed from the
 						// queue.
-						if (long.TryParse(gift.targetPlayerId, out result))
+						if (long.TryParse(gift.targetPlayerId, out playerId))
 						{
 							StatManager.Instance.TrackMessage(new List<long>
 							{
-								result
+								playerId
 							}, "request", "ok", "gifting", "gift_send", "invite:" + gift.itemId, string.Empty);
 						}
 						SVGameManager.RequestSaveUserBlob();
@@ -599,12 +599,12 @@ public class Invitesv2Manager : MonoBehaviour, IUserBlobCallbacks2, IUserBlobCal
 				if (success)
 				{
 					_inviteQ.Remove(invite);
-					long result2 = -1L;
-					if (long.TryParse(invite.targetPlayerId, out result2))
+					long playerId = -1L;
+					if (long.TryParse(invite.targetPlayerId, out playerId))
 					{
 						StatManager.Instance.TrackMessage(new List<long>
 						{
-							result2
+							playerId
 						}, "request", "ok", "invite", "invites_v2", string.Empty, string.Empty);
 					}
 					SVGameManager.RequestSaveUserBlob();
@@ -640,14 +640,14 @@ public class Invitesv2Manager : MonoBehaviour, IUserBlobCallbacks2, IUserBlobCal
 			}
 		}
 		blobSaveDictionary.Add("inviteQ", blobSaveList);
-		BlobSaveDictionary blobSaveDictionary2 = new BlobSaveDictionary();
+		BlobSaveDictionary rewardLogSave = new BlobSaveDictionary();
 		if (rewardLog != null)
 		{
-			foreach (KeyValuePair<string, int> item in rewardLog)
+			foreach (KeyValuePair<string, int> entry in rewardLog)
 			{
-				blobSaveDictionary2.Add(item.Key, item.Value);
+				rewardLogSave.Add(entry.Key, entry.Value);
 			}
-			blobSaveDictionary.Add("rLog", blobSaveDictionary2);
+			blobSaveDictionary.Add("rLog", rewardLogSave);
 		}
 		return blobSaveDictionary;
 	}
@@ -661,13 +661,13 @@ public class Invitesv2Manager : MonoBehaviour, IUserBlobCallbacks2, IUserBlobCal
 		List<object> list = ht.GetList<object>("giftQ");
 		if (list != null && list.Count > 0)
 		{
-			foreach (object item in list)
+			foreach (object record in list)
 			{
-				Dictionary<string, object> dictionary = item as Dictionary<string, object>;
-				if (dictionary != null)
+				Dictionary<string, object> giftData = record as Dictionary<string, object>;
+				if (giftData != null)
 				{
 					GiftQRecord giftQRecord = new GiftQRecord();
-					giftQRecord.Restore(dictionary);
+					giftQRecord.Restore(giftData);
 					_giftQ.Add(giftQRecord);
 				}
 			}
@@ -675,23 +675,23 @@ public class Invitesv2Manager : MonoBehaviour, IUserBlobCallbacks2, IUserBlobCal
 		list = ht.GetList<object>("inviteQ");
 		if (list != null && list.Count > 0)
 		{
-			foreach (object item2 in list)
+			foreach (object record in list)
 			{
-				Dictionary<string, object> st = item2 as Dictionary<string, object>;
-				if (st != null)
+				Dictionary<string, object> inviteData = record as Dictionary<string, object>;
+				if (inviteData != null)
 				{
 					InviteQRecord inviteQRecord = new InviteQRecord();
-					inviteQRecord.Restore(st);
+					inviteQRecord.Restore(inviteData);
 					_inviteQ.Add(inviteQRecord);
 				}
 			}
 		}
-		Dictionary<string, int> dictionary2 = ht.GetDictionary<string, int>("rLog");
-		if (dictionary2 != null)
+		Dictionary<string, int> savedRewardLog = ht.GetDictionary<string, int>("rLog");
+		if (savedRewardLog != null)
 		{
-			foreach (KeyValuePair<string, int> item3 in dictionary2)
+			foreach (KeyValuePair<string, int> entry in savedRewardLog)
 			{
-				rewardLog.Add(item3.Key, item3.Value);
+				rewardLog.Add(entry.Key, entry.Value);
 			}
 		}
 	}
