@@ -370,7 +370,7 @@ public class MFSDialog : MonoBehaviour, ISVStreamingScrollPanel
 		{
 			this._customSortFunction.Invoke(ref this._friendsToShow);
 		}
-		this._friendsToShow = this._friendsToShow.GetRangeSafe(0, 50);
+		this._friendsToShow = this._friendsToShow.GetRangeSafe(0, MFSDialog.MAX_FRIENDS_DISPLAY_FB);
 		this.StreamingScrollPanelDataManager.Reset(true);
 	}
 
