@@ -140,7 +140,7 @@ public class RUXManager : MonoBehaviour, IUserBlobCallbacks2, IUserBlobCallbacks
 			}
 			// Seconds until 24 hours after the last recorded timestamp. If the last one was 3600
 			// seconds ago, the result is 82800. It goes negative once the next drip is due.
-			return 86400 - (int)(SVTime.CurrentUnix() - _logInTimeStamps[_logInTimeStamps.Count - 1]);
+			return SECONDS_IN_DAY - (int)(SVTime.CurrentUnix() - _logInTimeStamps[_logInTimeStamps.Count - 1]);
 		}
 	}
 
@@ -155,7 +155,7 @@ public class RUXManager : MonoBehaviour, IUserBlobCallbacks2, IUserBlobCallbacks
 			}
 			// For example, 5 active days with a start 176400 seconds ago gives 432000 - 176400 =
 			// 255600. This is 0 when no flow timestamp is set.
-			return RUXNumDaysActive * 86400 - (int)(SVTime.CurrentUnix() - timestamp);
+			return RUXNumDaysActive * SECONDS_IN_DAY - (int)(SVTime.CurrentUnix() - timestamp);
 		}
 	}
 
@@ -193,7 +193,7 @@ public class RUXManager : MonoBehaviour, IUserBlobCallbacks2, IUserBlobCallbacks
 		get
 		{
 			// Requires both the 24-hour gap and fewer rewards than NumDailyDrips (5).
-			if (_logInTimeStamps.Count == 0 || SVTime.CurrentUnix() - _logInTimeStamps[_logInTimeStamps.Count - 1] >= 86400)
+			if (_logInTimeStamps.Count == 0 || SVTime.CurrentUnix() - _logInTimeStamps[_logInTimeStamps.Count - 1] >= SECONDS_IN_DAY)
 			{
 				return NumRewardsCollected < NumDailyDrips;
 			}
@@ -204,7 +204,7 @@ public class RUXManager : MonoBehaviour, IUserBlobCallbacks2, IUserBlobCallbacks
 	/// <summary>
 	/// Integer division rounds down, so 255600 seconds gives 2 days.
 	/// </summary>
-	public int NumRUXDaysRemaining => TimeUntilDailyDripEnds / 86400;
+	public int NumRUXDaysRemaining => TimeUntilDailyDripEnds / SECONDS_IN_DAY;
 
 	public int CurrentRUXDay
 	{
