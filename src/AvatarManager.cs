@@ -46,7 +46,7 @@ public class AvatarManager : MonoBehaviour, IUserBlobCallbacks2, IUserBlobCallba
 		}
 	}
 
-	public bool IsAboveMinLevel => SVLevelManager.Instance.Level >= 5;
+	public bool IsAboveMinLevel => SVLevelManager.Instance.Level >= UNLOCK_LEVEL;
 
 	public bool IsFeatureActive => IsExperimentOn && IsAboveMinLevel;
 
