@@ -294,7 +294,7 @@ public class Invitesv2Manager : MonoBehaviour, IUserBlobCallbacks2, IUserBlobCal
 
 	public void SendSunshineThanksTo(string pid)
 	{
-		QSendGift(pid, "speedseed", 3, SocialGiftManager.RequestType.SendGift, SocialGiftManager.DestinationType.INBOX);
+		QSendGift(pid, "speedseed", SUNSHINE_GIFT_AMOUNT, SocialGiftManager.RequestType.SendGift, SocialGiftManager.DestinationType.INBOX);
 	}
 
 	public void OpenRewardDialog()
