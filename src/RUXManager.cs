@@ -395,7 +395,7 @@ public class RUXManager : MonoBehaviour, IUserBlobCallbacks2, IUserBlobCallbacks
 		// limits.
 		if (_ltlTimestamp > 0)
 		{
-			if (now - _ltlTimestamp <= RUXNumDaysActiveLTL * 86400)
+			if (now - _ltlTimestamp <= RUXNumDaysActiveLTL * SECONDS_IN_DAY)
 			{
 				state = RUXState.LikelyToLapse;
 				EosManager.Instance.QueueExperimentEvent("tt_rux_ltl_experience", EosEventType.View, GetEventAttributes(state));
@@ -413,7 +413,7 @@ public class RUXManager : MonoBehaviour, IUserBlobCallbacks2, IUserBlobCallbacks
 		}
 		else if (_lapTimestamp > 0)
 		{
-			if (now - _lapTimestamp <= RUXNumDaysActiveLapsed * 86400)
+			if (now - _lapTimestamp <= RUXNumDaysActiveLapsed * SECONDS_IN_DAY)
 			{
 				state = RUXState.Lapsed;
 				EosManager.Instance.QueueExperimentEvent("tt_rux_lapser_experience", EosEventType.View, GetEventAttributes(state));
@@ -431,7 +431,7 @@ public class RUXManager : MonoBehaviour, IUserBlobCallbacks2, IUserBlobCallbacks
 		}
 		else if (_notTimestamp > 0)
 		{
-			if (now - _notTimestamp <= RUXNumDaysActiveNotLapsed * 86400)
+			if (now - _notTimestamp <= RUXNumDaysActiveNotLapsed * SECONDS_IN_DAY)
 			{
 				state = RUXState.NotLapsedButEligible;
 			}
@@ -629,7 +629,7 @@ public class RUXManager : MonoBehaviour, IUserBlobCallbacks2, IUserBlobCallbacks
 		long now = SVTime.CurrentUnix();
 		// A reward is granted only if none has been collected yet or at least 24 hours have passed
 		// since the last one. Otherwise an empty dictionary is returned.
-		if (_logInTimeStamps.Count == 0 || now - _logInTimeStamps[_logInTimeStamps.Count - 1] >= 86400)
+		if (_logInTimeStamps.Count == 0 || now - _logInTimeStamps[_logInTimeStamps.Count - 1] >= SECONDS_IN_DAY)
 		{
 			// Zero-based day index. It equals the number of rewards already collected, so the
 			// first collection is day 0.
@@ -823,7 +823,7 @@ public class RUXManager : MonoBehaviour, IUserBlobCallbacks2, IUserBlobCallbacks
 		long now = SVTime.CurrentUnix();
 		// Acts on a flow started this session, or when at least 24 hours have passed since the
 		// last recorded login or reward.
-		if (_ruxState != RUXState.NotLapsed && (_newRUXFlow || (_logInTimeStamps.Count > 0 && now - _logInTimeStamps[_logInTimeStamps.Count - 1] >= 86400)))
+		if (_ruxState != RUXState.NotLapsed && (_newRUXFlow || (_logInTimeStamps.Count > 0 && now - _logInTimeStamps[_logInTimeStamps.Count - 1] >= SECONDS_IN_DAY)))
 		{
 			// The message-of-the-day is opened only after the first reward has been collected; the
 			// first reward comes through some other path.
