@@ -915,31 +915,31 @@ public class RichProfileDialog : ViewModelBase
             long timeSinceUpdate = SVTime.CurrentUnix() - _friend.LastSeenTimestamp;
 
             LastSeenTime result;
-            if (timeSinceUpdate < 86400)
+            if (timeSinceUpdate < SVTime.DAY_SECONDS)
             {
                 result = LastSeenTime.Today;
             }
             else
             {
-                if (timeSinceUpdate < 2 * 86400)
+                if (timeSinceUpdate < 2 * SVTime.DAY_SECONDS)
                 {
                     result = LastSeenTime.Yesterday;
                 }
                 else
                 {
-                    if (timeSinceUpdate < 7 * 86400)
+                    if (timeSinceUpdate < 7 * SVTime.DAY_SECONDS)
                     {
                         result = LastSeenTime.Week;
                     }
                     else
                     {
-                        if (timeSinceUpdate < 30 * 86400)
+                        if (timeSinceUpdate < 30 * SVTime.DAY_SECONDS)
                         {
                             result = LastSeenTime.Month;
                         }
                         else
                         {
-                            if (timeSinceUpdate < 364 * 86400)
+                            if (timeSinceUpdate < 364 * SVTime.DAY_SECONDS)
                             {
                                 result = LastSeenTime.Year;
                             }
