@@ -381,15 +381,15 @@ public class SimpleLeaderboardAccessor : IDisposable
 		RaiseScoresUpdated();
 	}
 
-	public List<LeaderboardPlayerData> GetTop(int num)
+	public List<LeaderboardPlayerData> GetTop(int count)
 	{
-		if(Scores.Count < num)
+		if(Scores.Count < count)
 		{
 			return Scores;
 		}
 		
-		// Returns the live list itself when it is shorter than num, and a copy otherwise.
-		return Scores.GetRange(0, num);
+		// Returns the live list itself when it is shorter than count, and a copy otherwise.
+		return Scores.GetRange(0, count);
 	}
 	
 	public BlobSaveDictionary GetBlobDataToSave()
