@@ -765,9 +765,9 @@ public class GameExpression : MonoBehaviour
 		return string.Concat(args);
 	}
 
-	public static double RoundUp(double num, int place)
+	public static double RoundUp(double value, int place)
 	{
-		var dig = num * Math.Pow(10.0, place);
+		var dig = value * Math.Pow(10.0, place);
 		// Rounds half away from zero at the given decimal place: the magnitude is floored after
 		// adding 0.5 and the sign is put back. Example: 2.345 with place 2 becomes 234.5, then
 		// 235, then 2.35. For negatives, -2.345 gives floor(-234) = -234, so ties move toward zero
