@@ -393,17 +393,17 @@ public sealed class ZLocManager : MonoBehaviour
             {
                 sortedStringBundle.strings[pair.Key] = pair.Value;
             }
-            foreach (KeyValuePair<string, object> pair2 in selfBundle.variations) 
+            foreach (KeyValuePair<string, object> pair in selfBundle.variations) 
             {
-                sortedStringBundle.variations[pair2.Key] = pair2.Value;
+                sortedStringBundle.variations[pair.Key] = pair.Value;
             }
-            foreach (KeyValuePair<string, object> pair3 in selfBundle.defaultAttributes) 
+            foreach (KeyValuePair<string, object> pair in selfBundle.defaultAttributes) 
             {
-                sortedStringBundle.defaultAttributes[pair3.Key] = pair3.Value;
+                sortedStringBundle.defaultAttributes[pair.Key] = pair.Value;
             }
-            foreach (KeyValuePair<string, object> pair4 in selfBundle.cases) 
+            foreach (KeyValuePair<string, object> pair in selfBundle.cases) 
             {
-                sortedStringBundle.cases[pair4.Key] = pair4.Value;
+                sortedStringBundle.cases[pair.Key] = pair.Value;
             }
         }
         return lhs;
