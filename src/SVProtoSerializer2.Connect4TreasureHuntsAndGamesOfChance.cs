@@ -32,18 +32,18 @@ public partial class SVProtoSerializer2 : TypeModel
 			{
 				// StartSubItem limits the reader to the nested message's length. EndSubItem must
 				// follow so the outer loop resumes just after that message.
-				SubItemToken item = ProtoReader.StartSubItem(reader);
+				SubItemToken token = ProtoReader.StartSubItem(reader);
 				retval = ReadProtoConnect4EventV2(reader, retval);
-				ProtoReader.EndSubItem(item, reader);
+				ProtoReader.EndSubItem(token, reader);
 				break;
 			}
 			// Field 0xed carries the shared event fields. The cast holds only if ReadProtoEventV2
 			// fills and returns the instance it is given; any other object would throw here.
 			case 0xed:
 			{
-				SubItemToken item = ProtoReader.StartSubItem(reader);
+				SubItemToken token = ProtoReader.StartSubItem(reader);
 				retval = (ProtoConnect4EventV2)ReadProtoEventV2(reader, retval);
-				ProtoReader.EndSubItem(item, reader);
+				ProtoReader.EndSubItem(token, reader);
 				break;
 			}
 			case 2:
@@ -51,23 +51,23 @@ public partial class SVProtoSerializer2 : TypeModel
 				break;
 			case 3:
 			{
-				SubItemToken item = ProtoReader.StartSubItem(reader);
+				SubItemToken token = ProtoReader.StartSubItem(reader);
 				retval.startTimestamp = ReadProtoExpression(reader);
-				ProtoReader.EndSubItem(item, reader);
+				ProtoReader.EndSubItem(token, reader);
 				break;
 			}
 			case 4:
 			{
-				SubItemToken item = ProtoReader.StartSubItem(reader);
+				SubItemToken token = ProtoReader.StartSubItem(reader);
 				retval.endTimestamp = ReadProtoExpression(reader);
-				ProtoReader.EndSubItem(item, reader);
+				ProtoReader.EndSubItem(token, reader);
 				break;
 			}
 			case 5:
 			{
-				SubItemToken item = ProtoReader.StartSubItem(reader);
+				SubItemToken token = ProtoReader.StartSubItem(reader);
 				retval.requirements = ReadProtoExpression(reader);
-				ProtoReader.EndSubItem(item, reader);
+				ProtoReader.EndSubItem(token, reader);
 				break;
 			}
 			case 6:
@@ -84,9 +84,9 @@ public partial class SVProtoSerializer2 : TypeModel
 					int fieldNumber = reader.FieldNumber;
 					do
 					{
-						SubItemToken item = ProtoReader.StartSubItem(reader);
+						SubItemToken token = ProtoReader.StartSubItem(reader);
 						list.Add(ReadProtoEventV2GemTab(reader));
-						ProtoReader.EndSubItem(item, reader);
+						ProtoReader.EndSubItem(token, reader);
 					}
 					while (reader.TryReadFieldHeader(fieldNumber));
 					// This assigns rather than appends. With headers 7, 7, 2, 7 the second run
@@ -106,9 +106,9 @@ public partial class SVProtoSerializer2 : TypeModel
 					int fieldNumber = reader.FieldNumber;
 					do
 					{
-						SubItemToken item = ProtoReader.StartSubItem(reader);
+						SubItemToken token = ProtoReader.StartSubItem(reader);
 						list.Add(ReadProtoEventV2BonusQuest(reader));
-						ProtoReader.EndSubItem(item, reader);
+						ProtoReader.EndSubItem(token, reader);
 					}
 					while (reader.TryReadFieldHeader(fieldNumber));
 					retval.bonusQuests = list.ToArray();
@@ -123,9 +123,9 @@ public partial class SVProtoSerializer2 : TypeModel
 					int fieldNumber = reader.FieldNumber;
 					do
 					{
-						SubItemToken item = ProtoReader.StartSubItem(reader);
+						SubItemToken token = ProtoReader.StartSubItem(reader);
 						list.Add(ReadProtoEventV2TempBuilding(reader));
-						ProtoReader.EndSubItem(item, reader);
+						ProtoReader.EndSubItem(token, reader);
 					}
 					while (reader.TryReadFieldHeader(fieldNumber));
 					retval.tempBuildings = list.ToArray();
@@ -152,9 +152,9 @@ public partial class SVProtoSerializer2 : TypeModel
 					int fieldNumber = reader.FieldNumber;
 					do
 					{
-						SubItemToken item = ProtoReader.StartSubItem(reader);
+						SubItemToken token = ProtoReader.StartSubItem(reader);
 						list.Add(ReadProtoConnect4EventV2Phase(reader));
-						ProtoReader.EndSubItem(item, reader);
+						ProtoReader.EndSubItem(token, reader);
 					}
 					while (reader.TryReadFieldHeader(fieldNumber));
 					retval.phases = list.ToArray();
@@ -204,9 +204,9 @@ public partial class SVProtoSerializer2 : TypeModel
 					int fieldNumber = reader.FieldNumber;
 					do
 					{
-						SubItemToken item = ProtoReader.StartSubItem(reader);
+						SubItemToken token = ProtoReader.StartSubItem(reader);
 						list.Add(ReadProtoConnect4SubReward(reader));
-						ProtoReader.EndSubItem(item, reader);
+						ProtoReader.EndSubItem(token, reader);
 					}
 					while (reader.TryReadFieldHeader(fieldNumber));
 					retval.subRewards = list.ToArray();
@@ -301,9 +301,9 @@ public partial class SVProtoSerializer2 : TypeModel
 			{
 			case 0xf7:
 			{
-				SubItemToken item = ProtoReader.StartSubItem(reader);
+				SubItemToken token = ProtoReader.StartSubItem(reader);
 				retval = ReadProtoConnect4OfferSet(reader, retval);
-				ProtoReader.EndSubItem(item, reader);
+				ProtoReader.EndSubItem(token, reader);
 				break;
 			}
 			case 2:
@@ -314,9 +314,9 @@ public partial class SVProtoSerializer2 : TypeModel
 				break;
 			case 4:
 			{
-				SubItemToken item = ProtoReader.StartSubItem(reader);
+				SubItemToken token = ProtoReader.StartSubItem(reader);
 				retval.requirements = ReadProtoExpression(reader);
-				ProtoReader.EndSubItem(item, reader);
+				ProtoReader.EndSubItem(token, reader);
 				break;
 			}
 			case 5:
@@ -334,9 +334,9 @@ public partial class SVProtoSerializer2 : TypeModel
 					int fieldNumber = reader.FieldNumber;
 					do
 					{
-						SubItemToken item = ProtoReader.StartSubItem(reader);
+						SubItemToken token = ProtoReader.StartSubItem(reader);
 						list.Add(ReadProtoConnect4Offer(reader));
-						ProtoReader.EndSubItem(item, reader);
+						ProtoReader.EndSubItem(token, reader);
 					}
 					while (reader.TryReadFieldHeader(fieldNumber));
 					retval.offers = list.ToArray();
@@ -417,16 +417,16 @@ public partial class SVProtoSerializer2 : TypeModel
 			{
 			case 240:
 			{
-				SubItemToken item = ProtoReader.StartSubItem(reader);
+				SubItemToken token = ProtoReader.StartSubItem(reader);
 				retval = ReadProtoLeaderboardEventV2(reader, retval);
-				ProtoReader.EndSubItem(item, reader);
+				ProtoReader.EndSubItem(token, reader);
 				break;
 			}
 			case 237:
 			{
-				SubItemToken item = ProtoReader.StartSubItem(reader);
+				SubItemToken token = ProtoReader.StartSubItem(reader);
 				retval = (ProtoLeaderboardEventV2)ReadProtoEventV2(reader, retval);
-				ProtoReader.EndSubItem(item, reader);
+				ProtoReader.EndSubItem(token, reader);
 				break;
 			}
 			case 2:
@@ -434,23 +434,23 @@ public partial class SVProtoSerializer2 : TypeModel
 				break;
 			case 3:
 			{
-				SubItemToken item = ProtoReader.StartSubItem(reader);
+				SubItemToken token = ProtoReader.StartSubItem(reader);
 				retval.startTimestamp = ReadProtoExpression(reader);
-				ProtoReader.EndSubItem(item, reader);
+				ProtoReader.EndSubItem(token, reader);
 				break;
 			}
 			case 4:
 			{
-				SubItemToken item = ProtoReader.StartSubItem(reader);
+				SubItemToken token = ProtoReader.StartSubItem(reader);
 				retval.endTimestamp = ReadProtoExpression(reader);
-				ProtoReader.EndSubItem(item, reader);
+				ProtoReader.EndSubItem(token, reader);
 				break;
 			}
 			case 5:
 			{
-				SubItemToken item = ProtoReader.StartSubItem(reader);
+				SubItemToken token = ProtoReader.StartSubItem(reader);
 				retval.requirements = ReadProtoExpression(reader);
-				ProtoReader.EndSubItem(item, reader);
+				ProtoReader.EndSubItem(token, reader);
 				break;
 			}
 			case 6:
@@ -462,9 +462,9 @@ public partial class SVProtoSerializer2 : TypeModel
 					int fieldNumber = reader.FieldNumber;
 					do
 					{
-						SubItemToken item = ProtoReader.StartSubItem(reader);
+						SubItemToken token = ProtoReader.StartSubItem(reader);
 						list.Add(ReadProtoEventV2GemTab(reader));
-						ProtoReader.EndSubItem(item, reader);
+						ProtoReader.EndSubItem(token, reader);
 					}
 					while (reader.TryReadFieldHeader(fieldNumber));
 					retval.gemTabs = list.ToArray();
@@ -482,9 +482,9 @@ public partial class SVProtoSerializer2 : TypeModel
 					int fieldNumber = reader.FieldNumber;
 					do
 					{
-						SubItemToken item = ProtoReader.StartSubItem(reader);
+						SubItemToken token = ProtoReader.StartSubItem(reader);
 						list.Add(ReadProtoEventV2BonusQuest(reader));
-						ProtoReader.EndSubItem(item, reader);
+						ProtoReader.EndSubItem(token, reader);
 					}
 					while (reader.TryReadFieldHeader(fieldNumber));
 					retval.bonusQuests = list.ToArray();
@@ -499,9 +499,9 @@ public partial class SVProtoSerializer2 : TypeModel
 					int fieldNumber = reader.FieldNumber;
 					do
 					{
-						SubItemToken item = ProtoReader.StartSubItem(reader);
+						SubItemToken token = ProtoReader.StartSubItem(reader);
 						list.Add(ReadProtoEventV2TempBuilding(reader));
-						ProtoReader.EndSubItem(item, reader);
+						ProtoReader.EndSubItem(token, reader);
 					}
 					while (reader.TryReadFieldHeader(fieldNumber));
 					retval.tempBuildings = list.ToArray();
@@ -528,9 +528,9 @@ public partial class SVProtoSerializer2 : TypeModel
 					int fieldNumber = reader.FieldNumber;
 					do
 					{
-						SubItemToken item = ProtoReader.StartSubItem(reader);
+						SubItemToken token = ProtoReader.StartSubItem(reader);
 						list.Add(ReadProtoLeaderboardStage(reader));
-						ProtoReader.EndSubItem(item, reader);
+						ProtoReader.EndSubItem(token, reader);
 					}
 					while (reader.TryReadFieldHeader(fieldNumber));
 					retval.leaderboardStages = list.ToArray();
@@ -589,23 +589,23 @@ public partial class SVProtoSerializer2 : TypeModel
 			{
 			case 241:
 			{
-				SubItemToken item = ProtoReader.StartSubItem(reader);
+				SubItemToken token = ProtoReader.StartSubItem(reader);
 				retval = ReadProtoLeaderboard(reader, retval);
-				ProtoReader.EndSubItem(item, reader);
+				ProtoReader.EndSubItem(token, reader);
 				break;
 			}
 			case 1:
 			{
-				SubItemToken item = ProtoReader.StartSubItem(reader);
+				SubItemToken token = ProtoReader.StartSubItem(reader);
 				retval.startTime = ReadProtoExpression(reader);
-				ProtoReader.EndSubItem(item, reader);
+				ProtoReader.EndSubItem(token, reader);
 				break;
 			}
 			case 2:
 			{
-				SubItemToken item = ProtoReader.StartSubItem(reader);
+				SubItemToken token = ProtoReader.StartSubItem(reader);
 				retval.endTime = ReadProtoExpression(reader);
-				ProtoReader.EndSubItem(item, reader);
+				ProtoReader.EndSubItem(token, reader);
 				break;
 			}
 			case 3:
@@ -613,9 +613,9 @@ public partial class SVProtoSerializer2 : TypeModel
 				break;
 			case 4:
 			{
-				SubItemToken item = ProtoReader.StartSubItem(reader);
+				SubItemToken token = ProtoReader.StartSubItem(reader);
 				retval.tierSelector = ReadProtoExpression(reader);
-				ProtoReader.EndSubItem(item, reader);
+				ProtoReader.EndSubItem(token, reader);
 				break;
 			}
 			case 6:
@@ -624,9 +624,9 @@ public partial class SVProtoSerializer2 : TypeModel
 					int fieldNumber = reader.FieldNumber;
 					do
 					{
-						SubItemToken item = ProtoReader.StartSubItem(reader);
+						SubItemToken token = ProtoReader.StartSubItem(reader);
 						list.Add(ReadProtoLeaderboardRewardTier(reader));
-						ProtoReader.EndSubItem(item, reader);
+						ProtoReader.EndSubItem(token, reader);
 					}
 					while (reader.TryReadFieldHeader(fieldNumber));
 					// Later runs of field 6 replace earlier tiers, as with the other repeated
@@ -639,9 +639,9 @@ public partial class SVProtoSerializer2 : TypeModel
 				break;
 			case 8:
 			{
-				SubItemToken item = ProtoReader.StartSubItem(reader);
+				SubItemToken token = ProtoReader.StartSubItem(reader);
 				retval.leaderboardServerKeySuffix = ReadProtoExpression(reader);
-				ProtoReader.EndSubItem(item, reader);
+				ProtoReader.EndSubItem(token, reader);
 				break;
 			}
 			default:
@@ -702,9 +702,9 @@ public partial class SVProtoSerializer2 : TypeModel
 			{
 			case 0xf3:
 			{
-				SubItemToken item = ProtoReader.StartSubItem(reader);
+				SubItemToken token = ProtoReader.StartSubItem(reader);
 				retval = ReadProtoBoostGroup(reader, retval);
-				ProtoReader.EndSubItem(item, reader);
+				ProtoReader.EndSubItem(token, reader);
 				break;
 			}
 			case 2:
@@ -731,9 +731,9 @@ public partial class SVProtoSerializer2 : TypeModel
 			{
 			case 0xf4:
 			{
-				SubItemToken item = ProtoReader.StartSubItem(reader);
+				SubItemToken token = ProtoReader.StartSubItem(reader);
 				retval = ReadProtoSeaSector(reader, retval);
-				ProtoReader.EndSubItem(item, reader);
+				ProtoReader.EndSubItem(token, reader);
 				break;
 			}
 			case 2:
@@ -773,9 +773,9 @@ public partial class SVProtoSerializer2 : TypeModel
 				break;
 			case 4:
 			{
-				SubItemToken item = ProtoReader.StartSubItem(reader);
+				SubItemToken token = ProtoReader.StartSubItem(reader);
 				retval.searchTimeExpression = ReadProtoExpression(reader);
-				ProtoReader.EndSubItem(item, reader);
+				ProtoReader.EndSubItem(token, reader);
 				break;
 			}
 			default:
@@ -836,16 +836,16 @@ public partial class SVProtoSerializer2 : TypeModel
 			{
 			case 0xf5:
 			{
-				SubItemToken item = ProtoReader.StartSubItem(reader);
+				SubItemToken token = ProtoReader.StartSubItem(reader);
 				retval = ReadProtoTreasureHunt(reader, retval);
-				ProtoReader.EndSubItem(item, reader);
+				ProtoReader.EndSubItem(token, reader);
 				break;
 			}
 			case 2:
 			{
-				SubItemToken item = ProtoReader.StartSubItem(reader);
+				SubItemToken token = ProtoReader.StartSubItem(reader);
 				retval.requirements = ReadProtoExpression(reader);
-				ProtoReader.EndSubItem(item, reader);
+				ProtoReader.EndSubItem(token, reader);
 				break;
 			}
 			case 3:
@@ -853,16 +853,16 @@ public partial class SVProtoSerializer2 : TypeModel
 				break;
 			case 4:
 			{
-				SubItemToken item = ProtoReader.StartSubItem(reader);
+				SubItemToken token = ProtoReader.StartSubItem(reader);
 				retval.progressExpression = ReadProtoExpression(reader);
-				ProtoReader.EndSubItem(item, reader);
+				ProtoReader.EndSubItem(token, reader);
 				break;
 			}
 			case 5:
 			{
-				SubItemToken item = ProtoReader.StartSubItem(reader);
+				SubItemToken token = ProtoReader.StartSubItem(reader);
 				retval.completeExpression = ReadProtoExpression(reader);
-				ProtoReader.EndSubItem(item, reader);
+				ProtoReader.EndSubItem(token, reader);
 				break;
 			}
 			case 6:
@@ -871,9 +871,9 @@ public partial class SVProtoSerializer2 : TypeModel
 					int fieldNumber = reader.FieldNumber;
 					do
 					{
-						SubItemToken item = ProtoReader.StartSubItem(reader);
+						SubItemToken token = ProtoReader.StartSubItem(reader);
 						list.Add(ReadProtoTreasureHuntTool(reader));
-						ProtoReader.EndSubItem(item, reader);
+						ProtoReader.EndSubItem(token, reader);
 					}
 					while (reader.TryReadFieldHeader(fieldNumber));
 					retval.searchTools = list.ToArray();
@@ -885,9 +885,9 @@ public partial class SVProtoSerializer2 : TypeModel
 					int fieldNumber = reader.FieldNumber;
 					do
 					{
-						SubItemToken item = ProtoReader.StartSubItem(reader);
+						SubItemToken token = ProtoReader.StartSubItem(reader);
 						list.Add(ReadProtoTreasureHuntAnim(reader));
-						ProtoReader.EndSubItem(item, reader);
+						ProtoReader.EndSubItem(token, reader);
 					}
 					while (reader.TryReadFieldHeader(fieldNumber));
 					retval.searchAnims = list.ToArray();
@@ -918,9 +918,9 @@ public partial class SVProtoSerializer2 : TypeModel
 			{
 			case 0xf8:
 			{
-				SubItemToken item = ProtoReader.StartSubItem(reader);
+				SubItemToken token = ProtoReader.StartSubItem(reader);
 				retval = ReadProtoPrizeBox(reader, retval);
-				ProtoReader.EndSubItem(item, reader);
+				ProtoReader.EndSubItem(token, reader);
 				break;
 			}
 			case 2:
@@ -1000,9 +1000,9 @@ public partial class SVProtoSerializer2 : TypeModel
 			{
 			case 0xf9:
 			{
-				SubItemToken item = ProtoReader.StartSubItem(reader);
+				SubItemToken token = ProtoReader.StartSubItem(reader);
 				retval = ReadProtoGameOfChance(reader, retval);
-				ProtoReader.EndSubItem(item, reader);
+				ProtoReader.EndSubItem(token, reader);
 				break;
 			}
 			case 2:
@@ -1010,9 +1010,9 @@ public partial class SVProtoSerializer2 : TypeModel
 				break;
 			case 3:
 			{
-				SubItemToken item = ProtoReader.StartSubItem(reader);
+				SubItemToken token = ProtoReader.StartSubItem(reader);
 				retval.enabledExpression = ReadProtoExpression(reader);
-				ProtoReader.EndSubItem(item, reader);
+				ProtoReader.EndSubItem(token, reader);
 				break;
 			}
 			case 4:
@@ -1033,9 +1033,9 @@ public partial class SVProtoSerializer2 : TypeModel
 					int fieldNumber = reader.FieldNumber;
 					do
 					{
-						SubItemToken item = ProtoReader.StartSubItem(reader);
+						SubItemToken token = ProtoReader.StartSubItem(reader);
 						list.Add(ReadProtoGameOfChance_PickCost(reader));
-						ProtoReader.EndSubItem(item, reader);
+						ProtoReader.EndSubItem(token, reader);
 					}
 					while (reader.TryReadFieldHeader(fieldNumber));
 					retval.pickCosts = list.ToArray();
@@ -1048,9 +1048,9 @@ public partial class SVProtoSerializer2 : TypeModel
 				break;
 			case 12:
 			{
-				SubItemToken item = ProtoReader.StartSubItem(reader);
+				SubItemToken token = ProtoReader.StartSubItem(reader);
 				retval.costModifierExpression = ReadProtoExpression(reader);
-				ProtoReader.EndSubItem(item, reader);
+				ProtoReader.EndSubItem(token, reader);
 				break;
 			}
 			case 13:
@@ -1068,9 +1068,9 @@ public partial class SVProtoSerializer2 : TypeModel
 				break;
 			case 17:
 			{
-				SubItemToken item = ProtoReader.StartSubItem(reader);
+				SubItemToken token = ProtoReader.StartSubItem(reader);
 				retval.visibleExpression = ReadProtoExpression(reader);
-				ProtoReader.EndSubItem(item, reader);
+				ProtoReader.EndSubItem(token, reader);
 				break;
 			}
 			default:
@@ -1148,9 +1148,9 @@ public partial class SVProtoSerializer2 : TypeModel
 			{
 			case 0xfa:
 			{
-				SubItemToken item = ProtoReader.StartSubItem(reader);
+				SubItemToken token = ProtoReader.StartSubItem(reader);
 				retval = ReadProtoWeightedListOfProtoIds(reader, retval);
-				ProtoReader.EndSubItem(item, reader);
+				ProtoReader.EndSubItem(token, reader);
 				break;
 			}
 			case 2:
