@@ -53,9 +53,9 @@ private static ProtoWorkshopLevel ReadProtoWorkshopLevel(ProtoBuf.ProtoReader re
                 // upgradeCosts keeps whatever value it already held.
                 do
                 {
-                    ProtoBuf.SubItemToken token2 = ProtoBuf.ProtoReader.StartSubItem(reader);
+                    ProtoBuf.SubItemToken token = ProtoBuf.ProtoReader.StartSubItem(reader);
                     list.Add(ReadKeyValuePair_System_String_System_Int32_(reader));
-                    ProtoBuf.ProtoReader.EndSubItem(token2, reader);
+                    ProtoBuf.ProtoReader.EndSubItem(token, reader);
                 }
                 while (reader.TryReadFieldHeader(fieldNumber));
                 // Each run of entries replaces the whole array. If field 3 shows up again after
@@ -113,9 +113,9 @@ private static ProtoStorageLevel ReadProtoStorageLevel(ProtoBuf.ProtoReader read
                 int fieldNumber = reader.FieldNumber;
                 do
                 {
-                    ProtoBuf.SubItemToken token2 = ProtoBuf.ProtoReader.StartSubItem(reader);
+                    ProtoBuf.SubItemToken token = ProtoBuf.ProtoReader.StartSubItem(reader);
                     list.Add(ReadKeyValuePair_System_String_System_Int32_(reader));
-                    ProtoBuf.ProtoReader.EndSubItem(token2, reader);
+                    ProtoBuf.ProtoReader.EndSubItem(token, reader);
                 }
                 while (reader.TryReadFieldHeader(fieldNumber));
                 retval.upgradeCosts = list.ToArray();
@@ -170,9 +170,9 @@ private static ProtoInAppPurchase ReadProtoInAppPurchase(ProtoBuf.ProtoReader re
                 int fieldNumber = reader.FieldNumber;
                 do
                 {
-                    ProtoBuf.SubItemToken token2 = ProtoBuf.ProtoReader.StartSubItem(reader);
+                    ProtoBuf.SubItemToken token = ProtoBuf.ProtoReader.StartSubItem(reader);
                     list.Add(ReadKeyValuePair_System_String_System_Int32_(reader));
-                    ProtoBuf.ProtoReader.EndSubItem(token2, reader);
+                    ProtoBuf.ProtoReader.EndSubItem(token, reader);
                 }
                 while (reader.TryReadFieldHeader(fieldNumber));
                 retval.currencyAmounts = list.ToArray();
@@ -197,9 +197,9 @@ private static ProtoInAppPurchase ReadProtoInAppPurchase(ProtoBuf.ProtoReader re
             {
                 // customRequirement is replaced by the expression read from this sub-item. A
                 // second field 25 overwrites the first.
-                ProtoBuf.SubItemToken token3 = ProtoBuf.ProtoReader.StartSubItem(reader);
+                ProtoBuf.SubItemToken token = ProtoBuf.ProtoReader.StartSubItem(reader);
                 retval.customRequirement = ReadProtoExpression(reader);
-                ProtoBuf.ProtoReader.EndSubItem(token3, reader);
+                ProtoBuf.ProtoReader.EndSubItem(token, reader);
                 break;
             }
             case 26:
@@ -298,9 +298,9 @@ private static ProtoMotd ReadProtoMotd(ProtoBuf.ProtoReader reader, ProtoMotd re
                 break;
             case 5:
             {
-                ProtoBuf.SubItemToken token2 = ProtoBuf.ProtoReader.StartSubItem(reader);
+                ProtoBuf.SubItemToken token = ProtoBuf.ProtoReader.StartSubItem(reader);
                 retval.customRequirements = ReadProtoExpression(reader);
-                ProtoBuf.ProtoReader.EndSubItem(token2, reader);
+                ProtoBuf.ProtoReader.EndSubItem(token, reader);
                 break;
             }
             case 6:
@@ -341,18 +341,18 @@ private static ProtoMotd ReadProtoMotd(ProtoBuf.ProtoReader reader, ProtoMotd re
                 break;
             case 21:
             {
-                ProtoBuf.SubItemToken token3 = ProtoBuf.ProtoReader.StartSubItem(reader);
+                ProtoBuf.SubItemToken token = ProtoBuf.ProtoReader.StartSubItem(reader);
                 retval.limitedTimeSecondsExpression = ReadProtoExpression(reader);
-                ProtoBuf.ProtoReader.EndSubItem(token3, reader);
+                ProtoBuf.ProtoReader.EndSubItem(token, reader);
                 break;
             }
             // autopopRequirements, customRequirements and limitedTimeSecondsExpression are
             // separate sub-items. Each is assigned only when its own field number appears.
             case 22:
             {
-                ProtoBuf.SubItemToken token4 = ProtoBuf.ProtoReader.StartSubItem(reader);
+                ProtoBuf.SubItemToken token = ProtoBuf.ProtoReader.StartSubItem(reader);
                 retval.autopopRequirements = ReadProtoExpression(reader);
-                ProtoBuf.ProtoReader.EndSubItem(token4, reader);
+                ProtoBuf.ProtoReader.EndSubItem(token, reader);
                 break;
             }
             default:
@@ -401,9 +401,9 @@ private static ProtoBuilding ReadProtoBuilding(ProtoBuf.ProtoReader reader, Prot
                 break;
             case 9:
             {
-                ProtoBuf.SubItemToken token2 = ProtoBuf.ProtoReader.StartSubItem(reader);
+                ProtoBuf.SubItemToken token = ProtoBuf.ProtoReader.StartSubItem(reader);
                 retval.openExpression = ReadProtoExpression(reader);
-                ProtoBuf.ProtoReader.EndSubItem(token2, reader);
+                ProtoBuf.ProtoReader.EndSubItem(token, reader);
                 break;
             }
             default:
@@ -477,9 +477,9 @@ private static ProtoSocialDailyBonusReward ReadProtoSocialDailyBonusReward(Proto
                 break;
             case 4:
             {
-                ProtoBuf.SubItemToken token2 = ProtoBuf.ProtoReader.StartSubItem(reader);
+                ProtoBuf.SubItemToken token = ProtoBuf.ProtoReader.StartSubItem(reader);
                 retval.filterExpression = ReadProtoExpression(reader);
-                ProtoBuf.ProtoReader.EndSubItem(token2, reader);
+                ProtoBuf.ProtoReader.EndSubItem(token, reader);
                 break;
             }
             case 5:
@@ -507,9 +507,9 @@ private static ProtoSocialDailyBonusReward ReadProtoSocialDailyBonusReward(Proto
                 break;
             case 13:
             {
-                ProtoBuf.SubItemToken token3 = ProtoBuf.ProtoReader.StartSubItem(reader);
+                ProtoBuf.SubItemToken token = ProtoBuf.ProtoReader.StartSubItem(reader);
                 retval.amountExpression = ReadProtoExpression(reader);
-                ProtoBuf.ProtoReader.EndSubItem(token3, reader);
+                ProtoBuf.ProtoReader.EndSubItem(token, reader);
                 break;
             }
             default:
@@ -609,11 +609,11 @@ private static ProtoTargetedIAP ReadProtoTargetedIAP(ProtoBuf.ProtoReader reader
                 int fieldNumber = reader.FieldNumber;
                 do
                 {
-                    ProtoBuf.SubItemToken token2 = ProtoBuf.ProtoReader.StartSubItem(reader);
+                    ProtoBuf.SubItemToken token = ProtoBuf.ProtoReader.StartSubItem(reader);
                     // No instance is passed here, so each package becomes a new object and earlier
                     // packages are never merged into one another.
                     list.Add(ReadProtoTargetedIAPInfo(reader));
-                    ProtoBuf.ProtoReader.EndSubItem(token2, reader);
+                    ProtoBuf.ProtoReader.EndSubItem(token, reader);
                 }
                 while (reader.TryReadFieldHeader(fieldNumber));
                 retval.IAPPackages = list.ToArray();
@@ -624,9 +624,9 @@ private static ProtoTargetedIAP ReadProtoTargetedIAP(ProtoBuf.ProtoReader reader
                 break;
             case 4:
             {
-                ProtoBuf.SubItemToken token3 = ProtoBuf.ProtoReader.StartSubItem(reader);
+                ProtoBuf.SubItemToken token = ProtoBuf.ProtoReader.StartSubItem(reader);
                 retval.requirements = ReadProtoExpression(reader);
-                ProtoBuf.ProtoReader.EndSubItem(token3, reader);
+                ProtoBuf.ProtoReader.EndSubItem(token, reader);
                 break;
             }
             case 5:
@@ -669,9 +669,9 @@ private static ProtoTuning ReadProtoTuning(ProtoBuf.ProtoReader reader, ProtoTun
                 break;
             case 3:
             {
-                ProtoBuf.SubItemToken token2 = ProtoBuf.ProtoReader.StartSubItem(reader);
+                ProtoBuf.SubItemToken token = ProtoBuf.ProtoReader.StartSubItem(reader);
                 retval.expressionValue = ReadProtoExpression(reader);
-                ProtoBuf.ProtoReader.EndSubItem(token2, reader);
+                ProtoBuf.ProtoReader.EndSubItem(token, reader);
                 break;
             }
             default:
@@ -750,9 +750,9 @@ private static ProtoCustomLevelUpDialog ReadProtoCustomLevelUpDialog(ProtoBuf.Pr
                 break;
             case 10:
             {
-                ProtoBuf.SubItemToken token2 = ProtoBuf.ProtoReader.StartSubItem(reader);
+                ProtoBuf.SubItemToken token = ProtoBuf.ProtoReader.StartSubItem(reader);
                 retval.cameraPanEnabledExpression = ReadProtoExpression(reader);
-                ProtoBuf.ProtoReader.EndSubItem(token2, reader);
+                ProtoBuf.ProtoReader.EndSubItem(token, reader);
                 break;
             }
             case 11:
@@ -761,9 +761,9 @@ private static ProtoCustomLevelUpDialog ReadProtoCustomLevelUpDialog(ProtoBuf.Pr
                 int fieldNumber = reader.FieldNumber;
                 do
                 {
-                    ProtoBuf.SubItemToken token3 = ProtoBuf.ProtoReader.StartSubItem(reader);
+                    ProtoBuf.SubItemToken token = ProtoBuf.ProtoReader.StartSubItem(reader);
                     list.Add(ReadProtoExpression(reader));
-                    ProtoBuf.ProtoReader.EndSubItem(token3, reader);
+                    ProtoBuf.ProtoReader.EndSubItem(token, reader);
                 }
                 while (reader.TryReadFieldHeader(fieldNumber));
                 retval.featureEnabledExpressions = list.ToArray();
@@ -859,9 +859,9 @@ private static ProtoDataOverrideTable ReadProtoDataOverrideTable(ProtoBuf.ProtoR
                 int fieldNumber = reader.FieldNumber;
                 do
                 {
-                    ProtoBuf.SubItemToken token2 = ProtoBuf.ProtoReader.StartSubItem(reader);
+                    ProtoBuf.SubItemToken token = ProtoBuf.ProtoReader.StartSubItem(reader);
                     list.Add(ReadProtoDataOverride(reader));
-                    ProtoBuf.ProtoReader.EndSubItem(token2, reader);
+                    ProtoBuf.ProtoReader.EndSubItem(token, reader);
                 }
                 while (reader.TryReadFieldHeader(fieldNumber));
                 retval.Entries = list.ToArray();
@@ -944,9 +944,9 @@ private static ProtoDeckOfCards ReadProtoDeckOfCards(ProtoBuf.ProtoReader reader
                 int fieldNumber = reader.FieldNumber;
                 do
                 {
-                    ProtoBuf.SubItemToken token2 = ProtoBuf.ProtoReader.StartSubItem(reader);
+                    ProtoBuf.SubItemToken token = ProtoBuf.ProtoReader.StartSubItem(reader);
                     list.Add(ReadProtoRandomCard(reader));
-                    ProtoBuf.ProtoReader.EndSubItem(token2, reader);
+                    ProtoBuf.ProtoReader.EndSubItem(token, reader);
                 }
                 while (reader.TryReadFieldHeader(fieldNumber));
                 retval.cards = list.ToArray();
@@ -966,9 +966,9 @@ private static ProtoDeckOfCards ReadProtoDeckOfCards(ProtoBuf.ProtoReader reader
                 break;
             case 7:
             {
-                ProtoBuf.SubItemToken token3 = ProtoBuf.ProtoReader.StartSubItem(reader);
+                ProtoBuf.SubItemToken token = ProtoBuf.ProtoReader.StartSubItem(reader);
                 retval.shufflePruneExpression = ReadProtoExpression(reader);
-                ProtoBuf.ProtoReader.EndSubItem(token3, reader);
+                ProtoBuf.ProtoReader.EndSubItem(token, reader);
                 break;
             }
             case 8:
@@ -1018,9 +1018,9 @@ private static ProtoOrderboardBonus ReadProtoOrderboardBonus(ProtoBuf.ProtoReade
                 int fieldNumber = reader.FieldNumber;
                 do
                 {
-                    ProtoBuf.SubItemToken token2 = ProtoBuf.ProtoReader.StartSubItem(reader);
+                    ProtoBuf.SubItemToken token = ProtoBuf.ProtoReader.StartSubItem(reader);
                     list.Add(ReadProtoOrderboardBonusReward(reader));
-                    ProtoBuf.ProtoReader.EndSubItem(token2, reader);
+                    ProtoBuf.ProtoReader.EndSubItem(token, reader);
                 }
                 while (reader.TryReadFieldHeader(fieldNumber));
                 retval.rewards = list.ToArray();
@@ -1146,9 +1146,9 @@ private static ProtoMastery ReadProtoMastery(ProtoBuf.ProtoReader reader, ProtoM
                 int fieldNumber = reader.FieldNumber;
                 do
                 {
-                    ProtoBuf.SubItemToken token2 = ProtoBuf.ProtoReader.StartSubItem(reader);
+                    ProtoBuf.SubItemToken token = ProtoBuf.ProtoReader.StartSubItem(reader);
                     list.Add(ReadProtoMasteryTier(reader));
-                    ProtoBuf.ProtoReader.EndSubItem(token2, reader);
+                    ProtoBuf.ProtoReader.EndSubItem(token, reader);
                 }
                 while (reader.TryReadFieldHeader(fieldNumber));
                 retval.tiers = list.ToArray();
@@ -1162,9 +1162,9 @@ private static ProtoMastery ReadProtoMastery(ProtoBuf.ProtoReader reader, ProtoM
                 break;
             case 7:
             {
-                ProtoBuf.SubItemToken token3 = ProtoBuf.ProtoReader.StartSubItem(reader);
+                ProtoBuf.SubItemToken token = ProtoBuf.ProtoReader.StartSubItem(reader);
                 retval.filterExpression = ReadProtoExpression(reader);
-                ProtoBuf.ProtoReader.EndSubItem(token3, reader);
+                ProtoBuf.ProtoReader.EndSubItem(token, reader);
                 break;
             }
             case 8:
