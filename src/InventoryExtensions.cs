@@ -12,7 +12,7 @@ public static class InventoryExtensions
 	public static bool locked(this ProtoInventoryItem i, bool checkCraftingLevelOverride = false)
 	{
 		SVLevelManager instance = SVLevelManager.Instance;
-		if ((UnityEngine.Object)instance == (UnityEngine.Object)null)
+		if (instance == null)
 		{
 			return true;
 		}
@@ -118,7 +118,7 @@ public static class InventoryExtensions
 				foreach (GameObject current in worldEntitiesByGroupName)
 				{
 					MultiStageBuilding component = current.GetComponent<MultiStageBuilding>();
-					if ((UnityEngine.Object)component == (UnityEngine.Object)null || (component.Complete && !component.ExpansionLocked))
+					if (component == null || (component.Complete && !component.ExpansionLocked))
 					{
 						return true;
 					}

@@ -172,7 +172,7 @@ public class LeaderboardEventV2_LeaderboardTabViewModel : ViewModelBase
     {
       // Reads _eventContext without a null check, unlike the other properties.
       EventTypeV2Manager manager = this._eventContext.manager;
-      if ((UnityEngine.Object) manager == (UnityEngine.Object) null || !(manager.GetState() is LeaderboardEventV2CoolDownState))
+      if (manager == null || !(manager.GetState() is LeaderboardEventV2CoolDownState))
         return false;
       return true;
     }

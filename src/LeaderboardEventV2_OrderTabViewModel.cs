@@ -129,7 +129,7 @@ public class LeaderboardEventV2_OrderTabViewModel : OrderboardViewModel
     get
     {
       EventTypeV2Manager manager = this._eventContext.manager;
-      if ((UnityEngine.Object) manager == (UnityEngine.Object) null || !(manager.GetState() is LeaderboardEventV2CoolDownState))
+      if (manager == null || !(manager.GetState() is LeaderboardEventV2CoolDownState))
         return false;
       return true;
     }

@@ -66,8 +66,8 @@ public class LeaderboardEventV2_RewardCellTabViewModel : ViewModelBase
     {
       // Null when there is no loot table or the LootTableManager instance is gone; callers treat
       // null as no potential rewards.
-      if (this.lootTable == null || (UnityEngine.Object) LootTableManager.Instance == (UnityEngine.Object) null)
-        return (Dictionary<string, int>) null;
+      if (this.lootTable == null || LootTableManager.Instance == null)
+        return null;
       return LootTableManager.Instance.GetPotentialRewards(new LootArgs(this.lootTable.id), (Battle) null);
     }
   }

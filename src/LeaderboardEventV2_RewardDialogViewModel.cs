@@ -88,7 +88,7 @@ public class LeaderboardEventV2_RewardDialogViewModel : ViewModelBase, IHardware
         if (dataByTypeAndId != null)
           return dataByTypeAndId;
       }
-      return (ProtoLootTable) null;
+      return null;
     }
   }
 
@@ -107,8 +107,8 @@ public class LeaderboardEventV2_RewardDialogViewModel : ViewModelBase, IHardware
     get
     {
       ProtoLootTable rewardLootTable = this.getRewardLootTable;
-      if (rewardLootTable == null || (UnityEngine.Object) LootTableManager.Instance == (UnityEngine.Object) null)
-        return (Dictionary<string, int>) null;
+      if (rewardLootTable == null || LootTableManager.Instance == null)
+        return null;
       return LootTableManager.Instance.GetPotentialRewards(new LootArgs(rewardLootTable.id), (Battle) null);
     }
   }
@@ -119,7 +119,7 @@ public class LeaderboardEventV2_RewardDialogViewModel : ViewModelBase, IHardware
     {
       ProtoLootTable rewardLootTable = this.getRewardLootTable;
       if (rewardLootTable == null)
-        return (string) null;
+        return null;
       return rewardLootTable.id;
     }
   }
@@ -278,7 +278,7 @@ public class LeaderboardEventV2_RewardDialogViewModel : ViewModelBase, IHardware
   public void OnButtonClick()
   {
     SVDialog component = this.GetComponent<SVDialog>();
-    if ((UnityEngine.Object) component != (UnityEngine.Object) null)
+    if (component != null)
       component.CloseDialog(false, false);
     // The dialog closes before the callback runs; with no callback, only the close happens.
     if (this._callback == null)
