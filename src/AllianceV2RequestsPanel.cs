@@ -223,9 +223,9 @@ public class AllianceV2RequestsPanel : AllianceV2BasePanel
 
 	private void OnInviteDeclineClicked(AllianceV2InviteCard sender)
 	{
-		SVGenericMultifunctionDialog sVGenericMultifunctionDialog = SVGenericMultifunctionDialog.OpenLocalized("AllianceMemberTile_DeclineInvite", "AllianceManager_AreYouSure_DeclineInvite", "Yes", "No");
-		sVGenericMultifunctionDialog.DismissOnAnyButton = true;
-		sVGenericMultifunctionDialog.SetButtonCallbacks(delegate
+		SVGenericMultifunctionDialog confirmDialog = SVGenericMultifunctionDialog.OpenLocalized("AllianceMemberTile_DeclineInvite", "AllianceManager_AreYouSure_DeclineInvite", "Yes", "No");
+		confirmDialog.DismissOnAnyButton = true;
+		confirmDialog.SetButtonCallbacks(delegate
 		{
 			// The decline is tracked, the sender told, and the invite deleted before the list
 			// reloads.
@@ -279,13 +279,13 @@ public class AllianceV2RequestsPanel : AllianceV2BasePanel
 
 	private void OnRequesterAcceptClicked(AllianceV2RequesterCard sender)
 	{
-		Dictionary<string, object> dictionary = new Dictionary<string, object>();
+		Dictionary<string, object> replacements = new Dictionary<string, object>();
 		// A missing player name falls back to a localized placeholder for the dialog text.
-		dictionary["playerName"] = (sender.PlayerName ?? Legacy.Wellezo.Zdk.ZLocalization.ZLoc.T("Dialogs", "FromALandFarAway"));
-		SVGenericMultifunctionDialog sVGenericMultifunctionDialog = SVGenericMultifunctionDialog.OpenLocalized("AllianceMemberTile_AcceptRequest", "AllianceManager_AreYouSure_Accept", "Yes", "No");
-		sVGenericMultifunctionDialog.SetLocReplacements(dictionary);
-		sVGenericMultifunctionDialog.DismissOnAnyButton = true;
-		sVGenericMultifunctionDialog.SetButtonCallbacks(delegate
+		replacements["playerName"] = (sender.PlayerName ?? Legacy.Wellezo.Zdk.ZLocalization.ZLoc.T("Dialogs", "FromALandFarAway"));
+		SVGenericMultifunctionDialog confirmDialog = SVGenericMultifunctionDialog.OpenLocalized("AllianceMemberTile_AcceptRequest", "AllianceManager_AreYouSure_Accept", "Yes", "No");
+		confirmDialog.SetLocReplacements(replacements);
+		confirmDialog.DismissOnAnyButton = true;
+		confirmDialog.SetButtonCallbacks(delegate
 		{
 			Manager.Alliance.AcceptRequest(sender.PlayerId, CommonMemberActionCallback);
 		}, delegate
@@ -295,12 +295,12 @@ public class AllianceV2RequestsPanel : AllianceV2BasePanel
 
 	private void OnRequesterRejectClicked(AllianceV2RequesterCard sender)
 	{
-		Dictionary<string, object> dictionary = new Dictionary<string, object>();
-		dictionary["playerName"] = (sender.PlayerName ?? Legacy.Wellezo.Zdk.ZLocalization.ZLoc.T("Dialogs", "FromALandFarAway"));
-		SVGenericMultifunctionDialog sVGenericMultifunctionDialog = SVGenericMultifunctionDialog.OpenLocalized("AllianceMemberTile_DenyRequest", "AllianceManager_AreYouSure_Reject", "Yes", "No");
-		sVGenericMultifunctionDialog.SetLocReplacements(dictionary);
-		sVGenericMultifunctionDialog.DismissOnAnyButton = true;
-		sVGenericMultifunctionDialog.SetButtonCallbacks(delegate
+		Dictionary<string, object> replacements = new Dictionary<string, object>();
+		replacements["playerName"] = (sender.PlayerName ?? Legacy.Wellezo.Zdk.ZLocalization.ZLoc.T("Dialogs", "FromALandFarAway"));
+		SVGenericMultifunctionDialog confirmDialog = SVGenericMultifunctionDialog.OpenLocalized("AllianceMemberTile_DenyRequest", "AllianceManager_AreYouSure_Reject", "Yes", "No");
+		confirmDialog.SetLocReplacements(replacements);
+		confirmDialog.DismissOnAnyButton = true;
+		confirmDialog.SetButtonCallbacks(delegate
 		{
 			Manager.Alliance.DenyRequest(sender.PlayerId, CommonMemberActionCallback);
 		}, delegate
