@@ -63,8 +63,8 @@ public class CameraMovetoUI : MonoBehaviour
 
 	public float GetScreenRatio()
 	{
-		UIRoot uIRoot = NGUITools.FindInParents<UIRoot>(base.gameObject);
-		return (float)uIRoot.activeHeight / (float)Screen.height;
+		UIRoot root = NGUITools.FindInParents<UIRoot>(base.gameObject);
+		return (float)root.activeHeight / (float)Screen.height;
 	}
 
 	public Transform Target
