@@ -59,13 +59,13 @@ public sealed class SVFlyOffTextManager : MonoBehaviour
 		Vector3 ul;
 		Vector3 br;
 		this.GetWorldBounds(l, false, out ul, out br);
-		foreach (UILabel current in this._labels)
+		foreach (UILabel other in this._labels)
 		{
-			if (!(current == null))
+			if (!(other == null))
 			{
 				Vector3 otherUl;
 				Vector3 otherBr;
-				this.GetWorldBounds(current, true, out otherUl, out otherBr);
+				this.GetWorldBounds(other, true, out otherUl, out otherBr);
 				if (br.x > otherUl.x && ul.x < otherBr.x && br.y > otherUl.y && ul.y < otherBr.y)
 				{
 					// Moves the label to the centre of the overlapping box, then down by half its
