@@ -308,11 +308,11 @@ public class ProtoCritterHabitatFeed
 			if (this._critterWeights == null)
 			{
 				this._critterWeights = new Dictionary<string, float>();
-				foreach (var current in this.critterWeightExpressions)
+				foreach (var entry in this.critterWeightExpressions)
 				{
 					// An expression that fails to evaluate yields weight 0, which keeps the
 					// critter out of every roll and out of GetCrittersByWeight.
-					this._critterWeights[current.Key] = current.Value.EvaluateOrDefault(0f);
+					this._critterWeights[entry.Key] = entry.Value.EvaluateOrDefault(0f);
 				}
 			}
 			return this._critterWeights;
@@ -338,14 +338,14 @@ public class ProtoCritterHabitatFeed
 	{
 		List<string> list = new List<string>();
 		float totalWeight = 0f;
-		foreach (KeyValuePair<string, float> current in this.CritterWeights)
+		foreach (KeyValuePair<string, float> critterWeight in this.CritterWeights)
 		{
-			ProtoCritter critter = SVProtoDatabase.GetDataByTypeAndId<ProtoCritter>(current.Key);
+			ProtoCritter critter = SVProtoDatabase.GetDataByTypeAndId<ProtoCritter>(critterWeight.Key);
 			if (critter == null)
 			{
 				// Ids with no critter definition are logged and left out of both the candidate
 				// list and the total weight.
-				SVDebugLog.SplunkLog("ProtoCritterHabitatFeed.RollForCritter critterWeight.Key=" + current.Key + " ID NOT FOUND", string.Empty, string.Empty, false);
+				SVDebugLog.SplunkLog("ProtoCritterHabitatFeed.RollForCritter critterWeight.Key=" + critterWeight.Key + " ID NOT FOUND", string.Empty, string.Empty, false);
 			}
 			else
 			{
@@ -358,10 +358,10 @@ public class ProtoCritterHabitatFeed
 					// A missing filter table, or no filter for this critter, admits it; a filter
 					// that cannot be evaluated also admits it, since EvaluateOrDefault falls back
 					// to true.
-					if (this.critterFilterExpressions == null || !this.critterFilterExpressions.TryGetValue(current.Key, out protoExpression) || protoExpression.EvaluateOrDefault(true))
+					if (this.critterFilterExpressions == null || !this.critterFilterExpressions.TryGetValue(critterWeight.Key, out protoExpression) || protoExpression.EvaluateOrDefault(true))
 					{
-						totalWeight += current.Value;
-						list.Add(current.Key);
+						totalWeight += critterWeight.Value;
+						list.Add(critterWeight.Key);
 					}
 				}
 			}
