@@ -648,12 +648,12 @@ public class MFSDialog : MonoBehaviour, ISVStreamingScrollPanel
 		}
 		this._defaultState = select;
 		this._state.Clear();
-		foreach (GameObject current in this.StreamingScrollPanelDataManager.StreamingPanel.GetVisibleCells())
+		foreach (GameObject cell in this.StreamingScrollPanelDataManager.StreamingPanel.GetVisibleCells())
 		{
-			FriendCell component = current.GetComponent<FriendCell>();
-			if (component != null)
+			FriendCell friendCell = cell.GetComponent<FriendCell>();
+			if (friendCell != null)
 			{
-				component.MFSCheckBox.value = select;
+				friendCell.MFSCheckBox.value = select;
 			}
 		}
 	}
