@@ -109,16 +109,16 @@ public static class InventoryExtensions
 	/// </summary>
 	public static bool CanCraft(this ProtoInventoryItem item)
 	{
-		List<string> list = item.locations();
-		foreach (string groupName in list)
+		List<string> groupNames = item.locations();
+		foreach (string groupName in groupNames)
 		{
-			HashSet<GameObject> worldEntitiesByGroupName = SVEntitiesManager.GetWorldEntitiesByGroupName(groupName);
-			if (worldEntitiesByGroupName.Count > 0)
+			HashSet<GameObject> entities = SVEntitiesManager.GetWorldEntitiesByGroupName(groupName);
+			if (entities.Count > 0)
 			{
-				foreach (GameObject current in worldEntitiesByGroupName)
+				foreach (GameObject entity in entities)
 				{
-					MultiStageBuilding component = current.GetComponent<MultiStageBuilding>();
-					if (component == null || (component.Complete && !component.ExpansionLocked))
+					MultiStageBuilding building = entity.GetComponent<MultiStageBuilding>();
+					if (building == null || (building.Complete && !building.ExpansionLocked))
 					{
 						return true;
 					}
