@@ -82,9 +82,9 @@ public class Invitesv2Manager : MonoBehaviour, IUserBlobCallbacks2, IUserBlobCal
 		{
 			// The copy experiment variant is zero-based while the localization keys start at 1, so
 			// variant 0 maps to "Invites_InviteMessageVersion1" and variant 2 to "...Version3".
-			int b = EosManager.Instance.GetExperimentVariantAsInt("tt_invites_copy");
-			b++;
-			string key = "Invites_InviteMessageVersion" + b;
+			int version = EosManager.Instance.GetExperimentVariantAsInt("tt_invites_copy");
+			version++;
+			string key = "Invites_InviteMessageVersion" + version;
 			// A variant with no matching string falls back to version 1 rather than showing a
 			// missing key.
 			if (!ZLoc.Exists("Dialogs", key))
