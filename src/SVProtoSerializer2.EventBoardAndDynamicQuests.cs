@@ -230,22 +230,22 @@ public partial class SVProtoSerializer2 : TypeModel
 					// Capacity 0 is enough, because this branch only runs after one element header
 					// was already seen. The list therefore always ends up holding at least one
 					// element.
-					var tmpList = new List<ProtoEventBoardEventPoolItem>(0);
+					var poolItemsList = new List<ProtoEventBoardEventPoolItem>(0);
 					// The field number is captured before the loop because reader.FieldNumber
 					// changes as soon as a header is read.
-					int tmpListFieldNumber = reader.FieldNumber;
+					int poolItemsFieldNumber = reader.FieldNumber;
 					// Each element of a repeated field arrives under its own header with the same
 					// field number. The first header was already consumed by the outer loop, so
 					// do/while reads one element before checking TryReadFieldHeader for the next
 					// matching header.
 					do {
 						var subItemToken3 = ProtoReader.StartSubItem(reader);
-						tmpList.Add(ReadProtoEventBoardEventPoolItem(reader));
+						poolItemsList.Add(ReadProtoEventBoardEventPoolItem(reader));
 						ProtoReader.EndSubItem(subItemToken3, reader);
-					} while(reader.TryReadFieldHeader(tmpListFieldNumber));
+					} while(reader.TryReadFieldHeader(poolItemsFieldNumber));
 					// The array is replaced rather than appended to. If field 5 appears again
 					// later, separated by other fields, only the last run of elements is kept.
-					retval.poolItems = tmpList.ToArray();
+					retval.poolItems = poolItemsList.ToArray();
 					break;
 
 				default:
@@ -339,43 +339,43 @@ public partial class SVProtoSerializer2 : TypeModel
 					break;
 
 				case 8:
-					var tmpList = new List<ProtoExpression>(0);
-					int tmpListFieldNumber = reader.FieldNumber;
+					var milestonesList = new List<ProtoExpression>(0);
+					int milestonesFieldNumber = reader.FieldNumber;
 					do {
 						var subItemToken2 = ProtoReader.StartSubItem(reader);
-						tmpList.Add(ReadProtoExpression(reader));
+						milestonesList.Add(ReadProtoExpression(reader));
 						ProtoReader.EndSubItem(subItemToken2, reader);
-					} while(reader.TryReadFieldHeader(tmpListFieldNumber));
-					retval.milestones = tmpList.ToArray();
+					} while(reader.TryReadFieldHeader(milestonesFieldNumber));
+					retval.milestones = milestonesList.ToArray();
 					break;
 
 				case 9:
-					var tmpList2 = new List<string>(0);
-					int tmpListFieldNumber2 = reader.FieldNumber;
+					var milestoneLootTablesList = new List<string>(0);
+					int milestoneLootTablesFieldNumber = reader.FieldNumber;
 					do {
 						// Repeated strings have no sub-item wrapper. Each value directly follows
 						// its own header.
-						tmpList2.Add(reader.ReadString());
-					} while(reader.TryReadFieldHeader(tmpListFieldNumber2));
-					retval.milestoneLootTables = tmpList2.ToArray();
+						milestoneLootTablesList.Add(reader.ReadString());
+					} while(reader.TryReadFieldHeader(milestoneLootTablesFieldNumber));
+					retval.milestoneLootTables = milestoneLootTablesList.ToArray();
 					break;
 
 				case 10:
-					var tmpList3 = new List<string>(0);
-					int tmpListFieldNumber3 = reader.FieldNumber;
+					var milestoneIncompleteIconsList = new List<string>(0);
+					int milestoneIncompleteIconsFieldNumber = reader.FieldNumber;
 					do {
-						tmpList3.Add(reader.ReadString());
-					} while(reader.TryReadFieldHeader(tmpListFieldNumber3));
-					retval.milestoneIncompleteIcons = tmpList3.ToArray();
+						milestoneIncompleteIconsList.Add(reader.ReadString());
+					} while(reader.TryReadFieldHeader(milestoneIncompleteIconsFieldNumber));
+					retval.milestoneIncompleteIcons = milestoneIncompleteIconsList.ToArray();
 					break;
 
 				case 11:
-					var tmpList4 = new List<string>(0);
-					int tmpListFieldNumber4 = reader.FieldNumber;
+					var milestoneIncompleteRewardIdList = new List<string>(0);
+					int milestoneIncompleteRewardIdFieldNumber = reader.FieldNumber;
 					do {
-						tmpList4.Add(reader.ReadString());
-					} while(reader.TryReadFieldHeader(tmpListFieldNumber4));
-					retval.milestoneIncompleteRewardId = tmpList4.ToArray();
+						milestoneIncompleteRewardIdList.Add(reader.ReadString());
+					} while(reader.TryReadFieldHeader(milestoneIncompleteRewardIdFieldNumber));
+					retval.milestoneIncompleteRewardId = milestoneIncompleteRewardIdList.ToArray();
 					break;
 
 				case 12:
@@ -403,14 +403,14 @@ public partial class SVProtoSerializer2 : TypeModel
 					break;
 
 				case 18:
-					var tmpList5 = new List<ProtoEventBoardEventQuestSource>(0);
-					int tmpListFieldNumber5 = reader.FieldNumber;
+					var questsList = new List<ProtoEventBoardEventQuestSource>(0);
+					int questsFieldNumber = reader.FieldNumber;
 					do {
 						var subItemToken3 = ProtoReader.StartSubItem(reader);
-						tmpList5.Add(ReadProtoEventBoardEventQuestSource(reader));
+						questsList.Add(ReadProtoEventBoardEventQuestSource(reader));
 						ProtoReader.EndSubItem(subItemToken3, reader);
-					} while(reader.TryReadFieldHeader(tmpListFieldNumber5));
-					retval.quests = tmpList5.ToArray();
+					} while(reader.TryReadFieldHeader(questsFieldNumber));
+					retval.quests = questsList.ToArray();
 					break;
 
 				default:
@@ -514,12 +514,12 @@ public partial class SVProtoSerializer2 : TypeModel
 					break;
 
 				case 10:
-					var tmpList = new List<string>(0);
-					int tmpListFieldNumber = reader.FieldNumber;
+					var blacklistedPartsList = new List<string>(0);
+					int blacklistedPartsFieldNumber = reader.FieldNumber;
 					do {
-						tmpList.Add(reader.ReadString());
-					} while(reader.TryReadFieldHeader(tmpListFieldNumber));
-					retval.blacklistedParts = tmpList.ToArray();
+						blacklistedPartsList.Add(reader.ReadString());
+					} while(reader.TryReadFieldHeader(blacklistedPartsFieldNumber));
+					retval.blacklistedParts = blacklistedPartsList.ToArray();
 					break;
 
 				case 11:
@@ -569,14 +569,14 @@ public partial class SVProtoSerializer2 : TypeModel
 
 				case 22:
 					// Each Range<int> element is its own length-delimited sub-item.
-					var tmpList2 = new List<Range<int>>(0);
-					int tmpListFieldNumber2 = reader.FieldNumber;
+					var lootOptionsList = new List<Range<int>>(0);
+					int lootOptionsFieldNumber = reader.FieldNumber;
 					do {
 						var subItemToken2 = ProtoReader.StartSubItem(reader);
-						tmpList2.Add(ReadRange_System_Int32_(reader));
+						lootOptionsList.Add(ReadRange_System_Int32_(reader));
 						ProtoReader.EndSubItem(subItemToken2, reader);
-					} while(reader.TryReadFieldHeader(tmpListFieldNumber2));
-					retval.lootOptions = tmpList2.ToArray();
+					} while(reader.TryReadFieldHeader(lootOptionsFieldNumber));
+					retval.lootOptions = lootOptionsList.ToArray();
 					break;
 
 				default:
@@ -609,14 +609,14 @@ public partial class SVProtoSerializer2 : TypeModel
 					break;
 
 				case 2:
-					var tmpList = new List<ProtoDynamicQuest>(0);
-					int tmpListFieldNumber = reader.FieldNumber;
+					var questDefinitionsList = new List<ProtoDynamicQuest>(0);
+					int questDefinitionsFieldNumber = reader.FieldNumber;
 					do {
 						var subItemToken2 = ProtoReader.StartSubItem(reader);
-						tmpList.Add(ReadProtoDynamicQuest(reader));
+						questDefinitionsList.Add(ReadProtoDynamicQuest(reader));
 						ProtoReader.EndSubItem(subItemToken2, reader);
-					} while(reader.TryReadFieldHeader(tmpListFieldNumber));
-					retval.questDefinitions = tmpList.ToArray();
+					} while(reader.TryReadFieldHeader(questDefinitionsFieldNumber));
+					retval.questDefinitions = questDefinitionsList.ToArray();
 					break;
 
 				case 3:
@@ -652,23 +652,23 @@ public partial class SVProtoSerializer2 : TypeModel
 					break;
 
 				case 10:
-					var tmpList2 = new List<string>(0);
-					int tmpListFieldNumber2 = reader.FieldNumber;
+					var guaranteeAtLeastOneTaskFromTheseCategoriesList = new List<string>(0);
+					int guaranteeAtLeastOneTaskFromTheseCategoriesFieldNumber = reader.FieldNumber;
 					do {
-						tmpList2.Add(reader.ReadString());
-					} while(reader.TryReadFieldHeader(tmpListFieldNumber2));
-					retval.guaranteeAtLeastOneTaskFromTheseCategories = tmpList2.ToArray();
+						guaranteeAtLeastOneTaskFromTheseCategoriesList.Add(reader.ReadString());
+					} while(reader.TryReadFieldHeader(guaranteeAtLeastOneTaskFromTheseCategoriesFieldNumber));
+					retval.guaranteeAtLeastOneTaskFromTheseCategories = guaranteeAtLeastOneTaskFromTheseCategoriesList.ToArray();
 					break;
 
 				case 11:
-					var tmpList3 = new List<ProtoDynamicQuestTaskSource>(0);
-					int tmpListFieldNumber3 = reader.FieldNumber;
+					var specificTaskSourcesList = new List<ProtoDynamicQuestTaskSource>(0);
+					int specificTaskSourcesFieldNumber = reader.FieldNumber;
 					do {
 						var subItemToken5 = ProtoReader.StartSubItem(reader);
-						tmpList3.Add(ReadProtoDynamicQuestTaskSource(reader));
+						specificTaskSourcesList.Add(ReadProtoDynamicQuestTaskSource(reader));
 						ProtoReader.EndSubItem(subItemToken5, reader);
-					} while(reader.TryReadFieldHeader(tmpListFieldNumber3));
-					retval.specificTaskSources = tmpList3.ToArray();
+					} while(reader.TryReadFieldHeader(specificTaskSourcesFieldNumber));
+					retval.specificTaskSources = specificTaskSourcesList.ToArray();
 					break;
 
 				case 13:
@@ -713,12 +713,12 @@ public partial class SVProtoSerializer2 : TypeModel
 					break;
 
 				case 22:
-					var tmpList4 = new List<string>(0);
-					int tmpListFieldNumber4 = reader.FieldNumber;
+					var excludeCategoriesList = new List<string>(0);
+					int excludeCategoriesFieldNumber = reader.FieldNumber;
 					do {
-						tmpList4.Add(reader.ReadString());
-					} while(reader.TryReadFieldHeader(tmpListFieldNumber4));
-					retval.excludeCategories = tmpList4.ToArray();
+						excludeCategoriesList.Add(reader.ReadString());
+					} while(reader.TryReadFieldHeader(excludeCategoriesFieldNumber));
+					retval.excludeCategories = excludeCategoriesList.ToArray();
 					break;
 
 				case 23:
@@ -909,23 +909,23 @@ public partial class SVProtoSerializer2 : TypeModel
 					break;
 
 				case 2:
-					var tmpList = new List<string>(0);
-					int tmpListFieldNumber = reader.FieldNumber;
+					var filterParamsList = new List<string>(0);
+					int filterParamsFieldNumber = reader.FieldNumber;
 					do {
-						tmpList.Add(reader.ReadString());
-					} while(reader.TryReadFieldHeader(tmpListFieldNumber));
-					retval.filterParams = tmpList.ToArray();
+						filterParamsList.Add(reader.ReadString());
+					} while(reader.TryReadFieldHeader(filterParamsFieldNumber));
+					retval.filterParams = filterParamsList.ToArray();
 					break;
 
 				case 3:
-					var tmpList2 = new List<int>(0);
-					int tmpListFieldNumber2 = reader.FieldNumber;
+					var paramFrequenciesList = new List<int>(0);
+					int paramFrequenciesFieldNumber = reader.FieldNumber;
 					do {
 						// Packed encoding is not handled here. Each int is expected under its own
 						// header.
-						tmpList2.Add(reader.ReadInt32());
-					} while(reader.TryReadFieldHeader(tmpListFieldNumber2));
-					retval.paramFrequencies = tmpList2.ToArray();
+						paramFrequenciesList.Add(reader.ReadInt32());
+					} while(reader.TryReadFieldHeader(paramFrequenciesFieldNumber));
+					retval.paramFrequencies = paramFrequenciesList.ToArray();
 					break;
 
 				default:
@@ -989,12 +989,12 @@ public partial class SVProtoSerializer2 : TypeModel
 					break;
 
 				case 2:
-					var tmpList = new List<string>(0);
-					int tmpListFieldNumber = reader.FieldNumber;
+					var categoriesList = new List<string>(0);
+					int categoriesFieldNumber = reader.FieldNumber;
 					do {
-						tmpList.Add(reader.ReadString());
-					} while(reader.TryReadFieldHeader(tmpListFieldNumber));
-					retval.categories = tmpList.ToArray();
+						categoriesList.Add(reader.ReadString());
+					} while(reader.TryReadFieldHeader(categoriesFieldNumber));
+					retval.categories = categoriesList.ToArray();
 					break;
 
 				case 3:
@@ -1026,14 +1026,14 @@ public partial class SVProtoSerializer2 : TypeModel
 					break;
 
 				case 10:
-					var tmpList2 = new List<ProtoDynamicQuestTaskParam>(0);
-					int tmpListFieldNumber2 = reader.FieldNumber;
+					var possibleParamsList = new List<ProtoDynamicQuestTaskParam>(0);
+					int possibleParamsFieldNumber = reader.FieldNumber;
 					do {
 						var subItemToken2 = ProtoReader.StartSubItem(reader);
-						tmpList2.Add(ReadProtoDynamicQuestTaskParam(reader));
+						possibleParamsList.Add(ReadProtoDynamicQuestTaskParam(reader));
 						ProtoReader.EndSubItem(subItemToken2, reader);
-					} while(reader.TryReadFieldHeader(tmpListFieldNumber2));
-					retval.possibleParams = tmpList2.ToArray();
+					} while(reader.TryReadFieldHeader(possibleParamsFieldNumber));
+					retval.possibleParams = possibleParamsList.ToArray();
 					break;
 
 				case 11:
@@ -1091,21 +1091,21 @@ public partial class SVProtoSerializer2 : TypeModel
 					break;
 
 				case 21:
-					var tmpList3 = new List<string>(0);
-					int tmpListFieldNumber3 = reader.FieldNumber;
+					var xorCategoriesList = new List<string>(0);
+					int xorCategoriesFieldNumber = reader.FieldNumber;
 					do {
-						tmpList3.Add(reader.ReadString());
-					} while(reader.TryReadFieldHeader(tmpListFieldNumber3));
-					retval.xorCategories = tmpList3.ToArray();
+						xorCategoriesList.Add(reader.ReadString());
+					} while(reader.TryReadFieldHeader(xorCategoriesFieldNumber));
+					retval.xorCategories = xorCategoriesList.ToArray();
 					break;
 
 				case 22:
-					var tmpList4 = new List<string>(0);
-					int tmpListFieldNumber4 = reader.FieldNumber;
+					var xorTaskIdsList = new List<string>(0);
+					int xorTaskIdsFieldNumber = reader.FieldNumber;
 					do {
-						tmpList4.Add(reader.ReadString());
-					} while(reader.TryReadFieldHeader(tmpListFieldNumber4));
-					retval.xorTaskIds = tmpList4.ToArray();
+						xorTaskIdsList.Add(reader.ReadString());
+					} while(reader.TryReadFieldHeader(xorTaskIdsFieldNumber));
+					retval.xorTaskIds = xorTaskIdsList.ToArray();
 					break;
 
 				case 23:
@@ -1194,14 +1194,14 @@ public partial class SVProtoSerializer2 : TypeModel
 					break;
 
 				case 5:
-					var tmpList = new List<ProtoEosExperiment.ValueValidator>(0);
-					int tmpListFieldNumber = reader.FieldNumber;
+					var validatorsList = new List<ProtoEosExperiment.ValueValidator>(0);
+					int validatorsFieldNumber = reader.FieldNumber;
 					do {
 						var subItemToken2 = ProtoReader.StartSubItem(reader);
-						tmpList.Add(ReadProtoEosExperiment_ValueValidator(reader));
+						validatorsList.Add(ReadProtoEosExperiment_ValueValidator(reader));
 						ProtoReader.EndSubItem(subItemToken2, reader);
-					} while(reader.TryReadFieldHeader(tmpListFieldNumber));
-					retval.validators = tmpList.ToArray();
+					} while(reader.TryReadFieldHeader(validatorsFieldNumber));
+					retval.validators = validatorsList.ToArray();
 					break;
 
 				case 6:
