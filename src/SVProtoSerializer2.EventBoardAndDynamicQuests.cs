@@ -213,9 +213,9 @@ public partial class SVProtoSerializer2 : TypeModel
 					break;
 
 				case 2:
-					var subItemToken2 = ProtoReader.StartSubItem(reader);
+					var startTimestampToken = ProtoReader.StartSubItem(reader);
 					retval.startTimestamp = ReadProtoExpression(reader);
-					ProtoReader.EndSubItem(subItemToken2, reader);
+					ProtoReader.EndSubItem(startTimestampToken, reader);
 					break;
 
 				case 3:
@@ -239,9 +239,9 @@ public partial class SVProtoSerializer2 : TypeModel
 					// do/while reads one element before checking TryReadFieldHeader for the next
 					// matching header.
 					do {
-						var subItemToken3 = ProtoReader.StartSubItem(reader);
+						var entryToken = ProtoReader.StartSubItem(reader);
 						poolItemsList.Add(ReadProtoEventBoardEventPoolItem(reader));
-						ProtoReader.EndSubItem(subItemToken3, reader);
+						ProtoReader.EndSubItem(entryToken, reader);
 					} while(reader.TryReadFieldHeader(poolItemsFieldNumber));
 					// The array is replaced rather than appended to. If field 5 appears again
 					// later, separated by other fields, only the last run of elements is kept.
@@ -342,9 +342,9 @@ public partial class SVProtoSerializer2 : TypeModel
 					var milestonesList = new List<ProtoExpression>(0);
 					int milestonesFieldNumber = reader.FieldNumber;
 					do {
-						var subItemToken2 = ProtoReader.StartSubItem(reader);
+						var entryToken = ProtoReader.StartSubItem(reader);
 						milestonesList.Add(ReadProtoExpression(reader));
-						ProtoReader.EndSubItem(subItemToken2, reader);
+						ProtoReader.EndSubItem(entryToken, reader);
 					} while(reader.TryReadFieldHeader(milestonesFieldNumber));
 					retval.milestones = milestonesList.ToArray();
 					break;
@@ -406,9 +406,9 @@ public partial class SVProtoSerializer2 : TypeModel
 					var questsList = new List<ProtoEventBoardEventQuestSource>(0);
 					int questsFieldNumber = reader.FieldNumber;
 					do {
-						var subItemToken3 = ProtoReader.StartSubItem(reader);
+						var entryToken = ProtoReader.StartSubItem(reader);
 						questsList.Add(ReadProtoEventBoardEventQuestSource(reader));
-						ProtoReader.EndSubItem(subItemToken3, reader);
+						ProtoReader.EndSubItem(entryToken, reader);
 					} while(reader.TryReadFieldHeader(questsFieldNumber));
 					retval.quests = questsList.ToArray();
 					break;
@@ -572,9 +572,9 @@ public partial class SVProtoSerializer2 : TypeModel
 					var lootOptionsList = new List<Range<int>>(0);
 					int lootOptionsFieldNumber = reader.FieldNumber;
 					do {
-						var subItemToken2 = ProtoReader.StartSubItem(reader);
+						var entryToken = ProtoReader.StartSubItem(reader);
 						lootOptionsList.Add(ReadRange_System_Int32_(reader));
-						ProtoReader.EndSubItem(subItemToken2, reader);
+						ProtoReader.EndSubItem(entryToken, reader);
 					} while(reader.TryReadFieldHeader(lootOptionsFieldNumber));
 					retval.lootOptions = lootOptionsList.ToArray();
 					break;
@@ -612,9 +612,9 @@ public partial class SVProtoSerializer2 : TypeModel
 					var questDefinitionsList = new List<ProtoDynamicQuest>(0);
 					int questDefinitionsFieldNumber = reader.FieldNumber;
 					do {
-						var subItemToken2 = ProtoReader.StartSubItem(reader);
+						var entryToken = ProtoReader.StartSubItem(reader);
 						questDefinitionsList.Add(ReadProtoDynamicQuest(reader));
-						ProtoReader.EndSubItem(subItemToken2, reader);
+						ProtoReader.EndSubItem(entryToken, reader);
 					} while(reader.TryReadFieldHeader(questDefinitionsFieldNumber));
 					retval.questDefinitions = questDefinitionsList.ToArray();
 					break;
@@ -640,15 +640,15 @@ public partial class SVProtoSerializer2 : TypeModel
 					break;
 
 				case 8:
-					var subItemToken3 = ProtoReader.StartSubItem(reader);
+					var requirementExpressionToken = ProtoReader.StartSubItem(reader);
 					retval.requirementExpression = ReadProtoExpression(reader);
-					ProtoReader.EndSubItem(subItemToken3, reader);
+					ProtoReader.EndSubItem(requirementExpressionToken, reader);
 					break;
 
 				case 9:
-					var subItemToken4 = ProtoReader.StartSubItem(reader);
+					var maxNumQuestsExpressionToken = ProtoReader.StartSubItem(reader);
 					retval.maxNumQuestsExpression = ReadProtoExpression(reader);
-					ProtoReader.EndSubItem(subItemToken4, reader);
+					ProtoReader.EndSubItem(maxNumQuestsExpressionToken, reader);
 					break;
 
 				case 10:
@@ -664,9 +664,9 @@ public partial class SVProtoSerializer2 : TypeModel
 					var specificTaskSourcesList = new List<ProtoDynamicQuestTaskSource>(0);
 					int specificTaskSourcesFieldNumber = reader.FieldNumber;
 					do {
-						var subItemToken5 = ProtoReader.StartSubItem(reader);
+						var entryToken = ProtoReader.StartSubItem(reader);
 						specificTaskSourcesList.Add(ReadProtoDynamicQuestTaskSource(reader));
-						ProtoReader.EndSubItem(subItemToken5, reader);
+						ProtoReader.EndSubItem(entryToken, reader);
 					} while(reader.TryReadFieldHeader(specificTaskSourcesFieldNumber));
 					retval.specificTaskSources = specificTaskSourcesList.ToArray();
 					break;
@@ -692,15 +692,15 @@ public partial class SVProtoSerializer2 : TypeModel
 					break;
 
 				case 18:
-					var subItemToken6 = ProtoReader.StartSubItem(reader);
+					var maxTimeSecondsExpressionToken = ProtoReader.StartSubItem(reader);
 					retval.maxTimeSecondsExpression = ReadProtoExpression(reader);
-					ProtoReader.EndSubItem(subItemToken6, reader);
+					ProtoReader.EndSubItem(maxTimeSecondsExpressionToken, reader);
 					break;
 
 				case 19:
-					var subItemToken7 = ProtoReader.StartSubItem(reader);
+					var targetNumSessionsExpressionToken = ProtoReader.StartSubItem(reader);
 					retval.targetNumSessionsExpression = ReadProtoExpression(reader);
-					ProtoReader.EndSubItem(subItemToken7, reader);
+					ProtoReader.EndSubItem(targetNumSessionsExpressionToken, reader);
 					break;
 
 				case 20:
@@ -730,9 +730,9 @@ public partial class SVProtoSerializer2 : TypeModel
 					break;
 
 				case 25:
-					var subItemToken8 = ProtoReader.StartSubItem(reader);
+					var dqTaskQuantityConfigToken = ProtoReader.StartSubItem(reader);
 					retval.dqTaskQuantityConfig = ReadProtoDQQuantityConfig(reader);
-					ProtoReader.EndSubItem(subItemToken8, reader);
+					ProtoReader.EndSubItem(dqTaskQuantityConfigToken, reader);
 					break;
 
 				default:
@@ -830,27 +830,27 @@ public partial class SVProtoSerializer2 : TypeModel
 					break;
 
 				case 6:
-					var subItemToken2 = ProtoReader.StartSubItem(reader);
+					var typeFilterToken = ProtoReader.StartSubItem(reader);
 					retval.typeFilter = ReadProtoDynamicQuestFilter(reader);
-					ProtoReader.EndSubItem(subItemToken2, reader);
+					ProtoReader.EndSubItem(typeFilterToken, reader);
 					break;
 
 				case 7:
-					var subItemToken3 = ProtoReader.StartSubItem(reader);
+					var paramFilterToken = ProtoReader.StartSubItem(reader);
 					retval.paramFilter = ReadProtoDynamicQuestFilter(reader);
-					ProtoReader.EndSubItem(subItemToken3, reader);
+					ProtoReader.EndSubItem(paramFilterToken, reader);
 					break;
 
 				case 8:
-					var subItemToken4 = ProtoReader.StartSubItem(reader);
+					var categoryFilterToken = ProtoReader.StartSubItem(reader);
 					retval.categoryFilter = ReadProtoDynamicQuestFilter(reader);
-					ProtoReader.EndSubItem(subItemToken4, reader);
+					ProtoReader.EndSubItem(categoryFilterToken, reader);
 					break;
 
 				case 9:
-					var subItemToken5 = ProtoReader.StartSubItem(reader);
+					var idFilterToken = ProtoReader.StartSubItem(reader);
 					retval.idFilter = ReadProtoDynamicQuestFilter(reader);
-					ProtoReader.EndSubItem(subItemToken5, reader);
+					ProtoReader.EndSubItem(idFilterToken, reader);
 					break;
 
 				case 10:
@@ -1029,9 +1029,9 @@ public partial class SVProtoSerializer2 : TypeModel
 					var possibleParamsList = new List<ProtoDynamicQuestTaskParam>(0);
 					int possibleParamsFieldNumber = reader.FieldNumber;
 					do {
-						var subItemToken2 = ProtoReader.StartSubItem(reader);
+						var entryToken = ProtoReader.StartSubItem(reader);
 						possibleParamsList.Add(ReadProtoDynamicQuestTaskParam(reader));
-						ProtoReader.EndSubItem(subItemToken2, reader);
+						ProtoReader.EndSubItem(entryToken, reader);
 					} while(reader.TryReadFieldHeader(possibleParamsFieldNumber));
 					retval.possibleParams = possibleParamsList.ToArray();
 					break;
@@ -1049,45 +1049,45 @@ public partial class SVProtoSerializer2 : TypeModel
 					break;
 
 				case 14:
-					var subItemToken3 = ProtoReader.StartSubItem(reader);
+					var amountBaseExpressionToken = ProtoReader.StartSubItem(reader);
 					retval.amountBaseExpression = ReadProtoExpression(reader);
-					ProtoReader.EndSubItem(subItemToken3, reader);
+					ProtoReader.EndSubItem(amountBaseExpressionToken, reader);
 					break;
 
 				case 15:
-					var subItemToken4 = ProtoReader.StartSubItem(reader);
+					var hardSkipPriceToken = ProtoReader.StartSubItem(reader);
 					retval.hardSkipPrice = ReadProtoExpression(reader);
-					ProtoReader.EndSubItem(subItemToken4, reader);
+					ProtoReader.EndSubItem(hardSkipPriceToken, reader);
 					break;
 
 				case 16:
-					var subItemToken5 = ProtoReader.StartSubItem(reader);
+					var softSkipPriceToken = ProtoReader.StartSubItem(reader);
 					retval.softSkipPrice = ReadProtoExpression(reader);
-					ProtoReader.EndSubItem(subItemToken5, reader);
+					ProtoReader.EndSubItem(softSkipPriceToken, reader);
 					break;
 
 				case 17:
-					var subItemToken6 = ProtoReader.StartSubItem(reader);
+					var rewardValueMultiplierToken = ProtoReader.StartSubItem(reader);
 					retval.rewardValueMultiplier = ReadProtoExpression(reader);
-					ProtoReader.EndSubItem(subItemToken6, reader);
+					ProtoReader.EndSubItem(rewardValueMultiplierToken, reader);
 					break;
 
 				case 18:
-					var subItemToken7 = ProtoReader.StartSubItem(reader);
+					var timePerUnitExpressionToken = ProtoReader.StartSubItem(reader);
 					retval.timePerUnitExpression = ReadProtoExpression(reader);
-					ProtoReader.EndSubItem(subItemToken7, reader);
+					ProtoReader.EndSubItem(timePerUnitExpressionToken, reader);
 					break;
 
 				case 19:
-					var subItemToken8 = ProtoReader.StartSubItem(reader);
+					var amountMultiplierExpressionToken = ProtoReader.StartSubItem(reader);
 					retval.amountMultiplierExpression = ReadProtoExpression(reader);
-					ProtoReader.EndSubItem(subItemToken8, reader);
+					ProtoReader.EndSubItem(amountMultiplierExpressionToken, reader);
 					break;
 
 				case 20:
-					var subItemToken9 = ProtoReader.StartSubItem(reader);
+					var amountCapExpressionToken = ProtoReader.StartSubItem(reader);
 					retval.amountCapExpression = ReadProtoExpression(reader);
-					ProtoReader.EndSubItem(subItemToken9, reader);
+					ProtoReader.EndSubItem(amountCapExpressionToken, reader);
 					break;
 
 				case 21:
@@ -1109,9 +1109,9 @@ public partial class SVProtoSerializer2 : TypeModel
 					break;
 
 				case 23:
-					var subItemToken10 = ProtoReader.StartSubItem(reader);
+					var filterExpressionToken = ProtoReader.StartSubItem(reader);
 					retval.filterExpression = ReadProtoExpression(reader);
-					ProtoReader.EndSubItem(subItemToken10, reader);
+					ProtoReader.EndSubItem(filterExpressionToken, reader);
 					break;
 
 				default:
@@ -1147,9 +1147,9 @@ public partial class SVProtoSerializer2 : TypeModel
 					break;
 
 				case 3:
-					var subItemToken2 = ProtoReader.StartSubItem(reader);
+					var weightExpressionToken = ProtoReader.StartSubItem(reader);
 					retval.weightExpression = ReadProtoExpression(reader);
-					ProtoReader.EndSubItem(subItemToken2, reader);
+					ProtoReader.EndSubItem(weightExpressionToken, reader);
 					break;
 
 				default:
@@ -1197,9 +1197,9 @@ public partial class SVProtoSerializer2 : TypeModel
 					var validatorsList = new List<ProtoEosExperiment.ValueValidator>(0);
 					int validatorsFieldNumber = reader.FieldNumber;
 					do {
-						var subItemToken2 = ProtoReader.StartSubItem(reader);
+						var entryToken = ProtoReader.StartSubItem(reader);
 						validatorsList.Add(ReadProtoEosExperiment_ValueValidator(reader));
-						ProtoReader.EndSubItem(subItemToken2, reader);
+						ProtoReader.EndSubItem(entryToken, reader);
 					} while(reader.TryReadFieldHeader(validatorsFieldNumber));
 					retval.validators = validatorsList.ToArray();
 					break;

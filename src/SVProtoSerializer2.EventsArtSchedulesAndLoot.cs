@@ -53,14 +53,14 @@ public partial class SVProtoSerializer2 : TypeModel
                 case 5:
                     // Single nested expressions are read as one sub-item each. A second occurrence
                     // of the field replaces the earlier one rather than adding to it.
-                    SubItemToken subItemToken1 = ProtoReader.StartSubItem(reader);
+                    SubItemToken startTimeToken = ProtoReader.StartSubItem(reader);
                     retval.startTime = ReadProtoExpression(reader, null);
-                    ProtoReader.EndSubItem(subItemToken1, reader);
+                    ProtoReader.EndSubItem(startTimeToken, reader);
                     break;
                 case 6:
-                    SubItemToken subItemToken2 = ProtoReader.StartSubItem(reader);
+                    SubItemToken endTimeToken = ProtoReader.StartSubItem(reader);
                     retval.endTime = ReadProtoExpression(reader, null);
-                    ProtoReader.EndSubItem(subItemToken2, reader);
+                    ProtoReader.EndSubItem(endTimeToken, reader);
                     break;
                 case 7:
                     retval.managerDialogName = reader.ReadString();
@@ -88,9 +88,9 @@ public partial class SVProtoSerializer2 : TypeModel
                     int gemTabsFieldNumber = reader.FieldNumber;
                     do
                     {
-                        SubItemToken subItemToken3 = ProtoReader.StartSubItem(reader);
+                        SubItemToken entryToken = ProtoReader.StartSubItem(reader);
                         protoEventGemTabList.Add(ReadProtoEventGemTab(reader, null));
-                        ProtoReader.EndSubItem(subItemToken3, reader);
+                        ProtoReader.EndSubItem(entryToken, reader);
                     }
                     while (reader.TryReadFieldHeader(gemTabsFieldNumber));
                     retval.gemTabs = protoEventGemTabList.ToArray();
@@ -102,9 +102,9 @@ public partial class SVProtoSerializer2 : TypeModel
                     retval.eventClassType = reader.ReadString();
                     break;
                 case 21:
-                    SubItemToken subItemToken4 = ProtoReader.StartSubItem(reader);
+                    SubItemToken leaderboardTierSelectorToken = ProtoReader.StartSubItem(reader);
                     retval.leaderboardTierSelector = ReadProtoExpression(reader, null);
-                    ProtoReader.EndSubItem(subItemToken4, reader);
+                    ProtoReader.EndSubItem(leaderboardTierSelectorToken, reader);
                     break;
                 case 23:
                     // Strings are read straight off the field with no StartSubItem. The string
@@ -128,9 +128,9 @@ public partial class SVProtoSerializer2 : TypeModel
                     retval.bonusQuestRewardDialogName = reader.ReadString();
                     break;
                 case 27:
-                    SubItemToken subItemToken5 = ProtoReader.StartSubItem(reader);
+                    SubItemToken lastChanceBuyTimeToken = ProtoReader.StartSubItem(reader);
                     retval.lastChanceBuyTime = ReadProtoExpression(reader, null);
-                    ProtoReader.EndSubItem(subItemToken5, reader);
+                    ProtoReader.EndSubItem(lastChanceBuyTimeToken, reader);
                     break;
                 case 28:
                     retval.showHUDAndGEMWhenComplete = reader.ReadBoolean();
@@ -282,21 +282,21 @@ public partial class SVProtoSerializer2 : TypeModel
                     ProtoReader.EndSubItem(subItemToken, reader);
                     continue;
                 case 3:
-                    SubItemToken subItemToken1 = ProtoReader.StartSubItem(reader);
+                    SubItemToken countToken = ProtoReader.StartSubItem(reader);
                     retval.count = ReadProtoExpression(reader, null);
-                    ProtoReader.EndSubItem(subItemToken1, reader);
+                    ProtoReader.EndSubItem(countToken, reader);
                     continue;
                 case 4:
-                    SubItemToken subItemToken2 = ProtoReader.StartSubItem(reader);
+                    SubItemToken requirementsToken = ProtoReader.StartSubItem(reader);
                     retval.requirements = ReadProtoExpression(reader, null);
-                    ProtoReader.EndSubItem(subItemToken2, reader);
+                    ProtoReader.EndSubItem(requirementsToken, reader);
                     continue;
                 // Field 273 is read back into this same instance, so nested and outer fields land
                 // on one object. Each level of nesting adds one recursive call.
                 case 273:
-                    SubItemToken subItemToken3 = ProtoReader.StartSubItem(reader);
+                    SubItemToken artScheduleRespawnGroupToken = ProtoReader.StartSubItem(reader);
                     retval = ReadProtoArtScheduleRespawnGroup(reader, retval);
-                    ProtoReader.EndSubItem(subItemToken3, reader);
+                    ProtoReader.EndSubItem(artScheduleRespawnGroupToken, reader);
                     continue;
             }
             reader.SkipField();
@@ -325,18 +325,18 @@ public partial class SVProtoSerializer2 : TypeModel
                     ProtoReader.EndSubItem(subItemToken, reader);
                     continue;
                 case 3:
-                    SubItemToken subItemToken1 = ProtoReader.StartSubItem(reader);
+                    SubItemToken endTimeToken = ProtoReader.StartSubItem(reader);
                     retval.endTime = ReadProtoExpression(reader, null);
-                    ProtoReader.EndSubItem(subItemToken1, reader);
+                    ProtoReader.EndSubItem(endTimeToken, reader);
                     continue;
                 case 4:
                     List<ProtoArtScheduleHud> protoArtScheduleHudList = new List<ProtoArtScheduleHud>(0);
                     int hudArtFieldNumber = reader.FieldNumber;
                     do
                     {
-                        SubItemToken subItemToken2 = ProtoReader.StartSubItem(reader);
+                        SubItemToken entryToken = ProtoReader.StartSubItem(reader);
                         protoArtScheduleHudList.Add(ReadProtoArtScheduleHud(reader, null));
-                        ProtoReader.EndSubItem(subItemToken2, reader);
+                        ProtoReader.EndSubItem(entryToken, reader);
                     }
                     while (reader.TryReadFieldHeader(hudArtFieldNumber));
                     retval.hudArt = protoArtScheduleHudList.ToArray();
@@ -346,26 +346,26 @@ public partial class SVProtoSerializer2 : TypeModel
                     int gameBoardArtFieldNumber = reader.FieldNumber;
                     do
                     {
-                        SubItemToken subItemToken3 = ProtoReader.StartSubItem(reader);
+                        SubItemToken entryToken = ProtoReader.StartSubItem(reader);
                         protoArtScheduleGameBoardList.Add(ReadProtoArtScheduleGameBoard(reader, null));
-                        ProtoReader.EndSubItem(subItemToken3, reader);
+                        ProtoReader.EndSubItem(entryToken, reader);
                     }
                     while (reader.TryReadFieldHeader(gameBoardArtFieldNumber));
                     retval.gameBoardArt = protoArtScheduleGameBoardList.ToArray();
                     continue;
                 case 7:
-                    SubItemToken subItemToken4 = ProtoReader.StartSubItem(reader);
+                    SubItemToken requirementsToken = ProtoReader.StartSubItem(reader);
                     retval.requirements = ReadProtoExpression(reader, null);
-                    ProtoReader.EndSubItem(subItemToken4, reader);
+                    ProtoReader.EndSubItem(requirementsToken, reader);
                     continue;
                 case 9:
                     List<ProtoArtScheduleProtoData> protoArtScheduleProtoDataList = new List<ProtoArtScheduleProtoData>(0);
                     int protoDataArtFieldNumber = reader.FieldNumber;
                     do
                     {
-                        SubItemToken subItemToken5 = ProtoReader.StartSubItem(reader);
+                        SubItemToken entryToken = ProtoReader.StartSubItem(reader);
                         protoArtScheduleProtoDataList.Add(ReadProtoArtScheduleProtoData(reader, null));
-                        ProtoReader.EndSubItem(subItemToken5, reader);
+                        ProtoReader.EndSubItem(entryToken, reader);
                     }
                     while (reader.TryReadFieldHeader(protoDataArtFieldNumber));
                     retval.protoDataArt = protoArtScheduleProtoDataList.ToArray();
@@ -577,9 +577,9 @@ public partial class SVProtoSerializer2 : TypeModel
                     retval.levelUnlock = reader.ReadInt32();
                     continue;
                 case 6:
-                    SubItemToken subItemToken1 = ProtoReader.StartSubItem(reader);
+                    SubItemToken visibleExpressionToken = ProtoReader.StartSubItem(reader);
                     retval.visibleExpression = ReadProtoExpression(reader, null);
-                    ProtoReader.EndSubItem(subItemToken1, reader);
+                    ProtoReader.EndSubItem(visibleExpressionToken, reader);
                     continue;
             }
             reader.SkipField();
@@ -623,9 +623,9 @@ public partial class SVProtoSerializer2 : TypeModel
                     ProtoReader.EndSubItem(subItemToken, reader);
                     continue;
                 case 7:
-                    SubItemToken subItemToken1 = ProtoReader.StartSubItem(reader);
+                    SubItemToken amountExpressionToken = ProtoReader.StartSubItem(reader);
                     retval.amountExpression = ReadProtoExpression(reader, null);
-                    ProtoReader.EndSubItem(subItemToken1, reader);
+                    ProtoReader.EndSubItem(amountExpressionToken, reader);
                     continue;
                 case 8:
                     retval.bypassLevelCheck = reader.ReadBoolean();
@@ -641,21 +641,21 @@ public partial class SVProtoSerializer2 : TypeModel
                 // fields read into the earlier instance before this header are dropped. Only
                 // fields that follow it in the stream land on the returned object.
                 case 401:
-                    SubItemToken subItemToken2 = ProtoReader.StartSubItem(reader);
+                    SubItemToken baseRandomLootInfoToken = ProtoReader.StartSubItem(reader);
                     retval = ReadProtoBaseRandomLootInfo(reader, null);
-                    ProtoReader.EndSubItem(subItemToken2, reader);
+                    ProtoReader.EndSubItem(baseRandomLootInfoToken, reader);
                     continue;
                 // As with 401, a fresh subtype instance replaces the current one. Values already
                 // read stay behind on the discarded object.
                 case 411:
-                    SubItemToken subItemToken3 = ProtoReader.StartSubItem(reader);
+                    SubItemToken randomLootInfoToken = ProtoReader.StartSubItem(reader);
                     retval = ReadProtoRandomLootInfo(reader, null);
-                    ProtoReader.EndSubItem(subItemToken3, reader);
+                    ProtoReader.EndSubItem(randomLootInfoToken, reader);
                     continue;
                 case 412:
-                    SubItemToken subItemToken4 = ProtoReader.StartSubItem(reader);
+                    SubItemToken heroLootInfoToken = ProtoReader.StartSubItem(reader);
                     retval = ReadProtoHeroLootInfo(reader, null);
-                    ProtoReader.EndSubItem(subItemToken4, reader);
+                    ProtoReader.EndSubItem(heroLootInfoToken, reader);
                     continue;
             }
             reader.SkipField();
@@ -699,9 +699,9 @@ public partial class SVProtoSerializer2 : TypeModel
                     ProtoReader.EndSubItem(subItemToken, reader);
                     continue;
                 case 7:
-                    SubItemToken subItemToken1 = ProtoReader.StartSubItem(reader);
+                    SubItemToken amountExpressionToken = ProtoReader.StartSubItem(reader);
                     retval.amountExpression = ReadProtoExpression(reader, null);
-                    ProtoReader.EndSubItem(subItemToken1, reader);
+                    ProtoReader.EndSubItem(amountExpressionToken, reader);
                     continue;
                 case 8:
                     retval.bypassLevelCheck = reader.ReadBoolean();
@@ -716,9 +716,9 @@ public partial class SVProtoSerializer2 : TypeModel
                     retval.dropRate = ReadFloat(reader);
                     continue;
                 case 12:
-                    SubItemToken subItemToken2 = ProtoReader.StartSubItem(reader);
+                    SubItemToken dropRateExpressionToken = ProtoReader.StartSubItem(reader);
                     retval.dropRateExpression = ReadProtoExpression(reader, null);
-                    ProtoReader.EndSubItem(subItemToken2, reader);
+                    ProtoReader.EndSubItem(dropRateExpressionToken, reader);
                     continue;
                 case 14:
                     retval.guaranteeWithBigPOISkip = reader.ReadBoolean();
@@ -727,22 +727,22 @@ public partial class SVProtoSerializer2 : TypeModel
                 // ProtoBaseRandomLootInfo. Passing null replaces the current instance, so base
                 // fields read before this header are lost.
                 case 411:
-                    SubItemToken subItemToken3 = ProtoReader.StartSubItem(reader);
+                    SubItemToken randomLootInfoToken = ProtoReader.StartSubItem(reader);
                     retval = ReadProtoRandomLootInfo(reader, null);
-                    ProtoReader.EndSubItem(subItemToken3, reader);
+                    ProtoReader.EndSubItem(randomLootInfoToken, reader);
                     continue;
                 case 412:
-                    SubItemToken subItemToken4 = ProtoReader.StartSubItem(reader);
+                    SubItemToken heroLootInfoToken = ProtoReader.StartSubItem(reader);
                     retval = ReadProtoHeroLootInfo(reader, null);
-                    ProtoReader.EndSubItem(subItemToken4, reader);
+                    ProtoReader.EndSubItem(heroLootInfoToken, reader);
                     continue;
                 // Unlike 411 and 412, this passes retval back in. The nested message's fields
                 // therefore merge into the same instance, and for a field set at both levels the
                 // one read last wins.
                 case 401:
-                    SubItemToken subItemToken5 = ProtoReader.StartSubItem(reader);
+                    SubItemToken baseRandomLootInfoToken = ProtoReader.StartSubItem(reader);
                     retval = ReadProtoBaseRandomLootInfo(reader, retval);
-                    ProtoReader.EndSubItem(subItemToken5, reader);
+                    ProtoReader.EndSubItem(baseRandomLootInfoToken, reader);
                     continue;
             }
             reader.SkipField();
@@ -786,9 +786,9 @@ public partial class SVProtoSerializer2 : TypeModel
                     ProtoReader.EndSubItem(subItemToken, reader);
                     continue;
                 case 7:
-                    SubItemToken subItemToken1 = ProtoReader.StartSubItem(reader);
+                    SubItemToken amountExpressionToken = ProtoReader.StartSubItem(reader);
                     retval.amountExpression = ReadProtoExpression(reader, null);
-                    ProtoReader.EndSubItem(subItemToken1, reader);
+                    ProtoReader.EndSubItem(amountExpressionToken, reader);
                     continue;
                 case 8:
                     retval.bypassLevelCheck = reader.ReadBoolean();
@@ -803,9 +803,9 @@ public partial class SVProtoSerializer2 : TypeModel
                     retval.dropRate = ReadFloat(reader);
                     continue;
                 case 12:
-                    SubItemToken subItemToken2 = ProtoReader.StartSubItem(reader);
+                    SubItemToken dropRateExpressionToken = ProtoReader.StartSubItem(reader);
                     retval.dropRateExpression = ReadProtoExpression(reader, null);
-                    ProtoReader.EndSubItem(subItemToken2, reader);
+                    ProtoReader.EndSubItem(dropRateExpressionToken, reader);
                     continue;
                 case 14:
                     retval.guaranteeWithBigPOISkip = reader.ReadBoolean();
@@ -817,16 +817,16 @@ public partial class SVProtoSerializer2 : TypeModel
                 // also holds if a nested 411 replaces it with another ProtoRandomLootInfo. A
                 // nested 412 would yield a ProtoHeroLootInfo and throw InvalidCastException.
                 case 401:
-                    SubItemToken subItemToken3 = ProtoReader.StartSubItem(reader);
+                    SubItemToken baseRandomLootInfoToken = ProtoReader.StartSubItem(reader);
                     retval = (ProtoRandomLootInfo)ReadProtoBaseRandomLootInfo(reader, retval);
-                    ProtoReader.EndSubItem(subItemToken3, reader);
+                    ProtoReader.EndSubItem(baseRandomLootInfoToken, reader);
                     continue;
                 // This reader has no 412 case, so a hero subtype field at this level goes to
                 // SkipField. Fields 13 and 16 and above are skipped the same way.
                 case 411:
-                    SubItemToken subItemToken4 = ProtoReader.StartSubItem(reader);
+                    SubItemToken randomLootInfoToken = ProtoReader.StartSubItem(reader);
                     retval = ReadProtoRandomLootInfo(reader, retval);
-                    ProtoReader.EndSubItem(subItemToken4, reader);
+                    ProtoReader.EndSubItem(randomLootInfoToken, reader);
                     continue;
             }
             reader.SkipField();
@@ -870,9 +870,9 @@ public partial class SVProtoSerializer2 : TypeModel
                     ProtoReader.EndSubItem(subItemToken, reader);
                     continue;
                 case 7:
-                    SubItemToken subItemToken1 = ProtoReader.StartSubItem(reader);
+                    SubItemToken amountExpressionToken = ProtoReader.StartSubItem(reader);
                     retval.amountExpression = ReadProtoExpression(reader, null);
-                    ProtoReader.EndSubItem(subItemToken1, reader);
+                    ProtoReader.EndSubItem(amountExpressionToken, reader);
                     continue;
                 case 8:
                     retval.bypassLevelCheck = reader.ReadBoolean();
@@ -887,9 +887,9 @@ public partial class SVProtoSerializer2 : TypeModel
                     retval.dropRate = ReadFloat(reader);
                     continue;
                 case 12:
-                    SubItemToken subItemToken2 = ProtoReader.StartSubItem(reader);
+                    SubItemToken dropRateExpressionToken = ProtoReader.StartSubItem(reader);
                     retval.dropRateExpression = ReadProtoExpression(reader, null);
-                    ProtoReader.EndSubItem(subItemToken2, reader);
+                    ProtoReader.EndSubItem(dropRateExpressionToken, reader);
                     continue;
                 case 14:
                     retval.guaranteeWithBigPOISkip = reader.ReadBoolean();
@@ -909,15 +909,15 @@ public partial class SVProtoSerializer2 : TypeModel
                 // The cast holds unless the nested read swaps in a different type. A 411 inside it
                 // would produce a ProtoRandomLootInfo and throw InvalidCastException.
                 case 401:
-                    SubItemToken subItemToken3 = ProtoReader.StartSubItem(reader);
+                    SubItemToken baseRandomLootInfoToken = ProtoReader.StartSubItem(reader);
                     retval = (ProtoHeroLootInfo)ReadProtoBaseRandomLootInfo(reader, retval);
-                    ProtoReader.EndSubItem(subItemToken3, reader);
+                    ProtoReader.EndSubItem(baseRandomLootInfoToken, reader);
                     continue;
                 // There is no 411 case here, so a random subtype field at this level is skipped.
                 case 412:
-                    SubItemToken subItemToken4 = ProtoReader.StartSubItem(reader);
+                    SubItemToken heroLootInfoToken = ProtoReader.StartSubItem(reader);
                     retval = ReadProtoHeroLootInfo(reader, retval);
-                    ProtoReader.EndSubItem(subItemToken4, reader);
+                    ProtoReader.EndSubItem(heroLootInfoToken, reader);
                     continue;
             }
             reader.SkipField();
@@ -960,11 +960,11 @@ public partial class SVProtoSerializer2 : TypeModel
                     int randomDropsFieldNumber = reader.FieldNumber;
                     do
                     {
-                        SubItemToken subItemToken1 = ProtoReader.StartSubItem(reader);
+                        SubItemToken entryToken = ProtoReader.StartSubItem(reader);
                         // ReadProtoRandomLootInfo can only hand back ProtoRandomLootInfo
                         // instances, so this list's element type holds.
                         protoRandomLootInfos.Add(ReadProtoRandomLootInfo(reader, null));
-                        ProtoReader.EndSubItem(subItemToken1, reader);
+                        ProtoReader.EndSubItem(entryToken, reader);
                     }
                     while (reader.TryReadFieldHeader(randomDropsFieldNumber));
                     retval.randomDrops = protoRandomLootInfos.ToArray();
@@ -974,9 +974,9 @@ public partial class SVProtoSerializer2 : TypeModel
                     int heroDropsFieldNumber = reader.FieldNumber;
                     do
                     {
-                        SubItemToken subItemToken2 = ProtoReader.StartSubItem(reader);
+                        SubItemToken entryToken = ProtoReader.StartSubItem(reader);
                         protoHeroLootInfos.Add(ReadProtoHeroLootInfo(reader, null));
-                        ProtoReader.EndSubItem(subItemToken2, reader);
+                        ProtoReader.EndSubItem(entryToken, reader);
                     }
                     while (reader.TryReadFieldHeader(heroDropsFieldNumber));
                     retval.heroDrops = protoHeroLootInfos.ToArray();
@@ -994,9 +994,9 @@ public partial class SVProtoSerializer2 : TypeModel
                     int purchaseCostsFieldNumber = reader.FieldNumber;
                     do
                     {
-                        SubItemToken subItemToken3 = ProtoReader.StartSubItem(reader);
+                        SubItemToken entryToken = ProtoReader.StartSubItem(reader);
                         keyValuePairs.Add(ReadKeyValuePair_System_String_System_Int32_(reader));
-                        ProtoReader.EndSubItem(subItemToken3, reader);
+                        ProtoReader.EndSubItem(entryToken, reader);
                     }
                     while (reader.TryReadFieldHeader(purchaseCostsFieldNumber));
                     retval.purchaseCosts = keyValuePairs.ToArray();
@@ -1007,9 +1007,9 @@ public partial class SVProtoSerializer2 : TypeModel
                 // Field 201 is read back into this same table instance. Arrays and strings set
                 // inside it and at this level overwrite each other in stream order.
                 case 201:
-                    SubItemToken subItemToken4 = ProtoReader.StartSubItem(reader);
+                    SubItemToken lootTableToken = ProtoReader.StartSubItem(reader);
                     retval = ReadProtoLootTable(reader, retval);
-                    ProtoReader.EndSubItem(subItemToken4, reader);
+                    ProtoReader.EndSubItem(lootTableToken, reader);
                     continue;
             }
             reader.SkipField();
