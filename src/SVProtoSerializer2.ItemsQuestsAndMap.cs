@@ -365,11 +365,11 @@ public partial class SVProtoSerializer2 : global::ProtoBuf.Meta.TypeModel
                     break;
                 case 3:
                     global::System.Collections.Generic.List<int> ycoords = new global::System.Collections.Generic.List<int>(0);
-                    var field1 = reader.FieldNumber;
+                    var ycoordsFieldNumber = reader.FieldNumber;
                     do
                     {
                         ycoords.Add(reader.ReadInt32());
-                    } while (reader.TryReadFieldHeader(field1));
+                    } while (reader.TryReadFieldHeader(ycoordsFieldNumber));
                     retval.ycoords = ycoords.ToArray();
                     break;
                 default:
@@ -679,24 +679,24 @@ public partial class SVProtoSerializer2 : global::ProtoBuf.Meta.TypeModel
                     // onStartActions and onCompleteActions are read the same way, but each keeps
                     // its own field number, so the two lists never mix.
                     global::System.Collections.Generic.List<SVProtoAction> onStartActions = new global::System.Collections.Generic.List<SVProtoAction>(0);
-                    var field1 = reader.FieldNumber;
+                    var onStartActionsFieldNumber = reader.FieldNumber;
                     do
                     {
                         token = global::ProtoBuf.ProtoReader.StartSubItem(reader);
                         onStartActions.Add(ReadSVProtoAction(reader, null));
                         global::ProtoBuf.ProtoReader.EndSubItem(token, reader);
-                    } while (reader.TryReadFieldHeader(field1));
+                    } while (reader.TryReadFieldHeader(onStartActionsFieldNumber));
                     retval.onStartActions = onStartActions.ToArray();
                     break;
                 case 29:
                     global::System.Collections.Generic.List<SVProtoAction> onCompleteActions = new global::System.Collections.Generic.List<SVProtoAction>(0);
-                    var field2 = reader.FieldNumber;
+                    var onCompleteActionsFieldNumber = reader.FieldNumber;
                     do
                     {
                         token = global::ProtoBuf.ProtoReader.StartSubItem(reader);
                         onCompleteActions.Add(ReadSVProtoAction(reader, null));
                         global::ProtoBuf.ProtoReader.EndSubItem(token, reader);
-                    } while (reader.TryReadFieldHeader(field2));
+                    } while (reader.TryReadFieldHeader(onCompleteActionsFieldNumber));
                     retval.onCompleteActions = onCompleteActions.ToArray();
                     break;
                 case 30:
@@ -716,13 +716,13 @@ public partial class SVProtoSerializer2 : global::ProtoBuf.Meta.TypeModel
                     break;
                 case 35:
                     global::System.Collections.Generic.List<ProtoQuestReward> rewards = new global::System.Collections.Generic.List<ProtoQuestReward>(0);
-                    var field3 = reader.FieldNumber;
+                    var rewardsFieldNumber = reader.FieldNumber;
                     do
                     {
                         token = global::ProtoBuf.ProtoReader.StartSubItem(reader);
                         rewards.Add(ReadProtoQuestReward(reader, null));
                         global::ProtoBuf.ProtoReader.EndSubItem(token, reader);
-                    } while (reader.TryReadFieldHeader(field3));
+                    } while (reader.TryReadFieldHeader(rewardsFieldNumber));
                     retval.rewards = rewards.ToArray();
                     break;
                 case 37:
@@ -733,13 +733,13 @@ public partial class SVProtoSerializer2 : global::ProtoBuf.Meta.TypeModel
                     break;
                 case 39:
                     global::System.Collections.Generic.List<ProtoQuestGroup> rewardGroups = new global::System.Collections.Generic.List<ProtoQuestGroup>(0);
-                    var field4 = reader.FieldNumber;
+                    var rewardGroupsFieldNumber = reader.FieldNumber;
                     do
                     {
                         token = global::ProtoBuf.ProtoReader.StartSubItem(reader);
                         rewardGroups.Add(ReadProtoQuestGroup(reader, null));
                         global::ProtoBuf.ProtoReader.EndSubItem(token, reader);
-                    } while (reader.TryReadFieldHeader(field4));
+                    } while (reader.TryReadFieldHeader(rewardGroupsFieldNumber));
                     retval.rewardGroups = rewardGroups.ToArray();
                     break;
                 case 41:
@@ -938,20 +938,20 @@ public partial class SVProtoSerializer2 : global::ProtoBuf.Meta.TypeModel
                     break;
                 case 3:
                     global::System.Collections.Generic.List<string> dialogPrefabs = new global::System.Collections.Generic.List<string>(0);
-                    var field1 = reader.FieldNumber;
+                    var dialogPrefabsFieldNumber = reader.FieldNumber;
                     do
                     {
                         dialogPrefabs.Add(reader.ReadString());
-                    } while (reader.TryReadFieldHeader(field1));
+                    } while (reader.TryReadFieldHeader(dialogPrefabsFieldNumber));
                     retval.dialogPrefabs = dialogPrefabs.ToArray();
                     break;
                 case 4:
                     global::System.Collections.Generic.List<string> alphaSplittedAtlases = new global::System.Collections.Generic.List<string>(0);
-                    var field2 = reader.FieldNumber;
+                    var alphaSplittedAtlasesFieldNumber = reader.FieldNumber;
                     do
                     {
                         alphaSplittedAtlases.Add(reader.ReadString());
-                    } while (reader.TryReadFieldHeader(field2));
+                    } while (reader.TryReadFieldHeader(alphaSplittedAtlasesFieldNumber));
                     retval.alphaSplittedAtlases = alphaSplittedAtlases.ToArray();
                     break;
                 case 5:
