@@ -50,9 +50,9 @@ public partial class SVProtoSerializer2 : TypeModel {
 			// StartSubItem and EndSubItem must stay paired around the nested read. The token ties
 			// the end call to this sub-message, so reading resumes at the merchant source's next
 			// field.
-			var tok43 = ProtoReader.StartSubItem(reader);
+			var customRequirementToken = ProtoReader.StartSubItem(reader);
 			retval.customRequirement = ReadProtoExpression(reader);
-			ProtoReader.EndSubItem(tok43, reader);
+			ProtoReader.EndSubItem(customRequirementToken, reader);
 			break;
 		// Field numbers without a case are skipped instead of failing. Data carrying extra fields
 		// still loads, and those values are dropped.
@@ -75,9 +75,9 @@ public partial class SVProtoSerializer2 : TypeModel {
 		// write into this instance, so the wrapper's values and the outer values end up on one
 		// object, and whichever is read last wins.
 		case 220: 
-			var tok44 = ProtoReader.StartSubItem(reader);
+			var merchantStackSizeCalculationTableToken = ProtoReader.StartSubItem(reader);
 			retval = (ProtoMerchantStackSizeCalculationTable)ReadProtoMerchantStackSizeCalculationTable(reader, retval);
-			ProtoReader.EndSubItem(tok44, reader);
+			ProtoReader.EndSubItem(merchantStackSizeCalculationTableToken, reader);
 			break;
 		case 2: 
 			retval.difficulty = reader.ReadInt32() ;
@@ -125,9 +125,9 @@ public partial class SVProtoSerializer2 : TypeModel {
 		// nested part sets unlockLevel to 5 and the outer message later sends field 8 with 8, the
 		// expansion ends with 8.
 		case 207: 
-			var tok45 = ProtoReader.StartSubItem(reader);
+			var landExpansionToken = ProtoReader.StartSubItem(reader);
 			retval = (ProtoLandExpansion)ReadProtoLandExpansion(reader, retval);
-			ProtoReader.EndSubItem(tok45, reader);
+			ProtoReader.EndSubItem(landExpansionToken, reader);
 			break;
 		case 3: 
 			retval.hero = reader.ReadString();
@@ -197,16 +197,16 @@ public partial class SVProtoSerializer2 : TypeModel {
 		int field;
 		while ((field = reader.ReadFieldHeader()) > 0) switch (field) {
 		case 208: 
-			var tok46 = ProtoReader.StartSubItem(reader);
+			var obstaclesToken = ProtoReader.StartSubItem(reader);
 			retval = (ProtoObstacles)ReadProtoObstacles(reader, retval);
-			ProtoReader.EndSubItem(tok46, reader);
+			ProtoReader.EndSubItem(obstaclesToken, reader);
 			break;
 		// The market-item part is read into this same instance. The cast throws
 		// InvalidCastException if the returned object is not a ProtoObstacles.
 		case 1001: 
-			var tok47 = ProtoReader.StartSubItem(reader);
+			var marketItemToken = ProtoReader.StartSubItem(reader);
 			retval = (ProtoObstacles)ReadProtoMarketItem(reader, retval);
-			ProtoReader.EndSubItem(tok47, reader);
+			ProtoReader.EndSubItem(marketItemToken, reader);
 			break;
 		case 5: 
 			retval.removeDurationSeconds = ReadFloat(reader);
@@ -224,17 +224,17 @@ public partial class SVProtoSerializer2 : TypeModel {
 			// The header for field 9 has already been read, so the do-while always reads at least
 			// one part. TryReadFieldHeader only consumes the next header when it is also field 9,
 			// leaving any other field for the outer loop.
-			var tmp48 = new List<ProtoObstacleClearingPart>(0);
-			var endProp = reader.FieldNumber;
+			var clearingPartsList = new List<ProtoObstacleClearingPart>(0);
+			var clearingPartsFieldNumber = reader.FieldNumber;
 			do {
-				var tok48 = ProtoReader.StartSubItem(reader);
-				tmp48.Add(ReadProtoObstacleClearingPart(reader));
-				ProtoReader.EndSubItem(tok48, reader);
-			} while (reader.TryReadFieldHeader(endProp));
+				var entryToken = ProtoReader.StartSubItem(reader);
+				clearingPartsList.Add(ReadProtoObstacleClearingPart(reader));
+				ProtoReader.EndSubItem(entryToken, reader);
+			} while (reader.TryReadFieldHeader(clearingPartsFieldNumber));
 			// The array replaces any earlier value instead of appending to it. For example, parts
 			// arriving as 9, 9, 9 give three entries, but 9, 10, 9 leaves one, because the second
 			// run builds a new list.
-			retval.clearingParts = tmp48.ToArray();
+			retval.clearingParts = clearingPartsList.ToArray();
 			break;
 		case 10: 
 			retval.maxUse = reader.ReadInt32() ;
@@ -246,9 +246,9 @@ public partial class SVProtoSerializer2 : TypeModel {
 			retval.unlockLevel = reader.ReadInt32() ;
 			break;
 		case 13: 
-			var tok49 = ProtoReader.StartSubItem(reader);
+			var gameboardVisibleExpressionToken = ProtoReader.StartSubItem(reader);
 			retval.gameboardVisibleExpression = ReadProtoExpression(reader);
-			ProtoReader.EndSubItem(tok49, reader);
+			ProtoReader.EndSubItem(gameboardVisibleExpressionToken, reader);
 			break;
 		case 14: 
 			retval.generateOnExpansion = reader.ReadBoolean() ;
@@ -271,14 +271,14 @@ public partial class SVProtoSerializer2 : TypeModel {
 			retval.secondsBetweenRespawns = reader.ReadInt32() ;
 			break;
 		case 20: 
-			var tok50 = ProtoReader.StartSubItem(reader);
+			var numToRespawnExpressionToken = ProtoReader.StartSubItem(reader);
 			retval.numToRespawnExpression = ReadProtoExpression(reader);
-			ProtoReader.EndSubItem(tok50, reader);
+			ProtoReader.EndSubItem(numToRespawnExpressionToken, reader);
 			break;
 		case 21: 
-			var tok51 = ProtoReader.StartSubItem(reader);
+			var gameboardLockedExpressionToken = ProtoReader.StartSubItem(reader);
 			retval.gameboardLockedExpression = ReadProtoExpression(reader);
-			ProtoReader.EndSubItem(tok51, reader);
+			ProtoReader.EndSubItem(gameboardLockedExpressionToken, reader);
 			break;
 		case 22: 
 			retval.collectDialogPath = reader.ReadString();
@@ -304,14 +304,14 @@ public partial class SVProtoSerializer2 : TypeModel {
 		case 103: 
 			// Consecutive field 103 entries become one array of cost pairs. A later, separate run
 			// of 103 replaces it rather than adding to it.
-			var tmp49 = new List<KeyValuePair<string, int>>(0);
-			var endProp2 = reader.FieldNumber;
+			var purchaseCostsList = new List<KeyValuePair<string, int>>(0);
+			var purchaseCostsFieldNumber = reader.FieldNumber;
 			do {
-				var tok52 = ProtoReader.StartSubItem(reader);
-				tmp49.Add(ReadKeyValuePair_System_String_System_Int32_(reader));
-				ProtoReader.EndSubItem(tok52, reader);
-			} while (reader.TryReadFieldHeader(endProp2));
-			retval.purchaseCosts = tmp49.ToArray();
+				var entryToken = ProtoReader.StartSubItem(reader);
+				purchaseCostsList.Add(ReadKeyValuePair_System_String_System_Int32_(reader));
+				ProtoReader.EndSubItem(entryToken, reader);
+			} while (reader.TryReadFieldHeader(purchaseCostsFieldNumber));
+			retval.purchaseCosts = purchaseCostsList.ToArray();
 			break;
 		case 104: 
 			retval.levelUnlock = reader.ReadInt32() ;
@@ -320,14 +320,14 @@ public partial class SVProtoSerializer2 : TypeModel {
 			retval.showInMarket = reader.ReadBoolean() ;
 			break;
 		case 106: 
-			var tok53 = ProtoReader.StartSubItem(reader);
+			var visibleExpressionToken = ProtoReader.StartSubItem(reader);
 			retval.visibleExpression = ReadProtoExpression(reader);
-			ProtoReader.EndSubItem(tok53, reader);
+			ProtoReader.EndSubItem(visibleExpressionToken, reader);
 			break;
 		case 107: 
-			var tok54 = ProtoReader.StartSubItem(reader);
+			var buyableExpressionToken = ProtoReader.StartSubItem(reader);
 			retval.buyableExpression = ReadProtoExpression(reader);
-			ProtoReader.EndSubItem(tok54, reader);
+			ProtoReader.EndSubItem(buyableExpressionToken, reader);
 			break;
 		case 108: 
 			retval.marketPriority = reader.ReadInt32() ;
@@ -363,9 +363,9 @@ public partial class SVProtoSerializer2 : TypeModel {
 			retval.isGranted = reader.ReadBoolean() ;
 			break;
 		case 119: 
-			var tok55 = ProtoReader.StartSubItem(reader);
+			var customMarketPrefabExpressionToken = ProtoReader.StartSubItem(reader);
 			retval.customMarketPrefabExpression = ReadProtoExpression(reader);
-			ProtoReader.EndSubItem(tok55, reader);
+			ProtoReader.EndSubItem(customMarketPrefabExpressionToken, reader);
 			break;
 		case 120: 
 			retval.customMarketPrefab = reader.ReadString();
@@ -377,17 +377,17 @@ public partial class SVProtoSerializer2 : TypeModel {
 			retval.cardDataProtoId = reader.ReadString();
 			break;
 		case 123: 
-			var tok56 = ProtoReader.StartSubItem(reader);
+			var visibleEndtimeExpressionToken = ProtoReader.StartSubItem(reader);
 			retval.visibleEndtimeExpression = ReadProtoExpression(reader);
-			ProtoReader.EndSubItem(tok56, reader);
+			ProtoReader.EndSubItem(visibleEndtimeExpressionToken, reader);
 			break;
 		case 124: 
 			retval.expiringTimeKey = reader.ReadString();
 			break;
 		case 125: 
-			var tok57 = ProtoReader.StartSubItem(reader);
+			var expiringEndtimeExpressionToken = ProtoReader.StartSubItem(reader);
 			retval.expiringEndtimeExpression = ReadProtoExpression(reader);
-			ProtoReader.EndSubItem(tok57, reader);
+			ProtoReader.EndSubItem(expiringEndtimeExpressionToken, reader);
 			break;
 		case 126: 
 			retval.lockedTextOverride = reader.ReadString();
@@ -402,14 +402,14 @@ public partial class SVProtoSerializer2 : TypeModel {
 			retval.backgroundColorOverride = reader.ReadString();
 			break;
 		case 130: 
-			var tok58 = ProtoReader.StartSubItem(reader);
+			var purchaseCostAmountMultiplierExpressionToken = ProtoReader.StartSubItem(reader);
 			retval.purchaseCostAmountMultiplierExpression = ReadProtoExpression(reader);
-			ProtoReader.EndSubItem(tok58, reader);
+			ProtoReader.EndSubItem(purchaseCostAmountMultiplierExpressionToken, reader);
 			break;
 		case 131: 
-			var tok59 = ProtoReader.StartSubItem(reader);
+			var overrideMarketPrefabExpressionToken = ProtoReader.StartSubItem(reader);
 			retval.overrideMarketPrefabExpression = ReadProtoExpression(reader);
-			ProtoReader.EndSubItem(tok59, reader);
+			ProtoReader.EndSubItem(overrideMarketPrefabExpressionToken, reader);
 			break;
 		default:
 			reader.SkipField();
@@ -435,14 +435,14 @@ public partial class SVProtoSerializer2 : TypeModel {
 		case 3: 
 			// Same run rule as the other repeated fields: only back-to-back field 3 entries are
 			// gathered, and a second run replaces the first.
-			var tmp60 = new List<KeyValuePair<string, int>>(0);
-			var endProp = reader.FieldNumber;
+			var multiRollLoottablesList = new List<KeyValuePair<string, int>>(0);
+			var multiRollLoottablesFieldNumber = reader.FieldNumber;
 			do {
-				var tok60 = ProtoReader.StartSubItem(reader);
-				tmp60.Add(ReadKeyValuePair_System_String_System_Int32_(reader));
-				ProtoReader.EndSubItem(tok60, reader);
-			} while (reader.TryReadFieldHeader(endProp));
-			retval.multiRollLoottables = tmp60.ToArray();
+				var entryToken = ProtoReader.StartSubItem(reader);
+				multiRollLoottablesList.Add(ReadKeyValuePair_System_String_System_Int32_(reader));
+				ProtoReader.EndSubItem(entryToken, reader);
+			} while (reader.TryReadFieldHeader(multiRollLoottablesFieldNumber));
+			retval.multiRollLoottables = multiRollLoottablesList.ToArray();
 			break;
 		case 4: 
 			retval.showRewardInUiItem = reader.ReadString();
@@ -493,16 +493,16 @@ public partial class SVProtoSerializer2 : TypeModel {
 		int field;
 		while ((field = reader.ReadFieldHeader()) > 0) switch (field) {
 		case 209: 
-			var tok61 = ProtoReader.StartSubItem(reader);
+			var ruinToken = ProtoReader.StartSubItem(reader);
 			retval = (ProtoRuin)ReadProtoRuin(reader, retval);
-			ProtoReader.EndSubItem(tok61, reader);
+			ProtoReader.EndSubItem(ruinToken, reader);
 			break;
 		case 1001: 
-			var tok62 = ProtoReader.StartSubItem(reader);
+			var marketItemToken = ProtoReader.StartSubItem(reader);
 			// The cast throws InvalidCastException if the market-item reader returns anything
 			// other than a ProtoRuin.
 			retval = (ProtoRuin)ReadProtoMarketItem(reader, retval);
-			ProtoReader.EndSubItem(tok62, reader);
+			ProtoReader.EndSubItem(marketItemToken, reader);
 			break;
 		case 2: 
 			retval.lootTableId = reader.ReadString();
@@ -558,14 +558,14 @@ public partial class SVProtoSerializer2 : TypeModel {
 		case 52: 
 			// masteryLevels keeps the order the entries arrive in. Nothing here sorts them by
 			// masteryLevel or checks for duplicate levels.
-			var tmp63 = new List<ProtoMasteryLevel>(0);
-			var endProp = reader.FieldNumber;
+			var masteryLevelsList = new List<ProtoMasteryLevel>(0);
+			var masteryLevelsFieldNumber = reader.FieldNumber;
 			do {
-				var tok63 = ProtoReader.StartSubItem(reader);
-				tmp63.Add(ReadProtoMasteryLevel(reader));
-				ProtoReader.EndSubItem(tok63, reader);
-			} while (reader.TryReadFieldHeader(endProp));
-			retval.masteryLevels = tmp63.ToArray();
+				var entryToken = ProtoReader.StartSubItem(reader);
+				masteryLevelsList.Add(ReadProtoMasteryLevel(reader));
+				ProtoReader.EndSubItem(entryToken, reader);
+			} while (reader.TryReadFieldHeader(masteryLevelsFieldNumber));
+			retval.masteryLevels = masteryLevelsList.ToArray();
 			break;
 		case 54: 
 			retval.visual = reader.ReadString();
@@ -580,22 +580,22 @@ public partial class SVProtoSerializer2 : TypeModel {
 			retval.altVisualUI = reader.ReadString();
 			break;
 		case 58: 
-			var tok64 = ProtoReader.StartSubItem(reader);
+			var altVisualExpressionToken = ProtoReader.StartSubItem(reader);
 			retval.altVisualExpression = ReadProtoExpression(reader);
-			ProtoReader.EndSubItem(tok64, reader);
+			ProtoReader.EndSubItem(altVisualExpressionToken, reader);
 			break;
 		case 102: 
 			retval.marketIcon = reader.ReadString();
 			break;
 		case 103: 
-			var tmp65 = new List<KeyValuePair<string, int>>(0);
-			var endProp2 = reader.FieldNumber;
+			var purchaseCostsList = new List<KeyValuePair<string, int>>(0);
+			var purchaseCostsFieldNumber = reader.FieldNumber;
 			do {
-				var tok65 = ProtoReader.StartSubItem(reader);
-				tmp65.Add(ReadKeyValuePair_System_String_System_Int32_(reader));
-				ProtoReader.EndSubItem(tok65, reader);
-			} while (reader.TryReadFieldHeader(endProp2));
-			retval.purchaseCosts = tmp65.ToArray();
+				var entryToken = ProtoReader.StartSubItem(reader);
+				purchaseCostsList.Add(ReadKeyValuePair_System_String_System_Int32_(reader));
+				ProtoReader.EndSubItem(entryToken, reader);
+			} while (reader.TryReadFieldHeader(purchaseCostsFieldNumber));
+			retval.purchaseCosts = purchaseCostsList.ToArray();
 			break;
 		case 104: 
 			retval.levelUnlock = reader.ReadInt32() ;
@@ -604,14 +604,14 @@ public partial class SVProtoSerializer2 : TypeModel {
 			retval.showInMarket = reader.ReadBoolean() ;
 			break;
 		case 106: 
-			var tok66 = ProtoReader.StartSubItem(reader);
+			var visibleExpressionToken = ProtoReader.StartSubItem(reader);
 			retval.visibleExpression = ReadProtoExpression(reader);
-			ProtoReader.EndSubItem(tok66, reader);
+			ProtoReader.EndSubItem(visibleExpressionToken, reader);
 			break;
 		case 107: 
-			var tok67 = ProtoReader.StartSubItem(reader);
+			var buyableExpressionToken = ProtoReader.StartSubItem(reader);
 			retval.buyableExpression = ReadProtoExpression(reader);
-			ProtoReader.EndSubItem(tok67, reader);
+			ProtoReader.EndSubItem(buyableExpressionToken, reader);
 			break;
 		case 108: 
 			retval.marketPriority = reader.ReadInt32() ;
@@ -647,9 +647,9 @@ public partial class SVProtoSerializer2 : TypeModel {
 			retval.isGranted = reader.ReadBoolean() ;
 			break;
 		case 119: 
-			var tok68 = ProtoReader.StartSubItem(reader);
+			var customMarketPrefabExpressionToken = ProtoReader.StartSubItem(reader);
 			retval.customMarketPrefabExpression = ReadProtoExpression(reader);
-			ProtoReader.EndSubItem(tok68, reader);
+			ProtoReader.EndSubItem(customMarketPrefabExpressionToken, reader);
 			break;
 		case 120: 
 			retval.customMarketPrefab = reader.ReadString();
@@ -661,17 +661,17 @@ public partial class SVProtoSerializer2 : TypeModel {
 			retval.cardDataProtoId = reader.ReadString();
 			break;
 		case 123: 
-			var tok69 = ProtoReader.StartSubItem(reader);
+			var visibleEndtimeExpressionToken = ProtoReader.StartSubItem(reader);
 			retval.visibleEndtimeExpression = ReadProtoExpression(reader);
-			ProtoReader.EndSubItem(tok69, reader);
+			ProtoReader.EndSubItem(visibleEndtimeExpressionToken, reader);
 			break;
 		case 124: 
 			retval.expiringTimeKey = reader.ReadString();
 			break;
 		case 125: 
-			var tok70 = ProtoReader.StartSubItem(reader);
+			var expiringEndtimeExpressionToken = ProtoReader.StartSubItem(reader);
 			retval.expiringEndtimeExpression = ReadProtoExpression(reader);
-			ProtoReader.EndSubItem(tok70, reader);
+			ProtoReader.EndSubItem(expiringEndtimeExpressionToken, reader);
 			break;
 		case 126: 
 			retval.lockedTextOverride = reader.ReadString();
@@ -686,14 +686,14 @@ public partial class SVProtoSerializer2 : TypeModel {
 			retval.backgroundColorOverride = reader.ReadString();
 			break;
 		case 130: 
-			var tok71 = ProtoReader.StartSubItem(reader);
+			var purchaseCostAmountMultiplierExpressionToken = ProtoReader.StartSubItem(reader);
 			retval.purchaseCostAmountMultiplierExpression = ReadProtoExpression(reader);
-			ProtoReader.EndSubItem(tok71, reader);
+			ProtoReader.EndSubItem(purchaseCostAmountMultiplierExpressionToken, reader);
 			break;
 		case 131: 
-			var tok72 = ProtoReader.StartSubItem(reader);
+			var overrideMarketPrefabExpressionToken = ProtoReader.StartSubItem(reader);
 			retval.overrideMarketPrefabExpression = ReadProtoExpression(reader);
-			ProtoReader.EndSubItem(tok72, reader);
+			ProtoReader.EndSubItem(overrideMarketPrefabExpressionToken, reader);
 			break;
 		default:
 			reader.SkipField();
@@ -711,16 +711,16 @@ public partial class SVProtoSerializer2 : TypeModel {
 		int field;
 		while ((field = reader.ReadFieldHeader()) > 0) switch (field) {
 		case 213: 
-			var tok73 = ProtoReader.StartSubItem(reader);
+			var seafaringOfferToken = ProtoReader.StartSubItem(reader);
 			retval = (ProtoSeafaringOffer)ReadProtoSeafaringOffer(reader, retval);
-			ProtoReader.EndSubItem(tok73, reader);
+			ProtoReader.EndSubItem(seafaringOfferToken, reader);
 			break;
 		case 2: 
 			// The visibility expression is a nested message, so it is bracketed by the sub-item
 			// token like the other expressions.
-			var tok74 = ProtoReader.StartSubItem(reader);
+			var visibleExpressionToken = ProtoReader.StartSubItem(reader);
 			retval.visibleExpression = ReadProtoExpression(reader);
-			ProtoReader.EndSubItem(tok74, reader);
+			ProtoReader.EndSubItem(visibleExpressionToken, reader);
 			break;
 		case 3: 
 			retval.rentable = reader.ReadBoolean() ;
@@ -750,18 +750,18 @@ public partial class SVProtoSerializer2 : TypeModel {
 		while ((field = reader.ReadFieldHeader()) > 0) {
 			switch (field) {
 			case 210:
-				var tok75 = ProtoReader.StartSubItem(reader);
+				var workshopToken = ProtoReader.StartSubItem(reader);
 				// Field 210 nests more workshop fields into this instance. Values read after it
 				// overwrite those it set.
 				retval = (ProtoWorkshop)ReadProtoWorkshop(reader, retval);
-				ProtoReader.EndSubItem(tok75, reader);
+				ProtoReader.EndSubItem(workshopToken, reader);
 				break;
 			case 1001:
-				var tok76 = ProtoReader.StartSubItem(reader);
+				var marketItemToken = ProtoReader.StartSubItem(reader);
 				// The market-item part is read into this same workshop. The cast throws
 				// InvalidCastException if a different object comes back.
 				retval = (ProtoWorkshop)ReadProtoMarketItem(reader, retval);
-				ProtoReader.EndSubItem(tok76, reader);
+				ProtoReader.EndSubItem(marketItemToken, reader);
 				break;
 			case 17:
 				retval.prefab = reader.ReadString();
@@ -785,9 +785,9 @@ public partial class SVProtoSerializer2 : TypeModel {
 				retval.spawnName = reader.ReadString();
 				break;
 			case 41:
-				var tok77 = ProtoReader.StartSubItem(reader);
+				var openExpressionToken = ProtoReader.StartSubItem(reader);
 				retval.openExpression = ReadProtoExpression(reader);
-				ProtoReader.EndSubItem(tok77, reader);
+				ProtoReader.EndSubItem(openExpressionToken, reader);
 				break;
 			case 46:
 				retval.startingLevel = reader.ReadInt32();
@@ -799,31 +799,31 @@ public partial class SVProtoSerializer2 : TypeModel {
 				retval.freeSlots = reader.ReadInt32();
 				break;
 			case 51:
-				var tok78 = ProtoReader.StartSubItem(reader);
+				var gameboardUnlockExpressionToken = ProtoReader.StartSubItem(reader);
 				retval.gameboardUnlockExpression = ReadProtoExpression(reader);
-				ProtoReader.EndSubItem(tok78, reader);
+				ProtoReader.EndSubItem(gameboardUnlockExpressionToken, reader);
 				break;
 			case 52:
-				var tok79 = ProtoReader.StartSubItem(reader);
+				var gameboardVisibleExpressionToken = ProtoReader.StartSubItem(reader);
 				retval.gameboardVisibleExpression = ReadProtoExpression(reader);
-				ProtoReader.EndSubItem(tok79, reader);
+				ProtoReader.EndSubItem(gameboardVisibleExpressionToken, reader);
 				break;
 			case 53:
-				var tok80 = ProtoReader.StartSubItem(reader);
+				var gameboardDestroyExpressionToken = ProtoReader.StartSubItem(reader);
 				retval.gameboardDestroyExpression = ReadProtoExpression(reader);
-				ProtoReader.EndSubItem(tok80, reader);
+				ProtoReader.EndSubItem(gameboardDestroyExpressionToken, reader);
 				break;
 			case 54:
 				// gameboardUnlockCosts follows the same run rule as purchaseCosts: consecutive
 				// field 54 entries form one array, and a later separate run replaces it.
-				var tmp81 = new List<KeyValuePair<string, int>>(0);
-				int endProp = reader.FieldNumber;
+				var gameboardUnlockCostsList = new List<KeyValuePair<string, int>>(0);
+				int gameboardUnlockCostsFieldNumber = reader.FieldNumber;
 				do {
-					var tok81 = ProtoReader.StartSubItem(reader);
-					tmp81.Add(ReadKeyValuePair_System_String_System_Int32_(reader));
-					ProtoReader.EndSubItem(tok81, reader);
-				} while (reader.TryReadFieldHeader(endProp));
-				retval.gameboardUnlockCosts = tmp81.ToArray();
+					var entryToken = ProtoReader.StartSubItem(reader);
+					gameboardUnlockCostsList.Add(ReadKeyValuePair_System_String_System_Int32_(reader));
+					ProtoReader.EndSubItem(entryToken, reader);
+				} while (reader.TryReadFieldHeader(gameboardUnlockCostsFieldNumber));
+				retval.gameboardUnlockCosts = gameboardUnlockCostsList.ToArray();
 				break;
 			case 55:
 				retval.gameboardUnlockHeroId = reader.ReadString();
@@ -838,14 +838,14 @@ public partial class SVProtoSerializer2 : TypeModel {
 				retval.marketIcon = reader.ReadString();
 				break;
 			case 103:
-				var tmp82 = new List<KeyValuePair<string, int>>(0);
-				int endProp2 = reader.FieldNumber;
+				var purchaseCostsList = new List<KeyValuePair<string, int>>(0);
+				int purchaseCostsFieldNumber = reader.FieldNumber;
 				do {
-					var tok82 = ProtoReader.StartSubItem(reader);
-					tmp82.Add(ReadKeyValuePair_System_String_System_Int32_(reader));
-					ProtoReader.EndSubItem(tok82, reader);
-				} while (reader.TryReadFieldHeader(endProp2));
-				retval.purchaseCosts = tmp82.ToArray();
+					var entryToken = ProtoReader.StartSubItem(reader);
+					purchaseCostsList.Add(ReadKeyValuePair_System_String_System_Int32_(reader));
+					ProtoReader.EndSubItem(entryToken, reader);
+				} while (reader.TryReadFieldHeader(purchaseCostsFieldNumber));
+				retval.purchaseCosts = purchaseCostsList.ToArray();
 				break;
 			case 104:
 				retval.levelUnlock = reader.ReadInt32();
@@ -854,14 +854,14 @@ public partial class SVProtoSerializer2 : TypeModel {
 				retval.showInMarket = reader.ReadBoolean();
 				break;
 			case 106:
-				var tok83 = ProtoReader.StartSubItem(reader);
+				var visibleExpressionToken = ProtoReader.StartSubItem(reader);
 				retval.visibleExpression = ReadProtoExpression(reader);
-				ProtoReader.EndSubItem(tok83, reader);
+				ProtoReader.EndSubItem(visibleExpressionToken, reader);
 				break;
 			case 107:
-				var tok84 = ProtoReader.StartSubItem(reader);
+				var buyableExpressionToken = ProtoReader.StartSubItem(reader);
 				retval.buyableExpression = ReadProtoExpression(reader);
-				ProtoReader.EndSubItem(tok84, reader);
+				ProtoReader.EndSubItem(buyableExpressionToken, reader);
 				break;
 			case 108:
 				retval.marketPriority = reader.ReadInt32();
@@ -897,9 +897,9 @@ public partial class SVProtoSerializer2 : TypeModel {
 				retval.isGranted = reader.ReadBoolean();
 				break;
 			case 119:
-				var tok85 = ProtoReader.StartSubItem(reader);
+				var customMarketPrefabExpressionToken = ProtoReader.StartSubItem(reader);
 				retval.customMarketPrefabExpression = ReadProtoExpression(reader);
-				ProtoReader.EndSubItem(tok85, reader);
+				ProtoReader.EndSubItem(customMarketPrefabExpressionToken, reader);
 				break;
 			case 120:
 				retval.customMarketPrefab = reader.ReadString();
@@ -911,17 +911,17 @@ public partial class SVProtoSerializer2 : TypeModel {
 				retval.cardDataProtoId = reader.ReadString();
 				break;
 			case 123:
-				var tok86 = ProtoReader.StartSubItem(reader);
+				var visibleEndtimeExpressionToken = ProtoReader.StartSubItem(reader);
 				retval.visibleEndtimeExpression = ReadProtoExpression(reader);
-				ProtoReader.EndSubItem(tok86, reader);
+				ProtoReader.EndSubItem(visibleEndtimeExpressionToken, reader);
 				break;
 			case 124:
 				retval.expiringTimeKey = reader.ReadString();
 				break;
 			case 125:
-				var tok87 = ProtoReader.StartSubItem(reader);
+				var expiringEndtimeExpressionToken = ProtoReader.StartSubItem(reader);
 				retval.expiringEndtimeExpression = ReadProtoExpression(reader);
-				ProtoReader.EndSubItem(tok87, reader);
+				ProtoReader.EndSubItem(expiringEndtimeExpressionToken, reader);
 				break;
 			case 126:
 				retval.lockedTextOverride = reader.ReadString();
@@ -936,14 +936,14 @@ public partial class SVProtoSerializer2 : TypeModel {
 				retval.backgroundColorOverride = reader.ReadString();
 				break;
 			case 130:
-				var tok88 = ProtoReader.StartSubItem(reader);
+				var purchaseCostAmountMultiplierExpressionToken = ProtoReader.StartSubItem(reader);
 				retval.purchaseCostAmountMultiplierExpression = ReadProtoExpression(reader);
-				ProtoReader.EndSubItem(tok88, reader);
+				ProtoReader.EndSubItem(purchaseCostAmountMultiplierExpressionToken, reader);
 				break;
 			case 131:
-				var tok89 = ProtoReader.StartSubItem(reader);
+				var overrideMarketPrefabExpressionToken = ProtoReader.StartSubItem(reader);
 				retval.overrideMarketPrefabExpression = ReadProtoExpression(reader);
-				ProtoReader.EndSubItem(tok89, reader);
+				ProtoReader.EndSubItem(overrideMarketPrefabExpressionToken, reader);
 				break;
 			default:
 				reader.SkipField();
