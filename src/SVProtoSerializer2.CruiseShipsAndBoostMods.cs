@@ -14,9 +14,9 @@ public partial class SVProtoSerializer2 : TypeModel {
 			while ((fieldNumber = reader.ReadFieldHeader()) > 0) {
 				switch (fieldNumber) {
 					case 283:
-						var token283 = ProtoBuf.ProtoReader.StartSubItem(reader);
+						var loginSeriesReward_SeriesToken = ProtoBuf.ProtoReader.StartSubItem(reader);
 						retval = ReadProtoLoginSeriesReward_Series(reader, retval);
-						ProtoBuf.ProtoReader.EndSubItem(token283, reader);
+						ProtoBuf.ProtoReader.EndSubItem(loginSeriesReward_SeriesToken, reader);
 						break;
 					case 2:
 						retval.rewardId = reader.ReadString();
@@ -43,9 +43,9 @@ public partial class SVProtoSerializer2 : TypeModel {
 						retval.cleanupNoBonusDescriptionKey = reader.ReadString();
 						break;
 					case 10:
-						var token284 = ProtoBuf.ProtoReader.StartSubItem(reader);
+						var requirementsExpressionToken = ProtoBuf.ProtoReader.StartSubItem(reader);
 						retval.requirementsExpression = ReadProtoExpression(reader);
-						ProtoBuf.ProtoReader.EndSubItem(token284, reader);
+						ProtoBuf.ProtoReader.EndSubItem(requirementsExpressionToken, reader);
 						break;
 					case 11:
 						retval.skipFinalReward = reader.ReadBoolean();
@@ -66,9 +66,9 @@ public partial class SVProtoSerializer2 : TypeModel {
 			while ((fieldNumber = reader.ReadFieldHeader()) > 0) {
 				switch (fieldNumber) {
 					case 284:
-						var token285 = ProtoBuf.ProtoReader.StartSubItem(reader);
+						var cruiseShipToken = ProtoBuf.ProtoReader.StartSubItem(reader);
 						retval = ReadProtoCruiseShip(reader, retval);
-						ProtoBuf.ProtoReader.EndSubItem(token285, reader);
+						ProtoBuf.ProtoReader.EndSubItem(cruiseShipToken, reader);
 						break;
 					case 2:
 						retval.themeId = reader.ReadString();
@@ -83,9 +83,9 @@ public partial class SVProtoSerializer2 : TypeModel {
 						retval.endDay = reader.ReadString();
 						break;
 					case 9:
-						var token286 = ProtoBuf.ProtoReader.StartSubItem(reader);
+						var unlockExpressionToken = ProtoBuf.ProtoReader.StartSubItem(reader);
 						retval.unlockExpression = ReadProtoExpression(reader);
-						ProtoBuf.ProtoReader.EndSubItem(token286, reader);
+						ProtoBuf.ProtoReader.EndSubItem(unlockExpressionToken, reader);
 						break;
 					case 10:
 						retval.orderCooldownSeconds = reader.ReadInt64();
@@ -112,9 +112,9 @@ public partial class SVProtoSerializer2 : TypeModel {
 						retval.maxNumOrderSlots = reader.ReadInt32();
 						break;
 					case 18:
-						var token287 = ProtoBuf.ProtoReader.StartSubItem(reader);
+						var slotGemCostExpressionToken = ProtoBuf.ProtoReader.StartSubItem(reader);
 						retval.slotGemCostExpression = ReadProtoExpression(reader);
-						ProtoBuf.ProtoReader.EndSubItem(token287, reader);
+						ProtoBuf.ProtoReader.EndSubItem(slotGemCostExpressionToken, reader);
 						break;
 					case 19:
 						retval.bonusHappiness = reader.ReadInt32();
@@ -159,9 +159,9 @@ public partial class SVProtoSerializer2 : TypeModel {
 			while ((fieldNumber = reader.ReadFieldHeader()) > 0) {
 				switch (fieldNumber) {
 					case 285:
-						var token288 = ProtoBuf.ProtoReader.StartSubItem(reader);
+						var cruiseShipThemeToken = ProtoBuf.ProtoReader.StartSubItem(reader);
 						retval = ReadProtoCruiseShipTheme(reader, retval);
-						ProtoBuf.ProtoReader.EndSubItem(token288, reader);
+						ProtoBuf.ProtoReader.EndSubItem(cruiseShipThemeToken, reader);
 						break;
 					case 4:
 						retval.dockDressingVisualPath = reader.ReadString();
@@ -245,9 +245,9 @@ public partial class SVProtoSerializer2 : TypeModel {
 			while ((fieldNumber = reader.ReadFieldHeader()) > 0) {
 				switch (fieldNumber) {
 					case 788:
-						var token289 = ProtoBuf.ProtoReader.StartSubItem(reader);
+						var boostModAsymDropToken = ProtoBuf.ProtoReader.StartSubItem(reader);
 						retval = ReadBoostModAsymDrop(reader, retval);
-						ProtoBuf.ProtoReader.EndSubItem(token289, reader);
+						ProtoBuf.ProtoReader.EndSubItem(boostModAsymDropToken, reader);
 						break;
 					case 1:
 						retval.id = reader.ReadString();
@@ -277,9 +277,9 @@ public partial class SVProtoSerializer2 : TypeModel {
 			while ((fieldNumber = reader.ReadFieldHeader()) > 0) {
 				switch (fieldNumber) {
 					case 792:
-						var token290 = ProtoBuf.ProtoReader.StartSubItem(reader);
+						var boostModCostToken = ProtoBuf.ProtoReader.StartSubItem(reader);
 						retval = ReadBoostModCost(reader, retval);
-						ProtoBuf.ProtoReader.EndSubItem(token290, reader);
+						ProtoBuf.ProtoReader.EndSubItem(boostModCostToken, reader);
 						break;
 					case 1:
 						retval.id = reader.ReadString();
@@ -315,9 +315,9 @@ public partial class SVProtoSerializer2 : TypeModel {
 			while ((fieldNumber = reader.ReadFieldHeader()) > 0) {
 				switch (fieldNumber) {
 					case 790:
-						var token291 = ProtoBuf.ProtoReader.StartSubItem(reader);
+						var boostModCraftingFrenzyToken = ProtoBuf.ProtoReader.StartSubItem(reader);
 						retval = ReadBoostModCraftingFrenzy(reader, retval);
-						ProtoBuf.ProtoReader.EndSubItem(token291, reader);
+						ProtoBuf.ProtoReader.EndSubItem(boostModCraftingFrenzyToken, reader);
 						break;
 					case 1:
 						retval.id = reader.ReadString();
@@ -353,9 +353,9 @@ public partial class SVProtoSerializer2 : TypeModel {
 			while ((fieldNumber = reader.ReadFieldHeader()) > 0) {
 				switch (fieldNumber) {
 					case 791:
-						var token292 = ProtoBuf.ProtoReader.StartSubItem(reader);
+						var boostModDoobersToken = ProtoBuf.ProtoReader.StartSubItem(reader);
 						retval = ReadBoostModDoobers(reader, retval);
-						ProtoBuf.ProtoReader.EndSubItem(token292, reader);
+						ProtoBuf.ProtoReader.EndSubItem(boostModDoobersToken, reader);
 						break;
 					case 1:
 						retval.id = reader.ReadString();
@@ -409,9 +409,9 @@ public partial class SVProtoSerializer2 : TypeModel {
 			while ((fieldNumber = reader.ReadFieldHeader()) > 0) {
 				switch (fieldNumber) {
 					case 793:
-						var token293 = ProtoBuf.ProtoReader.StartSubItem(reader);
+						var boostModEventPointsToken = ProtoBuf.ProtoReader.StartSubItem(reader);
 						retval = ReadBoostModEventPoints(reader, retval);
-						ProtoBuf.ProtoReader.EndSubItem(token293, reader);
+						ProtoBuf.ProtoReader.EndSubItem(boostModEventPointsToken, reader);
 						break;
 					case 1:
 						retval.id = reader.ReadString();
@@ -441,9 +441,9 @@ public partial class SVProtoSerializer2 : TypeModel {
 			while ((fieldNumber = reader.ReadFieldHeader()) > 0) {
 				switch (fieldNumber) {
 					case 784:
-						var token294 = ProtoBuf.ProtoReader.StartSubItem(reader);
+						var boostModGrowTimeToken = ProtoBuf.ProtoReader.StartSubItem(reader);
 						retval = ReadBoostModGrowTime(reader, retval);
-						ProtoBuf.ProtoReader.EndSubItem(token294, reader);
+						ProtoBuf.ProtoReader.EndSubItem(boostModGrowTimeToken, reader);
 						break;
 					case 1:
 						retval.id = reader.ReadString();
@@ -479,9 +479,9 @@ public partial class SVProtoSerializer2 : TypeModel {
 			while ((fieldNumber = reader.ReadFieldHeader()) > 0) {
 				switch (fieldNumber) {
 					case 787:
-						var token295 = ProtoBuf.ProtoReader.StartSubItem(reader);
+						var boostModHelpingHandIntervalToken = ProtoBuf.ProtoReader.StartSubItem(reader);
 						retval = ReadBoostModHelpingHandInterval(reader, retval);
-						ProtoBuf.ProtoReader.EndSubItem(token295, reader);
+						ProtoBuf.ProtoReader.EndSubItem(boostModHelpingHandIntervalToken, reader);
 						break;
 					case 1:
 						retval.id = reader.ReadString();
@@ -511,9 +511,9 @@ public partial class SVProtoSerializer2 : TypeModel {
 			while ((fieldNumber = reader.ReadFieldHeader()) > 0) {
 				switch (fieldNumber) {
 					case 789:
-						var token296 = ProtoBuf.ProtoReader.StartSubItem(reader);
+						var boostModInstantFinishToken = ProtoBuf.ProtoReader.StartSubItem(reader);
 						retval = ReadBoostModInstantFinish(reader, retval);
-						ProtoBuf.ProtoReader.EndSubItem(token296, reader);
+						ProtoBuf.ProtoReader.EndSubItem(boostModInstantFinishToken, reader);
 						break;
 					case 1:
 						retval.id = reader.ReadString();
@@ -543,9 +543,9 @@ public partial class SVProtoSerializer2 : TypeModel {
 			while ((fieldNumber = reader.ReadFieldHeader()) > 0) {
 				switch (fieldNumber) {
 					case 779:
-						var token297 = ProtoBuf.ProtoReader.StartSubItem(reader);
+						var boostModLTAddRandomDropToken = ProtoBuf.ProtoReader.StartSubItem(reader);
 						retval = ReadBoostModLTAddRandomDrop(reader, retval);
-						ProtoBuf.ProtoReader.EndSubItem(token297, reader);
+						ProtoBuf.ProtoReader.EndSubItem(boostModLTAddRandomDropToken, reader);
 						break;
 					case 1:
 						retval.id = reader.ReadString();
@@ -587,9 +587,9 @@ public partial class SVProtoSerializer2 : TypeModel {
 			while ((fieldNumber = reader.ReadFieldHeader()) > 0) {
 				switch (fieldNumber) {
 					case 777:
-						var token298 = ProtoBuf.ProtoReader.StartSubItem(reader);
+						var boostModLTBonusHeroDropRateToken = ProtoBuf.ProtoReader.StartSubItem(reader);
 						retval = ReadBoostModLTBonusHeroDropRate(reader, retval);
-						ProtoBuf.ProtoReader.EndSubItem(token298, reader);
+						ProtoBuf.ProtoReader.EndSubItem(boostModLTBonusHeroDropRateToken, reader);
 						break;
 					case 1:
 						retval.id = reader.ReadString();
@@ -634,9 +634,9 @@ public partial class SVProtoSerializer2 : TypeModel {
 			while ((fieldNumber = reader.ReadFieldHeader()) > 0) {
 				switch (fieldNumber) {
 					case 783:
-						var token299 = ProtoBuf.ProtoReader.StartSubItem(reader);
+						var boostModLTDropAmountToken = ProtoBuf.ProtoReader.StartSubItem(reader);
 						retval = ReadBoostModLTDropAmount(reader, retval);
-						ProtoBuf.ProtoReader.EndSubItem(token299, reader);
+						ProtoBuf.ProtoReader.EndSubItem(boostModLTDropAmountToken, reader);
 						break;
 					case 1:
 						retval.id = reader.ReadString();
@@ -672,9 +672,9 @@ public partial class SVProtoSerializer2 : TypeModel {
 			while ((fieldNumber = reader.ReadFieldHeader()) > 0) {
 				switch (fieldNumber) {
 					case 778:
-						var token300 = ProtoBuf.ProtoReader.StartSubItem(reader);
+						var boostModLTDropMultiplierToken = ProtoBuf.ProtoReader.StartSubItem(reader);
 						retval = ReadBoostModLTDropMultiplier(reader, retval);
-						ProtoBuf.ProtoReader.EndSubItem(token300, reader);
+						ProtoBuf.ProtoReader.EndSubItem(boostModLTDropMultiplierToken, reader);
 						break;
 					case 1:
 						retval.id = reader.ReadString();
@@ -713,9 +713,9 @@ public partial class SVProtoSerializer2 : TypeModel {
 			while ((fieldNumber = reader.ReadFieldHeader()) > 0) {
 				switch (fieldNumber) {
 					case 780:
-						var token301 = ProtoBuf.ProtoReader.StartSubItem(reader);
+						var boostModOrderboardOfferBonusToken = ProtoBuf.ProtoReader.StartSubItem(reader);
 						retval = ReadBoostModOrderboardOfferBonus(reader, retval);
-						ProtoBuf.ProtoReader.EndSubItem(token301, reader);
+						ProtoBuf.ProtoReader.EndSubItem(boostModOrderboardOfferBonusToken, reader);
 						break;
 					case 1:
 						retval.id = reader.ReadString();
@@ -751,9 +751,9 @@ public partial class SVProtoSerializer2 : TypeModel {
 			while ((fieldNumber = reader.ReadFieldHeader()) > 0) {
 				switch (fieldNumber) {
 					case 782:
-						var token302 = ProtoBuf.ProtoReader.StartSubItem(reader);
+						var boostModRuinWaitTimeToken = ProtoBuf.ProtoReader.StartSubItem(reader);
 						retval = ReadBoostModRuinWaitTime(reader, retval);
-						ProtoBuf.ProtoReader.EndSubItem(token302, reader);
+						ProtoBuf.ProtoReader.EndSubItem(boostModRuinWaitTimeToken, reader);
 						break;
 					case 1:
 						retval.id = reader.ReadString();
@@ -789,9 +789,9 @@ public partial class SVProtoSerializer2 : TypeModel {
 			while ((fieldNumber = reader.ReadFieldHeader()) > 0) {
 				switch (fieldNumber) {
 					case 785:
-						var token303 = ProtoBuf.ProtoReader.StartSubItem(reader);
+						var boostModSellItemCoinBonusToken = ProtoBuf.ProtoReader.StartSubItem(reader);
 						retval = ReadBoostModSellItemCoinBonus(reader, retval);
-						ProtoBuf.ProtoReader.EndSubItem(token303, reader);
+						ProtoBuf.ProtoReader.EndSubItem(boostModSellItemCoinBonusToken, reader);
 						break;
 					case 1:
 						retval.id = reader.ReadString();
@@ -824,9 +824,9 @@ public partial class SVProtoSerializer2 : TypeModel {
 			while ((fieldNumber = reader.ReadFieldHeader()) > 0) {
 				switch (fieldNumber) {
 					case 781:
-						var token304 = ProtoBuf.ProtoReader.StartSubItem(reader);
+						var boostModSocialDailySpinsToken = ProtoBuf.ProtoReader.StartSubItem(reader);
 						retval = ReadBoostModSocialDailySpins(reader, retval);
-						ProtoBuf.ProtoReader.EndSubItem(token304, reader);
+						ProtoBuf.ProtoReader.EndSubItem(boostModSocialDailySpinsToken, reader);
 						break;
 					case 1:
 						retval.id = reader.ReadString();
@@ -856,9 +856,9 @@ public partial class SVProtoSerializer2 : TypeModel {
 			while ((fieldNumber = reader.ReadFieldHeader()) > 0) {
 				switch (fieldNumber) {
 					case 786:
-						var token305 = ProtoBuf.ProtoReader.StartSubItem(reader);
+						var boostModSpawnHeroToken = ProtoBuf.ProtoReader.StartSubItem(reader);
 						retval = ReadBoostModSpawnHero(reader, retval);
-						ProtoBuf.ProtoReader.EndSubItem(token305, reader);
+						ProtoBuf.ProtoReader.EndSubItem(boostModSpawnHeroToken, reader);
 						break;
 					case 1:
 						retval.id = reader.ReadString();
