@@ -219,7 +219,7 @@ public class AllianceChatPanel : SVDialog
 			return;
 		}
 		
-		if (!AllianceChatManager.AllConversationsAreValid())
+		if (!AllianceChatManager.AllConversationsAreValid() || chatMessageCursor == null)
 		{
 			return;
 		}
