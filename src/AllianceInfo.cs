@@ -95,13 +95,14 @@ public class AllianceInfo
         {
             List<AllianceMemberInfo> buddies = new List<AllianceMemberInfo>(0);
 
-            // Membership in friends is not tested; every member is returned whenever both lists
-            // exist.
             if (Members != null && SocialCenterCacheManager.Instance.FriendsToDisplay != null)
             {
                 foreach (AllianceMemberInfo member in Members)
                 {
-                    buddies.Add(member);
+                    if (SocialCenterCacheManager.Instance.FriendsToDisplay.Any(friend => friend.PlayerId == member.Id))
+                    {
+                        buddies.Add(member);
+                    }
                 }
             }
 
