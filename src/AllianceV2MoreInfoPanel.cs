@@ -231,14 +231,7 @@ public class AllianceV2MoreInfoPanel : AllianceV2CommonInfoPanel
 		}
 		else
 		{
-			// JoinClicked fires twice here: once inside JoinAlliance with a callback, and once
-			// below with a null callback.
 			JoinAlliance(alliance);
-			
-			if (JoinClicked != null)
-			{
-				JoinClicked(alliance, null);
-			}
 		}
 	}
 	
