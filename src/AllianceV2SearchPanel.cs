@@ -149,14 +149,15 @@ public class AllianceV2SearchPanel : AllianceV2BasePanel
 
         // Clamps the minimum to at least the eligibility level and at most the entered maximum, or
         // the top level when no maximum is set. Example: eligibility 7 and max 20 turn 3 into 7
-        // and 25 into 20. Non-numeric text makes Convert.ToInt32 throw.
+        // and 25 into 20. Text that is not a number is left as it is, as the search ignores it.
         UIInput maxLineInput = MaxLevelInput.GetComponent<UIInput>();
         UIInput InputLine = MinLevelInput.GetComponent<UIInput>();
-        if (InputLine != null && InputLine.value != string.Empty)
+        int minLevel, maxLevel;
+        if (InputLine != null && Int32.TryParse(InputLine.value, out minLevel))
         {
-            InputLine.value = Convert.ToString(System.Math.Max(Convert.ToInt32(InputLine.value), AllianceManager.AllianceEligibilityLevel));
+            InputLine.value = Convert.ToString(System.Math.Max(minLevel, AllianceManager.AllianceEligibilityLevel));
             InputLine.value = Convert.ToString(System.Math.Min(Convert.ToInt32(InputLine.value),
-                (maxLineInput.value != string.Empty) ? Convert.ToInt32(maxLineInput.value) : SVLevelManager.GetMaxLevel()));
+                Int32.TryParse(maxLineInput.value, out maxLevel) ? maxLevel : SVLevelManager.GetMaxLevel()));
         }
     }
 
@@ -164,14 +165,16 @@ public class AllianceV2SearchPanel : AllianceV2BasePanel
     {
 
         // Clamps the maximum to the top level and to no less than the entered minimum; with no
-        // minimum the second step leaves the value unchanged.
+        // minimum the second step leaves the value unchanged. Text that is not a number is left
+        // as it is.
         UIInput minLineInput = MinLevelInput.GetComponent<UIInput>();
         UIInput InputLine = MaxLevelInput.GetComponent<UIInput>();
-        if (InputLine != null && InputLine.value != string.Empty)
+        int minLevel, maxLevel;
+        if (InputLine != null && Int32.TryParse(InputLine.value, out maxLevel))
         {
-            InputLine.value = Convert.ToString(System.Math.Min(Convert.ToInt32(InputLine.value), SVLevelManager.GetMaxLevel()));
+            InputLine.value = Convert.ToString(System.Math.Min(maxLevel, SVLevelManager.GetMaxLevel()));
             InputLine.value = Convert.ToString(System.Math.Max(Convert.ToInt32(InputLine.value),
-                 (minLineInput.value != string.Empty) ? Convert.ToInt32(minLineInput.value) : Convert.ToInt32(InputLine.value)));
+                 Int32.TryParse(minLineInput.value, out minLevel) ? minLevel : Convert.ToInt32(InputLine.value)));
         }
     }
 }
