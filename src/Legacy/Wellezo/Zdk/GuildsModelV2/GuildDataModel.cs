@@ -109,9 +109,9 @@ namespace Legacy.Wellezo.Zdk.GuildsModelV2
 				// Days truncates toward zero, so 47 hours counts as 1 day.
 				int daysFromNowInt = (new TimeSpan(daysFromNow)).Days; 
 				
-				// True when the update is newer than the threshold; a null LastUpdated maps to
-				// epoch and gives false.
-				if( daysFromNowInt < (int)SVProtoDatabase.GetSetting("LapsedClubTreshDays") )
+				// True when the last update is the threshold or more days old; a null LastUpdated
+				// maps to epoch and gives true.
+				if( daysFromNowInt >= (int)SVProtoDatabase.GetSetting("LapsedClubTreshDays") )
 				{
 					isLapsed = true;
 				}
