@@ -123,8 +123,11 @@ public class ItemUICell : MonoBehaviour
         if (ItemIconSprites != null)
         {
             string spriteName = itemIcon;
-            // Sprites are touched only when an icon name is passed in, so the item's own data
-            // never supplies one.
+            if (string.IsNullOrEmpty(spriteName) && item is IProtoItem)
+            {
+                spriteName = (item as IProtoItem).icon;
+            }
+
             if (!string.IsNullOrEmpty(spriteName))
             {
                 foreach (var spriteItem in ItemIconSprites)

@@ -36,6 +36,9 @@ namespace Game.Tests
 			Assert.NotNull(dialog);
 			Assert.Equal(SVProtoDatabase.GetDataByTypeAndId<ProtoHero>("hero_gardener").GetItemName(), dialog.oldHeroCell.ItemNameLabels[0].text);
 			Assert.Equal(SVProtoDatabase.GetDataByTypeAndId<ProtoHero>("hero_head_gardener").GetItemName(), dialog.newHeroCell.ItemNameLabels[0].text);
+			// Each cell shows its hero's icon.
+			Assert.Equal("icon_hero_gardener", dialog.oldHeroCell.ItemIconSprites[0].spriteName);
+			Assert.Equal("icon_hero_head_gardener", dialog.newHeroCell.ItemIconSprites[0].spriteName);
 			Press(dialog, "btn-close");
 			GameWorld.Frames(30);
 			Assert.Null(Shown<HeroOverrideDialog>());
