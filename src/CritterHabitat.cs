@@ -204,7 +204,8 @@ public class CritterHabitat
     }
     
     /// <summary>
-    /// forcedNextCritter wins; otherwise a random common critter is picked.
+    /// forcedNextCritter wins; otherwise a random common critter is picked, or null when the feeds
+    /// hold none.
     /// </summary>
     public ProtoCritter GetTeaseCritter()
     {
@@ -226,6 +227,11 @@ public class CritterHabitat
             {
                 commons.Add(c);
             }
+        }
+
+        if (commons.Count == 0)
+        {
+            return null;
         }
 
         int idx = UnityEngine.Random.Range(0, commons.Count);
