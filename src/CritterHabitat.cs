@@ -1493,8 +1493,13 @@ public class CritterHabitat
 
         ProtoCritterHabitat habitat = critter.GetHabitat();
 
-        // Reads the live habitat's rescue count; a critter never rescued gives 0.
+        // Reads the live habitat's rescue count; a critter never rescued, or a habitat not on the
+        // farm, gives 0.
         CritterHabitat cHabitat = CritterHabitat.GetById(habitat.id);
+        if (cHabitat == null)
+        {
+            return 0;
+        }
 
         int rv = 0;
         cHabitat.crittersRescued.TryGetValue(critter.id, out rv);
