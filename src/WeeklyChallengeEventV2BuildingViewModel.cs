@@ -18,12 +18,10 @@ public class WeeklyChallengeEventV2BuildingViewModel : EventV2BuildingViewModel
 	{
 		base.Initialize(parent, models);
 		_wcContext = _eventContext as WeeklyChallengeEventV2Manager.EventContext;
-		// Read before the null check below, so this call needs _eventContext to be a
-		// WeeklyChallengeEventV2Manager.EventContext.
-		_tierAttained = _wcContext.getTierAttained();
 		
 		if (_wcContext != null)
 		{
+			_tierAttained = _wcContext.getTierAttained();
 			_tournamentContext = _wcContext.Tournament;
 		}
 	}
