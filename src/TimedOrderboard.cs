@@ -721,7 +721,10 @@ public class TimedOrderboard : AbstractOrderboard
             StatManager.Instance.TrackCount("game_actions", orderId, "skip", GetTuning(DIFFICULTY_TUNING) + ";" + itemReqListString, WellezoConvert.ToStringInvariant(SVTime.SecondsUntil(ExpirationTimestamp)), OrderboardManager.Instance.GetOrderAmountsStatString(Id), 1);
         }
 
-        // move the orderboard back onto its timer
+        // move the orderboard back onto its timer. The skip streak is set before the skipped batch
+        // is scored, so an empty one is not counted as a loss, and again after, as scoring a partly
+        // filled one clears it.
+        _isInSkipStreak = true;
         SetWaiting();
         _isInSkipStreak = true;
         RaiseOrderDismissedOrCollected();
