@@ -25,8 +25,8 @@ public class TimeLimitedOrderBuilder : DefaultOrderBuilder
 
         ProtoOrderTaskBuilder builderData = _schema.taskBuilders[index];
         // This writes into the shared schema data, so the override stays on that builder entry
-        // until the next call sets it again.
-        builderData.maxCraftingTimeSecondsOverride = Mathf.Min(builderData.maxCraftingTimeSeconds, _craftTimeLeft);
+        // until the next call sets it again. A spent budget is written as -1, as 0 reads as no override.
+        builderData.maxCraftingTimeSecondsOverride = Mathf.Min(builderData.maxCraftingTimeSeconds, _craftTimeLeft > 0 ? _craftTimeLeft : -1);
 
         return AbstractOrderTaskBuilder.InitializeTaskBuilderFromData(builderData);
     }

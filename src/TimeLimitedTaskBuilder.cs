@@ -11,9 +11,9 @@ public class TimeLimitedTaskBuilder : RandomWeightedTaskBuilder
     
 	public TimeLimitedTaskBuilder(ProtoOrderTaskBuilder builderData) : base(builderData)
 	{
-		// A positive override wins over the base maximum. It is then reset on the shared data, so
-		// it applies only to this one construction.
-		_maxCreationTimeSeconds = builderData.maxCraftingTimeSecondsOverride <= 0 ? builderData.maxCraftingTimeSeconds : builderData.maxCraftingTimeSecondsOverride;
+		// A set override (0 means none) wins over the base maximum; a negative one lets no item
+		// qualify. It is then reset on the shared data, so it applies only to this one construction.
+		_maxCreationTimeSeconds = builderData.maxCraftingTimeSecondsOverride == 0 ? builderData.maxCraftingTimeSeconds : builderData.maxCraftingTimeSecondsOverride;
 		
 		builderData.maxCraftingTimeSecondsOverride = 0;
 	}
