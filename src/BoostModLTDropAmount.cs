@@ -36,9 +36,8 @@ public class BoostModLTDropAmount : ProtoBoostModifier
 		string lootTableId = (string)parameters[0];
 		string targetItemId = (string)parameters[1];
 
-		// A match on tableId alone covers every item. The "ALL" table id only matches this
-		// modifier's own itemId.
-		if (lootTableId == this.tableId || (lootTableId == "ALL" && targetItemId == this.itemId))
+		// The table must be this modifier's tableId, or "ALL", and the item its own itemId.
+		if ((lootTableId == this.tableId || lootTableId == "ALL") && targetItemId == this.itemId)
 		{
 			return true;
 		}
