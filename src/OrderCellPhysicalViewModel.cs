@@ -62,6 +62,10 @@ public class OrderCellPhysicalViewModel : OrderCellViewModel
 			_orderExists = true;
 			Initialize(_parentModel, orderModels[_orderIndex]);
 			
+			NotifyPropertyChanged(HAS_SHELL_PROPERTY);
+			NotifyPropertyChanged(COIN_AMOUNT_PROPERTY);
+			NotifyPropertyChanged(XP_AMOUNT_PROPERTY);
+			NotifyPropertyChanged(SPECIAL_AMOUNT_PROPERTY);
 			NotifyPropertyChanged(COMPLETABLE_PROPERTY);
 			NotifyPropertyChanged(SKIPPED_PROPERTY);
 			NotifyPropertyChanged(ORDER_EXISTS_PROPERTY);
