@@ -165,7 +165,7 @@ public class LeaderboardStage: IUserBlobCallbacks2, IDisposable {
 	public LeaderboardAccessor leaderboardObject {
 		get {
 			// The first access also subscribes OnLeaderboardUpdated to a static event. Dispose
-			// does not unsubscribe that handler.
+			// unsubscribes that handler.
 			if (_leaderboardObject == null && protoData != null) {
 				_leaderboardObject = new LeaderboardAccessor();
 				int ttl = (int)SVProtoDatabase.GetSetting("leaderboard_event_cache_ttl");
@@ -748,6 +748,7 @@ public class LeaderboardStage: IUserBlobCallbacks2, IDisposable {
 
 		if (_leaderboardObject != null) {
 			_leaderboardObject.Dispose();
+			SimpleLeaderboardAccessor.OnScoresUpdated -= OnLeaderboardUpdated;
 		}
 	}
 
