@@ -287,6 +287,8 @@ public class LeaderboardStage: IUserBlobCallbacks2, IDisposable {
 				List<string> newRanking = worldLeaderboard != null ? worldLeaderboard.Select((x) => { return x.PlayerId; }).ToList() : null;
 
 				DetectPassedPlayers(oldRanking, newRanking);
+
+				if (callback != null) callback(leaderboardObject.IsSuccessfullyInitialized, leaderboardObject.TargetPlayerData);
 			}
 		}
 		else if (callback != null) {
