@@ -244,8 +244,7 @@ public class LeaderboardStage: IUserBlobCallbacks2, IDisposable {
 	/// <summary>
 	/// Does nothing once the final score is synced. When the callback is given it receives (false,
 	/// null) if there is no currency inventory. A sync only happens if the score changed or force
-	/// is set. On the unchanged path the callback reads the old DAO even when the new cache is
-	/// active.
+	/// is set. On the unchanged path the callback reads the cache in use.
 	/// </summary>
 	public void SyncScore(bool force = false, Action<bool, LeaderboardPlayerData> callback = null, bool finalSync = false) {
 		if (finalScoreSynced || InventoryHelper.Currency == null) {
@@ -292,7 +291,12 @@ public class LeaderboardStage: IUserBlobCallbacks2, IDisposable {
 			}
 		}
 		else if (callback != null) {
-			callback(oldLeaderboardObject.GetCachedPlayerData() != null, oldLeaderboardObject.GetCachedPlayerData());
+			if (useOldCache()) {
+				callback(oldLeaderboardObject.GetCachedPlayerData() != null, oldLeaderboardObject.GetCachedPlayerData());
+			}
+			else {
+				callback(leaderboardObject.IsSuccessfullyInitialized, leaderboardObject.TargetPlayerData);
+			}
 		}
 	}
 
