@@ -20,21 +20,21 @@ public static class UriExtensions
 
 		foreach (string arg in args)
 		{
-			// Empty pieces are dropped, so "a==b" parses as a=b, and a duplicate key throws from
-			// Dictionary.Add.
+			// Empty pieces are dropped, so "a==b" parses as a=b, and a repeated key keeps its last
+			// value.
 			string[] kv = arg.Split(queryKvpDelimiter, StringSplitOptions.RemoveEmptyEntries);
 			if (kv.Length > 2)
 			{
 				// the value for this key contains = delimeter(s)
-				dict.Add(WWW.UnEscapeURL(kv[0]), WWW.UnEscapeURL(string.Join("=", kv, 1, kv.Length - 1)));
+				dict[WWW.UnEscapeURL(kv[0])] = WWW.UnEscapeURL(string.Join("=", kv, 1, kv.Length - 1));
 			}
 			else if (kv.Length == 2)
 			{
-				dict.Add(WWW.UnEscapeURL(kv[0]), WWW.UnEscapeURL(kv[1]));
+				dict[WWW.UnEscapeURL(kv[0])] = WWW.UnEscapeURL(kv[1]);
 			}
 			else if (kv.Length == 1)
 			{
-				dict.Add(WWW.UnEscapeURL(kv[0]), string.Empty);
+				dict[WWW.UnEscapeURL(kv[0])] = string.Empty;
 			}
 		}
 
