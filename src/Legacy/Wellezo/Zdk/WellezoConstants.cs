@@ -133,7 +133,7 @@ namespace Legacy.Wellezo.Zdk
 		
 		public static string GuildsUrlV2 { get{ return "guilds/v2"; } }
 
-		static string profanityFilterUrl = "http://api.gameservice.example/profanityfilter";
+		static string profanityFilterUrl = "https://api.gameservice.example/profanityfilter";
 		public static string ProfanityFilterUrl { get{ return profanityFilterUrl; } set{ profanityFilterUrl = value; } }
 		
 		public static string AuctionUrl { get{ return "auctions"; } }
